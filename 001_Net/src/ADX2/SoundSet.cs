@@ -1,0 +1,15 @@
+namespace ADX2
+{
+	public abstract class SoundSet
+	{
+		public abstract string GetSoundSetName();
+
+		public SoundSet()
+		{
+			// The reference count starts at zero; callers adjust it through RefCound.
+			RefCound = 0;
+		}
+
+		public int RefCound { get; set; }
+	}
+}

@@ -1,0 +1,7 @@
+/**
+ * フレンド管理データ
+ */
+public class GDSDebugFriendSaveData : GDSBase
+{
+
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/**
+ * デバッグセーブデータ
+ */
+public class GDSDebugSaveData : GDSBase
+{
+    
+}

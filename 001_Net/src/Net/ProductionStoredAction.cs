@@ -1,0 +1,719 @@
+using libgss;
+using LitJson;
+using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+
+namespace Net
+{
+    /// <summary>
+    /// This action builds requests for the crafting stored script and parses its replies. The
+    /// ActionName chosen at construction selects both the request body and the parser used.
+    /// </summary>
+    public class ProductionStoredAction : Net.NetAction
+    {
+        private Net.ProductionStoredAction.ActionName m_actionName;
+
+        /// <summary>
+        /// _req must be the RequestParam subclass that matches _action_name, since args casts it
+        /// per action.
+        /// </summary>
+        public ProductionStoredAction(Net.ProductionStoredAction.ActionName _action_name, RequestParam _req = null)
+        {
+            this.m_actionName = _action_name;
+            base.m_requestParam = _req;
+        }
+
+        private JSONObject CreateJSONFromCompositInfo(ref CompositInfo _info)
+        {
+            JSONObject obj2 = new JSONObject();
+            obj2.set("base_equip_id", _info.base_equip_id);
+            obj2.set("add_equip_id", _info.add_equip_id);
+            // The enum is sent by its LabeledEnum label, for example BigSuccess goes out as
+            // "big_success".
+            obj2.set("result", LabeledEnum.ToLabel(_info.result));
+            // The roulette selection is sent as its ordinal: None 0, Up_1 1, Up_2 2, Up_3 3.
+            obj2.set("roulette_selection", (int) _info.roulette_selection);
+            return obj2;
+        }
+
+        private JSONObject CreateJSONFromMaterialInfo(ref MaterialInfo _materials)
+        {
+            JSONObject obj2 = new JSONObject();
+            // A null list omits the key entirely instead of sending an empty object.
+            if (_materials.consumption != null)
+            {
+                JSONObject obj3 = new JSONObject();
+                foreach (ApiCommonData.ItemConsume consume in _materials.consumption)
+                {
+                    // Consumption is written as an object keyed by the converted item code with
+                    // the count as value. Two entries with the same code leave only the last
+                    // count.
+                    obj3.set(ApiCommonData.DataUtil.ToItemcd((uint) consume.item_cd), consume.num);
+                }
+                obj2.set("consumption", obj3);
+            }
+            if (_materials.equipment != null)
+            {
+                JSONObject obj4 = new JSONObject();
+                foreach (ApiCommonData.ItemEquip equip in _materials.equipment)
+                {
+                    JSONObject item = new JSONObject();
+                    // equip_id is converted to the server's item-code string form, the same
+                    // conversion used for consumption keys.
+                    item.set("equip_cd", ApiCommonData.DataUtil.ToItemcd((uint) equip.equip_id));
+                    item.set("id", equip.id);
+                    item.set("plus", equip.plus);
+                    obj4.add(item);
+                }
+                obj2.set("equipment", obj4);
+            }
+            return obj2;
+        }
+
+        private JSONObject CreateJSONFromProductInfo(ref ProductInfo _info)
+        {
+            JSONObject obj2 = new JSONObject();
+            JSONObject obj3 = this.CreateJSONFromMaterialInfo(ref _info.materials);
+            obj2.set("materials", obj3);
+            // The recipe code goes out unpadded here, so 1234 is sent as "1234".
+            obj2.set("recipe_cd", _info.recipe_cd.ToString());
+            obj2.set("result", LabeledEnum.ToLabel(_info.result));
+            obj2.set("roulette_selection", (int) _info.roulette_selection);
+            return obj2;
+        }
+
+        public static void ParseEquip(JSONObject _json, ref Equip _equip_inf)
+        {
+            if ((_json != null) && _json.available)
+            {
+                _equip_inf.equip_cd = JSONHelper.GetString(_json, "equip_cd");
+                _equip_inf.sv_id = JSONHelper.GetString(_json, "id");
+                _equip_inf.plus = JSONHelper.GetInt(_json, "plus");
+                _equip_inf.bp = JSONHelper.GetInt(_json, "bp");
+                JSONObject obj2 = _json.get("effects");
+                if (((obj2 != null) && obj2.available) && obj2.IsArray)
+                {
+                    // The array length follows the JSON array. A null entry leaves its slot at
+                    // default values: is_base false and both numbers 0.
+                    _equip_inf.effects = new ApiCommonData.ItemEquipEffect[obj2.arraySize];
+                    for (int i = 0; i < obj2.arraySize; i++)
+                    {
+                        JSONObject obj3 = obj2.get(i);
+                        if (obj3 != null)
+                        {
+                            int num = JSONHelper.GetInt(obj3, "type");
+                            // A "type" of 0 means the entry carries "effect_type" instead, and it
+                            // is marked as not a base effect. Any nonzero "type" is itself the
+                            // effect type of a base effect.
+                            if (num == 0)
+                            {
+                                _equip_inf.effects[i].is_base = false;
+                                num = JSONHelper.GetInt(obj3, "effect_type");
+                            }
+                            else
+                            {
+                                _equip_inf.effects[i].is_base = true;
+                            }
+                            int num2 = JSONHelper.GetInt(obj3, "num");
+                            // A "num" of 0 falls back to "effect_num". An entry whose real value
+                            // is 0 therefore reads "effect_num", which may also be 0.
+                            if (num2 == 0)
+                            {
+                                num2 = JSONHelper.GetInt(obj3, "effect_num");
+                            }
+                            _equip_inf.effects[i].effect_type = num;
+                            _equip_inf.effects[i].effect_num = num2;
+                        }
+                    }
+                }
+            }
+        }
+
+        public static void ParseEquipEffect(JSONObject _json, ref ApiCommonData.ItemEquipEffect[] _equip_effect)
+        {
+            if ((_json != null) && _json.available)
+            {
+                JSONObject obj2 = _json.get("effects");
+                // Unlike ParseEquip, an empty or missing effects array leaves the caller's array
+                // as it was instead of replacing it.
+                if (((obj2 != null) && obj2.available) && (obj2.IsArray && (obj2.arraySize > 0)))
+                {
+                    _equip_effect = new ApiCommonData.ItemEquipEffect[obj2.arraySize];
+                    for (int i = 0; i < obj2.arraySize; i++)
+                    {
+                        JSONObject obj3 = obj2.get(i);
+                        if (obj3 != null)
+                        {
+                            int num2 = JSONHelper.GetInt(obj3, "type");
+                            if (num2 == 0)
+                            {
+                                _equip_effect[i].is_base = false;
+                                num2 = JSONHelper.GetInt(obj3, "effect_type");
+                            }
+                            else
+                            {
+                                _equip_effect[i].is_base = true;
+                            }
+                            int num3 = JSONHelper.GetInt(obj3, "num");
+                            if (num3 == 0)
+                            {
+                                num3 = JSONHelper.GetInt(obj3, "effect_num");
+                            }
+                            _equip_effect[i].effect_type = num2;
+                            _equip_effect[i].effect_num = num3;
+                        }
+                    }
+                }
+            }
+        }
+
+        public static void ParseProductionJob(JSONObject _json, ref ProductionJob _product_inf)
+        {
+            if ((_json != null) && _json.available)
+            {
+                // Four level slots are always allocated once the job object is present, so the
+                // lvup.Length > 0 checks pass even if keys "1" to "4" are all absent. A missing
+                // key leaves that slot at level 0 and exp 0.
+                _product_inf.lvup = new Lvup[4];
+                for (int i = 0; i < 4; i++)
+                {
+                    // Server keys are 1-based strings, so slot 0 is read from "1" and slot 3 from
+                    // "4".
+                    JSONObject obj2 = _json.get((i + 1).ToString());
+                    if (obj2 != null)
+                    {
+                        _product_inf.lvup[i].level = JSONHelper.GetInt(obj2, "level");
+                        _product_inf.lvup[i].exp = JSONHelper.GetInt(obj2, "exp");
+                    }
+                }
+            }
+        }
+
+        public static void ParseProductResponse(JSONObject _json, ref ResponseParam_product _response)
+        {
+            ParseResultProductItem(_json, ref _response.result_item);
+            ParseRemainMaterials(_json, ref _response.remain_materials);
+            JSONObject obj2 = _json.get("production_job");
+            ParseProductionJob(obj2, ref _response.production_job);
+            // The reply key is read exactly as spelled, "roolette_result". A missing key leaves
+            // roulette at the value JSONHelper.GetInt returns for it.
+            _response.roulette = JSONHelper.GetInt(_json, "roolette_result");
+        }
+
+        public static void ParseRemainMaterials(JSONObject _json, ref RemainMaterials _remain_mat_inf)
+        {
+            if ((_json != null) && _json.available)
+            {
+                JSONObject obj2 = _json.get("remain_materials");
+                if (obj2 != null)
+                {
+                    JSONObject obj3 = obj2.get("consumption");
+                    // Consumption arrives as an object keyed by item code. Each key becomes
+                    // item_cd, and a key that does not parse as an int yields item_cd 0.
+                    if (((obj3 != null) && (obj3.jsonData.GetJsonType() != JsonType.None)) && ((obj3.Keys != null) && (obj3.Keys.Length > 0)))
+                    {
+                        _remain_mat_inf.consumption = new ApiCommonData.ItemConsume[obj3.Keys.Length];
+                        for (int i = 0; i < obj3.Keys.Length; i++)
+                        {
+                            int.TryParse(obj3.Keys[i], out _remain_mat_inf.consumption[i].item_cd);
+                            _remain_mat_inf.consumption[i].num = JSONHelper.GetInt(obj3, obj3.Keys[i]);
+                        }
+                    }
+                    JSONObject obj4 = obj2.get("equipment");
+                    if (((obj4 != null) && obj4.IsArray) && (obj4.arraySize > 0))
+                    {
+                        _remain_mat_inf.equipment = new ApiCommonData.ItemEquip[obj4.arraySize];
+                        for (int j = 0; j < obj4.arraySize; j++)
+                        {
+                            JSONObject obj5 = obj4.get(j);
+                            if (obj5 != null)
+                            {
+                                string s = JSONHelper.GetString(obj5, "equip_cd");
+                                // equip_cd arrives as a string and is parsed into equip_id. Text
+                                // that is not numeric gives 0.
+                                int.TryParse(s, out _remain_mat_inf.equipment[j].equip_id);
+                                _remain_mat_inf.equipment[j].id = JSONHelper.GetString(obj5, "id");
+                                _remain_mat_inf.equipment[j].plus = JSONHelper.GetInt(obj5, "plus");
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        public static void ParseResultProductItem(JSONObject _json, ref ResultProductItem[] _result_item_inf)
+        {
+            if ((_json != null) && _json.available)
+            {
+                JSONObject obj2 = _json.get("result_item");
+                // An empty array leaves _result_item_inf unchanged, and the product completeness
+                // check then fails if it was null.
+                if (((obj2 != null) && obj2.IsArray) && (obj2.arraySize > 0))
+                {
+                    _result_item_inf = new ResultProductItem[obj2.arraySize];
+                    for (int i = 0; i < obj2.arraySize; i++)
+                    {
+                        JSONObject obj3 = obj2.get(i);
+                        if (obj3 != null)
+                        {
+                            _result_item_inf[i].equip_cd = JSONHelper.GetString(obj3, "equip_cd");
+                            _result_item_inf[i].plus = JSONHelper.GetInt(obj3, "plus");
+                            _result_item_inf[i].brand = JSONHelper.GetString(obj3, "brand");
+                            _result_item_inf[i].player = JSONHelper.GetString(obj3, "player");
+                            _result_item_inf[i].sv_id = JSONHelper.GetString(obj3, "id");
+                            ParseEquipEffect(obj3, ref _result_item_inf[i].effects);
+                        }
+                    }
+                }
+                // When result_item is a single object rather than an array, it becomes a
+                // one-element result. Only item_id, num and type are filled from "id",
+                // "effect_num" and "effect_type"; the equipment fields stay null or 0.
+                if ((obj2 != null) && !obj2.IsArray)
+                {
+                    _result_item_inf = new ResultProductItem[1];
+                    _result_item_inf[0].item_id = JSONHelper.GetInt(obj2, "id");
+                    _result_item_inf[0].num = JSONHelper.GetInt(obj2, "effect_num");
+                    _result_item_inf[0].type = JSONHelper.GetString(obj2, "effect_type");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Each array is whatever JSONHelper.GetIntArray returns and may be null. Index i of the
+        /// three arrays describes the same roulette entry.
+        /// </summary>
+        public static void ParseRouletteInfo(JSONObject _json, ref RouletteInfo _info)
+        {
+            _info.effect_type = JSONHelper.GetIntArray(_json, "effect_type");
+            _info.effect_num = JSONHelper.GetIntArray(_json, "effect_num");
+            _info.percentage = JSONHelper.GetIntArray(_json, "percentage");
+        }
+
+        public override ActionResult ResponseCallback(JSONObject _json)
+        {
+            ActionResult result = new ActionResult();
+            bool flag = true;
+            NetErrorCode.ErrorCode is_ok = NetErrorCode.ErrorCode.is_ok;
+            // The server error code is captured here for every action and copied into the response
+            // regardless of which case runs.
+            flag = ActionApi.IsOKCheck(_json, ref is_ok);
+            switch (this.m_actionName)
+            {
+                case Net.ProductionStoredAction.ActionName.composit:
+                {
+                    ResponseParam_composit param;
+                    param = new ResponseParam_composit();
+                    JSONObject obj2 = _json.get("base_equip");
+                    if (obj2 != null)
+                    {
+                        Net.ProductionStoredAction.ParseEquip(obj2, ref param.base_equip);
+                    }
+                    JSONObject obj3 = _json.get("production_job");
+                    if (obj3 != null)
+                    {
+                        Net.ProductionStoredAction.ParseProductionJob(obj3, ref param.production_job);
+                    }
+                    // The key is checked first so that roulette keeps its default when the reply
+                    // has no roulette field.
+                    if (_json.contains("roolette_result"))
+                    {
+                        param.roulette = JSONHelper.GetInt(_json, "roolette_result");
+                    }
+                    result.responses = param;
+                    flag = true;
+                    // A composit reply is complete only with job levels and a base equip that has
+                    // both equip_cd and sv_id.
+                    flag &= (param.production_job.lvup != null) && (param.production_job.lvup.Length > 0);
+                    flag &= !string.IsNullOrEmpty(param.base_equip.equip_cd) && !string.IsNullOrEmpty(param.base_equip.sv_id);
+                    break;
+                }
+                case Net.ProductionStoredAction.ActionName.composit_fail:
+                {
+                    ResponseParam_composit_fail fail;
+                    fail = new ResponseParam_composit_fail();
+                    JSONObject obj4 = _json.get("production_job");
+                    if (obj4 != null)
+                    {
+                        Net.ProductionStoredAction.ParseProductionJob(obj4, ref fail.production_job);
+                    }
+                    result.responses = fail;
+                    flag = true;
+                    flag &= (fail.production_job.lvup != null) && (fail.production_job.lvup.Length > 0);
+                    break;
+                }
+                case Net.ProductionStoredAction.ActionName.composit_roulette:
+                {
+                    ResponseParam_composit_roulette roulette;
+                    roulette = new ResponseParam_composit_roulette();
+                    Net.ProductionStoredAction.ParseRouletteInfo(_json, ref roulette.roulette_info);
+                    result.responses = roulette;
+                    // A roulette reply counts as complete only when all three arrays are present.
+                    // Their lengths are not compared.
+                    flag = (roulette.roulette_info.percentage != null) && (roulette.roulette_info.effect_type != null) && (roulette.roulette_info.effect_num != null);
+                    break;
+                }
+                case Net.ProductionStoredAction.ActionName.product:
+                {
+                    ResponseParam_product product;
+                    product = new ResponseParam_product();
+                    Net.ProductionStoredAction.ParseProductResponse(_json, ref product);
+                    result.responses = product;
+                    flag = true;
+                    flag &= (product.production_job.lvup != null) && (product.production_job.lvup.Length > 0);
+                    // A product reply also requires at least one result item.
+                    flag &= (product.result_item != null) && (product.result_item.Length > 0);
+                    break;
+                }
+                case Net.ProductionStoredAction.ActionName.product_fail:
+                {
+                    ResponseParam_product_fail fail2;
+                    fail2 = new ResponseParam_product_fail();
+                    JSONObject obj6 = _json.get("production_job");
+                    if (obj6 != null)
+                    {
+                        Net.ProductionStoredAction.ParseProductionJob(obj6, ref fail2.production_job);
+                    }
+                    result.responses = fail2;
+                    flag = true;
+                    flag &= (fail2.production_job.lvup != null) && (fail2.production_job.lvup.Length > 0);
+                    break;
+                }
+                case Net.ProductionStoredAction.ActionName.product_roulette:
+                {
+                    ResponseParam_product_roulette roulette2;
+                    roulette2 = new ResponseParam_product_roulette();
+                    Net.ProductionStoredAction.ParseRouletteInfo(_json, ref roulette2.roulette_info);
+                    result.responses = roulette2;
+                    flag = (roulette2.roulette_info.percentage != null) && (roulette2.roulette_info.effect_type != null) && (roulette2.roulette_info.effect_num != null);
+                    break;
+                }
+                case Net.ProductionStoredAction.ActionName.recipe_list:
+                {
+                    int num;
+                    ResponseParam_recipe_list list;
+                    list = new ResponseParam_recipe_list();
+                    // The reply itself must be a bare array of recipe codes. Any other shape
+                    // leaves recipe_cd_list null while is_ok is still true.
+                    if ((_json != null) && _json.IsArray)
+                    {
+                        list.recipe_cd_list = new int[_json.arraySize];
+                        num = 0;
+                        while (num < list.recipe_cd_list.Length)
+                        {
+                            list.recipe_cd_list[num] = JSONHelper.GetInt(_json, num);
+                            num++;
+                        }
+                    }
+                    result.responses = list;
+                    flag = true;
+                    break;
+                }
+                case Net.ProductionStoredAction.ActionName.puzzle_retry:
+                {
+                    ResponseParam_puzzle_retry retry;
+                    retry = new ResponseParam_puzzle_retry();
+                    // This case does not touch flag, so is_ok here is exactly the IsOKCheck
+                    // result.
+                    result.responses = retry;
+                    break;
+                }
+            }
+            // For every action except puzzle_retry, is_ok reflects only the completeness checks in
+            // that action's case, because each of those cases overwrites the value from IsOKCheck.
+            // The server's own status is still available through error_code.
+            result.responses.is_ok = flag;
+            result.responses.error_code = is_ok;
+            return result;
+        }
+
+        public override string actionName
+        {
+            get
+            {
+                return "execute";
+            }
+        }
+
+        public override System.Collections.Generic.Dictionary<string, JSONObject> args
+        {
+            get
+            {
+                System.Collections.Generic.Dictionary<string, JSONObject> dictionary = new Dictionary<string, JSONObject>();
+                // Every action goes through one stored script. The enum member name is sent as
+                // "key", so renaming a member changes the wire protocol.
+                dictionary.Add("name", new JSONObject("ProductionRubyStoredScript"));
+                dictionary.Add("key", new JSONObject(this.m_actionName.ToString()));
+                JSONObject obj2 = new JSONObject();
+                switch (this.m_actionName)
+                {
+                    case Net.ProductionStoredAction.ActionName.composit:
+                    {
+                        Net.ProductionStoredAction.RequestParam_composit param2;
+                        // The cast throws if the request parameter does not match the action
+                        // passed to the constructor. Each action expects its own RequestParam
+                        // type.
+                        param2 = (RequestParam_composit) base.m_requestParam;
+                        obj2 = this.CreateJSONFromCompositInfo(ref param2.info);
+                        break;
+                    }
+                    case Net.ProductionStoredAction.ActionName.composit_fail:
+                    {
+                        Net.ProductionStoredAction.RequestParam_composit_fail fail3;
+                        fail3 = (RequestParam_composit_fail) base.m_requestParam;
+                        obj2.set("base_equip_id", fail3.base_server_id);
+                        // remain_powder is sent only when true. A false value omits the key.
+                        if (fail3.remain_powder)
+                        {
+                            obj2.set("remain_powder", fail3.remain_powder);
+                        }
+                        break;
+                    }
+                    case Net.ProductionStoredAction.ActionName.composit_roulette:
+                    {
+                        Net.ProductionStoredAction.RequestParam_composit_roulette roulette5;
+                        roulette5 = (RequestParam_composit_roulette) base.m_requestParam;
+                        obj2.set("equip_id", roulette5.server_id);
+                        break;
+                    }
+                    case Net.ProductionStoredAction.ActionName.product:
+                    {
+                        Net.ProductionStoredAction.RequestParam_product product;
+                        product = (RequestParam_product) base.m_requestParam;
+                        obj2 = this.CreateJSONFromProductInfo(ref product.info);
+                        break;
+                    }
+                    case Net.ProductionStoredAction.ActionName.product_fail:
+                    {
+                        Net.ProductionStoredAction.RequestParam_product_fail fail4;
+                        fail4 = (RequestParam_product_fail) base.m_requestParam;
+                        JSONObject obj3 = this.CreateJSONFromMaterialInfo(ref fail4.materials);
+                        obj2.set("materials", obj3);
+                        // The recipe code is sent as a nine-digit, zero-padded string, so 1234
+                        // goes out as "000001234". The product request in
+                        // CreateJSONFromProductInfo sends the same field unpadded.
+                        obj2.set("recipe_cd", fail4.recipe_cd.ToString("d9"));
+                        break;
+                    }
+                    case Net.ProductionStoredAction.ActionName.product_roulette:
+                    {
+                        Net.ProductionStoredAction.RequestParam_product_roulette roulette6;
+                        roulette6 = (RequestParam_product_roulette) base.m_requestParam;
+                        // The item id uses the same nine-digit zero padding, so 42 is sent as
+                        // "000000042".
+                        obj2.set("equip_cd", roulette6.item_id.ToString("d9"));
+                        break;
+                    }
+                    case Net.ProductionStoredAction.ActionName.puzzle_retry:
+                    {
+                        Net.ProductionStoredAction.RequestParam_puzzle_retry retry2;
+                        retry2 = (RequestParam_puzzle_retry) base.m_requestParam;
+                        break;
+                    }
+                    default:
+                    {
+                        // Unknown actions get JSONObject.NullObject, and the signature is still
+                        // set on it below.
+                        obj2 = JSONObject.NullObject;
+                        break;
+                    }
+                }
+                // The signature is the local clock's tick count when args is read, so each read
+                // produces a different value. It is set after the switch so that every action,
+                // including the empty ones, carries it.
+                obj2.set("signature", System.DateTime.Now.Ticks.ToString());
+                dictionary.Add("args", obj2);
+                return dictionary;
+            }
+        }
+
+        public class RequestParam_composit : NetAction.RequestParam
+        {
+            public ProductionStoredAction.CompositInfo info;
+        }
+
+        public class ResponseParam_composit : ActionResult.Response
+        {
+            public Net.ProductionStoredAction.Equip base_equip;
+            public Net.ProductionStoredAction.ProductionJob production_job;
+            public int roulette;
+        }
+
+        public class RequestParam_composit_fail : NetAction.RequestParam
+        {
+            public string base_server_id;
+            public bool remain_powder;
+        }
+
+        public class ResponseParam_composit_fail : ActionResult.Response
+        {
+            public Net.ProductionStoredAction.ProductionJob production_job;
+        }
+
+        public class RequestParam_composit_roulette : NetAction.RequestParam
+        {
+            public string server_id;
+        }
+
+        public class ResponseParam_composit_roulette : ActionResult.Response
+        {
+            public Net.ProductionStoredAction.RouletteInfo roulette_info;
+        }
+
+        public class RequestParam_product : NetAction.RequestParam
+        {
+            public ProductionStoredAction.ProductInfo info;
+        }
+
+        public class ResponseParam_product : ActionResult.Response
+        {
+            public Net.ProductionStoredAction.ResultProductItem[] result_item;
+            public Net.ProductionStoredAction.RemainMaterials remain_materials;
+            public Net.ProductionStoredAction.ProductionJob production_job;
+            public int roulette;
+        }
+
+        public class RequestParam_product_fail : NetAction.RequestParam
+        {
+            public int recipe_cd;
+            public Net.ProductionStoredAction.MaterialInfo materials;
+        }
+
+        public class ResponseParam_product_fail : ActionResult.Response
+        {
+            public Net.ProductionStoredAction.ProductionJob production_job;
+        }
+
+        public class RequestParam_product_roulette : NetAction.RequestParam
+        {
+            public int item_id;
+        }
+
+        public class ResponseParam_product_roulette : ActionResult.Response
+        {
+            public Net.ProductionStoredAction.RouletteInfo roulette_info;
+        }
+
+        public class RequestParam_recipe_list : NetAction.RequestParam
+        {
+        }
+
+        public class ResponseParam_recipe_list : ActionResult.Response
+        {
+            public int[] recipe_cd_list;
+        }
+
+        public class RequestParam_puzzle_retry : NetAction.RequestParam
+        {
+        }
+
+        public class ResponseParam_puzzle_retry : ActionResult.Response
+        {
+        }
+
+        public enum ActionName
+        {
+            composit,
+            composit_fail,
+            composit_roulette,
+            product,
+            product_fail,
+            product_roulette,
+            recipe_list,
+            puzzle_retry
+        }
+
+        public struct CompositInfo
+        {
+            public string base_equip_id;
+            public string add_equip_id;
+            public Net.ProductionStoredAction.PuzzleResult result;
+            public Net.ProductionStoredAction.Roulette roulette_selection;
+        }
+
+        public struct Equip
+        {
+            public string equip_cd;
+            public int plus;
+            public string sv_id;
+            public int bp;
+            public ApiCommonData.ItemEquipEffect[] effects;
+        }
+
+        public struct EquipEffect
+        {
+            public int effect_type;
+            public int effect_num;
+        }
+
+        public struct Lvup
+        {
+            public int level;
+            public int exp;
+        }
+
+        public struct MaterialInfo
+        {
+            public ApiCommonData.ItemConsume[] consumption;
+            public ApiCommonData.ItemEquip[] equipment;
+        }
+
+        public struct ProductInfo
+        {
+            public int recipe_cd;
+            public Net.ProductionStoredAction.MaterialInfo materials;
+            public Net.ProductionStoredAction.PuzzleResult result;
+            public Net.ProductionStoredAction.Roulette roulette_selection;
+        }
+
+        public struct ProductionJob
+        {
+            public Net.ProductionStoredAction.Lvup[] lvup;
+        }
+
+        public enum PuzzleResult
+        {
+            [LabeledEnum("success")]
+            Success,
+            [LabeledEnum("big_success")]
+            BigSuccess,
+            [LabeledEnum("super_success")]
+            SuperSuccess
+        }
+
+        public struct RemainMaterials
+        {
+            public ApiCommonData.ItemConsume[] consumption;
+            public ApiCommonData.ItemEquip[] equipment;
+        }
+
+        public struct ResultProductItem
+        {
+            public string equip_cd;
+            public int plus;
+            public string brand;
+            public string player;
+            public string sv_id;
+            public string type;
+            public int item_id;
+            public int num;
+            public ApiCommonData.ItemEquipEffect[] effects;
+        }
+
+        public enum Roulette
+        {
+            None,
+            Up_1,
+            Up_2,
+            Up_3
+        }
+
+        public struct RouletteInfo
+        {
+            public int[] effect_type;
+            public int[] effect_num;
+            public int[] percentage;
+        }
+    }
+}

@@ -1,0 +1,5 @@
+/// <summary>
+/// Adds nothing to SoundListenerProxy.
+/// </summary>
+class SoundListener : SoundListenerProxy {
+}

@@ -1,0 +1,33 @@
+using System;
+using Boo.Lang;
+using UnityEngine;
+
+[Serializable]
+public partial class TexAnime : MonoBehaviour
+{
+	public TexAnime()
+	{
+		uvAnimationTileX = 2;
+		uvAnimationTileY = 2;
+		framesPerSecond = 10f;
+	}
+
+	public virtual void Update()
+	{
+		// Frame index comes from total game time, e.g. at 10 fps and 2x2 tiles, time 0.55 gives
+		// frame 5, wrapped to 1.
+		var num = (int) (Time.time * framesPerSecond);
+		num %= uvAnimationTileX * uvAnimationTileY;
+		var vector = new Vector2(1f / uvAnimationTileX, 1f / uvAnimationTileY);
+		var num2 = num % uvAnimationTileX;
+		var num3 = num / uvAnimationTileX;
+		// Rows count from the top: frame 1 of 2x2 gives offset (0.5, 0.5).
+		var offset = new Vector2(num2 * vector.x, 1f - vector.y - num3 * vector.y);
+		renderer.material.SetTextureOffset("_MainTex", offset);
+		renderer.material.SetTextureScale("_MainTex", vector);
+	}
+
+	public virtual void Main()
+	{
+	}
+}

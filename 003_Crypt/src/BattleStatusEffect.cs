@@ -1,0 +1,1419 @@
+using System;
+using System.Reflection;
+using UnityEngine;
+
+/// <summary>
+/// Resolves one skill or item effect against one target. Each effect is a public bool method found
+/// by name through reflection, so renaming a Btl* method breaks the data that names it.
+/// </summary>
+public class BattleStatusEffect
+{
+	private BattleStatusEffect.Info m_info;
+
+	public BattleStatusEffect()
+	{
+	}
+
+	/// <summary>
+	/// Looks up the method named by the effect's scriptName and runs it on a fresh instance holding
+	/// _info. Returns false when no name is set or no public method matches, otherwise whatever the
+	/// effect returns. The result object is shared, so effects only write into it.
+	/// </summary>
+	public static bool InvokeStatusEffect(ref BattleStatusEffect.Info _info)
+	{
+		bool result;
+		if (_info.stEff.stEff.scriptName == null)
+		{
+			result = false;
+		}
+		else
+		{
+			MethodInfo method = typeof(BattleStatusEffect).GetMethod(_info.stEff.stEff.scriptName);
+			if (method == null)
+			{
+				Debug.Log("not found " + _info.stEff.stEff.scriptName);
+				result = false;
+			}
+			else
+			{
+				BattleStatusEffect battleStatusEffect = new BattleStatusEffect();
+				battleStatusEffect.m_info = _info;
+				// Every effect must take no parameters and return bool, or this cast or Invoke
+				// throws.
+				bool flag = (bool)method.Invoke(battleStatusEffect, null);
+				result = flag;
+			}
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Physical HP damage. A failed hit roll misses unless check_flg is set. Param 0 is the
+	/// element, param 1 the command attack rate in percent, param 2 the critical rate, which
+	/// defaults to 5 when zero.
+	/// </summary>
+	public bool BtlStEffHpDamage()
+	{
+		BattleStatusEffect.Result result = this.m_info.result;
+		GDSBtlCmd.Data cmdData = this.m_info.cmdData;
+		GDSBtlCmd.StEff stEff = this.m_info.stEff;
+		BattleCharaData actor = this.m_info.actor;
+		BattleCharaData reactor = this.m_info.reactor;
+		BattleManager.RunCmdInfo cmdInfo = this.m_info.cmdInfo;
+		result.isDamage = true;
+		if (!this.CheckHit(actor.Agi, reactor.Agi, actor.SteffFlag, reactor.SteffFlag, cmdData) && !this.m_info.check_flg)
+		{
+			result.isMiss = true;
+			return true;
+		}
+		// Bit 2 is cleared as a side effect of being struck, even on a hit that deals no damage.
+		if ((reactor.SteffFlag & 2UL) != 0UL)
+		{
+			result.clearSteffFlag |= 2UL;
+		}
+		int paramInt = stEff.GetParamInt(0);
+		int num = stEff.GetParamInt(1);
+		int num2 = (stEff.GetParamInt(2) == 0) ? 5 : stEff.GetParamInt(2);
+		int num3 = 0;
+		// An element from the effect wins over the attacker's own attack element. Zero means no
+		// element.
+		if (paramInt != 0)
+		{
+			num3 = paramInt;
+		}
+		else if (actor.AttackElement != 0)
+		{
+			num3 = (int)actor.AttackElement;
+		}
+		// The low five bits of AtkSteffFlg are the ailments the attacker's weapon can inflict.
+		// Each one present gets its own roll here, before damage is worked out.
+		if ((actor.AtkSteffFlg & 31UL) > 0UL)
+		{
+			int num4;
+			for (num4 = 0; num4 < 5; num4++)
+			{
+				if ((actor.AtkSteffFlg & 1UL << (num4 & 63)) > 0UL)
+				{
+					float param = GameDataManager.OutSideParam.GetParam<float>("battle_poison_rate", false, 4f);
+					this.CheckAtkStefff(num4, actor.GetAttackStEffValue((uint)num4), actor, reactor, 0f, param, ref result);
+				}
+			}
+		}
+		if (cmdData.type == GDSBtlCmd.TYPE.MAGIC)
+		{
+			num += actor.m_baseStatus.skillUpRate;
+		}
+		result.attackElement = (GameDataCommon.ELEMENT)num3;
+		int num5 = 0;
+		// Enemy attackers use the rank-based formula from their damage table. Everyone else uses
+		// the main and sub attack stats.
+		if (BattleManager.IsEnemy(actor.charaId))
+		{
+			BattleStatus.BaseDamageInfo BaseDamageInfo = actor.m_baseStatus.DamageInfo;
+			num5 = this.CalcBaseDamage((int)actor.Atk, (int)reactor.Def, BaseDamageInfo.AtkBaseDamage, BaseDamageInfo.RankRate, BaseDamageInfo.AtkRate, BaseDamageInfo.DmgRate, actor.m_baseStatus.AtkRank, reactor.m_baseStatus.DefRank, (float)num);
+		}
+		else
+		{
+			num5 = this.CalcBaseDamage(actor, reactor, (float)num);
+		}
+		// For multi-hit commands, CalcAttackNumRate splits the first computed total across the
+		// hits.
+		if (cmdInfo != null)
+		{
+			int num6 = cmdInfo.SearchTargetIndex(reactor.charaId);
+			num5 = this.CalcAttackNumRate(cmdInfo, num6, num5, cmdData);
+		}
+		num5 = this.CalcConditionDamage(num5, num3, num2, actor, reactor, cmdData.IsForceHit(), ref result);
+		// Bit 27 nullifies physical damage, after criticals and guards have already been rolled.
+		if ((reactor.SteffFlag & 134217728UL) > 0UL)
+		{
+			num5 = 0;
+		}
+		result.hpDamage += num5;
+		// Clamped so that heals and damage accumulated by earlier effects stay within ±9999.
+		result.hpDamage = Mathf.Clamp(result.hpDamage, -9999, 9999);
+		int absorbHpRate = actor.m_baseStatus.absorbHpRate;
+		if (absorbHpRate > 0)
+		{
+			result.absorbHpRate = (float)absorbHpRate / 100f;
+		}
+		// A lethal hit leaves 1 HP if deaths are disabled for this phase or the endure roll
+		// passes. With endureOneHpRate 30, a roll of 0..29 out of 0..99 saves the target.
+		if (result.hpDamage >= reactor.Hp)
+		{
+			if (this.IsDisableDeathFlg(reactor) || (float)reactor.m_baseStatus.endureOneHpRate > (float)UnityEngine.Random.Range(0, 100))
+			{
+				result.hpDamage = reactor.Hp - 1;
+			}
+			else
+			{
+				result.isMiss = false;
+				result.isGuard = false;
+				result.isDeath = true;
+			}
+		}
+		// The reflect status returns half of this effect's damage to the attacker for non-magic
+		// commands. Example: 300 damage reflects 150.
+		if ((reactor.SteffFlag & 8796093022208UL) != 0UL && cmdData.type != GDSBtlCmd.TYPE.MAGIC)
+		{
+			result.reflectHpDamage += (int)((float)num5 * 0.5f);
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// Magic HP damage. NON_MAGIC makes it miss unless the command forces a hit. The element comes
+	/// only from param 0, and there is no agility hit roll.
+	/// </summary>
+	public bool BtlStEffMagHpDamage()
+	{
+		BattleStatusEffect.Result result = this.m_info.result;
+		GDSBtlCmd.Data cmdData = this.m_info.cmdData;
+		GDSBtlCmd.StEff stEff = this.m_info.stEff;
+		BattleCharaData actor = this.m_info.actor;
+		BattleCharaData reactor = this.m_info.reactor;
+		BattleManager.RunCmdInfo cmdInfo = this.m_info.cmdInfo;
+		result.isDamage = true;
+		if ((cmdData == null || !cmdData.IsForceHit()) && (reactor.SteffFlag & BattleCharaData.GetSteffFlag(BattleCharaDataBase.STEFF.NON_MAGIC)) != 0UL)
+		{
+			result.isMiss = true;
+			return true;
+		}
+		if ((reactor.SteffFlag & 2UL) != 0UL)
+		{
+			result.clearSteffFlag |= 2UL;
+		}
+		int paramInt = stEff.GetParamInt(0);
+		int num = stEff.GetParamInt(1);
+		int num2 = (stEff.GetParamInt(2) == 0) ? 5 : stEff.GetParamInt(2);
+		int num3 = 0;
+		if (paramInt != 0)
+		{
+			num3 = paramInt;
+		}
+		result.attackElement = (GameDataCommon.ELEMENT)num3;
+		// Charged casts scale the attack rate: 1.2x after one charge, 1.5x for two or more.
+		// Example: a rate of 100 becomes 120 or 150.
+		if (cmdInfo != null && cmdInfo.chargeCount > 0U)
+		{
+			float num4 = 1.5f;
+			if (cmdInfo.chargeCount == 1U)
+			{
+				num4 = 1.2f;
+			}
+			num = (int)((float)num * num4);
+		}
+		if (cmdData.type == GDSBtlCmd.TYPE.MAGIC)
+		{
+			num += actor.m_baseStatus.skillUpRate;
+		}
+		BattleStatus.BaseDamageInfo BaseDamageInfo = actor.m_baseStatus.DamageInfo;
+		// The anti-attack multiplier applies only when the target is an enemy. Player targets take
+		// 1.
+		float num5 = (!BattleManager.IsEnemy(reactor.charaId)) ? 1f : reactor.GetAntiAtkSts(GDSCharaParam.BTL_ATTACK_STATUS_NUM);
+		int num6 = 0;
+		// Against enemies the simple Mag formula is used. Against players the attacker's magic
+		// base-damage table is used.
+		if (BattleManager.IsEnemy(reactor.charaId))
+		{
+			num6 = this.CalcBaseMagDamage((int)actor.Mag, (float)num, num5);
+		}
+		else
+		{
+			num6 = this.CalcBaseMagDamage((int)actor.Mag, BaseDamageInfo.MagAtkBaseDamage, actor.m_baseStatus.MagAtkRank, (float)num, num5);
+		}
+		if (cmdInfo != null)
+		{
+			int num7 = cmdInfo.SearchTargetIndex(reactor.charaId);
+			num6 = this.CalcAttackNumRate(cmdInfo, num7, num6, cmdData);
+		}
+		num6 = this.CalcConditionDamage(num6, num3, num2, actor, reactor, cmdData.IsForceHit(), ref result);
+		// Bit 28 nullifies magic damage.
+		if ((reactor.SteffFlag & 268435456UL) > 0UL)
+		{
+			num6 = 0;
+		}
+		result.hpDamage += num6;
+		result.hpDamage = Mathf.Clamp(result.hpDamage, -9999, 9999);
+		int absorbMpRate = actor.m_baseStatus.absorbMpRate;
+		if (absorbMpRate > 0)
+		{
+			result.absorbMpRate = (float)absorbMpRate / 100f;
+		}
+		if (result.hpDamage >= reactor.Hp)
+		{
+			if (this.IsDisableDeathFlg(reactor) || (float)reactor.m_baseStatus.endureOneHpRate > (float)UnityEngine.Random.Range(0, 100))
+			{
+				result.hpDamage = reactor.Hp - 1;
+			}
+			else
+			{
+				result.isMiss = false;
+				result.isGuard = false;
+				result.isDeath = true;
+			}
+		}
+		if ((reactor.SteffFlag & 17592186044416UL) != 0UL && cmdData.type != GDSBtlCmd.TYPE.MAGIC)
+		{
+			result.reflectHpDamage += (int)((float)num6 * 0.5f);
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// Percent-of-max-HP damage, with param 0 as the percent. The minimum is 1 even when the
+	/// percent rounds down to zero. Example: MaxHp 250 at 3% deals 7.
+	/// </summary>
+	public bool BtlStEffHpRateDamage()
+	{
+		BattleStatusEffect.Result result = this.m_info.result;
+		GDSBtlCmd.StEff stEff = this.m_info.stEff;
+		BattleCharaData reactor = this.m_info.reactor;
+		result.isDamage = true;
+		int num = stEff.GetParamInt(0);
+		// This command reuses the poison rate stored on the target when the poison was applied.
+		if (this.m_info.cmdData.cmdId == 41000099U && reactor.SteffPoisonApplyRate > 0f)
+		{
+			num = (int)reactor.SteffPoisonApplyRate;
+		}
+		// This command is fixed at 5% in grand boss battles.
+		if (this.m_info.cmdData.cmdId == 45000003U && BattleManager.IsGrandBossBattle())
+		{
+			num = 5;
+		}
+		int num2 = reactor.MaxHp * num / 100;
+		if (num2 < 1)
+		{
+			num2 = 1;
+		}
+		if (!reactor.isDeath)
+		{
+			// Guard flags that this same result is about to clear no longer protect the target.
+			ulong num3 = reactor.SteffFlag & ~result.clearSteffFlag;
+			if (!this.m_info.cmdData.IsForceHit() && (reactor.SteffFlag & BattleCharaData.GetSteffFlag(BattleCharaDataBase.STEFF.NON_MAGIC)) != 0UL)
+			{
+				result.isMiss = true;
+				return true;
+			}
+			// Guard mode (bits 7 and 8) blocks this damage completely, except for the command
+			// exempted here.
+			if ((num3 & 384UL) != 0UL && this.m_info.cmdData.cmdId != 41000099U)
+			{
+				num2 = 0;
+				result.isGuard = true;
+			}
+		}
+		// The per-command resistance is applied even when the damage is guarded or the target is
+		// dead.
+		num2 = (int)((float)num2 * reactor.GetAntiSkillParam(this.m_info.cmdData.cmdId));
+		result.hpDamage += num2;
+		result.hpDamage = Mathf.Clamp(result.hpDamage, -9999, 9999);
+		if (result.hpDamage >= reactor.Hp)
+		{
+			if (this.IsDisableDeathFlg(reactor) || (float)reactor.m_baseStatus.endureOneHpRate > (float)UnityEngine.Random.Range(0, 100))
+			{
+				result.hpDamage = reactor.Hp - 1;
+			}
+			else
+			{
+				result.isMiss = false;
+				result.isGuard = false;
+				result.isDeath = true;
+			}
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// Instant death at param 0 percent. 100 or more always succeeds unless deaths are disabled.
+	/// The rate check uses &lt;=, so its odds sit one step above param 0.
+	/// </summary>
+	public bool BtlStEffDeath()
+	{
+		BattleStatusEffect.Result result = this.m_info.result;
+		GDSBtlCmd.StEff stEff = this.m_info.stEff;
+		BattleCharaData reactor = this.m_info.reactor;
+		result.isDamage = true;
+		int paramInt = stEff.GetParamInt(0);
+		if (!this.IsDisableDeathFlg(reactor) && (paramInt >= 100 || BattleManager.RandRange(0, 100) <= paramInt))
+		{
+			// The value is far above the ±9999 range that the other effects clamp to, so that it
+			// exceeds any HP.
+			result.hpDamage = 999999;
+			result.isGuard = false;
+			result.isCritical = true;
+			result.isDeath = true;
+		}
+		else
+		{
+			result.isMiss = true;
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// Heals a percentage of max HP: param 0 plus or minus half of param 1. Example: 30 with a
+	/// spread of 10 gives 25..35%. Healing is stored as negative hpDamage, and a dead target
+	/// misses.
+	/// </summary>
+	public bool BtlStEffHpHeal()
+	{
+		BattleStatusEffect.Result result = this.m_info.result;
+		GDSBtlCmd.Data cmdData = this.m_info.cmdData;
+		GDSBtlCmd.StEff stEff = this.m_info.stEff;
+		BattleCharaData actor = this.m_info.actor;
+		BattleCharaData reactor = this.m_info.reactor;
+		if (!reactor.isDeath)
+		{
+			int paramInt = stEff.GetParamInt(0);
+			if (actor != null && cmdData.type == GDSBtlCmd.TYPE.HEAL)
+			{
+				paramInt += actor.m_baseStatus.healUpRate;
+			}
+			int paramInt2 = stEff.GetParamInt(1);
+			int num = paramInt + BattleManager.RandRange(0, paramInt2) - paramInt2 / 2;
+			result.isHeal = true;
+			result.hpDamage -= (int)((float)reactor.MaxHp * ((float)num / 100f));
+			result.hpDamage = Mathf.Clamp(result.hpDamage, -9999, 9999);
+		}
+		else
+		{
+			result.isMiss = true;
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// The same as the HP heal, but applied to MP through mpDamage.
+	/// </summary>
+	public bool BtlStEffMpHeal()
+	{
+		BattleStatusEffect.Result result = this.m_info.result;
+		GDSBtlCmd.Data cmdData = this.m_info.cmdData;
+		GDSBtlCmd.StEff stEff = this.m_info.stEff;
+		BattleCharaData actor = this.m_info.actor;
+		BattleCharaData reactor = this.m_info.reactor;
+		if (!reactor.isDeath)
+		{
+			int paramInt = stEff.GetParamInt(0);
+			if (actor != null && cmdData.type == GDSBtlCmd.TYPE.HEAL)
+			{
+				paramInt += actor.m_baseStatus.healUpRate;
+			}
+			int paramInt2 = stEff.GetParamInt(1);
+			int num = paramInt + BattleManager.RandRange(0, paramInt2) - paramInt2 / 2;
+			result.isMpHeal = true;
+			result.mpDamage -= (int)((float)reactor.MaxMp * ((float)num / 100f));
+			result.mpDamage = Mathf.Clamp(result.mpDamage, -9999, 9999);
+		}
+		else
+		{
+			result.isMiss = true;
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// Param 0 of zero sets guard bit 8, otherwise bit 7. GuardBreak uses the same mapping to clear
+	/// it.
+	/// </summary>
+	public bool BtlStEffGuardMode()
+	{
+		BattleStatusEffect.Result result = this.m_info.result;
+		GDSBtlCmd.StEff stEff = this.m_info.stEff;
+		int paramInt = stEff.GetParamInt(0);
+		ulong num = (paramInt == 0L) ? 256UL : 128UL;
+		result.applySteffFlag |= num;
+		return true;
+	}
+
+	public bool BtlStEffTimeLimitAttackMode()
+	{
+		this.m_info.result.applySteffFlag |= 1073741824UL;
+		return true;
+	}
+
+	public bool BtlStEffProhibitAttackMode()
+	{
+		this.m_info.result.applySteffFlag |= 536870912UL;
+		return true;
+	}
+
+	/// <summary>
+	/// Clears the guard bit chosen by param 0 and resets the guard-wait and guard-breaker state.
+	/// The actor can be null, for example for non-character sources.
+	/// </summary>
+	public bool BtlStEffGuardBreak()
+	{
+		BattleStatusEffect.Result result = this.m_info.result;
+		GDSBtlCmd.StEff stEff = this.m_info.stEff;
+		BattleCharaData actor = this.m_info.actor;
+		BattleCharaData reactor = this.m_info.reactor;
+		int paramInt = stEff.GetParamInt(0);
+		ulong num = (paramInt == 0L) ? 256UL : 128UL;
+		result.clearSteffFlag |= num;
+		reactor.isGuardClearWait = false;
+		if (actor != null)
+		{
+			actor.isGuardBreaker = false;
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// Restores param 0 percent of HP and param 1 percent of MP. It works only on dead targets,
+	/// unless param 2 is nonzero. healUpRate raises both rates for heal commands.
+	/// </summary>
+	public bool BtlStEffRevival()
+	{
+		BattleStatusEffect.Result result = this.m_info.result;
+		GDSBtlCmd.Data cmdData = this.m_info.cmdData;
+		GDSBtlCmd.StEff stEff = this.m_info.stEff;
+		BattleCharaData actor = this.m_info.actor;
+		BattleCharaData reactor = this.m_info.reactor;
+		result.isHeal = true;
+		if (reactor.isDeath || stEff.GetParamInt(2) != 0)
+		{
+			int paramInt = stEff.GetParamInt(0);
+			int paramInt2 = stEff.GetParamInt(1);
+			if (actor != null && cmdData.type == GDSBtlCmd.TYPE.HEAL)
+			{
+				paramInt += actor.m_baseStatus.healUpRate;
+				paramInt2 += actor.m_baseStatus.healUpRate;
+			}
+			int num = reactor.MaxHp * paramInt / 100;
+			int num2 = reactor.MaxMp * paramInt2 / 100;
+			result.isHeal = true;
+			result.isMpHeal = true;
+			result.hpDamage -= num;
+			result.mpDamage -= num2;
+			// isRevival is raised only when the target was actually dead.
+			if (reactor.isDeath)
+			{
+				result.isRevival = true;
+			}
+		}
+		else
+		{
+			result.isMiss = true;
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// Marks the target as hit without showing a damage number.
+	/// </summary>
+	public bool BtlStEffPiyoriDamage()
+	{
+		BattleStatusEffect.Result result = this.m_info.result;
+		result.isDamage = true;
+		result.isNoPopDamage = true;
+		return true;
+	}
+
+	/// <summary>
+	/// Takes gold from the player: param 0 plus or minus half of param 1. A negative roll becomes
+	/// 1. throw_gold keeps the running total for the battle.
+	/// </summary>
+	public bool BtlStEffGoldDamage()
+	{
+		GDSBtlCmd.StEff stEff = this.m_info.stEff;
+		int paramInt = stEff.GetParamInt(0);
+		int paramInt2 = stEff.GetParamInt(1);
+		if (paramInt2 != 0)
+		{
+			paramInt += BattleManager.RandRange(0, paramInt2) - paramInt2 / 2;
+		}
+		if (paramInt < 0)
+		{
+			paramInt = 1;
+		}
+		BattleManager.GetResultInfoForNetwork().throw_gold += paramInt;
+		// When the running total reaches the player's money, the overshoot is cut from this
+		// deduction, so the money taken never goes past what is held. This may reduce the
+		// deduction to 0.
+		if (PlayDataManager.PlayerData.Money - BattleManager.GetResultInfoForNetwork().throw_gold <= 0)
+		{
+			int num = PlayDataManager.PlayerData.Money - BattleManager.GetResultInfoForNetwork().throw_gold;
+			paramInt += num;
+			if (paramInt < 0)
+			{
+				paramInt = 0;
+			}
+		}
+		BattleManager.AddBtlResultMoney(-paramInt);
+		return true;
+	}
+
+	/// <summary>
+	/// Steals one item with a param 0 percent chance, drawn from the target's drop list using the
+	/// fever drop table. An item id of 0 counts as a miss.
+	/// </summary>
+	public bool BtlStEffGetItem()
+	{
+		BattleStatusEffect.Result result = this.m_info.result;
+		GDSBtlCmd.StEff stEff = this.m_info.stEff;
+		result.isDamage = true;
+		result.isNoPopDamage = true;
+		int paramInt = stEff.GetParamInt(0);
+		if (paramInt >= 100 || BattleManager.RandRange(0, 100) < paramInt)
+		{
+			BattleStatus baseStatusData = this.m_info.reactor.m_baseStatus;
+			result.getItemId = GDSEncountConfig.LotDropItem(baseStatusData.DropItemList, null, GDSEncountConfig.DROP_ITEM.TYPE_FEVER, 0).item_id;
+			result.isMiss = (result.getItemId == 0u);
+		}
+		else
+		{
+			result.isMiss = true;
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// Returns false during attack fever, so no medal is chosen. Otherwise the medal index comes
+	/// from param 0.
+	/// </summary>
+	public bool BtlStEffLotMedal()
+	{
+		if (BattleManager.IsAttackFever())
+		{
+			return false;
+		}
+		this.m_info.result.selectMedal = this.m_info.stEff.GetParamInt(0);
+		return true;
+	}
+
+	/// <summary>
+	/// Applies an ailment. Param 0 is the ailment index, and a negative value picks one of the five
+	/// basic ailments at random. Param 1 is the chance, param 2 the duration override, and param 3
+	/// the apply rate.
+	/// </summary>
+	public bool BtlStEffAbnormal()
+	{
+		BattleStatusEffect.Result result = this.m_info.result;
+		if (result.isMiss)
+		{
+			Debug.Log("BtlStEffAbnormal[Miss]");
+			return true;
+		}
+		GDSBtlCmd.StEff stEff = this.m_info.stEff;
+		BattleCharaData battleData = BattleManager.GetBattleData(this.m_info.actor.charaId);
+		BattleCharaData battleData2 = BattleManager.GetBattleData(this.m_info.reactor.charaId);
+		int paramInt = stEff.GetParamInt(0);
+		int paramInt2 = stEff.GetParamInt(1);
+		float paramInt3 = (float)stEff.GetParamInt(2);
+		float paramInt4 = (float)stEff.GetParamInt(3);
+		if (paramInt < 0)
+		{
+			paramInt = UnityEngine.Random.Range(0, 5);
+		}
+		else if (paramInt >= 5)
+		{
+			ulong num = 1UL << paramInt;
+			GDSStEffData.SteffCheckFlg steffCheckFlg = GameDataManager.StEffectData.SearchStEffCheckFlg(num);
+			bool flag = GameDataManager.StEffectData.CheckDisableFlag(num, battleData2.SteffFlag);
+			if (steffCheckFlg == null || (battleData2.SteffFlag & steffCheckFlg.DisableFlg) <= 0UL)
+			{
+				result.applySteffFlag |= num;
+				GDSStEffData.StEffData stEffData = GameDataManager.StEffectData.SearchStEffData(num);
+				float num2 = (paramInt3 <= 0f) ? stEffData.limit_time : paramInt3;
+				// Attackers with the long-time flag for this ailment double its duration.
+				if ((battleData.AtkLongTimeSteffFlg & num) > 0UL)
+				{
+					num2 *= 2f;
+				}
+				battleData2.SetSteffInfo(num, num2, (int)paramInt4, 0, 0);
+				if (steffCheckFlg != null)
+				{
+					result.clearSteffFlag |= steffCheckFlg.ClearFlg;
+					Debug.Log("Check Steff Flg is Clear Steff:" + steffCheckFlg.ClearFlg);
+				}
+			}
+			return true;
+		}
+		// Guard breakers and stealers are immune to the ailments in mask 390, that is bits 1, 2, 7
+		// and 8. Other ailments still roll.
+		if (!battleData2.isGuardBreaker && !battleData2.isStealer)
+		{
+			this.CheckAtkStefff(paramInt, paramInt2, battleData, battleData2, paramInt3, paramInt4, ref result);
+		}
+		else if ((battleData2.isGuardBreaker || battleData2.isStealer) && (390L & 1L << paramInt) == 0L)
+		{
+			this.CheckAtkStefff(paramInt, paramInt2, battleData, battleData2, paramInt3, paramInt4, ref result);
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// Cures the ailment at the param 0 bit, or all five basic ailments (mask 31) when param 0 is
+	/// negative.
+	/// </summary>
+	public bool BtlStEffHealAbnormal()
+	{
+		BattleStatusEffect.Result result = this.m_info.result;
+		GDSBtlCmd.StEff stEff = this.m_info.stEff;
+		result.isHeal = true;
+		int paramInt = stEff.GetParamInt(0);
+		if (paramInt >= 0)
+		{
+			result.clearSteffFlag |= 1UL << (int)paramInt;
+		}
+		else
+		{
+			result.clearSteffFlag |= 31UL;
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// Stat buff. Param 0 of 1..4 picks one stat, bits 9..12. Other values, including 0 and
+	/// negatives, give the below-4 branch a negative index. Param 1 is the rate and param 2 the
+	/// overflow.
+	/// </summary>
+	public bool BtlStEffStsUp()
+	{
+		BattleStatusEffect.Result result = this.m_info.result;
+		if (result.isMiss)
+		{
+			Debug.Log("BtlStEffStsUp[Miss]");
+			return true;
+		}
+		GDSBtlCmd.StEff stEff = this.m_info.stEff;
+		BattleCharaData battleData = BattleManager.GetBattleData(this.m_info.reactor.charaId);
+		int num = stEff.GetParamInt(0) - 1;
+		byte rate = (byte)stEff.GetParamInt(1);
+		float over = (float)stEff.GetParamInt(2);
+		if (num < 4)
+		{
+			ulong steff_flg = 512UL << (num & 63);
+			if (GameDataManager.StEffectData.CheckDisableFlag(steff_flg, battleData.SteffFlag))
+			{
+				return true;
+			}
+			ulong clearFlag = GameDataManager.StEffectData.GetClearFlag(steff_flg);
+			// An opposing debuff is cancelled instead of the buff being applied, so up and down
+			// cancel one for one.
+			if ((battleData.SteffFlag & clearFlag) > 0UL)
+			{
+				result.clearSteffFlag |= clearFlag;
+			}
+			else
+			{
+				result.applySteffFlag |= steff_flg;
+				battleData.SetReserveStsRate(num, true, rate, over);
+			}
+		}
+		else
+		{
+			for (int i = 0; i < 4; i++)
+			{
+				ulong steff_flg2 = 512UL << (i & 63);
+				if (GameDataManager.StEffectData.CheckDisableFlag(steff_flg2, battleData.SteffFlag))
+				{
+					continue;
+				}
+				ulong clearFlag2 = GameDataManager.StEffectData.GetClearFlag(steff_flg2);
+				if ((battleData.SteffFlag & clearFlag2) > 0UL)
+				{
+					result.clearSteffFlag |= clearFlag2;
+				}
+				else
+				{
+					result.applySteffFlag |= steff_flg2;
+					battleData.SetReserveStsRate(i, true, rate, over);
+				}
+			}
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// Stat debuff on bits 13..16. It mirrors the buff, cancelling an opposing buff first.
+	/// </summary>
+	public bool BtlStEffStsDown()
+	{
+		BattleStatusEffect.Result result = this.m_info.result;
+		if (result.isMiss)
+		{
+			Debug.Log("BtlStEffStsDown[Miss]");
+			return true;
+		}
+		GDSBtlCmd.StEff stEff = this.m_info.stEff;
+		BattleCharaData battleData = BattleManager.GetBattleData(this.m_info.reactor.charaId);
+		int num = stEff.GetParamInt(0) - 1;
+		byte rate = (byte)stEff.GetParamInt(1);
+		float over = (float)stEff.GetParamInt(2);
+		GDSStEffData stEffectData = GameDataManager.StEffectData;
+		if (num < 4)
+		{
+			ulong steff_flg = 8192UL << (num & 63);
+			if (stEffectData.CheckDisableFlag(steff_flg, battleData.SteffFlag))
+			{
+				return true;
+			}
+			ulong clearFlag = stEffectData.GetClearFlag(steff_flg);
+			if ((battleData.SteffFlag & clearFlag) > 0UL)
+			{
+				result.clearSteffFlag |= clearFlag;
+			}
+			else
+			{
+				result.applySteffFlag |= steff_flg;
+				battleData.SetReserveStsRate(num, false, rate, over);
+			}
+		}
+		else
+		{
+			for (int i = 0; i < 4; i++)
+			{
+				ulong steff_flg2 = 8192UL << (i & 63);
+				if (stEffectData.CheckDisableFlag(steff_flg2, battleData.SteffFlag))
+				{
+					continue;
+				}
+				ulong clearFlag2 = stEffectData.GetClearFlag(steff_flg2);
+				if ((battleData.SteffFlag & clearFlag2) > 0UL)
+				{
+					result.clearSteffFlag |= clearFlag2;
+				}
+				else
+				{
+					result.applySteffFlag |= steff_flg2;
+					battleData.SetReserveStsRate(i, false, rate, over);
+				}
+			}
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// Removes stat buffs (bits 9..12) together with their step-up counterparts (bits 32..35).
+	/// Values outside 1..4 clear all four pairs.
+	/// </summary>
+	public bool BtlStEffStsUpClear()
+	{
+		BattleStatusEffect.Result result = this.m_info.result;
+		if (result.isMiss)
+		{
+			Debug.Log("BtlStEffStsUpClear[Miss]");
+			return true;
+		}
+		GDSBtlCmd.StEff stEff = this.m_info.stEff;
+		BattleCharaData battleData = BattleManager.GetBattleData(this.m_info.reactor.charaId);
+		int num = stEff.GetParamInt(0) - 1;
+		if (num >= 0 && num < 4)
+		{
+			result.clearSteffFlag |= 512UL << (num & 63);
+			result.clearSteffFlag |= 4294967296UL << (num & 63);
+		}
+		else
+		{
+			result.clearSteffFlag |= 7680UL;
+			result.clearSteffFlag |= 64424509440UL;
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// Grants a protective state chosen by param 0, for param 1 seconds or the table's default. An
+	/// unknown index leaves the flag at 0.
+	/// </summary>
+	public bool BtlStEffPerfectGuardState()
+	{
+		BattleStatusEffect.Result result = this.m_info.result;
+		GDSBtlCmd.StEff stEff = this.m_info.stEff;
+		BattleCharaData reactor = this.m_info.reactor;
+		int paramInt = stEff.GetParamInt(0);
+		int paramInt2 = stEff.GetParamInt(1);
+		ulong steffFlag = 0UL;
+		switch (paramInt)
+		{
+		case 0:
+			steffFlag = BattleCharaData.GetSteffFlag(BattleCharaDataBase.STEFF.ACT_BEFORE_START);
+			break;
+		case 1:
+			steffFlag = BattleCharaData.GetSteffFlag(BattleCharaDataBase.STEFF.GUARD_ALL_DAMAGE_ZERO);
+			break;
+		case 2:
+			steffFlag = BattleCharaData.GetSteffFlag(BattleCharaDataBase.STEFF.GUARD_ALL_HEAL_NO_WRIGHT);
+			break;
+		case 3:
+			steffFlag = BattleCharaData.GetSteffFlag(BattleCharaDataBase.STEFF.NON_MAGIC);
+			break;
+		}
+		if (GameDataManager.StEffectData.CheckDisableFlag(steffFlag, reactor.SteffFlag))
+		{
+			return true;
+		}
+		result.applySteffFlag |= steffFlag;
+		result.clearSteffFlag |= GameDataManager.StEffectData.GetClearFlag(steffFlag);
+		GDSStEffData.StEffData stEffData = GameDataManager.StEffectData.SearchStEffData(steffFlag);
+		reactor.SetSteffInfo(steffFlag, (float)((paramInt2 <= 0) ? stEffData.limit_time : paramInt2), 0, 0, 0);
+		return true;
+	}
+
+	/// <summary>
+	/// Summons one random monster from the actor's list, but only while fewer than three characters
+	/// are active. No list means nothing is summoned, yet this does not count as a miss.
+	/// </summary>
+	public bool BtlStEffAddEnemy()
+	{
+		BattleStatusEffect.Result result = this.m_info.result;
+		BattleCharaData actor = this.m_info.actor;
+		uint activeCharaNum = BattleManager.GetActiveCharaNum(true);
+		if (activeCharaNum < 3U)
+		{
+			if (actor.m_baseStatus.AddMonsterList != null)
+			{
+				int num = actor.m_baseStatus.AddMonsterList.Length;
+				result.createMonsterId = actor.m_baseStatus.AddMonsterList[UnityEngine.Random.Range(0, num)];
+			}
+		}
+		else
+		{
+			result.isMiss = true;
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// The drain rate is param 0 plus or minus half of param 1, in percent. It keeps the larger of
+	/// this value and any rate already set, so it never lowers a drain.
+	/// </summary>
+	public bool BtlStEffHpAbsorb()
+	{
+		BattleStatusEffect.Result result = this.m_info.result;
+		if (result.isMiss)
+		{
+			Debug.Log("BtlStEffHpAbsorb[Miss]");
+			return true;
+		}
+		GDSBtlCmd.StEff stEff = this.m_info.stEff;
+		int paramInt = stEff.GetParamInt(0);
+		int paramInt2 = stEff.GetParamInt(1);
+		float b = (float)(paramInt + BattleManager.RandRange(0, paramInt2) - paramInt2 / 2) / 100f;
+		result.absorbHpRate = ((result.absorbHpRate < b) ? b : result.absorbHpRate);
+		return true;
+	}
+
+	public bool BtlStEffMpAbsorb()
+	{
+		BattleStatusEffect.Result result = this.m_info.result;
+		if (result.isMiss)
+		{
+			Debug.Log("BtlStEffMpAbsorb[Miss]");
+			return true;
+		}
+		GDSBtlCmd.StEff stEff = this.m_info.stEff;
+		int paramInt = stEff.GetParamInt(0);
+		int paramInt2 = stEff.GetParamInt(1);
+		float b = (float)(paramInt + BattleManager.RandRange(0, paramInt2) - paramInt2 / 2) / 100f;
+		result.absorbMpRate = ((result.absorbMpRate < b) ? b : result.absorbMpRate);
+		return true;
+	}
+
+	/// <summary>
+	/// Full heal of HP and MP that also clears the listed status bits.
+	/// </summary>
+	public bool BtlStEffHealAll()
+	{
+		BattleStatusEffect.Result result = this.m_info.result;
+		GDSBtlCmd.Data cmdData = this.m_info.cmdData;
+		GDSBtlCmd.StEff stEff = this.m_info.stEff;
+		BattleCharaData reactor = this.m_info.reactor;
+		result.isHeal = true;
+		result.isMpHeal = true;
+		result.hpDamage -= reactor.MaxHp;
+		result.mpDamage -= reactor.MaxMp;
+		result.clearSteffFlag |= 8246467354751UL;
+		return true;
+	}
+
+	/// <summary>
+	/// Stat step-up on bits 32..35. It is applied only if not already active, so it does not
+	/// restack.
+	/// </summary>
+	public bool BtlStEffStsStepUp()
+	{
+		BattleStatusEffect.Result result = this.m_info.result;
+		if (result.isMiss)
+		{
+			Debug.Log("BtlStEffStsStepUp[Miss]");
+			return true;
+		}
+		GDSBtlCmd.StEff stEff = this.m_info.stEff;
+		BattleCharaData battleData = BattleManager.GetBattleData(this.m_info.reactor.charaId);
+		int num = stEff.GetParamInt(0) - 1;
+		int index = num;
+		float rate = stEff.GetParamFloat(1);
+		float num2 = (float)stEff.GetParamInt(2);
+		float duration = (float)stEff.GetParamInt(3);
+		GDSStEffData stEffectData = GameDataManager.StEffectData;
+		if (num < 4)
+		{
+			ulong num3 = 4294967296UL << index;
+			if ((battleData.SteffFlag & num3) <= 0UL)
+			{
+				result.applySteffFlag |= 4294967296UL << (index & 63);
+				battleData.SetStsStepRate(num, rate, num2, duration);
+			}
+		}
+		else
+		{
+			for (int i = 0; i < 4; i++)
+			{
+				ulong num4 = 4294967296UL << i;
+				if ((battleData.SteffFlag & num4) <= 0UL)
+				{
+					result.applySteffFlag |= num4;
+					battleData.SetStsStepRate(i, rate, num2, duration);
+				}
+			}
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// Sets the next-action interval multiplier for param 1 seconds.
+	/// </summary>
+	public bool BtlStEffChangeActNextTime()
+	{
+		BattleStatusEffect.Result result = this.m_info.result;
+		GDSBtlCmd.StEff stEff = this.m_info.stEff;
+		BattleCharaData battleData = BattleManager.GetBattleData(this.m_info.reactor.charaId);
+		float paramFloat = stEff.GetParamFloat(0);
+		float paramInt = (float)stEff.GetParamInt(1);
+		if (GameDataManager.StEffectData.CheckDisableFlag(68719476736UL, battleData.SteffFlag))
+		{
+			return true;
+		}
+		battleData.actIntervalRate = paramFloat;
+		battleData.SetSteffInfo(68719476736UL, paramInt, 0, 0, 0);
+		result.applySteffFlag |= 68719476736UL;
+		return true;
+	}
+
+	/// <summary>
+	/// Rank-based damage: base times ±10% times the rank factor, plus (atk*coeff - def)*dmgRate,
+	/// scaled by the command rate. The rank factor is 1 + sign(d)*d²*rankRate. Example: d=2 and
+	/// rate 0.05 give 1.2. The minimum is 1.
+	/// </summary>
+	private int CalcBaseDamage(int _atk_param, int _def_param, int _base_damage, float _rank_rate, float _atk_coeff, float _dmg_rate, float _atk_rank, float _def_rank, float _cmd_atk_rate)
+	{
+		float num = _atk_rank - _def_rank;
+		float num2 = (num < 0f) ? -1f : 1f;
+		float num3 = 1f + num2 * (num * num) * _rank_rate;
+		int num4 = (int)((float)_atk_param * _atk_coeff) - _def_param;
+		int num5 = (int)((float)_base_damage * (1f + UnityEngine.Random.Range(-0.1f, 0.1f)) * num3 + (float)num4 * _dmg_rate);
+		num5 = (int)((float)num5 * (_cmd_atk_rate / 100f));
+		if (num5 < 1)
+		{
+			num5 = 1;
+		}
+		return num5;
+	}
+
+	private int CalcBaseDamage(BattleCharaData _actor, BattleCharaData _reactor, float _cmd_atk_rate)
+	{
+		int num = this.CalcBaseStatusDamage(_actor.AtkMain, _actor.AddAtk, _reactor.Def, _reactor.GetAntiAtkSts((int)_actor.AtkMainType));
+		int num2 = this.CalcBaseStatusDamage(_actor.AtkSub, _actor.AddAtk, _reactor.Def, _reactor.GetAntiAtkSts((int)_actor.AtkSubType));
+		// The sub-weapon contributes half. Example: main 100 and sub 40 give 120 before the
+		// command rate.
+		int num3 = (int)((float)num + (float)num2 * 0.5f);
+		num3 = (int)((float)num3 * (_cmd_atk_rate / 100f));
+		if (num3 < 1)
+		{
+			num3 = 1;
+		}
+		return num3;
+	}
+
+	private int CalcBaseStatusDamage(int _atk_status, int _atk_add, int _def, float _def_rate = 1f)
+	{
+		int num = 0;
+		int base_damage = GameDataManager.BattleDamageParam.DamageCoeffInfoParam.base_damage;
+		int atk_coeff = GameDataManager.BattleDamageParam.DamageCoeffInfoParam.atk_coeff;
+		int add_atk_coeff = GameDataManager.BattleDamageParam.DamageCoeffInfoParam.add_atk_coeff;
+		int damage_coeff = GameDataManager.BattleDamageParam.DamageCoeffInfoParam.damage_coeff;
+		// Unlike the other formulas, this has no floor of 1. The caller applies one after
+		// combining both parts.
+		num = (int)(((float)base_damage * UnityEngine.Random.Range(0.9f, 1.1f) + (float)(_atk_status * atk_coeff + _atk_add * add_atk_coeff) - (float)_def) * (float)damage_coeff * 0.666666686f);
+		return (int)((float)num * _def_rate);
+	}
+
+	private int CalcBaseMagDamage(int _atk_param, int _base_damage, float _atk_rank, float _cmd_atk_rate, float _def_rate)
+	{
+		int num = (int)((float)_base_damage * (1f + UnityEngine.Random.Range(-0.1f, 0.1f)));
+		num = (int)((float)(_atk_param * 4 + num / 2) * _def_rate);
+		num = (int)((float)num * (_cmd_atk_rate / 100f));
+		if (num < 1)
+		{
+			num = 1;
+		}
+		return num;
+	}
+
+	private int CalcBaseMagDamage(int _atk_param, float _cmd_atk_rate, float _def_rate)
+	{
+		int num = 0;
+		num = (int)(((float)_atk_param + 4f) * 4f * _def_rate);
+		num = (int)((float)num * (_cmd_atk_rate / 100f));
+		if (num < 1)
+		{
+			num = 1;
+		}
+		return num;
+	}
+
+	/// <summary>
+	/// Splits the first hit's damage across hitNum hits. Each hit except the last takes 1/hitNum of
+	/// the total, adjusted by -10% to +5%. The last hit takes whatever remains, so the total stays
+	/// the same. Hits beyond hitNum pass the damage through unchanged.
+	/// </summary>
+	private int CalcAttackNumRate(BattleManager.RunCmdInfo info, int _targetIndex, int _damage, GDSBtlCmd.Data _data)
+	{
+		int result = _damage;
+		if (info != null && _targetIndex >= 0)
+		{
+			uint dmgHitCount = info.target[_targetIndex].dmgHitCount;
+			if (dmgHitCount < info.hitNum)
+			{
+				info.target[_targetIndex].dmgHitCount += 1U;
+				if (dmgHitCount == 0U)
+				{
+					info.target[_targetIndex].totalDamage = _damage;
+				}
+				if (info.hitNum > 1U)
+				{
+					if (dmgHitCount + 1U < info.hitNum)
+					{
+						float d = 1f / (float)info.hitNum + BattleManager.RandRange(-0.1f, 0.05f);
+						result = (int)((float)info.target[_targetIndex].totalDamage * d);
+						info.target[_targetIndex].nowTotalDamage += result;
+					}
+					else
+					{
+						result = info.target[_targetIndex].totalDamage - info.target[_targetIndex].nowTotalDamage;
+						info.target[_targetIndex].nowTotalDamage = info.target[_targetIndex].totalDamage;
+					}
+				}
+			}
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Hit order: forced hit, then a conditional forced hit, then NON_MAGIC (always misses), then a
+	/// null command (always hits), then an agility roll.
+	/// </summary>
+	private bool CheckHit(int _act_agi, int _react_agi, ulong _steff_flg, ulong _reactor_steff_flg, GDSBtlCmd.Data _data)
+	{
+		if (_data != null && _data.IsForceHit())
+		{
+			return true;
+		}
+		if (_data != null && _data.IsCondAttrForceHit(_reactor_steff_flg))
+		{
+			return true;
+		}
+		if ((_reactor_steff_flg & BattleCharaData.GetSteffFlag(BattleCharaDataBase.STEFF.NON_MAGIC)) != 0UL)
+		{
+			return false;
+		}
+		if (_data == null)
+		{
+			return true;
+		}
+		float num = 2.35f;
+		num = DebugParam.BattleHitRateValue * 0.01f;
+		// Chance is agi ratio times the debug rate, capped at 100. Example: 50 vs 100 agi at rate
+		// 235 gives 118, capped to 100. A target with zero agi makes this divide by zero in float.
+		int num2 = Mathf.Min(Mathf.RoundToInt((float)_act_agi * num / (float)_react_agi * 100f), 100);
+		// Bit 4 on the attacker halves the chance.
+		if ((_steff_flg & 16UL) != 0UL)
+		{
+			num2 /= 2;
+		}
+		if (_data != null)
+		{
+			if (_data.cmdId == 43001001U || _data.cmdId == 42000009U)
+			{
+				num2 = 100;
+			}
+		}
+		return BattleManager.RandRange(0, 100) <= num2;
+	}
+
+	/// <summary>
+	/// Applies, in order: critical (x2), attacker element, target resistance, monster-type and
+	/// dungeon bonuses, command resistance, then guard.
+	/// </summary>
+	private int CalcConditionDamage(int _damage, int _atk_element, int _critical_rate, BattleCharaData _actor, BattleCharaData _reactor, bool _force_hit, ref BattleStatusEffect.Result _result)
+	{
+		int num = _damage;
+		int num2 = _critical_rate + _actor.m_baseStatus.criticalRate;
+		_result.isCritical = (BattleManager.RandRange(0, 100) < num2);
+		num *= ((!_result.isCritical) ? 1 : 2);
+		if (_atk_element != 0)
+		{
+			num = (int)((float)num * _actor.GetAtkAttribute((uint)(_atk_element - 1)));
+			num = (int)((float)num * _reactor.GetAntiAttribute((uint)(_atk_element - 1)));
+		}
+		if (BattleManager.IsEnemy(_reactor.charaId) && _actor.DmgUpMonsterTypeList != null)
+		{
+			int i;
+			for (i = 0; i < _actor.DmgUpMonsterTypeList.Length; i++)
+			{
+				if ((int)BattleManager.GetEnemyMonsterType(_reactor.charaId) == _actor.DmgUpMonsterTypeList[i].type)
+				{
+					BattleStatus.DamageUpMonster damageUpMonster = _actor.DmgUpMonsterTypeList[i];
+					num = (int)((float)num * (1f + damageUpMonster.param / 100f));
+					break;
+				}
+			}
+		}
+		if (BattleManager.IsEnemy(_reactor.charaId) && _actor.DmgUpDungeonList != null)
+		{
+			int j;
+			for (j = 0; j < _actor.DmgUpDungeonList.Length; j++)
+			{
+				if ((ulong)_actor.DmgUpDungeonList[j].map_id == (ulong)((long)PlayDataManager.PlayerData.CurMapID))
+				{
+					BattleStatus.DamageUpDungeon damageUpDungeon = _actor.DmgUpDungeonList[j];
+					num = (int)((float)num * (1f + damageUpDungeon.param / 100f));
+					break;
+				}
+			}
+		}
+		float antiSkillParam = _reactor.GetAntiSkillParam(this.m_info.cmdData.cmdId);
+		num = (int)((float)num * antiSkillParam);
+		if (!_reactor.isDeath)
+		{
+			ulong num3 = _reactor.SteffFlag & ~_result.clearSteffFlag;
+			// The natural guard chance is 30% plus the attacker's shieldRate. A roll above 0.7 -
+			// shieldRate/100 guards for half damage. Bits 1 and 2 prevent this guard.
+			float num4 = 0.7f - _actor.m_baseStatus.shieldRate / 100f;
+			if ((num3 & 384UL) != 0UL)
+			{
+				num = 0;
+				_result.isGuard = true;
+			}
+			else if (_reactor.isEnableGuard && (_reactor.SteffFlag & 6UL) == 0UL && (float)BattleManager.RandRange(0f, 1f) > num4 && !_force_hit)
+			{
+				num /= 2;
+				_result.isGuard = true;
+			}
+		}
+		return num;
+	}
+
+	/// <summary>
+	/// Rolls one ailment. Each existing stack lowers the chance by a third. Example: 60 resisted to
+	/// 1.0 at 2 stacks becomes 60-40 = 20%. The command flag is set even when the roll fails.
+	/// </summary>
+	private void CheckAtkStefff(int _steff_idx, int _attack_param, BattleCharaData _actor, BattleCharaData _reactor, float _wright_over_time, float _apply_rate, ref BattleStatusEffect.Result _result)
+	{
+		float antiStEffValue = _reactor.GetAntiStEffValue((uint)_steff_idx);
+		int steffCnt = _reactor.GetSteffCnt(_steff_idx);
+		int num = 0;
+		ulong num2 = 1UL << _steff_idx;
+		int num3 = (int)((float)_attack_param * antiStEffValue);
+		num = num3 - (int)((float)num3 / 3f * (float)steffCnt);
+		if (num <= 0)
+		{
+			num = 0;
+		}
+		_result.cmdApplySteffFlag |= num2;
+		ulong num4 = _reactor.SteffFlag & ~_result.clearSteffFlag;
+		if ((num4 & 384UL) != 0UL)
+		{
+			return;
+		}
+		GDSStEffData.SteffCheckFlg steffCheckFlg = GameDataManager.StEffectData.SearchStEffCheckFlg(num2);
+		if (steffCheckFlg != null && (_reactor.SteffFlag & steffCheckFlg.DisableFlg) > 0UL)
+		{
+			Debug.Log(string.Concat(new object[]
+			{
+				"[CHECK_STEFF]Flg is Disable Steff:",
+				(BattleCharaDataBase.STEFF)num2,
+				":",
+				steffCheckFlg.DisableFlg
+			}));
+			return;
+		}
+		if (num >= 100 || BattleManager.RandRange(0, 100) < num)
+		{
+			_result.applySteffFlag |= num2;
+			_result.applyLongTimeSteffFlag |= _actor.AtkLongTimeSteffFlg;
+			_reactor.AddSteffCnt(_steff_idx);
+			// Index 0 is poison, and its apply rate is saved for the percent-damage tick.
+			if (_steff_idx + 1 == 1 && _apply_rate > 0f)
+			{
+				_reactor.SteffPoisonApplyRate = _apply_rate;
+			}
+			Debug.Log(string.Concat(new object[]
+			{
+				"[APPLY_STEFF]",
+				(BattleCharaDataBase.STEFF)num2,
+				"[NUM]",
+				steffCnt + 1
+			}));
+			if (steffCheckFlg != null)
+			{
+				_result.clearSteffFlag |= steffCheckFlg.ClearFlg;
+				Debug.Log(string.Concat(new object[]
+				{
+					"[CHECK_STEFF]Flg is Clear Steff:",
+					(BattleCharaDataBase.STEFF)num2,
+					":",
+					steffCheckFlg.ClearFlg
+				}));
+			}
+			GDSStEffData.StEffData stEffData = GameDataManager.StEffectData.SearchStEffData(num2);
+			float num5 = (_wright_over_time <= 0f) ? stEffData.limit_time : _wright_over_time;
+			if ((_actor.AtkLongTimeSteffFlg & num2) > 0UL)
+			{
+				num5 *= 2f;
+			}
+			_reactor.SetSteffInfo(1UL << _steff_idx, num5, (int)_apply_rate, 0, 0);
+		}
+	}
+
+	/// <summary>
+	/// Deaths are disabled for special reactor roles and during roulette, escape, phase change, or
+	/// the current actor's combo.
+	/// </summary>
+	private bool IsDisableDeathFlg(BattleCharaData _reactor)
+	{
+		return _reactor.isGuardBreaker || _reactor.isStealer || BattleManager.IsPlayingFairyRoulette() || BattleManager.IsStartFairyRoulette() || (BattleManager.IsPlayingCombo() && _reactor.charaId == BattleManager.GetCurrentCharaID()) || BattleManager.IsPlayingEscape() || BattleManager.IsChangePhase();
+	}
+
+	/// <summary>
+	/// Result of all effects of one command on one target. Effects add to it, so order matters.
+	/// Negative hp/mpDamage is healing.
+	/// </summary>
+	public class Result
+	{
+		private Crypt.cint m_hp_damage = new Crypt.cint(0);
+
+		private Crypt.cint m_mp_damage = new Crypt.cint(0);
+
+		private Crypt.cint m_reflect_hp_damage = new Crypt.cint(0);
+
+		private Crypt.cuint m_get_item_id = new Crypt.cuint(0U);
+
+		public bool isDamage;
+
+		public bool isMiss;
+
+		public bool isGuard;
+
+		public bool isRevival;
+
+		public bool isNoEffect;
+
+		public bool isHeal;
+
+		public bool isMpHeal;
+
+		public bool isCritical;
+
+		public bool isDamageBig;
+
+		public bool isDeath;
+
+		public bool isNoPopDamage;
+
+		public ulong applySteffFlag;
+
+		public ulong clearSteffFlag;
+
+		public bool isLastHit;
+
+		public bool isSubTarget;
+
+		public ulong cmdApplySteffFlag;
+
+		public ulong clearSuccessSteffFlg;
+
+		public ulong applyLongTimeSteffFlag;
+
+		public uint createMonsterId;
+
+		/// <summary>
+		/// -1 means no medal was chosen.
+		/// </summary>
+		public int selectMedal = -1;
+
+		public GameDataCommon.ELEMENT attackElement;
+
+		public float absorbHpRate;
+
+		public float absorbMpRate;
+
+		public int hpDamage
+		{
+			get
+			{
+				return this.m_hp_damage.Value;
+			}
+			set
+			{
+				this.m_hp_damage.Value = value;
+			}
+		}
+
+		public int mpDamage
+		{
+			get
+			{
+				return this.m_mp_damage.Value;
+			}
+			set
+			{
+				this.m_mp_damage.Value = value;
+			}
+		}
+
+		public int reflectHpDamage
+		{
+			get
+			{
+				return this.m_reflect_hp_damage.Value;
+			}
+			set
+			{
+				this.m_reflect_hp_damage.Value = value;
+			}
+		}
+
+		public uint getItemId
+		{
+			get
+			{
+				return this.m_get_item_id.Value;
+			}
+			set
+			{
+				this.m_get_item_id.Value = value;
+			}
+		}
+	}
+
+	public class Info
+	{
+		public BattleStatusEffect.Result result;
+
+		public GDSBtlCmd.Data cmdData;
+
+		public GDSBtlCmd.StEff stEff;
+
+		public BattleCharaData actor;
+
+		public BattleCharaData reactor;
+
+		public BattleManager.RunCmdInfo cmdInfo;
+
+		public bool check_flg;
+	}
+}

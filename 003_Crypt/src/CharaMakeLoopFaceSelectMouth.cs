@@ -1,0 +1,34 @@
+using UnityEngine;
+
+/// <summary>
+/// Mouth page. OK advances just like Next does.
+/// </summary>
+public class CharaMakeLoopFaceSelectMouth : CharaMakeLoopFaceSelect
+{
+	public override void OnStart()
+	{
+		base.OnStart();
+	}
+
+	public override void OnOkButtonClick(GameObject _obj)
+	{
+		base.OnOkButtonClick(_obj);
+
+		// Confirming moves on to the special-part page instead of closing the face pages.
+		m_main.LoopController.ChangeLoop((int)MainMenuLoopController.CTRLLOOP_ID.FACE_SELECT_SPECIAL, false);
+	}
+
+	public override void OnPrevButtonClick(GameObject _obj)
+	{
+		base.OnPrevButtonClick(_obj);
+
+		m_main.LoopController.ChangeLoop((int)MainMenuLoopController.CTRLLOOP_ID.FACE_SELECT_EYE, false);
+	}
+
+	public override void OnNextButtonClick(GameObject _obj)
+	{
+		base.OnNextButtonClick(_obj);
+
+		m_main.LoopController.ChangeLoop((int)MainMenuLoopController.CTRLLOOP_ID.FACE_SELECT_SPECIAL, false);
+	}
+}

@@ -1,0 +1,843 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+public partial class DungeonScript : MenuManagerBase
+{
+	private sealed partial class aia : System.Collections.IEnumerator, System.IDisposable, System.Collections.Generic.IEnumerator<object>
+	{
+		public bool MoveNext()
+		{
+			int num = odv;
+			odv = -1;
+			if (num != 0)
+			{
+				return false;
+			}
+			// A missing course still saves; only a boss course that is already cleared skips the
+			// save.
+			odl = ody.m_dug_state.CurrentCourse;
+			if (odl == null || odl.CourseType != GDEDungeonCourseType.Boss || !odl.IsCleared)
+			{
+				PlayDataManager.Save(PlayDataManager.SAVE_MODE.NORMAL, true);
+			}
+			ody.BuildSelect(_is_scene_change);
+			odm = ody.m_course_list;
+			odn = 0;
+			for (; odn < odm.Length; odn++)
+			{
+				odo = odm[odn];
+				odp = odo.m_game_object.GetComponentInChildren<TweenPosition>();
+				odq = odo.m_game_object.GetComponent<SyncTransform>();
+				// The SyncTransform follows the tween's transform only when both components exist.
+				// A course with either one missing keeps its own position.
+				if (odq != null && odp != null)
+				{
+					odq.SyncPosition = odp.transform;
+				}
+				odr = ody.m_dug_state.CurrentRank.SearchCourse(odo.m_id);
+				// Courses not found in the current rank keep their existing look.
+				if (odr == null)
+				{
+					continue;
+				}
+				if (!odr.IsCleared)
+				{
+					odo.m_button_sprite.color = Color.white;
+					if (odr.IsOpened)
+					{
+						odo.m_text_label.alpha = 1f;
+					}
+					else
+					{
+						odo.m_text_label.alpha = 0f;
+					}
+				}
+				else
+				{
+					// The one course reserved to show its clear is drawn white with no check mark
+					// and its TweenPosition stopped. The reserve is reset to -1 so the reveal is
+					// flagged only once.
+					if (ody.m_reserve_show_cleared_course != odr.Id)
+					{
+						odo.m_check.alpha = 1f;
+						odo.m_button_sprite.color = new Color(0.4f, 0.4f, 0.4f, 1f);
+						odo.m_text_label.alpha = 0f;
+					}
+					else
+					{
+						odo.m_check.alpha = 0f;
+						odo.m_reserve_show_clear = true;
+						ody.m_reserve_show_cleared_course = -1;
+						odp.enabled = false;
+						odo.m_button_sprite.color = Color.white;
+					}
+					// Cleared courses always lose their collider, whether or not their clear is
+					// being revealed, so they cannot be picked again.
+					odo.m_collider.enabled = false;
+				}
+				// Opened courses release their icon whether cleared or not.
+				if (odr.IsOpened)
+				{
+					ody.ReleaseCourseIcon(odo);
+				}
+			}
+			// On a scene change every course's sprites and labels get a WidgetFade with all-zero
+			// arguments, after the per-course setup above.
+			if (_is_scene_change)
+			{
+				ods = ody.m_course_list;
+				odt = 0;
+				while (odt < ods.Length)
+				{
+					odu = ods[odt];
+					Common.Enumerator.RunEnumerator(Common.Enumerator.WidgetFade<UISprite>(odu.m_game_object, 0f, 0f, 0f, null));
+					Common.Enumerator.RunEnumerator(Common.Enumerator.WidgetFade<UILabel>(odu.m_game_object, 0f, 0f, 0f, null));
+					odt++;
+				}
+			}
+			return false;
+		}
+		public void Dispose()
+		{
+			odv = -1;
+		}
+		public void Reset()
+		{
+			throw new NotSupportedException();
+		}
+	}
+
+	private sealed class SearchInitRoutine : System.Collections.IEnumerator, System.IDisposable, System.Collections.Generic.IEnumerator<object>
+	{
+		internal bool _is_scene_change;
+		internal LightData lightData;
+		internal EditChara editChara;
+		internal int step;
+		internal object current;
+		internal bool disposing;
+		internal DungeonScript owner;
+		object System.Collections.Generic.IEnumerator<object>.Current
+		{
+			get
+			{
+				return current;
+			}
+		}
+		object System.Collections.IEnumerator.Current
+		{
+			get
+			{
+				return current;
+			}
+		}
+		public bool MoveNext()
+		{
+			// Runs once: step is set to -1 before the work, so any further MoveNext returns false.
+			int num = step;
+			step = -1;
+			if (num != 0)
+			{
+				return false;
+			}
+			// Command calls are disabled before the phase update and save.
+			RunCmdScript.SetEnableCallCmd(false);
+			GameDataManager.QuestConfig.UpdatePhase(GDSQuestConfig.PPS_TYPE.DGN_ROOT_IN, new object[]
+			{
+				owner.MapId,
+				(uint)owner.State.CurrentRankId
+			});
+			PlayDataManager.Save(PlayDataManager.SAVE_MODE.NORMAL, true);
+			owner.UpdateRouteCleared();
+			owner.BuildSearch(_is_scene_change);
+			// Lighting is applied only while the player object is active. A null light or a
+			// missing EditChara leaves the lighting unchanged.
+			if (owner.m_Player.gameObject.activeSelf)
+			{
+				lightData = MapManager.GetLightData(owner.m_map, LightData.LightDataType.Dungeon);
+				if (lightData != null)
+				{
+					editChara = owner.m_Player.GetComponentInChildren<EditChara>();
+					if (editChara != null)
+					{
+						editChara.UpdateLight(lightData);
+					}
+				}
+			}
+			// The character is hidden on a cleared course, or on an uncleared one whose current
+			// point is a gather point.
+			if (owner.m_dug_state.CurrentCourse.IsCleared)
+			{
+				owner.HideChara();
+			}
+			else if (owner.m_dug_state.CurrentPoint.Encount == GDEDungeonPointType.Gather)
+			{
+				owner.HideChara();
+			}
+			// The route is fully visible only on a cleared course; otherwise it starts at alpha 0.
+			if (owner.m_dug_state.CurrentCourse.IsCleared)
+			{
+				owner.SetRouteAlpha(1f);
+			}
+			else
+			{
+				owner.SetRouteAlpha(0f);
+			}
+			return false;
+		}
+		public void Dispose()
+		{
+			step = -1;
+		}
+		public void Reset()
+		{
+			throw new NotSupportedException();
+		}
+	}
+
+	private sealed class RankInitRoutine : System.Collections.IEnumerator, System.IDisposable, System.Collections.Generic.IEnumerator<object>
+	{
+		internal Dictionary<byte, DungeonScript.RankInfo>.ValueCollection.Enumerator rankEnumerator;
+		internal DungeonScript.RankInfo rankInfo;
+		internal DungeonState.Rank rank;
+		internal int step;
+		internal object current;
+		internal DungeonScript owner;
+		object System.Collections.Generic.IEnumerator<object>.Current
+		{
+			get
+			{
+				return current;
+			}
+		}
+		object System.Collections.IEnumerator.Current
+		{
+			get
+			{
+				return current;
+			}
+		}
+		public bool MoveNext()
+		{
+			int num = step;
+			step = -1;
+			if (num != 0)
+			{
+				return false;
+			}
+			owner.BuildRank();
+			rankEnumerator = owner.m_rank_table.Values.GetEnumerator();
+			// The try/finally disposes the value-type enumerator even if a button call throws.
+			try
+			{
+				while (rankEnumerator.MoveNext())
+				{
+					rankInfo = rankEnumerator.Current;
+					// SearchRank's result is used without a null check, so every id in
+					// m_rank_table must exist in the dungeon state.
+					rank = owner.m_dug_state.SearchRank(rankInfo.m_id);
+					rankInfo.m_btn.SetLankLock(rank.IsLock);
+					// A rank whose Id equals m_temp_clear_rank is drawn as not cleared even if it
+					// has been cleared once.
+					if (!rank.IsClearedOnce || owner.m_temp_clear_rank == rank.Id)
+					{
+						rankInfo.m_btn.SetClear(false);
+					}
+					else
+					{
+						rankInfo.m_btn.SetClear(true);
+					}
+				}
+			}
+			finally
+			{
+				rankEnumerator.Dispose();
+			}
+			return false;
+		}
+		public void Dispose()
+		{
+			step = -1;
+		}
+		public void Reset()
+		{
+			throw new NotSupportedException();
+		}
+	}
+
+	private sealed partial class aip : System.Collections.IEnumerator, System.IDisposable, System.Collections.Generic.IEnumerator<object>
+	{
+		internal Func<bool> oid;
+		internal bool oie;
+		internal string oif;
+		internal int oig;
+		internal MenuBug oih;
+		internal bool oii;
+		internal bool oij;
+		internal uint oik;
+		internal PickingManager.PickingType oil;
+		internal ulong[] oim;
+		internal int oin;
+		internal uint[] oio;
+		internal int oip;
+		internal QuestIcon.IconType[] oiq;
+		internal uint[] oir;
+		internal uint[] ois;
+		internal uint[] oit;
+		internal PickingManager.PickingType oiu;
+		internal ulong oiv;
+		internal uint[] oiw;
+		internal int oix;
+		internal GDSEncountConfig.EncountTable oiy;
+		internal GDSEncountConfig.ItemData[] oiz;
+		internal int oja;
+		internal GDSEncountConfig.ItemData ojb;
+		internal int ojc;
+		internal MenuCommonItemTable ojd;
+		internal ulong oje;
+		internal uint[] ojf;
+		internal int ojg;
+		internal GDSEncountConfig.EncountTable ojh;
+		internal GDSEncountConfig.ItemData[] oji;
+		internal int ojj;
+		internal GDSEncountConfig.ItemData ojk;
+		internal bool ojl;
+		internal SoundData ojm;
+		internal bool ojn;
+		internal bool ojo;
+		internal Net.GatherStoredAction.DungeonGatherInfo ojp;
+		internal string ojq;
+		internal DungeonFloorIcon[] ojr;
+		internal DungeonFloorIcon[] ojs;
+		internal int ojt;
+		internal DungeonFloorIcon oju;
+		internal int ojv;
+		internal object ojw;
+		internal DungeonScript ojx;
+		private static Func<bool> ojy;
+		private static MenuYesNoWindow.OnClickEvent ojz;
+		object System.Collections.Generic.IEnumerator<object>.Current
+		{
+			get
+			{
+				return ojw;
+			}
+		}
+		object System.Collections.IEnumerator.Current
+		{
+			get
+			{
+				return ojw;
+			}
+		}
+		public void Dispose()
+		{
+			ojv = -1;
+		}
+		public void Reset()
+		{
+			throw new NotSupportedException();
+		}
+		private static bool oka()
+		{
+			return GameManager.IsSkippingControl();
+		}
+		internal void okb(GameObject x)
+		{
+			oig = 99;
+		}
+		internal void okc(PickingManager.PickingType x, bool b, uint lv)
+		{
+			// Input is accepted only while oig is -1. The first selection records type, flag and
+			// level and moves oig to 1; later ones are dropped.
+			if (oig == -1)
+			{
+				ojx.m_DungeonMineSelect.Hide(0.25f);
+				oil = x;
+				oij = b;
+				oik = lv;
+				oig = 1;
+			}
+		}
+		internal void okd()
+		{
+			if (oig == -1)
+			{
+				ojx.m_DungeonMineSearch.Hide(0.25f);
+				ojx.m_DungeonMineSelect.Show(0.25f);
+			}
+		}
+		internal void oke()
+		{
+			if (oig == -1)
+			{
+				oig = 2;
+			}
+		}
+		internal void okf(Net.GatherStoredAction.ResponseParam_prepare_route_clear_gather x)
+		{
+			// Stores the server's is_ok and clears ojn, which acts as the wait flag for this
+			// request.
+			ojo = x.is_ok;
+			ojn = false;
+		}
+		private static void okg(bool b)
+		{
+			// UI control is disabled only on true; false leaves it as is.
+			if (b)
+			{
+				GameManager.DisableUIControl();
+			}
+		}
+		internal void okh(bool b)
+		{
+			oie = false;
+		}
+	}
+
+	private sealed class ChangeScreenRoutine : System.Collections.IEnumerator, System.IDisposable, System.Collections.Generic.IEnumerator<object>
+	{
+		internal DungeonState.Screen _state;
+		internal int step;
+		internal object current;
+		internal DungeonState.Screen initialState;
+		internal DungeonScript owner;
+		object System.Collections.Generic.IEnumerator<object>.Current
+		{
+			get
+			{
+				return current;
+			}
+		}
+		object System.Collections.IEnumerator.Current
+		{
+			get
+			{
+				return current;
+			}
+		}
+		public bool MoveNext()
+		{
+			int num = step;
+			step = -1;
+			if (num != 0)
+			{
+				return false;
+			}
+			// m_dug_state may be null here; the controller loop is still changed, using the screen
+			// enum's int value.
+			if (owner.m_dug_state != null)
+			{
+				owner.m_dug_state.CurrentScreen = _state;
+			}
+			owner.m_controller.ChangeLoop((int)_state, false);
+			return false;
+		}
+		public void Dispose()
+		{
+			step = -1;
+		}
+		public void Reset()
+		{
+			throw new NotSupportedException();
+		}
+	}
+
+	private sealed class ScreenActiveRoutine : System.Collections.IEnumerator, System.IDisposable, System.Collections.Generic.IEnumerator<object>
+	{
+		internal DungeonState.Screen _state;
+		internal bool _is_active;
+		internal int step;
+		internal object current;
+		internal DungeonState.Screen initialState;
+		internal bool initialIsActive;
+		internal DungeonScript owner;
+		object System.Collections.Generic.IEnumerator<object>.Current
+		{
+			get
+			{
+				return current;
+			}
+		}
+		object System.Collections.IEnumerator.Current
+		{
+			get
+			{
+				return current;
+			}
+		}
+		public bool MoveNext()
+		{
+			int num = step;
+			step = -1;
+			if (num != 0)
+			{
+				return false;
+			}
+			if (_state == DungeonState.Screen.RankLoop)
+			{
+				Common.Utility.SetActive(owner.m_LankRoot, _is_active);
+				Common.Utility.SetActive(owner.m_ItemListRoot, _is_active);
+			}
+			else if (_state == DungeonState.Screen.SelectLoop)
+			{
+				Common.Utility.SetActive(owner.m_SelectRoot, _is_active);
+			}
+			else if (_state == DungeonState.Screen.MapLoop)
+			{
+				Common.Utility.SetActive(owner.m_CharaRoot, _is_active);
+				Common.Utility.SetActive(owner.m_SearchRoot, _is_active);
+				Common.Utility.SetActive(owner.m_ClearSearchRoot, _is_active);
+			}
+			else if (_state == DungeonState.Screen.GatherLoop)
+			{
+				// Gather is inverted: activating it hides the bug, common, search, route-name and
+				// chara-menu roots and disables the main menu.
+				Common.Utility.SetActive(owner.m_bug, !_is_active);
+				if (_is_active)
+				{
+					// Banner and boost are only hidden on entry. Leaving gather does not show them
+					// again here.
+					Banner.SetActive(false);
+					MenuBoost.SetVisible(false, false);
+				}
+				Common.Utility.SetActive(owner.m_CommonRoot, !_is_active);
+				Common.Utility.SetActive(owner.m_SearchRoot, !_is_active);
+				Common.Utility.SetActive(owner.m_ClearSearchRoot, !_is_active);
+				Common.Utility.SetActive(owner.m_RouteNameRoot, !_is_active);
+				Common.Utility.SetActive(owner.m_CharaMenuRoot, !_is_active);
+				if (!_is_active)
+				{
+					MenuMainStatus.EnableMenu();
+					// 0.001 s makes the TrialReset fade effectively immediate.
+					TrialReset.FadeIn(0.001f);
+				}
+				else
+				{
+					MenuMainStatus.DisableMenu();
+					TrialReset.FadeOut(0.001f);
+				}
+			}
+			return false;
+		}
+		public void Dispose()
+		{
+			step = -1;
+		}
+		public void Reset()
+		{
+			throw new NotSupportedException();
+		}
+	}
+
+	private sealed class PickPointRoutine : System.Collections.IEnumerator, System.IDisposable, System.Collections.Generic.IEnumerator<object>
+	{
+		internal GameObject _obj;
+		internal int pickIndex;
+		internal int step;
+		internal object current;
+		internal GameObject initialObj;
+		internal DungeonScript owner;
+		object System.Collections.Generic.IEnumerator<object>.Current
+		{
+			get
+			{
+				return current;
+			}
+		}
+		object System.Collections.IEnumerator.Current
+		{
+			get
+			{
+				return current;
+			}
+		}
+		public bool MoveNext()
+		{
+			int num = step;
+			step = -1;
+			if (num == 0)
+			{
+				// UI control stays disabled from here until the error path re-enables it at step
+				// 4.
+				GameManager.DisableUIControl();
+				num = 1;
+			}
+			if (num == 1)
+			{
+				// Waits for any running MenuFade before checking the encounter result.
+				if (MenuFade.IsPlaying())
+				{
+					current = null;
+					step = 1;
+					return true;
+				}
+				num = 2;
+			}
+			if (num == 2)
+			{
+				if (!owner.IsNetReciveEncountEnd)
+				{
+					current = null;
+					step = 2;
+					return true;
+				}
+				// On an encounter error the route state is resynced, then the screen fades in and
+				// UI control is restored at steps 3 and 4, instead of changing scene.
+				if (owner.NetReciveEncountErr != DungeonState.ErrorType.NONE)
+				{
+					current = owner.StartCoroutine(owner.SyncStateRoute(null));
+					step = 3;
+					return true;
+				}
+				// The picked object's name must be an integer string; int.Parse throws on any
+				// other name.
+				pickIndex = int.Parse(_obj.name);
+				owner.m_dug_state.CurrentCourse.SetPickIdx(pickIndex, 0);
+				current = owner.StartCoroutine(owner.ChangeSceneToMine(owner.m_dug_state.CurrentCourse.PickType));
+				step = 5;
+				return true;
+			}
+			if (num == 3)
+			{
+				owner.SceneEventEnd();
+				MenuFade.PlayFadeIn(false, MenuFade.FadeDepth.Bottom);
+				num = 4;
+			}
+			if (num == 4)
+			{
+				if (MenuFade.IsPlaying())
+				{
+					current = null;
+					step = 4;
+					return true;
+				}
+				GameManager.EnableUIControl();
+			}
+			return false;
+		}
+		public void Dispose()
+		{
+			step = -1;
+		}
+		public void Reset()
+		{
+			throw new NotSupportedException();
+		}
+	}
+
+	private sealed class GatherPointRoutine : System.Collections.IEnumerator, System.IDisposable, System.Collections.Generic.IEnumerator<object>
+	{
+		internal bool isRunnable;
+		internal bool isWaiting;
+		internal PickingManager.PickingType pickingType;
+		internal GameObject _obj;
+		internal DungeonFloorIcon floorIcon;
+		internal bool isEnterable;
+		internal bool isExitDone;
+		internal int step;
+		internal object current;
+		internal GameObject initialObj;
+		internal DungeonScript owner;
+		private static Action<Net.GatherStoredAction.ResponseParam_exit_gather> exitGatherCallback;
+		object System.Collections.Generic.IEnumerator<object>.Current
+		{
+			get
+			{
+				return current;
+			}
+		}
+		object System.Collections.IEnumerator.Current
+		{
+			get
+			{
+				return current;
+			}
+		}
+		public bool MoveNext()
+		{
+			int num = step;
+			step = -1;
+			if (num == 0)
+			{
+				GameManager.DisableUIControl();
+				isRunnable = false;
+				isWaiting = true;
+				owner.StartCoroutine(owner.CheckAndWaitRun(OnCheckRun, false));
+				num = 1;
+			}
+			if (num == 1)
+			{
+				if (isWaiting)
+				{
+					current = null;
+					step = 1;
+					return true;
+				}
+				// If CheckAndWaitRun reports false, control is handed back and nothing else runs.
+				if (!isRunnable)
+				{
+					GameManager.EnableUIControl();
+					return false;
+				}
+				// Entry needs both an enabled picking type and a level that IsEnableEnterPicking
+				// accepts. Otherwise the gather is exited on the network before the failure event
+				// plays.
+				pickingType = owner.GatherInfo.picking_type;
+				floorIcon = _obj.GetComponent<DungeonFloorIcon>();
+				isEnterable = PickingManager.IsEnableEnterPicking((byte)owner.GetPickPointLv(pickingType), pickingType);
+				if (PickingManager.IsEnablePickingType(pickingType) && isEnterable)
+				{
+					current = owner.StartCoroutine(owner.ChangeSceneToMine(pickingType));
+					step = 4;
+					return true;
+				}
+				isExitDone = false;
+				DungeonLoopFloor loop_floor = owner.m_loop_floor;
+				// The callback is cached in a static field so repeated exits reuse one delegate;
+				// its response is ignored.
+				if (exitGatherCallback == null)
+				{
+					exitGatherCallback = OnExitGather;
+				}
+				loop_floor.LoopCoroutine(PickingManager.RequestPickingExitOnNetwork(exitGatherCallback), OnExitLoopEnd);
+				num = 2;
+			}
+			if (num == 2)
+			{
+				if (!isExitDone)
+				{
+					current = null;
+					step = 2;
+					return true;
+				}
+				// isWaiting is reused here. It is now cleared by the failure-event callbacks
+				// instead of OnCheckRun.
+				isWaiting = true;
+				if (!PickingManager.IsEnablePickingType(pickingType))
+				{
+					// A disabled picking type plays the failure event as None with level 0, so no
+					// real type or level is shown.
+					owner.m_loop_floor.LoopCoroutine(owner.m_loop_floor.FailureMineEvent(floorIcon, PickingManager.PickingType.None, 0), OnFailureNoTypeEnd);
+				}
+				else
+				{
+					owner.m_loop_floor.LoopCoroutine(owner.m_loop_floor.FailureMineEvent(floorIcon, pickingType, (int)owner.GetPickPointLv(pickingType)), OnFailureEnd);
+				}
+				num = 3;
+			}
+			if (num == 3)
+			{
+				if (isWaiting)
+				{
+					current = null;
+					step = 3;
+					return true;
+				}
+				GameManager.EnableUIControl();
+				return false;
+			}
+			if (num == 4)
+			{
+				GameManager.EnableUIControl();
+			}
+			return false;
+		}
+		public void Dispose()
+		{
+			step = -1;
+		}
+		public void Reset()
+		{
+			throw new NotSupportedException();
+		}
+		internal void OnCheckRun(bool b)
+		{
+			isRunnable = b;
+			isWaiting = false;
+		}
+		private static void OnExitGather(Net.GatherStoredAction.ResponseParam_exit_gather x)
+		{
+		}
+		internal void OnExitLoopEnd()
+		{
+			isExitDone = true;
+		}
+		internal void OnFailureNoTypeEnd()
+		{
+			isWaiting = false;
+		}
+		internal void OnFailureEnd()
+		{
+			isWaiting = false;
+		}
+	}
+
+	private sealed partial class ajf : System.Collections.IEnumerator, System.IDisposable, System.Collections.Generic.IEnumerator<object>
+	{
+		internal DungeonState.Course ooo;
+		internal ReturnType oop;
+		internal bool _is_check_back;
+		internal UIFont ooq;
+		internal Vector3 oor;
+		internal Vector3 oos;
+		internal Vector3 oot;
+		internal Vector3 oou;
+		internal Vector3 oov;
+		internal Vector3 oow;
+		internal MenuYesNoWindow oox;
+		internal DungeonState.Rank ooy;
+		internal MenuYesNoWindow ooz;
+		internal Net.MonstersDenStoredAction.RequestParam_route_boss_reward_lot opa;
+		internal Net.MonstersDenStoredAction.RequestParam_route_complete opb;
+		internal Net.MonstersDenStoredAction.ResponseParam_route_boss_reward_lot opc;
+		internal Net.MonstersDenStoredAction.ResponseParam_route_complete opd;
+		internal Net.ActionTask ope;
+		internal int opf;
+		internal Net.DungeonBattleStoredAction.RequestParam_rank_boss_reward_lot opg;
+		internal Net.DungeonBattleStoredAction.RequestParam_route_complete oph;
+		internal Net.DungeonBattleStoredAction.ResponseParam_rank_boss_reward_lot opi;
+		internal Net.DungeonBattleStoredAction.ResponseParam_route_complete opj;
+		internal Net.ActionTask opk;
+		internal int opl;
+		internal Net.DungeonBattleStoredAction.RequestParam_rank_boss_reward_lot opm;
+		internal Net.DungeonBattleStoredAction.RequestParam_route_complete opn;
+		internal Net.DungeonOpenStoredAction.RequestParam_get_rank opo;
+		internal Net.DungeonBattleStoredAction.ResponseParam_rank_boss_reward_lot opp;
+		internal Net.DungeonBattleStoredAction.ResponseParam_route_complete opq;
+		internal Net.DungeonOpenStoredAction.ResponseParam_get_rank opr;
+		internal Net.ActionTask ops;
+		internal int opt;
+		internal GDDDungeonStatus.LotInfo opu;
+		internal Net.DungeonBattleStoredAction.RequestParam_route_boss_reward_lot opv;
+		internal Net.DungeonBattleStoredAction.RequestParam_route_complete opw;
+		internal Net.DungeonOpenStoredAction.RequestParam_get_rank opx;
+		internal Net.DungeonOpenStoredAction.RequestParam_get_route opy;
+		internal Net.DungeonBattleStoredAction.ResponseParam_route_boss_reward_lot opz;
+		internal Net.DungeonBattleStoredAction.ResponseParam_route_complete oqa;
+		internal Net.DungeonOpenStoredAction.ResponseParam_get_rank oqb;
+		internal Net.DungeonOpenStoredAction.ResponseParam_get_route oqc;
+		internal Net.ActionTask oqd;
+		internal int oqe;
+		internal GDDDungeonStatus.LotInfo oqf;
+		internal int oqg;
+		internal object oqh;
+		internal bool oqi;
+		internal DungeonScript oqj;
+		object System.Collections.Generic.IEnumerator<object>.Current
+		{
+			get
+			{
+				return oqh;
+			}
+		}
+		object System.Collections.IEnumerator.Current
+		{
+			get
+			{
+				return oqh;
+			}
+		}
+	}
+}

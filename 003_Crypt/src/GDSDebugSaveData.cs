@@ -1,0 +1,6 @@
+/// <summary>
+/// This class adds nothing to GDSBase.
+/// </summary>
+public class GDSDebugSaveData : GDSBase{
+
+}

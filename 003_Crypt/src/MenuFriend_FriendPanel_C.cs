@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// フレンド選択メニュー : マーキー表示タイプA.
+/// </summary>
+public class MenuFriend_FriendPanel_C : MenuFriend_FriendPanel
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// フレンド選択メニュー : マーキー表示タイプＢ.
+/// </summary>
+public class MenuFriend_FriendPanel_D : MenuFriend_FriendPanel
+{
+}

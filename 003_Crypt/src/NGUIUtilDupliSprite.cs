@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty component with no fields or behaviour of its own.
+/// </summary>
+public class NGUIUtilDupliSprite : MonoBehaviour {
+}

@@ -1,0 +1,42 @@
+using UnityEngine;
+
+/// <summary>
+/// Removes itself one frame after EffectEnd is called.
+/// </summary>
+public class PuzzleEffectBomb : MonoBehaviour {
+    public TweenScale m_tween_scl;
+    public TweenAlpha m_tween_alp;
+    public UISprite m_sprite;
+
+	// Use this for initialization
+	public void Awake () {
+	}
+	
+	// Update is called once per frame
+	public void Update () {
+        switch( m_step ) {
+        case 0:
+            break;
+        case 1:
+            // Destroyed from Update rather than inside EffectEnd, so the object stays alive for
+            // the rest of that call.
+            GameObject.Destroy( gameObject );
+            break;
+        }
+	}
+
+    public void Setup( Vector2 _pos, GameObject _parent ) {
+        m_base_pos = _pos;
+
+        transform.parent = _parent.transform;
+        // Z of -4 keeps this effect in front of the cross effect at -3.
+        transform.localPosition = new Vector3( m_base_pos.x, m_base_pos.y, -4.0f);
+    }
+
+    public void EffectEnd() {
+        m_step = 1;
+    }
+
+    private int m_step = 0;
+    private Vector3 m_base_pos = Vector3.zero;
+}
