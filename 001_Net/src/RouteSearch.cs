@@ -80,18 +80,18 @@ public class RouteSearch<TKey> {
 		stack_data.Push(to_node.key);
 		float check_cost = result_min_cost;
 		Node next_node = to_node;
-		// Walks back from the goal, each step taking the linked node with the lowest recorded cost
-		// below the current one. Costs along the chosen path strictly decrease, so the walk moves
-		// toward the start.
+		// Walks back from the goal, each step taking the linked node whose recorded cost plus the
+		// link's cost makes the current one, so the route returned is the one whose cost was found.
 		while(System.Object.ReferenceEquals(next_node, from_node) == false) {
 			Node[] connect_list;
 			float[] connect_cost;
 			SearchLinkNode(next_node, out connect_list, out connect_cost);
 			float min_cost = float.MaxValue;
-			foreach(Node node in connect_list) {
+			for(int ii = 0; ii < connect_list.Length; ++ii) {
+				Node node = connect_list[ii];
 				// Negative cost means the node was never reached by the search, so it cannot be
 				// part of the path.
-				if(node.cost >= 0 && node.cost < check_cost) {
+				if(node.cost >= 0 && node.cost < check_cost && node.cost + connect_cost[ii] <= check_cost + 0.0001f) {
 					if(node.cost < min_cost) {
 						min_cost = node.cost;
 						next_node = node;

@@ -1,0 +1,65 @@
+#!/usr/bin/env python3
+# Rewrites the Pending group of Game.csproj: the files of the three parts that don't compile yet,
+# each with its first error. It builds the stand-ins, then compiles every file not left out with
+# ../shared/tools/allerrors.sh and takes out the files with errors until the rest compiles, and
+# checks that with `dotnet build`.  usage: python3 build/pending.py
+import glob, os, re, subprocess, sys, xml.sax.saxutils as sx
+
+top = os.path.dirname(os.path.dirname(os.path.abspath(__file__)))
+os.chdir(top)
+proj = open('Game.csproj', encoding='utf-8').read()
+left_out = set(re.findall(r'<LeftOut Include="([^"]+)"', proj))
+refs = re.findall(r'<ProjectReference Include="([^"]+)"', proj)
+for r in refs:
+    subprocess.run(['dotnet', 'build', '-nologo', '-v', 'q', r], check=True)
+dlls = [glob.glob(os.path.join(os.path.dirname(r), 'bin/Debug/net48', os.path.splitext(os.path.basename(r))[0] + '.dll'))[0] for r in refs]
+home = os.path.expanduser('~/.nuget/packages')
+dlls += [home + '/litjson/0.19.0/lib/net48/LitJSON.dll', home + '/sharpziplib/1.4.2/lib/netstandard2.0/ICSharpCode.SharpZipLib.dll']
+dlls += glob.glob(home + '/microsoft.netframework.referenceassemblies.net48/*/build/.NETFramework/v4.8/Facades/netstandard.dll')[:1]
+files = sorted(f for d in ('001_Net/src', '002_part/src', '003_Crypt/src')
+               for f in glob.glob(d + '/**/*.cs', recursive=True) if f not in left_out)
+pending = {}
+
+def errors(lst, cmd):
+    out = subprocess.run(cmd, capture_output=True, text=True).stdout
+    found = {}
+    for line in out.splitlines():
+        m = re.match(r'(?:/work/[^ ]*?/)?(\d{3}_[^(]+\.cs)\(\d+(?:,\d+)?\): (?:error )?(CS\d+): (.*?)(?: \[.*\])?$', line.strip())
+        if m:
+            f = os.path.relpath(m.group(1)) if os.path.isabs(m.group(1)) else m.group(1)
+            f = f[f.index(re.search(r'\d{3}_', f).group(0)):]
+            found.setdefault(f, m.group(2) + ': ' + m.group(3))
+    return found
+
+while True:
+    open('/tmp/pending-files.txt', 'w').write('\n'.join(os.path.join(top, f) for f in files) + '\n')
+    found = errors(files, ['bash', '../shared/tools/allerrors.sh', '/tmp/pending-files.txt'] + dlls)
+    if not found:
+        break
+    for f, e in found.items():
+        pending[f] = e
+    files = [f for f in files if f not in found]
+    print(len(files), 'compile,', len(pending), 'pending', file=sys.stderr)
+
+def write():
+    body = ''.join('    <PendingFile Include="%s" Reason=%s />\n' % (f, sx.quoteattr(pending[f][:160]))
+                   for f in sorted(pending))
+    text = re.sub(r'(<ItemGroup Label="Pending">\n).*?(  </ItemGroup>)', lambda m: m.group(1) + body + m.group(2),
+                  open('Game.csproj', encoding='utf-8').read(), flags=re.S)
+    open('Game.csproj', 'w', encoding='utf-8').write(text)
+
+while True:
+    write()
+    r = subprocess.run(['dotnet', 'build', '-nologo', '-v', 'q', 'Game.csproj'], capture_output=True, text=True)
+    if r.returncode == 0:
+        break
+    found = errors(files, ['cat', '/dev/null']) or {}
+    for line in (r.stdout + r.stderr).splitlines():
+        m = re.search(r'(\d{3}_\w+/src/[^(]+\.cs)\(\d+,\d+\): error (CS\d+): (.*?) \[', line)
+        if m:
+            found.setdefault(m.group(1), m.group(2) + ': ' + m.group(3))
+    if not found:
+        sys.exit((r.stdout + r.stderr)[-3000:])
+    pending.update(found)
+    files = [f for f in files if f not in found]
+print(len(files), 'compile,', len(pending), 'pending', file=sys.stderr)
