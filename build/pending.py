@@ -3,6 +3,8 @@
 # each with its first error. It builds the stand-ins, then compiles every file not left out with
 # ../shared/tools/allerrors.sh and takes out the files with errors until the rest compiles, and
 # checks that with `dotnet build`.  usage: python3 build/pending.py
+# `python3 build/pending.py --errors [FILE ...]` only prints every error of those files (default: all
+# files not left out) against the stand-ins as they are built now, and changes nothing.
 import glob, os, re, subprocess, sys, xml.sax.saxutils as sx
 
 top = os.path.dirname(os.path.dirname(os.path.abspath(__file__)))
@@ -10,15 +12,28 @@ os.chdir(top)
 proj = open('Game.csproj', encoding='utf-8').read()
 left_out = set(re.findall(r'<LeftOut Include="([^"]+)"', proj))
 refs = re.findall(r'<ProjectReference Include="([^"]+)"', proj)
-for r in refs:
+only_errors = sys.argv[1:2] == ['--errors']
+for r in [] if only_errors else refs:
     subprocess.run(['dotnet', 'build', '-nologo', '-v', 'q', r], check=True)
-dlls = [glob.glob(os.path.join(os.path.dirname(r), 'bin/Debug/net48', os.path.splitext(os.path.basename(r))[0] + '.dll'))[0] for r in refs]
+dlls = [os.path.join(os.path.dirname(r), 'bin/Debug/net48', os.path.splitext(os.path.basename(r))[0] + '.dll') for r in refs]
+dlls = [d for d in dlls if os.path.exists(d)]
 home = os.path.expanduser('~/.nuget/packages')
 dlls += [home + '/litjson/0.19.0/lib/net48/LitJSON.dll', home + '/sharpziplib/1.4.2/lib/netstandard2.0/ICSharpCode.SharpZipLib.dll']
 dlls += glob.glob(home + '/microsoft.netframework.referenceassemblies.net48/*/build/.NETFramework/v4.8/Facades/netstandard.dll')[:1]
 files = sorted(f for d in ('001_Net/src', '002_part/src', '003_Crypt/src')
                for f in glob.glob(d + '/**/*.cs', recursive=True) if f not in left_out)
 pending = {}
+tool = '/tmp/allerrors-tool/out/allerrors.dll'
+refdir = glob.glob(home + '/microsoft.netframework.referenceassemblies.net48/*/build/.NETFramework/v4.8')[0]
+def allerrors(lst):
+    # the tool, once built by ../shared/tools/allerrors.sh, is called directly so that calls side by side don't rebuild it
+    if os.path.exists(tool):
+        return ['dotnet', tool, lst, refdir] + dlls
+    return ['bash', '../shared/tools/allerrors.sh', lst] + dlls
+if only_errors:
+    open('/tmp/pending-files.%d.txt' % os.getpid(), 'w').write('\n'.join(os.path.join(top, f) for f in (sys.argv[2:] or files)) + '\n')
+    subprocess.run(allerrors('/tmp/pending-files.%d.txt' % os.getpid()))
+    sys.exit(0)
 
 def errors(lst, cmd):
     out = subprocess.run(cmd, capture_output=True, text=True).stdout
@@ -33,7 +48,7 @@ def errors(lst, cmd):
 
 while True:
     open('/tmp/pending-files.txt', 'w').write('\n'.join(os.path.join(top, f) for f in files) + '\n')
-    found = errors(files, ['bash', '../shared/tools/allerrors.sh', '/tmp/pending-files.txt'] + dlls)
+    found = errors(files, allerrors('/tmp/pending-files.txt'))
     if not found:
         break
     for f, e in found.items():
