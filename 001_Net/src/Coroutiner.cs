@@ -47,7 +47,7 @@ public class Coroutiner
         return Start(_enumrator, _onAvort);
     }
 
-    public IEnumerator StartChild(IEnumerator _enumrator, Action _onAbort)
+    public IEnumerator StartChild(IEnumerator _enumrator, Action _onAbort = null)
     {
         EnumratorItem item = StartCoroutine(_enumrator, _onAbort);
 

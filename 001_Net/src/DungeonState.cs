@@ -147,10 +147,10 @@ public class DungeonState
 			List<DungeonEncountType> encountTypes = new List<DungeonEncountType>();
 			if (_is_enable_treasure)
 			{
-				encountTypes.Add(DungeonEncountType.TREASURE);
+				encountTypes.Add(DungeonEncountType.TrapEncount);
 				if (GameDataCommon.DungeonStatus.IsEnablePicking())
 				{
-					encountTypes.Add(DungeonEncountType.GATHERING);
+					encountTypes.Add(DungeonEncountType.MineEncount);
 				}
 			}
 			this.ResetEncount(this.PointSeed, encountTypes.ToArray());
@@ -177,11 +177,11 @@ public class DungeonState
 			List<sbyte> list = new List<sbyte>();
 
 			// ムーブエンカウント
-			list.Add((sbyte)DungeonEncountType.MOVE);
+			list.Add((sbyte)DungeonEncountType.BattleEncount);
 			add_num++;
 			if (this.Branches == DungeonBranches.Begin)
 			{
-				list.Add((sbyte)DungeonEncountType.MOVE);
+				list.Add((sbyte)DungeonEncountType.BattleEncount);
 				add_num++;
 				max_encount--;
 			}
@@ -224,7 +224,7 @@ public class DungeonState
 		{
 			// Replaces only the encounter list; the opened list keeps its old length, and
 			// EncountIndex must stay 0 for the single entry.
-			this.EncountList = new Crypt.cArray<csbyte, sbyte>(new sbyte[1]{(sbyte)DungeonEncountType.NOT});
+			this.EncountList = new Crypt.cArray<csbyte, sbyte>(new sbyte[1]{(sbyte)DungeonEncountType.None});
 		}
 
 		public void SetBattleEncount()
@@ -235,13 +235,13 @@ public class DungeonState
 			{
 				this.EncountList = new Crypt.cArray<csbyte, sbyte>(new sbyte[2]
 					{
-						(sbyte)DungeonEncountType.BATTLE,
-						(sbyte)DungeonEncountType.BATTLE
+						(sbyte)DungeonEncountType.BattleEncount,
+						(sbyte)DungeonEncountType.BattleEncount
 					});
 			}
 			else
 			{
-				this.EncountList = new Crypt.cArray<csbyte, sbyte>(new sbyte[1]{(sbyte)DungeonEncountType.BATTLE});
+				this.EncountList = new Crypt.cArray<csbyte, sbyte>(new sbyte[1]{(sbyte)DungeonEncountType.BattleEncount});
 			}
 		}
 
@@ -251,13 +251,13 @@ public class DungeonState
 			{
 				this.EncountList = new Crypt.cArray<csbyte, sbyte>(new sbyte[2]
 					{
-						(sbyte)DungeonEncountType.BOSS,
-						(sbyte)DungeonEncountType.BOSS
+						(sbyte)DungeonEncountType.BossEncount,
+						(sbyte)DungeonEncountType.BossEncount
 					});
 			}
 			else
 			{
-				this.EncountList = new Crypt.cArray<csbyte, sbyte>(new sbyte[1]{(sbyte)DungeonEncountType.BOSS});
+				this.EncountList = new Crypt.cArray<csbyte, sbyte>(new sbyte[1]{(sbyte)DungeonEncountType.BossEncount});
 			}
 		}
 
@@ -673,7 +673,7 @@ public class DungeonState
 			IsCleared			= false;
 			IsOpened			= false;
 			CurrentPointId		= 0;
-			EncountSeed			= GameDataCommon.INVALID_ENCOUNT_RAND_SEED;
+			EncountSeed			= GDSEncountConfig.INVALID_RAND_SEED;
 
 			int roomNum = (int)_room_num;
 			this.RandomSeed = _seed;
@@ -718,7 +718,7 @@ public class DungeonState
 				// Tutorial courses are always 4 points long.
 				this.__ResetRoute(DungeonUtility.GetRandom("OfflineOnly", int.MinValue, int.MaxValue), 4);
 			}
-			else if (!GameDataCommon.DungeonStatus.IsProgressingTutorial() && this.m_header.m_course_type != DungeonCourseType.Normal && this.m_header.m_course_type != DungeonCourseType.None 
+			else if (!GameDataCommon.DungeonStatus.IsProgressingTutorial() && this.m_header.m_course_type != DungeonCourseType.Normal && this.m_header.m_course_type != DungeonCourseType.Unkown 
 			    && DungeonUtility.GetRandom("OfflineOnly", 0, 8) >= 5)
 			{
 				byte rand = (byte)DungeonUtility.GetRandom("OfflineOnly", 6, 11);
@@ -955,7 +955,7 @@ public class DungeonState
 
 		public string GetCourseName(DungeonType _dug_type)
 		{
-			if (_dug_type == DungeonType.Normal)
+			if (_dug_type == DungeonType.Default)
 			{
 				switch (this.CourseType)
 				{
@@ -1256,17 +1256,17 @@ public class DungeonState
 			}
 		}
 
-		public GameDataCommon.RANK_LOCK_TYPE RankLockType()
+		public GDSDungeonCommon.RANK_LOCK_TYPE RankLockType()
 		{
 			GDSDungeonConfig config = GameDataCommon.DungeonConfig;
 			if (config == null)
 			{
-				return GameDataCommon.RANK_LOCK_TYPE.NONE;
+				return GDSDungeonCommon.RANK_LOCK_TYPE.NONE;
 			}
 			GDSDungeonConfig.Rank rank_data = config.SearchRank(this.Id);
 			if (rank_data == null)
 			{
-				return GameDataCommon.RANK_LOCK_TYPE.NONE;
+				return GDSDungeonCommon.RANK_LOCK_TYPE.NONE;
 			}
 			return rank_data.LockType;
 		}
@@ -1286,7 +1286,7 @@ public class DungeonState
 			GDSDungeonConfig.Rank config = GameDataCommon.DungeonConfig.SearchRank(this.Id);
 
 			// ランクのサプライズを表示するとき
-			if (config!=null && config.day_of_week != GDSDungeonConfig.Rank.DAY_OF_WEEK.NONE)
+			if (config!=null && config.day_of_week != GameDataCommon.DAY_OF_WEEK.NONE)
 			{
 				// 各ランク(曜日)名
 				return GameDataCommon.SystemText.SearchTextString("dug_menu_rank_area_week", (int)config.day_of_week);
@@ -1449,7 +1449,7 @@ public class DungeonState
 			// longer meets them is locked again.
 			rank_state.IsLock = true;
 
-			if (rank_data.LockType == GameDataCommon.RANK_LOCK_TYPE.NONE)
+			if (rank_data.LockType == GDSDungeonCommon.RANK_LOCK_TYPE.NONE)
 			{
 				rank_state.IsLock = false;
 			}
@@ -1459,7 +1459,7 @@ public class DungeonState
 			{
 				rank_state.IsLock = false;
 			}
-			else if (rank_data.LockType == GameDataCommon.RANK_LOCK_TYPE.FROM_FRONT_RANK)
+			else if (rank_data.LockType == GDSDungeonCommon.RANK_LOCK_TYPE.FROM_FRONT_RANK)
 			{
 				// Rank 1 or below has no previous rank and unlocks from the start.
 				if (rank_state.Id <= 1)

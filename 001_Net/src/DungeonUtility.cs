@@ -50,7 +50,7 @@ public class DungeonUtility
     public static bool IsMoveEncount(DungeonEncountType _encount)
     {
         if (_encount == DungeonEncountType.BattleEncount ||
-            _encount == DungeonEncountType.BossFloor)
+            _encount == DungeonEncountType.BossEncount)
         {
             return true;
         }
@@ -59,8 +59,8 @@ public class DungeonUtility
 
     public static bool IsBranchesRoute(DungeonBranches _branches)
     {
-        if (_branches == DungeonBranches.Bifurcation ||
-            _branches == DungeonBranches.Multibranch)
+        if (_branches == DungeonBranches.Begin ||
+            _branches == DungeonBranches.Continue)
         {
             return true;
         }
@@ -105,12 +105,12 @@ public class DungeonUtility
         GDSDungeonCommon.ROUTE_TYPE rout = GDSDungeonCommon.ROUTE_TYPE.UNKNOWN;
              if (_course_type == DungeonCourseType.Normal ) { rout = GDSDungeonCommon.ROUTE_TYPE.NORMAL; }
         else if (_course_type == DungeonCourseType.Gold   ) { rout = GDSDungeonCommon.ROUTE_TYPE.GOLD; }
-        else if (_course_type == DungeonCourseType.BossRush) { rout = GDSDungeonCommon.ROUTE_TYPE.BOSS; }
+        else if (_course_type == DungeonCourseType.Boss    ) { rout = GDSDungeonCommon.ROUTE_TYPE.BOSS; }
         // フロア
         GDSDungeonCommon.FLOOR_TYPE floor = GDSDungeonCommon.FLOOR_TYPE.UNKNOWN;
              if (_enc_type == DungeonEncountType.BattleEncount) { floor = GDSDungeonCommon.FLOOR_TYPE.ZAKO; }
         else if (_enc_type == DungeonEncountType.TrapEncount  ) { floor = GDSDungeonCommon.FLOOR_TYPE.ZAKO; }
-        else if (_enc_type == DungeonEncountType.BossFloor    ) { floor = GDSDungeonCommon.FLOOR_TYPE.BOSS; }
+        else if (_enc_type == DungeonEncountType.BossEncount    ) { floor = GDSDungeonCommon.FLOOR_TYPE.BOSS; }
         return GameDataCommon.DungeonConfig.GetMapModelId(_rank, rout, floor);
     }
 

@@ -187,7 +187,7 @@ public class FieldTurtle : MonoBehaviour
 
         // AnimeRate is mapped through the decoded rate curve to find the route position, so speed
         // varies along the run.
-        this.m_move_rate = Common.Math.LerpArray(this.m_rate_list, Common.Math.Length, Mathf.Lerp, this.m_anime_rate);
+        this.m_move_rate = Common.Math.LerpArray(this.m_rate_list, (a, b) => Mathf.Abs(b - a), Mathf.Lerp, this.m_anime_rate);
 
 
         this.main.TransformBillboard.rotation = _rot_quat;

@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using Common;
-using GameDataCommon;
+using static GameDataCommon;
 
 /// <summary>
 /// Builds one day's turtle race under this object from a seed tied to the begin time, so every
@@ -38,7 +38,7 @@ public class FieldTurtleRace : MonoBehaviour {
 	/// </summary>
 	public int RandomSeed{
 		get{
-			byte[] _bytes = BitConverterEx.GetBytes(m_begin_time.Ticks);
+			byte[] _bytes = BitConverterEx.GetBytes(m_begin_time.Ticks, BitConverterEx.Endian.LITTLE);
 			return (int)CRC.CRC32(_bytes);
 		}
 	}

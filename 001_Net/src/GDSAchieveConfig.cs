@@ -13,49 +13,60 @@ public class GDSAchieveConfig : GDSBase
 
     public enum ACHIEVE_PURPOSE  // @enum_add
     {
-        UNKNOWN = 0,
+        NONE = 0,
         BATTLE_WIN = 1,			// バトル回数。
-        MONSTER_TYPE_HUNT = 2,      // 指定の部族のモンスター討伐。
-        GRABOSS_S_HUNT = 3,         // グランボスS討伐。 param => BossID
+        MONSTER_TYPE_BATTLE_WIN = 2,      // 指定の部族のモンスター討伐。
+        MONSTER_BATTLE_WIN = 3,         // グランボスS討伐。 param => BossID
 
-        JOB_HUNT = 0xA,         // 狩人のモンスター討伐。
+        JOB_MONSTER_BATTLE_WIN = 0xA,         // 狩人のモンスター討伐。
         JOB_LEVEL = 0xB,        // 狩人レベル。
-        JOB_GRABOSS_HUNT = 0xC, // 狩人のグランボス討伐。
+        JOB_GRANDBOSS_BATTLE_WIN = 0xC, // 狩人のグランボス討伐。
 
-        PICKING_LEVEL = 0xD,        // 素材採取レベル。
-        MAKE_LEVEL = 0xE,           // クラフトレベル。
+        GATHER_LEVEL = 0xD,        // 素材採取レベル。
+        CREATE_LEVEL = 0xE,           // クラフトレベル。
 
         MERGE = 0xf,                // 合成数。
-        COMPO = 0x10,               // 合成主スキル個数。
+        COMPOSITION = 0x10,               // 合成主スキル個数。
 
-        MAKE_WEAPON = 0x11,                // 作成回数(装備：武器。
-        MAKE_ARMOR = 0x12,                // 作成回数(装備：防具。
-        MAKE_ITEM = 0x13,                // 作成回数(道具。
+        CATEGORY_WEAPON_MERGE = 0x11,                // 作成回数(装備：武器。
+        CATEGORY_ARMOR_MERGE = 0x12,                // 作成回数(装備：防具。
+        JACK_MERGE = 0x13,                // 作成回数(道具。
 
-        DUNGEON_CLEAR = 0x14,       // ダンジョン踏破回数。
+        UNKNOWN_20 = 0x14,       // ダンジョン踏破回数。
         HAUNT_CLEAR = 0x15,         // 魔物幽霊船踏破回数。
-        DUNGEON_ROUND = 0x16,       // 周回回数。
+        HAUNT_BUY_JACK = 0x16,       // 周回回数。
 
-        NORMAL_DROP = 0x1e,         // ノーマルレアドロップ。
-        RARE_DROP = 0x1f,           // レアドロップ。
-        SRARE_DROP = 0x20,          // スーパーレアドロップ。
+        GET_NORMAL_DROP = 0x1e,         // ノーマルレアドロップ。
+        GET_RARE_DROP = 0x1f,           // レアドロップ。
+        GET_SRARE_DROP = 0x20,          // スーパーレアドロップ。
 
-        FAME = 0x28,                // 名声。
-        GOLD = 0x29,                // 所持金。
-        GET_SKILL_RUNE = 0x2A,      // スキル内宝珠取得。param => 宝珠ID
-        GET_PASSIVE_RUNE = 0x2B,    // パッシブ内宝珠取得
-        RECIPE = 0x2C,              // レシピ入手
+        FAME_LEVEL = 0x28,                // 名声。
+        HAVE_MONEY = 0x29,                // 所持金。
+        HAVE_ON_SKILL_RUNE = 0x2A,      // スキル内宝珠取得。param => 宝珠ID
+        HAVE_ON_ABILITY_RUNE = 0x2B,    // パッシブ内宝珠取得
+        HAVE_RECIPE = 0x2C,              // レシピ入手
 
-        RIDE = 0x2d,                // キャラ練習。
-        FELLOW = 0x3c,              // 猟団員スカウト。
-        FRIEND = 0x3d,              // フレンド申請。
-        PRESENT = 0x3e,             // プレゼント贈答回数。
-        PRINCESS = 0x3f,             // プレゼント姫ID
-        PRINCE = 0x40,              // プレゼント王子ID
-        REWARD = 0x50,               // 報酬受取り数
-		TRUTLE_RACE = 0x51,			// かめレースすごいかめ５％当
-		FORTUNE = 0x52,				// εーΣ(･_･；)占ったでやんす
+        HAVE_IMPORTANT = 0x2d,                // キャラ練習。
+        HURE_PARTY = 0x3c,              // 猟団員スカウト。
+        HAVE_FRIEND_NUM = 0x3d,              // フレンド申請。
+        PRESENT_PRINCESS = 0x3e,             // プレゼント贈答回数。
+        RESSURECTION_PRINCESS = 0x3f,             // プレゼント姫ID
+        RESSURECTION_PRINCE = 0x40,              // プレゼント王子ID
+        RECIVE_REWARD = 0x50,               // 報酬受取り数
+		TURTLE_RACE = 0x51,			// かめレースすごいかめ５％当
+		PLAY_FORTUNE = 0x52,				// εーΣ(･_･；)占ったでやんす
 		TERMINAL = 0x53,				// ようこそ村
+
+		// 呼び出し側での別名
+		LOGIN = NONE, ENEMY_FAMILY_WIN = MONSTER_TYPE_BATTLE_WIN, SPECIFIC_ENEMY_WIN = MONSTER_BATTLE_WIN,
+		SPECIFIC_JOB_BOSS_WIN = JOB_MONSTER_BATTLE_WIN, UPDATE_JOB_LV = JOB_LEVEL, NEW_GRAND_BOSS_WIN_SPECIFIC_JOB = JOB_GRANDBOSS_BATTLE_WIN,
+		UPDATE_GATHER_LV = GATHER_LEVEL, UPDATE_CREATE_LV = CREATE_LEVEL, LEVEL_UP_CREATE = CREATE_LEVEL, MARGE = MERGE, SINGLE_COMPO_BP = COMPOSITION,
+		SINGLE_PRODUCTION_WEAPON = CATEGORY_WEAPON_MERGE, SINGLE_PRODUCTION_ARMOR = CATEGORY_ARMOR_MERGE, EQUIP_NUMBER = JACK_MERGE,
+		DUNGEON_RANK_CLEAR = UNKNOWN_20, MONSTERDEN_ALL_CLEAR = HAUNT_CLEAR, FORMED_FLOOR_ARREGEN = HAUNT_BUY_JACK,
+		COMMON_WIN = GET_NORMAL_DROP, RARE_WIN = GET_RARE_DROP, SRARE_WIN = GET_SRARE_DROP, UPDATE_FAME_LV = FAME_LEVEL, GOLD_POSSESSION = HAVE_MONEY,
+		ABILITY_ACQUISITION = HAVE_ON_ABILITY_RUNE, ABILITY_RUNE_GET = HAVE_ON_ABILITY_RUNE, RECIPE_GET = HAVE_RECIPE, RIDE_GET = HAVE_IMPORTANT,
+		PURPOSE_60 = HURE_PARTY, FRIEND_POINT = HAVE_FRIEND_NUM, FRIEND_EXPERIENCE = PRESENT_PRINCESS,
+		PURPOSE_80 = RECIVE_REWARD, PURPOSE_81 = TURTLE_RACE, FORTUNE_TELLING = PLAY_FORTUNE,
     }
 
     public class EasyAchieve

@@ -18,6 +18,12 @@ public class GDSBtlStEff : GDSBase
 		NUM,
 	};
 
+	// 回復効果のパラメータ番号 (GDSBtlCmd.StEff.GetParamInt の添字)
+	public class Recorver
+	{
+		public enum PARAM { ROLE = 0, }	// 回復率(%)
+	}
+
 	////////////////////////////////
 	// メンバ.
 	////////////////////////////////

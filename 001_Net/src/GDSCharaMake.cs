@@ -17,6 +17,8 @@ public class GDSCharaMake : GDSBase
         None    = 0,
         Man     = 1,
         Woman   = 2,
+        // 呼び出し側の別名.
+        NONE = None, NULL = None, MAN = Man, MALE = Man, BOY = Man, WOMAN = Woman, FEMALE = Woman,
     };
 
 
@@ -29,6 +31,8 @@ public class GDSCharaMake : GDSBase
         Small   = 1,
         Normal  = 2,
         Big     = 3,
+        // 呼び出し側の別名.
+        SMALL = Small, SLIM = Small, NORMAL = Normal, BASE = Normal, Large = Big, LARGE = Big, FAT = Big,
     };
 
 
@@ -44,6 +48,8 @@ public class GDSCharaMake : GDSBase
         Eye     = 4,
         Mouth   = 5,
         Special = 6,
+        // 呼び出し側の別名.
+        HAIR = Hair, OUTLINE = Outline, BROW = Brow, EYE = Eye, MOUTH = Mouth, SPECIAL = Special,
     };
 
 
@@ -256,6 +262,8 @@ public class GDSCharaMake : GDSBase
         Hair    = 2,
         Eye     = 3,
         Lip     = 4,
+        // 呼び出し側の別名 (口の色は唇の色).
+        SKIN = Skin, HAIR = Hair, EYE = Eye, LIP = Lip, MOUTH = Lip,
     };
 
 

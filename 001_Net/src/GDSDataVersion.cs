@@ -83,7 +83,7 @@ public class GDSDataVersion : GDSBase
 	 */
 	public void UpdateVersionAll()
 	{
-		foreach( var data in m_DataList ){
+		foreach( Data data in m_DataList ){
 			data.saved_version = data.version;
 		}
 	}

@@ -26,6 +26,31 @@ public class GDSDungeonCommon : GDSBase
 		ZAKO ,				// 雑魚
 		BOSS ,				// ボス
 	}
+
+	/** 段位ロック種別 (lock_type は byte なので NONE は設定されない) */
+	public enum RANK_LOCK_TYPE
+	{
+		NONE = -1,			// 通常段位
+
+		BLUE = 0 ,			// 青帯 (前の段位のクリアで解放、アイテムなし)
+		RED ,				// 赤帯
+		WHITE ,				// 白帯
+		BLACK ,				// 黒帯
+		BARRIER ,			// バリア装備者
+		MAX ,
+
+		FROM_FRONT_RANK = BLUE,
+		FRAME = MAX,		// 段位でないロック (枠)
+	}
+
+	public const uint LOCK_ITEM_NAME_BASE = 61600001;
+
+	/** 解放に必要なアイテムID (青帯はアイテムなしで 0) */
+	public static uint GetLockItemID( RANK_LOCK_TYPE _lock_type )
+	{
+		if ( _lock_type == RANK_LOCK_TYPE.BLUE ) { return 0; }
+		return LOCK_ITEM_NAME_BASE + ((uint)_lock_type * 10);
+	}
 	//===============================================================
 	/**
 	 * 経路データ

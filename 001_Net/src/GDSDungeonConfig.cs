@@ -104,13 +104,13 @@ public class GDSDungeonConfig : GDSBase
 		}
 
 		// ロック種別
-		public GameDataCommon.RANK_LOCK_TYPE LockType
-		{ get { return (GameDataCommon.RANK_LOCK_TYPE)this.lock_type; }}
+		public GDSDungeonCommon.RANK_LOCK_TYPE LockType
+		{ get { return (GDSDungeonCommon.RANK_LOCK_TYPE)this.lock_type; }}
 
 		// 解放に必要なアイテムIDを取得します
 		public uint LockItemID
 		{ get {
-			return GameDataCommon.GetLockItemID(this.LockType);
+			return GDSDungeonCommon.GetLockItemID(this.LockType);
 		} }
 
 		// 開放条件を取得します

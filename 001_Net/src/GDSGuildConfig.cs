@@ -2,7 +2,7 @@ using UnityEngine;
 
 
 
-using GameDataCommon;
+using GUILD = GameDataCommon.GUILD;
 
 /// <summary>
 /// ゲームデータスクリプト:ギルドコンフィグ

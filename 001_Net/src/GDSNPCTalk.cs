@@ -97,6 +97,8 @@ public class GDSNPCTalk : GDSBase
 	/** NPCの会話リスト */
 	private Collection<NPCTalk> m_NPCTalkList = new Collection<NPCTalk>();
 	public NPCTalk[] NPCTalkList { get{ return m_NPCTalkList.Array; } }
+	/** ビルド中の最後のNPC会話 */
+	private NPCTalk m_TmpLastNPCTalk;
 	
 	/**
 	 * リストから会話情報の検索.

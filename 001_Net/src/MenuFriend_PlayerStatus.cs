@@ -1,5 +1,4 @@
 using UnityEngine;
-using Network;
 	
 	/// <summary>
 	/// フレンド機能：プレイヤー編集画面：プレイヤーステータスパート：プレーヤーステータスビュー

@@ -25,10 +25,10 @@ public class MyCharaMenuAnime : MonoBehaviour
 	[Serializable]
 	public enum HorizonDir
 	{
-		Unkown = 0,	//なし
+		Invalid = 0,	//なし
 		Right  = 1,	//右
 		/// <summary>
-		/// Used as the x multiplier of the slide offset; Unkown (0) gives no horizontal movement.
+		/// Used as the x multiplier of the slide offset; Invalid (0) gives no horizontal movement.
 		/// </summary>
 		Left   = -1,//左
 	}
@@ -36,7 +36,7 @@ public class MyCharaMenuAnime : MonoBehaviour
 	private const float ANIME_TIME = 0.25F;
 	
 	[SerializeField] private AnimeType m_AnimeType = AnimeType.None;
-	[SerializeField] private HorizonDir m_HorizonDir = HorizonDir.Unkown;					//左右スライド用
+	[SerializeField] private HorizonDir m_HorizonDir = HorizonDir.Invalid;					//左右スライド用
 	[SerializeField] private string m_Tag = string.Empty;
 	/// <summary>
 	/// Off-screen offset; y is negated, so a positive y places the panel below the origin.

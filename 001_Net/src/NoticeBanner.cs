@@ -237,6 +237,17 @@ public class NoticeBanner : MonoBehaviour {
 
 		Camp = 64, //	キャンプ
 		DungeonLot = 65, // ダンジョン中の海くじ
+
+		// 呼び出し側での別名
+		TALK = LineTalk, ShopTitle = TownShop, Shop = TownShop, SHOP_DEFAULT_1 = TownShop, Plaza = TownPlaza, BAR = TownBar,
+		TOWN_DUST_INFO = TownReward, TurtleClear = TownTurtle, Lot = TownLot, LOT = TownLot, STAMINA_RECOVER_DIVISION = TownLot,
+		SHOP_HOME = TownMemory, HauntSearch = FieldHaunt, DungeonSearch = FieldSearch, DungeonSelect = DungeonRank, DUN_3 = DungeonFloor,
+		POINT_1 = Pick, RoyalRoom = MainMenuRoyal, Item = MainMenuItem, BAG = MainMenuItem, FairyKingBook = MainMenuNote,
+		PictorialBookMonsterTitle = MainMenuNoteMonster, PictorialBookDataTitle = MainMenuNoteLegend, Friend = MainMenuFriend,
+		ITEM_SELECT_PRESENT = MainMenuFriendPresent, DICPLETE = MainMenuFriendChat, Letter = MainMenuLetter, FairyKingShop = MainMenuFairy,
+		Set = MainMenuSetting, CHARA = MyCharaMenu, TRIAL = Purpose, ACHIEVE = PurposeAchieve, QUEST = PurposeQuest,
+		INFO_MAKE_START = Create, HELP_CLEAR_MAKE = CreateMake, MakeCompoMsg = CreateCompose, MakeMeltMsg = CreateMarge, INFO_MAKE_PUZZLE = CreatePuzzle,
+		LOADING = GrandBossPrepare, Point_GrandBoss = GrandBossTicket, SHOP_DEFAULT_6 = GrandBossCoinShop,
 	}
 	
 	//----------------------------------------------------------------

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GooglePlayGames;
 
 /// <summary>
 /// Each call looks up the Java class com.unityplugin.PurchasePlugin again and calls its static

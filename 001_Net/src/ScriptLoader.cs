@@ -20,6 +20,8 @@ public class ScriptArg
 		Float,
 		String,
 		Null,
+
+		INT = Int, FLOAT = Float, STRING = String,	// GDSQuestConfig spells them so
 	}
 
 	/*
@@ -215,6 +217,11 @@ public class ScriptInterpreter
 	public enum Result {
 		Success = 0,
 		Failure,
+
+		// The table parsers return these other spellings; each is one of the two above.
+		OK = Success, SUCCESS = Success, CONTINUE = Success, COMPLETE = Success, AGAIN = Success,
+		ERROR = Failure, FAILED = Failure, NG = Failure, INVALID = Failure, INVALID_ARGS = Failure,
+		INVALID_ARGUMENT = Failure, PARAM_ERROR = Failure, ARGV_FEW = Failure, ERRORBREAK = Failure, FINISH = Failure,
 	}
 
 	//! Tag コールバック.

@@ -165,7 +165,7 @@ public class ZipSystem : MonoBehaviour
 							// Entries without a stored CRC are checked only for existence and
 							// readability.
 							if( ze.HasCrc == true ){
-								ICSharpCode.SharpZipLib.Checksums.Crc32 crc = new ICSharpCode.SharpZipLib.Checksums.Crc32();
+								ICSharpCode.SharpZipLib.Checksum.Crc32 crc = new ICSharpCode.SharpZipLib.Checksum.Crc32();
 								crc.Reset();
 								crc.Update(file_data);
 								if( crc.Value != ze.Crc ){

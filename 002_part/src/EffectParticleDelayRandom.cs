@@ -1,12 +1,14 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Boo.Lang;
 using UnityEngine;
 
 [Serializable]
 public partial class EffectParticleDelayRandom : MonoBehaviour
 {
+	public float startRandom;
+	public float endRandom;
+
 	public EffectParticleDelayRandom()
 	{
 		endRandom = 3f;

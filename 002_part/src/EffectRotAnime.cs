@@ -1,10 +1,19 @@
 using System;
-using Boo.Lang;
 using UnityEngine;
 
 [Serializable]
 public partial class EffectRotAnime : MonoBehaviour
 {
+	public bool x_rot;
+	public bool y_rot;
+	public bool z_rot;
+	public float x_rotSpeed;
+	public float y_rotSpeed;
+	public float z_rotSpeed;
+	private float x_rotValue;
+	private float y_rotValue;
+	private float z_rotValue;
+
 	public EffectRotAnime()
 	{
 		x_rotSpeed = 50;

@@ -1,10 +1,22 @@
 using System;
-using Boo.Lang;
 using UnityEngine;
 
 [Serializable]
 public partial class EffectTexScr : MonoBehaviour
 {
+	public bool u_scr;
+	public float u_scrollSpeed;
+	public bool v_scr;
+	public float v_scrollSpeed;
+	public bool u_scr_2;
+	public float u_scrollSpeed_2;
+	public bool v_scr_2;
+	public float v_scrollSpeed_2;
+	private float u_offset;
+	private float v_offset;
+	private float u_offset_2;
+	private float v_offset_2;
+
 	public EffectTexScr()
 	{
 		u_scr = true;

@@ -1,10 +1,13 @@
 using System;
-using Boo.Lang;
 using UnityEngine;
 
 [Serializable]
 public partial class TexAnime : MonoBehaviour
 {
+	public int uvAnimationTileX;
+	public int uvAnimationTileY;
+	public float framesPerSecond;
+
 	public TexAnime()
 	{
 		uvAnimationTileX = 2;

@@ -1,10 +1,12 @@
 using System;
-using Boo.Lang;
 using UnityEngine;
 
 [Serializable]
 public partial class TexScroll : MonoBehaviour
 {
+	public float scrollSpeedY;
+	public float scrollSpeedX;
+
 	public TexScroll()
 	{
 		scrollSpeedY = 0.01f;

@@ -230,7 +230,7 @@ public class AssetLoader
 		}
 		m_handle_iterator = 0;
 		
-		Log.PrintSystem("AssetLoader Initialized.", Log.Level.INFO);
+		Log.PrintSystem("AssetLoader Initialized.", Log.Level.Default);
 		// 未使用アセットの削除タイマーの初期化
 		AssetLoaderPlugin.UnloadUnUsedAsset_Initialize();
 		// キャッシュのクリア
@@ -394,8 +394,8 @@ public class AssetLoader
 		// サポートするマルチ言語リソースの差し替え
 		string path = Multilingual.BuildFilePathML(
 			file_path,
-			Multilingual.LANG_PURPOSE.MIX,
-			Multilingual.LANG_COUNTRY.INVALID,
+			Multilingual.LANG_PURPOSE.STANDARD,
+			Multilingual.LANG_COUNTRY.UNKNOWN,
 			0);
 		LoaderInfo info = AssetLoader.CreateLoaderInfoForLoad(path, _prio);
 		if (info == null) {
@@ -417,8 +417,8 @@ public class AssetLoader
 		// サポートするマルチ言語リソースの差し替え
 		string path = Multilingual.BuildFilePathML(
 			file_path,
-			Multilingual.LANG_PURPOSE.MIX,
-			Multilingual.LANG_COUNTRY.INVALID,
+			Multilingual.LANG_PURPOSE.STANDARD,
+			Multilingual.LANG_COUNTRY.UNKNOWN,
 			0);
 		LoaderInfo info = AssetLoader.CreateLoaderInfoForLoad(path, DEFAULT_PRIORITY);
 		if (info == null) {
@@ -441,8 +441,8 @@ public class AssetLoader
 		// サポートするマルチ言語リソースの差し替え
 		string path = Multilingual.BuildFilePathML(
 			_file_path,
-			Multilingual.LANG_PURPOSE.MIX,
-			Multilingual.LANG_COUNTRY.INVALID,
+			Multilingual.LANG_PURPOSE.STANDARD,
+			Multilingual.LANG_COUNTRY.UNKNOWN,
 			0);
 		string load_path_file = null;
 
@@ -479,9 +479,9 @@ public class AssetLoader
 			}
 
 			if (buf != null) {
-				Log.PrintSystem("[LoadBytes] Success => "+load_path_file, Log.Level.INFO);
+				Log.PrintSystem("[LoadBytes] Success => "+load_path_file, Log.Level.Default);
 			} else {
-				Log.PrintSystem("!!! [LoadBytes] Failed => "+load_path_file, Log.Level.WARNING);
+				Log.PrintSystem("!!! [LoadBytes] Failed => "+load_path_file, Log.Level.Warning);
 			}
 		}
 		
@@ -508,7 +508,7 @@ public class AssetLoader
 			}
 		}
 		if (null_info == null) {
-			Log.PrintSystem("*****[ERROR] AssetLoader No Empty Loader Info! MaxNum[" + m_this.m_loader_info_list.Length + "] Path[" + file_path + "]", Log.Level.ERROR);
+			Log.PrintSystem("*****[ERROR] AssetLoader No Empty Loader Info! MaxNum[" + m_this.m_loader_info_list.Length + "] Path[" + file_path + "]", Log.Level.Error);
 			return null;
 		} else {
 			null_info.Reset();
@@ -783,7 +783,7 @@ public class AssetLoader
 								data.relative_www.Destroy();
 								data.relative_www = null;
 							} else {
-								Log.PrintSystem("[AssetLoad Relative] Success => "+data.relative_www.name, Log.Level.INFO);
+								Log.PrintSystem("[AssetLoad Relative] Success => "+data.relative_www.name, Log.Level.Default);
 							}
 						}
 					}
@@ -811,7 +811,7 @@ public class AssetLoader
 										data.relative_www.Destroy();
 										data.relative_www = null;
 									} else {
-										Log.PrintSystem("[AssetLoad Relative] Success => "+data.relative_www.name, Log.Level.INFO);
+										Log.PrintSystem("[AssetLoad Relative] Success => "+data.relative_www.name, Log.Level.Default);
 									}
 								}
 							}
@@ -870,23 +870,23 @@ public class AssetLoader
 		info.is_done = data.is_done;
 		if (info.is_error) {
 			// エラー表示
-			Log.PrintSystem("!!! [AssetLoad] Failed => "+path, Log.Level.WARNING);
+			Log.PrintSystem("!!! [AssetLoad] Failed => "+path, Log.Level.Warning);
 			if (!string.IsNullOrEmpty(strError)) {
-				Log.PrintSystem("*****[ERROR] AssetLoader Error["+strError+"]", Log.Level.WARNING);
+				Log.PrintSystem("*****[ERROR] AssetLoader Error["+strError+"]", Log.Level.Warning);
 
 				// 試しに失敗したファイルパスを表示しておきます
 				string inside_path = AssetLoader.CreatePathAtStreamingAssets(path);
 				string outside_path = AssetLoader.CreatePathAtAssetBundle(path);
 				if (!string.IsNullOrEmpty(inside_path)) {
-					Log.PrintSystem("*****inside_path = "+inside_path, Log.Level.WARNING);
+					Log.PrintSystem("*****inside_path = "+inside_path, Log.Level.Warning);
 				}
 				if (!string.IsNullOrEmpty(outside_path)) {
-					Log.PrintSystem("*****outside_path = "+outside_path, Log.Level.WARNING);
+					Log.PrintSystem("*****outside_path = "+outside_path, Log.Level.Warning);
 				}
 			}
 		} else {
 			// ロード成功
-			Log.PrintSystem("[AssetLoad] Success => "+path, Log.Level.INFO);
+			Log.PrintSystem("[AssetLoad] Success => "+path, Log.Level.Default);
 		}
 
 		info.is_loading = false;
@@ -897,7 +897,7 @@ public class AssetLoader
 		}
 		
 		if(info.is_delete) {
-			Log.PrintSystem("*****Delete["+info.handle+"]"+info.path, Log.Level.INFO);
+			Log.PrintSystem("*****Delete["+info.handle+"]"+info.path, Log.Level.Default);
 			info.is_loadingSelf = false;
 			info.is_delete = false;
 			AssetLoader.Delete(info.handle);
@@ -1062,7 +1062,7 @@ public class AssetLoader
 			// Data should already have been released through Delete. It is only logged here, and
 			// the reference is dropped without freeing it.
 			if (data != null) {
-				Log.PrintSystem("*****[ERROR] LoaderInfo.Reset() Not Delete LoaderData["+data.path+"]", Log.Level.ERROR);
+				Log.PrintSystem("*****[ERROR] LoaderInfo.Reset() Not Delete LoaderData["+data.path+"]", Log.Level.Error);
 			}
 			data = null;
 			onLoad = null;

@@ -161,7 +161,7 @@ public class BankScript : MonoBehaviour {
     private void SetupItemMenu(MenuItemScript _itemMenu) {
 		// Switches the menu to bank mode before its panel, titles and banner sprites are
 		// overridden below.
-		ItemMenu.SetMode(DefMenuItemScript.Mode.BANK, true);
+		ItemMenu.SetMode(DefMenuItemScript.Mode.BankPut, true);
 		ItemMenu.AutoDestroy = false;
 		ItemMenu.BankWindow = m_BankWindow;
 		// Reparents the window into the menu's parts panel and resets scale and position so it

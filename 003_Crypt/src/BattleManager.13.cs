@@ -2,18 +2,9 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using GnVectorLE;
-using gu.Debugger;
-using Gs;
-using Gs.Balance;
-using Gs.Net;
 using Net;
-using Net.GameDataStoredAction;
-using Net.ClientContextStoredAction;
-using Net.BattleEncounterStoredAction;
-using Net.EncounterCodeStoredAction;
-using Net.ApiCommonData;
-using Net.ActionResult;
+using ResponseParam_get_gamedata_by_name = Net.GameDataStoredAction.ResponseParam_get_gamedata_by_name;
+using WorldShuffleObjectStatus = Net.ApiCommonData.WorldShuffleObjectStatus;
 
 #if NW_DEBUG
 using Net.BattleEncounterInfoStoredAction;

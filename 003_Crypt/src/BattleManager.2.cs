@@ -348,7 +348,6 @@ public partial class BattleManager : MonoBehaviour
 			SaveData.SaveValueInt( "[RetryNum]", m_saveRetryNum );
 		SaveData.PopBaseTag();
 	}
-	static BattleResumeData m_resumeData = null;
 	/// <summary>
 	/// The static resume data is cleared first. It is set again only when loading succeeds, and in
 	/// that case the network system data is checked and saved before the method returns true.

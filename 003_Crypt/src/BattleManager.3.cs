@@ -3,8 +3,7 @@ using System.Collections;
 using System;
 using System.Collections.Generic;
 using Net;
-using RangeExtention;
-using GameDataCommon;
+using ELEMENT = GameDataCommon.ELEMENT;
 
 /// <summary>
 /// バトルマネージャー.

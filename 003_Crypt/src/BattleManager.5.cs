@@ -1,8 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using DropDiceManager;
-using Network;
+using PlayType = DropDiceManager.PlayType;
 using System;
 using System.Linq;
 

@@ -2,9 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using RS;
-using RS.Rand;
-using rstPhysics;
 
 /// <summary>
 /// バトルマネージャ.

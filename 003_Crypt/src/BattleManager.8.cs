@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-using Message;
-using Network;
 using UnityEngine;
 
 public partial class BattleManager : MonoBehaviour {

@@ -1,22 +1,12 @@
 using System.Collections.Generic;
 using System;
 using UnityEngine;
-using Network;
 
 /// <summary>
 /// 戦闘を管理するクラス
 /// </summary>
 public partial class BattleManager : MonoBehaviour
 {
-	public class ItemInfo
-	{
-		public uint item_id;
-		public ulong instance_id;
-		public byte num;
-		public bool is_campaign_item;
-		public uint campaign_update_timestamp;
-		public uint limit_time_update_timestamp;
-	}
 
 	private const Int32 SE_DROP_FEVER_HIT = 30410;
 
@@ -444,15 +434,6 @@ public partial class BattleManager : MonoBehaviour
 	int m_normalDiceSpot;
 
 	DropDiceManager.PlayType m_dicePlayType;
-	public enum SaveRouletteType
-	{
-		NONE,
-		NORMAL,
-		COIN_ONLY,
-		LOSE_RETRY,
-
-		NUM
-	}
 	SaveRouletteType m_saveRouletteType = SaveRouletteType.NONE;
 	int m_saveRouletteCoinNum;
 	int m_saveRouletteNum;

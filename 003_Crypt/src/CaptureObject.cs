@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using GDSCharaConfig;
+using MonsterBase = GDSCharaConfig.MonsterBase;
 
 /// <summary>
 /// Marker component that the capture tool locates in the scene; its monsterBase id selects the

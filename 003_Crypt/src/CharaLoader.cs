@@ -64,7 +64,7 @@ public class CharaLoader : MonoBehaviour
 		//武器破棄
 		if (gameObj != null)
 		{
-			Log.PrintChara("Delete Game Chara Weapon", Log.Level.ERROR);
+			Log.PrintChara("Delete Game Chara Weapon", Log.Level.Error);
 
 			if (gameObj.wepObj != null)
 			{

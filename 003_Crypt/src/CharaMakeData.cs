@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Crypt;
-using Crypt.MessagePack;
 
 
 /// <summary>

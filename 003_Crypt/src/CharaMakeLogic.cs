@@ -45,6 +45,12 @@ public class CharaMakeLogic : MonoBehaviour {
 		Num						,
 	}
 
+	// メインキャラのカメラ (MainMenuChara.CameraIndex).
+	public enum CameraIndex : int {
+		Head	= MainMenuChara.CameraIndexTop,
+		Whole	= MainMenuChara.CameraIndexCenter,
+	}
+
 	// 位置参照用
 	[System.Serializable]
 	public enum Pos : int {
@@ -1222,7 +1228,7 @@ public class CharaMakeLogic : MonoBehaviour {
 		}
 		if ( MenuMode != Mode.Normal && MenuMode != Mode.Prorogue ) {
 			// 再作成の場合はプリセット.
-			MenuBoost.SetPreset(MenuBoost.Preset.Quest);
+			MenuBoost.SetPreset(MenuBoost.Preset.CharaMake);
 		}
 		// 「確認」ウィンドウ生成.
 		m_yes_no_win = MenuResourceManager.CreateGameObject<MenuYesNoWindow>( RES_NAME_YES_NO_WIN );

@@ -43,7 +43,7 @@ public class CharaMakeLoop : MainMenuLoopBase {
 	//--------
 	// セットアップ
 	//--------
-	public virtual void CharaMakeSetup( CharaMakeLogic _main, MainMenuCommon.TabSet _tab ) {
+	public virtual void CharaMakeSetup( CharaMakeLogic _main, MainMenuCommon.TabSet _tab = null ) {
 		m_main = ( _main );
 		m_tab = ( _tab );
 
@@ -196,7 +196,7 @@ public class CharaMakeLoop : MainMenuLoopBase {
 	//--------
 	// スライドアニメ
 	//--------
-	protected void SlideIn( GameObject _obj, int _dir, System.Action _dlg ) {
+	protected void SlideIn( GameObject _obj, int _dir, System.Action _dlg = null ) {
 		this.IsUserEventLock = true;
 
 		System.Action finish_call = new System.Action( delegate() {

@@ -61,7 +61,7 @@ public class CharaMakeLoopCheck : CharaMakeLoop
 		this.m_panel_win.alpha = 1;
 		// Picks the final confirmation panel by mode: new creation or Prorogue uses end1,
 		// MemoryDome uses end2, and any other mode uses end3.
-		if(CharaMakeLogic.MenuMode == CharaMakeLogic.Mode.None || CharaMakeLogic.MenuMode == CharaMakeLogic.Mode.Prorogue){
+		if(CharaMakeLogic.MenuMode == CharaMakeLogic.Mode.Normal || CharaMakeLogic.MenuMode == CharaMakeLogic.Mode.Prorogue){
 			this.m_panel_cur_end = this.m_panel_end1;
 		}
 		else if(CharaMakeLogic.MenuMode == CharaMakeLogic.Mode.MemoryDome){
@@ -104,7 +104,7 @@ public class CharaMakeLoopCheck : CharaMakeLoop
 	public override void OnFinishButtonClick(UnityEngine.GameObject _obj)
 	{
 		// Outside new creation, confirming without any change shows an error instead of moving on.
-		if(CharaMakeLogic.MenuMode != CharaMakeLogic.Mode.None && !this.IsCheckMakeDiff()){
+		if(CharaMakeLogic.MenuMode != CharaMakeLogic.Mode.Normal && !this.IsCheckMakeDiff()){
 			// エラー
 			m_main.TouchWin.ResetParam();
 			m_main.TouchWin.IsUseDark = true;
@@ -130,7 +130,7 @@ public class CharaMakeLoopCheck : CharaMakeLoop
 			System.Action _action = ()=>{
 				m_main.ResetMenuPos(m_main.ListMenuNull, true);
 				m_main.ResetMenuPos(m_main.CheckMenuNull, false);
-				m_main.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.Model, false);
+				m_main.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.Body, false);
 				};
 			// Stops running menu coroutines before the fade, so no slide animation overrides the
 			// menu positions being reset.
@@ -247,7 +247,7 @@ public class CharaMakeLoopCheck : CharaMakeLoop
 			// Remake and MemoryDome keep the current job, while new creation sends the job picked
 			// in the Job loop.
 			if(CharaMakeLogic.MenuMode == CharaMakeLogic.Mode.Remake || CharaMakeLogic.MenuMode == CharaMakeLogic.Mode.MemoryDome){
-				request.job = PlayDataManager.PlayerData.PlayerStatus.CurJobID;
+				request.job = (Net.ApiCommonData.JobType)PlayDataManager.PlayerData.PlayerStatus.CurJobID;
 			}
 			else{
 				request.job = (Net.ApiCommonData.JobType)m_main.GetLoopValU(CharaMakeLogic.Loop.Job);
@@ -257,7 +257,7 @@ public class CharaMakeLoopCheck : CharaMakeLoop
 			int taskKey = NetTask.Regist(Net.ActionApi.AvatarStored_update_avatar(request));
 			// The request is registered first, so the job-select effect plays while the server
 			// call is in progress.
-			if(CharaMakeLogic.MenuMode == CharaMakeLogic.Mode.None || CharaMakeLogic.MenuMode == CharaMakeLogic.Mode.Prorogue){
+			if(CharaMakeLogic.MenuMode == CharaMakeLogic.Mode.Normal || CharaMakeLogic.MenuMode == CharaMakeLogic.Mode.Prorogue){
 				//職業選択終了の演出が終わるまで待つ
 				bool is_play = true;
 				m_main.StartCoroutine(CharaMakeLogic.JobSelectFinish(m_main.MainChara, ()=>{
@@ -295,7 +295,7 @@ public class CharaMakeLoopCheck : CharaMakeLoop
 			_fail_dlg();
 		}
 		else{
-			if(CharaMakeLogic.MenuMode == CharaMakeLogic.Mode.None || CharaMakeLogic.MenuMode == CharaMakeLogic.Mode.Prorogue){
+			if(CharaMakeLogic.MenuMode == CharaMakeLogic.Mode.Normal || CharaMakeLogic.MenuMode == CharaMakeLogic.Mode.Prorogue){
 				m_main.StartCoroutine(m_main.ShowFinish());
 			}
 			else if(CharaMakeLogic.MenuMode == CharaMakeLogic.Mode.MemoryDome){

@@ -102,12 +102,12 @@ public class CharaMakeLoopColor : CharaMakeLoopTop {
 				// Memory mode ends the colour step at the check screen after resetting menu
 				// positions behind the fade.
 				m_main.ResetMenuPos( m_main.ListMenuNull, false );
-				m_main.LoopController.ChangeLoop( (int)CharaMakeLogic.Loop.Check, false );
+				m_main.LoopController.ChangeLoop( (int)CharaMakeLogic.Loop.MakeCheck, false );
 			};
 			FadeOut( finishAction );
 		} else {
 			// Outside memory mode the voice step follows colours.
-			m_main.LoopController.ChangeLoop( (int)CharaMakeLogic.Loop.VoiceSelect, false );
+			m_main.LoopController.ChangeLoop( (int)CharaMakeLogic.Loop.Voice, false );
 		}
 	}
 

@@ -13,7 +13,7 @@ public class CharaMakeLoopColorSelect : CharaMakeLoop
 	{
 		// The tab index is this loop's id minus COLOR_CHOICE_SKIN. The colour ids must stay
 		// consecutive and match the tab order.
-		get { return m_main.LoopController.GetLoopId(this) - (int)MainMenuLoopController.CTRLLOOP_ID.COLOR_CHOICE_SKIN; }
+		get { return m_main.LoopController.GetLoopId(this) - (int)CharaMakeLogic.Loop.ColorSelectSkin; }
 	}
 
 	protected virtual CharaMakeLogic.Loop LoopType
@@ -79,7 +79,7 @@ public class CharaMakeLoopColorSelect : CharaMakeLoop
 		// メニューをスライドアウト
 		System.Action fin_func = delegate()
 		{
-			m_main.LoopController.ChangeLoop((int)MainMenuLoopController.CTRLLOOP_ID.COLOR_CHOICE_TAB, false);
+			m_main.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.Color, false);
 		};
 		base.FadeOut(fin_func);
 	}

@@ -17,13 +17,13 @@ public class CharaMakeLoopColorSelectEye : CharaMakeLoopColorSelect
 	{
 		base.OnPrevButtonClick(_obj);
 
-		m_main.LoopController.ChangeLoop((int)MainMenuLoopController.CTRLLOOP_ID.COLOR_CHOICE_HAIR, false);
+		m_main.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.ColorSelectHair, false);
 	}
 
 	public override void OnNextButtonClick(GameObject _obj)
 	{
 		base.OnNextButtonClick(_obj);
 
-		m_main.LoopController.ChangeLoop((int)MainMenuLoopController.CTRLLOOP_ID.COLOR_CHOICE_LIP, false);
+		m_main.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.ColorSelectLip, false);
 	}
 }

@@ -17,13 +17,13 @@ public class CharaMakeLoopColorSelectHair : CharaMakeLoopColorSelect
 	{
 		base.OnPrevButtonClick(_obj);
 
-		m_main.LoopController.ChangeLoop((int)MainMenuLoopController.CTRLLOOP_ID.COLOR_CHOICE_SKIN, false);
+		m_main.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.ColorSelectSkin, false);
 	}
 
 	public override void OnNextButtonClick(GameObject _obj)
 	{
 		base.OnNextButtonClick(_obj);
 
-		m_main.LoopController.ChangeLoop((int)MainMenuLoopController.CTRLLOOP_ID.COLOR_CHOICE_EYE, false);
+		m_main.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.ColorSelectEye, false);
 	}
 }

@@ -17,7 +17,7 @@ public class CharaMakeLoopColorSelectLip : CharaMakeLoopColorSelect
 	{
 		base.OnPrevButtonClick(_obj);
 
-		m_main.LoopController.ChangeLoop((int)MainMenuLoopController.CTRLLOOP_ID.COLOR_CHOICE_EYE, false);
+		m_main.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.ColorSelectEye, false);
 	}
 
 	public override void OnNextButtonClick(GameObject _obj)
@@ -28,7 +28,7 @@ public class CharaMakeLoopColorSelectLip : CharaMakeLoopColorSelect
 		System.Action fin_func = delegate()
 		{
 			// Fades out because the view leaves the colour pages.
-			m_main.LoopController.ChangeLoop((int)MainMenuLoopController.CTRLLOOP_ID.COLOR_CHOICE_TAB, false);
+			m_main.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.Color, false);
 		};
 		base.FadeOut(fin_func);
 	}

@@ -20,7 +20,7 @@ public class CharaMakeLoopColorSelectSkin : CharaMakeLoopColorSelect
 		// メニューをスライドアウト
 		System.Action fin_func = delegate()
 		{
-			m_main.LoopController.ChangeLoop((int)MainMenuLoopController.CTRLLOOP_ID.COLOR_CHOICE_TAB, false);
+			m_main.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.Color, false);
 		};
 		base.FadeOut(fin_func);
 	}
@@ -29,6 +29,6 @@ public class CharaMakeLoopColorSelectSkin : CharaMakeLoopColorSelect
 	{
 		base.OnNextButtonClick(_obj);
 
-		m_main.LoopController.ChangeLoop((int)MainMenuLoopController.CTRLLOOP_ID.COLOR_CHOICE_HAIR, false);
+		m_main.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.ColorSelectHair, false);
 	}
 }

@@ -75,7 +75,7 @@ public class CharaMakeLoopFace : CharaMakeLoopTop {
 	//------------
 	public override void OnNextButtonClick( GameObject _obj ){
 		base.OnNextButtonClick( _obj );
-		m_main.LoopController.ChangeLoop( (int)CharaMakeLogic.Loop.ColorSelect, false );
+		m_main.LoopController.ChangeLoop( (int)CharaMakeLogic.Loop.Color, false );
 	}
 
 	

@@ -20,7 +20,7 @@ public class CharaMakeLoopFaceMoveEyebrow : CharaMakeLoopFaceMove
 		base.OnBackButtonClick(_obj);
 		// Going back goes to the lip colour loop after a fade-out, the same target as Prev.
 		System.Action _action = ()=>{
-			this.m_main.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.ColorLip, false);
+			this.m_main.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.ColorSelectLip, false);
 		};
 		this.FadeOut(_action);
 	}
@@ -33,7 +33,7 @@ public class CharaMakeLoopFaceMoveEyebrow : CharaMakeLoopFaceMove
 	{
 		base.OnPrevButtonClick(_obj);
 		System.Action _action = ()=>{
-			this.m_main.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.ColorLip, false);
+			this.m_main.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.ColorSelectLip, false);
 		};
 		this.FadeOut(_action);
 	}

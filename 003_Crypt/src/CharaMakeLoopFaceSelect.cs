@@ -11,7 +11,7 @@ public class CharaMakeLoopFaceSelect : CharaMakeLoop
 	{
 		// The tab index is this loop's id minus FACE_SELECT_OUTLINE. The page ids must therefore
 		// stay consecutive and in the same order as m_tab.m_Tabs.
-		get { return m_main.LoopController.GetLoopId(this) - (int)MainMenuLoopController.CTRLLOOP_ID.FACE_SELECT_OUTLINE; }
+		get { return m_main.LoopController.GetLoopId(this) - (int)CharaMakeLogic.Loop.FaceSelectOutline; }
 	}
 
 	protected virtual CharaMakeLogic.Loop LoopType
@@ -79,7 +79,7 @@ public class CharaMakeLoopFaceSelect : CharaMakeLoop
 		// メニューをスライドアウト
 		System.Action fin_func = delegate()
 		{
-			m_main.LoopController.ChangeLoop((int)MainMenuLoopController.CTRLLOOP_ID.FACE_SELECT_TAB, false);
+			m_main.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.Face, false);
 		};
 		base.FadeOut(fin_func);
 	}

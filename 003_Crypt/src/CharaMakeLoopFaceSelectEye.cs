@@ -24,14 +24,14 @@ public class CharaMakeLoopFaceSelectEye : CharaMakeLoopFaceSelect
 	{
 		base.OnPrevButtonClick(_obj);
 
-		m_main.LoopController.ChangeLoop((int)MainMenuLoopController.CTRLLOOP_ID.FACE_SELECT_EYEBROW, false);
+		m_main.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.FaceSelectEyebrow, false);
 	}
 
 	public override void OnNextButtonClick(GameObject _obj)
 	{
 		base.OnNextButtonClick(_obj);
 
-		m_main.LoopController.ChangeLoop((int)MainMenuLoopController.CTRLLOOP_ID.FACE_SELECT_MOUTH, false);
+		m_main.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.FaceSelectMouth, false);
 	}
 
 	public override void OnDetailMoreButtonClick(GameObject _obj)
@@ -42,7 +42,7 @@ public class CharaMakeLoopFaceSelectEye : CharaMakeLoopFaceSelect
 		System.Action fin_func = delegate()
 		{
 			// The fade completes before the detail loop takes over the view.
-			m_main.LoopController.ChangeLoop((int)MainMenuLoopController.CTRLLOOP_ID.FACE_DETAIL_EYE, false);
+			m_main.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.FaceMoveEye, false);
 		};
 		base.FadeOut(fin_func);
 	}

@@ -24,14 +24,14 @@ public class CharaMakeLoopFaceSelectEyebrow : CharaMakeLoopFaceSelect
 	{
 		base.OnPrevButtonClick(_obj);
 
-		m_main.LoopController.ChangeLoop((int)MainMenuLoopController.CTRLLOOP_ID.FACE_SELECT_OUTLINE, false);
+		m_main.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.FaceSelectOutline, false);
 	}
 
 	public override void OnNextButtonClick(GameObject _obj)
 	{
 		base.OnNextButtonClick(_obj);
 
-		m_main.LoopController.ChangeLoop((int)MainMenuLoopController.CTRLLOOP_ID.FACE_SELECT_EYE, false);
+		m_main.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.FaceSelectEye, false);
 	}
 
 	public override void OnDetailMoreButtonClick(GameObject _obj)
@@ -42,7 +42,7 @@ public class CharaMakeLoopFaceSelectEyebrow : CharaMakeLoopFaceSelect
 		System.Action fin_func = delegate()
 		{
 			// The fade completes before the detail loop takes over the view.
-			m_main.LoopController.ChangeLoop((int)MainMenuLoopController.CTRLLOOP_ID.FACE_DETAIL_EYEBROW, false);
+			m_main.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.FaceMoveEyebrow, false);
 		};
 		base.FadeOut(fin_func);
 	}

@@ -15,20 +15,20 @@ public class CharaMakeLoopFaceSelectMouth : CharaMakeLoopFaceSelect
 		base.OnOkButtonClick(_obj);
 
 		// Confirming moves on to the special-part page instead of closing the face pages.
-		m_main.LoopController.ChangeLoop((int)MainMenuLoopController.CTRLLOOP_ID.FACE_SELECT_SPECIAL, false);
+		m_main.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.FaceSelectSpecial, false);
 	}
 
 	public override void OnPrevButtonClick(GameObject _obj)
 	{
 		base.OnPrevButtonClick(_obj);
 
-		m_main.LoopController.ChangeLoop((int)MainMenuLoopController.CTRLLOOP_ID.FACE_SELECT_EYE, false);
+		m_main.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.FaceSelectEye, false);
 	}
 
 	public override void OnNextButtonClick(GameObject _obj)
 	{
 		base.OnNextButtonClick(_obj);
 
-		m_main.LoopController.ChangeLoop((int)MainMenuLoopController.CTRLLOOP_ID.FACE_SELECT_SPECIAL, false);
+		m_main.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.FaceSelectSpecial, false);
 	}
 }

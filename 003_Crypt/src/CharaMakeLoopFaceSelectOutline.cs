@@ -19,7 +19,7 @@ public class CharaMakeLoopFaceSelectOutline : CharaMakeLoopFaceSelect
 		{
 			// Fades out because the view leaves the part pages. Next within the sequence swaps
 			// directly.
-			m_main.LoopController.ChangeLoop((int)MainMenuLoopController.CTRLLOOP_ID.FACE_SELECT_TAB, false);
+			m_main.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.Face, false);
 		};
 		base.FadeOut(fin_func);
 	}
@@ -28,6 +28,6 @@ public class CharaMakeLoopFaceSelectOutline : CharaMakeLoopFaceSelect
 	{
 		base.OnNextButtonClick(_obj);
 
-		m_main.LoopController.ChangeLoop((int)MainMenuLoopController.CTRLLOOP_ID.FACE_SELECT_EYEBROW, false);
+		m_main.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.FaceSelectEyebrow, false);
 	}
 }

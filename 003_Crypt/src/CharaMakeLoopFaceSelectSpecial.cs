@@ -14,7 +14,7 @@ public class CharaMakeLoopFaceSelectSpecial : CharaMakeLoopFaceSelect
 	{
 		base.OnPrevButtonClick(_obj);
 
-		m_main.LoopController.ChangeLoop((int)MainMenuLoopController.CTRLLOOP_ID.FACE_SELECT_MOUTH, false);
+		m_main.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.FaceSelectMouth, false);
 	}
 
 	public override void OnNextButtonClick(GameObject _obj)
@@ -25,7 +25,7 @@ public class CharaMakeLoopFaceSelectSpecial : CharaMakeLoopFaceSelect
 		System.Action fin_func = delegate()
 		{
 			// Fades out because the view leaves the part pages.
-			m_main.LoopController.ChangeLoop((int)MainMenuLoopController.CTRLLOOP_ID.FACE_SELECT_TAB, false);
+			m_main.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.Face, false);
 		};
 		base.FadeOut(fin_func);
 	}

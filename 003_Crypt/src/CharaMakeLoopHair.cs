@@ -100,7 +100,7 @@ public class CharaMakeLoopHair : CharaMakeLoopTop {
 
 		// Memory mode skips the face step and goes straight to colours.
 		if( CharaMakeLogic.MenuMode == CharaMakeLogic.Mode.MemoryDome ) {
-			m_main.LoopController.ChangeLoop( (int)CharaMakeLogic.Loop.ColorSelect, false );
+			m_main.LoopController.ChangeLoop( (int)CharaMakeLogic.Loop.Color, false );
 		} else {
 			m_main.LoopController.ChangeLoop( (int)CharaMakeLogic.Loop.Face, false );
 		}

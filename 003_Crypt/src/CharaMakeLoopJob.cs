@@ -97,7 +97,7 @@ public class CharaMakeLoopJob : CharaMakeLoop
 			// in.
 			m_main.ResetMenuPos(m_main.NameMenuNull, true);
 			m_main.ResetMenuPos(m_main.JobMenuNull, false);
-			m_main.LoopController.ChangeLoop((int)MainMenuLoopController.CTRLLOOP_ID.NAME, false);
+			m_main.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.Name, false);
 
 			// Refreshes the character after the loop change, so the preview weapon does not carry
 			// back to the name step.
@@ -116,7 +116,7 @@ public class CharaMakeLoopJob : CharaMakeLoop
 		System.Action fin_func = delegate()
 		{
 			m_main.ResetMenuPos(m_main.JobMenuNull, false);
-			m_main.LoopController.ChangeLoop((int)MainMenuLoopController.CTRLLOOP_ID.END, false);
+			m_main.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.MakeCheck, false);
 		};
 		m_main.StopAllCoroutines();
 		base.FadeOut(fin_func);
@@ -143,7 +143,7 @@ public class CharaMakeLoopJob : CharaMakeLoop
 			uint param1 = param.init_equip[1];
 			if (item_id != 0)
 			{
-				m_main.MainChara.EnableWeapon(item_id, param1, GameDataCommon.JOB.SWD);
+				m_main.MainChara.EnableWeapon(item_id, param1, GameDataCommon.JOB.SOLDIER);
 			}
 		}
 

@@ -57,7 +57,7 @@ public class CharaMakeLoopMakeCheck : CharaMakeLoopCheck {
 			Action fade_end = () => {
 				m_main.ResetMenuPos( m_main.ListMenuNull, true );
 				m_main.ResetMenuPos( m_main.CheckMenuNull, false );
-				m_main.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.MallShop);
+				m_main.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.Body);
 			};
 			// Coroutines are stopped before the fade so no pending step of this loop runs after
 			// the loop has changed.
@@ -68,7 +68,7 @@ public class CharaMakeLoopMakeCheck : CharaMakeLoopCheck {
 			Action fade_end = () => {
 				m_main.ResetMenuPos( m_main.ListMenuNull, true );
 				m_main.ResetMenuPos( m_main.CheckMenuNull, false );
-				m_main.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.FaceParts);
+				m_main.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.Body);
 			};
 			m_main.StopAllCoroutines();
 			FadeOut( fade_end );

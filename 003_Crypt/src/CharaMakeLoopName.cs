@@ -17,9 +17,9 @@ public class CharaMakeLoopName : CharaMakeLoop
 	{
 		base.OnSetup();
 
-		// Regist and Prorogue both start from a blank name. Any other mode is treated as a remake
+		// New creation (Normal) and Prorogue both start from a blank name. Any other mode is treated as a remake
 		// and starts from the current player's name.
-		if ((CharaMakeLogic.MenuMode == CharaMakeLogic.Mode.Regist) ||
+		if ((CharaMakeLogic.MenuMode == CharaMakeLogic.Mode.Normal) ||
 			(CharaMakeLogic.MenuMode == CharaMakeLogic.Mode.Prorogue))
 		{
 			// 新規作成時
@@ -170,7 +170,7 @@ public class CharaMakeLoopName : CharaMakeLoop
 		{
 			m_main.ResetMenuPos(m_main.ListMenuNull, true);
 			m_main.ResetMenuPos(m_main.NameMenuNull, false);
-			m_main.LoopController.ChangeLoop((int)MainMenuLoopController.CTRLLOOP_ID.TYPE_MENU, false);
+			m_main.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.Voice, false);
 		};
 		// Stops running menu coroutines so none fire after the fade-out hands over to the type
 		// menu.
@@ -201,7 +201,7 @@ public class CharaMakeLoopName : CharaMakeLoop
 				System.Action fin_func = delegate()
 				{
 					m_main.ResetMenuPos(m_main.NameMenuNull, false);
-					m_main.LoopController.ChangeLoop((int)MainMenuLoopController.CTRLLOOP_ID.END, false);
+					m_main.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.MakeCheck, false);
 				};
 				m_main.StopAllCoroutines();
 				base.FadeOut(fin_func);
@@ -213,7 +213,7 @@ public class CharaMakeLoopName : CharaMakeLoop
 				System.Action fin_func = delegate()
 				{
 					m_main.ResetMenuPos(m_main.NameMenuNull, false);
-					m_main.LoopController.ChangeLoop((int)MainMenuLoopController.CTRLLOOP_ID.JOB, false);
+					m_main.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.Job, false);
 				};
 				m_main.StopAllCoroutines();
 				base.FadeOut(fin_func);

@@ -90,7 +90,7 @@ public class CharaMakeLoopProrogue : CharaMakeLoopCheck {
 		Action fade_end = () => {
 			m_main.ResetMenuPos( m_main.ListMenuNull, true );
 			m_main.ResetMenuPos( m_main.CheckMenuNull, false );
-			m_main.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.FaceParts);
+			m_main.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.Body);
 		};
 		// Back always returns to face parts in this mode.
 		m_main.StopAllCoroutines();

@@ -65,7 +65,7 @@ public class CharaMakeLoopVoice : CharaMakeLoopTop {
 	//------------
 	public override void OnPrevButtonClick( GameObject _obj ){
 		base.OnPrevButtonClick( _obj );
-		m_main.LoopController.ChangeLoop( (int)CharaMakeLogic.Loop.ColorSelect, false );
+		m_main.LoopController.ChangeLoop( (int)CharaMakeLogic.Loop.Color, false );
 	}
 
 	//------------
@@ -80,20 +80,20 @@ public class CharaMakeLoopVoice : CharaMakeLoopTop {
 		 || CharaMakeLogic.MenuMode == CharaMakeLogic.Mode.Remake ) {
 			System.Action finishAction = delegate() {
 				m_main.ResetMenuPos( m_main.ListMenuNull, false );
-				m_main.LoopController.ChangeLoop( (int)CharaMakeLogic.Loop.Check, false );
+				m_main.LoopController.ChangeLoop( (int)CharaMakeLogic.Loop.MakeCheck, false );
 			};
 			FadeOut( finishAction );
 		} else if( CharaMakeLogic.MenuMode == CharaMakeLogic.Mode.Prorogue ){
 			// 新規作成で最後にFadeOut
 			System.Action finishAction = delegate() {
 				m_main.ResetMenuPos( m_main.ListMenuNull, false );
-				m_main.LoopController.ChangeLoop( (int)CharaMakeLogic.Loop.Weapon, false );
+				m_main.LoopController.ChangeLoop( (int)CharaMakeLogic.Loop.Job, false );
 			};
 			FadeOut( finishAction );
 		} else {
 			System.Action finishAction = delegate() {
 				m_main.ResetMenuPos( m_main.ListMenuNull, false );
-				m_main.LoopController.ChangeLoop( (int)CharaMakeLogic.Loop.CmpName, false );
+				m_main.LoopController.ChangeLoop( (int)CharaMakeLogic.Loop.Name, false );
 			};
 			FadeOut( finishAction );
 		}

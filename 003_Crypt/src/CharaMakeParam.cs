@@ -26,7 +26,7 @@ public class CharaMakeParam
 
 	public CharaMakeData make_data = CharaMakeData.DummyData;
 
-	public GameDataCommon.JOB job = GameDataCommon.JOB.SUN_GUARD;
+	public GameDataCommon.JOB job = GameDataCommon.JOB.SOLDIER;
 
 	/// <summary>
 	/// -1 is the default when no character index is given.

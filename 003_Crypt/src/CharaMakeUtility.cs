@@ -69,7 +69,7 @@ public class CharaMakeUtility {
     /// </summary>
     public static void UpdateMainChara(EditChara _edit_chara, CharaMakeParam _param, Action _callback = null, LoadMode _load_mode = LoadMode.Default)
     {
-        GDSCharaPartsList.SkeletonType skeleton_type   = GDSCharaPartsList.SkeletonType.NULL;
+        GDSCharaPartsList.SkeletonType skeleton_type   = GDSCharaPartsList.SkeletonType.None;
         if ( _edit_chara != null ) {
             skeleton_type   = _edit_chara.skeletonType;
         }
@@ -796,19 +796,19 @@ public class CharaMakeUtility {
     {
         // Any combination of sex and body type that is not listed returns NULL. A skeleton
         // compared against NULL always differs, which forces a rebuild.
-        GDSCharaPartsList.SkeletonType type = GDSCharaPartsList.SkeletonType.NULL;
+        GDSCharaPartsList.SkeletonType type = GDSCharaPartsList.SkeletonType.None;
         if (_sex_type == GDSCharaMake.SexType.MAN)
         {
             switch (_body_type)
             {
             case GDSCharaMake.BodyType.LARGE:
-                type = GDSCharaPartsList.SkeletonType.MALE_LL;
+                type = GDSCharaPartsList.SkeletonType.MachoMan;
                 break;
             case GDSCharaMake.BodyType.NORMAL:
-                type = GDSCharaPartsList.SkeletonType.MALE_M;
+                type = GDSCharaPartsList.SkeletonType.NormalMan;
                 break;
             case GDSCharaMake.BodyType.SMALL:
-                type = GDSCharaPartsList.SkeletonType.MALE_S;
+                type = GDSCharaPartsList.SkeletonType.ChildMan;
                 break;
             }
         }
@@ -817,13 +817,13 @@ public class CharaMakeUtility {
             switch (_body_type)
             {
             case GDSCharaMake.BodyType.LARGE:
-                type = GDSCharaPartsList.SkeletonType.FEMALE_LL;
+                type = GDSCharaPartsList.SkeletonType.MachoWoman;
                 break;
             case GDSCharaMake.BodyType.NORMAL:
-                type = GDSCharaPartsList.SkeletonType.FEMALE_M;
+                type = GDSCharaPartsList.SkeletonType.NormalWoman;
                 break;
             case GDSCharaMake.BodyType.SMALL:
-                type = GDSCharaPartsList.SkeletonType.FEMALE_S;
+                type = GDSCharaPartsList.SkeletonType.ChildWoman;
                 break;
             }
         }
@@ -961,12 +961,12 @@ public class CharaMakeUtility {
         switch (_sex_type)
         {
         case GDSCharaMake.SexType.MAN:
-            return GameDataCommon.GENDER.MAN;
+            return GameDataCommon.GENDER.MALE;
         case GDSCharaMake.SexType.WOMAN:
-            return GameDataCommon.GENDER.WOMAN;
+            return GameDataCommon.GENDER.FEMALE;
         }
 
-        return GameDataCommon.GENDER.UNKNOWN;
+        return GameDataCommon.GENDER.NONE;
     }
 
     /// <summary>
@@ -976,13 +976,13 @@ public class CharaMakeUtility {
     {
         switch (_ske)
         {
-        case GDSCharaPartsList.SkeletonType.MALE_LL:
-        case GDSCharaPartsList.SkeletonType.MALE_M:
-        case GDSCharaPartsList.SkeletonType.MALE_S:
+        case GDSCharaPartsList.SkeletonType.MachoMan:
+        case GDSCharaPartsList.SkeletonType.NormalMan:
+        case GDSCharaPartsList.SkeletonType.ChildMan:
             return GDSCharaMake.SexType.MAN;
-        case GDSCharaPartsList.SkeletonType.FEMALE_LL:
-        case GDSCharaPartsList.SkeletonType.FEMALE_M:
-        case GDSCharaPartsList.SkeletonType.FEMALE_S:
+        case GDSCharaPartsList.SkeletonType.MachoWoman:
+        case GDSCharaPartsList.SkeletonType.NormalWoman:
+        case GDSCharaPartsList.SkeletonType.ChildWoman:
             return GDSCharaMake.SexType.WOMAN;
         default:
             return GDSCharaMake.SexType.NULL;

@@ -418,14 +418,14 @@ public class CharaManager : MonoBehaviour {
 	}
 	public static EditChara 
 							CreateMainChara(uint _idx, 
-											GDSCharaPartsList.SkeletonType _type = GDSCharaPartsList.SkeletonType.INVALID,
+											GDSCharaPartsList.SkeletonType _type = GDSCharaPartsList.SkeletonType.None,
 											bool _merge=false, 
 											int _dataIndex=-1, 
 											Action<GameObject, bool> _callback = null)
 	{
 		CharaSetupData	data = new CharaSetupData();
 		
-		if (_type != GDSCharaPartsList.SkeletonType.INVALID) {
+		if (_type != GDSCharaPartsList.SkeletonType.None) {
 			data.skeType = _type;
 		} else {
 			EditChara		baseChara = GetMainChara(_idx);
@@ -488,7 +488,7 @@ public class CharaManager : MonoBehaviour {
 				weapon_obj[(int)WeaponType.WeaponSub] = weaponSubObj;
 			}
 			
-			if (_data.skeType == GDSCharaPartsList.SkeletonType.INVALID) {
+			if (_data.skeType == GDSCharaPartsList.SkeletonType.None) {
 				_data.skeType = chara.skeletonType;
 			}
 			
@@ -552,8 +552,8 @@ public class CharaManager : MonoBehaviour {
 		}
 		
 		// Skeleton
-		if (_data.skeType == GDSCharaPartsList.SkeletonType.INVALID) {
-			_data.skeType = GDSCharaPartsList.SkeletonType.MEN;
+		if (_data.skeType == GDSCharaPartsList.SkeletonType.None) {
+			_data.skeType = GDSCharaPartsList.SkeletonType.NormalMan;
 		}
 		
 		if (!reload_bone) {
@@ -655,7 +655,7 @@ public class CharaManager : MonoBehaviour {
 		// 骨格
 		string		skel_path = m_charaPartsList.SearchPartsPath("cb0000", 
 										GDSCharaPartsList.GetMotionSkeletonType(_type), 
-										GDSCharaPartsList.PartsType.HEAD);
+										GDSCharaPartsList.PartsType.Head);
 		// Without a skeleton path nothing is attached and the caller gets null;
 		// CreateEditCharaBase then destroys its new object.
 		if (skel_path == null) {
@@ -680,10 +680,10 @@ public class CharaManager : MonoBehaviour {
 
 		// Default height 1.8, 1.85 for large men, 1.3 for both child skeletons.
 		edit.charaHeight = 1.8f;
-		if (_type == GDSCharaPartsList.SkeletonType.MEN_LARGE) {
+		if (_type == GDSCharaPartsList.SkeletonType.MachoMan) {
 			edit.charaHeight = 1.85f;
-		} else if (_type == GDSCharaPartsList.SkeletonType.CHILD
-				|| _type == GDSCharaPartsList.SkeletonType.CHILD_MAN) {
+		} else if (_type == GDSCharaPartsList.SkeletonType.ChildWoman
+				|| _type == GDSCharaPartsList.SkeletonType.ChildMan) {
 			edit.charaHeight = 1.3f;
 		}
 		
@@ -768,7 +768,7 @@ public class CharaManager : MonoBehaviour {
 		if (m_faceCapUploadCtx!=null && m_faceCapUploadCtx.IsReserved
 			&& m_faceCapUploadCtx.m_capCtx.status == EasyCapture.Status.WAIT_UPLOAD
 		) {
-			Log.PrintChara("Request Capture Upload : " + m_faceCapUploadCtx.m_playerID, Log.Level.DEV);
+			Log.PrintChara("Request Capture Upload : " + m_faceCapUploadCtx.m_playerID, Log.Level.Default);
 			m_faceCapUploadCtx.m_uploadCtx = NetCharaImageManager.UploadRequest(m_faceCapUploadCtx.m_playerID, m_faceCapUploadCtx.m_capCtx.texture);
 			m_faceCapUploadCtx.m_capCtx = null;
 			m_faceCapUploadCtx.m_playerID = null;
@@ -853,7 +853,7 @@ public class CharaManager : MonoBehaviour {
 				Log.PrintChara("*****[ERROR] Destroy() Part[" + _partsType 
 							 + "] PrevObj[" + child_dst.name
 							 + "] Next[" + _partsInfo.name
-							 + "]", Log.Level.ERROR);
+							 + "]", Log.Level.Error);
 				UnityEngine.Object.Destroy(child_dst);
 				_obj.loadingParts[(int)_partsType] = null;
 			}
@@ -921,7 +921,7 @@ public class CharaManager : MonoBehaviour {
 				// 顔
 				GDSCharaPartsList.PartsInfo	errFaceInfo = m_this.m_charaPartsList.SearchParts(m_this.m_errorFacePartsId, EditChara.ConvPartsTypeToGDSPartsType(_partsType));
 				if (_partsInfo.GetBasePath() != errFaceInfo.GetBasePath()) {
-					Log.PrintChara("*****[WARNING] NotFoundFaceParts[" + _partsType + "][" + _partsInfo.name + "]", Log.Level.DEV);
+					Log.PrintChara("*****[WARNING] NotFoundFaceParts[" + _partsType + "][" + _partsInfo.name + "]", Log.Level.Default);
 					errFaceInfo.name = _partsInfo.name;
 					m_this.__LoadCharaParts(_obj, _partsType, errFaceInfo);
 				}
@@ -929,7 +929,7 @@ public class CharaManager : MonoBehaviour {
 				// ボディ
 				GDSCharaPartsList.PartsInfo	errBodyInfo = m_this.m_charaPartsList.SearchParts(m_this.m_errorBodyPartsId, EditChara.ConvPartsTypeToGDSPartsType(_partsType));
 				if (_partsInfo.GetBasePath() != errBodyInfo.GetBasePath()) {
-					Log.PrintChara("*****[WARNING] NotFoundBodyParts[" + _partsType + "][" + _partsInfo.name + "]", Log.Level.DEV);
+					Log.PrintChara("*****[WARNING] NotFoundBodyParts[" + _partsType + "][" + _partsInfo.name + "]", Log.Level.Default);
 					errBodyInfo.name = _partsInfo.name;
 					m_this.__LoadCharaParts(_obj, _partsType, errBodyInfo);
 				}
@@ -988,7 +988,7 @@ public class CharaManager : MonoBehaviour {
 	private bool			__LoadCharaMotion(GameCharaLogic _obj, string _motPath, bool _add, Action<GameObject, bool> _callback)
 	{
 		if (_obj == null) {
-			Log.PrintChara("*****[ERROR] Failed __LoadCharaMotion() _obj is null", Log.Level.DEV);
+			Log.PrintChara("*****[ERROR] Failed __LoadCharaMotion() _obj is null", Log.Level.Default);
 			return false;
 		}
 		
@@ -1001,7 +1001,7 @@ public class CharaManager : MonoBehaviour {
 				return false;
 			}
 			
-			Log.PrintChara("LoadedCharaMotion()" + _obj.name + "[" + _motPath + "]", Log.Level.DEV);
+			Log.PrintChara("LoadedCharaMotion()" + _obj.name + "[" + _motPath + "]", Log.Level.Default);
 			
 			bool	ret = false;
 			GameObject	res = CharaLoader.GetAsset<GameObject>(_ld.hdl);
@@ -1049,12 +1049,12 @@ public class CharaManager : MonoBehaviour {
 		}
 		
 		// The camera win motion uses its own skeleton codes: 30 for large men, 50 for children, 10
-		// for everyone else, so MEN_LARGE with Sword gives "cmr_win_c000030_p520.prefab".
+		// for everyone else, so MachoMan with Sword gives "cmr_win_c000030_p520.prefab".
 		int	ske_type = 0;
-		if (_type == GDSCharaPartsList.SkeletonType.MEN_LARGE) {
+		if (_type == GDSCharaPartsList.SkeletonType.MachoMan) {
 			ske_type = 30;
-		} else if (_type == GDSCharaPartsList.SkeletonType.CHILD
-		||_type == GDSCharaPartsList.SkeletonType.CHILD_MAN) {
+		} else if (_type == GDSCharaPartsList.SkeletonType.ChildWoman
+		||_type == GDSCharaPartsList.SkeletonType.ChildMan) {
 			ske_type = 50;
 		} else {
 			ske_type = 10;
@@ -1086,7 +1086,7 @@ public class CharaManager : MonoBehaviour {
 		GameObject	res = AssetLoader.GetAsset<GameObject>(hdl);
 		if (res != null) {
 			
-			Log.PrintChara("CoroutineLoadCameraMotion()" + _obj.name, Log.Level.DEV);
+			Log.PrintChara("CoroutineLoadCameraMotion()" + _obj.name, Log.Level.Default);
 			
 			_obj.AddAnime(res);
 			bCreate = true;
@@ -1120,8 +1120,8 @@ public class CharaManager : MonoBehaviour {
 			EditChara  edit = _obj.GetComponent<EditChara>();
 			if (edit != null) {
 				// 子どもの武器を少し縮小
-				if (edit.skeletonType == GDSCharaPartsList.SkeletonType.CHILD
-					|| edit.skeletonType == GDSCharaPartsList.SkeletonType.CHILD_MAN) {
+				if (edit.skeletonType == GDSCharaPartsList.SkeletonType.ChildWoman
+					|| edit.skeletonType == GDSCharaPartsList.SkeletonType.ChildMan) {
 					// Child skeletons hold weapons at 0.75 scale; the same scale is reused for the
 					// copied left-hand knife.
 					scale *= 0.75f;
@@ -1319,7 +1319,7 @@ public class CharaManager : MonoBehaviour {
 				ret = true;
 			} else {
 				// error
-				Log.PrintChara("*****[ERROR] Failed __CoroutineLoadChara(" + _obj.name + ")", Log.Level.DEV);
+				Log.PrintChara("*****[ERROR] Failed __CoroutineLoadChara(" + _obj.name + ")", Log.Level.Default);
 				loader.DeleteLoadInfoAll();
 				// On failure _obj is destroyed, yet the lines below still run on it this frame and
 				// the callback gets it with false.
@@ -1438,7 +1438,7 @@ public class CharaManager : MonoBehaviour {
 		
 		EasyCapCtx	ctx = CaptureChara(chara.gameObject, _face, bCreate);
 		if (ctx == null) {
-			Log.PrintChara("CaptureMainChara() Failed CaptureChara", Log.Level.DEV);
+			Log.PrintChara("CaptureMainChara() Failed CaptureChara", Log.Level.Default);
 			return false;
 		}
 
@@ -1458,7 +1458,7 @@ public class CharaManager : MonoBehaviour {
 		// Reserves the upload; Update sends it once the capture is ready. A newer reservation
 		// replaces an older one not yet sent.
 		if (_upload_player_id != null) {
-			Log.PrintChara("Reserve Capture Upload : " + _upload_player_id, Log.Level.DEV);
+			Log.PrintChara("Reserve Capture Upload : " + _upload_player_id, Log.Level.Default);
 			m_this.m_faceCapUploadCtx.m_playerID = _upload_player_id;
 			m_this.m_faceCapUploadCtx.m_capCtx = ctx;
 		}
@@ -1529,7 +1529,7 @@ public class CharaManager : MonoBehaviour {
 					
 					return null;
 				};
-				if (chara.skeletonType == GDSCharaPartsList.SkeletonType.MEN_LARGE
+				if (chara.skeletonType == GDSCharaPartsList.SkeletonType.MachoMan
 				){
 					camera_dist = 1.13f;
 					center_offset += new Vector3(0.0f, 0.065f, 0.0f);
@@ -1627,7 +1627,7 @@ public class CharaManager : MonoBehaviour {
 		EasyCapCtx	ctx = GetMainCharaCapCtx(_face, _index);
 		if (ctx == null) {
 			if (CaptureMainChara(_face, _index)) {
-				Log.PrintChara("CreateMainCharaCapTex() Success CaptureMainChara", Log.Level.DEV);
+				Log.PrintChara("CreateMainCharaCapTex() Success CaptureMainChara", Log.Level.Default);
 				return GetMainCharaCapCtx(_face, _index);
 			}
 			return null;
@@ -1672,10 +1672,10 @@ public class CharaManager : MonoBehaviour {
 	public static bool			LoadCharaVoice(EditChara _edit, int _index)
 	{
 		bool	bWoman = false;
-		// CHILD_MAN is grouped with the women's voice sets here.
-		if (_edit.skeletonType == GDSCharaPartsList.SkeletonType.WOMEN
-		 || _edit.skeletonType == GDSCharaPartsList.SkeletonType.WOMEN_LARGE
-		 || _edit.skeletonType == GDSCharaPartsList.SkeletonType.CHILD_MAN) {
+		// ChildMan is grouped with the women's voice sets here.
+		if (_edit.skeletonType == GDSCharaPartsList.SkeletonType.NormalWoman
+		 || _edit.skeletonType == GDSCharaPartsList.SkeletonType.MachoWoman
+		 || _edit.skeletonType == GDSCharaPartsList.SkeletonType.ChildMan) {
 			bWoman = true;
 		}
 		

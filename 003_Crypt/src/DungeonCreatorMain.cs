@@ -40,9 +40,7 @@ public class DungeonCreatorMain : MonoBehaviour
 
 		MenuBug bug = FindObjectOfType( typeof( MenuBug ) ) as MenuBug;
 		if ( bug != null ) {
-			bug.EnableSetting		= MenuBug.EnableMenu.ALL					// すべてON
-									& ~MenuBug.EnableMenu.ADR					// ADRのみOFF
-									& ~MenuBug.EnableMenu.InformationManual;	// マニュアルのみOFF
+			bug.EnableSetting		= MenuBug.EnableMenu.All;					// すべてON
 		}
 
 		// 通知バナー

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Dungeon;
 
 /// <summary>
 /// Screen listing the items a dungeon rank holds, with a guide NPC whose lines rotate; Setup must
@@ -124,7 +123,7 @@ public class DungeonItemList : MonoBehaviour {
 		if( npc != null ) {
 			Common.Utility.ResetTransform( m_npc_chara.transform, m_PartsPanel.transform );
 			m_npc_chara.transform.localPosition = new Vector3( 48.0f, -56.0f );
-			m_ctx = TextureUIHelper.LoadRequestTexture( npc.GetSpritePath( GDSCharaConfig.CHARA_FACE.NORMAL3 ) );
+			m_ctx = TextureUIHelper.LoadRequestTexture( npc.GetSpritePath( GDSCharaConfig.CHARA_FACE.NORMAL ) );
 			m_npc_chara.CreateCharaIcon( m_ctx );
 			m_npc_chara.SetupName( npc.GetName(), m_FontSkip );
 		}

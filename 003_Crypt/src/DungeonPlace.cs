@@ -345,7 +345,7 @@ public class DungeonPlace : MonoBehaviour {
 		}
 
 		string msg = GameDataManager.SystemText.SearchTextString("dug_menu_mine_msg", 2);
-		m_Message.Setup(DungeonMineMessage.Mode.Loading, msg);
+		m_Message.Setup(DungeonMineMessage.Mode.Normal, msg);
 	}
 	public void SetupArrowAnimation(GameObject _target, GameObject _base) {
 		Debug.Log("[BEGIN]SetupArrowAnimation:" + _target.name + ", " + _base.name);

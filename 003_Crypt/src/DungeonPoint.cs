@@ -205,7 +205,7 @@ public class DungeonPoint : MonoBehaviour{
 
 
 	private PickingManager.PickingType m_picking_type = PickingManager.PickingType.None;
-	private DungeonEncountType m_encount_type = DungeonEncountType.ENCOUNT;
+	private DungeonEncountType m_encount_type = DungeonEncountType.BattleEncount;
 
 	public PickingManager.PickingType PickingType {
 		get {

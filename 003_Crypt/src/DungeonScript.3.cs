@@ -3,7 +3,6 @@ using System.Collections;
 using System;
 using System.Collections.Generic;
 using Common;
-using Star;
 using Range = UnityConsts.Range;
 using Layer = UnityConsts.Layer;
 using Color = UnityConsts.Color;

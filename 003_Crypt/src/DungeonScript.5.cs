@@ -803,31 +803,6 @@ public partial class DungeonScript : MenuManagerBase
         }
     }
 
-    public IEnumerator CourseClearEvent()
-    {
-        yield return StartCoroutine(ControlClear());
-        yield return StartCoroutine(ShowIcon());
-        yield return StartCoroutine(PlayExplodeIcon());
-
-        // If moving on to the next map is already under way, the story flag step is not reached.
-        if (NextMapProceeding())
-        {
-            yield break;
-        }
-
-        //クエスト達成状態設定(ストーリーダンジョンのみ)、5ボスのみフラグセット
-        if (PlayDataManager.DungeonStatus.IsStoryLib)
-        {
-            var rec = PlayDataManager.DungeonStatus.DungeonLib.QuestRecord;
-            // The flag is set only for a story dungeon at normal goal type, level 5 and a boss
-            // course.
-            if (rec!= null && rec.GoalType == (uint) QUEST_CLEAR_TYPE.NORMAL && rec.Level == 5 && DungeonUtility.IsBossCourse(m_dug_state.CurrentCourse.CourseType))
-            {
-                PlayDataManager.AddStoryFlag((int)STORY_FLAG.FINISH_QUEST_5);
-            }
-        }
-    }
-
     public IEnumerator PlayOpenEntrance( bool _is_check_coin = true )
     {
         bool isCongratsShown = false;

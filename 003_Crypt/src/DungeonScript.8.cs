@@ -5,8 +5,51 @@ using UnityEngine;
 
 public partial class DungeonScript : MenuManagerBase
 {
+	public IEnumerator SelectSetup(bool _is_scene_change)
+	{
+		return new aia { ody = this, _is_scene_change = _is_scene_change };
+	}
+
+	public IEnumerator SearchSetup(bool _is_scene_change = false)
+	{
+		return new SearchInitRoutine { owner = this, _is_scene_change = _is_scene_change };
+	}
+
+	public IEnumerator RankSetup()
+	{
+		return new RankInitRoutine { owner = this };
+	}
+
 	private sealed partial class aia : System.Collections.IEnumerator, System.IDisposable, System.Collections.Generic.IEnumerator<object>
 	{
+		internal bool _is_scene_change;
+		internal DungeonState.Course odl;
+		internal DungeonScript.CourseInfo[] odm;
+		internal int odn;
+		internal DungeonScript.CourseInfo odo;
+		internal TweenPosition odp;
+		internal SyncTransform odq;
+		internal DungeonState.Course odr;
+		internal DungeonScript.CourseInfo[] ods;
+		internal int odt;
+		internal DungeonScript.CourseInfo odu;
+		internal int odv;
+		internal object odw;
+		internal DungeonScript ody;
+		object System.Collections.Generic.IEnumerator<object>.Current
+		{
+			get
+			{
+				return odw;
+			}
+		}
+		object System.Collections.IEnumerator.Current
+		{
+			get
+			{
+				return odw;
+			}
+		}
 		public bool MoveNext()
 		{
 			int num = odv;
@@ -771,73 +814,6 @@ public partial class DungeonScript : MenuManagerBase
 		internal void OnFailureEnd()
 		{
 			isWaiting = false;
-		}
-	}
-
-	private sealed partial class ajf : System.Collections.IEnumerator, System.IDisposable, System.Collections.Generic.IEnumerator<object>
-	{
-		internal DungeonState.Course ooo;
-		internal ReturnType oop;
-		internal bool _is_check_back;
-		internal UIFont ooq;
-		internal Vector3 oor;
-		internal Vector3 oos;
-		internal Vector3 oot;
-		internal Vector3 oou;
-		internal Vector3 oov;
-		internal Vector3 oow;
-		internal MenuYesNoWindow oox;
-		internal DungeonState.Rank ooy;
-		internal MenuYesNoWindow ooz;
-		internal Net.MonstersDenStoredAction.RequestParam_route_boss_reward_lot opa;
-		internal Net.MonstersDenStoredAction.RequestParam_route_complete opb;
-		internal Net.MonstersDenStoredAction.ResponseParam_route_boss_reward_lot opc;
-		internal Net.MonstersDenStoredAction.ResponseParam_route_complete opd;
-		internal Net.ActionTask ope;
-		internal int opf;
-		internal Net.DungeonBattleStoredAction.RequestParam_rank_boss_reward_lot opg;
-		internal Net.DungeonBattleStoredAction.RequestParam_route_complete oph;
-		internal Net.DungeonBattleStoredAction.ResponseParam_rank_boss_reward_lot opi;
-		internal Net.DungeonBattleStoredAction.ResponseParam_route_complete opj;
-		internal Net.ActionTask opk;
-		internal int opl;
-		internal Net.DungeonBattleStoredAction.RequestParam_rank_boss_reward_lot opm;
-		internal Net.DungeonBattleStoredAction.RequestParam_route_complete opn;
-		internal Net.DungeonOpenStoredAction.RequestParam_get_rank opo;
-		internal Net.DungeonBattleStoredAction.ResponseParam_rank_boss_reward_lot opp;
-		internal Net.DungeonBattleStoredAction.ResponseParam_route_complete opq;
-		internal Net.DungeonOpenStoredAction.ResponseParam_get_rank opr;
-		internal Net.ActionTask ops;
-		internal int opt;
-		internal GDDDungeonStatus.LotInfo opu;
-		internal Net.DungeonBattleStoredAction.RequestParam_route_boss_reward_lot opv;
-		internal Net.DungeonBattleStoredAction.RequestParam_route_complete opw;
-		internal Net.DungeonOpenStoredAction.RequestParam_get_rank opx;
-		internal Net.DungeonOpenStoredAction.RequestParam_get_route opy;
-		internal Net.DungeonBattleStoredAction.ResponseParam_route_boss_reward_lot opz;
-		internal Net.DungeonBattleStoredAction.ResponseParam_route_complete oqa;
-		internal Net.DungeonOpenStoredAction.ResponseParam_get_rank oqb;
-		internal Net.DungeonOpenStoredAction.ResponseParam_get_route oqc;
-		internal Net.ActionTask oqd;
-		internal int oqe;
-		internal GDDDungeonStatus.LotInfo oqf;
-		internal int oqg;
-		internal object oqh;
-		internal bool oqi;
-		internal DungeonScript oqj;
-		object System.Collections.Generic.IEnumerator<object>.Current
-		{
-			get
-			{
-				return oqh;
-			}
-		}
-		object System.Collections.IEnumerator.Current
-		{
-			get
-			{
-				return oqh;
-			}
 		}
 	}
 }

@@ -13,8 +13,7 @@ public partial class DungeonScript : MenuManagerBase
 	/// </summary>
 	private DungeonScript.EncountEvent[] GetPlaceEventList()
 	{
-		// The second constructor argument is stored as m_need_check. The third is stored as
-		// m_need_save, even though the constructor names that parameter _sound.
+		// The second constructor argument is stored as m_is_scene_change, the third as m_is_move_next.
 		return new DungeonScript.EncountEvent[]
 		{
 			new DungeonScript.EncountEvent(DungeonScript.EncountEventType.BattleEncount, true, true, (GameObject _obj) => _obj.GetComponent<DungeonEnemyEncount>() != null, new Func<GameObject, IEnumerator>(this.ToBattleEncount)),
@@ -1012,53 +1011,4 @@ public partial class DungeonScript : MenuManagerBase
 	private TrapRoulette.RequestParam m_request_param = new TrapRoulette.RequestParam();
 
 	private float m_lot_panel_alpha;
-
-	[Serializable]
-	private class LoopFloorParam
-	{
-		public float currentHeight;
-
-		public float nextHeight;
-
-		public float nextFloorMoveTime;
-
-		public float nextFloorMoveTimer;
-	}
-
-	public class EncountEvent
-	{
-		/// <summary>
-		/// _sound is stored as m_need_save. _func may be null, so callers that run m_execute_func
-		/// must check it.
-		/// </summary>
-		public EncountEvent(DungeonScript.EncountEventType _type, bool _check, bool _sound, Func<GameObject, bool> _check_func, Func<GameObject, IEnumerator> _func = null)
-		{
-			this.m_event_type = _type;
-			this.m_need_check = _check;
-			this.m_need_save = _sound;
-			this.m_execute_func = _func;
-			this.m_check_func = _check_func;
-		}
-
-		public DungeonScript.EncountEventType m_event_type;
-
-		public bool m_need_check;
-
-		public bool m_need_save;
-
-		public Func<GameObject, IEnumerator> m_execute_func;
-
-		public Func<GameObject, bool> m_check_func;
-	}
-
-	public enum EncountEventType
-	{
-		None,
-		BattleEncount,
-		TreasureBoxEncount,
-		MineEncount,
-		PrincessEncount,
-		Mine,
-		Exit
-	}
 }

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using GameDataUtil;
 
 public partial class Equip2Script : MonoBehaviour {
 #region SERIALIZE_FIELDS

@@ -482,7 +482,7 @@ public class EventObjectLogic : MonoBehaviour
 					m_loadReqCount++;
 					m_object[obj_idx].evDataObj = ob.gameObject;
 
-					EditChara chara = CharaManager.CreateMainChara(playerIndex, GDSCharaPartsList.SkeletonType.Human, true, -1, funcLoaded2);
+					EditChara chara = CharaManager.CreateMainChara(playerIndex, GDSCharaPartsList.SkeletonType.None, true, -1, funcLoaded2);
 					m_object[obj_idx].preParent = chara.transform.parent;
 					m_object[obj_idx].preScale = chara.transform.localScale;
 					m_object[obj_idx].preActive = charaActiveFlag[playerIndex];

@@ -161,7 +161,7 @@ public class FairyShop : MainMenuBase
         bool is_enable_menu = MenuMainStatus.IsEnableMenu();
 
         NoticeBanner.SwitchActive(true, true, false);
-        NoticeBanner.PushBaseText(NoticeBanner.MsgType.FRIENDS);
+        NoticeBanner.PushBaseText(NoticeBanner.MsgType.MainMenuFairy);
 
         GameManager.DisableUIControl();
 

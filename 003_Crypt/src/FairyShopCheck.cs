@@ -93,11 +93,11 @@ public class FairyShopCheck : MonoBehaviour
 		// set up.
 		if( m_bPlayAnimation )
 		{
-			yield return StartCoroutine( MenuUtil.RefleshCommonAnimation( m_AnimationRoot.gameObject, (int)MenuUtil.ANIMATION_TYPE.TYPE_UP_DOWN_IN ) );
+			yield return StartCoroutine( MenuUtil.RefleshCommonAnimation( m_AnimationRoot.gameObject, 0 ) );
 		}
 		else
 		{
-			yield return StartCoroutine( MenuUtil.PlayCommonAnimation( m_AnimationRoot.gameObject, (int)MenuUtil.ANIMATION_TYPE.TYPE_UP_DOWN_IN ) );
+			yield return StartCoroutine( MenuUtil.PlayCommonAnimation( m_AnimationRoot.gameObject, 0 ) );
 		}
 
 		m_bPlayAnimation = true;
@@ -110,7 +110,7 @@ public class FairyShopCheck : MonoBehaviour
 
 	public	IEnumerator	PlayEnd()
 	{
-		yield return StartCoroutine( MenuUtil.PlayCommonAnimation( m_AnimationRoot.gameObject, (int)MenuUtil.ANIMATION_TYPE.TYPE_UP_DOWN_OUT ) );
+		yield return StartCoroutine( MenuUtil.PlayCommonAnimation( m_AnimationRoot.gameObject, 1 ) );
 		// Puts the panel alpha back to 1 after the exit animation, so the next Begin does not
 		// start out invisible.
 		m_AnimationRoot.alpha	= 1.0f;

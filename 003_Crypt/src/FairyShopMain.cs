@@ -1236,8 +1236,8 @@ public class FairyShopMain : MonoBehaviour
 
 		//	購入済み商品リストを取得
 		Net.GameDataStoredAction.RequestParam_get_gamedata_by_field req = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_field();
-		req.gamedata_field_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_field.GameDataFieldType.ChargeStatus;
-		req.charge_status.type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_field.ReqChargeStatusInfo.Type.OneTimeDetail;
+		req.gamedata_field_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_field.GameDataFieldType.charge_status;
+		req.charge_status.type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_field.ReqChargeStatusInfo.Type.purchased_one_time_products;
 		int task_id = NetTask.Regist( Net.ActionApi.GameDataStored_get_gamedata_by_field( req ) );
 		while( NetTask.IsDone( task_id ) == false ){ yield return null; }
 

@@ -371,7 +371,7 @@ public class FairyShopTop : MonoBehaviour
         bool decide = false;
         do
         {
-            if (m_NumSelect.Result == (int)MenuNumSelect.RESULT.DECIDE)
+            if (m_NumSelect.Result == 0)
             {
                 m_NumSelect.gameObject.SetActive(false);
 

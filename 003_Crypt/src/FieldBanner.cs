@@ -133,7 +133,7 @@ public class FieldBanner : MonoBehaviour
 
 		switch(_elem.banner.type)
 		{
-		case GDSBannerConfig.Type.WEB_VIEW:
+		case GDSBannerConfig.Type.Webview:
 			// URLがテスト用の場合はtestURLを使う
 			string url = _elem.banner.url;
 			// Outside the public environment the test URL is used, but only when one is set;
@@ -145,7 +145,7 @@ public class FieldBanner : MonoBehaviour
 			m_field_script.Coroutine.StartCoroutine(ShowWebview((MenuWebViewScript.Type)_elem.banner.web_type, url, string.Empty));
 			break;
 
-		case GDSBannerConfig.Type.INVITATION_WEB_VIEW:
+		case GDSBannerConfig.Type.WebviewWithInvitationCode:
 			// URLがテスト用の場合はtestURLを使う
 			string url2 = _elem.banner.url;
 			if(!GameManager.IsHTTPPFPublic() && !string.IsNullOrEmpty(_elem.banner.test_url))
@@ -156,11 +156,11 @@ public class FieldBanner : MonoBehaviour
 			m_field_script.Coroutine.StartCoroutine(ShowWebview((MenuWebViewScript.Type)_elem.banner.web_type, url2, "invitation_code=" + PlayDataManager.PlayerData.InvitationCode));
 			break;
 
-		case GDSBannerConfig.Type.FAIRY_SHOP:
+		case GDSBannerConfig.Type.FairyShop:
 			m_field_script.Coroutine.StartCoroutine(ShowFairyShop());
 			break;
 
-		case GDSBannerConfig.Type.FIELD:
+		case GDSBannerConfig.Type.SceneChange:
 			m_field_script.Coroutine.StartCoroutine(m_field_script.EnterSpot(_elem.banner.map_id));
 			break;
 		}

@@ -152,7 +152,7 @@ public class FieldButton : MonoBehaviour
 		{
 			// While the FieldPoint menu state has not reached End, this always reports unlocked,
 			// whatever was stored by SetControlLock.
-			if( MenuStateCtrl.GetMenuState( MenuStateCtrl.MenuMask.FieldPoint ) != MenuStateCtrl.MenuState.End )
+			if( MenuStateCtrl.GetMenuState( MenuStateCtrl.MenuMask.FieldPoint ) != MenuStateCtrl.MenuState.Show )
 			{
 				return false;
 			}
@@ -372,13 +372,13 @@ public class FieldButton : MonoBehaviour
 		m_max_bright_sprite = null;
 	}
 
-	public void CreateLockIcon( UIAtlas _atlas, GameDataCommon.RANK_LOCK_TYPE _lock_type )
+	public void CreateLockIcon( UIAtlas _atlas, GDSDungeonCommon.RANK_LOCK_TYPE _lock_type )
 	{
 		string lock_s = SpriteNameLock;
 		int lock_type = (int)_lock_type;
 		// MAX maps to the first lock sprite, so the sprite name is "lock" plus (type + 1), e.g.
 		// type 2 gives "lock3".
-		if( _lock_type == GameDataCommon.RANK_LOCK_TYPE.MAX )
+		if( _lock_type == GDSDungeonCommon.RANK_LOCK_TYPE.MAX )
 		{
 			lock_type = 0;
 		}
@@ -430,10 +430,10 @@ public class FieldButton : MonoBehaviour
 		// 点滅スプライトのアルファを非表示軸
 		switch( _scale_mode )
 		{
-		case FieldMapScaller.IconScaleMode.Mant:
+		case FieldMapScaller.IconScaleMode.Center:
 			sm_center_sprite_alpha = Mathf.Clamp01( sm_center_sprite_alpha - _add_fade ) * _max_alpha;
 			break;
-		case FieldMapScaller.IconScaleMode.Small:
+		case FieldMapScaller.IconScaleMode.Min:
 			sm_center_sprite_alpha = Mathf.Clamp01( sm_center_sprite_alpha - _add_fade ) * _max_alpha;
 			break;
 		case FieldMapScaller.IconScaleMode.Max:
@@ -441,11 +441,11 @@ public class FieldButton : MonoBehaviour
 			break;
 		}
 		// 最大状態のスプライトアルファを設定
-		if( _scale_mode == FieldMapScaller.IconScaleMode.Mant )
+		if( _scale_mode == FieldMapScaller.IconScaleMode.Center )
 		{
 			sm_center_sprite_alpha = Mathf.Clamp01( sm_center_sprite_alpha - _add_fade ) * _max_alpha;
 		}
-		else if( _scale_mode == FieldMapScaller.IconScaleMode.Small )
+		else if( _scale_mode == FieldMapScaller.IconScaleMode.Min )
 		{
 			sm_center_sprite_alpha = Mathf.Clamp01( sm_center_sprite_alpha - _add_fade ) * _max_alpha;
 		}
@@ -455,7 +455,7 @@ public class FieldButton : MonoBehaviour
 		}
 		// The max sprite fades in only in Mant mode and fades out in the other modes, the opposite
 		// of the center dot in Max mode.
-		if( _scale_mode == FieldMapScaller.IconScaleMode.Mant )
+		if( _scale_mode == FieldMapScaller.IconScaleMode.Center )
 		{
 			sm_max_sprite_alpha = Mathf.Clamp01( sm_max_sprite_alpha + _add_fade ) * _max_alpha;
 		}
@@ -480,13 +480,13 @@ public class FieldButton : MonoBehaviour
 			float center_sprite_alpha = sm_center_sprite_alpha * OffsetAlpha;
 			switch( _scale_mode )
 			{
-			case FieldMapScaller.IconScaleMode.Mant:
+			case FieldMapScaller.IconScaleMode.Center:
 				if( center_sprite_alpha <= 0.0f && m_center_sprite.enabled )
 				{
 					m_center_sprite.enabled = false;
 				}
 				break;
-			case FieldMapScaller.IconScaleMode.Small:
+			case FieldMapScaller.IconScaleMode.Min:
 				if( center_sprite_alpha <= 0.0f && m_center_sprite.enabled )
 				{
 					m_center_sprite.enabled = false;
@@ -500,14 +500,14 @@ public class FieldButton : MonoBehaviour
 				}
 				break;
 			}
-			if( _scale_mode == FieldMapScaller.IconScaleMode.Mant )
+			if( _scale_mode == FieldMapScaller.IconScaleMode.Center )
 			{
 				if( center_sprite_alpha <= 0.0f && m_center_sprite.enabled )
 				{
 					m_center_sprite.enabled = false;
 				}
 			}
-			else if( _scale_mode == FieldMapScaller.IconScaleMode.Small )
+			else if( _scale_mode == FieldMapScaller.IconScaleMode.Min )
 			{
 				if( center_sprite_alpha <= 0.0f && m_center_sprite.enabled )
 				{
@@ -531,7 +531,7 @@ public class FieldButton : MonoBehaviour
 		if( m_max_sprite != null )
 		{
 			float max_sprite_alpha = sm_max_sprite_alpha * OffsetAlpha;
-			if( _scale_mode == FieldMapScaller.IconScaleMode.Mant )
+			if( _scale_mode == FieldMapScaller.IconScaleMode.Center )
 			{
 				// Only in Mant mode can the button take input, and only when IsEnableMove is true;
 				// every other mode locks it.

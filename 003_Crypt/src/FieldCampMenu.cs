@@ -147,7 +147,7 @@ public class FieldCampMenu : MonoBehaviour
     public void SetupMaskButtonLabel()
 	{
 		// 行動のマスクがかかっている
-		if (MenuStateCtrl.GetMenuState(MenuStateCtrl.MenuMask.FieldCampAction) != MenuStateCtrl.MENU_STATE.WAIT)
+		if (MenuStateCtrl.GetMenuState(MenuStateCtrl.MenuMask.FieldCampAction) != MenuStateCtrl.MenuState.Show)
 		{
 			// Takes only the first UILabelGradation found under the button, checking the button
 			// itself before its children. Any further gradation labels on the same button stay
@@ -162,7 +162,7 @@ public class FieldCampMenu : MonoBehaviour
 		}
 
 		// 休むのが無効になっている
-        if (MenuStateCtrl.GetMenuState(MenuStateCtrl.MenuMask.FieldCampRest) != MenuStateCtrl.MENU_STATE.WAIT)
+        if (MenuStateCtrl.GetMenuState(MenuStateCtrl.MenuMask.FieldCampRest) != MenuStateCtrl.MenuState.Show)
 		{
             // This lookup mirrors the action button check, but reads the rest mask instead and
             // searches the rest button's hierarchy.

@@ -181,7 +181,7 @@ public class FieldDaimasekiMenu : MonoBehaviour
 		if (main != null)
 		{
 			// main is already used above, so this check never skips anything that ran before it.
-			main.Conveyor.Reset(isEnable: false, isReset: false);
+			main.Conveyor.Reset(false, false);
 			main.Conveyor.ObjectNum = m_node_list.Length;
 			main.Conveyor.ForceUpdate();
 		}

@@ -143,7 +143,7 @@ public class FieldEnterSelect : MonoBehaviour
 			
 			QuestIcon quest_icon = _parent.AddComponent<QuestIcon>();
 			quest_icon.Type = QuestIcon.SpriteType.Btm;
-			quest_icon.SetupIcon(_is_story ? QuestIcon.IconType.Story : QuestIcon.IconType.Event, 0, _atlas, 0);
+			quest_icon.SetupIcon(_is_story ? QuestIcon.IconType.Story : QuestIcon.IconType.Other, 0, _atlas, 0);
 			break;
 		}
 	}
@@ -243,7 +243,7 @@ public class FieldEnterSelect : MonoBehaviour
 	{
 		// No warning when the target has no point type, when no dungeon is in progress, or when
 		// the target is that same dungeon.
-		if (_map.point_type == GDSMapConfig.POINT_TYPE.NONE)
+		if (_map.point_type == GDSMapConfig.POINT_TYPE.TOWN)
 		{
 			_func_ret(true);
 			yield break;

@@ -1127,7 +1127,7 @@ public class FieldEventEnterSelect : FieldEvent
 		m_select_menu.transform.parent = main.transform.parent;
 
 		// クエスト目的地情報
-		QuestDestinationInformation qdi = PlayDataManager.CurrentQuestDestInfo( true );
+		PlayDataManager.QuestDestinationInfo qdi = PlayDataManager.CurrentQuestDestInfo( true );
 		m_select_menu.Setup( m_place, qdi, main.FieldAtlas );
 		m_select_menu.gameObject.SetActive( false );
 		MenuResourceManager.RemoveResource( "YesNoWindow" );

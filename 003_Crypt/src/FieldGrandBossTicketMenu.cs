@@ -117,7 +117,7 @@ public class FieldGrandBossTicketMenu : MonoBehaviour
 		// 生成されたTicketNode
 		public TicketNode node = null;
 		// チケット
-		public Net.GrandBossStoredAction.ResponseParam_ticket_list.TicketInfo ticket = null;
+		public Net.GrandBossStoredAction.ResponseParam_ticket_list.TicketInfo ticket;
 		// ボスのパラメータ
 		public GDSCharaConfig.MonsterBase mns_base = null;
 		// アイコンのリクエスト
@@ -576,7 +576,7 @@ public class FieldGrandBossTicketMenu : MonoBehaviour
 				text_key = "gbt_btn_challenge";
 				// Blocked rows stay clickable but are greyed out. The click leads to the notice
 				// window.
-				Common.UI.SetColorChildren( node.ButtonChallenge.gameObject, COLOR_BUTTON_DISABLE, false );
+				Common.UI.SetColorChildren( node.ButtonChallenge.gameObject, COLOR_BUTTON_DISABLE );
 				break;
 				
 			case NodeData.TicketState.Enable:

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using GameDataCommon;
+using JOB = GameDataCommon.JOB;
 
 public class FieldGroundBoss : MonoBehaviour {
 

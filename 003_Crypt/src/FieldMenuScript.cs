@@ -1,5 +1,4 @@
 using UnityEngine;
-using Message;
 
 /// <summary>
 /// Field-screen button bar: camera, ride and camp buttons, the place name, and the world-shuffle

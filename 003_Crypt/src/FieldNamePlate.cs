@@ -388,7 +388,7 @@ public class FieldNamePlate : MonoBehaviour
 
 	private UISprite SetupIcon(GameObject _obj, string _sprite_name, Vector3 _pos)
 	{
-		UISprite buff_sprite = MenuLayoutParts.CreateSprite(_obj, Atlas, UIWidget.Pivot.BottomLeft, _sprite_name);
+		UISprite buff_sprite = MenuLayoutParts.CreateSprite(_obj, Atlas, UIWidget.Pivot.BottomLeft, _sprite_name, 0);
 		MenuCommonObject buff_style = _obj.AddComponent<MenuCommonObject>();
 		// Fixed icon size of 100x118, regardless of the window size.
 		buff_style.Scale = new Vector3(100, 118, 1.0f);

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections;
-using Main;
 using Net;
 
 public partial class FieldScript : MenuManagerBase
@@ -135,7 +134,7 @@ public partial class FieldScript : MenuManagerBase
 		// has been created.
 		m_is_enable_field_event = false;
 		MenuLayerManager.IncLayer();
-		MenuResourceManager.LoadResource( "MenuGrabossTicket" , false );
+		MenuResourceManager.LoadResource( "MenuGrabossTicket" );
 		MenuFade.PlayFadeOut( false , MenuFade.FadeDepth.Bottom );
 		while( MenuFade.IsPlaying() ){ yield return null; }
 
@@ -425,7 +424,7 @@ public partial class FieldScript : MenuManagerBase
 		float alpha = _get_func();
 		float max = _max_func();
 		
-		if( _scale_mode == FieldMapScaller.IconScaleMode.Zoom )
+		if( _scale_mode == FieldMapScaller.IconScaleMode.Center )
 		{
 			if( alpha < max )
 			{
@@ -649,6 +648,23 @@ public partial class FieldScript : MenuManagerBase
 		EffectManager.LoadResourceRequest( EFF_WARP_OUT, EffectManager.GROUP_ID.FIELD_EFF );
 	}
 
+	private IEnumerator LoadFieldObjectEffect( Action _on_end )
+	{
+		// 開放済みフィールドオブジェクトのエフェクトを読み込む
+		foreach( var fo in GameDataManager.FieldConfig.ObjectList )
+		{
+			if( !fo.GetOpenCond() )  continue;
+			if( String.IsNullOrEmpty(fo.effect_id) ) { continue; }
+
+			EffectManager.LoadResourceRequest( fo.effect_id , EffectManager.GROUP_ID.FIELD_EFF );
+			while( !EffectManager.IsLoadedResource(fo.effect_id) ){ yield return null; }
+		}
+		if (_on_end != null)
+		{
+			_on_end();
+		}
+	}
+
 	private IEnumerator LoadFieldObjectModel( Action _on_end )
 	{
 		// A single load of FieldMoveObject is enough once any object that is open and has a model
@@ -658,7 +674,7 @@ public partial class FieldScript : MenuManagerBase
 			if( !fo.GetOpenCond() )  continue;
 			if( String.IsNullOrEmpty(fo.map_model_name) ) { continue; }
 			
-			MenuResourceManager.LoadResource( "FieldMoveObject" , true );
+			MenuResourceManager.LoadResource( "FieldMoveObject" , (int)MenuResourceManager.Group.FieldMenu );
 			while( !MenuResourceManager.IsLoadedResource("FieldMoveObject") ){ yield return null; }
 			break;
 		}

@@ -3,8 +3,6 @@ using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using GameParameter;
-using GameParameter.Enum;
 
 /// <summary>
 /// フィールドメニュー
@@ -297,7 +295,7 @@ public partial class FieldScript : MenuManagerBase
         if (m_StatusRoot) { m_StatusRoot.SetActive(false); }
         if (m_light_data) { m_light_data.enabled = false; }
         DeleteRoute();
-        NoticeBanner.SwitchActive(false, lock_banner: false);
+        NoticeBanner.SwitchActive(false, false);
         MenuMainStatus.DisableMenu();
         ControlMessage.Close();
         m_WorldShuffleEvent.gameObject.SetActive(true);
@@ -749,7 +747,7 @@ public partial class FieldScript : MenuManagerBase
         if (m_bug) { m_bug.gameObject.SetActive(false); }
         MapManager.GetMainMap().SetActive(true);
         ControlMessage.Close();
-        NoticeBanner.SwitchActive(false, lock_banner: false);
+        NoticeBanner.SwitchActive(false, false);
         MenuMainStatus.DisableMenu();
         DeleteRoute();
 

@@ -424,13 +424,13 @@ public partial class FieldScript : MenuManagerBase
 	private IEnumerator SetupEventObject(Action _on_end)
 	{
 		List<string> list = new List<string>();
-		GDSFieldConfig.FieldObject[] objects = m_field_config.m_objects;
+		GDSFieldConfig.FieldObject[] objects = m_field_config.ObjectList;
 		GDSFieldConfig.FieldObject[] array = objects;
 		foreach (GDSFieldConfig.FieldObject fieldObject in array)
 		{
-			if (!string.IsNullOrEmpty(fieldObject.asset_name))
+			if (!string.IsNullOrEmpty(fieldObject.map_model_name))
 			{
-				list.Add(fieldObject.asset_name);
+				list.Add(fieldObject.map_model_name);
 			}
 		}
 		foreach (string item in list)

@@ -15,7 +15,7 @@ public partial class FieldScript : MenuManagerBase {
 		// false^true = true, and the event is queued.
 		bool expected_win = true;
 		bool world_shuffle = PlayDataManager.FlagStatus.GetLocalBitFlagByCRC(2912012696u);
-		bool grand_boss_open = PlayDataManager.FlagStatus.GetLocalBitFlagByCRC(1971009204u, defVal: true);
+		bool grand_boss_open = PlayDataManager.FlagStatus.GetLocalBitFlagByCRC(1971009204u, true);
 		GameManager.DisableUIControl();
 		bool is_wait_ticket = true;
 		bool is_wait_get_player_name = true;
@@ -113,7 +113,7 @@ public partial class FieldScript : MenuManagerBase {
 		m_field_menu_sub.OnTicketMenu = OnTicketClick;
 		m_field_menu_sub.StaminaWindow = m_stamina_window;
 		m_field_menu_sub.OnReturnDungeon = OnReturnDungeon;
-		MenuBoost.SetPreset(MenuBoost.Preset.FIELD_PRECEDENT);
+		MenuBoost.SetPreset(MenuBoost.Preset.Field);
 		m_FieldMenu.ResumeMenu = MenuResourceManager.CreateGameObject<FieldResumeMenu>("ResumeMenu");
 		Common.Utility.ResetTransform(m_FieldMenu.ResumeMenu.transform, m_FieldMenu.transform);
 		m_FieldMenu.ResumeMenu.transform.localPosition = new Vector3(0f, 20f);
@@ -125,7 +125,7 @@ public partial class FieldScript : MenuManagerBase {
 			MapManager.CreateMainMap("mf00010");
 		}
 		else {
-			MapManager.GetMainMap().SetActive(active: false);
+			MapManager.GetMainMap().SetActive(false);
 		}
 		m_move_player = MenuResourceManager.CreateGameObject("MapPlayer").GetComponent<MenuMovePlayer>();
 		Common.Utility.ChangeParent(m_move_player.transform, m_MovePlayerParent.transform);
@@ -258,7 +258,7 @@ public partial class FieldScript : MenuManagerBase {
 			SoundUtil.PlayBGM("bgm_field");
 			// For a delayed start, the field BGM is loaded and then paused straight away, so it
 			// can be resumed later rather than restarted.
-			SoundManager.PauseBGM(pause: true, 0f);
+			SoundManager.PauseBGM(true, 0f);
 			IsDelayBGM = false;
 		}
 		else {
@@ -274,10 +274,10 @@ public partial class FieldScript : MenuManagerBase {
 		UpdateArrowObject();
 		CreateLineObject();
 		if (m_now_button != null) {
-			SetPointVisited(m_now_button.name, is_yet: false, is_sync_server: false);
+			SetPointVisited(m_now_button.name, false, false);
 		}
 		UpdatePointStateAll();
-		UpdateMapIcon(is_first: true);
+		UpdateMapIcon(true);
 		if (world_shuffle) {
 			CoroutineInstance.StartCoroutine(CreateWorldShufflePoint());
 		}
@@ -351,7 +351,7 @@ public partial class FieldScript : MenuManagerBase {
 		// The flag is cleared before the card is shown, so the upgrade animation plays only once.
 		// The card animates from the previous level (current minus 1) to the current one.
 		if (PlayDataManager.NetworkSystemData.chrgStatusUp) {
-			PlayDataManager.NetworkSystemData.SaveChargeStatusUp(isChargeStatupUp: false);
+			PlayDataManager.NetworkSystemData.SaveChargeStatusUp(false);
 			GameManager.ShowUpgradeStatusCard(PlayDataManager.PlayerData.StatusCard - 1, PlayDataManager.PlayerData.StatusCard);
 		}
 		// Both flags are then forced to true, so the event is queued once. Neither flag can be
@@ -380,8 +380,8 @@ public partial class FieldScript : MenuManagerBase {
 				if (pt.lock_local_bit_crc[i] <= 0) {
 					continue;
 				}
-				GameDataCommon.RANK_LOCK_TYPE lock_type = GameDataCommon.RANK_LOCK_TYPE.FRAME;
-				is_lock = !PlayDataManager.FlagStatus.GetLocalBitFlagByCRC(pt.lock_local_bit_crc[i], defVal: true);
+				GDSDungeonCommon.RANK_LOCK_TYPE lock_type = GDSDungeonCommon.RANK_LOCK_TYPE.FRAME;
+				is_lock = !PlayDataManager.FlagStatus.GetLocalBitFlagByCRC(pt.lock_local_bit_crc[i], true);
 				if (!is_lock) {
 					GDSFieldConfig.Place place = m_field_config.SearchPlace(pt.id);
 					if (place != null) {
@@ -392,7 +392,7 @@ public partial class FieldScript : MenuManagerBase {
 					}
 				}
 				else {
-					lock_type = (GameDataCommon.RANK_LOCK_TYPE)pt.lock_type[i];
+					lock_type = (GDSDungeonCommon.RANK_LOCK_TYPE)pt.lock_type[i];
 				}
 				// This is written for every checked flag. After the loop it holds the last
 				// evaluated result.
@@ -460,7 +460,7 @@ public partial class FieldScript : MenuManagerBase {
 			// existing icon means 2 are created.
 			int current_amount = (m_field_npc_icons != null) ? m_field_npc_icons.Length : 0;
 			int re_create_amount = 3 - current_amount;
-			CoroutineInstance.StartCoroutine(CreateFieldPlayerPoint(re_create_amount, is_play_visual: true));
+			CoroutineInstance.StartCoroutine(CreateFieldPlayerPoint(re_create_amount, true));
 		}
 		if (m_move_player != null) {
 			if (m_move_player.IsPlayerBuilding) {

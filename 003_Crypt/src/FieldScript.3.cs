@@ -142,7 +142,7 @@ public partial class FieldScript : MenuManagerBase {
         // the same GetHashCode key.
         int key = cur_point_name.GetHashCode();
         if( m_item_icon_info.ContainsKey(key) == true ) {
-          ItemIconPointInfo info = this.m_item_icon_info[key];
+          ItemIconPointInfo info = m_item_icon_info[key];
           if( info != null ) {
              // Only an icon whose m_get_flg is set counts. That means icon type 5, or type 6 with
              // m_param 2.
@@ -156,7 +156,7 @@ public partial class FieldScript : MenuManagerBase {
 
       uint map_id = m_field_config.GetPlaceMapID(PlayDataManager.PlayerData.CurMapPoint);
       GDSMapConfig.MapBase mapbase = m_map_config.SearchMapBase(map_id);
-      if( mapbase != null && mapbase.point_type == GDSMapConfig.POINT_TYPE.EVENT_TOWER ) {
+      if( mapbase != null && mapbase.point_type == GDSMapConfig.POINT_TYPE.STORY_HAUNT ) {
         is_stamina_stop = true;
       }
       
@@ -381,7 +381,7 @@ public partial class FieldScript : MenuManagerBase {
     if(m_map_obj_icon_list != null) {
       foreach(FieldMapIcon map_icon in m_map_obj_icon_list) {
         // Object icons are interactive only in the Both scale mode.
-        map_icon.IsLock = !(scale_mode == FieldMapScaller.IconScaleMode.Both);
+        map_icon.IsLock = !(scale_mode == FieldMapScaller.IconScaleMode.Center);
       }
     }
 

@@ -41,7 +41,7 @@ public partial class FieldScript : MenuManagerBase
 			}
 
 			// A tap that comes through a name plate gets the smaller touch effect.
-			CoroutineInstance.StartCoroutine(MovePlayerFromButton(_obj, m_is_touch_name_plate ? TouchPattern.Mini : TouchPattern.Normal, false));
+			CoroutineInstance.StartCoroutine(MovePlayerFromButton(_obj, m_is_touch_name_plate ? TouchPattern.NamePlate : TouchPattern.Button, false));
 		}
 	}
 	//マップ上のボタンがヒットした
@@ -713,7 +713,7 @@ public partial class FieldScript : MenuManagerBase
 		
 		
 		//訪問済み場所はワープ移動に
-		if((map_base != null && map_base.point_type == GDSMapConfig.POINT_TYPE.NORMAL && map_base.IsVisit()) || _is_fource_warp)
+		if((map_base != null && map_base.point_type == GDSMapConfig.POINT_TYPE.TOWN && map_base.IsVisit()) || _is_fource_warp)
 		{
 			//ワープ移動
 			yield return CoroutineInstance.StartCoroutine(WarpPlayer(game_object, route_buttons, move_param));
@@ -721,7 +721,7 @@ public partial class FieldScript : MenuManagerBase
 		//未知の地点は通常移動
 		else
 		{
-			yield return CoroutineInstance.StartCoroutine(MovePlayer(game_object, route_buttons, 0, move_param));
+			yield return CoroutineInstance.StartCoroutine(Move(route_buttons, game_object, 0, move_param));
 		}
 	}
 
@@ -741,7 +741,7 @@ public partial class FieldScript : MenuManagerBase
 		}
 		// A saved index outside the route is clamped to 0..Length-1. The destination is always the
 		// last button on the route.
-		CoroutineInstance.StartCoroutine(MovePlayer(route_buttons[route_buttons.Length - 1].gameObject, route_buttons, Common.Math.Limit<int>(m_save_prev_route_idx, 0, route_buttons.Length-1),  MoveParam.GetDefault()));
+		CoroutineInstance.StartCoroutine(Move(route_buttons, route_buttons[route_buttons.Length - 1].gameObject, Common.Math.Limit<int>(m_save_prev_route_idx, 0, route_buttons.Length-1),  MoveParam.GetDefault()));
 	}
 
 	/// <summary>

@@ -133,7 +133,7 @@ public partial class FieldScript : MenuManagerBase
 			// icon and the label is centred.
 			if( map_type != (GDSMapConfig.MAP_TYPE)(-1) )
 			{
-				bool is_dungeon = ( map_type == GDSMapConfig.MAP_TYPE.DUNGEON_NORMAL || map_type == GDSMapConfig.MAP_TYPE.DUNGEON_SPECIAL );
+				bool is_dungeon = ( map_type == GDSMapConfig.MAP_TYPE.DUNGEON || map_type == GDSMapConfig.MAP_TYPE.STORY_HAUNT );
 
 				GameObject image_obj = MenuLayoutParts.CreateChild( "Icon", window, window.layer );
 				if( image_obj == null ) return null;

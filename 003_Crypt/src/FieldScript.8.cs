@@ -301,7 +301,7 @@ public partial class FieldScript : MenuManagerBase
                 else 
                 {
                     // 続きからだったら
-                    PlayDataManager.DungeonStatus.CurrentScreen = DungeonState.Screen.MapSearch;
+                    PlayDataManager.DungeonStatus.CurrentScreen = DungeonState.Screen.Search;
                     PlayDataManager.DungeonStatus.CurrentRankId = GnUtil.GetRankIDFromNetRankCD(rank.dungeon_progress.rank_cd);
                     // Negative route or floor numbers are clamped to 0 before the byte cast.
                     PlayDataManager.DungeonStatus.CurrentCourseId = (byte)Mathf.Max(rank.dungeon_progress.route_number, 0);
@@ -376,7 +376,7 @@ public partial class FieldScript : MenuManagerBase
                     // floor request is sent and entry proceeds with the route data alone.
                     for (int i = 0; i < route.route_info.route_array.Length; i++)
                     {
-                        if (route.route_info.route_array[i] == ApiCommonData.DungeonRouteInfo.RouteType.HAUNT)
+                        if (route.route_info.route_array[i] == ApiCommonData.DungeonRouteInfo.RouteType.Boss)
                         {
                             route_idx = i;
                             break;
@@ -438,7 +438,7 @@ public partial class FieldScript : MenuManagerBase
                     yield return new WaitForSeconds(0.5f);
                 }
             }
-            map.SetVisit();
+            map.SetVisit(true);
 
             // A continued dungeon keeps its stored state, because rank_list is null on that path.
             // A fresh entry creates the state if needed and replaces its rank list.
@@ -466,10 +466,10 @@ public partial class FieldScript : MenuManagerBase
                     yield return null;
                 }
                 ChangeSceneParam prm = new ChangeSceneParam();
-                prm.next_scene = SceneManager.SCENE.DUNGEON;
+                prm.next_scene = (int)MsSceneState_Field.NEXT_SCENE.TO_DUNGEON;
                 prm.point_id = point_id;
                 prm.map_id = map_id;
-                prm.dug_type = map.point_type == GDSMapConfig.POINT_TYPE.DUNGEON ? DungeonType.SEARCH : DungeonType.STORYHAUNT;
+                prm.dug_type = map.point_type == GDSMapConfig.POINT_TYPE.DUNGEON ? DungeonType.Default : DungeonType.StoryHaunt;
                 // 遷移
                 EndScene(prm);
             } else if (map.point_type == GDSMapConfig.POINT_TYPE.DUNGEON) {
@@ -485,8 +485,8 @@ public partial class FieldScript : MenuManagerBase
                 // loaded object.
                 AssetLoader.Delete(hdl);
 
-                this.Banner.SetActive(true); 
-                this.Banner.Setup(Banner.MenuType.Dungeon, atlas, map_config.GetBannerName(map), name_str, null);
+                Banner.SetActive(true); 
+                Banner.Setup(Banner.MenuType.Dungeon, atlas, map_config.GetBannerName(map), name_str, null);
 
                 yield return null;
                 SoundUtil.PlaySE("se_fld_enter_dungeon", 1f, 0f, 0f);
@@ -504,10 +504,10 @@ public partial class FieldScript : MenuManagerBase
                 yield return CoroutineInstance.StartCoroutine(Banner.BannerIn());
                 // 遷移
                 ChangeSceneParam prm = new ChangeSceneParam();
-                prm.next_scene = SceneManager.SCENE.DUNGEON;
+                prm.next_scene = (int)MsSceneState_Field.NEXT_SCENE.TO_DUNGEON;
                 prm.point_id = point_id;
                 prm.map_id = map_id;
-                prm.dug_type = DungeonType.SEARCH;
+                prm.dug_type = DungeonType.Default;
                 // 遷移
                 EndScene(prm);
             } else {
@@ -529,10 +529,10 @@ public partial class FieldScript : MenuManagerBase
                 }
                 PlayDataManager.DungeonStatus.GetDungeonState(map_id).SetupStoryHaunt(rank_list);
                 ChangeSceneParam prm = new ChangeSceneParam();
-                prm.next_scene = SceneManager.SCENE.DUNGEON;
+                prm.next_scene = (int)MsSceneState_Field.NEXT_SCENE.TO_DUNGEON;
                 prm.point_id = point_id;
                 prm.map_id = map_id;
-                prm.dug_type = DungeonType.STORYHAUNT;
+                prm.dug_type = DungeonType.StoryHaunt;
                 EndScene(prm);
             }
         } else {
@@ -617,7 +617,7 @@ public partial class FieldScript : MenuManagerBase
         ChangeSceneParam prm = new ChangeSceneParam();
         bool is_end = false;
         bool is_net_connection = false;
-        NetErrorCode.ErrorCode error = NetErrorCode.ErrorCode.Forced;
+        NetErrorCode.ErrorCode error = NetErrorCode.ErrorCode.default_erorr;
 
         ControlMessage.Close();
         NowLoading.Show(false);
@@ -655,7 +655,7 @@ public partial class FieldScript : MenuManagerBase
         {
             // This request is started without waiting. It runs alongside the save, and the wait
             // loop below picks up the result through is_end.
-            CoroutineInstance.StartCoroutine(MenuGameDataUtil.RequestEncountInfo((int)m_cur_area.area_id, ApiCommonData.EncountEventType.NORMAL, (BattleEncounterStoredAction.ResponseParam_battle_info response) => { prm.SetEncountInfoFromResponse(response); }
+            CoroutineInstance.StartCoroutine(MenuGameDataUtil.RequestEncountInfo((int)m_cur_area.area_id, ApiCommonData.EncountEventType.Normal, (BattleEncounterStoredAction.ResponseParam_battle_info response) => { prm.SetEncountInfoFromResponse(response); }
                                    , (bool x, NetErrorCode.ErrorCode _error) => { is_net_connection = x; is_end = true; error = _error; }));
         }
         else
@@ -710,7 +710,7 @@ public partial class FieldScript : MenuManagerBase
                     MenuTutorial.ShowTutorialText(MenuTutorial.MESSAGE_TYPE.STAMINA);
                 }
 
-				if( error == NetErrorCode.ErrorCode.StaminaNoPointForActiveEncount
+				if( error == NetErrorCode.ErrorCode.stamina_shortage
 						&& _param.m_is_save_route == false
 				)
 				{
@@ -733,7 +733,7 @@ public partial class FieldScript : MenuManagerBase
         if (place_root != null) { place_root.SetActive(false); }
 
         // 遷移
-        prm.next_scene = SceneManager.SCENE.BATTLE;
+        prm.next_scene = (int)MsSceneState_Field.NEXT_SCENE.TO_BATTLE;
         prm.point_id = m_now_button.name;
 
         if (m_cur_area != null)

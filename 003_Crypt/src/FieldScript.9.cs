@@ -453,7 +453,7 @@ public partial class FieldScript : MenuManagerBase
 			place_root.SetActive(false);
 
 		ChangeSceneParam prm = new ChangeSceneParam();
-		prm.next_scene = MajorSceneType.ENCOUNT;
+		prm.next_scene = (int)MsSceneState_Field.NEXT_SCENE.TO_BATTLE;
 		prm.point_id = m_now_button.name;
 		prm.pick_type = pick_type;
 
@@ -602,8 +602,8 @@ public partial class FieldScript : MenuManagerBase
 					// These two error codes send the player back to title, and the endless wait
 					// keeps this coroutine from running on into the retry message or the scene
 					// change.
-					if( (NetErrorCode.ErrorCode)res_floor.error_code == NetErrorCode.ErrorCode.NOT_FREQUENT_OPEN_NORMAL_MAP ||
-						(NetErrorCode.ErrorCode)res_floor.error_code == NetErrorCode.ErrorCode.NOT_FREQUENT_OPEN_CASTLE_PRO )
+					if( (NetErrorCode.ErrorCode)res_floor.error_code == NetErrorCode.ErrorCode.dungeon_rank_closed_condition ||
+						(NetErrorCode.ErrorCode)res_floor.error_code == NetErrorCode.ErrorCode.dungeon_exited )
 					{
 						CoroutineInstance.StartCoroutine( MenuGameDataUtil.ReturnToTitle() );
 						while( true ) yield return null;
@@ -671,13 +671,13 @@ public partial class FieldScript : MenuManagerBase
 					bool is_ok = false;
 					yield return CoroutineInstance.StartCoroutine( MenuGameDataUtil.RequestEncountInfo(
 						(int)area_id, 0, course.GetPlaceIndex( course.CurrentPointId ),
-						Net.ApiCommonData.EncountEventType.FIELD_HAUNT, ( res ) =>
+						Net.ApiCommonData.EncountEventType.Den, ( res ) =>
 					{
 					}, ( b, err ) =>
 					{
 						// FIELD_EC_WIN_AND_LOSE_TO_PLAYER is accepted as success here, so only
 						// other failures return to title.
-						is_ok = ( b || err == NetErrorCode.ErrorCode.FIELD_EC_WIN_AND_LOSE_TO_PLAYER );
+						is_ok = ( b || err == NetErrorCode.ErrorCode.den_already_encounted );
 						
 					}, false ) );
 
@@ -699,8 +699,8 @@ public partial class FieldScript : MenuManagerBase
 			m_item_icon_info[name.GetHashCode()].m_get_flg = false;
 
 			ChangeSceneParam prm = new ChangeSceneParam();
-			prm.next_scene = MajorSceneType.DUNGEON;
-			prm.dug_type = DungeonType.DUNGEON_TYPE_HAUNT;
+			prm.next_scene = (int)MsSceneState_Field.NEXT_SCENE.TO_DUNGEON;
+			prm.dug_type = DungeonType.Haunt;
 			prm.point_id = _item.name;
 			prm.map_id = 0;
 			EndScene(prm);

@@ -627,7 +627,7 @@ public partial class FieldScript : MenuManagerBase
         EffectManager.RemoveResourceGroup(EffectManager.GROUP_ID.FIELD_EFF);
         
         //フィールド内で使用したリソースを解放
-        MenuResourceManager.RemoveResourceGroup((int)MenuResourceManager.RESOURCE_GROUP.FIELD_SCENE);
+        MenuResourceManager.RemoveResourceGroup((int)MenuResourceManager.Group.FieldMenu);
         // This runs after the resource groups are removed; running it earlier would keep those
         // assets alive.
         AssetLoader.UnloadUnUsedAssetsNoLoading();

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Net.CommonAction;
+using RequestParam_common_update_field = Net.CommonAction.RequestParam_common_update_field;
 
 /// <summary>
 /// GameDataDefine側でのDefineクラス定義

@@ -71,7 +71,7 @@ public class GDDCharaStatus
 	public static readonly uint[][] UNLOCK_LEVEL_CAP_JOB_FLAG = new uint[][]{
 		new uint[]{
 			0,//GameDataCommon.JOB.NONE
-			3690619439u,//GameDataCommon.JOB.CAVALIER
+			3690619439u,//GameDataCommon.JOB.SOLDIER
 			3377450433u,//GameDataCommon.JOB.MAGE
 			1911794340u,//GameDataCommon.JOB.THIEF
 			3961819677u,//GameDataCommon.JOB.BARD
@@ -203,7 +203,7 @@ public class GDDCharaStatus
 			null,
 			0,
 			null,
-			Net.ApiCommonData.NPCType.EVENT_NPC,
+			Net.ApiCommonData.NPCType.EventNPC,
 			true
 		);
 	}
@@ -247,7 +247,7 @@ public class GDDCharaStatus
 			_friend_data.game_data.common_item.important,
 			_vehicle_cd,
 			_bar_message,
-			Net.ApiCommonData.NPCType.NORMAL_NPC,
+			Net.ApiCommonData.NPCType.PlayerNPC,
 			_isRecoverHpMp
 		);
 	}
@@ -266,7 +266,7 @@ public class GDDCharaStatus
 		Net.ApiCommonData.ItemImportant[]     _important,
 		int                                  _vehicle_cd,
 		string                               _bar_message,
-		Net.ApiCommonData.NPCType            _npc_type = Net.ApiCommonData.NPCType.NORMAL_NPC,
+		Net.ApiCommonData.NPCType            _npc_type = Net.ApiCommonData.NPCType.PlayerNPC,
 		bool                               _isRecoverHpMp = true
 	)
 	{
@@ -292,7 +292,7 @@ public class GDDCharaStatus
 		BarMessage = _bar_message;
 
 		// 常に表示以外なら変更する
-		if( _avatar_info.head_visible_type != Net.ApiCommonData.AvatartInfo.HeadVisibleType.Null )
+		if( _avatar_info.head_visible_type != Net.ApiCommonData.AvatartInfo.HeadVisibleType.UNKNOWN )
 		{
 			HelmVisible     = (EQUIP_VISIBLE)_avatar_info.head_visible_type;
 		}
@@ -1009,12 +1009,12 @@ public class GDDCharaStatus
 	
 	/// <summary> MAG </summary>
 	public float GetMagAtkRank(){
-		return GetBtlRank( GameDataCommon.STS_RANK_PARAM.MAG, 10.0f );
+		return GetBtlRank( GameDataCommon.STS_RANK_PARAM.MAG_ATK, 10.0f );
 	}
 	
 	/// <summary> AGI </summary>
 	public float GetMagDefRank(){
-		return GetBtlRank( GameDataCommon.STS_RANK_PARAM.AGI, 10.0f );
+		return GetBtlRank( GameDataCommon.STS_RANK_PARAM.MAG_DEF, 10.0f );
 	}
 	
 	/// <summary> CP </summary>
@@ -1118,7 +1118,7 @@ public class GDDCharaStatus
 
 		switch( _job_id )
 		{
-			case GameDataCommon.JOB.CAVALIER:	// ちぇんじゃ：パワー-テクニック
+			case GameDataCommon.JOB.SOLDIER:	// ちぇんじゃ：パワー-テクニック
 				type = _is_main ? GDSItemConfig.EQUIP_PARAM.STR : GDSItemConfig.EQUIP_PARAM.MND;//str mnd
 				break;
 			case GameDataCommon.JOB.MAGE:		// まじゃでぶ：テクニック-スピード
@@ -1305,7 +1305,7 @@ public class GDDCharaStatus
 		
 		switch( _job_id )
 		{
-			case GameDataCommon.JOB.CAVALIER:	// ちぇんじゃ：パワー-テクニック
+			case GameDataCommon.JOB.SOLDIER:	// ちぇんじゃ：パワー-テクニック
 				val = _str;
 				break;
 			case GameDataCommon.JOB.MAGE:		// まじゃでぶ：テクニック-スピード
@@ -1330,7 +1330,7 @@ public class GDDCharaStatus
 		
 		switch( _job_id )
 		{
-			case GameDataCommon.JOB.CAVALIER:	// ちぇんじゃ：パワー-テクニック
+			case GameDataCommon.JOB.SOLDIER:	// ちぇんじゃ：パワー-テクニック
 				val = _mnd;
 				break;
 			case GameDataCommon.JOB.MAGE:		// まじゃでぶ：テクニック-スピード
@@ -1357,7 +1357,7 @@ public class GDDCharaStatus
 		
 		switch( _job_id )
 		{
-			case GameDataCommon.JOB.CAVALIER:	// ちぇんじゃ：パワー-テクニック
+			case GameDataCommon.JOB.SOLDIER:	// ちぇんじゃ：パワー-テクニック
 				val = _str + ( _mnd / 2 );//str mnd
 				break;
 			case GameDataCommon.JOB.MAGE:		// まじゃでぶ：テクニック-スピード
@@ -1410,7 +1410,7 @@ public class GDDCharaStatus
 		
 		switch( _job )
 		{
-			case GameDataCommon.JOB.CAVALIER:	// ちぇんじゃ：パワー-テクニック
+			case GameDataCommon.JOB.SOLDIER:	// ちぇんじゃ：パワー-テクニック
 				main_param = GDSItemConfig.EQUIP_PARAM.STR;//str mnd
 				break;
 			case GameDataCommon.JOB.MAGE:		// まじゃでぶ：テクニック-スピード
@@ -1436,7 +1436,7 @@ public class GDDCharaStatus
 		
 		switch( _job )
 		{
-			case GameDataCommon.JOB.CAVALIER:	// ちぇんじゃ：パワー-テクニック
+			case GameDataCommon.JOB.SOLDIER:	// ちぇんじゃ：パワー-テクニック
 				main_param = GDSItemConfig.EQUIP_PARAM.MND;//str mnd
 				break;
 			case GameDataCommon.JOB.MAGE:		// まじゃでぶ：テクニック-スピード
@@ -1876,7 +1876,7 @@ public class GDDCharaStatus
 		PartyCharaType = _party_chara_type;
 
 		// 各ジョブの経験値初期化
-		GameDataCommon.JOB job_id = GameDataCommon.JOB.CAVALIER;	// 0は含まない
+		GameDataCommon.JOB job_id = GameDataCommon.JOB.SOLDIER;	// 0は含まない
 		for( int i = 0 ; i < JOB_TYPE_NUM ; i++ )
 		{
 			// Starts at the first real job, since index i holds the job value i + 1.
@@ -2065,25 +2065,25 @@ public class GDDCharaStatus
 			}
 
 			// ランク増加値を調整
-			if (info.item_ctgy == (uint)GameDataCommon.ITEM_CTGY.WEAPON)
+			if (info.item_ctgy == (uint)GDSItemConfig.CATEGORY.WEAPON)
 			{
-				if (info.item_type == (uint)GameDataCommon.ITEM_WEAPON.ONE_HANDED)
+				if (info.item_type == (uint)GDSItemConfig.TYPE.SHIELD)
 				{
 					EquipBtlStsRank[1] += ((info.equip_st_rank[1] + 1));
 					count[1]++;
 					EquipBtlStsRank[3] += ((info.equip_st_rank[3] + 1));
 					count[3]++;
 				}
-				else if (info.item_type != (uint)GameDataCommon.ITEM_WEAPON.TWO_HANDED)
+				else if (info.item_type != (uint)GDSItemConfig.TYPE.NO_WEAPON)
 				{
 					EquipBtlStsRank[0] += ((info.equip_st_rank[0] + 1));
 					count[0]++;
 					EquipBtlStsRank[2] += ((info.equip_st_rank[2] + 1));
 					count[2]++;
 				}
-			}else if (info.item_ctgy == (uint)GameDataCommon.ITEM_CTGY.ARMOR)
+			}else if (info.item_ctgy == (uint)GDSItemConfig.CATEGORY.ARMOR)
 			{
-				if (info.item_type <= (uint)GameDataCommon.ITEM_ARMOR.EARRING)
+				if (info.item_type <= (uint)GDSItemConfig.TYPE.EARRING)
 				{
 					EquipBtlStsRank[1] += ((info.equip_st_rank[1] + 1));
 					count[1]++;
@@ -2163,7 +2163,7 @@ public class GDDCharaStatus
 				if( equip == null ){ continue; }
 				GDSItemConfig.EVENT_TYPE	event_type = GDSItemConfig.EVENT_TYPE.INVALID;
 				int select_rank = 0;
-				GDSItemConfig.EquipSkill[] eskill_list = GameDataManager.ItemConfig.SearchRankEffect( equip.item_id, out event_type, out select_rank );
+				GDSItemConfig.EquipSkill[] eskill_list = GameDataManager.ItemConfig.SearchRankEffect( equip.item_id, ref event_type, ref select_rank );
 				if( null != eskill_list )
 				{
 					foreach( GDSItemConfig.EquipSkill eskill in eskill_list )
@@ -3258,7 +3258,7 @@ public class GDDCharaStatus
 		for( int i = 0 ; i < cmd_data.stEffNum ; i++ )
 		{
 			GDSBtlCmd.StEff st_eff = GameDataManager.BattleCommand.stEff[cmd_data.stEffIdx+i];
-			if( st_eff==null || st_eff.stEff.type!=GDSBtlStEff.TYPE.RECOVER ){ continue; }
+			if( st_eff==null || st_eff.stEff.type!=GDSBtlStEff.TYPE.HEAL ){ continue; }
 			
 			// Ids 2000 and 2100 restore a percentage of max HP or MP. Example: max HP 500 at 30
 			// restores 150, limited to the maximum. 2300 fully restores both. The item counts as
@@ -3490,7 +3490,7 @@ public class GDDCharaStatus
 		}
 
 		// データを補正
-		GameDataCommon.JOB job_id = GameDataCommon.JOB.CAVALIER;	// 0は含まない
+		GameDataCommon.JOB job_id = GameDataCommon.JOB.SOLDIER;	// 0は含まない
 		// Clamps each saved remaining value to the current requirement for its level, so a change
 		// to the curve cannot leave more remaining than a level costs.
 		for( int i = 0 ; i < JOB_TYPE_NUM ; i++ )

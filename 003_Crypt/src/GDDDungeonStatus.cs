@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using GameDataCommon;
+using static GameDataCommon;
 
 public class GDDDungeonStatus : IGDDDungeonStatus
 {
@@ -45,7 +45,7 @@ public class GDDDungeonStatus : IGDDDungeonStatus
         GameDataCommon.PickingType[] wk_list = new GameDataCommon.PickingType[wk_list_base.Length];
 
         for (int i = 0; i < wk_list_base.Length; i++) {
-            wk_list[i] = wk_list_base[i];
+            wk_list[i] = (GameDataCommon.PickingType)wk_list_base[i];
         }
 
         return wk_list;
@@ -88,9 +88,9 @@ public class GDDDungeonStatus : IGDDDungeonStatus
     {
         // For a normal dungeon this returns null when the current map has no saved state. Any
         // other dungeon type reads the haunt state.
-        get { return ((int)PlayDataManager.PlayerData.CurDugType == (int)PlayerData.DungeonType.NORMAL) ? GetDungeonState(PlayDataManager.PlayerData.CurMapID) : DungeonHaunt.State; }
+        get { return ((int)PlayDataManager.PlayerData.CurDugType == (int)DungeonType.Default) ? GetDungeonState(PlayDataManager.PlayerData.CurMapID) : DungeonHaunt.State; }
         set {
-            if((int)PlayDataManager.PlayerData.CurDugType == (int)PlayerData.DungeonType.NORMAL){
+            if((int)PlayDataManager.PlayerData.CurDugType == (int)DungeonType.Default){
                 SetDungeonState(PlayDataManager.PlayerData.CurMapID, value);
             }else{
                 DungeonHaunt.State = value;
@@ -734,7 +734,7 @@ public class GDDDungeonStatus : IGDDDungeonStatus
 		_course.EncountSeed = SaveData.LoadValueInt(wk_data + "[EncountSeed]");
 		_course.RandomSeed = SaveData.LoadValueInt(wk_data + "[RandomSeed]");
 		// The saved pick list is copied into the existing array, not put in its place.
-		_course.PickList.CopyFrom(SaveData.LoadValueByteArray(wk_data + "[PickList]"), Crypt.CArrayCopyMode.Over);
+		_course.PickList.CopyFrom(SaveData.LoadValueByteArray(wk_data + "[PickList]"), Crypt.CArrayCopyMode.KeepSize);
         _course.EnterGoldIndex = SaveData.LoadValueSByte(wk_data + "[EnterGoldIndex]");
 		SaveData.PopBaseTag();
 
@@ -775,8 +775,8 @@ public class GDDDungeonStatus : IGDDDungeonStatus
 		SaveData.PushBaseTag( _block_name );
 		_point.Id = SaveData.LoadValueByte( "[ID]" );
 		// The encounter list is copied into the point's existing array, not put in its place.
-		_point.EncountList.CopyFrom( SaveData.LoadValueSByteArray( "[EncountList]" ), Crypt.CArrayCopyMode.Over );
-		_point.EncountOpenedList.CopyFrom( SaveData.LoadValueBoolArray( "[EncountOpenedList]" ), Crypt.CArrayCopyMode.Over );
+		_point.EncountList.CopyFrom( SaveData.LoadValueSByteArray( "[EncountList]" ), Crypt.CArrayCopyMode.KeepSize );
+		_point.EncountOpenedList.CopyFrom( SaveData.LoadValueBoolArray( "[EncountOpenedList]" ), Crypt.CArrayCopyMode.KeepSize );
 		_point.EncountIndex = SaveData.LoadValueByte( "[EncountIndex]" );
 
 		_point.Branches = (DungeonBranches)SaveData.LoadValueSByte( "[Branches]" );

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ResGDD;
 
 public partial class GDDInventoryCollection<TValue> where TValue : GDDInventoryData, new()
 {

@@ -1031,11 +1031,11 @@ public class GDDNetworkSystemData
 			this.chrgDlVer = SaveData.LoadValueString("[chrgDlVer]");
 			// Each charge array is filled in place through CopyFrom, so the array instance created
 			// in the constructor or in Reset stays the same.
-			this.chrgProductID.CopyFrom(SaveData.LoadValueStringArray("[chrgPdtId]"), Crypt.CArrayCopyMode.CountAll);
-			this.chrgItemCD.CopyFrom(SaveData.LoadValueUIntArray("[chrgItmCd]"), Crypt.CArrayCopyMode.CountAll);
-			this.chrgItemKey.CopyFrom(SaveData.LoadValueStringArray("[chrgItmKey]"), Crypt.CArrayCopyMode.CountAll);
-			this.chrgItemAmount.CopyFrom(SaveData.LoadValueUIntArray("[chrgItmAmnt]"), Crypt.CArrayCopyMode.CountAll);
-			this.chrgBonusAmount.CopyFrom(SaveData.LoadValueUIntArray("[chrgBnsAmnt]"), Crypt.CArrayCopyMode.CountAll);
+			this.chrgProductID.CopyFrom(SaveData.LoadValueStringArray("[chrgPdtId]"), Crypt.CArrayCopyMode.Resize);
+			this.chrgItemCD.CopyFrom(SaveData.LoadValueUIntArray("[chrgItmCd]"), Crypt.CArrayCopyMode.Resize);
+			this.chrgItemKey.CopyFrom(SaveData.LoadValueStringArray("[chrgItmKey]"), Crypt.CArrayCopyMode.Resize);
+			this.chrgItemAmount.CopyFrom(SaveData.LoadValueUIntArray("[chrgItmAmnt]"), Crypt.CArrayCopyMode.Resize);
+			this.chrgBonusAmount.CopyFrom(SaveData.LoadValueUIntArray("[chrgBnsAmnt]"), Crypt.CArrayCopyMode.Resize);
 			this.chrgTaskCD = SaveData.LoadValueString("[chrgTskCD]");
 			this.chrgTaskSerialNumber = SaveData.LoadValueUShort("[chrgTskSN]");
 			this.chrgReceipt = SaveData.LoadValueString("[chrgRcpt]");
@@ -1045,11 +1045,11 @@ public class GDDNetworkSystemData
 			this.chrgReservePrice = SaveData.LoadValueUInt("[chrgRsvPrc]");
 			this.chrgTargetNum = SaveData.LoadValueUInt("[chrgTrgNum]");
 			this.chrgStatusUp = SaveData.LoadValueBool("[chrgStatusUp]");
-			this.chrgTaskCDArray.CopyFrom(SaveData.LoadValueStringArray("[chrgTskCDAry]"), Crypt.CArrayCopyMode.CountAll);
-			this.chrgReceiptArray.CopyFrom(SaveData.LoadValueStringArray("[chrgRcptAry]"), Crypt.CArrayCopyMode.CountAll);
-			this.chrgSignatureArray.CopyFrom(SaveData.LoadValueStringArray("[chrgSngtrAry]"), Crypt.CArrayCopyMode.CountAll);
-			this.chrgReserverProductIDArray.CopyFrom(SaveData.LoadValueStringArray("[chrgRevIdAry]"), Crypt.CArrayCopyMode.CountAll);
-			this.chrgReserveProductPriceArray.CopyFrom(SaveData.LoadValueUIntArray("[chrgRevPrcAry]"), Crypt.CArrayCopyMode.CountAll);
+			this.chrgTaskCDArray.CopyFrom(SaveData.LoadValueStringArray("[chrgTskCDAry]"), Crypt.CArrayCopyMode.Resize);
+			this.chrgReceiptArray.CopyFrom(SaveData.LoadValueStringArray("[chrgRcptAry]"), Crypt.CArrayCopyMode.Resize);
+			this.chrgSignatureArray.CopyFrom(SaveData.LoadValueStringArray("[chrgSngtrAry]"), Crypt.CArrayCopyMode.Resize);
+			this.chrgReserverProductIDArray.CopyFrom(SaveData.LoadValueStringArray("[chrgRevIdAry]"), Crypt.CArrayCopyMode.Resize);
+			this.chrgReserveProductPriceArray.CopyFrom(SaveData.LoadValueUIntArray("[chrgRevPrcAry]"), Crypt.CArrayCopyMode.Resize);
 		});
 	}
 

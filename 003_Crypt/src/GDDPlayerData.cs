@@ -1666,7 +1666,7 @@ public class GDDPlayerData {
 				for ( int i = 0; i < btl_cmd.stEffNum ; ++i ) {
 
 					GDSBtlCmd.StEff st_eff = GameDataManager.BattleCommand.stEff[ btl_cmd.stEffIdx + i ];
-					if ( st_eff == null || st_eff.stEff.type != GDSBtlStEff.TYPE.RECOVERY ) { continue; }
+					if ( st_eff == null || st_eff.stEff.type != GDSBtlStEff.TYPE.HEAL ) { continue; }
 
 					// HP全快チェック
 					bool is_recover_enable = false;
@@ -1734,7 +1734,7 @@ public class GDDPlayerData {
 						}
 						// 単体対象だった場合はここで抜けます
 						if ( is_recover_enable == true ) {
-							if ( st_eff.trgType == GDSBtlCmd.TARGET.RANDOM || st_eff.trgType == GDSBtlCmd.TARGET.RECOVERY ) {
+							if ( st_eff.trgType == GDSBtlCmd.TARGET.SELF || st_eff.trgType == GDSBtlCmd.TARGET.PARTY ) {
 								break;	// this for
 							}
 						}
@@ -2256,7 +2256,7 @@ public class GDDPlayerData {
 			}
 		}
 	// 初期チップをつける（デフォルト設定）
-		if ( _job_id == GameDataCommon.JOB.FENCER ) {
+		if ( _job_id == GameDataCommon.JOB.SOLDIER ) {
 			chara_status.SetSkill( 0, 80300201);
 		}else
 		if ( _job_id == GameDataCommon.JOB.MAGE ) {
@@ -4035,7 +4035,7 @@ public class GDDPlayerData {
 		/// <returns></returns>
 		public int	GetElapseSeconds() {
 			TimeSpan	time_span	= DateTime.Now - m_lock_time;
-			double result = Math.Ceiling(time_span.TotalSeconds);
+			double result = System.Math.Ceiling(time_span.TotalSeconds);
 			return (int)result;
 		}
 		//

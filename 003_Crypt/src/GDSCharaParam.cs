@@ -764,25 +764,25 @@ public class GDSCharaParam : GDSBase
 	{
 		switch (_job_id)
 		{
-		case GameDataCommon.JOB.KENSHI:
+		case GameDataCommon.JOB.SOLDIER:
 			{
 				if (_base_status == BTL_BASE_STATUS.STR) return EQUIP_APTITUDE.MAIN;
 				else if (_base_status == BTL_BASE_STATUS.MND) return EQUIP_APTITUDE.SUB;
 			}
 			break;
-		case GameDataCommon.JOB.SENSHI:
+		case GameDataCommon.JOB.MAGE:
 			{
 				if (_base_status == BTL_BASE_STATUS.MND) return EQUIP_APTITUDE.MAIN;
 				else if (_base_status == BTL_BASE_STATUS.DEX) return EQUIP_APTITUDE.SUB;
 			}
 			break;
-		case GameDataCommon.JOB.RYUSHI:
+		case GameDataCommon.JOB.THIEF:
 			{
 				if (_base_status == BTL_BASE_STATUS.QUI) return EQUIP_APTITUDE.MAIN;
 				else if (_base_status == BTL_BASE_STATUS.STR) return EQUIP_APTITUDE.SUB;
 			}
 			break;
-		case GameDataCommon.JOB.KAISHOU:
+		case GameDataCommon.JOB.BARD:
 			{
 				if (_base_status == BTL_BASE_STATUS.DEX) return EQUIP_APTITUDE.MAIN;
 				else if (_base_status == BTL_BASE_STATUS.QUI) return EQUIP_APTITUDE.SUB;

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Quest;
 using Common;
 
 
@@ -66,7 +65,7 @@ public class GDSExpressionFunc
 		if(_argc > 0) {
 			uint	crc = _argv[0].GetValueU32();
 			// Returns 0 when the quest has no base status.
-			Quest.GDDQuestStatus.BaseStatus		base_status = PlayDataManager.QuestStatus.GetBaseStatus(crc);
+			GDDQuestStatus.BaseStatus		base_status = PlayDataManager.QuestStatus.GetBaseStatus(crc);
 			if(base_status != null) {
 				phase = base_status.PhaseNo;
 			}
@@ -82,7 +81,7 @@ public class GDSExpressionFunc
 			int							phase       = _argv[1].GetValueS32();
 			int							purpose_no  = _argv[2].GetValueS32();
 			// False when the quest is not active.
-			Quest.GDDQuestStatus.ActiveStatus	active_status = PlayDataManager.QuestStatus.SearchActiveStatus(quest_id);
+			GDDQuestStatus.ActiveStatus	active_status = PlayDataManager.QuestStatus.SearchActiveStatus(quest_id);
 			if(active_status != null) {
 				// An earlier phase than the current one counts as cleared. Only the current phase
 				// checks the individual purpose flag; later phases are false.
@@ -107,7 +106,7 @@ public class GDSExpressionFunc
 	{
 		int count = 0;
 		if(_argc >= 2) {
-			Quest.GDDQuestStatus.ActiveStatus	active_status = PlayDataManager.QuestStatus.SearchActiveStatus(_argv[0].GetValueU32());
+			GDDQuestStatus.ActiveStatus	active_status = PlayDataManager.QuestStatus.SearchActiveStatus(_argv[0].GetValueU32());
 			if(active_status != null) {
 				// The second argument is the purpose number passed to GetKeyCount. Returns 0 when
 				// the quest is not active or fewer than two arguments are given.
@@ -392,9 +391,9 @@ public class GDSExpressionFunc
 			byte lv = 0;
 		   
 		    int   jobCnt = PlayDataManager.PlayerData.PlayerStatus.JobLv.Length;
-		    GameDataCommon.JOB    job = GameDataCommon.JOB.FIGHTER;
+		    GameDataCommon.JOB    job = GameDataCommon.JOB.SOLDIER;
 		    
-		    // Checks at most the first four jobs starting at FIGHTER, in enum order, and never
+		    // Checks at most the first four jobs starting at SOLDIER, in enum order, and never
 		    // more than JobLv holds. True as soon as two of them report a job change.
 		    for (int i = 0; i < 4; i++) {
 		      if (i >= jobCnt)

@@ -463,7 +463,8 @@ public class GDSFieldConfig:GDSBase {
 			if(type == OBJECT_TYPE.ENTER_SELECT) {
 				if(IsCmdExist()) {
 					foreach(GDSRunCmd.CallInfo call_info in cmd_list) {
-						if(call_info.cmd_id != (uint)GDSRunCmd.ID.ID_SET_CATEGORY_ENTER_IN_HERE) { continue; }
+						GDSRunCmd.Cmd cmd = GameDataManager.RunCmd.SearchCmd(call_info.cmd_id);
+						if(cmd == null || cmd.func_name != "SetCategoryEnterInHere") { continue; }
 						// Argument 0 is skipped. The remaining arguments are treated as map ids,
 						// and any one not yet visited marks the object as new.
 						for(int i = 1; i < call_info.args.Length; ++i) {

@@ -111,4 +111,65 @@ public class GameDataCommon
 
 		NUM,
 	}
+
+	//採集の種類 (PickingManager.PickingType と同じ並び)
+	public enum PickingType
+	{
+		None = -1,
+		Cut,			//樵
+		Mine,			//採掘
+		Dig,			//発掘
+		MagicShine,		//魔法光掘り
+	}
+
+	//曜日 (1:日曜 ～ 7:土曜)
+	public enum DAY_OF_WEEK
+	{
+		NONE = 0,
+		SUN,
+		MON,
+		TUE,
+		WED,
+		THU,
+		FRI,
+		SAT,
+
+		NULL = NONE,
+	}
+
+	public static System.DayOfWeek GetSystemDayOfWeek(DAY_OF_WEEK _day)
+	{
+		return (System.DayOfWeek)((int)_day - (int)DAY_OF_WEEK.SUN);
+	}
+
+	//------------------------------------------------------------
+	// 共通参照 (GameDataManager / PlayDataManager が設定する)
+	//------------------------------------------------------------
+	public static GDSText SystemText;
+	public static GDSText CharaText;
+	public static GDSText BattleText;
+	public static GDSExpression Expression;
+	public static GDSSoundData SoundData;
+	public static GDSCharaConfig CharaConfig;
+	public static GDSCharaBtlCmd CharaBattleCommand;
+	public static GDSEffectBtlCmd EffectBattleCommand;
+	public static GDSBtlStEff BattleStEffect;
+	public static GDSOutSideParam OutSideParam;
+	public static GDSRideConfig RideConfig;
+	public static GDSMapData MapData;
+	public static GDSText PrincessText;
+	public static GDSText TitleText;
+	public static GDSAchieveConfig AchieveConfig;
+	public static GDSText ItemText;
+	public static GDSAchieveTitleConfig AchieveTitleConfig;
+	public static GDSBannerConfig BannerConfig;
+	public static GDSStEffData SteffData;
+	public static GDSDungeonConfig DungeonConfig;
+
+	public static IGDDInventoryStatus InventoryStatus;
+	public static IGDDFlagStatus FlagStatus;
+	public static IGDDDungeonStatus DungeonStatus;
+
+	public static int BTL_ATTACK_STATUS_NUM;
+	public static int DROP_ITEM_TOTAL_NUM;
 }

@@ -257,8 +257,8 @@ public class GameDataManager
 		}
 
 		// 関数呼び出しクラスの実体を作成
-		global::Expression.FuncInstance = new GDSExpressionFunc();
-		global::RunCmd.RunCmdFunc = new GDSRunCmdFunc();
+		Expression.FuncInstance = new GDSExpressionFunc();
+		RunCmd.RunCmdFunc = new GDSRunCmdFunc();
 	}
 
 	/// <summary>

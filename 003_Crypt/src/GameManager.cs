@@ -1,6 +1,6 @@
 using Common;
 using libgss;
-using Net.ApiCommonData;
+using static Net.ApiCommonData;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -358,7 +358,7 @@ public class GameManager : MonoBehaviour
 
 					if (m_is_skip_flag)
 					{
-						Log.PrintSystem("Run Skip", Log.Level.Verbose);
+						Log.PrintSystem("Run Skip", Log.Level.Default);
 
 						if (m_skip_func != null)
 						{
@@ -506,7 +506,7 @@ public class GameManager : MonoBehaviour
         // Casts again from a moved origin after each rejected hit, so colliders behind disabled
         // colliders, faded panels or clipped-out areas can still be found. Returns false once
         // nothing more is hit within 10000 units.
-        while (Physics.Raycast(_ray, out _hit, 10000f))
+        while (UnityEngine.Physics.Raycast(_ray, out _hit, 10000f))
         {
             bool resetRay = false;
             //それが見えているかを検討
@@ -567,7 +567,7 @@ public class GameManager : MonoBehaviour
     /// </summary>
     public static void EnableUIControl()
     {
-        UICtrlManager.EnableControl(ControlType.Touch);
+        UICtrlManager.EnableControl(ControlType.Menu);
     }
 
     /// <summary>
@@ -575,7 +575,7 @@ public class GameManager : MonoBehaviour
     /// </summary>
     public static void DisableUIControl()
     {
-        UICtrlManager.DisableControl(ControlType.Touch);
+        UICtrlManager.DisableControl(ControlType.Menu);
     }
 
     /// <summary>
@@ -585,11 +585,11 @@ public class GameManager : MonoBehaviour
     {
         if (_enable)
         {
-            UICtrlManager.EnableControl(ControlType.Touch);
+            UICtrlManager.EnableControl(ControlType.Menu);
         }
         else
         {
-            UICtrlManager.DisableControl(ControlType.Touch);
+            UICtrlManager.DisableControl(ControlType.Menu);
         }
     }
 
@@ -598,7 +598,7 @@ public class GameManager : MonoBehaviour
     /// </summary>
     public static bool IsEnableUIControl()
     {
-        return UICtrlManager.IsEnableControl(ControlType.Touch);
+        return UICtrlManager.IsEnableControl(ControlType.Menu);
     }
 
     /// <summary>

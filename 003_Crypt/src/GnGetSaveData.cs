@@ -65,7 +65,7 @@ public class GnGetSaveData
 		GameDataManager.FlagConfig.CalcRecoverFlag();
 		
 		// バージョン更新
-		GameDataManager.DataVersion.UpdateVersion( GDSDataVersion.TYPE._LATEST_END_ );
+		GameDataManager.DataVersion.UpdateVersion( GDSDataVersion.TYPE.ALL );
 	}
 	
 	/////////////////////////////////////////////////////////////////////////////
@@ -194,7 +194,7 @@ public class GnGetSaveData
 			Debug.Log("GetAllSaveDataStep::InvitationCode");
 			
 			Net.GameDataStoredAction.RequestParam_get_gamedata_by_name gdPrm = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-			gdPrm.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.INVITATION_CODE;
+			gdPrm.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.invitation_code;
 			
 			actionTask.Add(
 					Net.ActionApi.GameDataStored_get_gamedata_by_name(gdPrm),
@@ -238,7 +238,7 @@ public class GnGetSaveData
 				|| PlayDataManager.NetworkSystemData.chrgStatusUp) {//SUCGチャージ
 				Debug.Log("GetAllSaveDataStep::CardStatus");
 				Net.GameDataStoredAction.RequestParam_get_gamedata_by_name gdPrmCard = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-				gdPrmCard.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.CARD_STATUS;
+				gdPrmCard.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.card_status;
 				
 				actionTaskCard.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(gdPrmCard),
 						NetTaskData.UpdateCardStatus, null);
@@ -289,7 +289,7 @@ public class GnGetSaveData
 				if(svSync == 0 || GnUtil.IsSvGameDataSync(NetTask.GameDataType.AvatarInformation, svSync)){
 					Debug.Log("GetAllSaveDataStep::AvatarInformation");
 					Net.GameDataStoredAction.RequestParam_get_gamedata_by_name gdPrmAvatar = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-					gdPrmAvatar.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.AVATAR_INFORMATION;
+					gdPrmAvatar.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.avatar_information;
 
 				itemActionTask.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(gdPrmAvatar),
 						NetTaskData.UpdateAvatarInformation, null);
@@ -299,7 +299,7 @@ public class GnGetSaveData
 				if (svSync == 0 || GnUtil.IsSvGameDataSync(NetTask.GameDataType.AgeCode, svSync)) {
 					Debug.Log("GetAllSaveDataStep::AgeCode");
 					Net.GameDataStoredAction.RequestParam_get_gamedata_by_name gdPrmAgeCode = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-					gdPrmAgeCode.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.AGE_CODE;
+					gdPrmAgeCode.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.age_cd;
 					
 					itemActionTask.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(gdPrmAgeCode),
 							NetTaskData.UpdateAgeCode, null);
@@ -309,7 +309,7 @@ public class GnGetSaveData
 				if (svSync == 0 || GnUtil.IsSvGameDataSync(NetTask.GameDataType.Gender, svSync)) {
 					Debug.Log("GetAllSaveDataStep::Gender");
 					Net.GameDataStoredAction.RequestParam_get_gamedata_by_name gdPrmGender = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-					gdPrmGender.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.GENDER;
+					gdPrmGender.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.gender;
 					
 					itemActionTask.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(gdPrmGender),
 					                   NetTaskData.UpdateGender, null);
@@ -319,7 +319,7 @@ public class GnGetSaveData
 				if (svSync == 0 || GnUtil.IsSvGameDataSync(NetTask.GameDataType.BehaviorStatus, svSync)) {
 					Debug.Log("GetAllSaveDataStep::BehaviorStatus");
 					Net.GameDataStoredAction.RequestParam_get_gamedata_by_name gdPrmBType = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-					gdPrmBType.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.BEHAVIOR_STATUS;
+					gdPrmBType.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.behavior_status;
 					
 					itemActionTask.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(gdPrmBType),
 					                   NetTaskData.UpdateBehaviorStatus, null);
@@ -336,7 +336,7 @@ public class GnGetSaveData
 				if (svSync == 0 || GnUtil.IsSvGameDataSync(NetTask.GameDataType.StorageAll, svSync)) {
 					Debug.Log("GetAllSaveDataStep::StorageAll");
 					Net.GameDataStoredAction.RequestParam_get_gamedata_by_name gdPrmStrgAll = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-					gdPrmStrgAll.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.STORAGE_ALL;
+					gdPrmStrgAll.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.common_item;
 					
 					itemActionTask.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(gdPrmStrgAll),
 							NetTaskData.UpdateStorageAll, null);
@@ -346,7 +346,7 @@ public class GnGetSaveData
 				if (svSync == 0 || GnUtil.IsSvGameDataSync(NetTask.GameDataType.ChargeItem, svSync)) {
 					Debug.Log("GetAllSaveDataStep::ChargeItem");
 					Net.GameDataStoredAction.RequestParam_get_gamedata_by_name gdPrmChrgItem = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-					gdPrmChrgItem.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.CHARGE_ITEM;
+					gdPrmChrgItem.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.charge_item;
 					
 					itemActionTask.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(gdPrmChrgItem),
 							NetTaskData.UpdateChargeItem, null);
@@ -356,7 +356,7 @@ public class GnGetSaveData
 				if (svSync == 0 || GnUtil.IsSvGameDataSync(NetTask.GameDataType.Content, svSync)) {
 					Debug.Log("GetAllSaveDataStep::Content");
 					Net.GameDataStoredAction.RequestParam_get_gamedata_by_name gdPrmContents = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-					gdPrmContents.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.CONTENT;
+					gdPrmContents.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.content;
 					
 					itemActionTask.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(gdPrmContents),
 							NetTaskData.UpdateContent, null);
@@ -366,7 +366,7 @@ public class GnGetSaveData
 				if (svSync == 0 || GnUtil.IsSvGameDataSync(NetTask.GameDataType.ClientContext, svSync)) {
 					Debug.Log("GetAllSaveDataStep::ClientContext");
 					Net.GameDataStoredAction.RequestParam_get_gamedata_by_name gdPrmClientContext = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-					gdPrmClientContext.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.CLIENT_CONTEXT;
+					gdPrmClientContext.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.client_context;
 					
 					itemActionTask.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(gdPrmClientContext),
 							NetTaskData.UpdateClientContext, null);
@@ -376,7 +376,7 @@ public class GnGetSaveData
 				if (svSync == 0 || GnUtil.IsSvGameDataSync(NetTask.GameDataType.BattleJob, svSync)) {
 					Debug.Log("GetAllSaveDataStep::BattleJob");
 					Net.GameDataStoredAction.RequestParam_get_gamedata_by_name gdPrmJob = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-					gdPrmJob.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.BATTLE_JOB;
+					gdPrmJob.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.battle_job;
 					
 					itemActionTask.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(gdPrmJob),
 							NetTaskData.UpdateBattleJob, null);
@@ -386,7 +386,7 @@ public class GnGetSaveData
 				if (svSync == 0 || GnUtil.IsSvGameDataSync(NetTask.GameDataType.Gold, svSync)) {
 					Debug.Log("GetAllSaveDataStep::Gold");
 					Net.GameDataStoredAction.RequestParam_get_gamedata_by_name gdPrmGold = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-					gdPrmGold.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.GOLD;
+					gdPrmGold.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.gold;
 					
 					itemActionTask.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(gdPrmGold),
 							NetTaskData.UpdateGold, null);
@@ -399,7 +399,7 @@ public class GnGetSaveData
 					// stays true even if this batch later fails.
 					m_is_done_sync_quest_status = true;
 					Net.GameDataStoredAction.RequestParam_get_gamedata_by_name gdPrmQuestStatus = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-					gdPrmQuestStatus.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.QUEST_STATUS_ALL;
+					gdPrmQuestStatus.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.quest_status;
 
                     itemActionTask.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(gdPrmQuestStatus),
 						delegate(Net.ActionResult a, System.Object b)
@@ -412,7 +412,7 @@ public class GnGetSaveData
 				if (svSync == 0 || GnUtil.IsSvGameDataSync(NetTask.GameDataType.PrincessStatus, svSync)) {
 					Debug.Log("GetAllSaveDataStep::PrincessStatus");
 					Net.GameDataStoredAction.RequestParam_get_gamedata_by_name gdPrmPrincess = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-					gdPrmPrincess.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.PRINCESS_STATUS;
+					gdPrmPrincess.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.princess_status;
 					
 					itemActionTask.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(gdPrmPrincess),
 							NetTaskData.UpdatePrincessStatus, null);
@@ -422,7 +422,7 @@ public class GnGetSaveData
 				if (svSync == 0 || GnUtil.IsSvGameDataSync(NetTask.GameDataType.BarMessage, svSync)) {
 					Debug.Log("GetAllSaveDataStep::BarMessage");
 					Net.GameDataStoredAction.RequestParam_get_gamedata_by_name gdPrmBarMessage = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-					gdPrmBarMessage.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.BAR_MESSAGE;
+					gdPrmBarMessage.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.bar_message;
 					
 					itemActionTask.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(gdPrmBarMessage),
 					                   NetTaskData.UpdateBarMessage, null);
@@ -487,7 +487,7 @@ public class GnGetSaveData
 				if (svSync == 0 || GnUtil.IsSvGameDataSync(NetTask.GameDataType.ProductionJob, svSync)) {
 					Debug.Log("GetAllSaveDataStep::ProductionJob");
 					Net.GameDataStoredAction.RequestParam_get_gamedata_by_name gdPrmPJob = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-					gdPrmPJob.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.PRODUCTION_JOB;
+					gdPrmPJob.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.production_job;
 					
 					populationTask.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(gdPrmPJob),
 							NetTaskData.UpdateProductionJob, null);
@@ -497,7 +497,7 @@ public class GnGetSaveData
 				if (svSync == 0 || GnUtil.IsSvGameDataSync(NetTask.GameDataType.GatherSkill, svSync)) {
 					Debug.Log("GetAllSaveDataStep::GatherSkill");
 					Net.GameDataStoredAction.RequestParam_get_gamedata_by_name gdPrmGSkill = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-					gdPrmGSkill.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.GATHER_SKILL;
+					gdPrmGSkill.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.gather_skill;
 					
 					populationTask.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(gdPrmGSkill),
 							NetTaskData.UpdateGatherSkill, null);
@@ -507,7 +507,7 @@ public class GnGetSaveData
 				if(svSync == 0 || GnUtil.IsSvGameDataSync(NetTask.GameDataType.Equipment, svSync)){
 					Debug.Log("GetAllSaveDataStep::Equipment");
 					Net.GameDataStoredAction.RequestParam_get_gamedata_by_name gdPrmEquip = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-					gdPrmEquip.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.EQUIPMENT;
+					gdPrmEquip.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.equipment;
 
 				populationTask.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(gdPrmEquip),
 						NetTaskData.UpdateEquipment, null);
@@ -517,7 +517,7 @@ public class GnGetSaveData
 				if (svSync == 0 || GnUtil.IsSvGameDataSync(NetTask.GameDataType.Fellows, svSync)) {
 					Debug.Log("GetAllSaveDataStep::Fellows");
 					Net.GameDataStoredAction.RequestParam_get_gamedata_by_name gdPrmFellows = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-					gdPrmFellows.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.FELLOWS;
+					gdPrmFellows.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.fellows;
 					
 					populationTask.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(gdPrmFellows),
 							NetTaskData.UpdateFellows, null);
@@ -527,7 +527,7 @@ public class GnGetSaveData
 				if(svSync == 0 || GnUtil.IsSvGameDataSync(NetTask.GameDataType.ProgressStatus, svSync)){
 					Debug.Log("GetAllSaveDataStep::ProgressStatus");
 					Net.GameDataStoredAction.RequestParam_get_gamedata_by_name gdPrmProgStatus = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-					gdPrmProgStatus.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.PROGRESS_STATUS;
+					gdPrmProgStatus.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.progress_status;
 
 					populationTask.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(gdPrmProgStatus),
 							NetTaskData.UpdateProgressStatus, null);
@@ -538,8 +538,8 @@ public class GnGetSaveData
 				if(!GnUtil.IsSvGameDataSync(NetTask.GameDataType.ProgressStatus, svSync) && GnUtil.IsSvGameDataSync(NetTask.GameDataType.ProgressStatus_LvupStatus, svSync)){
 					Debug.Log("GetAllSaveDataStep::ProgressStatus_LvupStatus");
 					Net.GameDataStoredAction.RequestParam_get_gamedata_by_name gdPrmProgStatus = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-					gdPrmProgStatus.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.PROGRESS_STATUS;
-					gdPrmProgStatus.sub_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataSubType.PROGRESS_STATUS_LVUP_STATUS;
+					gdPrmProgStatus.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.progress_status;
+					gdPrmProgStatus.sub_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataSubType.level_up_status;
 					
 					populationTask.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(gdPrmProgStatus),
 					                   NetTaskData.UpdateProgressStatus_LevelUpStatus, null);
@@ -556,7 +556,7 @@ public class GnGetSaveData
 				if (svSync == 0 || GnUtil.IsSvGameDataSync(NetTask.GameDataType.Content, svSync)) {
 					Debug.Log("GetAllSaveDataStep::ContentLate");
 					Net.GameDataStoredAction.RequestParam_get_gamedata_by_name gdPrmContent = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-					gdPrmContent.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.CONTENT;
+					gdPrmContent.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.content;
 					
 					populationTask.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(gdPrmContent),
 							NetTaskData.UpdateContentLate, null);
@@ -566,7 +566,7 @@ public class GnGetSaveData
 				if(svSync == 0 || GnUtil.IsSvGameDataSync(NetTask.GameDataType.DungeonStatusAll, svSync)){
 					Debug.Log("GetAllSaveDataStep::DungeonStatusAll");
 					Net.GameDataStoredAction.RequestParam_get_gamedata_by_name gdPrmDungeonStatus = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-					gdPrmDungeonStatus.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.DUNGEON_STATUS_ALL;
+					gdPrmDungeonStatus.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.dungeon_status;
 
 					populationTask.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(gdPrmDungeonStatus),
 							NetTaskData.UpdateDungeonStatusAll, null);
@@ -624,7 +624,7 @@ public class GnGetSaveData
 					uint loc_cd = PlayDataManager.PlayerData.CurMapID;
 
 					Net.GameDataStoredAction.RequestParam_get_gamedata_by_field prm_dungeon = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_field();
-					prm_dungeon.gamedata_field_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_field.GameDataFieldType.DUNGEON_DATA;
+					prm_dungeon.gamedata_field_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_field.GameDataFieldType.dungeon_status;
 					prm_dungeon.dungeon.SetupLocationID((int)loc_cd);
 
 					otherActionTask.Add(Net.ActionApi.GameDataStored_get_gamedata_by_field(prm_dungeon), NetTaskData.UpdateDungeonData, null);
@@ -633,7 +633,7 @@ public class GnGetSaveData
 				if (svSync == 0) {
 					Debug.Log("GetAllSaveDataStep::Achivement");
 					Net.GameDataStoredAction.RequestParam_get_gamedata_by_name gdPrmContents = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-					gdPrmContents.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.ACHIVEMENT;
+					gdPrmContents.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.achievement;
 					
 					otherActionTask.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(gdPrmContents),
 							NetTaskData.UpdateAchivement, null);
@@ -642,7 +642,7 @@ public class GnGetSaveData
 				if (svSync == 0) {
 					Debug.Log("GetAllSaveDataStep::login_bonus");
 					Net.GameDataStoredAction.RequestParam_get_gamedata_by_name gdLoginBonus = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-					gdLoginBonus.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.LOGIN_BONUS;
+					gdLoginBonus.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.login_bonus;
 					
 					otherActionTask.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(gdLoginBonus),
 							NetTaskData.UpdateLoginBonus, null);
@@ -651,7 +651,7 @@ public class GnGetSaveData
 				if (svSync == 0) {
 					Debug.Log("GetAllSaveDataStep::ConditionStore");
 					Net.GameDataStoredAction.RequestParam_get_gamedata_by_name gdConditionStore = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-					gdConditionStore.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.CONDITION_STORE;
+					gdConditionStore.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.condition_store;
 					
 					otherActionTask.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(gdConditionStore),
 							NetTaskData.UpdateConditionStore, null);
@@ -724,7 +724,7 @@ public class GnGetSaveData
 						}
 						targetData.rank = m_encount_box.rank;
 						// 宝箱類開放専用のためフェアリーコインなし
-						targetData.fairy_coin_pattern = Net.EncounterTreasureboxStoredAction.RequestParam_encounter_treasurebox_result.FairyCoinPattern.NONE;
+						targetData.fairy_coin_pattern = Net.EncounterTreasureboxStoredAction.RequestParam_encounter_treasurebox_result.FairyCoinPattern.NoUse;
 						
 						// These two flags are set just before Regist, so they apply to this chest
 						// request only.
@@ -734,7 +734,7 @@ public class GnGetSaveData
 						
 						m_get_all_save_data_state = GetAllSaveDataState.WaitEscapeProgress;
 					} else if( mapBase != null && mapBase.point_type == GDSMapConfig.POINT_TYPE.DUNGEON &&
-                              dungeonData != null && dungeonData.CurrentScreen == DungeonScreenType.Entrance && dungeonData.CurrentRankId == 0) {
+                              dungeonData != null && dungeonData.CurrentScreen == DungeonState.Screen.Rank && dungeonData.CurrentRankId == 0) {
 						//ご使用中ルートがセットされているので、リセットする
                         Net.DungeonBattleStoredAction.RequestParam_exit_dungeon targetData = new Net.DungeonBattleStoredAction.RequestParam_exit_dungeon();
 						m_get_all_save_data_handle = NetTask.Regist(Net.ActionApi.DungeonBattleStored_exit_dungeon( targetData ), null, false, false, 0);
@@ -742,14 +742,14 @@ public class GnGetSaveData
 						m_get_all_save_data_state = GetAllSaveDataState.WaitDungeonExitProgress;
 					} else	if( mapBase != null && mapBase.is_dungeon &&
 						dungeonData != null && dungeonData.CurrentRank != null && dungeonData.CurrentCourse != null &&
-						dungeonData.CurrentScreen == DungeonScreenType.Route && dungeonData.CurrentCourse.PointList == null ) {
+						dungeonData.CurrentScreen == DungeonState.Screen.Search && dungeonData.CurrentCourse.PointList == null ) {
 						//序盤離脱だったので、ルートを最初から遊べる状態にする
 						Net.DungeonBattleStoredAction.RequestParam_route_give_up targetData = new Net.DungeonBattleStoredAction.RequestParam_route_give_up();
 						// Gives up the route at the current rank and type, so the route can be
 						// played again from its start.
 						targetData.dungeon_id = (int)PlayDataManager.PlayerData.CurMapID;
 						targetData.rank = dungeonData.CurrentRankId;
-						targetData.type = dungeonData.CurrentRank.IsEvent ? Net.ApiCommonData.DungeonType.EVENT:Net.ApiCommonData.DungeonType.MAIN;
+						targetData.type = dungeonData.CurrentRank.IsEvent ? Net.ApiCommonData.DungeonType.Event:Net.ApiCommonData.DungeonType.Normal;
 						targetData.pointer_stone = false;
 						
 						m_get_all_save_data_handle = NetTask.Regist(Net.ActionApi.DungeonBattleStored_route_give_up(targetData), null, false, false, 0);

@@ -26,7 +26,7 @@ public class GnLogin
 	public delegate void AssetDownloadEventParamDelegate( AssetDownloader.ProgressInfo _info, object _param = null );
 	public event AssetDownloadEventParamDelegate OnSetupDownloadMenu;
 	//  アセットエラー発生
-	public event Action OnError;
+	public event System.Action OnError;
 	//  共通非同期ダウンロード初期化関数
 	private void InitAssetDownloadEventDelegate() {
 		// Each Init drops all handlers from the previous run, so callers subscribe after calling
@@ -1316,7 +1316,7 @@ public class GnLogin
 		case TouchStartConnectionState.RequestLoadLocalSave:
 			{	//  ローカルセーブロード
 				// A newer downloaded data version forces a full server sync.
-				if ( GameDataManager.DataVersion.CheckVersion( GDSDataVersion.TYPE.DLDATA ) ) {
+				if ( GameDataManager.DataVersion.CheckVersion( GDSDataVersion.TYPE.ALL ) ) {
 					PlayDataManager.NetworkSystemData.syncForce = true;
 				}
 				GDDPlayerData pd				= PlayDataManager.PlayerData;

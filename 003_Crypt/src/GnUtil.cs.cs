@@ -56,10 +56,10 @@ public class GnUtil
         // EquipmentInfoToCharaStatusParts always returns false, so this branch always runs and
         // MAIN/SUB weapon are set after the transform weapon, overwriting MAIN_WEAPON when both
         // exist.
-        if (!EquipmentInfoToCharaStatusParts(_eq, _chr, Net.ApiCommonData.EquipmentPart.TRANSFORM_WEAPON, GDDCharaStatus.EQUIUP_PARTS.MAIN_WEAPON))
+        if (!EquipmentInfoToCharaStatusParts(_eq, _chr, Net.ApiCommonData.EquipmentPart.both_hands, GDDCharaStatus.EQUIUP_PARTS.MAIN_WEAPON))
         {
-            EquipmentInfoToCharaStatusParts(_eq, _chr, Net.ApiCommonData.EquipmentPart.MAIN_WEAPON, GDDCharaStatus.EQUIUP_PARTS.MAIN_WEAPON);
-            EquipmentInfoToCharaStatusParts(_eq, _chr, Net.ApiCommonData.EquipmentPart.SUB_WEAPON, GDDCharaStatus.EQUIUP_PARTS.SUB_WEAPON);
+            EquipmentInfoToCharaStatusParts(_eq, _chr, Net.ApiCommonData.EquipmentPart.right_hand, GDDCharaStatus.EQUIUP_PARTS.MAIN_WEAPON);
+            EquipmentInfoToCharaStatusParts(_eq, _chr, Net.ApiCommonData.EquipmentPart.left_hand, GDDCharaStatus.EQUIUP_PARTS.SUB_WEAPON);
         }
         // If no weapon came from the server, the job's first initial equipment is put in the main
         // weapon slot so the character is never left without one.
@@ -70,15 +70,15 @@ public class GnUtil
                 _chr.SetEquip( GDDCharaStatus.EQUIUP_PARTS.MAIN_WEAPON, param.init_equip[0], 0, null, true );
             }
         }
-        EquipmentInfoToCharaStatusParts(_eq, _chr, Net.ApiCommonData.EquipmentPart.HEAD, GDDCharaStatus.EQUIUP_PARTS.HEAD);
-        EquipmentInfoToCharaStatusParts(_eq, _chr, Net.ApiCommonData.EquipmentPart.BODY, GDDCharaStatus.EQUIUP_PARTS.BODY);
-        EquipmentInfoToCharaStatusParts(_eq, _chr, Net.ApiCommonData.EquipmentPart.GLOVES, GDDCharaStatus.EQUIUP_PARTS.ARM);
-        EquipmentInfoToCharaStatusParts(_eq, _chr, Net.ApiCommonData.EquipmentPart.BELT, GDDCharaStatus.EQUIUP_PARTS.WAIST);
-        EquipmentInfoToCharaStatusParts(_eq, _chr, Net.ApiCommonData.EquipmentPart.SHOES, GDDCharaStatus.EQUIUP_PARTS.LEG);
-        EquipmentInfoToCharaStatusParts(_eq, _chr, Net.ApiCommonData.EquipmentPart.ACCESSORY1, GDDCharaStatus.EQUIUP_PARTS.ACCESSORY1);
-        EquipmentInfoToCharaStatusParts(_eq, _chr, Net.ApiCommonData.EquipmentPart.ACCESSORY2, GDDCharaStatus.EQUIUP_PARTS.ACCESSORY2);
-        EquipmentInfoToCharaStatusParts(_eq, _chr, Net.ApiCommonData.EquipmentPart.ACCESSORY3, GDDCharaStatus.EQUIUP_PARTS.ACCESSORY3);
-        EquipmentInfoToCharaStatusParts(_eq, _chr, Net.ApiCommonData.EquipmentPart.CRYSTAL, GDDCharaStatus.EQUIUP_PARTS.CRYSTAL);
+        EquipmentInfoToCharaStatusParts(_eq, _chr, Net.ApiCommonData.EquipmentPart.helm, GDDCharaStatus.EQUIUP_PARTS.HEAD);
+        EquipmentInfoToCharaStatusParts(_eq, _chr, Net.ApiCommonData.EquipmentPart.armor, GDDCharaStatus.EQUIUP_PARTS.BODY);
+        EquipmentInfoToCharaStatusParts(_eq, _chr, Net.ApiCommonData.EquipmentPart.glove, GDDCharaStatus.EQUIUP_PARTS.ARM);
+        EquipmentInfoToCharaStatusParts(_eq, _chr, Net.ApiCommonData.EquipmentPart.torso, GDDCharaStatus.EQUIUP_PARTS.WAIST);
+        EquipmentInfoToCharaStatusParts(_eq, _chr, Net.ApiCommonData.EquipmentPart.foot, GDDCharaStatus.EQUIUP_PARTS.LEG);
+        EquipmentInfoToCharaStatusParts(_eq, _chr, Net.ApiCommonData.EquipmentPart.accessory1, GDDCharaStatus.EQUIUP_PARTS.ACCESSORY1);
+        EquipmentInfoToCharaStatusParts(_eq, _chr, Net.ApiCommonData.EquipmentPart.accessory2, GDDCharaStatus.EQUIUP_PARTS.ACCESSORY2);
+        EquipmentInfoToCharaStatusParts(_eq, _chr, Net.ApiCommonData.EquipmentPart.accessory3, GDDCharaStatus.EQUIUP_PARTS.ACCESSORY3);
+        EquipmentInfoToCharaStatusParts(_eq, _chr, Net.ApiCommonData.EquipmentPart.crystal, GDDCharaStatus.EQUIUP_PARTS.CRYSTAL);
     }
 
     // 装備情報をキャラステータスに設定
@@ -147,20 +147,20 @@ public class GnUtil
         }
         // A found transform weapon takes the main weapon slot and the normal main and sub weapons
         // are then skipped.
-        if (!EquipmentInfoToEquipHandleParts(_eq, _eqhdl, Net.ApiCommonData.EquipmentPart.TRANSFORM_WEAPON, GDDCharaStatus.EQUIUP_PARTS.MAIN_WEAPON))
+        if (!EquipmentInfoToEquipHandleParts(_eq, _eqhdl, Net.ApiCommonData.EquipmentPart.both_hands, GDDCharaStatus.EQUIUP_PARTS.MAIN_WEAPON))
         {
-            EquipmentInfoToEquipHandleParts(_eq, _eqhdl, Net.ApiCommonData.EquipmentPart.MAIN_WEAPON, GDDCharaStatus.EQUIUP_PARTS.MAIN_WEAPON);
-            EquipmentInfoToEquipHandleParts(_eq, _eqhdl, Net.ApiCommonData.EquipmentPart.SUB_WEAPON, GDDCharaStatus.EQUIUP_PARTS.SUB_WEAPON);
+            EquipmentInfoToEquipHandleParts(_eq, _eqhdl, Net.ApiCommonData.EquipmentPart.right_hand, GDDCharaStatus.EQUIUP_PARTS.MAIN_WEAPON);
+            EquipmentInfoToEquipHandleParts(_eq, _eqhdl, Net.ApiCommonData.EquipmentPart.left_hand, GDDCharaStatus.EQUIUP_PARTS.SUB_WEAPON);
         }
-        EquipmentInfoToEquipHandleParts(_eq, _eqhdl, Net.ApiCommonData.EquipmentPart.HEAD, GDDCharaStatus.EQUIUP_PARTS.HEAD);
-        EquipmentInfoToEquipHandleParts(_eq, _eqhdl, Net.ApiCommonData.EquipmentPart.BODY, GDDCharaStatus.EQUIUP_PARTS.BODY);
-        EquipmentInfoToEquipHandleParts(_eq, _eqhdl, Net.ApiCommonData.EquipmentPart.GLOVES, GDDCharaStatus.EQUIUP_PARTS.ARM);
-        EquipmentInfoToEquipHandleParts(_eq, _eqhdl, Net.ApiCommonData.EquipmentPart.BELT, GDDCharaStatus.EQUIUP_PARTS.WAIST);
-        EquipmentInfoToEquipHandleParts(_eq, _eqhdl, Net.ApiCommonData.EquipmentPart.SHOES, GDDCharaStatus.EQUIUP_PARTS.LEG);
-        EquipmentInfoToEquipHandleParts(_eq, _eqhdl, Net.ApiCommonData.EquipmentPart.ACCESSORY1, GDDCharaStatus.EQUIUP_PARTS.ACCESSORY1);
-        EquipmentInfoToEquipHandleParts(_eq, _eqhdl, Net.ApiCommonData.EquipmentPart.ACCESSORY2, GDDCharaStatus.EQUIUP_PARTS.ACCESSORY2);
-        EquipmentInfoToEquipHandleParts(_eq, _eqhdl, Net.ApiCommonData.EquipmentPart.ACCESSORY3, GDDCharaStatus.EQUIUP_PARTS.ACCESSORY3);
-        EquipmentInfoToEquipHandleParts(_eq, _eqhdl, Net.ApiCommonData.EquipmentPart.CRYSTAL, GDDCharaStatus.EQUIUP_PARTS.CRYSTAL);
+        EquipmentInfoToEquipHandleParts(_eq, _eqhdl, Net.ApiCommonData.EquipmentPart.helm, GDDCharaStatus.EQUIUP_PARTS.HEAD);
+        EquipmentInfoToEquipHandleParts(_eq, _eqhdl, Net.ApiCommonData.EquipmentPart.armor, GDDCharaStatus.EQUIUP_PARTS.BODY);
+        EquipmentInfoToEquipHandleParts(_eq, _eqhdl, Net.ApiCommonData.EquipmentPart.glove, GDDCharaStatus.EQUIUP_PARTS.ARM);
+        EquipmentInfoToEquipHandleParts(_eq, _eqhdl, Net.ApiCommonData.EquipmentPart.torso, GDDCharaStatus.EQUIUP_PARTS.WAIST);
+        EquipmentInfoToEquipHandleParts(_eq, _eqhdl, Net.ApiCommonData.EquipmentPart.foot, GDDCharaStatus.EQUIUP_PARTS.LEG);
+        EquipmentInfoToEquipHandleParts(_eq, _eqhdl, Net.ApiCommonData.EquipmentPart.accessory1, GDDCharaStatus.EQUIUP_PARTS.ACCESSORY1);
+        EquipmentInfoToEquipHandleParts(_eq, _eqhdl, Net.ApiCommonData.EquipmentPart.accessory2, GDDCharaStatus.EQUIUP_PARTS.ACCESSORY2);
+        EquipmentInfoToEquipHandleParts(_eq, _eqhdl, Net.ApiCommonData.EquipmentPart.accessory3, GDDCharaStatus.EQUIUP_PARTS.ACCESSORY3);
+        EquipmentInfoToEquipHandleParts(_eq, _eqhdl, Net.ApiCommonData.EquipmentPart.crystal, GDDCharaStatus.EQUIUP_PARTS.CRYSTAL);
     }
 
     // 装備情報を装備ハンドル形式に変換
@@ -196,20 +196,20 @@ public class GnUtil
         {
             _player.RemoveEquip((GDDCharaStatus.EQUIUP_PARTS)i, true);
         }
-        if (!EquipmentInfoToPlayerDataParts(_eq, _player, Net.ApiCommonData.EquipmentPart.TRANSFORM_WEAPON, GDDCharaStatus.EQUIUP_PARTS.MAIN_WEAPON))
+        if (!EquipmentInfoToPlayerDataParts(_eq, _player, Net.ApiCommonData.EquipmentPart.both_hands, GDDCharaStatus.EQUIUP_PARTS.MAIN_WEAPON))
         {
-            EquipmentInfoToPlayerDataParts(_eq, _player, Net.ApiCommonData.EquipmentPart.MAIN_WEAPON, GDDCharaStatus.EQUIUP_PARTS.MAIN_WEAPON);
-            EquipmentInfoToPlayerDataParts(_eq, _player, Net.ApiCommonData.EquipmentPart.SUB_WEAPON, GDDCharaStatus.EQUIUP_PARTS.SUB_WEAPON);
+            EquipmentInfoToPlayerDataParts(_eq, _player, Net.ApiCommonData.EquipmentPart.right_hand, GDDCharaStatus.EQUIUP_PARTS.MAIN_WEAPON);
+            EquipmentInfoToPlayerDataParts(_eq, _player, Net.ApiCommonData.EquipmentPart.left_hand, GDDCharaStatus.EQUIUP_PARTS.SUB_WEAPON);
         }
-        EquipmentInfoToPlayerDataParts(_eq, _player, Net.ApiCommonData.EquipmentPart.HEAD, GDDCharaStatus.EQUIUP_PARTS.HEAD);
-        EquipmentInfoToPlayerDataParts(_eq, _player, Net.ApiCommonData.EquipmentPart.BODY, GDDCharaStatus.EQUIUP_PARTS.BODY);
-        EquipmentInfoToPlayerDataParts(_eq, _player, Net.ApiCommonData.EquipmentPart.GLOVES, GDDCharaStatus.EQUIUP_PARTS.ARM);
-        EquipmentInfoToPlayerDataParts(_eq, _player, Net.ApiCommonData.EquipmentPart.BELT, GDDCharaStatus.EQUIUP_PARTS.WAIST);
-        EquipmentInfoToPlayerDataParts(_eq, _player, Net.ApiCommonData.EquipmentPart.SHOES, GDDCharaStatus.EQUIUP_PARTS.LEG);
-        EquipmentInfoToPlayerDataParts(_eq, _player, Net.ApiCommonData.EquipmentPart.ACCESSORY1, GDDCharaStatus.EQUIUP_PARTS.ACCESSORY1);
-        EquipmentInfoToPlayerDataParts(_eq, _player, Net.ApiCommonData.EquipmentPart.ACCESSORY2, GDDCharaStatus.EQUIUP_PARTS.ACCESSORY2);
-        EquipmentInfoToPlayerDataParts(_eq, _player, Net.ApiCommonData.EquipmentPart.ACCESSORY3, GDDCharaStatus.EQUIUP_PARTS.ACCESSORY3);
-        EquipmentInfoToPlayerDataParts(_eq, _player, Net.ApiCommonData.EquipmentPart.CRYSTAL, GDDCharaStatus.EQUIUP_PARTS.CRYSTAL);
+        EquipmentInfoToPlayerDataParts(_eq, _player, Net.ApiCommonData.EquipmentPart.helm, GDDCharaStatus.EQUIUP_PARTS.HEAD);
+        EquipmentInfoToPlayerDataParts(_eq, _player, Net.ApiCommonData.EquipmentPart.armor, GDDCharaStatus.EQUIUP_PARTS.BODY);
+        EquipmentInfoToPlayerDataParts(_eq, _player, Net.ApiCommonData.EquipmentPart.glove, GDDCharaStatus.EQUIUP_PARTS.ARM);
+        EquipmentInfoToPlayerDataParts(_eq, _player, Net.ApiCommonData.EquipmentPart.torso, GDDCharaStatus.EQUIUP_PARTS.WAIST);
+        EquipmentInfoToPlayerDataParts(_eq, _player, Net.ApiCommonData.EquipmentPart.foot, GDDCharaStatus.EQUIUP_PARTS.LEG);
+        EquipmentInfoToPlayerDataParts(_eq, _player, Net.ApiCommonData.EquipmentPart.accessory1, GDDCharaStatus.EQUIUP_PARTS.ACCESSORY1);
+        EquipmentInfoToPlayerDataParts(_eq, _player, Net.ApiCommonData.EquipmentPart.accessory2, GDDCharaStatus.EQUIUP_PARTS.ACCESSORY2);
+        EquipmentInfoToPlayerDataParts(_eq, _player, Net.ApiCommonData.EquipmentPart.accessory3, GDDCharaStatus.EQUIUP_PARTS.ACCESSORY3);
+        EquipmentInfoToPlayerDataParts(_eq, _player, Net.ApiCommonData.EquipmentPart.crystal, GDDCharaStatus.EQUIUP_PARTS.CRYSTAL);
     }
 
     // 装備情報をプレイヤーデータ形式に変換
@@ -296,7 +296,7 @@ public class GnUtil
         int job_idx = (_job == GameDataCommon.JOB.NONE) ? _player.PlayerStatus.CurJobIndex : GDDCharaStatus.GetJobIndex(_job);
         GDDPlayerData.EquipHandle eqhdl = _player.EquipHandleList[job_idx];
 
-        _info.head_visible_type = _player.PlayerStatus.HelmVisible;
+        _info.head_visible_type = (Net.ApiCommonData.AvatartInfo.HeadVisibleType)_player.PlayerStatus.HelmVisible;
         return EquipHandleToEquipmentInfo(eqhdl, ref _info.equip_info, (GameDataCommon.JOB)(job_idx + 1));
     }
 
@@ -337,7 +337,7 @@ public class GnUtil
             Net.ApiCommonData.EquipmentPart net_part = DecideNetEquipmentPart(equip_item.item_id, (GDDCharaStatus.EQUIUP_PARTS)chr_part_id, _job);
             Debug.Log("DecideNetEquipmentPart("+equip_item.item_id+", "+((GDDCharaStatus.EQUIUP_PARTS)chr_part_id).ToString()+" = "+net_part.ToString() );
             // Only parts 1..11 are written, matching the server list range.
-            if ((int)net_part < 12 && net_part > Net.ApiCommonData.EquipmentPart.INVALID)
+            if ((int)net_part < 12 && net_part > Net.ApiCommonData.EquipmentPart.None)
             {
                 _info.equip_list[(int)net_part] = net_equip_item;
             }
@@ -355,25 +355,25 @@ public class GnUtil
                 return EquipItemIdToNetEquipmentPart(_item_id, _job);
             }
             case GDDCharaStatus.EQUIUP_PARTS.CRYSTAL:
-                return Net.ApiCommonData.EquipmentPart.CRYSTAL;
+                return Net.ApiCommonData.EquipmentPart.crystal;
             case GDDCharaStatus.EQUIUP_PARTS.HEAD:
-                return Net.ApiCommonData.EquipmentPart.HEAD;
+                return Net.ApiCommonData.EquipmentPart.helm;
             case GDDCharaStatus.EQUIUP_PARTS.BODY:
-                return Net.ApiCommonData.EquipmentPart.BODY;
+                return Net.ApiCommonData.EquipmentPart.armor;
             case GDDCharaStatus.EQUIUP_PARTS.WAIST:
-                return Net.ApiCommonData.EquipmentPart.BELT;
+                return Net.ApiCommonData.EquipmentPart.torso;
             case GDDCharaStatus.EQUIUP_PARTS.ARM:
-                return Net.ApiCommonData.EquipmentPart.GLOVES;
+                return Net.ApiCommonData.EquipmentPart.glove;
             case GDDCharaStatus.EQUIUP_PARTS.LEG:
-                return Net.ApiCommonData.EquipmentPart.SHOES;
+                return Net.ApiCommonData.EquipmentPart.foot;
             case GDDCharaStatus.EQUIUP_PARTS.ACCESSORY1:
-                return Net.ApiCommonData.EquipmentPart.ACCESSORY1;
+                return Net.ApiCommonData.EquipmentPart.accessory1;
             case GDDCharaStatus.EQUIUP_PARTS.ACCESSORY2:
-                return Net.ApiCommonData.EquipmentPart.ACCESSORY2;
+                return Net.ApiCommonData.EquipmentPart.accessory2;
             case GDDCharaStatus.EQUIUP_PARTS.ACCESSORY3:
-                return Net.ApiCommonData.EquipmentPart.ACCESSORY3;
+                return Net.ApiCommonData.EquipmentPart.accessory3;
         }
-        return Net.ApiCommonData.EquipmentPart.INVALID;
+        return Net.ApiCommonData.EquipmentPart.None;
     }
 
     public static Net.ApiCommonData.EquipmentPart EquipItemIdToNetEquipmentPart(uint _item_id, GameDataCommon.JOB _job = GameDataCommon.JOB.NONE)
@@ -385,24 +385,18 @@ public class GnUtil
             switch (type)
             {
                 case GDSItemConfig.TYPE.CHARGE:
-                    return Net.ApiCommonData.EquipmentPart.CRYSTAL;
+                    return Net.ApiCommonData.EquipmentPart.crystal;
                 case GDSItemConfig.TYPE.PRESENT:
                 case GDSItemConfig.TYPE.CONSUME_QUEST:
-                    return Net.ApiCommonData.EquipmentPart.MAIN_WEAPON;
+                    return Net.ApiCommonData.EquipmentPart.right_hand;
                 case GDSItemConfig.TYPE.MASHROOM:
-                    return Net.ApiCommonData.EquipmentPart.SUB_WEAPON;
+                    return Net.ApiCommonData.EquipmentPart.left_hand;
                 case GDSItemConfig.TYPE.TRANSFORM:
                 {
-                    // For these two jobs a transform-type weapon is sent as the main weapon
-                    // instead of the transform slot.
-                    if (_job == GameDataCommon.JOB.GLADIATOR || _job == GameDataCommon.JOB.CARDINAL)
-                    {
-                        return Net.ApiCommonData.EquipmentPart.MAIN_WEAPON;
-                    }
-                    return Net.ApiCommonData.EquipmentPart.TRANSFORM_WEAPON;
+                    return Net.ApiCommonData.EquipmentPart.both_hands;
                 }
                 default:
-                    return Net.ApiCommonData.EquipmentPart.TRANSFORM_WEAPON;
+                    return Net.ApiCommonData.EquipmentPart.both_hands;
             }
         }
         else if (cat == GDSItemConfig.CATEGORY.ARMOR)
@@ -410,20 +404,20 @@ public class GnUtil
             switch (type)
             {
                 case GDSItemConfig.TYPE.CHARGE:
-                    return Net.ApiCommonData.EquipmentPart.HEAD;
+                    return Net.ApiCommonData.EquipmentPart.helm;
                 case GDSItemConfig.TYPE.MASHROOM:
-                    return Net.ApiCommonData.EquipmentPart.BODY;
+                    return Net.ApiCommonData.EquipmentPart.armor;
                 case GDSItemConfig.TYPE.PRESENT:
-                    return Net.ApiCommonData.EquipmentPart.BELT;
+                    return Net.ApiCommonData.EquipmentPart.torso;
                 case GDSItemConfig.TYPE.MAGIC_SHINE:
-                    return Net.ApiCommonData.EquipmentPart.GLOVES;
+                    return Net.ApiCommonData.EquipmentPart.glove;
                 case GDSItemConfig.TYPE.CONSUME_QUEST:
-                    return Net.ApiCommonData.EquipmentPart.SHOES;
+                    return Net.ApiCommonData.EquipmentPart.foot;
                 default:
-                    return Net.ApiCommonData.EquipmentPart.ACCESSORY1;
+                    return Net.ApiCommonData.EquipmentPart.accessory1;
             }
         }
-        return Net.ApiCommonData.EquipmentPart.INVALID;
+        return Net.ApiCommonData.EquipmentPart.None;
     }
     //ルーンハンドル情報を装備情報に変換
     // [引数] _prev_rune_slot   : 現ルーン情報
@@ -440,7 +434,7 @@ public class GnUtil
         }
         int rune_num = 0;
         // Both rune types use 8 slots.
-        if( _rune_type == Net.ApiCommonData.RuneType.ACTIVE ){
+        if( _rune_type == Net.ApiCommonData.RuneType.Skill ){
             rune_num = 8;
         }else{
             rune_num = 8;
@@ -494,7 +488,7 @@ public class GnUtil
         Net.ApiCommonData.RuneEquipInfo[] tRuneEquipInfo = new Net.ApiCommonData.RuneEquipInfo[8];
         for (int rune_id = 0; rune_id < 8; ++rune_id)
         {
-            tRuneEquipInfo[rune_id].type = Net.ApiCommonData.RuneType.ABILITY;
+            tRuneEquipInfo[rune_id].type = Net.ApiCommonData.RuneType.Ability;
             tRuneEquipInfo[rune_id].slot_idx = rune_id;
             tRuneEquipInfo[rune_id].rune_id = (int)PlayDataManager.InventoryStatus.GetItemID(tEquipHandle.ability_slot[rune_id]);
         }
@@ -831,12 +825,12 @@ public class GnUtil
             // Selections are sent as two-digit strings; a single bet sends one id, a chain bet
             // two.
             _bet.turtle_bet_id = new string[1] { _sel_1st.ToString("d2") };
-            _bet.turtle_bet_type = Net.ApiCommonData.BetType.SINGLE;
+            _bet.turtle_bet_type = Net.ApiCommonData.BetType.Win;
         }
         else
         {
             _bet.turtle_bet_id = new string[2] { _sel_1st.ToString("d2"), _sel_2nd.ToString("d2") };
-            _bet.turtle_bet_type = Net.ApiCommonData.BetType.CHAIN;
+            _bet.turtle_bet_type = Net.ApiCommonData.BetType.Exacta;
         }
         return true;
     }
@@ -848,10 +842,10 @@ public class GnUtil
     public static DungeonCourseType ToDungeonCourseType( Net.ApiCommonData.DungeonRouteInfo.RouteType _route_type )
     {
         switch(_route_type){
-        case Net.ApiCommonData.DungeonRouteInfo.RouteType.NEXT:  return DungeonCourseType.NORMAL;
-        case Net.ApiCommonData.DungeonRouteInfo.RouteType.JACK:  return DungeonCourseType.JACKPOT;
-        case Net.ApiCommonData.DungeonRouteInfo.RouteType.BOSS:  return DungeonCourseType.BOSS;
-        default: return DungeonCourseType.NORMAL;
+        case Net.ApiCommonData.DungeonRouteInfo.RouteType.Normal:  return DungeonCourseType.Normal;
+        case Net.ApiCommonData.DungeonRouteInfo.RouteType.Gold:  return DungeonCourseType.Gold;
+        case Net.ApiCommonData.DungeonRouteInfo.RouteType.Boss:  return DungeonCourseType.Boss;
+        default: return DungeonCourseType.Normal;
         }
     }
 
@@ -961,7 +955,7 @@ public class GnUtil
         for (int i = 0; i < _res_course.route_array.Length; ++i)
         {
             DungeonCourseType ctype = ToDungeonCourseType(_res_course.route_array[idx[i]]);
-            if (_is_boss_only && ctype != DungeonCourseType.BOSS)
+            if (_is_boss_only && ctype != DungeonCourseType.Boss)
             {
                 continue;
             }
@@ -997,8 +991,8 @@ public class GnUtil
             return false;
         }
         // route_progress is indexed by _idx and must be as long as route_array.
-        _course.IsCleared = _res_course.route_progress[_idx] == Net.ApiCommonData.DungeonRouteInfo.RouteProgressType.CLEAR;
-        _course.IsOpened = _res_course.route_progress[_idx] != Net.ApiCommonData.DungeonRouteInfo.RouteProgressType.LOCK;
+        _course.IsCleared = _res_course.route_progress[_idx] == Net.ApiCommonData.DungeonRouteInfo.RouteProgressType.Clear;
+        _course.IsOpened = _res_course.route_progress[_idx] != Net.ApiCommonData.DungeonRouteInfo.RouteProgressType.Notyet;
         return true;
     }
 
@@ -1034,7 +1028,7 @@ public class GnUtil
             floor_ary[i].PointSeed = DungeonUtility.GetRandom("FloorSeed", int.MinValue, int.MaxValue);
             if (_floor_ary[i].is_gold_route)
             {
-                if (_course.CourseType == DungeonCourseType.NORMAL && _course.EnterGoldIndex < 0)
+                if (_course.CourseType == DungeonCourseType.Normal && _course.EnterGoldIndex < 0)
                 {
                     _course.EnterGoldIndex = i;
                 }
@@ -1054,50 +1048,50 @@ public class GnUtil
             // _floor_progress is indexed with the same i as _floor_ary, so it must be at least as
             // long.
             Net.ApiCommonData.FloorProgressElement.FloorProgressState enemy_progress = _floor_progress[i].enemy_state;
-            Net.ApiCommonData.FloorProgressElement.FloorProgressState chest_progress = (i > 0) ? _floor_progress[i - 1].tresure_box_state : Net.ApiCommonData.FloorProgressElement.FloorProgressState.UNVISITED;
-            Net.ApiCommonData.FloorProgressElement.FloorProgressState gather_progress = (i > 0) ? _floor_progress[i - 1].gather_state : Net.ApiCommonData.FloorProgressElement.FloorProgressState.UNVISITED;
+            Net.ApiCommonData.FloorProgressElement.FloorProgressState chest_progress = (i > 0) ? _floor_progress[i - 1].tresure_box_state : Net.ApiCommonData.FloorProgressElement.FloorProgressState.Notyet;
+            Net.ApiCommonData.FloorProgressElement.FloorProgressState gather_progress = (i > 0) ? _floor_progress[i - 1].gather_state : Net.ApiCommonData.FloorProgressElement.FloorProgressState.Notyet;
             List<sbyte> encount_ary = new List<sbyte>();
             List<bool> encount_opened = new List<bool>();
             if (exist_enemy)
             {
-                DungeonEncountType type = DungeonEncountType.NORMAL;
+                DungeonEncountType type = DungeonEncountType.BattleEncount;
                 // The last point's enemy is always the boss encounter.
                 if (i >= floor_ary.Length - 1)
                 {
-                    type = DungeonEncountType.BOSS;
+                    type = DungeonEncountType.BossEncount;
                 }
                 encount_ary.Add((sbyte)type);
-                encount_opened.Add(enemy_progress == Net.ApiCommonData.FloorProgressElement.FloorProgressState.CLEAR);
-                // A BATTEL branch holds two encounters of the same type; the first counts as
+                encount_opened.Add(enemy_progress == Net.ApiCommonData.FloorProgressElement.FloorProgressState.Done);
+                // A branch-begin point holds two encounters of the same type; the first counts as
                 // opened only when CLEAR, the second once the floor is visited at all.
-                if (floor_ary[i].Branches == DungeonBranchType.BATTEL)
+                if (floor_ary[i].Branches == DungeonBranches.Begin)
                 {
                     encount_ary.Add((sbyte)type);
-                    encount_opened.Add(enemy_progress != Net.ApiCommonData.FloorProgressElement.FloorProgressState.UNVISITED);
+                    encount_opened.Add(enemy_progress != Net.ApiCommonData.FloorProgressElement.FloorProgressState.Notyet);
                 }
             }
             if (exist_chest)
             {
-                encount_ary.Add((sbyte)DungeonEncountType.CHEST);
-                encount_opened.Add(chest_progress != Net.ApiCommonData.FloorProgressElement.FloorProgressState.UNVISITED);
+                encount_ary.Add((sbyte)DungeonEncountType.TrapEncount);
+                encount_opened.Add(chest_progress != Net.ApiCommonData.FloorProgressElement.FloorProgressState.Notyet);
             }
             if (exist_gather && PickingManager.IsEnablePicking())
             {
-                encount_ary.Add((sbyte)DungeonEncountType.GATHER);
-                encount_opened.Add(gather_progress != Net.ApiCommonData.FloorProgressElement.FloorProgressState.UNVISITED);
+                encount_ary.Add((sbyte)DungeonEncountType.MineEncount);
+                encount_opened.Add(gather_progress != Net.ApiCommonData.FloorProgressElement.FloorProgressState.Notyet);
             }
             // A point with nothing on it still gets one EMPTY entry marked opened, so EncountList
             // is never empty.
             if (encount_ary.Count == 0)
             {
-                encount_ary.Add((sbyte)DungeonEncountType.EMPTY);
+                encount_ary.Add((sbyte)DungeonEncountType.None);
                 encount_opened.Add(true);
             }
             floor_ary[i].EncountList = new Crypt.cArray<Crypt.csbyte, sbyte>(encount_ary.ToArray());
             floor_ary[i].EncountOpenedList = new Crypt.cArray<Crypt.cbool, bool>(encount_opened.ToArray());
             // The point whose enemy state is VISITED_NO_SEARCH_BTN becomes the current point; if
             // several match, the last one wins.
-            if (enemy_progress == Net.ApiCommonData.FloorProgressElement.FloorProgressState.VISITED_NO_SEARCH_BTN)
+            if (enemy_progress == Net.ApiCommonData.FloorProgressElement.FloorProgressState.Avoid)
             {
                 _course.CurrentPointId = floor_ary[i].Id;
             }
@@ -1248,9 +1242,9 @@ public class GnUtil
     // 宝箱ルーレットのリクエスト系共通行
     public static Net.EncounterTreasureboxStoredAction.RequestParam_encounter_treasurebox_result.FairyCoinPattern ToTrapRouletteFairyCoinPattern( CommonRoulette.StopInfo.FairyCoinUseType _fcoin_type ){
         Net.EncounterTreasureboxStoredAction.RequestParam_encounter_treasurebox_result.FairyCoinPattern tPattern
-            = Net.EncounterTreasureboxStoredAction.RequestParam_encounter_treasurebox_result.FairyCoinPattern.NEVER_USE;
-        if(      _fcoin_type == CommonRoulette.StopInfo.FairyCoinUseType.Use3){ tPattern = Net.EncounterTreasureboxStoredAction.RequestParam_encounter_treasurebox_result.FairyCoinPattern.USE_3; }
-        else if( _fcoin_type == CommonRoulette.StopInfo.FairyCoinUseType.Use5){ tPattern = Net.EncounterTreasureboxStoredAction.RequestParam_encounter_treasurebox_result.FairyCoinPattern.USE_5; }
+            = Net.EncounterTreasureboxStoredAction.RequestParam_encounter_treasurebox_result.FairyCoinPattern.NoUse;
+        if(      _fcoin_type == CommonRoulette.StopInfo.FairyCoinUseType.Use3){ tPattern = Net.EncounterTreasureboxStoredAction.RequestParam_encounter_treasurebox_result.FairyCoinPattern.UseThree; }
+        else if( _fcoin_type == CommonRoulette.StopInfo.FairyCoinUseType.Use5){ tPattern = Net.EncounterTreasureboxStoredAction.RequestParam_encounter_treasurebox_result.FairyCoinPattern.UseFive; }
         return tPattern ;
     }
     public static void BuildEncounterTreasureBox(int _dungeon_id, int _location_id, int _object_id, int _rank, ref Net.EncounterTreasureboxStoredAction.RequestParam_encounter_treasure_box _param ){
@@ -1284,17 +1278,17 @@ public class GnUtil
     // ////////////////////////
     // ////////////////////////
     static Net.ApiCommonData.QuestPurpose.ItemMasterType ToItemMasterType( uint _item_id ){
-        Net.ApiCommonData.QuestPurpose.ItemMasterType type = Net.ApiCommonData.QuestPurpose.ItemMasterType.CONSUME ;
+        Net.ApiCommonData.QuestPurpose.ItemMasterType type = Net.ApiCommonData.QuestPurpose.ItemMasterType.Item ;
         GDSItemConfig.CATEGORY cat_type = GDSItemConfig.GetCategory( _item_id ) ;
         // This one item id is sent as BANS before any category test.
         if( _item_id == 10100011u ){
-            type = Net.ApiCommonData.QuestPurpose.ItemMasterType.BANS;
+            type = Net.ApiCommonData.QuestPurpose.ItemMasterType.ProductItem;
         }else if( GDSItemConfig.IsEquip( _item_id ) ){
-            type = Net.ApiCommonData.QuestPurpose.ItemMasterType.WEAPON ;
+            type = Net.ApiCommonData.QuestPurpose.ItemMasterType.Equipment ;
         }else if( cat_type == GDSItemConfig.CATEGORY.CONSUME ){ 
-            type = Net.ApiCommonData.QuestPurpose.ItemMasterType.CONSUME ;
+            type = Net.ApiCommonData.QuestPurpose.ItemMasterType.Item ;
         }else if( cat_type == GDSItemConfig.CATEGORY.IMPORTANT ){
-            type = Net.ApiCommonData.QuestPurpose.ItemMasterType.IMPORTANT ;
+            type = Net.ApiCommonData.QuestPurpose.ItemMasterType.ImportantItem ;
         }
         return type;
     }
@@ -1453,7 +1447,7 @@ public class GnUtil
             if( cfg_rwd == null ){ continue ; }
             Net.ApiCommonData.QuestBonus net_bns = new Net.ApiCommonData.QuestBonus();
             if( cfg_rwd.type == GDSQuestConfig.REWARD_TYPE.MONEY ){
-                net_bns.type = Net.ApiCommonData.QuestBonusType.GOLD ;
+                net_bns.type = Net.ApiCommonData.QuestBonusType.Gold ;
                 net_bns.gold = (int)cfg_rwd.val;
                 // Gold rewards use fixed bonus index 24.
                 net_bns.bonus_index = 24;
@@ -1461,21 +1455,21 @@ public class GnUtil
                 uint tItemID = cfg_rwd.item_id;
                 if(tItemID == 10100011u)
                 {
-                    net_bns.type = Net.ApiCommonData.QuestBonusType.BANS;
+                    net_bns.type = Net.ApiCommonData.QuestBonusType.ProductItem;
                 }
                 else if(GDSItemConfig.IsEquip( tItemID ) ){
-                    net_bns.type = Net.ApiCommonData.QuestBonusType.WEAPON;
+                    net_bns.type = Net.ApiCommonData.QuestBonusType.Equipment;
                 }
                 else if(GDSItemConfig.IsImportntItem( tItemID ) ){
-                    net_bns.type = Net.ApiCommonData.QuestBonusType.IMPORTANT;
+                    net_bns.type = Net.ApiCommonData.QuestBonusType.ImportantItem;
                 }
                 else if(GDSItemConfig.IsPassiveRune( tItemID ) ){
-                    net_bns.type = Net.ApiCommonData.QuestBonusType.PASSIVERUNE;
+                    net_bns.type = Net.ApiCommonData.QuestBonusType.RuneOfPassiveSkill;
                 }
                 else if(GDSItemConfig.IsRecipeItem( tItemID )){
-                    net_bns.type = Net.ApiCommonData.QuestBonusType.RECIPE;
+                    net_bns.type = Net.ApiCommonData.QuestBonusType.RecipeItem;
                 }
-                else{ net_bns.type = Net.ApiCommonData.QuestBonusType.CONSUME; }
+                else{ net_bns.type = Net.ApiCommonData.QuestBonusType.Item; }
                 net_bns.item_id = (int)tItemID;
                 net_bns.item_num = (int)cfg_rwd.val;
                 var rd_stat = PlayDataManager.QuestStatus.GetRandomStatus( _quest.id );
@@ -1501,26 +1495,26 @@ public class GnUtil
             // In fixed quests the bonus index is the array position.
             net_bns.bonus_index = n;
             if( cfg_rwd.type == GDSQuestConfig.REWARD_TYPE.MONEY ){
-                net_bns.type = Net.ApiCommonData.QuestBonusType.GOLD ;
+                net_bns.type = Net.ApiCommonData.QuestBonusType.Gold ;
                 net_bns.gold = (int)cfg_rwd.val;
             }else if( cfg_rwd.type == GDSQuestConfig.REWARD_TYPE.ITEM ){
                 uint tItemID = cfg_rwd.item_id;
                 if( tItemID == 10100011u){
-                    net_bns.type = Net.ApiCommonData.QuestBonusType.BANS;
+                    net_bns.type = Net.ApiCommonData.QuestBonusType.ProductItem;
                 }
                 else if(GDSItemConfig.IsEquip( tItemID ) ){
-                    net_bns.type = Net.ApiCommonData.QuestBonusType.WEAPON;
+                    net_bns.type = Net.ApiCommonData.QuestBonusType.Equipment;
                 }
                 else if(GDSItemConfig.IsImportntItem( tItemID ) ){
-                    net_bns.type = Net.ApiCommonData.QuestBonusType.IMPORTANT;
+                    net_bns.type = Net.ApiCommonData.QuestBonusType.ImportantItem;
                 }
                 else if(GDSItemConfig.IsPassiveRune( tItemID ) ){
-                    net_bns.type = Net.ApiCommonData.QuestBonusType.PASSIVERUNE;
+                    net_bns.type = Net.ApiCommonData.QuestBonusType.RuneOfPassiveSkill;
                 }
                 else if(GDSItemConfig.IsRecipeItem( tItemID )){
-                    net_bns.type = Net.ApiCommonData.QuestBonusType.RECIPE;
+                    net_bns.type = Net.ApiCommonData.QuestBonusType.RecipeItem;
                 }
-                else{ net_bns.type = Net.ApiCommonData.QuestBonusType.CONSUME; }
+                else{ net_bns.type = Net.ApiCommonData.QuestBonusType.Item; }
                 net_bns.item_id = (int)tItemID;
                 net_bns.item_num = (int)cfg_rwd.val;
             }
@@ -1535,9 +1529,9 @@ public class GnUtil
     public static void BuildQuestReceiveParam( GDSQuestConfig.QuestBase _quest, ref Net.QuestStoredAction.RequestParam_quest_receive _param ){
 
         if( _quest == null || _param == null ){ return ; }
-        _param.type = _quest.category ;
+        _param.type = (Net.ApiCommonData.QuestType)_quest.category ;
         _param.quest_cd = _quest.id.ToString() ;
-        _param.quest_type = _quest.type ;
+        _param.quest_type = (Net.ApiCommonData.QuestPurposeType)_quest.type ;
 
         // Only random quests fill goals, destination and town.
         if( _quest.category == GDSQuestConfig.CATEGORY.RANDOM ){
@@ -1660,7 +1654,7 @@ public class GnUtil
             quest_info.phase.phase_no = phase_no;
             quest_info.phase.nmq_info = net_nmq;
             quest_info.achieved = achieve_info;
-            quest_info.state = _cancel ? Net.ApiCommonData.QuestState.CANCEL : Net.ApiCommonData.QuestState.ACHIEVED ;
+            quest_info.state = _cancel ? Net.ApiCommonData.QuestState.cancelled : Net.ApiCommonData.QuestState.cleared ;
 
             quest_info.town_cd = tMapId.ToString();
 
@@ -1685,7 +1679,7 @@ public class GnUtil
         for( int n=0; n<num; ++n ){
             _params[n] = new Net.QuestStoredAction.RequestParam_quest_phase_update();
             _params[n].quest_cd = (int)_upd_data[n].id ;
-            _params[n].state = _cancel ? Net.ApiCommonData.QuestState.CANCEL : Net.ApiCommonData.QuestState.ACHIEVED ;
+            _params[n].state = _cancel ? Net.ApiCommonData.QuestState.cancelled : Net.ApiCommonData.QuestState.cleared ;
             var base_st = PlayDataManager.QuestStatus.GetBaseStatus(_upd_data[n].id);
             if( base_st != null ){
                 _params[n].phase_no = base_st.PhaseNo << 16;
@@ -1707,7 +1701,7 @@ public class GnUtil
     public static void BuildQuestCompleteParam( GDSQuestConfig.QuestBase _quest, ref Net.QuestStoredAction.RequestParam_quest_complete _param )
     {
         if( _quest == null || _param == null ){ return ; }
-        _param.type = _quest.category ;
+        _param.type = (Net.ApiCommonData.QuestType)_quest.category ;
         _param.quest_cd = _quest.id.ToString() ;
 
         GDSQuestConfig.Npc cfg_npc = _quest.SearchNpc( GDSQuestConfig.NPC_TYPE.REQUEST );
@@ -1891,7 +1885,7 @@ public class GnUtil
     public static NetErrorCode.ErrorResponseType GetErrorResponseType( NetErrorCode.ErrorCode _error_code )
     {
         NetErrorCode.ErrorCodeInfo err_info = NetErrorCode.GetErrorInfo( _error_code ) ;
-        return (err_info != null) ? err_info.response_type : NetErrorCode.ErrorResponseType.NONE ; 
+        return (err_info != null) ? err_info.response_type : NetErrorCode.ErrorResponseType.None ; 
     }
 
     // ////////////////////////

@@ -4,7 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using System.IO;
-using GameDataCommon;
+using static GameDataCommon;
 using Common ;
 
 /// <summary>
@@ -341,8 +341,8 @@ public class MainLoader : MonoBehaviour
     _tag.AddReplace( "<ES04>", GameDataManager.SystemText.SearchTextString( "itm_sta_win_sta_mde" ) ) ;
 
     // 職業名(enum).
-    _tag.AddReplace( "<JOB01>", GDSCharaParam.GetJobName( GameDataCommon.JOB.FIGHTER ) ) ;
-    _tag.AddReplace( "<JOB02>", GDSCharaParam.GetJobName( GameDataCommon.JOB.PRIEST  ) ) ;
+    _tag.AddReplace( "<JOB01>", GDSCharaParam.GetJobName( GameDataCommon.JOB.SOLDIER ) ) ;
+    _tag.AddReplace( "<JOB02>", GDSCharaParam.GetJobName( GameDataCommon.JOB.BARD    ) ) ;
     _tag.AddReplace( "<JOB03>", GDSCharaParam.GetJobName( GameDataCommon.JOB.MAGE    ) ) ;
     _tag.AddReplace( "<JOB04>", GDSCharaParam.GetJobName( GameDataCommon.JOB.THIEF   ) ) ;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 
 using System.Collections;
 using System.Collections.Generic;
-using Just.Networking;
 
 // ドロップフィーバー演出
 public class MenuBattleDropFever : MonoBehaviour

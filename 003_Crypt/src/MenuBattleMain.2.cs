@@ -3,19 +3,9 @@ using 	System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using Debug = UnityEngine.Debug;
-using Battle;
 using Object = UnityEngine.Object;
 using MedalTargetList = System.Collections.Generic.List<MenuBattleMedalTarget>;
 
-using GDSRuneClass;
-using GDSItemClass;
-using GDSGrandBossConfigClass;
-using GDSConsumeClass;
-using GDSEnemyTargetConfigClass;
-using GDSBtlCmdClass;
-using GDSBase;
-using GDDInventoryStatusClass;
-using GameDataCommon;
 
 public partial class MenuBattleMain : MonoBehaviour
 {

@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using ConfigData;
-using StatusTable;
 
 public partial class MenuBattleMain : MonoBehaviour
 {

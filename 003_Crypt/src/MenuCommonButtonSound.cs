@@ -1,5 +1,4 @@
 using UnityEngine;
-using Social;
 
 public class MenuCommonButtonSound : MonoBehaviour
 {
@@ -53,6 +52,6 @@ public class MenuCommonButtonSound : MonoBehaviour
 
 	public void OnPlayClickSE()
 	{
-		SoundManager.Play((SND_TYP)IConstDataList_SndHandle.SND_TYP.ENUM_SND_TYP_SE, m_SndIdOnClick, 1.0f,0.0f,0.0f);
+		SoundManager.Play(SND_TYP.SND_TYP_SE, m_SndIdOnClick, 1.0f,0.0f,0.0f);
 	}
 }

@@ -140,7 +140,7 @@ public class MenuCommonNPC : MonoBehaviour {
     /// <summary>
     /// キャラクターアイコン作成
     /// </summary>
-    public void CreateCharaIcon(TexMergeCtx _ctx, TextureMergeSystem _tex_merge_sys = null, bool _enable_shadow = false, MenuCommonTalkNPC.Type _type = MenuCommonTalkNPC.Type.Chat)
+    public void CreateCharaIcon(TexMergeCtx _ctx, TextureMergeSystem _tex_merge_sys = null, bool _enable_shadow = false, MenuCommonTalkNPC.Type _type = MenuCommonTalkNPC.Type.ChatL)
     {
         if (_ctx == null)
         {
@@ -150,7 +150,7 @@ public class MenuCommonNPC : MonoBehaviour {
         this.m_cur_type = _type;
         // Chat uses entry 0 and every other type uses entry 1, so non-Chat types need at least two
         // entries.
-        this.m_cur_idx = this.m_cur_type == MenuCommonTalkNPC.Type.Chat ? 0 : 1;
+        this.m_cur_idx = this.m_cur_type != MenuCommonTalkNPC.Type.Normal ? 0 : 1;
         this.TypeSetup();
 
         // ローディング中であれば完了を待ってから作成
@@ -186,7 +186,7 @@ public class MenuCommonNPC : MonoBehaviour {
     /// <summary>
     /// キャラクターアイコン作成
     /// </summary>
-    public void CreateCharaIcon(TexUICtx _ctx, Shader _shader = null, bool _enable_shadow = false, MenuCommonTalkNPC.Type _type = MenuCommonTalkNPC.Type.Chat)
+    public void CreateCharaIcon(TexUICtx _ctx, Shader _shader = null, bool _enable_shadow = false, MenuCommonTalkNPC.Type _type = MenuCommonTalkNPC.Type.ChatL)
     {
         if (_ctx == null)
         {
@@ -194,7 +194,7 @@ public class MenuCommonNPC : MonoBehaviour {
         }
 
         this.m_cur_type = _type;
-        this.m_cur_idx = this.m_cur_type == MenuCommonTalkNPC.Type.Chat ? 0 : 1;
+        this.m_cur_idx = this.m_cur_type != MenuCommonTalkNPC.Type.Normal ? 0 : 1;
         this.TypeSetup();
 
         // ローディング中であれば完了を待ってから作成
@@ -234,7 +234,7 @@ public class MenuCommonNPC : MonoBehaviour {
         this.EnableCharaShadow = _enable_shadow;
         
         // 名前：位置調整
-        if(this.m_cur_type == MenuCommonTalkNPC.Type.Chat)
+        if(this.m_cur_type != MenuCommonTalkNPC.Type.Normal)
         {
             this.AdjustNamePlatePos();
         }
@@ -269,7 +269,7 @@ public class MenuCommonNPC : MonoBehaviour {
 		//名前の文字をセットする
 		this.m_Objects[this.m_cur_idx].m_LabelName.text = _name;
 
-        if(this.m_cur_type == MenuCommonTalkNPC.Type.Chat)
+        if(this.m_cur_type != MenuCommonTalkNPC.Type.Normal)
         {
             // ネームプレート
             float size_x = this.m_Objects[this.m_cur_idx].m_LabelName.transform.localScale.x * this.m_Objects[this.m_cur_idx].m_LabelName.relativeSize.x;

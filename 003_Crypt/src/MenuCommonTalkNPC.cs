@@ -83,7 +83,7 @@ public class MenuCommonTalkNPC : MonoBehaviour
 
 		// 座標を設定
 		UIWidget.Pivot ref_pos_type    = MenuCommonTalkWindow.ConvertDirectToPivot(MenuCommonTalkWindow.InvertDirect(_dir));	// NPC側の位置基準
-		Vector3 		   ref_size    = _dir==MenuCommonTalkWindow.Direct.Center || _dir==MenuCommonTalkWindow.Direct.Right ? npc_.IconSize : npc_.AllSize ;	// 位置基準でのサイズ
+		Vector3 		   ref_size    = _dir==MenuCommonTalkWindow.Direct.Top || _dir==MenuCommonTalkWindow.Direct.Bottom || _dir==MenuCommonTalkWindow.Direct.Right ? npc_.IconSize : npc_.AllSize ;	// 位置基準でのサイズ
 		// Width always uses the icon width plus the x offset, whichever size was picked above; the
 		// default offset adds 8 and lowers the height by 8.
 		ref_size.x = npc_.IconSize.x + window_offset_.x;

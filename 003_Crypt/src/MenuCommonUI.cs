@@ -232,7 +232,7 @@ public class MenuCommonUI :  MonoBehaviour
 						m_cur_obj = null;
 					}
 				);
-				m_coroutiner.StartChildImmediate(task);
+				m_coroutiner.StartChildImmediate(task, null);
 			},
 			() =>
 			{
@@ -266,7 +266,7 @@ public class MenuCommonUI :  MonoBehaviour
 						m_cur_obj = null;
 					}
 				);
-				m_coroutiner.StartChildImmediate(task);
+				m_coroutiner.StartChildImmediate(task, null);
 			},
 			() =>
 			{
@@ -534,7 +534,8 @@ public class MenuCommonUI :  MonoBehaviour
 						)
 					);
 				}
-			)
+			),
+			null
 		);
 	}
 }

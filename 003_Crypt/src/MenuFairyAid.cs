@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using DataTable;
 
 /// <summary>
 /// Dialog that offers to spend fairy coins. Play loads a separate coin balance display, fades both

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using DataTable;
 
 /// <summary>
 /// Shows the player's fairy coin balance and a button that opens the coin shop.

@@ -7,7 +7,6 @@ using UnityEngine;							// Unity.
 using System;								// System.
 using System.Collections;					// クロージャ用.
 using System.Collections.Generic;			// ジェネリック用.
-using M2DGeom;								// 幾何学演算.
 using Common;								// 共通定義.
 #endregion
 

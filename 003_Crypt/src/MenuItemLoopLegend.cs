@@ -1,5 +1,4 @@
 using Net;
-using Net.CommonErrorType;
 
 /// <summary>
 /// メニュー：アイテム（レジェンドループ表示）.

@@ -1,5 +1,4 @@
 using Net;
-using Net.CommonErrorType;
 
 /// <summary>
 /// メニュー：アイテム（素材ループ表示）.

@@ -1,5 +1,4 @@
 using Net;
-using Net.CommonErrorType;
 
 /// <summary>
 /// メニュー：アイテム（大切なもの表示 - 手に入れるとき用）.

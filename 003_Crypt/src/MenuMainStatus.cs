@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using Net;
-using Boomlagoon.JSON;
 
 /// <summary>
 /// Single persistent status bar; later copies destroy themselves and reactivate the first one.

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using System.Collections;
-using MenuMyCharaUtil;
 using System.Collections.Generic;
 
 /// <summary>

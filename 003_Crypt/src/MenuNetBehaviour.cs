@@ -12,7 +12,7 @@ public class MenuNetBehaviour
   //////////////////////////////////
   bool m_Busy;    //----サイクル中か
   MenuGameDataUtil.NET_ERROR m_Error; //----ネットのエラーの状態
-  NetErrorCode.ErrorCode m_ErrorCode = NetErrorCode.ErrorCode.RT_UNKNOWN_ERROR;  //----申請エラーコード
+  NetErrorCode.ErrorCode m_ErrorCode = NetErrorCode.ErrorCode.default_erorr;  //----申請エラーコード
   GameObject m_Object;    //----動作用オブジェクト
   GameObject m_Parent;    //----親用オブジェクト（null ok)
   MenuBehaviour m_Behaviour;  //----ビヘイビア

@@ -55,26 +55,26 @@ public class MenuNumSelect : MenuSelect
 	public void OnPlusButtonClick(){
 		// Clicks count only while the popup is shown, so presses during open or close animations
 		// are ignored.
-		if( m_Status != PROC_TYPE.SHOW )
+		if( m_Status != STATUS.LOOP )
 			return;
 		AddNum( m_Param.IncValue );
 		SetNum( m_ResultNum );
 	}
 	public void OnPlus10ButtonClick(){
-		if( m_Status != PROC_TYPE.SHOW )
+		if( m_Status != STATUS.LOOP )
 			return;
 		// The 10 buttons always step by 10, whatever IncValue is.
 		AddNum( 10 );
 		SetNum( m_ResultNum );
 	}
 	public void OnMinusButtonClick(){
-		if( m_Status != PROC_TYPE.SHOW )
+		if( m_Status != STATUS.LOOP )
 			return;
 		AddNum( -m_Param.IncValue );
 		SetNum( m_ResultNum );
 	}
 	public void OnMinus10ButtonClick(){
-		if( m_Status != PROC_TYPE.SHOW )
+		if( m_Status != STATUS.LOOP )
 			return;
 		AddNum( -10 );
 		SetNum( m_ResultNum );

@@ -41,7 +41,7 @@ public class MenuTutorialButton : MonoBehaviour
 	/// </summary>
 	public void ShowByMyself()
 	{
-		m_coroutiner.StartChildImmediate(Show());
+		m_coroutiner.StartChildImmediate(Show(), null);
 	}
 
 	/// <summary>

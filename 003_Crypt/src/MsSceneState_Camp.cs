@@ -71,10 +71,10 @@ public class MsSceneState_Camp : MsSceneState_GameScene
 		is_end_load = true;
 		NoticeBanner.SwitchActive(false, false, false);
 		NoticeBanner.SwitchActive(true, false, false);
-		NoticeBanner.SetBaseText(NoticeBanner.MsgType.field_20);
+		NoticeBanner.SetBaseText(NoticeBanner.MsgType.Camp);
 		MenuMainStatus.EnableMenu();
 		MenuMainStatus.UpdateMainStatusMenu(true);
-		MenuBoost.SetPreset(MenuBoost.Preset.HIDE_NONE);
+		MenuBoost.SetPreset(MenuBoost.Preset.None);
 
 		//お知らせ確認
 		NoticeCheck.Request();
@@ -131,7 +131,7 @@ public class MsSceneState_Camp : MsSceneState_GameScene
 			if (player_menu != null)
 			{
 				player_menu.SetupPlayerNum(2);
-				player_menu.ChangeActivePlayer();
+				player_menu.ChangeActivePlayer(0, true);
 			}
 
 			FieldCamp scene_script = root_go.GetComponentInChildren<FieldCamp>();

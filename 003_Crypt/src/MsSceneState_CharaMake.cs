@@ -31,7 +31,7 @@ public class MsSceneState_CharaMake : MsSceneState_GameScene
         MenuMainStatus.DisableMenu();
         NoticeBanner.SwitchActive(false, false, false);
         NoticeBanner.SwitchActive(true, false, false);
-        NoticeBanner.SetBaseText(NoticeBanner.MsgType.CHARACTER);
+        NoticeBanner.SetBaseText(NoticeBanner.MsgType.CharaMake);
     }
 
     /// <summary>

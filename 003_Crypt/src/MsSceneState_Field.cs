@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Master;
 // マスタンクエストのフィールド移動のステート
 public class MsSceneState_Field : MsSceneState_GameScene
 {

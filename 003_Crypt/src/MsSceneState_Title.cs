@@ -16,7 +16,7 @@ public class MsSceneState_Title : MsSceneState_FieldBanner
         is_end_load = true;
         MenuMainStatus.DisableMenu();
         MenuMainStatus.ResetAnime();
-        MenuBoost.SetPreset(MenuBoost.Preset.NONE);
+        MenuBoost.SetPreset(MenuBoost.Preset.None);
         NoticeBanner.SwitchActive(false, false, false);
     }
 

@@ -37,7 +37,7 @@ public class MsSceneState_Town : MsSceneState_FieldBanner
 		set{map_id = value;}
 	}
 
-	GDSTownConfig.SPOT_TYPE	spot_type = GDSTownConfig.SPOT_TYPE.SPOT_NONE;
+	GDSTownConfig.SPOT_TYPE	spot_type = GDSTownConfig.SPOT_TYPE.NONE;
 	public GDSTownConfig.SPOT_TYPE SpotType{
 		get{return spot_type;}
 		set{ spot_type = value;}

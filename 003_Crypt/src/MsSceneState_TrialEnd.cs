@@ -20,7 +20,7 @@ public class MsSceneState_TrialEnd : MsSceneState_GameScene
 
 		MenuMainStatus.DisableMenu();
 		NoticeBanner.SwitchActive(false, false, false);
-		MenuBoost.SetPreset(MenuBoost.Preset.HIDE_NONE);
+		MenuBoost.SetPreset(MenuBoost.Preset.None);
 
 		is_end_load = true;
 	}

@@ -1,8 +1,6 @@
 using Common;
-using Navigate;
 using System;
 using System.Collections;
-using Star;
 using System.Runtime.InteropServices;
 using UnityEngine;
 
@@ -69,9 +67,9 @@ public class MyCharaLoop : MainMenuLoopBase
             {
                 if (prev_loop.m_out_dir == MyCharaMenuAnime.HorizonDir.Left)
                 {
-                    dir = MyCharaMenuAnime.HorizonDir.Rgiht;
+                    dir = MyCharaMenuAnime.HorizonDir.Right;
                 }
-                if (prev_loop.m_out_dir == MyCharaMenuAnime.HorizonDir.Rgiht)
+                if (prev_loop.m_out_dir == MyCharaMenuAnime.HorizonDir.Right)
                 {
                     dir = MyCharaMenuAnime.HorizonDir.Left;
                 }
@@ -259,7 +257,7 @@ public class MyCharaLoop : MainMenuLoopBase
         MyCharaMenuAnime.HorizonDir out_dir = MyCharaMenuAnime.HorizonDir.Invalid;
         // Stepping backward slides the current screen out to the right, and stepping forward
         // slides it out to the left.
-        if (_dir < 0) { out_dir = MyCharaMenuAnime.HorizonDir.Rgiht; }
+        if (_dir < 0) { out_dir = MyCharaMenuAnime.HorizonDir.Right; }
         if (_dir > 0) { out_dir = MyCharaMenuAnime.HorizonDir.Left; }
         LoopCoroutine(ChangeMenu(next_id, out_dir));
     }
@@ -355,7 +353,7 @@ public class MyCharaLoop : MainMenuLoopBase
             }
             else
             {
-                dir = MyCharaMenuAnime.HorizonDir.Rgiht;
+                dir = MyCharaMenuAnime.HorizonDir.Right;
             }
         }
 
@@ -402,7 +400,7 @@ public class MyCharaLoop : MainMenuLoopBase
             }
             else
             {
-                dir = MyCharaMenuAnime.HorizonDir.Rgiht;
+                dir = MyCharaMenuAnime.HorizonDir.Right;
             }
         }
 

@@ -1,6 +1,4 @@
 using Common;
-using Navigate;
-using Star;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

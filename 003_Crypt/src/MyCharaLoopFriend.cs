@@ -1,7 +1,5 @@
 using Common;
-using Navigate;
 using System.Collections;
-using Star;
 using UnityEngine;
 
 // フレンドループ.

@@ -1,8 +1,6 @@
 using Common;
-using Navigate;
 using System;
 using System.Collections;
-using Star;
 using UnityEngine;
 
 // ルーンループ.

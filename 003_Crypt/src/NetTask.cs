@@ -266,7 +266,7 @@ public class NetTask : MonoBehaviour {
 		
 	};
 
-	private NetErrorCode.ErrorCode m_shown_err_code = NetErrorCode.ErrorCode.UnChecked;
+	private NetErrorCode.ErrorCode m_shown_err_code = NetErrorCode.ErrorCode.is_ok;
 
 	private static NetTask Instance = null;
 	public static string StoreURL {
@@ -301,7 +301,7 @@ public class NetTask : MonoBehaviour {
 
 	public static ErrMsg ErrorMessage { get { return Instance != null ? Instance.m_shown_err_msg : ErrMsg.None; } }
 
-	public void SetErrorMessage( ErrMsg _msg, NetErrorCode.ErrorCode _code = NetErrorCode.ErrorCode.UnChecked )
+	public void SetErrorMessage( ErrMsg _msg, NetErrorCode.ErrorCode _code = NetErrorCode.ErrorCode.is_ok )
 	{
 		m_shown_err_msg = _msg;
 		m_shown_err_code = _code;
@@ -586,7 +586,7 @@ public class NetTask : MonoBehaviour {
 			}
 			m_show_hp = info.show_official;
 			// The code is reset after use so the next message without a code shows no code text.
-			m_shown_err_code = NetErrorCode.ErrorCode.UnChecked;
+			m_shown_err_code = NetErrorCode.ErrorCode.is_ok;
 			m_mess_state = MessState.Show;
 			m_ErrMsgWin.URLButtonActive(m_show_hp);
 			break;
@@ -874,7 +874,7 @@ public class NetTask : MonoBehaviour {
 		// client_context_database
 		if( PlayDataManager.NetworkSystemData.saveComplete ) {
 			Net.ClientContextStoredAction.RequestParam_update_client_context data = new Net.ClientContextStoredAction.RequestParam_update_client_context();
-			data.overwrite_flag = ApiCommonData.ClientContextDataType.GLOBAL_BIT_FLAG;
+			data.overwrite_flag = ApiCommonData.ClientContextDataType.GlobalBitFlag;
 			data.client_context_data.global_bit_flag = PlayDataManager.FlagStatus.EncodeServerDataGlobalBitFlag();
 			// The global bit flag is only sent when it differs from the last sent value, avoiding
 			// repeats.

@@ -56,7 +56,7 @@ public class NetTaskData
 		Net.GameDataStoredAction.RequestParam_get_gamedata_by_name request_param
 			= new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
 		// The full common item set is requested, and ALL clears every category before the sync.
-		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.Common_item;
+		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.common_item;
 
 		return _task.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(request_param), UpdateStorageAll);
 	}
@@ -89,11 +89,11 @@ public class NetTaskData
 	{
 		Net.GameDataStoredAction.RequestParam_get_gamedata_by_field request_param
 			= new Net.GameDataStoredAction.RequestParam_get_gamedata_by_field();
-		request_param.gamedata_field_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_field.GameDataFieldType.Common_item;
+		request_param.gamedata_field_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_field.GameDataFieldType.common_item;
 		// Only the Deck type is requested, and the matching clear mask POUCH_ALL is applied on
 		// receipt.
 		request_param.common_item.type_list = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_field.ReqCommonItemInfo.Type[] {
-			Net.GameDataStoredAction.RequestParam_get_gamedata_by_field.ReqCommonItemInfo.Type.Deck
+			Net.GameDataStoredAction.RequestParam_get_gamedata_by_field.ReqCommonItemInfo.Type.PouchAll
 		};
 
 		return _task.Add(Net.ActionApi.GameDataStored_get_gamedata_by_field(request_param), UpdatePouchAll);
@@ -127,7 +127,7 @@ public class NetTaskData
 	{
 		Net.GameDataStoredAction.RequestParam_get_gamedata_by_field request_param
 			= new Net.GameDataStoredAction.RequestParam_get_gamedata_by_field();
-		request_param.gamedata_field_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_field.GameDataFieldType.Common_item;
+		request_param.gamedata_field_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_field.GameDataFieldType.common_item;
 		// The type list holds one default element, the enum's zero value, not Deck as in the pouch
 		// request.
 		request_param.common_item.type_list = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_field.ReqCommonItemInfo.Type[1];
@@ -166,11 +166,11 @@ public class NetTaskData
 	{
 		Net.GameDataStoredAction.RequestParam_get_gamedata_by_field request_param
 			= new Net.GameDataStoredAction.RequestParam_get_gamedata_by_field();
-		request_param.gamedata_field_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_field.GameDataFieldType.Common_item;
+		request_param.gamedata_field_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_field.GameDataFieldType.common_item;
 		// Important items are requested together with the pouch, matching the POUCH_ALL_IMPORTANT
 		// clear mask.
 		request_param.common_item.type_list = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_field.ReqCommonItemInfo.Type[] {
-			Net.GameDataStoredAction.RequestParam_get_gamedata_by_field.ReqCommonItemInfo.Type.Deck,
+			Net.GameDataStoredAction.RequestParam_get_gamedata_by_field.ReqCommonItemInfo.Type.PouchAll,
 			Net.GameDataStoredAction.RequestParam_get_gamedata_by_field.ReqCommonItemInfo.Type.Important
 		};
 
@@ -207,7 +207,7 @@ public class NetTaskData
 	{
 		Net.GameDataStoredAction.RequestParam_get_gamedata_by_name request_param
 			= new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.Card_status;
+		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.card_status;
 
 		// The trailing true is passed to ActionTask.Add as the user notification flag.
 		return _task.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(request_param), UpdateCardStatus, true/*UserNotification*/);
@@ -256,7 +256,7 @@ public class NetTaskData
 	{
 		Net.GameDataStoredAction.RequestParam_get_gamedata_by_name request_param
 			= new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.Login_bonus;
+		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.login_bonus;
 
 		return _task.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(request_param), UpdateLoginBonus, true/*UserNotification*/);
 	}
@@ -288,7 +288,7 @@ public class NetTaskData
 	{
 		Net.GameDataStoredAction.RequestParam_get_gamedata_by_name request_param
 			= new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.Gold;
+		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.gold;
 
 		return _task.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(request_param), UpdateGold);
 	}
@@ -317,7 +317,7 @@ public class NetTaskData
 	{
 		Net.GameDataStoredAction.RequestParam_get_gamedata_by_name request_param
 			= new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.Charge_item;
+		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.charge_item;
 
 		return _task.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(request_param), UpdateChargeItem);
 	}
@@ -383,7 +383,7 @@ public class NetTaskData
 	{
 		Net.GameDataStoredAction.RequestParam_get_gamedata_by_name request_param
 			= new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.Progress_status;
+		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.progress_status;
 
 		return _task.Add(
 			Net.ActionApi.GameDataStored_get_gamedata_by_name(request_param),
@@ -441,7 +441,7 @@ public class NetTaskData
 				// A leftover dungeon or MD map id with no dungeon in progress is treated as
 				// invalid, and the player is moved to map 1.
 				if (type == GDSMapConfig.MAP_TYPE.DUNGEON ||
-					type == GDSMapConfig.MAP_TYPE.MD)//どー考えてもゴミ値だからタウンにしておく
+					type == GDSMapConfig.MAP_TYPE.STORY_HAUNT)//どー考えてもゴミ値だからタウンにしておく
 				{
 					player_data.CurMapID = 1;
 				}
@@ -466,11 +466,11 @@ public class NetTaskData
 			// An unknown map or another point type leaves CurDugType unchanged.
 			if (cMapBase != null)
 			{
-				if (cMapBase.point_type == GDSMapConfig.POINT_TYPE.DUN) {	// ダンジョン
-					player_data.CurDugType = DungeonType.Normal;
+				if (cMapBase.point_type == GDSMapConfig.POINT_TYPE.DUNGEON) {	// ダンジョン
+					player_data.CurDugType = DungeonType.Default;
 				}
-				else if (cMapBase.point_type == GDSMapConfig.POINT_TYPE.STG) {	// トーナメント
-					player_data.CurDugType = DungeonType.Tournament;
+				else if (cMapBase.point_type == GDSMapConfig.POINT_TYPE.STORY_HAUNT) {	// トーナメント
+					player_data.CurDugType = DungeonType.StoryHaunt;
 				}
 			}
 
@@ -481,7 +481,7 @@ public class NetTaskData
 				// With a rank present, a non-negative route number means the player was on the
 				// route screen. A negative one means rank selection.
 				if (param.progress_status.dungeon_progress.route_number >= 0) {
-					dungeon_status.CurrentScreen = DungeonState.Screen.Route;
+					dungeon_status.CurrentScreen = DungeonState.Screen.Search;
 				}
 				else {
 					dungeon_status.CurrentScreen = DungeonState.Screen.Rank;
@@ -489,7 +489,7 @@ public class NetTaskData
 			}
 			else {
 				dungeon_status.CurrentRankId = 0;
-				dungeon_status.CurrentScreen = DungeonState.Screen.Map;
+				dungeon_status.CurrentScreen = DungeonState.Screen.Rank;
 			}
 		}
 
@@ -506,7 +506,7 @@ public class NetTaskData
 					GameDataManager.FieldConfig.GetPointID(player_data.LastTownID, true) : player_data.CurMapPoint;
 
 			//フィールド経由の巣窟入場はDefを使用する
-			player_data.CurDugType = DungeonType.DefeatEnemy;
+			player_data.CurDugType = DungeonType.Haunt;
 
 			// These three values plus floor_seed fully rebuild the den layout locally.
 			uint objcdId = (uint)param.progress_status.den_progress.object_id;
@@ -520,7 +520,7 @@ public class NetTaskData
 			dungeon_status.CurrentCourseId = 0;
 			dungeon_status.CurrentPointId = (byte)Mathf.Max(param.progress_status.den_progress.floor_number, 0);
 
-			dungeon_status.CurrentScreen = DungeonState.Screen.Route;
+			dungeon_status.CurrentScreen = DungeonState.Screen.Search;
 
 			// フロアクリア状態見て修正
 			Net.MonstersDenStoredAction.ResponseParam_get_floor floor_param
@@ -533,7 +533,7 @@ public class NetTaskData
 			(
 				floor_param.floor_info.floor_progress != null
 				&&
-				floor_param.floor_info.floor_progress[dungeon_status.CurrentPointId].enemy_state == Net.ApiCommonData.FloorProgressElement.FloorProgressState.NotCleared		// まだクリアしていない
+				floor_param.floor_info.floor_progress[dungeon_status.CurrentPointId].enemy_state == Net.ApiCommonData.FloorProgressElement.FloorProgressState.Notyet		// まだクリアしていない
 			)
 			{
 				// 前のところに戻す  
@@ -548,7 +548,7 @@ public class NetTaskData
 			(
 				floor_param.floor_info.floor_progress != null
 				&&
-				floor_param.floor_info.floor_progress[dungeon_status.CurrentPointId].enemy_state != Net.ApiCommonData.FloorProgressElement.FloorProgressState.Used
+				floor_param.floor_info.floor_progress[dungeon_status.CurrentPointId].enemy_state != Net.ApiCommonData.FloorProgressElement.FloorProgressState.Done
 			)
 			{
 				player_data.IsNowFloorEscapeBtl = true;	// 巣窟バトルセーブ
@@ -666,7 +666,7 @@ public class NetTaskData
 	{
 		Net.GameDataStoredAction.RequestParam_get_gamedata_by_name request_param
 			= new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.Progress_status;
+		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.progress_status;
 		return _task.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(request_param), UpdateProgressStatus_TresureBoxStatus);
 	}
 
@@ -709,8 +709,8 @@ public class NetTaskData
 	{
 		Net.GameDataStoredAction.RequestParam_get_gamedata_by_name request_param
 			= new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.Progress_status;
-		request_param.sub_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataSubType.Battle;
+		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.progress_status;
+		request_param.sub_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataSubType.battle_encounter_info;
 
 		return _task.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(request_param), UpdateProgressStatus_BattleEncounterInfo);
 	}
@@ -739,7 +739,7 @@ public class NetTaskData
 	{
 		Net.GameDataStoredAction.RequestParam_get_gamedata_by_name request_param
 			= new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.Progress_status;
+		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.progress_status;
 
 		return _task.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(request_param), UpdateProgressStatus_Picking);
 	}
@@ -775,8 +775,8 @@ public class NetTaskData
 	{
 		Net.GameDataStoredAction.RequestParam_get_gamedata_by_name request_param
 			= new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.Progress_status;
-		request_param.sub_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataSubType.Turtle_race;
+		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.progress_status;
+		request_param.sub_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataSubType.turtle_race;
 
 		return _task.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(request_param), UpdateProgressStatus_TurtleRace);
 	}
@@ -878,8 +878,8 @@ public class NetTaskData
 	{
 		Net.GameDataStoredAction.RequestParam_get_gamedata_by_name request_param
 			= new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.Progress_status;
-		request_param.sub_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataSubType.Level_up;
+		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.progress_status;
+		request_param.sub_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataSubType.level_up_status;
 
 		return _task.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(request_param), UpdateProgressStatus_LevelUpStatus);
 	}
@@ -927,7 +927,7 @@ public class NetTaskData
 	{
 		Net.GameDataStoredAction.RequestParam_get_gamedata_by_field request_param
 			= new Net.GameDataStoredAction.RequestParam_get_gamedata_by_field();
-		request_param.gamedata_field_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_field.GameDataFieldType.Quest_status;
+		request_param.gamedata_field_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_field.GameDataFieldType.quest_status;
 		// The quest filter is sent only when at least one id is given. An empty or null array
 		// requests every quest.
 		if (_questId != null && _questId.Length > 0)
@@ -1029,7 +1029,7 @@ public class NetTaskData
 						PlayDataManager.QuestStatus.AddCompleteQuest(0, (uint)questInfo.clear_count);
 						continue;
 					}
-					else if (questInfo.state == Net.ApiCommonData.QuestState.Cleared)
+					else if (questInfo.state == Net.ApiCommonData.QuestState.cleared)
 					{	// クリア済みなら情報すら要らない
 						continue;
 					}
@@ -1084,16 +1084,16 @@ public class NetTaskData
 					}
 
 					// 受託中以外
-					if (questInfo.state != Net.ApiCommonData.QuestState.Accepted)
+					if (questInfo.state != Net.ApiCommonData.QuestState.started)
 					{
 						// Quests that are not accepted store no active status. Only the phase is
 						// recorded: 1 for cleared, 255 for rescinded, otherwise the value taken
 						// from the upper bits.
-						if (questInfo.state == Net.ApiCommonData.QuestState.Cleared)
+						if (questInfo.state == Net.ApiCommonData.QuestState.cleared)
 						{
 							phaseNo = 1;
 						}
-						else if (questInfo.state == Net.ApiCommonData.QuestState.Rescinded)
+						else if (questInfo.state == Net.ApiCommonData.QuestState.cancelled)
 						{
 							phaseNo = 255;
 						}
@@ -1219,7 +1219,7 @@ public class NetTaskData
 	{
 		Net.GameDataStoredAction.RequestParam_get_gamedata_by_name request_param
 			= new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.Quest_status;
+		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.quest_status;
 
 		return _task.Add(
 			Net.ActionApi.GameDataStored_get_gamedata_by_name(request_param),
@@ -1304,7 +1304,7 @@ public class NetTaskData
 						PlayDataManager.QuestStatus.AddCompleteQuest(0, (uint)questInfo.clear_count);
 						continue;
 					}
-					else if (questInfo.state == Net.ApiCommonData.QuestState.Cleared)
+					else if (questInfo.state == Net.ApiCommonData.QuestState.cleared)
 					{	// クリア済みなら情報すら要らない
 						continue;
 					}
@@ -1352,15 +1352,15 @@ public class NetTaskData
 					}
 
 					// 受託中以外
-					if (questInfo.state != Net.ApiCommonData.QuestState.Accepted)
+					if (questInfo.state != Net.ApiCommonData.QuestState.started)
 					{
 						// Cleared is stored as phase 1 and rescinded as 255, so other code can
 						// tell finished and abandoned quests apart by PhaseNo alone.
-						if (questInfo.state == Net.ApiCommonData.QuestState.Cleared)
+						if (questInfo.state == Net.ApiCommonData.QuestState.cleared)
 						{
 							phaseNo = 1;
 						}
-						else if (questInfo.state == Net.ApiCommonData.QuestState.Rescinded)
+						else if (questInfo.state == Net.ApiCommonData.QuestState.cancelled)
 						{
 							phaseNo = 255;
 						}
@@ -1490,7 +1490,7 @@ public class NetTaskData
 			GDSTownConfig.SPOT_TYPE defaultSpot = GameDataManager.QuestConfig.GetRestartSpot();
 			// INVALID means no restart spot is configured, and in that case the current spot is
 			// left as it was.
-			if (defaultSpot != GDSTownConfig.SPOT_TYPE.INVALID)
+			if (defaultSpot != GDSTownConfig.SPOT_TYPE.NONE)
 			{
 				PlayDataManager.PlayerData.CurTownSpot = defaultSpot;
 			}
@@ -1571,7 +1571,7 @@ public class NetTaskData
 			int purCnt = questPurpose.Length;
 			// For hop_hop quests only one purpose slot is allocated. The loop still walks every
 			// goal, so such responses are expected to carry one goal.
-			if (_info.quest_type == Net.ApiCommonData.QuestPurposeType.hop_hop)
+			if (_info.quest_type == Net.ApiCommonData.QuestPurposeType.Delivery)
 			{
 				purCnt = 1;
 			}
@@ -1685,7 +1685,7 @@ public class NetTaskData
 		{
 			GDSQuestConfig.Reward rew = new GDSQuestConfig.Reward();
 
-			if (reward.type == Net.ApiCommonData.QuestBonusType.money)
+			if (reward.type == Net.ApiCommonData.QuestBonusType.Gold)
 			{
 				rew.type = GDSQuestConfig.REWARD_TYPE.MONEY;
 				rew.val = (uint)reward.gold;
@@ -1707,7 +1707,7 @@ public class NetTaskData
 		foreach (Net.ApiCommonData.QuestBonus bonus in _info.phase.nmq_info.bonus)
 		{
 			GDSQuestConfig.Reward rew = new GDSQuestConfig.Reward();
-			if (bonus.type == Net.ApiCommonData.QuestBonusType.money)
+			if (bonus.type == Net.ApiCommonData.QuestBonusType.Gold)
 			{
 				rew.type = GDSQuestConfig.REWARD_TYPE.MONEY;
 				rew.val = (uint)bonus.gold;
@@ -1741,7 +1741,7 @@ public class NetTaskData
 	{
 		Net.GameDataStoredAction.RequestParam_get_gamedata_by_name request_param
 			= new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.Production_job;
+		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.production_job;
 
 		return _task.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(request_param), UpdateProductionJob);
 	}
@@ -1785,7 +1785,7 @@ public class NetTaskData
 	{
 		Net.GameDataStoredAction.RequestParam_get_gamedata_by_name request_param
 			= new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.Gather_skill;
+		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.gather_skill;
 
 		return _task.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(request_param), UpdateGatherSkill);
 	}
@@ -1828,7 +1828,7 @@ public class NetTaskData
 	{
 		Net.GameDataStoredAction.RequestParam_get_gamedata_by_name request_param
 			= new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.Client_context;
+		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.client_context;
 
 		return _task.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(request_param), UpdateClientContext);
 	}
@@ -1948,20 +1948,20 @@ public class NetTaskData
 				= new Dictionary<GameDataCommon.JOB, Crypt.cuint>();
 			// defenemy_job and defgboss_job are read in the order KEN, SEN, YU, MA and need at
 			// least 4 entries.
-			jobBattle.Add(GameDataCommon.JOB.KEN, new Crypt.cuint((uint)param.client_context.defenemy_job[0]));
-			jobBattle.Add(GameDataCommon.JOB.SEN, new Crypt.cuint((uint)param.client_context.defenemy_job[1]));
-			jobBattle.Add(GameDataCommon.JOB.YU, new Crypt.cuint((uint)param.client_context.defenemy_job[2]));
-			jobBattle.Add(GameDataCommon.JOB.MA, new Crypt.cuint((uint)param.client_context.defenemy_job[3]));
+			jobBattle.Add(GameDataCommon.JOB.SOLDIER, new Crypt.cuint((uint)param.client_context.defenemy_job[0]));
+			jobBattle.Add(GameDataCommon.JOB.THIEF, new Crypt.cuint((uint)param.client_context.defenemy_job[1]));
+			jobBattle.Add(GameDataCommon.JOB.BARD, new Crypt.cuint((uint)param.client_context.defenemy_job[2]));
+			jobBattle.Add(GameDataCommon.JOB.MAGE, new Crypt.cuint((uint)param.client_context.defenemy_job[3]));
 			achievementData.JobMonsterBattleNum = jobBattle;
 		}
 		if (param.client_context.defgboss_job != null)
 		{
 			Dictionary<GameDataCommon.JOB, Crypt.cuint> jobBattle
 				= new Dictionary<GameDataCommon.JOB, Crypt.cuint>();
-			jobBattle.Add(GameDataCommon.JOB.KEN, new Crypt.cuint((uint)param.client_context.defgboss_job[0]));
-			jobBattle.Add(GameDataCommon.JOB.SEN, new Crypt.cuint((uint)param.client_context.defgboss_job[1]));
-			jobBattle.Add(GameDataCommon.JOB.YU, new Crypt.cuint((uint)param.client_context.defgboss_job[2]));
-			jobBattle.Add(GameDataCommon.JOB.MA, new Crypt.cuint((uint)param.client_context.defgboss_job[3]));
+			jobBattle.Add(GameDataCommon.JOB.SOLDIER, new Crypt.cuint((uint)param.client_context.defgboss_job[0]));
+			jobBattle.Add(GameDataCommon.JOB.THIEF, new Crypt.cuint((uint)param.client_context.defgboss_job[1]));
+			jobBattle.Add(GameDataCommon.JOB.BARD, new Crypt.cuint((uint)param.client_context.defgboss_job[2]));
+			jobBattle.Add(GameDataCommon.JOB.MAGE, new Crypt.cuint((uint)param.client_context.defgboss_job[3]));
 			achievementData.JobGrandbossBattleNum = jobBattle;
 		}
 		achievementData.BattleWinNum = (uint)param.client_context.battle_win_num;
@@ -1995,7 +1995,7 @@ public class NetTaskData
 	{
 		Net.GameDataStoredAction.RequestParam_get_gamedata_by_name request_param
 			= new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.Account_status;
+		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.invitation_code;
 
 		return _task.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(request_param), UpdateInvitationCode);
 	}
@@ -2021,7 +2021,7 @@ public class NetTaskData
 	{
 		Net.GameDataStoredAction.RequestParam_get_gamedata_by_name request_param
 			= new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.Avator_info;
+		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.avatar_information;
 	
 		return _task.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(request_param), UpdateAvatarInformation);
 	}
@@ -2053,8 +2053,8 @@ public class NetTaskData
 		chara.CharaMake = chara_make;
 		chara.Name = res.avatar_info.char_name;
 		// NONE leaves the current helm visibility unchanged.
-		if (res.avatar_info.head_visible_type != Net.ApiCommonData.AvatartInfo.HeadVisibleType.NONE) {
-			chara.HelmVisible = res.avatar_info.head_visible_type;
+		if (res.avatar_info.head_visible_type != Net.ApiCommonData.AvatartInfo.HeadVisibleType.UNKNOWN) {
+			chara.HelmVisible = (GDDCharaStatus.EQUIP_VISIBLE)res.avatar_info.head_visible_type;
 		}
 	}
 
@@ -2064,7 +2064,7 @@ public class NetTaskData
 	{
 			Net.GameDataStoredAction.RequestParam_get_gamedata_by_name request_param
 			= new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.Gender;
+		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.gender;
 
 		return _task.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(request_param), UpdateGender);
 	}
@@ -2090,7 +2090,7 @@ public class NetTaskData
 	{
 		Net.GameDataStoredAction.RequestParam_get_gamedata_by_name request_param
 			= new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.BattleJob;
+		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.battle_job;
 
 		return _task.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(request_param), UpdateBattleJob);
 	}
@@ -2283,8 +2283,8 @@ public class NetTaskData
 	{
 		Net.GameDataStoredAction.RequestParam_get_gamedata_by_name request_param
 			= new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.BattleJob;
-		request_param.sub_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataSubType.SkillTip;
+		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.battle_job;
+		request_param.sub_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataSubType.skilltip;
 		return _task.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(request_param), UpdateSkilltip);
 	}
 	
@@ -2438,7 +2438,7 @@ public class NetTaskData
 
 		Net.GameDataStoredAction.RequestParam_get_gamedata_by_name request_param
 			= new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.Behavior_status;
+		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.behavior_status;
 
 		return _task.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(request_param), UpdateBehaviorStatus);
 	}
@@ -2483,7 +2483,7 @@ public class NetTaskData
 	{
 		Net.GameDataStoredAction.RequestParam_get_gamedata_by_name request_param
 			= new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.Content;
+		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.content;
 
 		return _task.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(request_param), UpdateContent);
 	}
@@ -2501,7 +2501,7 @@ public class NetTaskData
 
 		GDDCharaStatus chara_status = player_data.PlayerStatus;
 
-		chara_status.CurJobID = param.content.job;
+		chara_status.CurJobID = (GameDataCommon.JOB)param.content.job;
 		chara_status.CurJobLv = (byte)param.content.level;
 		// The next-exp value is computed from the new job and level, so it must follow both
 		// assignments.
@@ -2529,7 +2529,7 @@ public class NetTaskData
 	{
 		Net.GameDataStoredAction.RequestParam_get_gamedata_by_name request_param
 			= new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.Content;
+		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.content;
 
 		return _task.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(request_param), UpdateContentLate);
 	}
@@ -2559,7 +2559,7 @@ public class NetTaskData
 	{
 		Net.GameDataStoredAction.RequestParam_get_gamedata_by_name request_param
 			= new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.Equipment;
+		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.equipment;
 
 		return _task.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(request_param), UpdateEquipment);
 	}
@@ -2609,7 +2609,7 @@ public class NetTaskData
 		}
 		else
 		{
-			PlayDataManager.PlayerData.RideType = GDSRideConfig.RideType.WALK;
+			PlayDataManager.PlayerData.RideType = GDSRideConfig.RideType.None;
 		}
 
 		// Stats are recalculated once after all jobs and the ride type are set.
@@ -2622,7 +2622,7 @@ public class NetTaskData
 	{
 		Net.GameDataStoredAction.RequestParam_get_gamedata_by_name request_param
 			= new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.Fellows;
+		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.fellows;
 
 		return _task.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(request_param), UpdateFellows);
 	}
@@ -2666,7 +2666,7 @@ public class NetTaskData
 		Net.GameDataStoredAction.RequestParam_get_gamedata_by_field request_param
 			= new Net.GameDataStoredAction.RequestParam_get_gamedata_by_field();
 
-		request_param.gamedata_field_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_field.GameDataFieldType.Dungeon;
+		request_param.gamedata_field_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_field.GameDataFieldType.dungeon_status;
 		// The request targets the current map, and the reply is only applied if it still matches.
 		request_param.dungeon.SetupLocationID((int)PlayDataManager.PlayerData.CurMapID);
 
@@ -2794,7 +2794,7 @@ public class NetTaskData
 				DungeonState.Course course = cur_state.RankList[rank_idx].CourseList[course_idx];
 				if (!string.IsNullOrEmpty(net_route.route_clear_gather.gather_cd))
 				{
-					PlayDataManager.DungeonStatus.PopupGatherType = Net.ApiCommonData.DataUtil.ToPickingType(net_route.route_clear_gather.gather_cd);
+					PlayDataManager.DungeonStatus.PopupGatherType = (GameDataCommon.PickingType)Net.ApiCommonData.DataUtil.ToPickingType(net_route.route_clear_gather.gather_cd);
 					PlayDataManager.DungeonStatus.PopupGatherNum = (uint)net_route.route_clear_gather.statuses.Length;
 
 					// The pick list is reset first. Gathers already collected are then zeroed one
@@ -2861,7 +2861,7 @@ public class NetTaskData
 				// shows after a full clear.
 				if (floor_cnt > 0 &&
 					serverFloorInfo.floor_progress != null &&
-					serverFloorInfo.floor_progress[floor_cnt - 1].enemy_state != Net.ApiCommonData.FloorProgressElement.FloorProgressState.Cleared)
+					serverFloorInfo.floor_progress[floor_cnt - 1].enemy_state != Net.ApiCommonData.FloorProgressElement.FloorProgressState.Done)
 				{
 					// 最終フロアが未クリアならクリア時の採集ポップアップは出さない
 					PlayDataManager.DungeonStatus.PopupGatherType = (GameDataCommon.PickingType)(-1);
@@ -2873,7 +2873,7 @@ public class NetTaskData
 	            Net.DungeonOpenStoredAction.ResponseParam_get_floor serverFloorinfo = new Net.DungeonOpenStoredAction.ResponseParam_get_floor();
 				serverFloorinfo.floor_info = serverFloorInfo;
 				if (serverFloorinfo.floor_info.floor_progress != null &&
-					serverFloorinfo.floor_info.floor_progress[PlayDataManager.DungeonStatus.CurrentPointId].enemy_state == Net.ApiCommonData.FloorProgressElement.FloorProgressState.NotCleared)
+					serverFloorinfo.floor_info.floor_progress[PlayDataManager.DungeonStatus.CurrentPointId].enemy_state == Net.ApiCommonData.FloorProgressElement.FloorProgressState.Notyet)
 				{
 					// This reads the battle info stored by the progress sync, so that sync must
 					// run first for the step-back to happen.
@@ -2883,7 +2883,7 @@ public class NetTaskData
 					}
 				}
 				else if (serverFloorinfo.floor_info.floor_progress != null &&
-					serverFloorinfo.floor_info.floor_progress[PlayDataManager.DungeonStatus.CurrentPointId].enemy_state != Net.ApiCommonData.FloorProgressElement.FloorProgressState.Used)
+					serverFloorinfo.floor_info.floor_progress[PlayDataManager.DungeonStatus.CurrentPointId].enemy_state != Net.ApiCommonData.FloorProgressElement.FloorProgressState.Done)
 				{
 					PlayDataManager.PlayerData.IsNowFloorEscapeBtl = true;
 				}
@@ -2907,7 +2907,7 @@ public class NetTaskData
 		Net.GameDataStoredAction.RequestParam_get_gamedata_by_field request_param
 			= new Net.GameDataStoredAction.RequestParam_get_gamedata_by_field();
 
-		request_param.gamedata_field_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_field.GameDataFieldType.Dungeon;
+		request_param.gamedata_field_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_field.GameDataFieldType.dungeon_status;
 		request_param.dungeon.SetupLocationID((int)PlayDataManager.PlayerData.CurMapID);
 
 		return _task.Add(Net.ActionApi.GameDataStored_get_gamedata_by_field(request_param), UpdateDungeonStatus);
@@ -2938,7 +2938,7 @@ public class NetTaskData
 				// lower against NORMAL ones.
 				Net.ApiCommonData.Dungeon.Rank.Type type =
 					PlayDataManager.DungeonStatus.CurrentDungeonState.CurrentRankId >= 100 ?
-					Net.ApiCommonData.Dungeon.Rank.Type.DEF : Net.ApiCommonData.Dungeon.Rank.Type.NORMAL;
+					Net.ApiCommonData.Dungeon.Rank.Type.Event : Net.ApiCommonData.Dungeon.Rank.Type.Normal;
 				if (dun_inf.ranks[i].id == PlayDataManager.DungeonStatus.CurrentDungeonState.CurrentRankId && dun_inf.ranks[i].type == type)
 				{
 					rank_net_info = dun_inf.ranks[i];
@@ -2951,7 +2951,7 @@ public class NetTaskData
 			{
 				if (!string.IsNullOrEmpty(rank_net_info.rank_progress.route_info.route_clear_gather.gather_cd))
 				{
-					PlayDataManager.DungeonStatus.PopupGatherType = Net.ApiCommonData.DataUtil.ToPickingType(rank_net_info.rank_progress.route_info.route_clear_gather.gather_cd);
+					PlayDataManager.DungeonStatus.PopupGatherType = (GameDataCommon.PickingType)Net.ApiCommonData.DataUtil.ToPickingType(rank_net_info.rank_progress.route_info.route_clear_gather.gather_cd);
 				}
 				else
 				{
@@ -2974,7 +2974,7 @@ public class NetTaskData
 		Net.GameDataStoredAction.RequestParam_get_gamedata_by_name request_param
 			= new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
 
-		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.Dungeon_status;
+		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.dungeon_status;
 
 		return _task.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(request_param), UpdateDungeonStatusAll);
 	}
@@ -3014,7 +3014,7 @@ public class NetTaskData
 			{
 				// mapBase is dereferenced without a null check, so every returned dungeon must
 				// exist in the map config.
-				GnUtil.ConvertRankFromDungeonProgress(dun_inf, ref cur_state, mapBase.point_type == GDSMapConfig.POINT_TYPE.STG);
+				GnUtil.ConvertRankFromDungeonProgress(dun_inf, ref cur_state, mapBase.point_type == GDSMapConfig.POINT_TYPE.STORY_HAUNT);
 				rank_idx = cur_state.GetRankIndex(PlayDataManager.DungeonStatus.CurrentRankId);
 				if (rank_idx < 0)
 				{
@@ -3046,7 +3046,7 @@ public class NetTaskData
 					result.TotalMoney = (uint)net_progress.gain_gold;
 
 					// ルートプログレス、フロアをコンバート 
-					GnUtil.ConvertRouteFromDungeonProgress(net_route, ref cur_state.RankList[rank_idx], mapBase.point_type == GDSMapConfig.POINT_TYPE.STG);
+					GnUtil.ConvertRouteFromDungeonProgress(net_route, ref cur_state.RankList[rank_idx], mapBase.point_type == GDSMapConfig.POINT_TYPE.STORY_HAUNT);
 
 					//// ルートクリアギャザー
 					int course_idx = cur_state.RankList[rank_idx].GetCourseIndex(PlayDataManager.DungeonStatus.CurrentCourseId);
@@ -3059,7 +3059,7 @@ public class NetTaskData
 						// 今周回のみの表示に制限
 						if (!string.IsNullOrEmpty(net_route.route_clear_gather.gather_cd))
 						{
-							PlayDataManager.DungeonStatus.PopupGatherType = Net.ApiCommonData.DataUtil.ToPickingType(net_route.route_clear_gather.gather_cd);
+							PlayDataManager.DungeonStatus.PopupGatherType = (GameDataCommon.PickingType)Net.ApiCommonData.DataUtil.ToPickingType(net_route.route_clear_gather.gather_cd);
 							PlayDataManager.DungeonStatus.PopupGatherNum = (uint)net_route.route_clear_gather.statuses.Length;
 						}
 						else
@@ -3099,7 +3099,7 @@ public class NetTaskData
 		Net.GameDataStoredAction.RequestParam_get_gamedata_by_name request_param
 			= new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
 
-		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.Age_code;
+		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.age_cd;
 
 		return _task.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(request_param), UpdateAgeCode);
 	}
@@ -3171,7 +3171,7 @@ public class NetTaskData
 		Net.GameDataStoredAction.RequestParam_get_gamedata_by_name request_param
 			= new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
 
-		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.Princess_status;
+		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.princess_status;
 
 		return _task.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(request_param), UpdatePrincessStatus);
 	}
@@ -3228,7 +3228,7 @@ public class NetTaskData
 			= new Net.GameDataStoredAction.RequestParam_get_gamedata_by_field();
 
 		request_param.gamedata_field_type
-			= Net.GameDataStoredAction.RequestParam_get_gamedata_by_field.GameDataFieldType.Princess_status;
+			= Net.GameDataStoredAction.RequestParam_get_gamedata_by_field.GameDataFieldType.princess_status;
 		// The request asks only for the princess currently with the player.
 		request_param.princess_status.princess_id = PlayDataManager.PlayerData.PrincessID;
 
@@ -3429,7 +3429,7 @@ public class NetTaskData
 		Net.GameDataStoredAction.RequestParam_get_gamedata_by_name request_param
 			= new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
 
-		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.Bar_message;
+		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.bar_message;
 
 		return _task.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(request_param), UpdateBarMessage);
 	}
@@ -3458,7 +3458,7 @@ public class NetTaskData
 		Net.GameDataStoredAction.RequestParam_get_gamedata_by_name request_param
 			= new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
 
-		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.Condition_store;
+		request_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.condition_store;
 
 		return _task.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(request_param), UpdateConditionStore);
 	}

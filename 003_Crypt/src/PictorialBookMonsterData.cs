@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using GameDataConfigEnums;
 
 /// <summary>
 /// モンスター図鑑用データ(1体分)

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameDataConfigEnums;
 
 /// <summary>
 /// モンスター図鑑:モンスターフィルタUIパーツ監視クラス

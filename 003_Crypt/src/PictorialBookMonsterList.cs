@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Linq;
-using GameDataConfigEnums;
 
 /// <summary>
 /// モンスター図鑑:モンスターリストUIパーツ監視クラス

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Crypt;
-using Message;
 
 //GDD組み込みまで.相当無理矢理変更してます
 public class PlayDataManager
@@ -289,7 +288,7 @@ public class PlayDataManager
 		}
 
 		// 初期パーティー加入オバケ
-		PlayerData.PartyStatus[0] = PlayerData.CreateCharaStatus("レベルス", GameDataCommon.JOB.KENJA_H);
+		PlayerData.PartyStatus[0] = PlayerData.CreateCharaStatus("レベルス", GameDataCommon.JOB.MAGE);
 		PlayerData.PartyNum = 1;
 
 		// プレイヤー
@@ -838,7 +837,7 @@ public class PlayDataManager
 
 				SaveData.ResetBaseTag();
 				sm_this.m_is_prologe_clear = SaveData.LoadValueBool("[Prorogue][Clear]");
-				Log.PrintSystem("Load : [Prorogue][Clear] => " + IsPrologeClearFlg, Log.Level.NORMAL);
+				Log.PrintSystem("Load : [Prorogue][Clear] => " + IsPrologeClearFlg, Log.Level.Default);
 
 				SaveData.ResetBaseTag();
 				sm_this.m_pro_make_data.Load("[Prorogue]");

@@ -221,12 +221,12 @@ public class PlazaChara : MonoBehaviour
 		}
 		else
 		{
-			LoadCharaIcon( NPC.GetSpritePath(GDSCharaConfig.CHARA_FACE.FACE_8));
+			LoadCharaIcon( NPC.GetSpritePath(GDSCharaConfig.CHARA_FACE.PLACE));
 		}
 
 		GDSCharaConfig.CharaBase _Charabase = GameDataManager.CharaConfig.SearchCharaBase( _npc.chara_id );
 		// Charas of gender OTHERS show no background.
-		if ( _Charabase != null && _Charabase.gender == GameDataCommon.GENDER.OTHERS )
+		if ( _Charabase != null && _Charabase.gender == GameDataCommon.GENDER.NONE )
 		{
 			m_SprCharaBG.gameObject.SetActive(false);
 		}

@@ -1,6 +1,5 @@
 using Common;
 using UnityEngine;
-using GameParameter;
 
 public class QuestCardRequest : MonoBehaviour
 {

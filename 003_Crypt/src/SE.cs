@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using GameDataCommon;
 
 [Serializable]
 public class AUDIO_CXT

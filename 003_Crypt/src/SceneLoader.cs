@@ -199,7 +199,7 @@ public class SceneLoader : MonoBehaviour
 
 	private IEnumerator LoadAndUnloadScene( SceneRegList sr, ChangeSceneParam prm, bool is_current_sleep ){
 
-		UICtrlManager.DisableControl(ControlType.Game_Normal);
+		UICtrlManager.DisableControl(ControlType.Menu);
 		NowLoading.Show( false );
 
 		// フェードアウト待ち
@@ -360,7 +360,7 @@ public class SceneLoader : MonoBehaviour
 
 		NowLoading.Hide( false );
 
-		UICtrlManager.EnableControl(ControlType.Game_Normal);
+		UICtrlManager.EnableControl(ControlType.Menu);
 	}
 
 }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Galvitia;
 
 /// <summary>
 /// Bootstrap component. On its first Update it clears the main map and reserves the empty loop

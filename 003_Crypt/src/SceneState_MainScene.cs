@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Galvitia;
 
 /// <summary>
 /// Startup component. It runs login and download, then applies saved settings and reserves the

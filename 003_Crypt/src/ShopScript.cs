@@ -509,11 +509,11 @@ public class ShopScript : MonoBehaviour
 		//タイトルは交換所かどうかでまとめて処理する
 		if ( m_Mode == SHOP_MODE.BUY )
 		{
-			ItemMenu.SetMode( DefMenuItemScript.Mode.SHOP_BUY, false );
+			ItemMenu.SetMode( DefMenuItemScript.Mode.ShopBuy, false );
 		}
 		else
 		{
-			ItemMenu.SetMode( DefMenuItemScript.Mode.SHOP_SELL, false );
+			ItemMenu.SetMode( DefMenuItemScript.Mode.ShopSell, false );
 		}
 		ItemMenu.AutoDestroy	= false;
 		
@@ -521,7 +521,7 @@ public class ShopScript : MonoBehaviour
 		if ( IsExchangeShop() == true )
 		{
 			//交換所のみ
-			ItemMenu.SetModeTitle( DefMenuItemScript.Mode.SHOP_BUY );
+			ItemMenu.SetModeTitle( DefMenuItemScript.Mode.ShopBuy );
 			
 			//交換所のみのショップの構造を表示情報へ反映
 			//ショップスポットのタブ情報作成

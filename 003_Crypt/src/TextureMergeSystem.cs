@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Bini;
 
 /// <summary>
 /// Loads same-sized images into slots of shared 512x512-style atlases. Slot index in m_merge_list

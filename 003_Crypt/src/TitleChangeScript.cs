@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using Common;
-using Common.Tween;
-using GameDataEditor;
 using Net;
 using UnityEngine;
 

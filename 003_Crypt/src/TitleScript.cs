@@ -619,8 +619,8 @@ public class TitleScript : MonoBehaviour
 				m_MovieTexTitleLogo = MovieManager.CreateRequestUITexture
 											(m_MoviePlayerTitleLogo,
 											 m_TitleMovieParent,
-											 MovieManager.SCALE.CENTER,
-											 MovieManager.DIR.LOOP
+											 MovieManager.SCALE.SCREEN_SIZE,
+											 MovieManager.DIR.DOWN
 											 );
 				// Multiplying by 1.0 leaves the scale unchanged.
 				m_TitleMovieParent.transform.localScale *= 1.0f;
@@ -899,7 +899,7 @@ public class TitleScript : MonoBehaviour
 				m_SoundBGM = SoundManager.Play(SND_TYP.BGM, TITLE_BGM_ID, 1.0f, 0.0f, 0);
 			}
 
-			NoticeCheck.RequestImmidiate((NoticeCheck.CHECK_MASK)(NoticeCheck.CHECK_MASK.LETTER | NoticeCheck.CHECK_MASK.FRIEND | NoticeCheck.CHECK_MASK.LEADERBOARD));
+			NoticeCheck.RequestImmidiate((NoticeCheck.CHECK_MASK)(NoticeCheck.CHECK_MASK.LETTER | NoticeCheck.CHECK_MASK.FRIEND_PRESENT | NoticeCheck.CHECK_MASK.FRIEND_APPLY));
 			// One frame is yielded so the requested check can start before IsChecking is polled.
 			yield return null;
 
@@ -1337,7 +1337,7 @@ public class TitleScript : MonoBehaviour
 		// Continue時に年齢設定を変更した場合、変更確認ダイアログを表示
 		if(_mode == GAME_START_MODE.CONTINUE)
 		{
-			if( PlayDataManager.AgeConfig != GDDSettingData.AgeConfigType.Unknown				// 年齢設定情報の取得が成功しているか
+			if( PlayDataManager.AgeConfig != GDDSettingData.AgeConfigType.None				// 年齢設定情報の取得が成功しているか
 			&&  PlayDataManager.AgeConfig != GDDSettingData.AgeConfigType.Light )				// 軽度報知に設定されているか
 			{
 				Common.Utility.SetActive(m_CommonFadePanel, false);
@@ -1394,7 +1394,7 @@ public class TitleScript : MonoBehaviour
 			case GAME_START_MODE.QUICK: 
 				PlayDataManager.LetterStatus.HasNotRead  = false;
 				PlayDataManager.FriendStatus.HasNotReceive = false;
-				NoticeCheck.RequestImmidiate((NoticeCheck.CHECK_MASK)(NoticeCheck.CHECK_MASK.QUEST | NoticeCheck.CHECK_MASK.QUEST_NEW | NoticeCheck.CHECK_MASK.ACHIEVEMENT | NoticeCheck.CHECK_MASK.LEADERBOARD));
+				NoticeCheck.RequestImmidiate((NoticeCheck.CHECK_MASK)(NoticeCheck.CHECK_MASK.NEWS | NoticeCheck.CHECK_MASK.LETTER | NoticeCheck.CHECK_MASK.FRIEND_PRESENT | NoticeCheck.CHECK_MASK.FRIEND_APPLY));
 				yield return null;
 				while(NoticeCheck.IsChecking())
 				{
@@ -1449,7 +1449,7 @@ public class TitleScript : MonoBehaviour
 					yield return null;
 				}
 				EasyCapCtx ctx = CharaManager.CaptureChara(edit_chara.gameObject, true, true);
-				while(ctx.status == EasyCapture.Status.Wait)
+				while(ctx.status == EasyCapture.Status.Prepare)
 				{
 					yield return null;
 				}
@@ -1510,9 +1510,9 @@ public class TitleScript : MonoBehaviour
 			{
 				Net.QuestStoredAction.RequestParam_quest_update req_cansel = new Net.QuestStoredAction.RequestParam_quest_update();
 				req_cansel.info.quest_cd = id.ToString();
-				req_cansel.info.state = Net.ApiCommonData.QuestState.NG;
+				req_cansel.info.state = Net.ApiCommonData.QuestState.cancelled;
 				task.Add(Net.ActionApi.QuestStored_quest_update(req_cansel));
-				GameDataManager.QuestConfig.RemoveActiveQuest(id);
+				GameDataManager.QuestConfig.RemoveActiveQuest(id, false);
 			}
 			if(task.TaskListNum > 0)
 			{
@@ -1559,8 +1559,8 @@ public class TitleScript : MonoBehaviour
 
 		// 再送終わり次第町選択に(NonTownの場合は更新しない)
 		GDSTownConfig.SPOT_TYPE spot_type = GameDataManager.QuestConfig.GetRestartSpot();
-		// NON_TOWN means there is no restart spot, so the current town stays as it is.
-		if(spot_type != GDSTownConfig.SPOT_TYPE.NON_TOWN)
+		// NONE means there is no restart spot, so the current town stays as it is.
+		if(spot_type != GDSTownConfig.SPOT_TYPE.NONE)
 		{
 			PlayDataManager.PlayerData.CurTownSpot = spot_type;
 		}
@@ -1607,7 +1607,7 @@ public class TitleScript : MonoBehaviour
 				Net.ActionTask task = new Net.ActionTask();
 				{
 					Net.GameDataStoredAction.RequestParam_get_gamedata_by_name req = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-					req.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.PROGRESS;
+					req.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.progress_status;
 					task.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(req), (_result, y) =>
 					{
 						if(_result == null || _result.responses == null)
@@ -1637,7 +1637,7 @@ public class TitleScript : MonoBehaviour
 						if(string.IsNullOrEmpty(progress_result.progress_status.dungeon_progress.dungeon_cd) == false)
 						{
 							Net.GameDataStoredAction.RequestParam_get_gamedata_by_field req = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_field();
-							req.gamedata_field_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_field.GameDataFieldType.DUNGEON_INFO;
+							req.gamedata_field_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_field.GameDataFieldType.dungeon_status;
 							req.dungeon.map_cd = progress_result.progress_status.dungeon_progress.dungeon_cd;
 							req.dungeon.rank = progress_result.progress_status.dungeon_progress.rank_cd;
 							NetTask.NoSaveSyncFlag = true;
@@ -1661,7 +1661,7 @@ public class TitleScript : MonoBehaviour
 						else if(string.IsNullOrEmpty(progress_result.progress_status.den_progress.map_cd) == false)
 						{
 							// 次回進行フロア
-							if(check_floor >= progress_result.progress_status.den_progress.floor_progress.Length || progress_result.progress_status.den_progress.floor_progress[check_floor].enemy_state == Net.ApiCommonData.FloorProgressElement.FloorProgressState.NONE)
+							if(check_floor >= progress_result.progress_status.den_progress.floor_progress.Length || progress_result.progress_status.den_progress.floor_progress[check_floor].enemy_state == Net.ApiCommonData.FloorProgressElement.FloorProgressState.Notyet)
 							{
 								enable_escape = true;
 							}
@@ -1708,7 +1708,7 @@ public class TitleScript : MonoBehaviour
 			}
 
 			Net.GameDataStoredAction.RequestParam_get_gamedata_by_name req = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-			req.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.JOB_RUNE;
+			req.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.battle_job;
 			NetTask.NoSaveSyncFlag = true;
 			NetTask.NoAssetCheckOnce = true;
 			{
@@ -1717,7 +1717,7 @@ public class TitleScript : MonoBehaviour
 				{
 					yield return null;
 				}
-				NetTaskData.UpdateBattleJobRune(NetTask.GetResult(task_id));
+				NetTaskData.UpdateBattleJobRune(NetTask.GetResult(task_id), null);
 				NetTask.Unregist(task_id);
 			}
 
@@ -1729,7 +1729,7 @@ public class TitleScript : MonoBehaviour
 		{
 			int task_id = NetTask.Regist(Net.ActionApi.GameDataStored_get_gamedata_by_name(new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name()
 			{
-				game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.USER_QUEST,
+				game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.quest_status,
 			}), null, true, false);
 			while(!NetTask.IsDone(task_id))
 			{
@@ -1749,7 +1749,7 @@ public class TitleScript : MonoBehaviour
 				foreach(Net.ApiCommonData.QuestStatus.QuestInfo quest_info in result.quest_status.quest_info_list)
 				{
 					// 進行中のクエストの場合
-					if(quest_info.state != Net.ApiCommonData.QuestState.CONDITION_OK)
+					if(quest_info.state != Net.ApiCommonData.QuestState.cleared)
 					{
 						continue;
 					}
@@ -1791,9 +1791,9 @@ public class TitleScript : MonoBehaviour
 					{
 						Net.QuestStoredAction.RequestParam_quest_update req_cansel = new Net.QuestStoredAction.RequestParam_quest_update();
 						req_cansel.info.quest_cd = quest_info.quest_cd;
-						req_cansel.info.state = Net.ApiCommonData.QuestState.NG;
+						req_cansel.info.state = Net.ApiCommonData.QuestState.cancelled;
 						task.Add(Net.ActionApi.QuestStored_quest_update(req_cansel));
-						GameDataManager.QuestConfig.RemoveActiveQuest(quest_id);
+						GameDataManager.QuestConfig.RemoveActiveQuest(quest_id, false);
 					}
 				}
 
@@ -2590,7 +2590,7 @@ public class TitleScript : MonoBehaviour
 
 		// タイプの決定
 		// 現在のモード設定とは関係なく、ユニプレイはPublicに向けて飛ばさないといけない
-		MenuWebViewScript.Type type = (GameManager.IsHTTPPFPublic()) ? MenuWebViewScript.Type.Account_Public : MenuWebViewScript.Type.Account_Develop;
+		MenuWebViewScript.Type type = (GameManager.IsHTTPPFPublic()) ? MenuWebViewScript.Type.TaltetiaPublic : MenuWebViewScript.Type.Taltetia;
 		m_WebView.GETQuery = "apkey=" + GameManager.HTTP_APKEY_DEV + "&udkey=" + PlayDataManager.NetworkSystemDataSecondary.udkey;
 		m_WebView.EventCallback = (string x) =>
 		{
@@ -2930,8 +2930,8 @@ public class TitleScript : MonoBehaviour
 	{
 		int task_id = NetTask.Regist(Net.ActionApi.GameDataStored_get_gamedata_by_name(new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name()
 		{
-			game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.USER_CHARGE,
-			sub_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataSubType.MYCOMED_SCHEDULE
+			game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.charge_item,
+			sub_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataSubType.charge_common_item
 		}), null, false, false);
 		while(!NetTask.IsDone(task_id))
 		{
@@ -2943,7 +2943,7 @@ public class TitleScript : MonoBehaviour
 		// レスポンスから、結果部にonpuを配置
 		if(act_result != null && act_result.responses != null && act_result.responses.is_ok)
 		{
-			NetTaskData.UpdateChargeItem(act_result);
+			NetTaskData.UpdateChargeItem(act_result, null);
 		}
 		else
 		{

@@ -650,7 +650,7 @@ public class Town3Heal : MonoBehaviour
 
 	private IEnumerator __Play()
 	{
-		NoticeBanner.PushBaseText(NoticeBanner.MsgType.TOWN_CAPTION);
+		NoticeBanner.PushBaseText(NoticeBanner.MsgType.TownInn);
 		// Restored at the very end only if input was enabled on entry.
 		bool is_prev_ctrl = GameManager.IsEnableUIControl();
 		GameManager.DisableUIControl();
@@ -668,7 +668,7 @@ public class Town3Heal : MonoBehaviour
 		yield return null;
 		if ((bool)_bug)
 		{
-			_bug.FadeIn(0.3f);
+			_bug.FadeIn(0.3f, null);
 		}
 		m_Banner.Show();
 		bool is_end2 = false;
@@ -708,7 +708,7 @@ public class Town3Heal : MonoBehaviour
 		m_Banner.Hide();
 		if ((bool)_bug)
 		{
-			_bug.FadeOut(0.3f);
+			_bug.FadeOut(0.3f, null);
 		}
 		bool is_end3 = false;
 		m_coroutiner.Start(Common.Enumerator.TimeAnimation(delegate(object p, float r)

@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using StateManagerHelper;
 using UnityEngine;
-using JaltaRel.DragonsKey5;
 
 
 public class Town3Script : MenuManagerBase {

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Network;
 
 /// <summary>
 /// 雇用一覧のアイテム設定クラス
@@ -82,7 +81,7 @@ public class TownBarMaster_HireListItem : MonoBehaviour {
 		// The portrait is fetched by player id and attached to the icon object; the icon is
 		// enabled right away, before the image may have finished loading.
 		TexMergeCtx tmc = m_setup_param.m_BarMaster.TexMergeSys.DownloadCharaImageRequest( HireCharaInfo.player_id );
-		m_setup_param.m_BarMaster.TexMergeSys.CreateRequestNGUIObject (tmc, Obj.m_CharaIcon.gameObject);
+		m_setup_param.m_BarMaster.TexMergeSys.CreateRequestNGUIObject (tmc, Obj.m_CharaIcon.gameObject, null);
 		Obj.m_CharaIcon.gameObject.SetActive (true);
 
 		//フレンドボタンにカメラ紐づけ用コンポーネント追加

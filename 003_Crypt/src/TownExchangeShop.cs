@@ -76,7 +76,7 @@ public class TownExchangeShop : TownShop
 	{
 		// Exchanging reuses the base shop's buy flow.
 		m_Mode = TOWN_SHOP_MODE.TOWN_SHOP_MODE_BUY;
-		m_coroutiner.Start( PlayShop(ShopScript.SHOP_MODE.BUY) );
+		m_coroutiner.Start( PlayShop(ShopScript.SHOP_MODE.BUY, DEFAULT_SHOP_NUMBER) );
 	}
 
 	/// <summary>
@@ -110,7 +110,7 @@ public class TownExchangeShop : TownShop
 			if (info != null)
 			{
 				m_Npc.NPC.SetupName(info.GetName(), m_SkipFont);
-				m_Ctx = TextureUIHelper.LoadRequestTexture(info.GetSpritePath());
+				m_Ctx = TextureUIHelper.LoadRequestTexture(info.GetSpritePath(GDSCharaConfig.CHARA_FACE.NORMAL));
 			}
 				
 			//ふきだし準備
@@ -135,13 +135,13 @@ public class TownExchangeShop : TownShop
 		// so a missing texture never blocks the screen.
 		if ( MergeCtx != null && 
 		     MergeCtx.status != TextureUISystem.Status.Usable &&
-		     MergeCtx.status != TextureUISystem.Status.None)
+		     MergeCtx.status != TextureUISystem.Status.Empty)
 		{
 			return true;
 		}
 		if( m_Ctx != null && 
 		   m_Ctx.status != TextureUISystem.Status.Usable &&
-		   m_Ctx.status != TextureUISystem.Status.None)
+		   m_Ctx.status != TextureUISystem.Status.Empty)
 		{
 			return true;
 		}

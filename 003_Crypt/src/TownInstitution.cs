@@ -4,7 +4,6 @@ using System.Collections;
 
 using UnityEngine;
 
-using Network;
 
 /// <summary>
 /// Controller for one plaza shop screen: it enters the shop, switches buttons between purchase,

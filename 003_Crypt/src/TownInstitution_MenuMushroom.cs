@@ -4,7 +4,6 @@ using System.Collections;
 
 using UnityEngine;
 
-using Network;
 
 /**
  * @ingroup Town

@@ -123,19 +123,19 @@ public class TownResetSkill : MonoBehaviour
 	{
 		GameManager.DisableUIControl();
 
-		MenuResourceManager.LoadResource(PREFAB_NAME, MenuResourceGroup.Menu);
+		MenuResourceManager.LoadResource(PREFAB_NAME);
 		while (MenuResourceManager.IsLoadedResource(PREFAB_NAME) == false) {
 			yield return null;
 		}
-		MenuResourceManager.LoadResource("YesNoWindow", MenuResourceGroup.Menu);
+		MenuResourceManager.LoadResource("YesNoWindow");
 		while (MenuResourceManager.IsLoadedResource("YesNoWindow") == false) {
 			yield return null;
 		}
-		MenuResourceManager.LoadResource("TouchWaitWindow", MenuResourceGroup.Menu);
+		MenuResourceManager.LoadResource("TouchWaitWindow");
 		while (MenuResourceManager.IsLoadedResource("TouchWaitWindow") == false) {
 			yield return null;
 		}
-		MenuResourceManager.LoadResource(FAIRY_COIN_PREFAB_NAME, MenuResourceGroup.Menu);
+		MenuResourceManager.LoadResource(FAIRY_COIN_PREFAB_NAME);
 		while (MenuResourceManager.IsLoadedResource(FAIRY_COIN_PREFAB_NAME) == false) {
 			yield return null;
 		}

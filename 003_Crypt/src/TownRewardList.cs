@@ -24,7 +24,7 @@ public class TownRewardList : UnityEngine.MonoBehaviour
 		public uint chara_id = 100020;
 		public string talk_select = "town_reward_list_talk_select";
 		public string talk_result = "town_reward_list_talk_decide";
-		public Net.ApiCommonData.ItemConsumeList item_list = null;
+		public Net.ApiCommonData.ItemConsumeList item_list;
 		public System.Action end_dlg = null;
 	}
 
@@ -300,7 +300,7 @@ public class TownRewardList : UnityEngine.MonoBehaviour
 		if (dataCharaInfo != null)
 		{
 			m_Npc.NPC.SetupName(dataCharaInfo.GetName(), m_SkipFont);
-			m_Ctx = TextureUIHelper.LoadRequestTexture(dataCharaInfo.GetSpritePath(GDSCharaConfig.CHARA_FACE.MAIN));
+			m_Ctx = TextureUIHelper.LoadRequestTexture(dataCharaInfo.GetSpritePath(GDSCharaConfig.CHARA_FACE.NORMAL));
 		}
 
 		// NPC用の会話ウィンドウをセットアップ
@@ -310,7 +310,7 @@ public class TownRewardList : UnityEngine.MonoBehaviour
 		{
 			// Waits only a single frame while the face texture is still loading, so the icon can
 			// be created before the texture is Usable or Error.
-			if (m_Ctx.status != TextureUISystem.Status.Usable && m_Ctx.status != TextureUISystem.Status.Error)
+			if (m_Ctx.status == TextureUISystem.Status.Loading)
 			{
 				yield return null;
 			}

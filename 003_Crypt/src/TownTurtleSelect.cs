@@ -344,12 +344,12 @@ public class TownTurtleSelect : MonoBehaviour {
 				MenuGameDataUtil.TurtleRaceBetInfo info = new MenuGameDataUtil.TurtleRaceBetInfo();
 				info.order_id = GameDataManager.TurtleRace.CurrentOrder.id;
 				if( m_mode == MenuMode.Single ) {
-					info.type = GDSTurtleRace.OddsType.TYPE_1ST;
+					info.type = GDSTurtleRace.OddsType.Single;
 					// The server gets the 1-based turtle number, while m_sel_lst_idx stays
 					// 0-based.
 					info.sel_1st = m_sel_lst_idx + 1;
 				} else {
-					info.type = GDSTurtleRace.OddsType.TYPE_2ND;
+					info.type = GDSTurtleRace.OddsType.Chain;
 					GDSTurtleRace.GetIdxToChain(m_sel_lst_idx, out info.sel_1st, out info.sel_2nd);
 				}
 				info.bet_money = m_BetWinInfo.BetNum;
@@ -653,7 +653,7 @@ public class TownTurtleSelect : MonoBehaviour {
 		if( npc != null ) {
 			Common.Utility.ResetTransform(m_plaza_chara.transform, m_PartsPanel.transform);
 			m_plaza_chara.transform.localPosition = new Vector3(48,-118);
-			m_plaza_chara.Setup(npc, m_FontSkip);
+			m_plaza_chara.Setup(npc, m_FontSkip, null, null, null);
 			m_plaza_chara.transform.GetChild(0).transform.localPosition = Vector3.zero;
 			m_plaza_chara.EnableTouch = false;
 			

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-namespace ADX2
-{
 	public abstract class SoundData
 	{
 		public SoundData(SND_TYP _typ, SoundSet _sndset)
@@ -72,4 +70,3 @@ namespace ADX2
 		protected SND_TYP		m_sound_type;
 		protected SoundSet	m_sound_set;
 	}
-}

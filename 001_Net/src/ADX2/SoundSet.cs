@@ -1,5 +1,3 @@
-namespace ADX2
-{
 	public abstract class SoundSet
 	{
 		public abstract string GetSoundSetName();
@@ -12,4 +10,3 @@ namespace ADX2
 
 		public int RefCound { get; set; }
 	}
-}

@@ -147,7 +147,7 @@ namespace Net
 		{
 			return GetResponse<DeviceMoveStoredAction.ResponseParam_update_game_data_taltetia_info>(_results);
 		}
-		static public NetAction DeviceMoveStored_moved_info(DeviceMoveStoredAction.RequestParam_moved_info _req)
+		static public NetAction DeviceMoveStored_moved_info(DeviceMoveStoredAction.RequestParam_moved_info _req = null)
 		{
 			return new DeviceMoveStoredAction(DeviceMoveStoredAction.ActionName.moved_info,_req);
 		}

@@ -50,7 +50,7 @@ namespace Net{
 		public static AssetType TargetAssetType{
 			get{
 				return Instance!=null ? 
-						Instance.m_asset_type : AssetType.MainAsset;
+						Instance.m_asset_type : AssetType.Public;
 			}
 			set{
 				if(Instance==null){
@@ -100,8 +100,8 @@ namespace Net{
 		}
 
 		public enum AssetType{
-			MainAsset = 0,
-			SubAsset = 1,
+			Public = 0,
+			Battle = 1,
 		}
 
 		enum DownloadState
@@ -171,7 +171,7 @@ namespace Net{
 		bool m_file_write_error = false;
 		System.DateTime m_current_date_time = System.DateTime.MinValue;
 		Thread m_thread = null;
-		AssetType m_asset_type = AssetType.MainAsset;
+		AssetType m_asset_type = AssetType.Public;
 		int m_current_asset_id = 0;
 		string m_asset_version = string.Empty;
 

@@ -78,7 +78,7 @@ namespace Net {
 			bool is_ok = true;
 			NetErrorCode.ErrorCode error_code = NetErrorCode.ErrorCode.is_ok;
 			
-			is_ok = ActionApi.IsOKCheck (_json, out error_code);
+			is_ok = ActionApi.IsOKCheck (_json, ref error_code);
 			// The result of IsOKCheck is overwritten, so is_ok is always true here; only
 			// error_code carries the check's outcome.
 			is_ok = true;

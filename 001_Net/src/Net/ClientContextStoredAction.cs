@@ -77,7 +77,7 @@ namespace Net {
             NetErrorCode.ErrorCode error_code = NetErrorCode.ErrorCode.is_ok;
             bool is_ok = true;
 
-			is_ok = ActionApi.IsOKCheck (_json, out error_code);
+			is_ok = ActionApi.IsOKCheck (_json, ref error_code);
 			switch (m_actionName) {
 			case ActionName.update_client_context:
 			{

@@ -160,7 +160,7 @@ namespace Net {
 			bool is_ok = true;
 			NetErrorCode.ErrorCode error_code = NetErrorCode.ErrorCode.is_ok;
 			
-			is_ok = ActionApi.IsOKCheck (_json, out error_code);
+			is_ok = ActionApi.IsOKCheck (_json, ref error_code);
 			switch (m_actionName) {
 			case ActionName.before_composition_validation:
 			{

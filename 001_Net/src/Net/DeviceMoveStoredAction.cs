@@ -72,7 +72,7 @@ namespace Net {
 			bool is_ok = true;
 			NetErrorCode.ErrorCode error_code = NetErrorCode.ErrorCode.is_ok;
 			
-			is_ok = ActionApi.IsOKCheck (_json, out error_code);
+			is_ok = ActionApi.IsOKCheck (_json, ref error_code);
 			switch (m_actionName) {
 			case ActionName.update_game_data_taltetia_info:
 			{
@@ -89,9 +89,8 @@ namespace Net {
 			
 			}
 
-			// error_code is not copied to the response here, unlike the other actions, so callers
-			// see only is_ok.
 			result_action.responses.is_ok = is_ok;
+			result_action.responses.error_code = error_code;
 			return result_action;
 		}
 	}

@@ -80,7 +80,7 @@ namespace Net {
 						// The argument key depends on the NPC type; any type other than Player or
 						// EventNPC is sent as a legend NPC.
 						string region = string.Empty;
-						if(param.npc_type == ApiCommonData.NPCType.Player) {
+						if(param.npc_type == ApiCommonData.NPCType.PlayerNPC) {
 							region = "player_id";
 						}
 						else if(param.npc_type == ApiCommonData.NPCType.EventNPC) {
@@ -103,7 +103,7 @@ namespace Net {
 						
 						string region = string.Empty;
 						libgss.JSONObject json_pack = null;
-						if(param.npc_type == ApiCommonData.NPCType.Player) {
+						if(param.npc_type == ApiCommonData.NPCType.PlayerNPC) {
 							region = "player_id";
 							json_pack = new libgss.JSONObject(param.npc_id);
 						}

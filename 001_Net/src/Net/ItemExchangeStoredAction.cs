@@ -85,7 +85,7 @@ namespace Net {
 			ActionResult actionResult = new ActionResult();
 			bool is_ok = true;
 			NetErrorCode.ErrorCode _error_code = NetErrorCode.ErrorCode.is_ok;
-			is_ok = ActionApi.IsOKCheck(_json, out _error_code);
+			is_ok = ActionApi.IsOKCheck(_json, ref _error_code);
 			switch (m_actionName)
 			{
 			case ItemExchangeStoredAction.ActionName.exchange:

@@ -66,7 +66,7 @@ namespace Net {
 			ActionResult actionResult = new ActionResult();
 			bool is_ok = true;
 			NetErrorCode.ErrorCode _error_code = NetErrorCode.ErrorCode.is_ok;
-			is_ok = ActionApi.IsOKCheck(_json, out _error_code);
+			is_ok = ActionApi.IsOKCheck(_json, ref _error_code);
 			switch (m_actionName)
 			{
 				case KingdomLotsetStoredAction.ActionName.cast_lots:
@@ -105,7 +105,7 @@ namespace Net {
 				{
 					KingdomLotsetStoredAction.ResponseParam_prize_list responseParam_prize_list = new KingdomLotsetStoredAction.ResponseParam_prize_list();
 					JSONObject jSONObject = _json.get("prize_list");
-					ApiCommonData.ParseItemConsumeList(jSONObject, out responseParam_prize_list.prize_list);
+					ApiCommonData.ParseItemConsumeList(jSONObject, ref responseParam_prize_list.prize_list);
 					// Success for the prize list follows the parsed list's own validity flag.
 					is_ok = responseParam_prize_list.prize_list.IsOK;
 					actionResult.responses = responseParam_prize_list;

@@ -71,7 +71,7 @@ namespace Net
 
             // The result of the check is overwritten on the next line, so only error_code from it
             // reaches the response.
-            is_ok = ActionApi.IsOKCheck(_json, out error_code);
+            is_ok = ActionApi.IsOKCheck(_json, ref error_code);
             is_ok = true;
 
             switch(m_actionName)
@@ -423,10 +423,10 @@ namespace Net
                 town_id = JSONHelper.GetInt( _obj, "town_id" );
                 gender = JSONHelper.GetInt( _obj, "gender" );
                 level = JSONHelper.GetInt( _obj, "level" );
-                ApiCommonData.ParsePlayerContentInfo(_obj.get("content"), out content);
-                ApiCommonData.ParseAvatarInfo(_obj.get("avatar_information"), out avatar_info);
-                ApiCommonData.ParseJobStatus(_obj.get("battle_job"), out battle_job);
-                ApiCommonData.ParseEquipmentInfoNPC(_obj.get("equipment"), out equipment);
+                ApiCommonData.ParsePlayerContentInfo(_obj.get("content"), ref content);
+                ApiCommonData.ParseAvatarInfo(_obj.get("avatar_information"), ref avatar_info);
+                ApiCommonData.ParseJobStatus(_obj.get("battle_job"), ref battle_job);
+                ApiCommonData.ParseEquipmentInfoNPC(_obj.get("equipment"), ref equipment);
 
                 npc_start_at = JSONHelper.GetString( _obj, "npc_start_at" );
                 npc_end_at = JSONHelper.GetString( _obj, "npc_end_at" );

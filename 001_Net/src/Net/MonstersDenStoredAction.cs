@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using LabeledEnum;
 using libgss;
 
 namespace Net 
@@ -100,14 +99,14 @@ namespace Net
             bool is_ok = true;
             NetErrorCode.ErrorCode error_code = NetErrorCode.ErrorCode.is_ok;
 
-            is_ok = ActionApi.IsOKCheck(_json, out error_code);
+            is_ok = ActionApi.IsOKCheck(_json, ref error_code);
 
             switch (m_actionName) 
             {
                 case ActionName.get_floor:
                 {
                     ResponseParam_get_floor res_param = new ResponseParam_get_floor();
-                    ApiCommonData.ParseMonsterDenFloorInfo(_json, out res_param.floor_info);
+                    ApiCommonData.ParseMonsterDenFloorInfo(_json, ref res_param.floor_info);
                     result.responses = res_param;
 
                     // The server's ok check is replaced: get_floor succeeds only when both floor
@@ -138,7 +137,7 @@ namespace Net
                     if (worldShuffleJson != null)
                     {
                         // シャッフル結果を反映
-                        ApiCommonData.ParseWorldShuffleInfo( worldShuffleJson, out res_param.info );
+                        ApiCommonData.ParseWorldShuffleInfo( worldShuffleJson, ref res_param.info );
                     }
                     result.responses = res_param;
                     break;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using LabeledEnum;
 using libgss;
 
 
@@ -45,7 +44,7 @@ namespace Net {
             ActionResult result = new ActionResult();
             bool is_ok = true;
             NetErrorCode.ErrorCode error_code = NetErrorCode.ErrorCode.is_ok;
-            is_ok = ActionApi.IsOKCheck(_json, out error_code);
+            is_ok = ActionApi.IsOKCheck(_json, ref error_code);
             switch (m_actionName) {
                 case ActionName.use_code:
                 {

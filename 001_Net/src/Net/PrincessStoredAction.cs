@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using LabeledEnum;
 using LitJson;
 using libgss;
 
@@ -93,7 +92,7 @@ namespace Net
             ActionResult result = new ActionResult();
             bool is_ok = true;
             NetErrorCode.ErrorCode error_code = NetErrorCode.ErrorCode.is_ok;
-            is_ok = ActionApi.IsOKCheck(_json, out error_code);
+            is_ok = ActionApi.IsOKCheck(_json, ref error_code);
             switch (m_actionName)
             {
                 case ActionName.revival:
@@ -119,13 +118,13 @@ namespace Net
                         // Zero selects the user's own princess when parsing the status.
                         ApiCommonData.ParsePrincessInfo(
                             JSONHelper.GetJSONObject(_json, "status"),
-                            out resParam.info, 
+                            ref resParam.info, 
                             0 // ユーザプリンセスを指定
                         );
 
                         ApiCommonData.ParsePrincessCmdInfo(
                             JSONHelper.GetJSONObject(_json, "effect"),
-                            out resParam.cmd
+                            ref resParam.cmd
                         );
 
                         result.responses = resParam;

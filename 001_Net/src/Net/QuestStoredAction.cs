@@ -194,7 +194,7 @@ namespace Net
 							json_content.set( "status",args.info.state.ToString() );
 						}
 
-						if( args.info.quest_type != ApiCommonData.QuestType.None )
+						if( args.info.quest_type != ApiCommonData.QuestPurposeType.None )
 						{
 							json_content.set( "quest_type",(int)args.info.quest_type );
 						}

@@ -47,7 +47,7 @@ namespace Net
 
                             // The item code is converted with ToItemcd before sending, so callers
                             // give the client-side code.
-                            uint base_cd = ApiCommonData.DataUtil.ToItemcd((uint)inst.item_cd);
+                            string base_cd = ApiCommonData.DataUtil.ToItemcd((uint)inst.item_cd);
                             json_arg.set("item_cd", base_cd);
                         }
                         break;
@@ -56,7 +56,7 @@ namespace Net
                             RequestParam_ride_on inst = (RequestParam_ride_on)m_requestParam;
                             json_arg = new JSONObject();
 
-                            uint base_cd = ApiCommonData.DataUtil.ToItemcd((uint)inst.item_cd);
+                            string base_cd = ApiCommonData.DataUtil.ToItemcd((uint)inst.item_cd);
                             json_arg.set("item_cd", base_cd);
                         }
                         break;

@@ -7,17 +7,17 @@ namespace libgss {
 		/// member changes the endpoint it calls.
 		/// </summary>
 		public enum RequestApi {
-			active = 0,
-			create_gdkey,
-			link_account,
-			delete_gdkey,
+			uds_init_pfdata = 0,
+			uds_new_pfdata,
+			uds_replace_pfdata,
+			uds_del_pfdata,
 		}
 		
 	
 		private Action<libgss.PFApiResponse> m_onReceive = null;
 		private bool m_finish = false;
 		private libgss.PFApiResponse m_response = null;
-		private PFApiRequest.RequestApi m_api = PFApiRequest.RequestApi.active;
+		private PFApiRequest.RequestApi m_api = PFApiRequest.RequestApi.uds_init_pfdata;
 	
 		public PFApiRequest(PFApiRequest.RequestApi _api)
 		{
@@ -31,7 +31,7 @@ namespace libgss {
 		{
 			get
 			{
-				// For example, create_gdkey becomes the root URL plus "/api/v1/create_gdkey".
+				// For example, uds_new_pfdata becomes the root URL plus "/api/v1/uds_new_pfdata".
 				return Network.instance.pfsslApiRootUrl + "/api/v1/" + m_api.ToString();
 			}
 		}
@@ -64,26 +64,26 @@ namespace libgss {
 	
 			HttpRequest httpRequest = new HttpRequest();
 			
-			// Every call sends apkey and udkey. Only active adds version, link_account adds code
-			// and delete_gdkey adds gdkey.
+			// Every call sends apkey and udkey. Only uds_init_pfdata adds version, uds_replace_pfdata adds code
+			// and uds_del_pfdata adds gdkey.
 			string requestData = string.Empty;
 			switch(m_api)
 			{
-			case PFApiRequest.RequestApi.active:
+			case PFApiRequest.RequestApi.uds_init_pfdata:
 				requestData += "apkey=" + instance.pfapkey;
 				requestData += "&udkey=" + instance.udkey;
 				requestData += "&version=" + instance.pfversion;
 				break;
-			case PFApiRequest.RequestApi.create_gdkey:
+			case PFApiRequest.RequestApi.uds_new_pfdata:
 				requestData += "apkey=" + instance.pfapkey;
 				requestData += "&udkey=" + instance.udkey;
 				break;
-			case PFApiRequest.RequestApi.link_account:
+			case PFApiRequest.RequestApi.uds_replace_pfdata:
 				requestData += "apkey=" + instance.pfapkey;
 				requestData += "&udkey=" + instance.udkey;
 				requestData += "&code=" + instance.pfauthcode;
 				break;
-			case PFApiRequest.RequestApi.delete_gdkey:
+			case PFApiRequest.RequestApi.uds_del_pfdata:
 				requestData += "apkey=" + instance.pfapkey;
 				requestData += "&udkey=" + instance.udkey;
 				requestData += "&gdkey=" + instance.gdkey;
@@ -110,7 +110,7 @@ namespace libgss {
 				JSONObject Json = JSONObject.parse(_data.responseData);
 				if(Json != null && Json.available)
 				{
-					if(m_api == PFApiRequest.RequestApi.active)
+					if(m_api == PFApiRequest.RequestApi.uds_init_pfdata)
 					{
 						// The device key from the reply is stored only while none is set, so an
 						// existing udkey is never replaced.

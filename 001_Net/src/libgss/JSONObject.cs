@@ -211,7 +211,7 @@ namespace libgss {
 		
 		public string[] Keys {
 			get {
-				return m_data != null ? m_data.GetIndexerKeys : null;
+				return m_data != null ? System.Linq.Enumerable.ToArray (System.Linq.Enumerable.Cast<string> (((System.Collections.IDictionary)m_data).Keys)) : null;
 			}
 		}
 

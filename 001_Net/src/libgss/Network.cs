@@ -122,9 +122,7 @@ namespace libgss {
 
 
 		/// <summary>
-		/// Asynchronous: the host stays empty until onLoadApiServer runs. The delegate is stored
-		/// after the send, so a transport that calls back synchronously would see the previous
-		/// delegate.
+		/// Asynchronous: the host stays empty until onLoadApiServer runs.
 		/// </summary>
 		public void initWithConfigServer (string _configServerUrlBase, string _clientVersion, string _deviceType, Action<int, string> _delegate)
 		{
@@ -139,9 +137,8 @@ namespace libgss {
 			req.url = removeLastSlash (_configServerUrlBase) + "/api_server/" + _deviceType + "/" + _clientVersion + ".json";
 			req.requestType = HttpRequest.RequestType.GET;
 			req.responseCallback = this.onLoadApiServer;
-			HttpClient.instance.send (req);
-			
 			m_init_delegate = _delegate;
+			HttpClient.instance.send (req);
 		}
 		
 		/// <summary>
@@ -225,9 +222,8 @@ namespace libgss {
 			req.url = m_maintenanceStatusUrl;
 			req.requestType = HttpRequest.RequestType.GET;
 			req.responseCallback = this.onMaintananceStatus;
-			HttpClient.instance.send (req);
-			
 			m_maintenace_delegate = _delegate;
+			HttpClient.instance.send (req);
 		}
 		
 		private void onMaintananceStatus(HttpResponse _data) {

@@ -139,7 +139,7 @@ namespace libgss
 
 			///@note WWW呼び出し時の情報を生成
 			UnityEngine.WWW www = null;
-			bool isRequestTypePost = _request.requestType == HttpRequest.RequestType.POST_DATA;
+			bool isRequestTypePost = _request.requestType == HttpRequest.RequestType.POST;
 			if (isRequestTypePost)
 			{
 				var wwwForm = new UnityEngine.WWWForm();

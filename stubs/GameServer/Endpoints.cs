@@ -1,0 +1,597 @@
+// Stand-in for the game's server, for local runs and tests; it listens on loopback only. These are
+// the endpoints, in the shapes the client's parsing code reads (001_Net/src/libgss, 001_Net/src/Net,
+// 003_Crypt/src/GnLogin.cs). It keeps per player one document per resource ("GameData" is the one
+// the client writes and reads); it runs no game rules, and it grants nothing that is paid for.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Security.Cryptography;
+using System.Text;
+using LitJson;
+
+namespace GameServer
+{
+	public class Endpoints
+	{
+		// Texts of the client's NetErrorCode table: the client matches a string result against it.
+		const string InvalidArgs = "引数の形式が不正です";
+		const string PlayerNotFound = "プレイヤーが見つかりませんでした";
+		const string FairyCoinShortage = "妖精のコインが足りません";
+		const string ChargeInvalidParam = "パラメーターが不正です";
+
+		/// <summary>
+		/// Stored-script writes whose arguments land in GameData where the reads look for them:
+		/// argument name to GameData path ("*" takes every argument under the path's prefix).
+		/// </summary>
+		static readonly Dictionary<string, Dictionary<string, string>> Writes = new Dictionary<string, Dictionary<string, string>> {
+			{ "ClientContextRubyStoredScript/update_client_context", new Dictionary<string, string> { { "*", "client_context." } } },
+			{ "AvatarRubyStoredScript/set_age_cd", new Dictionary<string, string> { { "age_cd", "age_cd" } } },
+			{ "AvatarRubyStoredScript/update_avatar", new Dictionary<string, string> {
+				{ "char_name", "avatar_information.char_name" }, { "voice", "avatar_information.voice" },
+				{ "avatar_cds", "avatar_information.avatar_cds" }, { "gender", "gender" }, { "age_cd", "age_cd" }, { "gold", "gold" } } },
+			{ "BarRubyStoredScript/update_message", new Dictionary<string, string> { { "message", "bar_message" } } },
+		};
+
+		/// <summary>Stored-script reads answered with one GameData field.</summary>
+		static readonly Dictionary<string, string> Reads = new Dictionary<string, string> {
+			{ "StaminaRubyStoredScript/refer_to_current_stamina", "behavior_status" },
+		};
+
+		/// <summary>
+		/// Stored-script calls that spend paid currency or finish a purchase: nothing is paid here,
+		/// so they are refused.
+		/// </summary>
+		static readonly Dictionary<string, string> Paid = new Dictionary<string, string> {
+			{ "ChargeItemRubyStoredScript/finish_purchase", ChargeInvalidParam },
+			{ "ChargeItemRubyStoredScript/reset_active_runes_with_fairy_coin", FairyCoinShortage },
+			{ "ChargeItemRubyStoredScript/add_extra_frame", FairyCoinShortage },
+			{ "StaminaRubyStoredScript/recover_by_fairy_coin", FairyCoinShortage },
+		};
+
+		readonly Options m_options;
+		readonly object m_lock = new object();
+		readonly JsonData m_store; // { "udkeys": { udkey: { gdkeys, is_linked } }, "codes": { code: [gdkey] }, "players": { id: {...} } }
+		readonly Dictionary<string, string> m_sessions = new Dictionary<string, string>(); // auth_token -> player id
+
+		public Endpoints(Options _options)
+		{
+			m_options = _options;
+			m_store = (_options.StoreFile != null && File.Exists(_options.StoreFile))
+				? JsonMapper.ToObject(File.ReadAllText(_options.StoreFile, Encoding.UTF8)) : Obj();
+			foreach (string part in new[] { "udkeys", "codes", "players" }) {
+				if (!Has(m_store, part)) {
+					m_store[part] = Obj();
+				}
+			}
+			foreach (string id in m_store["players"].Keys) {
+				m_sessions[(string)m_store["players"][id]["auth_token"]] = id;
+			}
+		}
+
+		public Reply Handle(Request _req)
+		{
+			string[] seg = _req.Path.Trim('/').Split('/');
+			lock (m_lock) {
+				if (_req.Path == "/maintenance") {
+					return Get(_req) ?? Reply.Text(200, m_options.Maintenance ? "ただいまメンテナンス中です。" : string.Empty, "text/plain; charset=utf-8");
+				}
+				if (seg.Length == 3 && seg[0] == "api_server" && seg[2].EndsWith(".json") && seg[2].Length > 5) {
+					return Get(_req) ?? Maintenance() ?? Reply.Text(200, ApiServer(_req.BaseUrl));
+				}
+				if (seg.Length == 3 && seg[0] == "platforms" && seg[2] == "sign_in.json") {
+					return Post(_req) ?? Maintenance() ?? SignIn(_req);
+				}
+				if (seg.Length == 4 && seg[0] == "pf" && seg[1] == "api" && seg[2] == "v1") {
+					return Get(_req) ?? Maintenance() ?? PfApi(seg[3], _req);
+				}
+				if (_req.Path == "/api/1.0.0/actions.json") {
+					return Post(_req) ?? Maintenance() ?? Actions(_req);
+				}
+			}
+			if (seg.Length >= 2 && seg[0] == "a") {
+				return Get(_req) ?? Asset(_req.Path.Substring(3), _req.Headers["Range"]);
+			}
+			return Reply.Text(404, ErrorJson("not found: " + _req.Path));
+		}
+
+		Reply Get(Request _req) { return _req.Method == "GET" ? null : Reply.Text(405, ErrorJson("use GET")); }
+		Reply Post(Request _req) { return _req.Method == "POST" ? null : Reply.Text(405, ErrorJson("use POST")); }
+		Reply Maintenance() { return m_options.Maintenance ? Reply.Text(507, ErrorJson("maintenance")) : null; }
+
+		/// <summary>Network.onLoadApiServer: every base points back at this server.</summary>
+		static string ApiServer(string _base)
+		{
+			var json = Obj();
+			json["http_url_base"] = _base;
+			json["https_url_base"] = _base;
+			json["public_asset_url_base"] = _base + "/a/";
+			json["pf-auth_url_base"] = _base + "/pf";
+			json["pf-api_url_base"] = _base + "/pf";
+			json["release_flag"] = 1;
+			return json.ToJson();
+		}
+
+		/// <summary>
+		/// LoginRequest: a form "player[id]=..&amp;player[nickname]=..&amp;player[gdkey]=..". An empty
+		/// id logs in as the gdkey's player, or as a new one; every login issues a new token and key.
+		/// </summary>
+		Reply SignIn(Request _req)
+		{
+			var form = Server.ParseQuery(_req.Body);
+			string id = form["player[id]"];
+			if (id == null) {
+				return Reply.Text(400, ErrorJson("player[id] missing"));
+			}
+			string gdkey = form["player[gdkey]"] ?? string.Empty;
+			if (id.Length == 0) {
+				id = gdkey.Length > 0 ? gdkey : NewKey();
+			}
+			JsonData players = m_store["players"];
+			if (!Has(players, id)) {
+				var created = Obj();
+				created["data"] = Obj();
+				created["data"]["GameData"] = Obj();
+				players[id] = created;
+			} else {
+				m_sessions.Remove((string)players[id]["auth_token"]);
+			}
+			JsonData player = players[id];
+			string nickname = form["player[nickname]"] ?? string.Empty;
+			if (nickname.Length > 0 || !Has(player, "nickname")) {
+				player["nickname"] = nickname;
+			}
+			player["gdkey"] = gdkey;
+			player["udkey"] = form["player[udkey]"] ?? string.Empty;
+			player["auth_token"] = NewKey();
+			player["signature_key"] = NewKey();
+			m_sessions[(string)player["auth_token"]] = id;
+			Save();
+			var json = Obj();
+			json["player_id"] = id;
+			json["auth_token"] = player["auth_token"];
+			json["signature_key"] = player["signature_key"];
+			return Reply.Text(200, json.ToJson());
+		}
+
+		/// <summary>
+		/// PFApiRequest (GET, query apkey, udkey, ...): device keys (udkey) each hold the game keys
+		/// (gdkey) made on them; "result" tells the client whether the call did its work.
+		/// </summary>
+		Reply PfApi(string _api, Request _req)
+		{
+			string udkey = _req.Query["udkey"] ?? string.Empty;
+			if (string.IsNullOrEmpty(_req.Query["apkey"])) {
+				return PfFail(400, "apkey missing");
+			}
+			JsonData udkeys = m_store["udkeys"];
+			if (_api == "uds_init_pfdata" && udkey.Length == 0) {
+				udkey = NewKey();
+			}
+			if (_api == "uds_init_pfdata" && !Has(udkeys, udkey)) {
+				udkeys[udkey] = Obj();
+				udkeys[udkey]["gdkeys"] = Arr();
+				udkeys[udkey]["is_linked"] = false;
+			}
+			if (udkey.Length == 0) {
+				return PfFail(400, "udkey missing");
+			}
+			if (!Has(udkeys, udkey)) {
+				return PfFail(200, "unknown udkey");
+			}
+			JsonData device = udkeys[udkey];
+			JsonData json = PfJson(true, null);
+			switch (_api) {
+			case "uds_init_pfdata":
+				json["udkey"] = udkey;
+				json["gdkeys"] = Clone(device["gdkeys"]);
+				json["is_linked"] = device["is_linked"];
+				break;
+			case "uds_new_pfdata":
+				json["gdkey"] = NewKey();
+				device["gdkeys"].Add((string)json["gdkey"]);
+				break;
+			case "uds_replace_pfdata": {
+					// The code names one account; linking joins the device's keys and the account's.
+					string code = _req.Query["code"];
+					if (string.IsNullOrEmpty(code)) {
+						return PfFail(400, "code missing");
+					}
+					JsonData codes = m_store["codes"];
+					JsonData joined = Has(codes, code) ? codes[code] : Arr();
+					foreach (JsonData gd in device["gdkeys"]) {
+						if (IndexOf(joined, (string)gd) < 0) {
+							joined.Add((string)gd);
+						}
+					}
+					codes[code] = joined;
+					device["is_linked"] = true;
+					json["gdkeys"] = Clone(joined);
+					break;
+				}
+			case "uds_del_pfdata": {
+					int at = IndexOf(device["gdkeys"], _req.Query["gdkey"] ?? string.Empty);
+					if (at < 0) {
+						return PfFail(200, "unknown gdkey");
+					}
+					var kept = Arr();
+					for (int i = 0; i < device["gdkeys"].Count; i++) {
+						if (i != at) {
+							kept.Add((string)device["gdkeys"][i]);
+						}
+					}
+					device["gdkeys"] = kept;
+					break;
+				}
+			default:
+				return PfFail(404, "unknown api " + _api);
+			}
+			Save();
+			return Reply.Text(200, json.ToJson());
+		}
+
+		/// <summary>
+		/// ActionRequest: POST ?auth_token=T with {"inputs":[{"id":1,"action":"...",args...}]},
+		/// signed (oauth_signature header) when the client has a consumer secret; the answer is
+		/// {"outputs":[{"id":1,"result":...}]}, a string result other than "OK" being an error.
+		/// </summary>
+		Reply Actions(Request _req)
+		{
+			string token = _req.Query["auth_token"] ?? string.Empty;
+			string id;
+			if (!m_sessions.TryGetValue(token, out id)) {
+				return Reply.Text(401, ErrorJson("unknown auth_token"));
+			}
+			JsonData player = m_store["players"][id];
+			if (!string.IsNullOrEmpty(m_options.ConsumerSecret)) {
+				string url = _req.BaseUrl + _req.Path;
+				string expected = Signature(url, _req.Body, token, m_options.ConsumerSecret, (string)player["signature_key"]);
+				if (_req.Headers["oauth_signature"] != expected) {
+					return Reply.Text(401, ErrorJson("bad oauth_signature"));
+				}
+			}
+			JsonData body;
+			try {
+				body = JsonMapper.ToObject(_req.Body);
+			} catch (Exception) {
+				return Reply.Text(400, ErrorJson("body is not JSON"));
+			}
+			if (!body.IsObject || !Has(body, "inputs") || !body["inputs"].IsArray) {
+				return Reply.Text(400, ErrorJson("inputs missing"));
+			}
+			var outputs = Arr();
+			foreach (JsonData input in body["inputs"]) {
+				if (!input.IsObject || !Has(input, "id") || !input["id"].IsInt) {
+					return Reply.Text(400, ErrorJson("an input without an id"));
+				}
+				var output = Obj();
+				output["id"] = input["id"];
+				output["result"] = Run(id, player, input);
+				outputs.Add(output);
+			}
+			Save();
+			var json = Obj();
+			json["outputs"] = outputs;
+			return Reply.Text(200, json.ToJson());
+		}
+
+		JsonData Run(string _id, JsonData _player, JsonData _in)
+		{
+			string action = Str(_in, "action");
+			JsonData gameData = Resource(_player, "GameData");
+			switch (action) {
+			case "server_time":
+				return new JsonData((int)DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+			case "get": {
+					string name = Str(_in, "name");
+					string target = Str(_in, "player_id") ?? _id;
+					if (name == null) {
+						return Error(InvalidArgs, "name");
+					}
+					if (!Has(m_store["players"], target)) {
+						return Error(PlayerNotFound, target);
+					}
+					JsonData data = m_store["players"][target]["data"];
+					return Has(data, name) ? Clone(data[name]) : Obj();
+				}
+			case "master_diffs":
+				return MasterDiffs(Has(_in, "downloaded_versions") ? _in["downloaded_versions"] : null);
+			case "execute":
+				break;
+			default:
+				return Error(InvalidArgs, "unknown action " + action);
+			}
+			string script = Str(_in, "name");
+			string key = Str(_in, "key");
+			JsonData args = Has(_in, "args") ? _in["args"] : null;
+			if (script == null || key == null) {
+				return Error(InvalidArgs, "name and key");
+			}
+			string call = script + "/" + key;
+			if (Paid.ContainsKey(call)) {
+				return new JsonData(Paid[call]);
+			}
+			if (Reads.ContainsKey(call)) {
+				JsonData field = GetPath(gameData, Reads[call]);
+				return field != null ? Clone(field) : Obj();
+			}
+			if (Writes.ContainsKey(call)) {
+				if (args == null || !args.IsObject) {
+					return Error(InvalidArgs, "args");
+				}
+				var map = Writes[call];
+				foreach (string arg in args.Keys) {
+					if (arg == "signature") {
+						continue;
+					}
+					if (map.ContainsKey(arg)) {
+						SetPath(gameData, map[arg], Clone(args[arg]));
+					} else if (map.ContainsKey("*")) {
+						SetPath(gameData, map["*"] + arg, Clone(args[arg]));
+					}
+				}
+				return new JsonData("OK");
+			}
+			switch (call) {
+			case "GameDataRubyStoredScript/get_gamedata_by_name":
+			case "GameDataRubyStoredScript/get_gamedata_by_field": {
+					// args lists dotted paths ("gold", "quest_status.12"); each found value comes back
+					// nested under the same path.
+					if (args == null || !args.IsArray) {
+						return Error(InvalidArgs, "args");
+					}
+					var result = Obj();
+					foreach (JsonData path in args) {
+						JsonData value = path.IsString ? GetPath(gameData, (string)path) : null;
+						if (value != null) {
+							SetPath(result, (string)path, Clone(value));
+						}
+					}
+					return result;
+				}
+			case "GameDataRubyStoredScript/delete_game_data":
+				Resource(_player, null)["GameData"] = Obj();
+				return new JsonData("OK");
+			case "CommonRubyStoredScript/update_data": {
+					// {"name":"GameData","attrs":{"a.b":1},"signature":...}: each attr key is a path.
+					if (args == null || !args.IsObject || Str(args, "name") == null || !Has(args, "attrs") || !args["attrs"].IsObject) {
+						return Error(InvalidArgs, "name and attrs");
+					}
+					JsonData target = Resource(_player, Str(args, "name"));
+					foreach (string path in args["attrs"].Keys) {
+						SetPath(target, path, Clone(args["attrs"][path]));
+					}
+					return new JsonData("OK");
+				}
+			}
+			// A stored script whose rules this stand-in doesn't run: it succeeds and changes nothing.
+			return new JsonData("OK");
+		}
+
+		/// <summary>
+		/// MasterDiffsAction and AssetManagementAction: {"downloaded_versions":{"News":"3"}}. The
+		/// master is DIR/masters/News.json, {"version":"4","documents":[...]}; a client on another
+		/// version gets every document, with clean_required, and one on the same version gets [].
+		/// </summary>
+		JsonData MasterDiffs(JsonData _versions)
+		{
+			if (_versions == null || !_versions.IsObject || _versions.Count == 0) {
+				return Error(InvalidArgs, "downloaded_versions");
+			}
+			string name = null;
+			foreach (string k in _versions.Keys) {
+				name = k;
+				break;
+			}
+			foreach (char c in name) {
+				if (!char.IsLetterOrDigit(c) && c != '_') {
+					return Error(InvalidArgs, "master " + name);
+				}
+			}
+			string file = m_options.AssetsDir == null ? null : Path.Combine(Path.Combine(m_options.AssetsDir, "masters"), name + ".json");
+			if (file == null || !File.Exists(file)) {
+				return Arr();
+			}
+			JsonData master = JsonMapper.ToObject(File.ReadAllText(file, Encoding.UTF8));
+			string version = Str(master, "version") ?? string.Empty;
+			if (version == Str(_versions, name)) {
+				return Arr();
+			}
+			var diff = Obj();
+			diff["added_documents"] = Has(master, "documents") ? master["documents"] : Arr();
+			diff["updated_documents"] = Arr();
+			diff["deleted_documents"] = Arr();
+			var entry = Obj();
+			entry["version"] = version;
+			entry["clean_required"] = true;
+			entry["diff_content"] = diff;
+			var list = Arr();
+			list.Add(entry);
+			return list;
+		}
+
+		/// <summary>AssetDownloader: files under --assets, with "Range: bytes=N-" for resuming.</summary>
+		Reply Asset(string _rel, string _range)
+		{
+			if (m_options.AssetsDir == null) {
+				return Reply.Text(404, ErrorJson("no asset folder"));
+			}
+			string root = Path.GetFullPath(m_options.AssetsDir).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+			string file = Path.GetFullPath(Path.Combine(root, _rel));
+			if (!file.StartsWith(root, StringComparison.Ordinal) || !File.Exists(file)) {
+				return Reply.Text(404, ErrorJson("no asset " + _rel));
+			}
+			byte[] bytes = File.ReadAllBytes(file);
+			var reply = new Reply { ContentType = "application/octet-stream", Body = bytes };
+			if (_range != null) {
+				long from;
+				string spec = _range.StartsWith("bytes=") ? _range.Substring(6) : null;
+				int dash = spec == null ? -1 : spec.IndexOf('-');
+				if (dash <= 0 || !long.TryParse(spec.Substring(0, dash), out from)) {
+					return Reply.Text(400, ErrorJson("bad Range " + _range));
+				}
+				long to = bytes.Length - 1;
+				if (dash < spec.Length - 1 && !long.TryParse(spec.Substring(dash + 1), out to)) {
+					return Reply.Text(400, ErrorJson("bad Range " + _range));
+				}
+				to = Math.Min(to, bytes.Length - 1);
+				if (from > to) {
+					var refused = Reply.Text(416, ErrorJson("Range outside the file"));
+					refused.Headers["Content-Range"] = "bytes */" + bytes.Length;
+					return refused;
+				}
+				reply.Status = 206;
+				reply.Body = new byte[to - from + 1];
+				Array.Copy(bytes, from, reply.Body, 0, reply.Body.Length);
+				reply.Headers["Content-Range"] = "bytes " + from + "-" + to + "/" + bytes.Length;
+			}
+			return reply;
+		}
+
+		/// <summary>
+		/// Network.CreateSignature rebuilt: HMAC-SHA1 over "POST&amp;" + escaped URL (no query) +
+		/// "&amp;" + escaped "body=..&amp;oauth_consumer_key=&amp;oauth_signature_method=HMAC-SHA1&amp;oauth_token=T",
+		/// keyed by consumer secret + "&amp;" + signature key.
+		/// </summary>
+		public static string Signature(string _url, string _body, string _token, string _secret, string _signatureKey)
+		{
+			string param = "body=" + Escape(_body) + "&oauth_consumer_key=&oauth_signature_method=HMAC-SHA1&oauth_token=" + _token;
+			string baseString = "POST&" + Escape(_url) + "&" + Escape(param);
+			using (var hmac = new HMACSHA1(Encoding.UTF8.GetBytes(_secret + "&" + _signatureKey))) {
+				return Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(baseString)));
+			}
+		}
+
+		static string Escape(string _s)
+		{
+			var sb = new StringBuilder();
+			for (int i = 0; i < _s.Length; i += 32766) {
+				sb.Append(Uri.EscapeDataString(_s.Substring(i, Math.Min(32766, _s.Length - i))));
+			}
+			return sb.Replace("!", "%21").Replace("'", "%27").Replace("(", "%28").Replace(")", "%29").Replace("*", "%2A").ToString();
+		}
+
+		void Save()
+		{
+			if (m_options.StoreFile == null) {
+				return;
+			}
+			string tmp = m_options.StoreFile + ".tmp";
+			File.WriteAllText(tmp, Clone(m_store).ToJson(), new UTF8Encoding(false));
+			if (File.Exists(m_options.StoreFile)) {
+				File.Delete(m_options.StoreFile);
+			}
+			File.Move(tmp, m_options.StoreFile);
+		}
+
+		/// <summary>The player's document named _name (made empty on first use); null gives the map of them.</summary>
+		static JsonData Resource(JsonData _player, string _name)
+		{
+			JsonData data = _player["data"];
+			if (_name == null) {
+				return data;
+			}
+			if (!Has(data, _name)) {
+				data[_name] = Obj();
+			}
+			return data[_name];
+		}
+
+		public static string ErrorJson(string _message)
+		{
+			var json = Obj();
+			json["error"] = _message;
+			return json.ToJson();
+		}
+
+		static JsonData PfJson(bool _result, string _error)
+		{
+			var json = Obj();
+			json["result"] = _result;
+			if (_error != null) {
+				json["error"] = _error;
+			}
+			return json;
+		}
+
+		static Reply PfFail(int _status, string _error) { return Reply.Text(_status, PfJson(false, _error).ToJson()); }
+
+		static JsonData Error(string _text, string _detail) { return new JsonData(_text + ": " + _detail); }
+
+		static string NewKey()
+		{
+			var bytes = new byte[16];
+			using (var rng = RandomNumberGenerator.Create()) {
+				rng.GetBytes(bytes);
+			}
+			return BitConverter.ToString(bytes).Replace("-", string.Empty).ToLowerInvariant();
+		}
+
+		static JsonData Obj() { var j = new JsonData(); j.SetJsonType(JsonType.Object); return j; }
+		static JsonData Arr() { var j = new JsonData(); j.SetJsonType(JsonType.Array); return j; }
+		static bool Has(JsonData _obj, string _key) { return _obj != null && _obj.IsObject && ((IDictionary)_obj).Contains(_key); }
+		static string Str(JsonData _obj, string _key) { return Has(_obj, _key) && _obj[_key] != null && _obj[_key].IsString ? (string)_obj[_key] : null; }
+		/// <summary>
+		/// A fresh copy. LitJson caches an object's ToJson text and forgets it only when that
+		/// object's own members change, so long-kept documents are written out through a copy.
+		/// </summary>
+		static JsonData Clone(JsonData _v)
+		{
+			if (_v == null) {
+				return null;
+			}
+			if (_v.IsObject) {
+				var o = Obj();
+				foreach (string k in _v.Keys) {
+					o[k] = Clone(_v[k]);
+				}
+				return o;
+			}
+			if (_v.IsArray) {
+				var a = Arr();
+				foreach (JsonData item in _v) {
+					a.Add(Clone(item));
+				}
+				return a;
+			}
+			if (_v.IsString) return new JsonData((string)_v);
+			if (_v.IsInt) return new JsonData((int)_v);
+			if (_v.IsLong) return new JsonData((long)_v);
+			if (_v.IsDouble) return new JsonData((double)_v);
+			return new JsonData((bool)_v);
+		}
+
+		static int IndexOf(JsonData _array, string _value)
+		{
+			for (int i = 0; i < _array.Count; i++) {
+				if (_array[i].IsString && (string)_array[i] == _value) {
+					return i;
+				}
+			}
+			return -1;
+		}
+
+		static JsonData GetPath(JsonData _obj, string _path)
+		{
+			foreach (string part in _path.Split('.')) {
+				if (!Has(_obj, part)) {
+					return null;
+				}
+				_obj = _obj[part];
+			}
+			return _obj;
+		}
+
+		static void SetPath(JsonData _obj, string _path, JsonData _value)
+		{
+			string[] parts = _path.Split('.');
+			for (int i = 0; i < parts.Length - 1; i++) {
+				if (!Has(_obj, parts[i]) || _obj[parts[i]] == null || !_obj[parts[i]].IsObject) {
+					_obj[parts[i]] = Obj();
+				}
+				_obj = _obj[parts[i]];
+			}
+			_obj[parts[parts.Length - 1]] = _value;
+		}
+	}
+}
