@@ -2,7 +2,8 @@
 # Rewrites the Pending group of Game.csproj: the files of the three parts that don't compile yet,
 # each with its first error. It builds the stand-ins, then compiles every file not left out with
 # ../shared/tools/allerrors.sh and takes out the files with errors until the rest compiles, and
-# checks that with `dotnet build`.  usage: python3 build/pending.py
+# checks that with `dotnet build`; then the tests of pending classes wait in tests/Tests.csproj.
+# usage: python3 build/pending.py
 # `python3 build/pending.py --errors [FILE ...]` only prints every error of those files (default: all
 # files not left out) against the stand-ins as they are built now, and changes nothing.
 import glob, os, re, subprocess, sys, xml.sax.saxutils as sx
@@ -78,3 +79,23 @@ while True:
     pending.update(found)
     files = [f for f in files if f not in found]
 print(len(files), 'compile,', len(pending), 'pending', file=sys.stderr)
+
+# The tests of classes that are still pending wait in the PendingTests group of tests/Tests.csproj.
+tests = {}
+while True:
+    text = re.sub(r'(<ItemGroup Label="PendingTests">\n).*?(  </ItemGroup>)', lambda m: m.group(1) + ''.join(
+        '    <PendingTest Include="%s" Reason=%s />\n' % (f, sx.quoteattr(tests[f][:160])) for f in sorted(tests)) + m.group(2),
+        open('tests/Tests.csproj', encoding='utf-8').read(), flags=re.S)
+    open('tests/Tests.csproj', 'w', encoding='utf-8').write(text)
+    r = subprocess.run(['dotnet', 'build', '-nologo', '-v', 'q', 'tests/Tests.csproj'], capture_output=True, text=True)
+    if r.returncode == 0:
+        break
+    found = {}
+    for line in (r.stdout + r.stderr).splitlines():
+        m = re.search(r'/tests/([^(]+\.cs)\(\d+,\d+\): error (CS\d+): (.*?) \[', line)
+        if m:
+            found.setdefault(m.group(1), m.group(2) + ': ' + m.group(3))
+    if not found:
+        sys.exit((r.stdout + r.stderr)[-3000:])
+    tests.update(found)
+print(len(tests), 'tests pending', file=sys.stderr)

@@ -60,6 +60,25 @@ public class BattleCharaDataBase {
               NO_HEAL_COIN    = 0x0000040000000000,
               REFLECT_ATTACK  = 0x0000080000000000,
               REFLECT_MAGIC = 0x0000100000000000,
+              TURN_STOP = 0x0000200000000000,
+              SKILL_STOP = 0x0000400000000000,
+              NO_CALL = 0x0000800000000000,
+              NO_BOOST_MANA = 0x0001000000000000,
+              BIND = 0x0002000000000000,
+              SACRIFICE = 0x0004000000000000,
+              REQUEST_POSE_SWAP = 0x0008000000000000,
+              REQUEST_ANIM_SWAP = 0x0010000000000000,
+              PUPU = 0x0020000000000000,
+              NOW_SPECIAL_WAIT_CMD = 0x0040000000000000,
+              FLEE = 0x0080000000000000,
+              COUNTER_ATTACK = 0x0100000000000000,
+              CONSEQUENCE_ATTACK = 0x0200000000000000,
+              CONSEQUENCE_ATTACK_COUNTER = 0x0400000000000000,
+              CLEARDRESS = 0x0800000000000000,
+              CHANGE_PAT_COM = 0x1000000000000000,
+              CHANGE_NORMAL_ATTACK = 0x2000000000000000,
+              BUFF_DURABLE_2_SKIP = 0x4000000000000000,
+              ATTACK_C1DN = 0x8000000000000000,
 
 
               ////////////////////////////////////////////////
@@ -127,7 +146,7 @@ public class BattleCharaDataBase {
     }
 
     /// <summary>
-    /// type 1 yields B_SPECIAL_WAIT and type 2 yields B_SPECIAL_PROHIBIT. Other types never fire.
+    /// type 1 yields CMD_SPECIAL_WAIT and type 2 yields CMD_SPECIAL_PROHIBIT. Other types never fire.
     /// hp_rate is an integer HP percentage threshold.
     /// </summary>
     public struct SPECIAL_WAIT_CMD
@@ -405,11 +424,11 @@ public class BattleCharaDataBase {
 
             GDSBtlCmd.TYPE type = GDSBtlCmd.GetBtlCmdType(cmd.cmd);
 
-            if (cmd.cmd == (uint)GDSBtlCmd.ID.GUARD)
+            if (cmd.cmd == (uint)CmdId.CMD_GUARD)
             {
                 continue;
             }
-            if (cmd.cmd == (uint)GDSBtlCmd.ID.ESCAPE)
+            if (cmd.cmd == (uint)CmdId.CMD_ESCAPE)
             {
                 continue;
             }
@@ -460,19 +479,19 @@ public class BattleCharaDataBase {
 
             GDSBtlCmd.TYPE type = GDSBtlCmd.GetBtlCmdType(cmd.cmd);
 
-            if (cmd.cmd == (uint)GDSBtlCmd.ID.GUARD)
+            if (cmd.cmd == (uint)CmdId.CMD_GUARD)
             {
                 continue;
             }
-            if (cmd.cmd == (uint)GDSBtlCmd.ID.ESCAPE)
+            if (cmd.cmd == (uint)CmdId.CMD_ESCAPE)
             {
                 continue;
             }
-            if (cmd.cmd == (uint)GDSBtlCmd.ID.B_SPECIAL_WAIT)
+            if (cmd.cmd == (uint)CmdId.CMD_SPECIAL_WAIT)
             {
                 continue;
             }
-            if (cmd.cmd == (uint)GDSBtlCmd.ID.B_SPECIAL_PROHIBIT)
+            if (cmd.cmd == (uint)CmdId.CMD_SPECIAL_PROHIBIT)
             {
                 continue;
             }
@@ -506,7 +525,7 @@ public class BattleCharaDataBase {
     {
 
         
-        if (_cmd_id == (uint)GDSBtlCmd.ID.B_SPECIAL_WAIT)
+        if (_cmd_id == (uint)CmdId.CMD_SPECIAL_WAIT)
         {
             if (m_nowAITableData != null)
             {
@@ -526,7 +545,7 @@ public class BattleCharaDataBase {
                 }
             }
         }
-        if (_cmd_id == (uint)GDSBtlCmd.ID.B_SPECIAL_PROHIBIT)
+        if (_cmd_id == (uint)CmdId.CMD_SPECIAL_PROHIBIT)
         {
             if (m_nowAITableData != null)
             {
@@ -705,10 +724,10 @@ public class BattleCharaDataBase {
             switch (m_specialWaitCmndTable[m_nowSpecialWaitCmndCnt].type)
             {
                 case 1:
-                    run_cmd = (uint)GDSBtlCmd.ID.B_SPECIAL_WAIT;
+                    run_cmd = (uint)CmdId.CMD_SPECIAL_WAIT;
                     break;
                 case 2:
-                    run_cmd = (uint)GDSBtlCmd.ID.B_SPECIAL_PROHIBIT;
+                    run_cmd = (uint)CmdId.CMD_SPECIAL_PROHIBIT;
                     break;
 
                 // An unknown type returns without advancing the counter, so later entries are

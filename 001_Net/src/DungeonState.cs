@@ -16,6 +16,11 @@ public class DungeonState
 		Select,
 		Search,
 		ModeChange,
+
+		// 呼び出し側の別名 (値は MainMenuLoopController のループ番号: 0 階層, 1 コース, 2 フロア)
+		Top = Rank, RANK = Rank, LANK = Rank, RankLoop = Rank, MENU_MAIN = Rank, MENU_NORMAL_BOOST = Rank,
+		COURSE = Select, SELECT = Select, SelectLoop = Select, SelectPoint = Select, ZoomTransition = Select,
+		SEARCH = Search, SearchCtrl = Search, Map = Search, MapLoop = Search, GatherLoop = Search, Combat = Search, FLOOR = Search,
 	}
 
 	#endregion

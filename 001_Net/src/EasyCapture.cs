@@ -566,6 +566,13 @@ public partial class EasyCapture : MonoBehaviour
 		__AfterCapture( _ctx );
 	}
 
+	// 二つの矩形をそれぞれの位置へずらして、両方を含む矩形を作る
+	protected static void __BoundsCombine( Bounds _a, Vector3 _a_pos, Bounds _b, Vector3 _b_pos, out Bounds _out )
+	{
+		_out = new Bounds();
+		_out.SetMinMax( Vector3.Min( _a.min + _a_pos, _b.min + _b_pos ), Vector3.Max( _a.max + _a_pos, _b.max + _b_pos ) );
+	}
+
 	// 後処理
 	protected static void __AfterCapture(EasyCapture.EasyCapCtxEdit _ctx)
 	{

@@ -8,7 +8,8 @@ public class GDSAchieveConfig : GDSBase
     public enum ACHIEVE_ICON_VIEW  // @enum_add
     {
         BEST_ONLY,
-        ALL_DETAIL
+        ALL_DETAIL,
+        ON = ALL_DETAIL, BANNER_MENU_SHOW_ONLY_COMPLETED = ALL_DETAIL,  // 呼び出し側での別名
     }
 
     public enum ACHIEVE_PURPOSE  // @enum_add

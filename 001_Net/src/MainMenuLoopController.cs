@@ -258,6 +258,12 @@ public class MainMenuLoopController
 		return null;
 	}
 
+	/// <summary>現在のループを取得</summary>
+	public LoopType GetLoop< LoopType >() where LoopType : MainMenuLoopBase
+	{
+		return GetLoop<LoopType>( CurrentLoopId );
+	}
+
 	/// <summary>ループを取得</summary>
 	public MainMenuLoopBase[] LoopList
 	{

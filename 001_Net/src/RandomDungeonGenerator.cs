@@ -286,7 +286,7 @@ public class RandomDungeonGenerator
                         OUT_PART p;
                         p.m_id = candidate.m_part.m_id;
                         p.m_tex_name = candidate.m_part.m_tex_name;
-                        p.m_in_dir = cur_dir_rev;
+                        p.m_in_dir = candidate.m_cur_dir_rev;
                         p.m_out_dir = candidate.m_next_dir;
                         p.m_pos_x = rect.m_lt.x;
                         p.m_pos_y = rect.m_lt.y;
@@ -369,7 +369,7 @@ public class RandomDungeonGenerator
                                 OUT_PART p;
                                 p.m_id = candidate.m_part.m_id;
                                 p.m_tex_name = candidate.m_part.m_tex_name;
-                                p.m_in_dir = cur_dir_rev;
+                                p.m_in_dir = candidate.m_cur_dir_rev;
                                 p.m_out_dir = candidate.m_next_dir;
                                 p.m_pos_x = rect.m_lt.x;
                                 p.m_pos_y = rect.m_lt.y;

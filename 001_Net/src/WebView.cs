@@ -208,9 +208,7 @@ public class WebView : MonoBehaviour {
 
 		Size ss = new Size();
 		ss.x		= (int)Math.Round( point1.x );
-		// Unlike x, y is truncated rather than rounded, so top and height can differ by one pixel
-		// from the x axis for the same fraction.
-		ss.y		= (int)point1.y;
+		ss.y		= (int)Math.Round( point1.y );
 		// Width and height come from the rounded corners, so the right and bottom edges match the
 		// rounded positions.
 		ss.w		= (int)( Math.Round( point2.x ) - Math.Round( point1.x ) );

@@ -2035,7 +2035,7 @@ public class BattleChara : MonoBehaviour
 		}
 
 		// チャージエフェクト
-		if ( m_playAction != null && m_playAction.waitTime > 0 && m_playAction.cmdData.type == GDSBtlCmd.TYPE.MAGIC ) {
+		if ( m_playAction != null && m_playAction.waitTime > 0 && m_playAction.cmdData.type == GDSBtlCmd.TYPE.SKILL ) {
 			//溜め２度目時は、一度入ったら切れるまで一回だけ実行
 			if ( m_playAction.chargeCount > m_playAction.chargedCount && m_effChargeUp == null ) {
 				m_effChargeUp = BattleManager.PlaySkillInvokeEffect( this, ChargeUpEffName );
@@ -2082,12 +2082,12 @@ public class BattleChara : MonoBehaviour
 		if ( !BattleManager.IsEnemy( charaId) && BattleManager.IsAttackFever() && _cmdData.type == GDSBtlCmd.TYPE.ATTACK ) {
 			act.attackFerver = true;
 		// ウェイトはコマンドデータであらかじめ決まっているので、とりあえずここにチャージ値設定を書いておく
-		} else if ( _cmdData.type == GDSBtlCmd.TYPE.MAGIC && _cmdData.charaBtlCmd != null && _cmdData.charaBtlCmd.motNameStart != null ) {
+		} else if ( _cmdData.type == GDSBtlCmd.TYPE.SKILL && _cmdData.charaBtlCmd != null && _cmdData.charaBtlCmd.motNameStart != null ) {
 
 			float waitTime = ( WepCategory == CharaManager.WeaponCategory.Staff ) ? 0.4f : 0.8f;
 
 			GDSBtlCmd.TARGET mainTarget = BattleManager.GetBtlCmd().GetMainTarget(_cmdData);
-			if ( mainTarget == GDSBtlCmd.TARGET.ALL || mainTarget == GDSBtlCmd.TARGET.WIDE ) {
+			if ( mainTarget == GDSBtlCmd.TARGET.ENEMY_ALL || mainTarget == GDSBtlCmd.TARGET.ENEMY_RANGE ) {
 				waitTime = ( WepCategory == CharaManager.WeaponCategory.Staff ) ? 0.8f : 1.5f;
 				BattleChara.Action last = m_playAction;
 				if ( m_actList.Count > 0 ) {
@@ -2394,7 +2394,7 @@ public class BattleChara : MonoBehaviour
 				float voiceDelay = 0.3f;
 				
 				if((cmdData.type == GDSBtlCmd.TYPE.ATTACK) ||
-					(cmdData.type == GDSBtlCmd.TYPE.MAGIC))
+					(cmdData.type == GDSBtlCmd.TYPE.SKILL))
 				{
 					// From the third swing (index 2) onward, the final-attack voice plays.
 					if ( _act.actIndex >= 2 )

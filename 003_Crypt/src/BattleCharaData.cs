@@ -14,6 +14,22 @@ public class BattleCharaData : BattleCharaDataBase
 		return (ulong)_eff;
 	}
 
+	// 通常攻撃イベントで送るコマンド(0:なし -1:送らない)
+	public int normalAttackEventCmd = 0;
+	// 行動ターン数
+	uint m_turnCount = 0;
+
+	// 今のコマンドテーブルの指定番目のコマンド(範囲外は0)
+	public uint GetCommand( int _idx )
+	{
+		return ( CmdTableNow != null && _idx >= 0 && _idx < CmdTableNow.Length ) ? CmdTableNow[ _idx ].cmd : 0;
+	}
+	public void AddTurnCount() { ++m_turnCount; }
+	public void ResetWaitTime() { SetNextActTime(); }
+	public void RandomCommand() { SetupCommand( CmdTable, true ); }
+	public bool IsSteffSleepStun() { return ( SteffFlag & (ulong)( STEFF.SLEEP | STEFF.PARALYSIS ) ) != 0; }
+	public bool IsSteffRequestSwap() { return ( SteffFlag & (ulong)( STEFF.REQUEST_POSE_SWAP | STEFF.REQUEST_ANIM_SWAP ) ) != 0; }
+
 	//===================================================================================
 
 	//ゲッター
@@ -27,7 +43,7 @@ public class BattleCharaData : BattleCharaDataBase
 		{
 			return	(
 						this.nextActTime <= 0.0f &&
-						( SteffFlag & ( (uint)STEFF.STOP | (uint)STEFF.SKILL_STOP ) ) == 0 &&
+						( SteffFlag & ( (ulong)STEFF.NO_ACT | (ulong)STEFF.SKILL_STOP ) ) == 0 &&
 						//通常行動遅延
 						m_delayActiTime.Value <= 0.0f
 					);
@@ -45,10 +61,10 @@ public class BattleCharaData : BattleCharaDataBase
 		if( CmdTable.GetLength(0) <= 1 ) { return CmdTable[ 0 ].cmd; }
 
 		//プペプト化状態ならそのコマンドを返す
-		if( ( SteffFlag & (uint)STEFF.PUPU ) != 0 ) { return CmdTable[ 0 ].cmd; }
+		if( ( SteffFlag & (ulong)STEFF.PUPU ) != 0 ) { return CmdTable[ 0 ].cmd; }
 
 		//ストリップ状態ならそのコマンドを返す
-		if( ( SteffFlag & (uint)STEFF.CLEARDRESS ) != 0 ) { return CmdTable[ 0 ].cmd; }
+		if( ( SteffFlag & (ulong)STEFF.CLEARDRESS ) != 0 ) { return CmdTable[ 0 ].cmd; }
 
 		//ガード手動指名
 		if( ForceSkillGuard == true )
@@ -67,7 +83,7 @@ public class BattleCharaData : BattleCharaDataBase
 		if( NowAITableData != null )
 		{
 			//状態異常で指定などがあった場合はそちらのコマンドを返す
-			if( ( SteffFlag & (uint)STEFF.FLEE ) > 0 || ( SteffFlag & (uint)STEFF.SACRIFICE ) > 0 ) { return GetRunSpceialAtkCmnd(); }
+			if( ( SteffFlag & (ulong)STEFF.FLEE ) > 0 || ( SteffFlag & (ulong)STEFF.SACRIFICE ) > 0 ) { return GetRunSpceialAtkCmnd(); }
 			//テーブル変更条件を満たしていたらテーブルを変えて行動を行う
 			if( IsChangeTableCond() ) { return GetRunCmndAfterChangeTable(); }
 		}
@@ -108,10 +124,10 @@ public class BattleCharaData : BattleCharaDataBase
 					}
 				}
 
-				if( ( SteffFlag & (uint)STEFF.ATTACK_C1DN ) > 0 )
+				if( ( SteffFlag & (ulong)STEFF.ATTACK_C1DN ) > 0 )
 				{
 					GDSBtlCmd.Data data = BattleManager.SearchBtlCmdData( c.cmd );
-					if( cmd.GetMainStatusEffectType( data ) == GDSBtlStEff.TYPE.ATTACK_C1DN )
+					if( cmd.GetMainStatusEffectType( data ) == GDSBtlStEff.TYPE.ABNORMAL )
 					{
 						weight -= c.priority;
 						c.priority = 0;
@@ -130,7 +146,7 @@ public class BattleCharaData : BattleCharaDataBase
 				}
 
 				//特定ステータス異常でガードコマンド利用不可
-				if( ( SteffFlag & flg_noGuardSteff ) > 0 )
+				if( ( SteffFlag & (ulong)STEFF.NO_CALL ) > 0 )
 				{
 					//guard is not execute
 					if( 
@@ -144,6 +160,7 @@ public class BattleCharaData : BattleCharaDataBase
 						c.priority = 0;
 					}
 				}
+				CmdTableNow[ i ] = c;
 			}
 
 			//出される行動を決める値
@@ -235,6 +252,7 @@ public class BattleCharaData : BattleCharaDataBase
 				weight -= c.priority;
 				c.priority = 0;
 			}
+			CmdTableNow[ i ] = c;
 		}
 
 		//出される行動を決める値
@@ -391,7 +409,7 @@ public class BattleCharaData : BattleCharaDataBase
 	{
 		//スキルなどでターンが長くなるので行動権がある状態だと
 		//ターンのがれなくなってしまうためターン停止中は行動順番の増減を変化させない
-		if( ( SteffFlag & (uint)STEFF.TURN_STOP ) != 0 )
+		if( ( SteffFlag & (ulong)STEFF.TURN_STOP ) != 0 )
 		{
 			return;
 		}
@@ -415,7 +433,7 @@ public class BattleCharaData : BattleCharaDataBase
 
 			if( 
 				(_time >= 0.0f)								&& 
-				( ( SteffFlag & ( (uint)STEFF.STOP | (uint)STEFF.SKILL_STOP | (uint)STEFF.BIND | (uint)STEFF.TURN_STOP ) ) == 0 )
+				( ( SteffFlag & ( (ulong)STEFF.NO_ACT | (ulong)STEFF.SKILL_STOP | (ulong)STEFF.BIND | (ulong)STEFF.TURN_STOP ) ) == 0 )
 			)
 			{
 				float plusTime = reserveDeleteActTime + time * BattleManager.GetTurnDeleteTimeRate( isPlayingAct );

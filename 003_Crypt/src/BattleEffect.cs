@@ -92,4 +92,48 @@ public partial class BattleEffect : UnityEngine.MonoBehaviour
 		// started.
 		m_bHit = true;
 	}
+	/// <summary>
+	/// Works out an effect's scale, rotation and position from its table entry: POS picks the actor
+	/// or the first target (feet or centre, the MIN kinds at the smaller of the two heights), OFFSET
+	/// moves it to the waist or half a body width towards the other side, ROT takes the actor's or the
+	/// target's facing and SCALE the actor's, the target's or the smaller scale. What an entry leaves
+	/// at its default stays as passed in.
+	/// </summary>
+	public static void GetEffectSQT(ref UnityEngine.Vector3 _scale, ref UnityEngine.Quaternion _rot, ref UnityEngine.Vector3 _pos, bool _isHit, GDSEffectBtlCmd.Effect _eff, BattleChara _btlChara, BattleChara[] _trgBtlCharaAry)
+	{
+		if (_eff == null) return;
+		BattleChara trg = null;
+		if (_trgBtlCharaAry != null) foreach (BattleChara t in _trgBtlCharaAry) { if (t != null) { trg = t; break; } }
+		BattleChara chara = _eff.IsPlayerPos(_isHit) ? _btlChara : (trg ?? _btlChara);
+		BattleChara other = (chara == _btlChara) ? trg : _btlChara;
+		if (chara != null && (_eff.pos != GDSEffectBtlCmd.POS.DEFAULT || _isHit))
+		{
+			UnityEngine.Vector3 pos = chara.transform.position;
+			switch (_eff.pos)
+			{
+			case GDSEffectBtlCmd.POS.P_GROUND: case GDSEffectBtlCmd.POS.T_GROUND: break;
+			case GDSEffectBtlCmd.POS.P_MIN_CENTER: case GDSEffectBtlCmd.POS.T_MIN_CENTER:
+				pos.y += ((other != null) ? UnityEngine.Mathf.Min(chara.charaHeight, other.charaHeight) : chara.charaHeight) * 0.5f; break;
+			default: pos.y += chara.charaHeight * 0.5f; break;
+			}
+			if (_eff.offset == GDSEffectBtlCmd.OFFSET.WAIST && chara.WaistTransform != null) pos.y = chara.WaistTransform.position.y;
+			else if (_eff.offset == GDSEffectBtlCmd.OFFSET.WIDTH && other != null)
+			{
+				UnityEngine.Vector3 dir = other.transform.position - chara.transform.position;
+				dir.y = 0f;
+				pos += dir.normalized * chara.charaWidth * 0.5f;
+			}
+			_pos = pos;
+		}
+		if (_eff.rot == GDSEffectBtlCmd.ROT.PLAYER && _btlChara != null) _rot = _btlChara.transform.rotation;
+		else if (_eff.rot == GDSEffectBtlCmd.ROT.TARGET && trg != null) _rot = trg.transform.rotation;
+		switch (_eff.scale)
+		{
+		case GDSEffectBtlCmd.SCALE.PLAYER: if (_btlChara != null) _scale = _btlChara.transform.localScale; break;
+		case GDSEffectBtlCmd.SCALE.TARGET: if (trg != null) _scale = trg.transform.localScale; break;
+		case GDSEffectBtlCmd.SCALE.MIN:
+			if (_btlChara != null && trg != null) _scale = (_btlChara.transform.localScale.x <= trg.transform.localScale.x) ? _btlChara.transform.localScale : trg.transform.localScale;
+			break;
+		}
+	}
 }

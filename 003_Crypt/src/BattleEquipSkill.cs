@@ -109,7 +109,7 @@ public class BattleEquipSkill
 		if( _charaId == ( byte )GameCore.CharaId.SHIKIKAN && GetSkillType( _skill.base_type ) == (int)TYPE.ENEMY_STATUS  )
 		{
 			List<BattleCharaData> list = new List<BattleCharaData>();
-			for( int i = 0; i < (int)BattleManager.PARTY_MEMBER.MAX; ++i )
+			for( int i = 0; i < BattleManager.BTL_MEMBER_NUM; ++i )
 			{
 				BattleCharaData battleData = BattleManager.GetBattleData( BattleManager.GetCharaId( true, (uint)i ) );
 				if( battleData != null ) { list.Add( battleData ); }
@@ -126,7 +126,7 @@ public class BattleEquipSkill
 				if( !IsEffectZackRing( _skill.base_type ) || ( _charaId == ( byte )GameCore.CharaId.SHIKIKAN && IsEffectZackRing( _skill.base_type ) ) )
 				{
 					List<BattleCharaData> list = new List<BattleCharaData>();
-					for( int i = 0; i < (int)BattleManager.PARTY_MEMBER.MAX; ++i )
+					for( int i = 0; i < BattleManager.BTL_MEMBER_NUM; ++i )
 					{
 						BattleCharaData battleData = BattleManager.GetBattleData( BattleManager.GetCharaId( false, (uint)i ) );
 						if( battleData != null ) { list.Add( battleData ); }

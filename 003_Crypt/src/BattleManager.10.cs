@@ -274,7 +274,7 @@ public partial class BattleManager : MonoBehaviour
 					BattleManager.IsAttackFever() && 
 					_btlChara != null &&
 					BattleManager.IsEnemy( _btlChara.charaId ) == false && 
-					_cmdData.type == GDSBtlCmd.TYPE.PHYSIC )
+					_cmdData.type == GDSBtlCmd.TYPE.ATTACK )
 				{
 					// scale is passed by ref and carried between loop iterations, so this tripling
 					// relies on GetEffectSQT writing scale again for each target.
@@ -349,7 +349,7 @@ public partial class BattleManager : MonoBehaviour
 				var addEff = ( _addEffData != null ) ? _addEffData : _eff;
 				if( _addEffData != null ) {
 					// _addEffDataが指定されている場合、ターゲットごとに1つずつ発生を許可する
-					if( _addEffData.scale == GDSEffectBtlCmd.SCALE.MULTI )
+					if( !_addEffData.all )
 					{
 						foreach( BattleChara trgBtlChara in _trgBtlCharaAry )
 						{
@@ -434,7 +434,7 @@ public partial class BattleManager : MonoBehaviour
 				EffectParam effParam = new EffectParam();
 
 				// 魔法ツリー.
-				if( _cmdData.type == GDSBtlCmd.TYPE.MAGIC && _btlChara != null ) {
+				if( _cmdData.type == GDSBtlCmd.TYPE.SKILL && _btlChara != null ) {
 					BattleCharaData data = BattleManager.GetBattleData( _btlChara.charaId );
 					// Effect strength grows in steps with Mag: up to 100 gives 0.2, up to 250
 					// gives 0.4, up to 500 gives 0.6, up to 750 gives 0.8, and anything above
@@ -468,7 +468,7 @@ public partial class BattleManager : MonoBehaviour
 					// capped.
 					for( int i=0; i<_cmdData.stEffNum; i++ ) {
 						GDSBtlCmd.StEff stEff = BattleManager.GetBtlCmd().stEff[_cmdData.stEffIdx + i];
-						if( stEff.stEff.type == GDSBtlStEff.TYPE.EFF ) {
+						if( stEff.stEff.type == GDSBtlStEff.TYPE.DAMAGE ) {
 							if( stEff.param != null ) {
 								effParam.power = stEff.GetParamInt( 0 ) / 100.0f;
 							}

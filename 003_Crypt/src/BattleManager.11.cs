@@ -255,9 +255,9 @@ public partial class BattleManager : MonoBehaviour
 								{
 									// Area and field commands need no single target, so any given
 									// target id is dropped.
-									if (main_target == GDSBtlCmd.TARGET.ALL_FRIEND ||
-										main_target == GDSBtlCmd.TARGET.ALL_ENEMY ||
-										main_target == GDSBtlCmd.TARGET.FIELD)
+									if (main_target == GDSBtlCmd.TARGET.PARTY_ALL ||
+										main_target == GDSBtlCmd.TARGET.ENEMY_ALL ||
+										main_target == GDSBtlCmd.TARGET.ALL_CHARA)
 									{
 										// 一応クリア
 										targetId = 0;
@@ -267,7 +267,7 @@ public partial class BattleManager : MonoBehaviour
 										target = GetBattleData(targetId);
 
 										// Dead targets are valid only for revive commands.
-										if (target == null || (target.isDeath == true && main_steff != GDSBtlStEff.TYPE.REVIVE))
+										if (target == null || (target.isDeath == true && main_steff != GDSBtlStEff.TYPE.REVIVAL))
 										{
 											// NULLか死亡済みの場合のみコマンドが変わらない限りは別ターゲットを再検索する
 											targetId = 0;
@@ -280,7 +280,7 @@ public partial class BattleManager : MonoBehaviour
 									// A target of 0 means none, and only RANDOM commands search
 									// for a new one; if that search finds nothing usable the
 									// command is dropped.
-									if (main_target == GDSBtlCmd.TARGET.RANDOM)
+									if (main_target == GDSBtlCmd.TARGET.ENEMY)
 									{
 										// 攻撃対象を再検索
 										targetId = GetTargetCharaId(ev.charaId);
@@ -293,7 +293,7 @@ public partial class BattleManager : MonoBehaviour
 
 										// 対象が死亡している
 										target = GetBattleData(targetId);
-										if (target == null || (target.isDeath == true && main_steff != GDSBtlStEff.TYPE.REVIVE))
+										if (target == null || (target.isDeath == true && main_steff != GDSBtlStEff.TYPE.REVIVAL))
 										{
 											if (IsEnemy(ev.charaId) == true)
 											{
@@ -304,7 +304,7 @@ public partial class BattleManager : MonoBehaviour
 											break;
 										}
 									}
-									else if (main_target == GDSBtlCmd.TARGET.SELF && IsEnemy(ev.charaId) == true && main_steff == GDSBtlStEff.TYPE.REVIVE)
+									else if (main_target == GDSBtlCmd.TARGET.SELF && IsEnemy(ev.charaId) == true && main_steff == GDSBtlStEff.TYPE.REVIVAL)
 									{
 										// 敵が蘇生魔法で自分がターゲットの時はターゲットを変える
 										BattleCharaData[] array_bcd = m_this.m_btlData;

@@ -575,7 +575,7 @@ public partial class BattleManager : MonoBehaviour
 						item.c_num = new Crypt.cuint(grandBossDropListItem.DropNum);
 						itemList.Add(item);
 					}
-					else if (grandBossDropListItem.DropType == GDSGrandBossConfig.DropType.Gold)
+					else if (grandBossDropListItem.DropType == GDSGrandBossConfig.DropType.Money)
 					{
 						money += grandBossDropListItem.DropNum;
 					}
@@ -618,7 +618,7 @@ public partial class BattleManager : MonoBehaviour
 
 	public static void RunPlayerCommand(CommandData _data)
 	{
-		if (GetActiveCharaNum() <= 0)
+		if (GetActiveCharaNum(false) <= 0)
 		{
 			return;
 		}
@@ -675,7 +675,7 @@ public partial class BattleManager : MonoBehaviour
 				{
 					if ((steffFlags & steffBit) != 0uL)
 					{
-						AddEventStatusEffect(battleData.charaId, begin: true, (BattleCharaDataBase.STEFF)steffBit);
+						AddEventStatusEffect(battleData.charaId, false, (BattleCharaDataBase.STEFF)steffBit);
 						steffFlags &= ~steffBit;
 					}
 					steffBit <<= 1;
@@ -715,13 +715,13 @@ public partial class BattleManager : MonoBehaviour
 			GDSBtlCmd.TARGET mainTarget = GetBtlCmd().GetMainTarget(cmdData);
 			switch (mainTarget)
 			{
-			case GDSBtlCmd.TARGET.FRIEND_DEAD_SINGLE:
-				// Bit 0x10 marks a dead ally as the target. For example, targetIndex 2 gives 0x13.
-				// For the other single-ally target the id is just index plus one. Any other target
-				// kind leaves the id at 0.
+			case GDSBtlCmd.TARGET.ENEMY:
+				// Bit 0x10 marks an enemy as the target. For example, targetIndex 2 gives 0x13.
+				// For a single ally the id is just index plus one. Any other target kind leaves
+				// the id at 0.
 				targetId = (byte)(0x10 | (_data.targetIndex + 1));
 				break;
-			case GDSBtlCmd.TARGET.FRIEND_OTHER_SINGLE:
+			case GDSBtlCmd.TARGET.PARTY:
 				targetId = (byte)(_data.targetIndex + 1);
 				break;
 			}
@@ -744,8 +744,8 @@ public partial class BattleManager : MonoBehaviour
 
 	public static void RunPlayerCommandAutoHeal(CommandData _data)
 	{
-		// GetActiveCharaNum(is_player: false) >= 0 does not filter out any count.
-		if (GetActiveCharaNum() > 0 && GetActiveCharaNum(is_player: false) >= 0)
+		// GetActiveCharaNum(true) >= 0 does not filter out any count.
+		if (GetActiveCharaNum(false) > 0 && GetActiveCharaNum(true) >= 0)
 		{
 			if (m_this.isEnableUpdateTime && !DebugParamPlugins.IsEnableBattleTurnMode)
 			{
@@ -759,15 +759,15 @@ public partial class BattleManager : MonoBehaviour
 				}
 			}
 			GDSBtlCmd.Data data = GameDataManager.BattleCommand.SearchBtlCmdData(_data.commandId);
-			m_this.LoadCommandEffect(data, GameDataCommon.ELEMENT.None);
+			m_this.LoadCommandEffect(data, GameDataCommon.ELEMENT.NONE);
 			byte attackerCharaID = GetAttackerCharaID();
 			// The heal target is taken from the non-player side by targetIndex. The hit is played
 			// directly only when no invoke effect was started.
-			byte charaId = GetCharaId(is_player: false, (uint)_data.targetIndex);
+			byte charaId = GetCharaId(true, (uint)_data.targetIndex);
 			BattleChara battleChara = GetBattleChara(attackerCharaID);
 			BattleChara battleChara2 = GetBattleChara(charaId);
 			RunCmdInfo rci = m_this.CreateRunCmdInfo(battleChara, charaId, data);
-			PlayPopupSkillName(data);
+			PlayPopupSkillName(data, 0, false);
 			if (!m_this.PlayEffectInvoke(GetBattleChara(attackerCharaID), battleChara2, rci))
 			{
 				m_this.PlayHit(attackerCharaID, charaId, rci);
@@ -801,7 +801,7 @@ public partial class BattleManager : MonoBehaviour
 	{
 		if (!((UnityEngine.Object)m_this == (UnityEngine.Object)null))
 		{
-			m_this.m_menuBattleIcon.WaitPanelEvent();
+			m_this.m_menuBattleIcon.WaitPanelEvent(true);
 			foreach (CommandData cmdData in _cmdData)
 			{
 				RunPlayerCommand(cmdData);
@@ -816,8 +816,8 @@ public partial class BattleManager : MonoBehaviour
 	{
 		if (!((UnityEngine.Object)m_this == (UnityEngine.Object)null))
 		{
-			m_this.m_menuBattleIcon.WaitPanelEvent();
-			if (GetActiveCharaNum() > 0)
+			m_this.m_menuBattleIcon.WaitPanelEvent(true);
+			if (GetActiveCharaNum(false) > 0)
 			{
 				byte charaId = _charaId;
 				if (_cmdData.force)
@@ -846,48 +846,11 @@ public partial class BattleManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Each hunt list key becomes medal_id key+1, with one entry per level and the kill count as
-	/// num. The loop walks indices 0 to Count-1, so it expects keys 0 to Count-1 with no gaps;
-	/// otherwise the indexer throws.
+	/// 戦闘終了の通信(EndCoroutine)を行う.
 	/// </summary>
 	public static IEnumerator RequestBattleEndNetwork(DropDiceManager _dice_manager = null, DropDiceManager.PlayType _play_type = DropDiceManager.PlayType.Skip_Tsudura, uint[] _dice_spot = null, Action<bool> _win_call_back = null)
 	{
-		List<Net.MedalInfo> medal_list = new List<Net.MedalInfo>();
-		for (uint hunt_idx = 0u; hunt_idx < m_this.m_huntCntList.Keys.Count; hunt_idx++)
-		{
-			foreach (ushort hunt_lv in m_this.m_huntCntList[hunt_idx].HuntDataList.Keys)
-			{
-				Net.MedalInfo medalInfo = new Net.MedalInfo();
-				medalInfo.medal_id = hunt_idx + 1;
-				medalInfo.value = hunt_lv;
-				medalInfo.num = m_this.m_huntCntList[hunt_idx].HuntDataList[hunt_lv];
-				medal_list.Add(medalInfo);
-			}
-		}
-		Net.BattleEncounterDefeatStoredAction.RequestParam_battle_defeat param = new Net.BattleEncounterDefeatStoredAction.RequestParam_battle_defeat();
-		param.location_id = (uint)GDSEncountConfig.GetEncountLocationID(m_this.m_encountID);
-		param.battle_result = m_this.m_btlResultInfo;
-		param.medal_info = medal_list.ToArray();
-		param.work.cyto_ka_type_a = PlayDataManager.PlayerData.Work.cyto_ka_type_a;
-		param.work.cyto_ka_type_b = PlayDataManager.PlayerData.Work.cyto_ka_type_b;
-		param.work.cyto_ka_type_c = PlayDataManager.PlayerData.Work.cyto_ka_type_c;
-		param.work.cyto_ka_type_d = PlayDataManager.PlayerData.Work.cyto_ka_type_d;
-		bool need_request = false;
-		// Quest progress is only checked here, not applied. need_request becomes true if an
-		// important condition would be met, or in grow-up mode, where tag 1309 is sent as well.
-		uint[] update_quest_array = m_this.UpdateQuestPhase(_check_only: true, ref need_request);
-		uint[] extra_tags = null;
-		if (_ta.Achieve.IsGrowUpMode)
-		{
-			extra_tags = new uint[1] { 1309u };
-			need_request = true;
-		}
-		if (need_request)
-		{
-			yield return m_this.StartCoroutine(MenuGameDataUtil.RequestBattleResultTagsToNetwork(param, update_quest_array, extra_tags, _win_call_back));
-			yield break;
-		}
-		yield return m_this.StartCoroutine(MenuGameDataUtil.RequestBattleResultTagsToNetwork(param, update_quest_array, _win_call_back: _win_call_back));
+		return EndCoroutine(_dice_spot, _play_type, _dice_manager, _win_call_back);
 	}
 
 	private uint[] UpdateQuestPhase(bool _check_only, ref bool _need_request, uint _id = 0u)
@@ -984,20 +947,15 @@ public partial class BattleManager : MonoBehaviour
 				NetTask.ShowMessageEx(NetTask.ErrMsg.FetalFailure);
 				_callBackFunc(obj: false);
 			}
-		}, GDSEncountConfig.GetEncountType(m_this.m_encountID) >= GDSEncountConfig.TYPE.GRAND_BOSS));
+		}, GDSEncountConfig.GetEncountType(m_this.m_encountID) >= GDSEncountConfig.TYPE.GRAND_BOSS, m_this.m_saveRetryNum + 1, 0));
 	}
 
 	/// <summary>
-	/// The TagsRequester stays alive until the callback has run and is disposed on leaving the
-	/// using block.
+	/// クエストのフェイズ更新(QuestPhaseUpdateRoutine)を行い、終わったら _end_callback を呼ぶ.
 	/// </summary>
 	private static IEnumerator RequestUpdateQuest(Action _end_callback)
 	{
-		using (new Net.ProgressTagsWithPpsStoredAction.TagsRequester())
-		{
-			yield return m_this.StartCoroutine(MenuGameDataUtil.RequestProgressTagsWithPpsToNetwork(_is_fetal: false));
-			_end_callback?.Invoke();
-		}
+		return new QuestPhaseUpdateRoutine { _end_callback = _end_callback, m_initialEndCallback = _end_callback };
 	}
 
 	/// <summary>
@@ -1014,7 +972,7 @@ public partial class BattleManager : MonoBehaviour
 			string text = string.Empty;
 			if (IsGrandBossBattle())
 			{
-				BattleCharaData battleData = GetBattleData(GetCharaId(is_player: true));
+				BattleCharaData battleData = GetBattleData(GetCharaId(true, 0));
 				_mode = MenuShareSNS.Mode.WinGrandBoss;
 				text = MenuShareSNS.GetMessage(_mode).Replace("<ENEMY>", battleData.Name);
 			}
@@ -1090,7 +1048,7 @@ public partial class BattleManager : MonoBehaviour
 	{
 		// When time runs out, the character queues fixed command 32001099 with no target and no
 		// force.
-		AddEventCommand((byte)chara_id, 32001099u, 0, force: false);
+		AddEventCommand((byte)chara_id, 32001099u, 0, false);
 	}
 
 	private static void OnTimeLimitUpdate(int chara_id, float spend_time, float time_limit, float prev_time)

@@ -78,7 +78,7 @@ public partial class BattleManager : MonoBehaviour
             }
 
             var stepNo = 0;
-            if(PlayDataManager.PlayerData.CurDugType == GDDPlayerData.DUG_TYPE.DUNGEON)
+            if(PlayDataManager.PlayerData.CurDugType == DungeonType.Haunt)
                 stepNo = (int)PlayDataManager.DungeonStatus.DungeonHaunt.ObjKey;
 
 			if (IsGrandBossBattle()) {
@@ -146,8 +146,8 @@ public partial class BattleManager : MonoBehaviour
 
                         var ride_data = pd.GetRideData();
                         if (ride_data != null && pd.BattleResult == BattleResult.WIN
-                            && GetBattleType() == BTL_TYPE.QUEST
-                            && ride_data.RideSkillData.SkillType == GDSRideConfig.RideSkillType.HealOnBattleWin)
+                            && GetBattleType() == BTL_TYPE.NORMAL
+                            && ride_data.RideSkillData.SkillType == GDSRideConfig.RideSkillType.AfterBtlHeal)
                         {
                             // スキルを持っていたら回復させる
                             resultInfo.hp[i] += (ushort)(resultInfo.max_hp[i] * (ride_data.RideSkillData.GetParamInt(0) / 100f));
@@ -294,7 +294,7 @@ public partial class BattleManager : MonoBehaviour
 						if (objs != null) {
 							for (int i = 0; i < objs.Length; i++) {
 								if (objs[i].id == PlayDataManager.PlayerData.GrandBossObjID) {
-									objs[i].status = WorldShuffleObjectStatus.TEMP_EVENT_DEFEATED;
+									objs[i].status = WorldShuffleObjectStatus.Defeat;
 								}
 							}
 						}
@@ -439,7 +439,7 @@ public partial class BattleManager : MonoBehaviour
 						}
 						netreq_fin = true;						
 					},
-                    GDSEncountConfig.GetEncountType(m_this.m_encountID)>= GDSEncountConfig.TYPE.SNEAK_BATTLE_SNOW,
+                    GDSEncountConfig.GetEncountType(m_this.m_encountID)>= GDSEncountConfig.TYPE.MIMIC,
 					m_this.m_saveRetryNum+1,
 					stepNo, false));
             }
@@ -467,7 +467,7 @@ public partial class BattleManager : MonoBehaviour
                         for(int i = 0; i < objs.Length; i++) {
                             if(objs[i].id == PlayDataManager.PlayerData.GrandBossObjID
                             && !string.IsNullOrEmpty(objs[i].boss.player_id) ) {
-                                objs[i].status = WorldShuffleObjectStatus.TEMP_EVENT_DEFEATED;
+                                objs[i].status = WorldShuffleObjectStatus.Defeat;
                             }
                         }
                     }

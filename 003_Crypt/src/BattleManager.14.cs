@@ -214,7 +214,8 @@ public partial class BattleManager : MonoBehaviour
     {
         NONE,
         GOLD_ROUTE,
-        LIMITED_BTL
+        LIMITED_BTL,
+        HIGH_LVBOSS = 4
     }
 
     public enum BTL_TYPE
@@ -244,7 +245,8 @@ public partial class BattleManager : MonoBehaviour
         DEFAULT,
         ZAKO,
         ZAKOBOSS,
-        BOSS
+        BOSS,
+        AUTO
     }
 
     public enum EVENT_TYPE
@@ -284,6 +286,10 @@ public partial class BattleManager : MonoBehaviour
         Num
     }
 
+    public const int BTL_MEMBER_NUM = (int)NUM.PARTY;
+    public const int BTL_ENEMY_NUM = (int)NUM.ENEMY;
+    public const int BTL_ALL_NUM = (int)NUM.TOTAL;
+
     public enum NUM
     {
         PARTY = 3,
@@ -307,6 +313,26 @@ public partial class BattleManager : MonoBehaviour
         DevilCoinBonus = 4,
         BoostMushroomBonus = 8,
         ExpBonus = 15
+    }
+
+    /// <summary>
+    /// 妖精ルーレットの種類(AddEventFairyRoulette の _type). イベント戦ドロップとリスクは結果の後も操作を進ませない.
+    /// </summary>
+    public enum RouletteType
+    {
+        NORMAL,
+        EVENT,
+        RISK
+    }
+
+    /// <summary>
+    /// メダルから出す予約済みのコマンド.
+    /// </summary>
+    public enum ReservedCommandId : uint
+    {
+        Okosama = DEF_BTL_CMD_DEF.PLAYER_ATTACK,            // 通常攻撃
+        Tume = DEF_BTL_CMD_DEF.SKILL_RED_GUARD_BREAK,       // 赤ガード(精神統一)を破る
+        GuardBreakOkosama = DEF_BTL_CMD_DEF.ATTACK_FEVER    // アタックフィーバー
     }
 
     public enum SaveRouletteType

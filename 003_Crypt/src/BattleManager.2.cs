@@ -443,7 +443,7 @@ public partial class BattleManager : MonoBehaviour
 		return btlObj;
 	}
 
-	private static CreateCharaData CreateEnemyCharaData(uint _monParaId, byte _lv, bool _isBoss, GDSEncountConfig.ItemData[] _dropItemList = null, GDSEncountConfig.TYPE _encType = GDSEncountConfig.TYPE.NORMAL, int _medama_lv = 0) {
+	private static CreateCharaData CreateEnemyCharaData(uint _monParaId, byte _lv, bool _isBoss, GDSEncountConfig.ItemData[] _dropItemList = null, GDSEncountConfig.TYPE _encType = GDSEncountConfig.TYPE.UNKNOWN, int _medama_lv = 0) {
 		GDSCharaParam.MonsterParam paramInfo = GameDataManager.CharaParam.SearchMonsterParam(_monParaId);
 		if (paramInfo == null) {
 			return null;

@@ -454,7 +454,7 @@ public partial class BattleManager : MonoBehaviour
 		Action load_effect = null;
     	var rideData = PlayDataManager.PlayerData.GetRideData();
 	    if(PlayDataManager.PlayerData.IsRide && rideData != null &&
-	       rideData.RideSkillData.SkillType == GDSRideConfig.RideSkillType.B_START)
+	       rideData.RideSkillData.SkillType == GDSRideConfig.RideSkillType.BeforeBtlAttak)
 	    {
     		load_effect = delegate {
 				// rideData is captured by the closure. The null check guards the later call even
@@ -525,7 +525,7 @@ public partial class BattleManager : MonoBehaviour
 	for (uint i=0; i<charaNum; i++) {
 			EditChara edit = CharaManager.CreateMainChara(
 			i,
-			( CharaManager.GetMainChara( i ) != null ) ? CharaManager.GetMainChara( i ).skeletonType : GDSCharaPartsList.SkeletonType.UNKNOWN,
+			( CharaManager.GetMainChara( i ) != null ) ? CharaManager.GetMainChara( i ).skeletonType : GDSCharaPartsList.SkeletonType.None,
 			true/* _isLoop */,
 			-1,
 			null );
@@ -536,7 +536,7 @@ public partial class BattleManager : MonoBehaviour
 
 	MenuFade.PlayFadeOut( true, 0.0f, MenuFade.FadeDepth.Top, true );	// 第２引数はフェード終了までの時間
 
-	MenuBoost.SetPreset( MenuBoost.Preset.BATTLE );
+	MenuBoost.SetPreset( MenuBoost.Preset.Battle );
 	MenuBoost.SetVisible( false, false );	// メインメニュー上ではブーストは非表示
 
 	// 念のためロード終了まで待つ.

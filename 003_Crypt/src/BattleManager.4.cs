@@ -89,9 +89,9 @@ public partial class BattleManager : MonoBehaviour
 				// as DEAD is put back to STAY, so the stored flag can never override the restored
 				// HP state.
 				int flagStatus = (int)BtlCharaData[i].FlagStatus;
-				if (cd.isDeath) { flagStatus = (int)BattleChara.FLAG.DOWN; }
+				if (cd.isDeath) { flagStatus = (int)BattleChara.FLAG.DEATH; }
 				else {
-					if (flagStatus == (int)BattleChara.FLAG.DEAD) { flagStatus = (int)BattleChara.FLAG.STAY; } }
+					if (flagStatus == (int)BattleChara.FLAG.DEATH) { flagStatus = (int)BattleChara.FLAG.NORMAL; } }
 
 				btlChara.SetFlagStatus((BattleChara.FLAG)flagStatus);
 				btlChara.DownState = BtlCharaData[i].DownState;
@@ -175,7 +175,7 @@ public partial class BattleManager : MonoBehaviour
 					ev.param0 = re.Param0;
 					ev.param1 = re.Param1;
 					ev.force = re.Force;
-					if (ev.type == (int)EVENT_TYPE.COMMAND && ev.param0 == 45000002u)
+					if (ev.type == (int)EVENT_TYPE.CMD && ev.param0 == 45000002u)
 					{
 						MenuStateCtrl.SetMenuStateDisable(MenuStateCtrl.MenuMask.BattleMenu);
 						m_menuBattleIcon.ForceStealFlg();
@@ -265,7 +265,7 @@ public partial class BattleManager : MonoBehaviour
 						for (int n = 0; n < 4; ++n)
 						{
 							if ((data.Steff & BattleCharaData.GetSteffFlag(
-								BattleCharaDataBase.STEFF.ATK_UP) << n) > 0)
+								BattleCharaDataBase.STEFF.ST_ATK_STEP_UP) << n) > 0)
 							{
 								target = n;
 								break;

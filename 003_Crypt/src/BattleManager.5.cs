@@ -69,7 +69,7 @@ public partial class BattleManager : MonoBehaviour
 		}
 	}
 
-	void LoadCommandEffect( GDSBtlCmd.Data _cmdData, GameDataCommon.ELEMENT _element = GameDataCommon.ELEMENT.Non )
+	void LoadCommandEffect( GDSBtlCmd.Data _cmdData, GameDataCommon.ELEMENT _element = GameDataCommon.ELEMENT.NONE )
 	{
 		if (_cmdData.effectBtlCmd == null)
 		{
@@ -169,8 +169,8 @@ public partial class BattleManager : MonoBehaviour
 				// 相棒スキルが発動してたら、回復させる
 				if ((rideData != null)
 					&& (playerData.BattleResult == BattleResult.WIN) 
-					&& (GetBattleType() == BattleType.WILD)
-					&& (rideData.RideSkillData.SkillType == GDSRideConfig.RideSkillType.RECOVER_BATTLE_END))
+					&& (GetBattleType() == BTL_TYPE.NORMAL)
+					&& (rideData.RideSkillData.SkillType == GDSRideConfig.RideSkillType.AfterBtlHeal))
 				{
 					// The parameter is stored multiplied by 100. For example, 30 means 0.3, so a
 					// character with 200 max HP recovers 60 HP before the clamp.
@@ -347,8 +347,8 @@ public partial class BattleManager : MonoBehaviour
 				if ( DebugParamPlugins.IsEnableBattleTurnMode == false || bPlayerNoAct == false ) {
 
 					// Stunned or sleeping characters keep their action timer frozen.
-					if ( (charaData.SteffFlag & (1uL << (int)BattleCharaDataBase.STEFF.STUN )) == 0u && 
-						(charaData.SteffFlag & (1uL << (int)BattleCharaDataBase.STEFF.SLEEP )) == 0u ) {
+					if ( (charaData.SteffFlag & ((ulong)BattleCharaDataBase.STEFF.PARALYSIS )) == 0u && 
+						(charaData.SteffFlag & ((ulong)BattleCharaDataBase.STEFF.SLEEP )) == 0u ) {
 						// 減算しているので負の値にならないように調整
 						float t_nextActTime = charaData.nextActTime;
 						t_nextActTime -= Time.deltaTime;
@@ -372,8 +372,8 @@ public partial class BattleManager : MonoBehaviour
 			}
 			else
 			{
-				if ( ( charaData.SteffFlag & ( 1uL << (int)BattleCharaDataBase.STEFF.REQUEST_POSE_SWAP ) ) != 0u ||
-				     ( charaData.SteffFlag & ( 1uL << (int)BattleCharaDataBase.STEFF.REQUEST_ANIM_SWAP ) ) != 0u )
+				if ( ( charaData.SteffFlag & ( (ulong)BattleCharaDataBase.STEFF.REQUEST_POSE_SWAP ) ) != 0u ||
+				     ( charaData.SteffFlag & ( (ulong)BattleCharaDataBase.STEFF.REQUEST_ANIM_SWAP ) ) != 0u )
 				{
 					m_activeTurn = true;
 				}
@@ -396,7 +396,7 @@ public partial class BattleManager : MonoBehaviour
                     {
                         // ここの通りは調査用の仕様にする
                         Debug.Log("*****[WARNING] BattleManager.UpdateData() Cancel Death Status BattleChara[" + chara.charaId + "] Death[" + charaData.isDeath + "]");
-                        chara.SetFlagStatus(charaData.isDeath ? BattleChara.FLAG.DEATH : BattleChara.FLAG.NONE);
+                        chara.SetFlagStatus(charaData.isDeath ? BattleChara.FLAG.DEATH : BattleChara.FLAG.NORMAL);
                     }
                 }
 
@@ -417,7 +417,7 @@ public partial class BattleManager : MonoBehaviour
 
                 // An enemy with no queued command gets a new random command only after the demo
                 // has ended.
-                if (charaData.GetCommand(1) == 0 && m_IsDemoEnd == true) {
+                if (charaData.GetCommand(1) == 0 && m_startBattlePlay == true) {
                     charaData.AddTurnCount();
                     charaData.ResetWaitTime();
                     charaData.RandomCommand();
@@ -439,7 +439,7 @@ public partial class BattleManager : MonoBehaviour
                     bool is_send_cmd = false;
                     int send_cmd = 0;
 
-                    if ((charaData.SteffFlag & 1uL << (int)BattleCharaDataBase.STEFF.BUFF_DURABLE_2_SKIP) != 0)
+                    if ((charaData.SteffFlag & (ulong)BattleCharaDataBase.STEFF.BUFF_DURABLE_2_SKIP) != 0)
                     {
                         // In this state, a normal-attack command of 0 or -1 still marks the
                         // command as sent, but send_cmd stays 0. This also skips the usual
@@ -454,12 +454,12 @@ public partial class BattleManager : MonoBehaviour
                         } else{
                             is_send_cmd = true;
                         }
-                    } else if ((charaData.SteffFlag & 1uL << (int)BattleCharaDataBase.STEFF.CHANGE_PAT_COM) != 0)
+                    } else if ((charaData.SteffFlag & (ulong)BattleCharaDataBase.STEFF.CHANGE_PAT_COM) != 0)
                     {
                         // 強制チェンジパタン
                         is_send_cmd = true;
                         send_cmd = 42000001;
-                    } else if ((charaData.SteffFlag & 1uL << (int)BattleCharaDataBase.STEFF.CHANGE_NORMAL_ATTACK) != 0)
+                    } else if ((charaData.SteffFlag & (ulong)BattleCharaDataBase.STEFF.CHANGE_NORMAL_ATTACK) != 0)
                     {
                         // 強制通常攻撃
                         is_send_cmd = true;
@@ -468,7 +468,7 @@ public partial class BattleManager : MonoBehaviour
 
                     if (is_send_cmd == false)
                     {
-                        send_cmd = charaData.GetRunCommand();
+                        send_cmd = (int)charaData.GetRunCommand();
                         if (send_cmd != 0) {
                             is_send_cmd = true;
                         }
@@ -481,8 +481,8 @@ public partial class BattleManager : MonoBehaviour
 				}
                 // ガードブレイク命令を処理する
                 if ((charaData.SteffFlag & (
-                    1uL << (int)BattleCharaDataBase.STEFF.GUARD_UP_BREAK|
-                    1uL << (int)BattleCharaDataBase.STEFF.GUARD_DOWN_BREAK
+                    (ulong)BattleCharaDataBase.STEFF.GUARD|
+                    (ulong)BattleCharaDataBase.STEFF.RED_GUARD
                 )) != 0u && charaData.isGuardClearWait==true )
                 { 
                     m_activeTurn = true;
@@ -508,14 +508,9 @@ public partial class BattleManager : MonoBehaviour
                     }
                 }
 			} else {
-				// The danger icon is shown at 30 percent of max HP or below. For example, 30 out
-				// of 100 HP shows it.
-				bool bDanger = ((float)charaData.Hp / (float)charaData.MaxHp <= 0.3f) ? true : false;
-				m_menuBattleStatus.SetEnableDangerIcon( charaData.charaId , bDanger );
-
 				if( charaData.isDeath == false ) {
-					bPlayerNoAct |= ( charaData.SteffFlag & ( 1uL << (int)BattleCharaData.STEFF.STUN ) ) == 0u && 
-									( charaData.SteffFlag & ( 1uL << (int)BattleCharaData.STEFF.SLEEP ) ) == 0u;
+					bPlayerNoAct |= ( charaData.SteffFlag & ( (ulong)BattleCharaDataBase.STEFF.PARALYSIS ) ) == 0u && 
+									( charaData.SteffFlag & ( (ulong)BattleCharaDataBase.STEFF.SLEEP ) ) == 0u;
 				}
 			}
 		}
@@ -638,7 +633,7 @@ public partial class BattleManager : MonoBehaviour
                 continue;
             }
             // イベントを追加する
-            BattleChara t_chara =  this.GetBattleChara(t.charaId);
+            BattleChara t_chara =  GetBattleChara(t.charaId);
             if (t_chara != null) {
                 ulong prev = t_chara.PrevStEffFlg;
                 ulong now = t_chara.SteffFlag;
@@ -945,14 +940,14 @@ public partial class BattleManager : MonoBehaviour
 		}
 		
 		foreach( GDSGrandBossConfig.Phase.CondAttention _attention in phase.cond_attention ) {
-			if( _attention.cond_type == GDSGrandBossConfig.Phase.AttentionCondType.COMMAND ) {
+			if( _attention.cond_type == GDSGrandBossConfig.Phase.AttentionCondType.WatiEndCmd ) {
 				// コマンド指定
-				if( (charaData.SteffFlag & ( 1uL << (int)BattleCharaData.STEFF.NOW_SPECIAL_WAIT_CMD ) ) != 0 && 
+				if( (charaData.SteffFlag & ( (ulong)BattleCharaDataBase.STEFF.NOW_SPECIAL_WAIT_CMD ) ) != 0 && 
 					(int)charaData.NowSpecialWaitEndCmd == _attention.cond_param 
 					)  {
 					return true;
 				}
-			} else if( _attention.cond_type == GDSGrandBossConfig.Phase.AttentionCondType.STEFF ){
+			} else if( _attention.cond_type == GDSGrandBossConfig.Phase.AttentionCondType.EnemySteff ){
 				// ステータスエフェクト
 				ulong t_check_flg = ( 1uL << (int)_attention.cond_param );
 				if( (charaData.SteffFlag&t_check_flg) != 0 ){
@@ -1084,7 +1079,7 @@ public partial class BattleManager : MonoBehaviour
 		byte t_offset = (byte)(_charaId & 0x0F);
 
 		if( t_offset <= 0 || !IsEnemy(_charaId))  {
-			return GDSCharaConfig.MONSTER_TYPE.EM000;
+			return GDSCharaConfig.MONSTER_TYPE.NONE;
 		}
 
 		t_offset--;

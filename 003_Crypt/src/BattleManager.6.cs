@@ -156,7 +156,7 @@ public partial class BattleManager : MonoBehaviour
 			LinkedListNode<EVENT> reserveFirst = m_this.ReserveEventList.First;
 			if (reserveFirst != null) {
 				EVENT ev = reserveFirst.Value;
-				if (ev.type == EVENT.EVENT_TYPE.RESERVE_COMMAND) {
+				if (ev.type == (byte)EVENT_TYPE.CMD) {
 					return ev.charaId;
 				}
 			}
@@ -192,7 +192,7 @@ public partial class BattleManager : MonoBehaviour
 		LinkedListNode<EVENT> node = m_this.m_reserveEventList.First;
 		while (node != null) {
 			EVENT ev = node.Value;
-			if (ev.type == EVENT.EVENT_TYPE.RESERVE_COMMAND) {
+			if (ev.type == (byte)EVENT_TYPE.CMD) {
 				return ev.charaId;
 			}
 			node = node.Next;
@@ -210,7 +210,7 @@ public partial class BattleManager : MonoBehaviour
 		int charaChange = 0;
 		while (node != null) {
 			EVENT ev = node.Value;
-			if (ev.type == EVENT.EVENT_TYPE.SWAP_CHARA) {
+			if (ev.type == (byte)EVENT_TYPE.CHARA_CHANGE) {
 				charaChange++;
 			} else {
 				byte charaId = ev.charaId;
@@ -231,7 +231,7 @@ public partial class BattleManager : MonoBehaviour
 		LinkedListNode<EVENT> node = m_this.m_reserveEventList.Last;
 		if ( node != null ) {
 			EVENT ev = node.Value;
-			if (ev.type == EVENT.EVENT_TYPE.SWAP_CHARA) {
+			if (ev.type == (byte)EVENT_TYPE.CHARA_CHANGE) {
 				m_this.m_reserveEventList.RemoveFirst();
 				return true;
 			}
@@ -557,7 +557,7 @@ public partial class BattleManager : MonoBehaviour
 		GDSBtlStEff.TYPE compType = GetBtlCmd().GetMainStatusEffectType(compCd);
 		// Only attack-power and defense-power commands are checked for duplicates. Every other
 		// type is always allowed.
-		if (compType != GDSBtlStEff.TYPE.CHANGE_ATTACK_POWER && compType != GDSBtlStEff.TYPE.CHANGE_DEFENSE_POWER) {
+		if (compType != GDSBtlStEff.TYPE.ABNORMAL) {
 			return true;	// 攻撃力、防御力に関するコマンド以外は問題無し
 		}	// endif
 		LinkedListNode<EVENT> reserveFirst = m_this.ReserveEventList.First;
@@ -565,7 +565,7 @@ public partial class BattleManager : MonoBehaviour
 			EVENT ev = reserveFirst.Value;
 			// The check covers the same side only. A matching main effect type already in the
 			// reserve list blocks the new command.
-			if (ev.type == EVENT.EVENT_TYPE.RESERVE_COMMAND &&
+			if (ev.type == (byte)EVENT_TYPE.CMD &&
 				IsEnemy(ev.charaId) == IsEnemy(_chara_id)) {
 				GDSBtlCmd.Data cmdData = SearchBtlCmdData(ev.param0);
 				GDSBtlStEff.TYPE effectType = GetBtlCmd().GetMainStatusEffectType(cmdData);
@@ -611,7 +611,7 @@ public partial class BattleManager : MonoBehaviour
 		}
 		
 		foreach (EVENT ev in m_this.m_eventList) {
-			if( ev.type == EVENT.EVENT_TYPE.RESERVE_COMMAND &&
+			if( ev.type == (byte)EVENT_TYPE.CMD &&
 			    ev.param0 == 42000001u )
 			{
 				return false;
@@ -941,7 +941,7 @@ public partial class BattleManager : MonoBehaviour
 		BattleCharaData data = GetBattleData(_obj.charaId);
 		if (data != null) {
 			if (data.isBigMonster == true || data.isBoss == true) {
-				m_this.m_menuBattleIcon.PlaySoundEffectBossDeathTelop(_obj.HeadTransform.position);
+				m_this.m_menuBattleIcon.PlaySoundEffectBossDeathTelop(_obj.HeadTransform.position, 0f);
 			}
 		}
 	}
@@ -1253,7 +1253,7 @@ public partial class BattleManager : MonoBehaviour
 					GDSRideConfig.RideData ride = PlayDataManager.PlayerData.GetRideData();
 					if( ride != null )
 					{
-						if( ride.RideSkillData.SkillType == GDSRideConfig.RideSkillType.batt_start_action || isArearide == true)
+						if( ride.RideSkillData.SkillType == GDSRideConfig.RideSkillType.BeforeBtlAttak || isArearide == true)
 						{
 
 							uint battStactionCmd = (uint)(isArearide ? 42000005 : ride.RideSkillData.GetParamInt(0)); 

@@ -223,7 +223,7 @@ public partial class BattleManager : MonoBehaviour {
 	{
 		// SPEC commands show neither a skill name popup nor the invoke swirl, but still play their
 		// start sound.
-		if (_cmdData.type != GDSBtlCmd.TYPE.SPEC)
+		if (_cmdData.type != GDSBtlCmd.TYPE.SPECIAL)
 		{
 			// These two command ids skip the name popup; PlayCommandStartSE gives them a fixed
 			// sound instead.
@@ -232,7 +232,7 @@ public partial class BattleManager : MonoBehaviour {
 				PlayPopupSkillName(_cmdData, _nameIndex, _chara.IsWaitEndCommand);
 			}
 			
-			if( _cmdData.type == GDSBtlCmd.TYPE.ATK1 || _cmdData.type == GDSBtlCmd.TYPE.ATK2  ) {
+			if( _cmdData.type == GDSBtlCmd.TYPE.SKILL || _cmdData.type == GDSBtlCmd.TYPE.SPECIAL  ) {
 				//キャラの立ち位置スキル発動の渦描画
 				PlaySkillInvokeEffect(_chara, null);
 			}
@@ -284,7 +284,7 @@ public partial class BattleManager : MonoBehaviour {
 
 	public static void EndBattleAttackMenu()
 	{
-		m_this.m_menuEnemyStatus.EndPopupSkillName();
+		m_this.m_menuEnemyStatus.EndPopupSkillName(false);
 	}
 
 
@@ -372,8 +372,8 @@ public partial class BattleManager : MonoBehaviour {
 		{
 			// Enemies acting through a counter or follow-up status keep their current timer; only
 			// a normal action resets the time to the next action.
-			if ((data.SteffFlag & ((0x0001ul << (int)BattleStatusEffect.STEFF.COUNTER_ATTACK) | (0x0001ul << (int)BattleStatusEffect.STEFF.CONSEQUENCE_ATTACK))) == 0 &&
-				(data.SteffFlag & (0x0001ul << (int)BattleStatusEffect.STEFF.CONSEQUENCE_ATTACK_COUNTER)) == 0
+			if ((data.SteffFlag & (((ulong)BattleCharaDataBase.STEFF.COUNTER_ATTACK) | ((ulong)BattleCharaDataBase.STEFF.CONSEQUENCE_ATTACK))) == 0 &&
+				(data.SteffFlag & ((ulong)BattleCharaDataBase.STEFF.CONSEQUENCE_ATTACK_COUNTER)) == 0
 				)
 			{
 				//敵が行動したので、次の行動までの時間をセットする
@@ -394,9 +394,9 @@ public partial class BattleManager : MonoBehaviour {
 				
 					//モガーニャのみ、時間測を更新する攻撃を修正
 					// 42000010 アイマスク	42000011 ウィンドブレード	42000012 エレキボム	42000013 ホーリィキャノン		こうかい用
-					if( type == GDSBtlCmd.CHARA.CHARACTER5 &&
-						attack_type != GDSBtlCmd.TYPE.INSTANT &&
-						attack_type != GDSBtlCmd.TYPE.ATK2 &&
+					if( type == GDSBtlCmd.CHARA.BOSS &&
+						attack_type != GDSBtlCmd.TYPE.ITEM &&
+						attack_type != GDSBtlCmd.TYPE.SPECIAL &&
 							cmd_id != 42000010) {
 						bEnableUpdate = false;
 					}
@@ -497,7 +497,7 @@ public partial class BattleManager : MonoBehaviour {
 			BattleCharaData trgData = GetBattleData(targetAry[0].trgChara.charaId);
 			// Which reflect command plays depends on whether the first target has
 			// REFLECT_PHYSICS_3.
-			uint refCmdId = ((trgData.SteffFlag & (0x0001UL << (int)BattleStatusEffect.STEFF.REFLECT_PHYSICS_3)) != 0) ? (uint) 53000001 : (uint) 53000002;//先:53000001, 後:53000002
+			uint refCmdId = ((trgData.SteffFlag & ((ulong)BattleCharaDataBase.STEFF.REFLECT_ATTACK)) != 0) ? (uint) 53000001 : (uint) 53000002;//先:53000001, 後:53000002
 			GDSBtlCmd.Data refCmd = GameDataManager.BattleCommand.SearchBtlCmdData(refCmdId);
 			PlayCommandEffect(targetAry[0].trgChara, _btlChara, refCmd);
 			
@@ -698,7 +698,7 @@ public partial class BattleManager : MonoBehaviour {
 		while (eNode != null)
 		{
 			EVENT eventInfo = eNode.Value;
-			if (eventInfo.type == EVENT.TYPE.ATTACK && eventInfo.param0 == _cmdId)
+			if (eventInfo.type == (byte)EVENT_TYPE.CMD && eventInfo.param0 == _cmdId)
 			{
 				//イベントidは一緒！ターゲットしていなければOKか
 				if( _targetPlayerIndex < 0 || eventInfo.targetId == 0 ) {
@@ -918,7 +918,7 @@ public partial class BattleManager : MonoBehaviour {
 			//キャラが出ていなければ作成
 			if (editChara == null)
 			{
-				editChara = CharaManager.CreateMainChara((uint)i, GDSCharaPartsList.SkeletonType.BATTLE);
+				editChara = CharaManager.CreateMainChara((uint)i, GDSCharaPartsList.SkeletonType.None);
 			}
 
 			if (editChara == null)

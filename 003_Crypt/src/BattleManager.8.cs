@@ -73,7 +73,7 @@ public partial class BattleManager : MonoBehaviour {
 
       if( _bUpdateHP)
       {
-        m_menuEnemyStatus.UpdateEnemyHP( (uint)i, cData.Hp, cData.MaxHp);
+        m_menuEnemyStatus.UpdateEnemyHP( (uint)i, cData.Hp, cData.MaxHp, false);
       }
       m_menuEnemyStatus.UpdateEnemyHPShow( (uint)i, cData.isDeath == false);
 
@@ -762,7 +762,7 @@ public partial class BattleManager : MonoBehaviour {
 
     // ステータス効果が蘇生かどうか
     GDSBtlStEff.TYPE stEffType = GetBtlCmd().GetMainStatusEffectType( _cmdData);
-    bool IsTrgDead = stEffType == GDSBtlStEff.TYPE.RESURRECTION;
+    bool IsTrgDead = stEffType == GDSBtlStEff.TYPE.REVIVAL;
     bool IsReviveAction = false;
     if( IsTrgDead)
     {
@@ -776,7 +776,7 @@ public partial class BattleManager : MonoBehaviour {
 
     switch( targetEnum)
     {
-      case GDSBtlCmd.TARGET.ALL:
+      case GDSBtlCmd.TARGET.ALL_CHARA:
         // Sized for everyone but filled only up to exeCount; trailing entries stay null because
         // this case does not shrink the array.
         listTrgChara = new BattleChara[ m_this.m_btlPlayer.Length + m_this.m_btlEnemy.Length];
@@ -807,7 +807,7 @@ public partial class BattleManager : MonoBehaviour {
           }
         }
         break;
-      case GDSBtlCmd.TARGET.ALLY:
+      case GDSBtlCmd.TARGET.PARTY_ALL:
         if( bTrgEnemy)
         {
           objTrgs      = m_this.m_btlPlayer; 
@@ -842,7 +842,7 @@ public partial class BattleManager : MonoBehaviour {
           Array.Resize( ref listTrgChara, exeCount);
         }
         break;
-      case GDSBtlCmd.TARGET.PLAYER:
+      case GDSBtlCmd.TARGET.SELF:
         listTrgChara    = new BattleChara[1];
         listTrgChara[0] = _btlChara;
         break;

@@ -87,7 +87,7 @@ public partial class BattleManager : MonoBehaviour
         if (GetActiveCharaNum(false) <= 0 && cmdData.charaType == GDSBtlCmd.CHARA.ENEMY)
         {
             // プレイヤーが倒れた状態で毒で倒れた敵はスキップ
-            if (GetBtlCmd().GetMainStatusEffectType(cmdData) == GDSBtlStEff.TYPE.BAD_DEC_HP)
+            if (GetBtlCmd().GetMainStatusEffectType(cmdData) == GDSBtlStEff.TYPE.BAD_EFFECT)
             {
                 return;
             }
@@ -511,7 +511,7 @@ public partial class BattleManager : MonoBehaviour
                 // ステータスウィンドウのHP更新
                 if (isTargetEnemy)
                 {
-                    m_menuEnemyStatus.UpdateEnemyHP(trgCharaIndex, targetData.Hp, targetData.MaxHp);
+                    m_menuEnemyStatus.UpdateEnemyHP(trgCharaIndex, targetData.Hp, targetData.MaxHp, false);
 
                     PlayHuntTelop(targetData, result);
 
@@ -522,7 +522,7 @@ public partial class BattleManager : MonoBehaviour
 							m_diceSimulation.StartSimulation();
 						}
 
-                        BattleTask.DeleteTaskAll();
+                        BattleTask.DeleteTaskAll(false);
                         ClearAllAction(false);
                         isLose = true;
                     }
@@ -535,7 +535,7 @@ public partial class BattleManager : MonoBehaviour
                     // プレイヤーパーティが誰も残っていなかったら
                     if (GetActiveCharaNum(false) <= 0)
                     {
-                        BattleTask.DeleteTaskAll();
+                        BattleTask.DeleteTaskAll(false);
                         ClearAllAction(false);
 
                         // With the whole party down, the turn cursor is held on the current chara
@@ -764,11 +764,11 @@ public partial class BattleManager : MonoBehaviour
 
             // Reads data.type before the null check on the next branch. Drop-dice events are
             // removed for every side.
-            if (data.type == BattleManager.EVENT.TYPE.DROP_DICE)
+            if (data.type == (byte)BattleManager.EVENT_TYPE.DROP_FEVER)
             {
                 ReserveEventList.Remove(removeNode);
             }
-            else if (data != null && data.type == BattleManager.EVENT.TYPE.COMMAND && !IsEnemy(data.charaId))
+            else if (data != null && data.type == (byte)BattleManager.EVENT_TYPE.CMD && !IsEnemy(data.charaId))
             {
                 GDSBtlCmd.Data cmdData = SearchBtlCmdData(data.param0);
 
@@ -777,8 +777,7 @@ public partial class BattleManager : MonoBehaviour
                 }
 
                 if (cmdData.type == GDSBtlCmd.TYPE.ATTACK ||
-                    cmdData.type == GDSBtlCmd.TYPE.WILD ||
-                    cmdData.type == GDSBtlCmd.TYPE.RANDOM)
+                    cmdData.type == GDSBtlCmd.TYPE.COMBO)
                 {
                     ReserveEventList.Remove(removeNode);
                 }
@@ -901,7 +900,7 @@ public partial class BattleManager : MonoBehaviour
             if (currentEnemyData == null || currentEnemyData != null && currentEnemyData.isDelete == true)
             {
                 // 追加する敵を登録
-                BattleManager.CreateCharaData createEnemy = CreateEnemyCharaData(_result.createMonsterId, _create_lv);
+                BattleManager.CreateCharaData createEnemy = CreateEnemyCharaData(_result.createMonsterId, _create_lv, false);
                 if (createEnemy == null)
                 {
                     break;
@@ -1085,13 +1084,13 @@ public partial class BattleManager : MonoBehaviour
             }
         }
 
-        var objArray = this.PlayCommandEffectToTarget(_btlChara, new BattleChara[] { _trgChara },
+        var objArray = PlayCommandEffectToTarget(_btlChara, new BattleChara[] { _trgChara },
             _cmdData, true, _effHit,
             hitName, critName, effCrit);
         if (objArray != null) {
             foreach (var eff in objArray) {
                 if (eff != null) {
-                    this.AddHitEffect(eff);
+                    AddHitEffect(eff);
                 }
             }
         }

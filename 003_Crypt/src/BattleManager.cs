@@ -11,11 +11,11 @@ public partial class BattleManager : MonoBehaviour
 	private const Int32 SE_DROP_FEVER_HIT = 30410;
 
 	[SerializeField]
-	private ENEMY_TYPE m_defEnemyType = ENEMY_TYPE.NON;
+	private ENEMY_TYPE m_defEnemyType = ENEMY_TYPE.DEFAULT;
 	[SerializeField]
-	private BTL_TYPE m_btlType = BTL_TYPE.ENCOUNT;
+	private BTL_TYPE m_btlType = BTL_TYPE.NORMAL;
 	[SerializeField]
-	private ENEMY_TYPE m_enemyType = ENEMY_TYPE.NON;
+	private ENEMY_TYPE m_enemyType = ENEMY_TYPE.DEFAULT;
 	private uint m_btlAttr = 0;
 
 	// クエストID情報

@@ -99,7 +99,7 @@ public class BattleStatusEffect
 				}
 			}
 		}
-		if (cmdData.type == GDSBtlCmd.TYPE.MAGIC)
+		if (cmdData.type == GDSBtlCmd.TYPE.SKILL)
 		{
 			num += actor.m_baseStatus.skillUpRate;
 		}
@@ -154,7 +154,7 @@ public class BattleStatusEffect
 		}
 		// The reflect status returns half of this effect's damage to the attacker for non-magic
 		// commands. Example: 300 damage reflects 150.
-		if ((reactor.SteffFlag & 8796093022208UL) != 0UL && cmdData.type != GDSBtlCmd.TYPE.MAGIC)
+		if ((reactor.SteffFlag & 8796093022208UL) != 0UL && cmdData.type != GDSBtlCmd.TYPE.SKILL)
 		{
 			result.reflectHpDamage += (int)((float)num5 * 0.5f);
 		}
@@ -174,7 +174,7 @@ public class BattleStatusEffect
 		BattleCharaData reactor = this.m_info.reactor;
 		BattleManager.RunCmdInfo cmdInfo = this.m_info.cmdInfo;
 		result.isDamage = true;
-		if ((cmdData == null || !cmdData.IsForceHit()) && (reactor.SteffFlag & BattleCharaData.GetSteffFlag(BattleCharaDataBase.STEFF.NON_MAGIC)) != 0UL)
+		if ((cmdData == null || !cmdData.IsForceHit()) && (reactor.SteffFlag & BattleCharaData.GetSteffFlag(BattleCharaDataBase.STEFF.PERFECT_AVOID)) != 0UL)
 		{
 			result.isMiss = true;
 			return true;
@@ -203,7 +203,7 @@ public class BattleStatusEffect
 			}
 			num = (int)((float)num * num4);
 		}
-		if (cmdData.type == GDSBtlCmd.TYPE.MAGIC)
+		if (cmdData.type == GDSBtlCmd.TYPE.SKILL)
 		{
 			num += actor.m_baseStatus.skillUpRate;
 		}
@@ -253,7 +253,7 @@ public class BattleStatusEffect
 				result.isDeath = true;
 			}
 		}
-		if ((reactor.SteffFlag & 17592186044416UL) != 0UL && cmdData.type != GDSBtlCmd.TYPE.MAGIC)
+		if ((reactor.SteffFlag & 17592186044416UL) != 0UL && cmdData.type != GDSBtlCmd.TYPE.SKILL)
 		{
 			result.reflectHpDamage += (int)((float)num6 * 0.5f);
 		}
@@ -290,7 +290,7 @@ public class BattleStatusEffect
 		{
 			// Guard flags that this same result is about to clear no longer protect the target.
 			ulong num3 = reactor.SteffFlag & ~result.clearSteffFlag;
-			if (!this.m_info.cmdData.IsForceHit() && (reactor.SteffFlag & BattleCharaData.GetSteffFlag(BattleCharaDataBase.STEFF.NON_MAGIC)) != 0UL)
+			if (!this.m_info.cmdData.IsForceHit() && (reactor.SteffFlag & BattleCharaData.GetSteffFlag(BattleCharaDataBase.STEFF.PERFECT_AVOID)) != 0UL)
 			{
 				result.isMiss = true;
 				return true;
@@ -366,7 +366,7 @@ public class BattleStatusEffect
 		if (!reactor.isDeath)
 		{
 			int paramInt = stEff.GetParamInt(0);
-			if (actor != null && cmdData.type == GDSBtlCmd.TYPE.HEAL)
+			if (actor != null && cmdData.type == GDSBtlCmd.TYPE.SKILL)
 			{
 				paramInt += actor.m_baseStatus.healUpRate;
 			}
@@ -396,7 +396,7 @@ public class BattleStatusEffect
 		if (!reactor.isDeath)
 		{
 			int paramInt = stEff.GetParamInt(0);
-			if (actor != null && cmdData.type == GDSBtlCmd.TYPE.HEAL)
+			if (actor != null && cmdData.type == GDSBtlCmd.TYPE.SKILL)
 			{
 				paramInt += actor.m_baseStatus.healUpRate;
 			}
@@ -476,7 +476,7 @@ public class BattleStatusEffect
 		{
 			int paramInt = stEff.GetParamInt(0);
 			int paramInt2 = stEff.GetParamInt(1);
-			if (actor != null && cmdData.type == GDSBtlCmd.TYPE.HEAL)
+			if (actor != null && cmdData.type == GDSBtlCmd.TYPE.SKILL)
 			{
 				paramInt += actor.m_baseStatus.healUpRate;
 				paramInt2 += actor.m_baseStatus.healUpRate;
@@ -829,16 +829,16 @@ public class BattleStatusEffect
 		switch (paramInt)
 		{
 		case 0:
-			steffFlag = BattleCharaData.GetSteffFlag(BattleCharaDataBase.STEFF.ACT_BEFORE_START);
+			steffFlag = BattleCharaData.GetSteffFlag(BattleCharaDataBase.STEFF.ATK_PERFECT_GUARD);
 			break;
 		case 1:
-			steffFlag = BattleCharaData.GetSteffFlag(BattleCharaDataBase.STEFF.GUARD_ALL_DAMAGE_ZERO);
+			steffFlag = BattleCharaData.GetSteffFlag(BattleCharaDataBase.STEFF.MAGATK_PERFECT_GUARD);
 			break;
 		case 2:
-			steffFlag = BattleCharaData.GetSteffFlag(BattleCharaDataBase.STEFF.GUARD_ALL_HEAL_NO_WRIGHT);
+			steffFlag = BattleCharaData.GetSteffFlag(BattleCharaDataBase.STEFF.ABNORMAL_PERFECT_GUARD);
 			break;
 		case 3:
-			steffFlag = BattleCharaData.GetSteffFlag(BattleCharaDataBase.STEFF.NON_MAGIC);
+			steffFlag = BattleCharaData.GetSteffFlag(BattleCharaDataBase.STEFF.PERFECT_AVOID);
 			break;
 		}
 		if (GameDataManager.StEffectData.CheckDisableFlag(steffFlag, reactor.SteffFlag))
@@ -1116,7 +1116,7 @@ public class BattleStatusEffect
 		{
 			return true;
 		}
-		if ((_reactor_steff_flg & BattleCharaData.GetSteffFlag(BattleCharaDataBase.STEFF.NON_MAGIC)) != 0UL)
+		if ((_reactor_steff_flg & BattleCharaData.GetSteffFlag(BattleCharaDataBase.STEFF.PERFECT_AVOID)) != 0UL)
 		{
 			return false;
 		}
@@ -1190,9 +1190,9 @@ public class BattleStatusEffect
 		if (!_reactor.isDeath)
 		{
 			ulong num3 = _reactor.SteffFlag & ~_result.clearSteffFlag;
-			// The natural guard chance is 30% plus the attacker's shieldRate. A roll above 0.7 -
+			// The natural guard chance is 30% plus the target's shieldRate. A roll above 0.7 -
 			// shieldRate/100 guards for half damage. Bits 1 and 2 prevent this guard.
-			float num4 = 0.7f - _actor.m_baseStatus.shieldRate / 100f;
+			float num4 = 0.7f - _reactor.m_baseStatus.shieldRate / 100f;
 			if ((num3 & 384UL) != 0UL)
 			{
 				num = 0;

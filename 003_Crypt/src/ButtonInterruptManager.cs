@@ -373,7 +373,7 @@ public class ButtonInterruptManager : MonoBehaviour
 		{
 			// The replace tag component is added only when a text builder is set, and is not added
 			// twice.
-			UILabelReplaceTag	tag	= window.WinText.gameObject.AddComponentNoDuplication<UILabelReplaceTag>();
+			UILabelReplaceTag	tag	= GameManager.AddComponentNoDuplication<UILabelReplaceTag>(window.WinText.gameObject);
             _evt.OnBuildWinText( window.WinText, tag );
 		}
 

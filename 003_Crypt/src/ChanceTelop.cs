@@ -219,7 +219,7 @@ public class ChanceTelop : MonoBehaviour
     void PlayChanceAnim(TelopType _chance_telop, uint _spot01, uint _spot02)
     {
         // Plays on every chance banner, including those that follow a junction banner.
-        SoundManager.Play(SND_TYP.CRI, 30230);
+        SoundManager.Play(SND_TYP.SE, 30230);
 
         IsPlayingMustWatchEffect = false;
 
@@ -268,12 +268,12 @@ public class ChanceTelop : MonoBehaviour
                         PlayExpandAnim(MenuCommonAnimation.AnimationType.ExpandInOver, spot.SprSpotBG.gameObject, 0.1f);
 
                         // キラキラエフェクト
-                        GameObject eff_circle = EffectManager.GetResource(EFF_SPOT);
+                        GameObject eff_spot = EffectManager.GetResource(EFF_SPOT);
                         // Skips only the sparkle effect when its resource is not loaded; the spot
                         // itself has already been shown.
-                        if (eff_circle == null) continue;
+                        if (eff_spot == null) continue;
 
-                        GameObject eff_circle_inst = EffectManager.CreateGameObject(eff_circle, default(Vector3), default(Quaternion), default(Vector3));
+                        GameObject eff_circle_inst = EffectManager.CreateGameObject(eff_spot, default(Vector3), default(Quaternion), default(Vector3));
                         eff_circle_inst.transform.parent = spot.TransSpot;
                         eff_circle_inst.transform.localPosition = spot.SprSpotBG.transform.localPosition + new Vector3(0f, 0f, -10f);
                         eff_circle_inst.transform.localRotation = Quaternion.Euler(new Vector3(0f, 180f, 0f));

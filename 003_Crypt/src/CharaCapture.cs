@@ -28,9 +28,9 @@ public class CharaCapture
 		{
 			if(CharaManager.GetMainCharaCapCtx(true, (uint)m_party_idx) == null)
 			{
-				// Party slot 0 loads with LoadMode.All, and every other slot loads with
+				// Party slot 0 loads with LoadMode.Default, and every other slot loads with
 				// LoadMode.CharaMake.
-				EditChara edit_chara = CharaMakeUtility.CreateMainChara((uint)m_party_idx, null, m_party_idx == 0 ? CharaMakeUtility.LoadMode.All : CharaMakeUtility.LoadMode.CharaMake);
+				EditChara edit_chara = CharaMakeUtility.CreateMainChara((uint)m_party_idx, null, m_party_idx == 0 ? CharaMakeUtility.LoadMode.Default : CharaMakeUtility.LoadMode.CharaMake);
 				edit_chara.gameObject.SetActive(false);
 
 				CharaManager.CaptureMainChara(true, (uint)m_party_idx, null);

@@ -60,9 +60,9 @@ public class CharaCaptureList
 
 			//キャプチャー
 			EasyCapCtx cap_ctx = CharaManager.CaptureChara(edit_chara.gameObject, true, true);
-			// The source object is destroyed only after the capture has left Setup, which keeps
+			// The source object is destroyed only after the capture has left Prepare, which keeps
 			// the capture intact.
-			while (cap_ctx.status == EasyCapture.Status.Setup)
+			while (cap_ctx.status == EasyCapture.Status.Prepare)
 			{
 				yield return null;
 			}

@@ -1574,7 +1574,7 @@ public class CharaMakeLogic : MonoBehaviour {
 				string			effectName	= "eb080" + (int)edit_chara.wepCategory + 1;	// 杖エフェクトのファイル名.
 				effectName					+= nEffNo;
 
-				GDSEffectData.Data			data		= effectData.SearchData( effectName );
+				GDSEffectData.EffectDataInfo	data		= effectData.SearchData( effectName );
 
 				if ( data == null )			continue;
 

@@ -290,7 +290,7 @@ public class CharaMakeLoop : MainMenuLoopBase {
 	//------------
 	public virtual void OnOkButtonClick( GameObject _obj ){
 		if( m_is_play_se ) {
-			SoundManager.Play( SND_TYP.SND_SE, m_finish_btn_se, 1f, 0f, 0f );			
+			SoundManager.Play( SND_TYP.SE, m_finish_btn_se, 1f, 0f, 0f );			
 		}
 	}
 
@@ -342,12 +342,12 @@ public class CharaMakeLoop : MainMenuLoopBase {
 
 	public virtual void OnCheckYesButtonClick( GameObject _obj ){
 		if( m_is_play_se ) {
-			SoundManager.Play( SND_TYP.SND_SE, m_finish_btn_se, 1f, 0f, 0f );	
+			SoundManager.Play( SND_TYP.SE, m_finish_btn_se, 1f, 0f, 0f );	
 		}
 	}
 	public virtual void OnCheckYes2ButtonClick( GameObject _obj ){
 		if( m_is_play_se ) {
-			SoundManager.Play( SND_TYP.SND_SE, m_finish_btn_se, 1f, 0f, 0f );	
+			SoundManager.Play( SND_TYP.SE, m_finish_btn_se, 1f, 0f, 0f );	
 		}
 	}
 	
@@ -375,7 +375,7 @@ public class CharaMakeLoop : MainMenuLoopBase {
 	//------------
 	public virtual void OnFinishButtonClick( GameObject _obj ){
 		if( m_is_play_se ) {
-			SoundManager.Play( SND_TYP.SND_SE, m_finish_btn_se, 1f, 0f, 0f );	
+			SoundManager.Play( SND_TYP.SE, m_finish_btn_se, 1f, 0f, 0f );	
 		}
 	}
 	

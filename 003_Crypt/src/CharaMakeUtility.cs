@@ -483,7 +483,7 @@ public class CharaMakeUtility {
 	        if (category != CharaManager.WeaponCategory.Sword && category != CharaManager.WeaponCategory.Staff)
 	        {
 			    //盾を解除するために空string入れる.
-			    var attach_name	= CharaManager.GetWeaponAttachName(_edit_chara, CharaManager.WeaponCategory.Shield);
+			    var attach_name	= CharaManager.GetWeaponAttachName(_edit_chara, CharaManager.WeaponCategory.Shield, _is_mot_btl);
 		        _edit_chara.UpdateWeapon(null, CharaManager.WeaponCategory.Shield, attach_name, 1);
 	        }
         }
@@ -545,7 +545,7 @@ public class CharaMakeUtility {
             {
                 // メインキャラもサブキャラも拡張モーション再生中だったら、
                 // サブキャラのほうは基本モーション指定直して再生（メインが拡張モーションで再生するから）
-	            CharaManager.LoadCharaMotion(_edit_chara, 0, false, ( x, y ) => {
+	            CharaManager.LoadCharaMotion(_edit_chara, 0u, false, ( x, y ) => {
                     run_mot(_is_mot_btl);
 
                     CharaManager.LoadCharaMotion(_edit_chara, category, true, ( z, w ) => {
@@ -563,7 +563,7 @@ public class CharaMakeUtility {
 	            CharaManager.LoadCharaMotion(_edit_chara, category, false, ( x, y ) => {
                     run_mot(_is_mot_btl);
 
-                    CharaManager.LoadCharaMotion(_edit_chara, 0, true, ( z, w ) => {
+                    CharaManager.LoadCharaMotion(_edit_chara, 0u, true, ( z, w ) => {
                         run_mot(_is_mot_btl);
                         if( _callback != null )
                         {

@@ -763,10 +763,10 @@ public class CharaManager : MonoBehaviour {
 			}
 		}
 
-		// The upload starts only once the capture reports WAIT_UPLOAD; clearing the id and context
+		// The upload starts only once the capture reports Usable; clearing the id and context
 		// afterwards makes it fire only once per reservation.
 		if (m_faceCapUploadCtx!=null && m_faceCapUploadCtx.IsReserved
-			&& m_faceCapUploadCtx.m_capCtx.status == EasyCapture.Status.WAIT_UPLOAD
+			&& m_faceCapUploadCtx.m_capCtx.status == EasyCapture.Status.Usable
 		) {
 			Log.PrintChara("Request Capture Upload : " + m_faceCapUploadCtx.m_playerID, Log.Level.Default);
 			m_faceCapUploadCtx.m_uploadCtx = NetCharaImageManager.UploadRequest(m_faceCapUploadCtx.m_playerID, m_faceCapUploadCtx.m_capCtx.texture);
@@ -899,9 +899,9 @@ public class CharaManager : MonoBehaviour {
 					_obj.UpdateColor();
 					
 					// 予約ある場合はそれは実行
-					EditChara.LoadInfo	li = _obj.PopReserveLoadInfo(_partsType);
-					if (li.enable) {
-						LoadCharaPartsDirect(_obj, li.part, li.name);
+					EditChara.LoadInfo	load_info = _obj.PopReserveLoadInfo(_partsType);
+					if (load_info.enable) {
+						LoadCharaPartsDirect(_obj, load_info.part, load_info.name);
 					}
 					return true;
 				} else {
@@ -1076,7 +1076,7 @@ public class CharaManager : MonoBehaviour {
 	}
 	private IEnumerator 	CoroutineLoadCameraMotion(BattleCamera _obj, string _motPath, Action<GameObject, bool> _callback)
 	{
-		int		hdl = AssetLoader.LoadRequest(_motPath, null, (int)AssetLoader.PRIORITY.GAME_PRIORITY);
+		int		hdl = AssetLoader.LoadRequest(_motPath, null, AssetLoader.DEFAULT_PRIORITY);
 		
 		while (AssetLoader.IsDone(hdl) != true) {
 			yield return null;
@@ -1220,12 +1220,12 @@ public class CharaManager : MonoBehaviour {
 				GameObject  tmp_obj = GameObject.Instantiate(res) as GameObject;
 				GameCharaLogic tmp_logic  = tmp_obj.GetComponent<GameCharaLogic>();
 				if (tmp_logic != null) {
-					GameCharaLogic	logic = _obj.GetComponent<GameCharaLogic>();
-					if (logic == null) {
-						logic = _obj.AddComponent<GameCharaLogic>();
+					GameCharaLogic	dst_logic = _obj.GetComponent<GameCharaLogic>();
+					if (dst_logic == null) {
+						dst_logic = _obj.AddComponent<GameCharaLogic>();
 					}
 					
-					tmp_logic.Copy(logic);
+					tmp_logic.Copy(dst_logic);
 					
 					if (!string.IsNullOrEmpty(tmp_logic.m_extAnimeName)) {
 						bCopyAnime = false;
@@ -1410,10 +1410,10 @@ public class CharaManager : MonoBehaviour {
 			
 			string	COMMON_BODY = "cb1000";
 			result[(int)EditChara.Parts.Body]     = COMMON_BODY;
-			result[(int)EditChara.Parts.Glove]    = COMMON_BODY;
-			result[(int)EditChara.Parts.Bottom]   = COMMON_BODY;
-			result[(int)EditChara.Parts.Shoe]     = COMMON_BODY;
-			result[(int)EditChara.Parts.Muffler]  = COMMON_BODY;
+			result[(int)EditChara.Parts.Arm]      = COMMON_BODY;
+			result[(int)EditChara.Parts.Leg]      = COMMON_BODY;
+			result[(int)EditChara.Parts.Foot]     = COMMON_BODY;
+			result[(int)EditChara.Parts.Accessory1] = COMMON_BODY;
 		}
 		
 		return result;

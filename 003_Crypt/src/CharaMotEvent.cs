@@ -45,7 +45,7 @@ using UnityEngine;
                 }
 
                 // Play can return null, so the position is set only when a sound was started.
-                var soundData = SoundManager.Play(SND_TYP.SE, seId, 1f, 0f, 0f);
+                var soundData = SoundManager.Play(SND_TYP.SND_TYP_SE, seId, 1f, 0f, 0f);
                 if (soundData != null)
                 {
                     soundData.SetPos(gameObject.transform.position);
@@ -58,7 +58,7 @@ using UnityEngine;
                 var component = gameObject.GetComponent<GameCharaLogic>();
                 if (component != null && component.soundSet != null && component.soundSet.GetSoundSetName() == "CH_eb0010")
                 {
-                    var soundData2 = SoundManager.Play(SND_TYP.SE, 90000, 1f, 0f, 0f);
+                    var soundData2 = SoundManager.Play(SND_TYP.SND_TYP_SE, 90000, 1f, 0f, 0f);
                     if (soundData2 != null)
                     {
                         soundData2.SetPos(gameObject.transform.position);
@@ -69,7 +69,7 @@ using UnityEngine;
 
         public void OnMotEventSE(int _seId)
         {
-            var soundData = SoundManager.Play(SND_TYP.SE, _seId, 1f, 0f, 0f);
+            var soundData = SoundManager.Play(SND_TYP.SND_TYP_SE, _seId, 1f, 0f, 0f);
             if (soundData != null)
             {
                 soundData.SetPos(gameObject.transform.position);
@@ -370,7 +370,7 @@ using UnityEngine;
         {
             if (BattleManager.IsPlayBossKillCamera())
             {
-                var soundData = SoundManager.Play(SND_TYP.SE, _seId, 1f, 0f, 0f);
+                var soundData = SoundManager.Play(SND_TYP.SND_TYP_SE, _seId, 1f, 0f, 0f);
                 if (soundData != null)
                 {
                     soundData.SetPos(gameObject.transform.position);

@@ -249,6 +249,9 @@ namespace Common
 		/// <summary>
 		/// ラープ(イージング：Tweenのuiplayaniimationを元に作ったイージング)
 		/// </summary>
+		public static float LerpSft(float _val1, float _val2, float _rate) {
+			return Mathf.Lerp(_val1, _val2, LerfSftRat(_rate));
+		}
 		public static Vector2 LerpSft(Vector2 _val1, Vector2 _val2, float _rate) {
 			return Vector2.Lerp(_val1, _val2, LerfSftRat(_rate));
 		}

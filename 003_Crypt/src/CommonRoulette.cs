@@ -641,7 +641,7 @@ public class CommonRoulette : MonoBehaviour
 				// over, so a fast frame still plays only one tick but keeps the phase.
 				se_play_tarm += diff;
 				if( se_play_tarm > m_se_threshold ) {
-					SoundManager.Play( SND_TYP.SE1, SND_NAME.SE1_30100_TICK, 1.0f );
+					SoundManager.Play( SND_TYP.SE, SND_NAME.SE1_30100_TICK, 1.0f );
 					for( ; se_play_tarm > m_se_threshold; ) {
 						se_play_tarm -= m_se_threshold;
 					}
@@ -1307,7 +1307,7 @@ public class CommonRoulette : MonoBehaviour
 			m_roulette_state = RouletteState.Rotate;
 		}
 
-		SoundManager.Play( SND_TYP.SE1, SND_NAME.SE1_20010_DECIDE, 1.0f );
+		SoundManager.Play( SND_TYP.SE, SND_NAME.SE1_20010_DECIDE, 1.0f );
 
 		return;
 	}
@@ -1391,7 +1391,7 @@ public class CommonRoulette : MonoBehaviour
 		yield return null;
 		// A rate of 3 widens each expanding component by 30 blocks.
 		ExpandRouletteTarget(_rate);
-		SoundManager.Play( SND_TYP.SE1, SND_NAME.SE1_30440_COIN, 1.0f, 0f, 0f );
+		SoundManager.Play( SND_TYP.SE, SND_NAME.SE1_30440_COIN, 1.0f, 0f, 0f );
 		StartCoroutine(BuildRoulette());
 		GameManager.DecFairyCoin( _coin );
 		HideFairyCoin();
@@ -1646,7 +1646,7 @@ public class CommonRoulette : MonoBehaviour
 	private void OnArrowSpinEnd()
 	{
 		if(m_slide_count != 0){
-			SoundManager.Play( SND_TYP.SE1, SND_NAME.SE1_30100_TICK, 1.0f );
+			SoundManager.Play( SND_TYP.SE, SND_NAME.SE1_30100_TICK, 1.0f );
 		}
 		if(m_blur_arrow_obj != null){
 			foreach(GameObject obj in m_blur_arrow_obj){

@@ -300,7 +300,7 @@ public class ControlMessage : MonoBehaviour
 		int load_hdl = AssetLoader.LoadRequest(
 							"Menu/Image/ControlMessage/" + _sprite_name + ".png",
 							null,
-							AssetLoader.AssetLoadImportanceLevel.ImmediateHigh
+							AssetLoader.COMMON_PRIORITY
 							);
 		sm_instance.m_load_hdl_list.Add( load_hdl );
 	}

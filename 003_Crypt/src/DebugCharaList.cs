@@ -38,7 +38,7 @@ public class DebugCharaList : GDSBase
 	/// <summary>
 	/// At most ten characters can be defined; CHARA fails for every entry after the tenth.
 	/// </summary>
-	CharaManager.CharaSetupData[] m_charaData = new CharaManager.CharaSetupData[10];
+	CharaSetupData[] m_charaData = new CharaSetupData[10];
 
 	public static EditChara.Parts ChangePartsType(string _partsName)
 	{
@@ -59,7 +59,7 @@ public class DebugCharaList : GDSBase
 		public string name;
 	}
 
-	public CharaManager.CharaSetupData[] charaData { get { return m_charaData; } }
+	public CharaSetupData[] charaData { get { return m_charaData; } }
 	public uint charaNum { set { m_charaNum = value; } get { return m_charaNum; } }
 	
 
@@ -90,7 +90,7 @@ public class DebugCharaList : GDSBase
 		// The check has to come before storing, because m_charaNum is the next free slot and would
 		// index past the array.
 		if (charaList.charaNum >= charaList.m_charaData.GetLength(0)) return ScriptInterpreter.Result.Failure;
-		CharaManager.CharaSetupData newChara = new CharaManager.CharaSetupData();
+		CharaSetupData newChara = new CharaSetupData();
 		charaList.m_charaData[charaList.m_charaNum] = newChara;
 		charaList.m_charaNum++;
 		newChara.skeType = (GDSCharaPartsList.SkeletonType)_args[0].IntValue;
@@ -105,7 +105,7 @@ public class DebugCharaList : GDSBase
 		if (charaList.charaNum <= 0) return ScriptInterpreter.Result.Failure;
 		// CHARA_PARTS and CHARA_WEAPON always apply to the last CHARA line, so they must come
 		// after one.
-		CharaManager.CharaSetupData charaData = charaList.m_charaData[charaList.m_charaNum - 1];
+		CharaSetupData charaData = charaList.m_charaData[charaList.m_charaNum - 1];
 		string partsname = _args[0].StringValue;
 		uint partsindex = (uint)DebugCharaList.ChangePartsType(partsname);
 		if (partsindex >= (uint)EditChara.Parts.NUM) return ScriptInterpreter.Result.Failure;
@@ -118,7 +118,7 @@ public class DebugCharaList : GDSBase
 		if (_args.Length < 1) return ScriptInterpreter.Result.Failure;
 		DebugCharaList charaList = (DebugCharaList)_param;
 		if (charaList.charaNum <= 0) return ScriptInterpreter.Result.Failure;
-		CharaManager.CharaSetupData charaData = charaList.m_charaData[charaList.m_charaNum - 1];
+		CharaSetupData charaData = charaList.m_charaData[charaList.m_charaNum - 1];
 		charaData.weaponName = _args[0].StringValue;
 		if (_args.Length > 1)
 		{

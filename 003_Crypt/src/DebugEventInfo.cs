@@ -47,7 +47,7 @@ public class DebugEventInfo : MonoBehaviour {
 		float	totalCutFrame = 0.0f;
 		float	nowTotalFrame = 0.0f;
 		float	totalFrame = 0.0f;
-		EventObject	eventObj = EventManager.GetCurrentEventObject();
+		EventObjectLogic	eventObj = EventManager.GetCurrentEventObject();
 		if( null != eventObj )
 		{
 			cutName			= eventObj.CutName;

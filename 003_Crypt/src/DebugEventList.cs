@@ -9,7 +9,7 @@ public class DebugEventList : MonoBehaviour
 	{
 		public string name;
 
-		public CharaManager.CharaSetupData setupData = new CharaManager.CharaSetupData();
+		public CharaSetupData setupData = new CharaSetupData();
 	}
 
 	public class Preset
@@ -130,7 +130,7 @@ public class DebugEventList : MonoBehaviour
 					status.Name = chara.name;
 				}
 
-				CharaManager.CharaSetupData setupData = chara.setupData;
+				CharaSetupData setupData = chara.setupData;
 
 				CharaManager.CreateMainChara(i, setupData, true, null);
 			}

@@ -304,7 +304,7 @@ public class DoorEvent : MonoBehaviour
 			UILabelGradation telopLimitedLabel = MenuLayoutParts.CreateGradationText(
 						telopLimited, layer, m_SkipFont, UIWidget.Pivot.Center,
 						GameDataManager.SystemText.SearchTextString("battle_limited_battle_telop"),
-						70f, 0f, Vector2.zero);
+						70f, 0f, Vector2.zero, 0);
 
 			//背景用
 			GameObject telopBG = MenuLayoutParts.CreateChild("LimitedBattleBG",telopR, layer);
@@ -321,7 +321,7 @@ public class DoorEvent : MonoBehaviour
 			UILabelGradation telopExpoLabel = MenuLayoutParts.CreateGradationText(
 						telopExpo, layer, m_SkipFont, UIWidget.Pivot.Center,
 						GameDataManager.SystemText.SearchTextString("battle_limited_battle_telop_expo"),
-						40f, 0f, Vector2.zero);
+						40f, 0f, Vector2.zero, 0);
 
 
 			//文字テキスト
@@ -718,7 +718,7 @@ public class DoorEvent : MonoBehaviour
 			if (info == null) {  continue;  }
 
 			GameObject child = MenuLayoutParts.CreateChild(info.m_name, telop, layer);
-			UISprite sprite	 = MenuLayoutParts.CreateSprite(child, _atl, _pivot, info.m_sprite_name);
+			UISprite sprite	 = MenuLayoutParts.CreateSprite(child, _atl, _pivot, info.m_sprite_name, 0);
 
 			child.transform.localPosition = new Vector3(info.m_pos.x, info.m_pos.y);
 		}

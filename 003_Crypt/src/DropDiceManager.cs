@@ -1481,10 +1481,7 @@ public class DropDiceManager : MonoBehaviour
 	public PrizeType JudgeSpotResult(int[] _spot)
 	{
 		PrizeType ret = PrizeType.Default;
-		// Unlike the rest of this method, this compares the passed first face with the stored
-		// second face in m_spots rather than with _spot[1], so the result depends on what m_spots
-		// already holds.
-		if (_spot[0] == m_spots[1])
+		if (_spot[0] == _spot[1])
 		{
 			if (_spot[0] == _spot[2])
 			{

@@ -666,17 +666,17 @@ public class DungeonFloorIcon : MonoBehaviour
 	{
 		if (_course.IsCleared)
 		{
-			if(_encount == DungeonEncountType.MESSAGE)
+			if(_encount == DungeonEncountType.Exit)
 				return IconType.Door;
 			if (_course.IsPickPopup(_idx))
 				return IconType.Mine;
 			return IconType.None;
 		}
-		if (_encount == DungeonEncountType.EVENT)
+		if (_encount == DungeonEncountType.PrincessEncount)
 		{
 			return IconType.Ques;
 		}
-		if (_encount == DungeonEncountType.CHEST)
+		if (_encount == DungeonEncountType.TrapEncount)
 		{
 			return IconType.Box;
 		}

@@ -163,7 +163,7 @@ public class DungeonLoopCourse : DungeonLoopBase
 
 					// Failure is taken only when both the flag is false and the code is not
 					// SUCCESS; a false flag with SUCCESS still enters the transition.
-					if (!b2 && _error_code != NetErrorCode.ErrorCode.SUCCESS)
+					if (!b2 && _error_code != NetErrorCode.ErrorCode.is_ok)
 					{
 						if (PlayDataManager.PlayerData.StaminaPoint <= MenuTutorial.STAMINA_POINT)
 						{
@@ -171,7 +171,7 @@ public class DungeonLoopCourse : DungeonLoopBase
 							MenuTutorial.ShowTutorialText(MenuTutorial.MESSAGE_TYPE.STAMINA);
 						}
 
-						if (_error_code == NetErrorCode.ErrorCode.ERR_OVER_STAMINA)
+						if (_error_code == NetErrorCode.ErrorCode.stamina_shortage)
 						{
 							if (m_main.StaminaWindow != null)
 							{
@@ -198,12 +198,12 @@ public class DungeonLoopCourse : DungeonLoopBase
 						m_main.StartCoroutine(m_main.StartTask(
 							m_main.ControlLock(true),
 							m_main.ChangeCourseIcon(parent),
-							m_main.ZoomSelectScreenIn(),
+							m_main.ZoomSelectScreenIn(true),
 							m_main.SelectEnd(),
 							m_main.ChangeScreenState(DungeonState.Screen.Search),
 							m_main.ChangeScreenActive(DungeonState.Screen.Search, true),
 							m_main.SearchSetup(),
-							m_main.ZoomSelectScreenOut(),
+							m_main.ZoomSelectScreenOut(false),
 							m_main.ChangeScreenActive(DungeonState.Screen.Select, false),
 							m_main.RouteFadeIn(),
 							RunCmdScript.Run_Coroutine(RunCmdScript.Type.Quest, false),

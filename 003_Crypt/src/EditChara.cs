@@ -243,9 +243,9 @@ public class EditChara : GameCharaLogic {
 	public bool IsWoman {
 		get {
 			return (
-				m_skeletonType == GDSCharaPartsList.SkeletonType.Woman ||
-				m_skeletonType == GDSCharaPartsList.SkeletonType.Woman_Small ||
-				m_skeletonType == GDSCharaPartsList.SkeletonType.Child
+				m_skeletonType == GDSCharaPartsList.SkeletonType.NormalWoman ||
+				m_skeletonType == GDSCharaPartsList.SkeletonType.ChildWoman ||
+				m_skeletonType == GDSCharaPartsList.SkeletonType.MachoWoman
 			);
 		}
 	}
@@ -1121,7 +1121,7 @@ public class EditChara : GameCharaLogic {
 			return;
 		}
 		string sound_set = "SE_cb000000_p" + CharaManager.GetWeaponMotId(wepCategory);
-		Log.PrintChara("Player SE Load [" + sound_set + "]", Log.Level.Info);
+		Log.PrintChara("Player SE Load [" + sound_set + "]", Log.Level.Default);
 		// The set is reloaded only when its name changes, and the old set is unloaded first so
 		// that only one is ever held.
 		if(m_soundSet == null || m_soundSet.GetSoundSetName() != sound_set) {

@@ -3,7 +3,8 @@ using System.Collections;
 
 /// <summary>
 /// Projectile effect that flies toward the target's hit point each frame, calls the hit when it
-/// arrives, and for ALL or STAGE target commands then hits every other character within hitRange.
+/// arrives, and for ENEMY_ALL or ENEMY_RANGE target commands then hits every other character
+/// within hitRange.
 /// </summary>
 public class EffectBullet : BattleEffect
 {
@@ -37,8 +38,8 @@ public class EffectBullet : BattleEffect
 		{
 			m_bSecondHit = true;
 			GDSBtlCmd.TARGET target = BattleManager.GetBtlCmd().GetMainTarget(m_btlCmdData);
-			if (target == GDSBtlCmd.TARGET.ALL ||
-			    target == GDSBtlCmd.TARGET.STAGE)
+			if (target == GDSBtlCmd.TARGET.ENEMY_ALL ||
+			    target == GDSBtlCmd.TARGET.ENEMY_RANGE)
 			{
 				// With no target character, the side picked is whatever IsEnemy reports as true.
 				BattleChara[] charas = BattleManager.GetActiveBattleCharaAll(m_targetChara ? BattleManager.IsEnemy(m_targetChara.charaId) : true);
@@ -154,8 +155,8 @@ public class EffectBullet : BattleEffect
 
 			//弾道が第2弾のヒットタイプであった場合はスキル画面全体にヒットエフェクトを再生する
 			GDSBtlCmd.TARGET target = BattleManager.GetBtlCmd().GetMainTarget(m_btlCmdData);
-			if (target == GDSBtlCmd.TARGET.ALL ||
-			    target == GDSBtlCmd.TARGET.STAGE) {
+			if (target == GDSBtlCmd.TARGET.ENEMY_ALL ||
+			    target == GDSBtlCmd.TARGET.ENEMY_RANGE) {
 				// The range hit is delayed 0.3 seconds after the main hit; OnDestroy also runs it
 				// if the object is destroyed before then.
 				StartCoroutine (CoroutineWaitSecondHit ());

@@ -703,7 +703,7 @@ public partial class Equip2Script : MonoBehaviour {
 		MenuResourceManager.RemoveResource( MENU_TCH_WAIT_WIN );
 
 		// メニューキャラを待避.
-		m_edit_chara = CharaMakeUtility.GetMainChara();
+		m_edit_chara = CharaMakeUtility.GetMainChara( 0 );
 		if ( MyChara != null && m_edit_chara != null ) {
 			m_edit_chara.transform.position = new Vector3( 1000f, 0 );
 		}
@@ -2752,7 +2752,7 @@ public partial class Equip2Script : MonoBehaviour {
 		List<EquipPopup> set_effect_list = new List<EquipPopup>();
 		// Upの方.
 		if ( new_set_eff != null ) {
-			foreach ( int index in new_set_eff.GetNewLevelEffSkillList( last_set_eff ) ) {
+			foreach ( int index in GetNewLevelEffSkillList( new_set_eff, last_set_eff ) ) {
 				float eff_set_pos_y = EquipPopup.SET_EFF_START_Y - idx * EquipPopup.SET_EFF_HEIGHT;
 				up_window = EquipPopup.PlayStatusPopup( m_EquipPopup, true, CreateSetEffText( new_set_eff, index, true ), new Vector3( 320, eff_set_pos_y ) );
 				yield return null;
@@ -2784,8 +2784,8 @@ public partial class Equip2Script : MonoBehaviour {
 				if ( frst_eff.IsCompare( rank_eff ) == false ) {
 					break;
 				}
-				for ( int i = 0; i < GDSItemConfig.EQUIP_ITEM_EFFECT_MAX; ++i ) {
-					if ( rank_eff.eskill[i].eskill_id != 0 ) {
+				for ( int i = 0; i < rank_eff.eskill.Length; ++i ) {
+					if ( !rank_eff.eskill[i].IsNull ) {
 						float eff_set_pos_y = EquipPopup.SET_EFF_START_Y - idx * EquipPopup.SET_EFF_HEIGHT;
 						up_window = EquipPopup.PlayStatusPopup( m_EquipPopup,
 								  true, CreateRankEffectText( rank_eff, i ),
@@ -2817,8 +2817,8 @@ public partial class Equip2Script : MonoBehaviour {
 				if ( frst_eff.IsCompare( rank_eff ) == false ) {
 					break;
 				}
-				for ( int i = 0; i < GDSItemConfig.EQUIP_ITEM_EFFECT_MAX; ++i ) {
-					if ( rank_eff.eskill[i].eskill_id != 0 ) {
+				for ( int i = 0; i < rank_eff.eskill.Length; ++i ) {
+					if ( !rank_eff.eskill[i].IsNull ) {
 						float eff_set_pos_y = EquipPopup.SET_EFF_START_Y - idx * EquipPopup.SET_EFF_HEIGHT;
 						up_window = EquipPopup.PlayStatusPopup( m_EquipPopup,
 								  false, CreateRankEffectText( rank_eff, i ),
@@ -2838,6 +2838,39 @@ public partial class Equip2Script : MonoBehaviour {
 				}
 			}
 		}
+	}
+
+	/// <summary>
+	/// 新たに効果を得たセット効果の装備スキルの番号.
+	/// A set's skills all apply while the set is worn, so a set that was not worn before brings
+	/// all of its skills and the set already worn brings none.
+	/// </summary>
+	static List<int> GetNewLevelEffSkillList( GDSItemConfig.SetEffect _new_set_eff, GDSItemConfig.SetEffect _last_set_eff ) {
+		List<int> list = new List<int>();
+		if ( _last_set_eff != null && _last_set_eff.id == _new_set_eff.id ) {
+			return list;
+		}
+		for ( int i = 0; i < _new_set_eff.GetEquipSkillNum(); ++i ) {
+			if ( !_new_set_eff.GetEquipSkill( i ).IsNull ) {
+				list.Add( i );
+			}
+		}
+		return list;
+	}
+
+	/// <summary>
+	/// セット効果の装備スキルのポップアップ文.
+	/// </summary>
+	string CreateSetEffText( GDSItemConfig.SetEffect _set_eff, int _index, bool _is_up ) {
+		GDSItemConfig.EquipSkill eskill = _set_eff.GetEquipSkill( _index );
+		return ( eskill != null ) ? eskill.GetText() : string.Empty;
+	}
+
+	/// <summary>
+	/// ランク効果の装備スキルのポップアップ文.
+	/// </summary>
+	string CreateRankEffectText( GDSItemConfig.RankEffectData _rank_eff, int _index ) {
+		return _rank_eff.eskill[_index].GetText();
 	}
 
 	/// <summary>
@@ -3155,15 +3188,15 @@ public partial class Equip2Script : MonoBehaviour {
 			if ( dungeon_block ) {
 				bool ng_flg = true;
 				// 改定.
-				if ( PlayDataManager.PlayerData.CurDugType == PlayerData.DUNGEON_TYPE.DUNGEON
-					&& PlayDataManager.DungeonStatus.CurrentScreen != DungeonStatus.SCREEN_TYPE.CAVE ) {
+				if ( PlayDataManager.PlayerData.CurDugType == DungeonType.Default
+					&& PlayDataManager.DungeonStatus.CurrentScreen != DungeonState.Screen.Search ) {
 					// 小窟は([洞窟]、[テント]、[キャンプ])ジョブチェンジ可.
 					ng_flg = false;
 				}
 
 				if ( ng_flg ) {
 					string save_scene_name = string.Empty;
-					if ( PlayDataManager.PlayerData.CurDugType == PlayerData.DUNGEON_TYPE.DUNGEON ) {//攻略
+					if ( PlayDataManager.PlayerData.CurDugType == DungeonType.Default ) {//攻略
 						save_scene_name = GameDataManager.SystemText.SearchTextString( "equ_menu_chk_ban_job_change", 0 );
 						if ( string.IsNullOrEmpty( save_scene_name ) ) {
 							save_scene_name = "ダンジョンルート攻略中は\nジョブチェンジできません。";

@@ -13,8 +13,19 @@ public class EquipPopup : MonoBehaviour
 		NUM = 6,
 	}
 
+	// 表示位置. ステータスは STATUS_START_Y から下へ並び (6種まで), セット効果はその下から並ぶ.
+	public const float STATUS_START_Y				= -400.0f;
+	public const float STATUS_HEIGHT				= 40.0f;
+	public const float SET_EFF_START_Y				= STATUS_START_Y - (int)Type.NUM * STATUS_HEIGHT;
+	public const float SET_EFF_HEIGHT				= 40.0f;
+	// セット効果の表示が下りきった時の m_Parent の位置.
+	public const float PLAY_SET_EFF_DOWN_START_Y	= 0.0f;
+
 	//------------------------------------------
 	[SerializeField] private EquipPopup		m_Template;
+
+	// 表示を動かす親.
+	[SerializeField] public GameObject		m_Parent;
 
 	[SerializeField] private MenuIdleText		m_Idle;
 

@@ -1499,7 +1499,7 @@ public class EventObjectLogic : MonoBehaviour
 
 	private void PlaySE(int _cutId)
 	{
-		m_soundDataList[m_playCutIndex] = SoundManager.Play(SND_TYP.SE, m_soundSet, _cutId);
+		m_soundDataList[m_playCutIndex] = SoundManager.Play(SND_TYP.SND_TYP_SE, m_soundSet, _cutId);
 	}
 
 	/// <summary>
@@ -2041,7 +2041,7 @@ public class EventObjectLogic : MonoBehaviour
 		public override bool OnEvent(EventObjectLogic _evObj)
 		{
 			print("PlayBGM Id[" + m_bmgId + "]");
-			SoundManager.Play(SND_TYP.BGM, m_bmgId);
+			SoundManager.Play(SND_TYP.SND_TYP_BGM, m_bmgId);
 			return true;
 		}
 	}
@@ -2090,7 +2090,7 @@ public class EventObjectLogic : MonoBehaviour
 
 		public override bool OnEvent(EventObjectLogic _evObj)
 		{
-			SoundManager.Play(SND_TYP.SE, m_SEId);
+			SoundManager.Play(SND_TYP.SND_TYP_SE, m_SEId);
 			return true;
 		}
 	}
@@ -2115,7 +2115,7 @@ public class EventObjectLogic : MonoBehaviour
 		public override bool OnEvent(EventObjectLogic _evObj)
 		{
 			print("PlayVoice  Chara[" + m_charaName + "] Id[" + m_voiceId + "]");
-			_evObj.VoiceData = SoundManager.Play(SND_TYP.SE, _evObj.soundSet, m_voiceId);
+			_evObj.VoiceData = SoundManager.Play(SND_TYP.SND_TYP_SE, _evObj.soundSet, m_voiceId);
 
 			return true;
 		}

@@ -75,12 +75,7 @@ public class FieldCamp : MonoBehaviour {
 			if( bug != null )
 			{
 				bug.transform.parent	= transform.parent;	
-				bug.EnableSetting = ( MenuBug.EnableMenu.InformationBug
-									| MenuBug.EnableMenu.LogText
-									| MenuBug.EnableMenu.LogWindow
-									| MenuBug.EnableMenu.Version
-									| MenuBug.EnableMenu.MemorySize
-									| MenuBug.EnableMenu.Budget );
+				bug.EnableSetting = MenuBug.EnableMenu.None;
 			}
 		}
 		
@@ -184,7 +179,7 @@ public class FieldCamp : MonoBehaviour {
 			}
 		}
 
-		MenuBoost.SetPreset( MenuBoost.Preset.BondMapHigh );
+		MenuBoost.SetPreset( MenuBoost.Preset.Field );
 		Setup( bug );
 		yield break;
 	}

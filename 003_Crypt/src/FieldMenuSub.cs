@@ -358,7 +358,7 @@ public partial class FieldMenuSub : MonoBehaviour
             GDDQuestStatus.ActiveStatus quest_info = null;
             // The hint balloon shows when any quest destination has an area entry but no map
             // entry. The main quest is checked first, and the sub quest only if main found none.
-            quest_info = PlayDataManager.QuestStatus.ActiveStatusList[(int)GDEQuestMainType.MAIN];
+            quest_info = PlayDataManager.QuestStatus.ActiveStatusList[GDDQuestStatus.ACTIVE_PARENT_STORY_QUEST_IDX];
             if (quest_info != null)
             {
                 var quest = GameDataManager.QuestConfig.SearchQuestConfig(quest_info.quest_id);
@@ -383,7 +383,7 @@ public partial class FieldMenuSub : MonoBehaviour
 
             if (!back_storyballoon_on)
             {
-                quest_info = PlayDataManager.QuestStatus.ActiveStatusList[(int)GDEQuestMainType.SUB];
+                quest_info = PlayDataManager.QuestStatus.ActiveStatusList[GDDQuestStatus.ACTIVE_CHILD_STORY_QUEST_IDX];
                 if (quest_info != null)
                 {
                     var quest = GameDataManager.QuestConfig.SearchQuestConfig(quest_info.quest_id);
@@ -580,6 +580,42 @@ public partial class FieldMenuSub : MonoBehaviour
         this.EnableBackMenu();
     }
 
+    /// <summary>
+    /// 自動回復: UseHealItemAuto が割り出した回復アイテムを使い、サーバーへ送ってからパーティに反映する
+    /// </summary>
+    System.Collections.IEnumerator CheckHeal()
+    {
+        GDDPlayerData.ItemUseInfo[] use_infos = PlayDataManager.PlayerData.UseHealItemAuto(this.HealItemList());
+        if (use_infos == null || use_infos.Length == 0)
+        {
+            yield break;
+        }
+
+        this.DisableBackMenu();
+        foreach (GDDPlayerData.ItemUseInfo info in use_infos)
+        {
+            bool is_ok = false;
+            foreach (int target in info.m_use_table.Keys)
+            {
+                yield return MenuGameDataUtil.SendItemUseCoroutine(info.m_item_id, info.m_use_num,
+                    PlayDataManager.PlayerData.PartyStatus[target], (b) => { is_ok = b; });
+                break;
+            }
+            if (!is_ok)
+            {
+                break;
+            }
+            foreach (KeyValuePair<int, int> use in info.m_use_table)
+            {
+                for (int i = 0; i < use.Value; ++i)
+                {
+                    PlayDataManager.PlayerData.PartyStatus[use.Key].UseHealItem(info.m_item_id);
+                }
+            }
+        }
+        this.EnableBackMenu();
+    }
+
     uint[] HealItemList()
     {
         List<uint> list = new List<uint>();
@@ -677,7 +713,7 @@ public partial class FieldMenuSub : MonoBehaviour
             yield return null;
         }
         ControlMessage.Close();
-        NoticeBanner.PushBaseText(NoticeBanner.MsgType.ShopTitle);
+        NoticeBanner.PushBaseText(NoticeBanner.MsgType.DungeonShop);
 
         GameObject shopGameObject = new GameObject("Shop");
         var shop = shopGameObject.AddComponent<ShopScript>();

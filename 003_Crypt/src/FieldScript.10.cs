@@ -169,7 +169,7 @@ public partial class FieldScript : MenuManagerBase
 				CoroutineInstance.StartCoroutine( EndGrabossTicketMenu(_is_use_ticket,_use_ticket,is_show_stamina) );
 			};
 		}
-		NoticeBanner.PushBaseText(NoticeBanner.MsgType.Point_GrandBoss);
+		NoticeBanner.PushBaseText(NoticeBanner.MsgType.GrandBossTicket);
 		ControlMessage.Close();
 
 		if( m_FieldRoot ) { m_FieldRoot.SetActive( false ); }
@@ -217,13 +217,13 @@ public partial class FieldScript : MenuManagerBase
 		{
 			for (int i = 0, length = objects.Length; i < length; i++)
 			{
-				if (objects[i].type != Net.ApiCommonData.WorldShuffleObjectType.GRAND_BOSS)
+				if (objects[i].type != Net.ApiCommonData.WorldShuffleObjectType.GrandBoss)
 				{
 					continue;
 				}
 				
 				//このオブジェクトはAppに戻すとチケット利用ができてしまうので、必要なしの表記に戻す
-				objects[i].status = Net.ApiCommonData.WorldShuffleObjectStatus.no_need;
+				objects[i].status = Net.ApiCommonData.WorldShuffleObjectStatus.Success;
 				objects[i].boss = _use_ticket.info;
 				objects[i].boss.player_name = _use_ticket.info.player_name;
 				PlayDataManager.PlayerData.AppearGrandBossFlg = false;

@@ -245,7 +245,7 @@ public partial class FieldScript : MenuManagerBase
         {
             // Players and the boss are placed by their own routines, so they are skipped here and
             // draw no random numbers in this pass.
-            if (info.type == Net.ApiCommonData.WorldShuffleObjectType.PLAYER || info.type == Net.ApiCommonData.WorldShuffleObjectType.BOSS)
+            if (info.type == Net.ApiCommonData.WorldShuffleObjectType.Hero || info.type == Net.ApiCommonData.WorldShuffleObjectType.GrandBoss)
             {
                 continue;
             }
@@ -257,8 +257,8 @@ public partial class FieldScript : MenuManagerBase
             GDSMapPoint.Point point = null;
             // The first three ITEM entries and the first three gathering entries (ROCK to
             // MUSHROOM) take item points. Any further entries fall through to nest points.
-            if (((info.type == Net.ApiCommonData.WorldShuffleObjectType.ITEM && pickingItemNum < 3) || (info.type >= Net.ApiCommonData.WorldShuffleObjectType.ROCK
-                && info.type <= Net.ApiCommonData.WorldShuffleObjectType.MUSHROOM && itemGatheringNum < 3)))
+            if (((info.type == Net.ApiCommonData.WorldShuffleObjectType.Treasure && pickingItemNum < 3) || (info.type >= Net.ApiCommonData.WorldShuffleObjectType.Cut
+                && info.type <= Net.ApiCommonData.WorldShuffleObjectType.MagicShine && itemGatheringNum < 3)))
             {
                 //アイテムとしての配置
                 while (point == null)
@@ -294,9 +294,9 @@ public partial class FieldScript : MenuManagerBase
             p.m_pos = point.m_pos;
             // Only SHOW entries are marked as gettable and drawn. Other entries still occupy their
             // point.
-            p.m_get_flg = info.status == Net.ApiCommonData.WorldShuffleObjectStatus.SHOW;
+            p.m_get_flg = info.status == Net.ApiCommonData.WorldShuffleObjectStatus.NotEncount;
             p.m_net_obj_id = info.id;
-            if (info.type == Net.ApiCommonData.WorldShuffleObjectType.ITEM)
+            if (info.type == Net.ApiCommonData.WorldShuffleObjectType.Treasure)
             {
                 if (pickingItemNum < 3)
                 {
@@ -311,7 +311,7 @@ public partial class FieldScript : MenuManagerBase
                     p.m_icon_type = 6;
                 }
             }
-            else if (info.type >= Net.ApiCommonData.WorldShuffleObjectType.ROCK && info.type <= Net.ApiCommonData.WorldShuffleObjectType.MUSHROOM)
+            else if (info.type >= Net.ApiCommonData.WorldShuffleObjectType.Cut && info.type <= Net.ApiCommonData.WorldShuffleObjectType.MagicShine)
             {
                 if (itemGatheringNum < 3)
                 {
@@ -331,7 +331,7 @@ public partial class FieldScript : MenuManagerBase
                     p.m_icon_type = 6;
                 }
             }
-            else if (info.type == Net.ApiCommonData.WorldShuffleObjectType.MONSTER_NEST)
+            else if (info.type == Net.ApiCommonData.WorldShuffleObjectType.MonsterNest)
             {
                 p.m_icon_type = 5;
                 // For a nest, the param carries the area id of its point.
@@ -814,15 +814,13 @@ public partial class FieldScript : MenuManagerBase
         foreach (int index in m_player_pos_info.Keys)
         {
             PlayerPointInfo info = m_player_pos_info[index];
-            // Each player position is turned into a point with m_map_point.Get(key), and the
-            // player data is written into slot m_player_idx. Players are initialised one at a
-            // time.
-            m_field_player_icons[info.m_player_idx].SetInfo(
-                m_map_point.Get((uint)index),info.m_player_idx);
-            yield return StartCoroutine( m_field_player_icons[info.m_player_idx].InitPlayer(info));
+            // The player data is written into slot m_player_idx at the drawn position. Players are
+            // initialised one at a time.
+            bool is_created = false;
+            m_field_player_icons[info.m_player_idx].SetPlayerData(info.m_player_idx, info.m_player_id, info.m_status,
+                info.m_player_message, info.m_pos, m_light_data, m_MapBackNull.transform, info.m_ride_obj_id, (b) => { is_created = true; });
+            while (!is_created) { yield return null; }
         }
-        // Grand boss player messages are set up only after every player has been initialised.
-        yield return StartCoroutine(m_field_menu_sub.InitGrabossPlayerMessages(true));
         if (_callBackEnd != null)
         {
             _callBackEnd();
@@ -852,7 +850,7 @@ public partial class FieldScript : MenuManagerBase
             {
                 continue;
             }
-            if (info.type == Net.ApiCommonData.WorldShuffleObjectType.PLAYER)
+            if (info.type == Net.ApiCommonData.WorldShuffleObjectType.Hero)
             {
                 GDSMapPoint.Point point = null;
                 while (point == null)
@@ -945,7 +943,7 @@ public partial class FieldScript : MenuManagerBase
             {
                 continue;
             }
-            if (info.type == Net.ApiCommonData.WorldShuffleObjectType.BOSS)
+            if (info.type == Net.ApiCommonData.WorldShuffleObjectType.GrandBoss)
             {
                 m_lastWorldShuffleTime = info.boss.last_shuffled_at;
                 isBossObjActive = true;
@@ -962,14 +960,14 @@ public partial class FieldScript : MenuManagerBase
                         playerData.IsPrevGrandBossWin = true;
                     }
 
-                    if(string.IsNullOrEmpty(info.boss.player_id) && info.status == Net.ApiCommonData.WorldShuffleObjectStatus.HIDDEN)
+                    if(string.IsNullOrEmpty(info.boss.player_id) && info.status == Net.ApiCommonData.WorldShuffleObjectStatus.Defeat)
                     {
                         playerData.IsPrevGrandBossWin = true;
                         playerData.IsGrandBossWin = true;
                     }
                 }
 
-                if (info.status == Net.ApiCommonData.WorldShuffleObjectStatus.SHOW)
+                if (info.status == Net.ApiCommonData.WorldShuffleObjectStatus.NotEncount)
                 {
                     worldShuffleBossInfo = info;
                     active = true;

@@ -483,7 +483,7 @@ public partial class FieldScript : MenuManagerBase
         var info = PlayDataManager.PlayerData.WorldShuffleInfo;
         foreach (var obj in info.objects)
         {
-            if (obj.type == Net.ApiCommonData.WorldShuffleObjectType.npc)
+            if (obj.type == Net.ApiCommonData.WorldShuffleObjectType.Npc)
             {
                 // Only NPC objects with a name and an item in the first slot of
                 // EQUIP_PARTS_CONV_TABLE are passed to the boss menu as friends; a null equip list
@@ -868,7 +868,7 @@ public partial class FieldScript : MenuManagerBase
         m_move_player.SpeedRate *= 2.0f;
 
         GameObject button_child = button.transform.GetChild(0).gameObject;
-        yield return CoroutineInstance.StartCoroutine(this.MovePlayerFromButton(button_child, TouchPattern.None));
+        yield return CoroutineInstance.StartCoroutine(this.MovePlayerFromButton(button_child, TouchPattern.None, false));
 
         m_move_player.SpeedRate = m_move_player.DefaultSpeedRate;
         ControlMessage.Close();

@@ -184,7 +184,7 @@ public partial class FieldScript : MenuManagerBase {
 		Common.Utility.ChangeParent(field_effect.transform, m_FieldEffectParent.transform);
 		m_FieldMenu.ResumeMenu.DestPlace.Sync3DCamera = m_CharaCamera;
 		m_FieldMenu.ResumeMenu.DestPlace.SyncPosition = m_move_player.transform;
-		Common.Enumerator.RunEnumerator(Common.Enumerator.WidgetFade<UIWidget>(m_MessageWindow, 0f));
+		Common.Enumerator.RunEnumerator(Common.Enumerator.WidgetFade<UIWidget>(m_MessageWindow, 0f, 0f));
 		m_MessageWindow.SetActive(value: false);
 		while (!EffectManager.IsLoadedResource(EFF_PICK_ITEM_ICON)) {
 			yield return null;
@@ -216,7 +216,7 @@ public partial class FieldScript : MenuManagerBase {
 				// when the button does not have one already.
 				FieldButton button = m_button_hash_list[place_id];
 				if (button.LockSprite == null) {
-					button.CreateLockIcon(m_FieldAtlas);
+					button.CreateLockIcon(m_FieldAtlas, GDSDungeonCommon.RANK_LOCK_TYPE.FRAME);
 				}
 			}
 		}

@@ -612,7 +612,7 @@ public class GDDAchieveStatus
 		case GDSAchieveConfig.ACHIEVE_PURPOSE.JOB_LEVEL:
 			GameDataCommon.JOB job2 = (GameDataCommon.JOB)_achieve.param;
 			int job2_index = GDDCharaStatus.GetJobIndex( job2 );
-			if( job2_index >= 0 && job2_index < GDDCharaStatus.JOB_NUM )
+			if( job2_index >= 0 && job2_index < PlayDataManager.PlayerData.PlayerStatus.JobLv.Length )
 			{
 				return Math.Min( (uint)PlayDataManager.PlayerData.PlayerStatus.JobLv[job2_index], _detail.param );
 			}
@@ -654,7 +654,7 @@ public class GDDAchieveStatus
 			weapon_aggregate.Make(GDDInventoryAggregate.INVAGG_TYPE.RECIPE_WEAPON);
 			foreach( GDDInventoryAggregate.Data data in weapon_aggregate.DataList )
 			{
-				if( data.item_info.item_ctgy != (uint)GDSItemConfig.CTGY.WEAPON ){ continue; }
+				if( data.item_info.item_ctgy != (uint)GDSItemConfig.CATEGORY.WEAPON ){ continue; }
 				if( data.item_info.item_type != (uint)weapon_type ){ continue; }
 				if( PlayDataManager.PlayerData.ProductNum.ContainsKey( (int)data.item_id ) )
 				{
@@ -670,7 +670,7 @@ public class GDDAchieveStatus
 			armor_aggregate.Make(GDDInventoryAggregate.INVAGG_TYPE.RECIPE_ARMOR);
 			foreach( GDDInventoryAggregate.Data data in armor_aggregate.DataList )
 			{
-				if( data.item_info.item_ctgy != (uint)GDSItemConfig.CTGY.ARMOR ){ continue; }
+				if( data.item_info.item_ctgy != (uint)GDSItemConfig.CATEGORY.ARMOR ){ continue; }
 				if( PlayDataManager.PlayerData.ProductNum.ContainsKey( (int)data.item_id ) )
 				{
 					armor_num += (uint)PlayDataManager.PlayerData.ProductNum[(int)data.item_id].Value;
@@ -766,7 +766,7 @@ public class GDDAchieveStatus
 		case GDSAchieveConfig.ACHIEVE_PURPOSE.HAVE_RECIPE:
 			uint have_recipe = 0;
 			GDDInventoryAggregate recipe_all = new GDDInventoryAggregate();
-			recipe_all.Make( GDDInventoryAggregate.INVAGG_TYPE.RECIPE_ALL );
+			recipe_all.Make( GDDInventoryAggregate.INVAGG_TYPE.RECIPE );
 			foreach( GDDInventoryAggregate.Data data in recipe_all.DataList )
 			{
 				GDSItemConfig.RecipeInfo data_recipe = data.item_info as GDSItemConfig.RecipeInfo;
@@ -784,7 +784,7 @@ public class GDDAchieveStatus
 			{
 				GDSItemConfig.ImportantInfo data_import = data.item_info as GDSItemConfig.ImportantInfo;
 				if( data_import == null ){ continue; }
-				if( data_import.item_type == (uint)GDSItemConfig.IMPORTANT_TYPE.SYMBOL )
+				if( data_import.item_type == (uint)GDSItemConfig.TYPE.TOWN_PROOF )
 				{
 					have_import ++;
 				}

@@ -57,9 +57,9 @@ public class GDDDungeonStatus : IGDDDungeonStatus
 
 
     /// <summary>
-    /// The cursor starts on the Top screen at rank 1, course 0, point 0.
+    /// The cursor starts on the Rank screen at rank 1, course 0, point 0.
     /// </summary>
-    private Crypt.csbyte c_cur_screen_state = new Crypt.csbyte((sbyte)DungeonState.Screen.Top);
+    private Crypt.csbyte c_cur_screen_state = new Crypt.csbyte((sbyte)DungeonState.Screen.Rank);
     private Crypt.cbyte c_cur_rank_id = new Crypt.cbyte(1);
     private Crypt.cbyte c_cur_course_id = new Crypt.cbyte(0);
     private Crypt.cbyte c_cur_floor_id = new Crypt.cbyte(0);
@@ -599,13 +599,13 @@ public class GDDDungeonStatus : IGDDDungeonStatus
             _state.CurrentScreen = (DungeonState.Screen)SaveData.LoadValueSByte("[Screen]");
 
             //シーン再開した時にEvent入ってたら落ちちゃうので暫定処理
-            if (_state.CurrentScreen == DungeonState.Screen.Event)
+            if (_state.CurrentScreen == DungeonState.Screen.ModeChange)
             {
-                _state.CurrentScreen = DungeonState.Screen.Top;
+                _state.CurrentScreen = DungeonState.Screen.Rank;
             }
-            else if (_state.CurrentScreen == DungeonState.Screen.Battle)
+            else if (_state.CurrentScreen == DungeonState.Screen.Search)
             {
-                _state.CurrentScreen = DungeonState.Screen.Move;
+                _state.CurrentScreen = DungeonState.Screen.Select;
             }
         }
 

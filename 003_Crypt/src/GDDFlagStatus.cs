@@ -52,7 +52,7 @@ public class GDDFlagStatus : IGDDFlagStatus
 					sound_no = 30230;
 				}
 
-				SoundManager.Play(SND_TYP.SE, sound_no);
+				SoundManager.Play(SND_TYP.SND_TYP_SE, sound_no);
 			};
 			
 			MenuCommonUI.ShowWindow(m_win_type, m_msg_text, m_param);

@@ -215,7 +215,7 @@ public class GDDInventoryAggregate
 			if( item_info == null ) {
 				continue;
 			}
-			if( item_info.item_ctgy != ( uint )GDSItemConfig.CATEGORY.RECOVER ) {
+			if( item_info.item_ctgy != ( uint )GDSItemConfig.CATEGORY.CONSUME ) {
 				continue;
 			}
 			if( CheckAggType( _type, INVAGG_TYPE.SELL ) && item_info.IsAttr( GDSItemConfig.ATTR_BIT.DISABLE_SELL ) ) {

@@ -556,6 +556,70 @@ public partial class GDDInventoryCollection<TValue> where TValue : GDDInventoryD
     }
 
     //---------------------------------------------------------------//
+    // アイテム削除(ハンドル版)
+    // _num			削除数(スタック数まで)
+    // _item_compile	合算情報(nullなら検索)
+    // _is_sub_sum		合算数からも引くか(同じアイテム間の移動ならfalse)
+    // スタックが空になったノードは外し、後ろの順位を詰めてハンドルを空にする
+    //---------------------------------------------------------------//
+    public void DeleteItem(
+            ref INVENTORY_HANDLE _handle,
+            uint _num,
+            SUB_CATEGORY_INFO _sub_category_info,
+            ItemCompile _item_compile = null,
+            bool _is_sub_sum = true
+        )
+    {
+        TValue val = Get(_handle);
+        if (val == null) {
+            return;
+        }
+
+        ItemCompile item_compile = (_item_compile != null) ? _item_compile : SearchItemCompile(val.item_id);
+        uint del_num = (_num > val.stack_num) ? val.stack_num : _num;
+        val.stack_num -= del_num;
+        if (_is_sub_sum && item_compile != null) {
+            item_compile.sum_stack_num = (item_compile.sum_stack_num > del_num) ? item_compile.sum_stack_num - del_num : 0;
+        }
+        if (val.stack_num > 0) {
+            return;
+        }
+
+        // ノードを外す
+        short order_index = val.order_index;
+        m_Array[_handle.Index] = null;
+        m_Count--;
+        if (_sub_category_info != null) {
+            _sub_category_info.m_Count--;
+        }
+
+        // 後ろの順位を詰める(サブカテゴリーがあれば同じカテゴリー内だけ)
+        foreach (TValue val2 in m_Array) {
+            if (val2 == null) {
+                continue;
+            }
+            if (_sub_category_info != null && _sub_category_info.m_Category != GDSItemConfig.GetCategory(val2.item_id)) {
+                continue;
+            }
+            if (val2.order_index > order_index) {
+                val2.order_index = (short)(val2.order_index - 1);
+            }
+        }
+
+        // コンパイル情報から外す
+        if (item_compile != null) {
+            int key = _handle.key;
+            item_compile.handle_list.RemoveAll(h => h.key == key);
+            if (item_compile.handle_list.Count == 0) {
+                m_ItemCompileList.Remove(item_compile.item_id);
+            }
+        }
+
+        val.order_index = -1;
+        _handle = new INVENTORY_HANDLE(0);
+    }
+
+    //---------------------------------------------------------------//
     // アイテム再初期化
     //---------------------------------------------------------------//
     public void DeleteAll()

@@ -20,12 +20,12 @@ public class GDDInventoryStatus : IGDDInventoryStatus
     private GDDInventoryCollection<NormalData> m_NormalList = new GDDInventoryCollection<NormalData>(
         0,
         INV_NORMAL_MAX,
-        INVENTORY_ATTR_BIT.USE_SUB_CATEGORY | INVENTORY_ATTR_BIT.USE_RESERVE_INVENTORY
+        INVENTORY_ATTR_BIT.USE_SUB_CATEGORY | INVENTORY_ATTR_BIT.USE_RESERVE
     );
     private GDDInventoryCollection<EquipData> m_EquipList = new GDDInventoryCollection<EquipData>(
         1,
         INV_EQUIP_MAX,
-        INVENTORY_ATTR_BIT.USE_SUB_CATEGORY | INVENTORY_ATTR_BIT.USE_RESERVE_INVENTORY
+        INVENTORY_ATTR_BIT.USE_SUB_CATEGORY | INVENTORY_ATTR_BIT.USE_RESERVE
     );
     private GDDInventoryCollection<NormalData> m_ImportantList = new GDDInventoryCollection<NormalData>(
         2,

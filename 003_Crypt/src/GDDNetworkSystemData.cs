@@ -1085,8 +1085,8 @@ public class GDDNetworkSystemData
 		Net.ActionTask task = new Net.ActionTask();
 		{
 			Net.GameDataStoredAction.RequestParam_get_gamedata_by_name req = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-			req.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.GAME_DATA;
-			req.sub_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataSubType.BATTLE_ENCOUNT_INFO;
+			req.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.progress_status;
+			req.sub_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataSubType.battle_encounter_info;
 			task.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(req), new Action<Net.ActionResult, object>(NetTaskData.UpdateProgressStatus_TurtleRace), null);
 		}
 		task.Add(Net.ActionApi.RankingStored_rank(), new Action<Net.ActionResult, object>(NetTaskData.UpdateRanking), null);
@@ -1100,8 +1100,8 @@ public class GDDNetworkSystemData
 		if (map != null && map.is_dungeon)
 		{
 			Net.GameDataStoredAction.RequestParam_get_gamedata_by_name req = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-			req.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.GAME_DATA;
-			req.sub_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataSubType.BATTLE_ENCOUNT_USER_INFO;
+			req.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.progress_status;
+			req.sub_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataSubType.battle_encounter_info;
 			task.Add(Net.ActionApi.GameDataStored_get_gamedata_by_name(req), new Action<Net.ActionResult, object>(GDDNetworkSystemData.SyncOnContinueTitle_BattleEncounterInfo), null);
 		}
 		// The task advances one step per frame until every queued request has finished.

@@ -196,7 +196,7 @@ public class GDDPlayerData {
 	private bool								m_is_stamina_network = false;
 
 	// 進行中のバトルエンカウント情報
-	private ApiCommonData.BattleEncounterInfo	m_progress_btl_encount_info = null;
+	private ApiCommonData.BattleEncounterInfo	m_progress_btl_encount_info;
 
 	//＊街で採取した情報（同じマップでエンカウントするとき用）
 	private GatherEncountInfo	m_gather_encount = new GatherEncountInfo();
@@ -3150,7 +3150,7 @@ public class GDDPlayerData {
 			//--------
 			// ヘルム情報
 			//--------
-			if ( PlayerStatus.HelmVisible != CharaMakeData.ArmorPartsVisible.ENABLE ) {
+			if ( PlayerStatus.HelmVisible != GDDCharaStatus.EQUIP_VISIBLE.VISIBLE ) {
 				IsHideHelm				= PlayerStatus.IsHelmHide;	// 権限アクセサ
 			}
 			SaveData.SaveValueBool( "[HideHelm]"			, this.IsHideHelm		);
@@ -3352,8 +3352,8 @@ public class GDDPlayerData {
 			// マウントＩＤ情報
 			this.MountItem					= (uint)SaveData.LoadValueInt("[MountItem]"	);
 			int	ride_type					= SaveData.LoadValueInt("[RideType]");
-			// Out-of-range ride types fall back to NONE.
-			this.RideType					= ( ride_type >= (int)GDSRideConfig.RideType.NUM ) ? ( GDSRideConfig.RideType.NONE ) : ( (GDSRideConfig.RideType)ride_type );
+			// Out-of-range ride types fall back to None.
+			this.RideType					= ( ride_type >= (int)GDSRideConfig.RideType.Max ) ? ( GDSRideConfig.RideType.None ) : ( (GDSRideConfig.RideType)ride_type );
 
 			//────────────────────────────────────────
 
@@ -3510,7 +3510,7 @@ public class GDDPlayerData {
 
 
 			IsHideHelm				= SaveData.LoadValueBool( "[HideHelm]" );
-			if ( PlayerStatus.HelmVisible == CharaMakeData.ArmorPartsVisible.ENABLE ) {
+			if ( PlayerStatus.HelmVisible == GDDCharaStatus.EQUIP_VISIBLE.VISIBLE ) {
 				PlayerStatus.IsHelmHide = IsHideHelm;
 			}
 

@@ -19,7 +19,7 @@ public class GDDQuestStatus {
     private uint	m_CreateRandomCount		= 0;		/*!< ランダムクエストの作成数 */
     private uint	m_CompleteQuestNum		= 0;		/*!< クエスト クリア数 */
     /* 終了処理用データ*/
-    private MenuBattleResult.ResultInfo		m_QuestResult   = null;		//!< クエスト終了状態
+    private MenuBattleResult.ResultInfo		m_QuestResult;		//!< クエスト終了状態
     /* Todoメッセージフラグ*/
     private bool	m_IsSHowTodoMessageFlag		= false;		/*!< To-Do表示メッセージ表示フラグ */
     /* クエストステータス(ステートに依存しない領域)管理リスト */
@@ -254,7 +254,7 @@ public class GDDQuestStatus {
 
 		public bool	IsValid()
 		{
-			return GDSMapConfig.GetMapType( map_id ) == GDSMapConfig.MAP_TYPE.BATTLE &&
+			return GDSMapConfig.GetMapType( map_id ) == GDSMapConfig.MAP_TYPE.DUNGEON &&
 				( pop_exp_get != 0 || fame_exp_get != 0 );
 		}
 	}
@@ -665,7 +665,7 @@ public class GDDQuestStatus {
     /*! ステータス一括作成 */
     public void CreateStatusList() {
 
-        List<GDSQuestConfig.QuestBase>    tmp_quest_list = GameDataManager.QuestConfig.QuestList;
+        GDSQuestConfig.QuestBase[]    tmp_quest_list = GameDataManager.QuestConfig.QuestList;
 
         foreach ( GDSQuestConfig.QuestBase quest in tmp_quest_list ) {
             if ( quest == null ) {
@@ -1182,9 +1182,9 @@ public class GDDQuestStatus {
                 status.phase_no = base_status.PhaseNo;
             }
 
-            // CopyActualSize is used here, while key_pps_cnt below uses the default copy mode, so
+            // KeepSize is used here, while key_pps_cnt below uses the default copy mode, so
             // the two arrays follow different size rules on copy.
-            status.pps_clear.CopyFrom( SaveData.LoadValueBoolArray( "[" + j + "][PpsClear]" ), Crypt.CArrayCopyMode.CopyActualSize );
+            status.pps_clear.CopyFrom( SaveData.LoadValueBoolArray( "[" + j + "][PpsClear]" ), Crypt.CArrayCopyMode.KeepSize );
             status.key_pps_cnt.CopyFrom( SaveData.LoadValueByteArray( "[" + j + "][PpsCnt]" ) );
             status.key_pps_set_idx = SaveData.LoadValueByte( "[" + j + "][KeyPpsIdx]" );
             status.is_showed_achieve = SaveData.LoadValueBool( "[" + j + "][Achieved]" );

@@ -1004,7 +1004,7 @@ public class GDSEncountConfig : GDSBase {
             // An item missing from the item config gets a stack limit of 0, so any drop of it is
             // swapped for a substitute.
             uint item_stackmax = item != null ? item.stack_max : 0;
-            int item_change = PlayDataManager.InventoryStatus.GetItemNum(item_data.item_id) + (int)item_data.item_num;
+            int item_change = (int)PlayDataManager.InventoryStatus.GetItemNum(item_data.item_id) + (int)item_data.item_num;
             if (item_change > (int)item_stackmax) {
                 // The parity of the chosen index selects substitute slot 11 or 12. For example,
                 // index 3 in the filtered list gives slot 12.

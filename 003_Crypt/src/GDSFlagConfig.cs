@@ -1082,7 +1082,7 @@ public class GDSFlagConfig : GDSBase
 				// The getter returns a fresh copy, so editing the returned array does not change
 				// the stored condition.
 				byte[] arr = new byte[c_valid_cond.Length];
-				c_valid_cond.CopyTo( arr, Crypt.CArrayCopyMode.MEMCPY );
+				c_valid_cond.CopyTo( arr, Crypt.CArrayCopyMode.CheckSize );
 				return arr;
 			}
 			set{ c_valid_cond = new Crypt.cArray<Crypt.cbyte,byte>( value ); }

@@ -386,7 +386,7 @@ public class GDSItemConfig : GDSBase
 	 * @note	魔法珠は装備している職業でデータが違うので、特別処理がある
 	 */
 	//------------------------------------------------------------------------------
-	public EquipInfo SearchEquip( uint _item_id, GameDataCommon.JOB _job_id = GameDataCommon.JOB.NON )
+	public EquipInfo SearchEquip( uint _item_id, GameDataCommon.JOB _job_id = GameDataCommon.JOB.NONE )
 	{
 		EquipInfo	info = m_EquipList.Search( (int)_item_id );
 
@@ -404,7 +404,7 @@ public class GDSItemConfig : GDSBase
 			{
 				// NON means "the job the player currently has", so the result depends on player
 				// state at call time.
-				GameDataCommon.JOB	job_id = ( _job_id == GameDataCommon.JOB.NON ) ? PlayDataManager.PlayerData.PlayerStatus.CurJobID : _job_id;
+				GameDataCommon.JOB	job_id = ( _job_id == GameDataCommon.JOB.NONE ) ? PlayDataManager.PlayerData.PlayerStatus.CurJobID : _job_id;
 				GDSCharaParam.CharaParam	chara_prm = GameDataManager.CharaParam.SearchCharaParam( job_id );
 				if( chara_prm != null ) {
 					uint	trans_anmid = chara_prm.init_equip[ 0 ];
@@ -1611,7 +1611,7 @@ public class GDSItemConfig : GDSBase
 				// or once the list flag is set; otherwise the rank text is empty.
 				if( GDSDungeonConfig.Rank.IsEvent( map_rank ) || map_rank == 0 ) {
 					rank_text = "E";
-				} else if( ( GDSMapConfig.GetMapType( map_id ) != GDSMapConfig.MAP_TYPE.LOCAL )
+				} else if( ( GDSMapConfig.GetMapType( map_id ) != GDSMapConfig.MAP_TYPE.FIELD )
 						 ||  PlayDataManager.FlagStatus.GetLocalBitFlagByCRC( GLOBAL_ITEM_LIST_FLAG, false ) ) {
 					rank_text = "R" + map_rank;
 				}
@@ -1838,8 +1838,8 @@ public class GDSItemConfig : GDSBase
 		{
 			// NON on either side becomes both bits (3). For example, item gender 1 against player
 			// 2 gives 1 & 2 = 0 and fails, while NON against 2 gives 3 & 2 and passes.
-			int		_genderBit = (_gender == GameDataCommon.GENDER.NON) ? GENDER_BIT_ALL : (int)_gender;
-			int		genderBit = (gender == GameDataCommon.GENDER.NON) ? GENDER_BIT_ALL : (int)gender;
+			int		_genderBit = (_gender == GameDataCommon.GENDER.NONE) ? GENDER_BIT_ALL : (int)_gender;
+			int		genderBit = (gender == GameDataCommon.GENDER.NONE) ? GENDER_BIT_ALL : (int)gender;
 
 			if( (_genderBit & genderBit) == 0 ) {
 				return false;
@@ -2396,7 +2396,7 @@ public class GDSItemConfig : GDSBase
 		{
 			EffectInfo	eff_inf = SearchEffect( EFFECT_TYPE.CREATE_TYPE );
 
-			return ( eff_inf != null ) ? (PuzzleManager.MakeType)eff_inf.param_val : PuzzleManager.MakeType.NULL;
+			return ( eff_inf != null ) ? (PuzzleManager.MakeType)eff_inf.param_val : PuzzleManager.MakeType.None;
 		}
 
 		// 装備可能チェック

@@ -164,7 +164,7 @@ public class GDSPrincessConfig : GDSBase {
 			return GameDataManager.PrincessText.SearchNounString( cv_name_id );
 		}
 
-		public string GetSpritePath( GDSCharaConfig.CHARA_FACE _face )
+		public string GetSpritePath( GDSCharaConfig.CHARA_FACE _face = GDSCharaConfig.CHARA_FACE.NORMAL )
 		{
 			GDSCharaConfig.CharaBase cbase = GetCharaBase();
 			return cbase != null ? cbase.GetSpritePath( _face ) : null;

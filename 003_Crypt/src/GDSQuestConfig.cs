@@ -634,7 +634,7 @@ public class GDSQuestConfig : GDSBase
                     dst_name = area.GetName();
                 }
             }
-            else if (map_type == GDSMapConfig.MAP_TYPE.MAP || map_type == GDSMapConfig.MAP_TYPE.DGN || map_type == GDSMapConfig.MAP_TYPE.GRD_DGN)
+            else if (map_type == GDSMapConfig.MAP_TYPE.TOWN || map_type == GDSMapConfig.MAP_TYPE.DUNGEON || map_type == GDSMapConfig.MAP_TYPE.STORY_HAUNT)
             {
                 uint id = (_use_map_base) ? GDSMapConfig.GetMapBaseID(view_map_id) : view_map_id;
                 GDSMapConfig.MapBase map = GameDataManager.MapConfig.SearchMapBase(id);
@@ -1229,9 +1229,9 @@ public class GDSQuestConfig : GDSBase
 
         private Crypt.cstring c_control_text_id = new Crypt.cstring(null);
         private Crypt.cstring c_accept_msg_text_id = new Crypt.cstring(null);
-        private Crypt.cbyte c_accept_msg_sprite_type = new Crypt.cbyte((byte)GDSCharaConfig.CHARA_FACE.NONE);
+        private Crypt.cbyte c_accept_msg_sprite_type = new Crypt.cbyte((byte)GDSCharaConfig.CHARA_FACE.NORMAL);
         private Crypt.cstring c_complete_msg_text_id = new Crypt.cstring(null);
-        private Crypt.cbyte c_complete_msg_sprite_type = new Crypt.cbyte((byte)GDSCharaConfig.CHARA_FACE.NONE);
+        private Crypt.cbyte c_complete_msg_sprite_type = new Crypt.cbyte((byte)GDSCharaConfig.CHARA_FACE.NORMAL);
 
         public static readonly int MSG_TEXT_SUB_ID_SUMMARY = 1;     // menu_record で表示する概要説明
         public static readonly int MSG_TEXT_SUB_ID_ACCEPT = 2;
@@ -1796,9 +1796,9 @@ public class GDSQuestConfig : GDSBase
             return;
         }
         
-        // Base states inside the UNKNOWN..NUM range are left untouched. Only states outside that
+        // Base states inside the ACCEPT..ACHIEVE range are left untouched. Only states outside that
         // range are recomputed here.
-        if (b_stat.PhaseType >= GDDQuestStatus.PHASE.UNKNOWN && b_stat.PhaseType <= GDDQuestStatus.PHASE.NUM)
+        if (b_stat.PhaseType >= GDDQuestStatus.PHASE.ACCEPT && b_stat.PhaseType <= GDDQuestStatus.PHASE.ACHIEVE)
         {   // ケジメ未参照
             return;
         }
@@ -1806,9 +1806,9 @@ public class GDSQuestConfig : GDSBase
         GDDQuestStatus.PHASE new_phase = GDDQuestStatus.PHASE.NONE;
         if (IsOpenQuest(_quest))
         {
-            // A state below UNKNOWN becomes OPEN, and one above NUM becomes YET_VIEW. A quest that
+            // A state below ACCEPT becomes OPEN, and one above ACHIEVE stays COMPLETE. A quest that
             // fails its open check drops to NONE.
-            new_phase = b_stat.PhaseType < GDDQuestStatus.PHASE.UNKNOWN ? GDDQuestStatus.PHASE.OPEN : GDDQuestStatus.PHASE.YET_VIEW;
+            new_phase = b_stat.PhaseType < GDDQuestStatus.PHASE.ACCEPT ? GDDQuestStatus.PHASE.OPEN : GDDQuestStatus.PHASE.COMPLETE;
             // Open commands run only when the quest newly reaches OPEN, not on every refresh.
             if (new_phase == GDDQuestStatus.PHASE.OPEN && b_stat.PhaseType != new_phase)
             {   // 今回、新規開始状態に変更された
@@ -3268,7 +3268,7 @@ public class GDSQuestConfig : GDSBase
             rt.AddReplace("<PPS_MAP>", dst_map);
             rt.AddReplace("<ENM_LV>", "LV" + _pps.enm_lv.ToString());
             var map_type = GDSMapConfig.GetMapType(_pps.view_map_id);
-            if (map_type == GDSMapConfig.MAP_TYPE.GRD_DGN ||
+            if (map_type == GDSMapConfig.MAP_TYPE.STORY_HAUNT ||
                 (map_type == GDSMapConfig.MAP_TYPE.AREA && !PlayDataManager.FlagStatus.GetLocalBitFlagByCRC(1072967082u, false)))
             {
                 rt.AddReplace("<RANK>", string.Empty);

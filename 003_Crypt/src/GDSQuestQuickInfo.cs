@@ -76,7 +76,7 @@ public class GDSQuestQuickInfo : GDSBase
 		switch(map_type){
 		case GDSMapConfig.MAP_TYPE.TOWN:		type = PPS_TYPE.TOWN;		break;
 		case GDSMapConfig.MAP_TYPE.DUNGEON:
-		case GDSMapConfig.MAP_TYPE.TUTORIAL:	type = PPS_TYPE.DUNGEON;	break;
+		case GDSMapConfig.MAP_TYPE.STORY_HAUNT:	type = PPS_TYPE.DUNGEON;	break;
 		}
 
 		return type;
@@ -214,8 +214,8 @@ public class GDSQuestQuickInfo : GDSBase
 			GDSQuestConfig.Quest	info = array[j];
 
 
-			// ストーリー以外 / 試練クエストは省く.
-			if(GDSQuestConfig.GetCatergory(info.id) != GDSQuestConfig.CATEGORY.STORY || GDSQuestConfig.GetQuestType(info.id) == GDSQuestConfig.QUEST_TYPE.GENE_EVENT){ continue; }
+			// ストーリー以外は省く (試練クエストの種類はこのクエスト種別に無い).
+			if(GDSQuestConfig.GetCatergory(info.id) != GDSQuestConfig.CATEGORY.STORY){ continue; }
 
 
 			// ユーザー指定のクイックリスト取得

@@ -442,7 +442,7 @@ public class GDSRunCmdFunc
         {
             volume = _argv[ 1 ].FloatValue;
         }
-        SoundManager.Play( SND_TYP.SE, ( int )_argv[ 0 ].IntValue, volume );
+        SoundManager.Play( SND_TYP.SND_TYP_SE, ( int )_argv[ 0 ].IntValue, volume );
     }
 
     /// <summary>
@@ -471,7 +471,7 @@ public class GDSRunCmdFunc
             volume = _argv[2].FloatValue;
         }
 
-        SoundManager.Play( SND_TYP.BGM, id, volume, fade_sec );
+        SoundManager.Play( SND_TYP.SND_TYP_BGM, id, volume, fade_sec );
     }
 
 
@@ -512,7 +512,7 @@ public class GDSRunCmdFunc
            volume = _argv[2].FloatValue;
         }
 
-        SoundManager.Play( SND_TYP.BGM, id, volume, 0.0f, fade_sec);
+        SoundManager.Play( SND_TYP.SND_TYP_BGM, id, volume, 0.0f, fade_sec);
     }
 
     /// <summary>
@@ -1865,7 +1865,7 @@ public class GDSRunCmdFunc
         uint map_id = PlayDataManager.PlayerData.CurMapID;
         // When leaving a dungeon map, the four dungeon requests go out as one task, and the scene
         // change waits until that task is done.
-        if (GDSMapConfig.GetMapType(map_id) == GDSMapConfig.MAP_TYPE.Dungeon)
+        if (GDSMapConfig.GetMapType(map_id) == GDSMapConfig.MAP_TYPE.DUNGEON)
         {
             byte rank_id = PlayDataManager.DungeonStatus.CurrentDungeonState.CurrentRankId;
             var req1 = new Net.DungeonBattleStoredAction.RequestParam_rank_boss_reward_lot();
@@ -1874,7 +1874,7 @@ public class GDSRunCmdFunc
             var req4 = new Net.DungeonBattleStoredAction.RequestParam_exit_dungeon();
             req1.dungeon_id = (int)map_id;
             req1.rank = GDSDungeonConfig.Rank.GetLv(rank_id);
-            req1.type = GDSDungeonConfig.Rank.IsEvent(rank_id) ? Net.ApiCommonData.DungeonType.EventDungeon : Net.ApiCommonData.DungeonType.Dungeon;
+            req1.type = GDSDungeonConfig.Rank.IsEvent(rank_id) ? Net.ApiCommonData.DungeonType.Event : Net.ApiCommonData.DungeonType.Normal;
             req3.dungeon_id = req1.dungeon_id;
 
             Net.DungeonBattleStoredAction.ResponseParam_rank_boss_reward_lot res1 = null;

@@ -809,7 +809,7 @@ public class GameCharaLogic : MonoBehaviour
 	{
 		int seId = GetAnimeSeId(_animeName);
 		if(seId == 0) return null;
-		m_playingAnimeSE = SoundManager.Play(SND_TYP.CATEGORY_SE, seId, 1.0f, 0, 0);
+		m_playingAnimeSE = SoundManager.Play(SND_TYP.SND_TYP_SE, seId, 1.0f, 0, 0);
 		// The speed is passed to the sound's AISAC control 13 so the effect follows the playback
 		// rate.
 		if(m_playingAnimeSE != null) m_playingAnimeSE.SetAISAC(13u, _speed);

@@ -4,7 +4,7 @@ using UnityEngine;
 /// 汎用ＧＤＳ.
 /// </summary>
 
-public class GameDataCommon
+public partial class GameDataCommon
 {
 	//エレメント
 	public enum ELEMENT
@@ -70,6 +70,12 @@ public class GameDataCommon
 		NUM,			//数
 
 		DATA_TOP = SOLDIER,
+
+		// 呼び出し側の別名 (job01 warrior, job02 magician, job03 thief, job04 minstrel)
+		NULL = NONE, MAX = NUM, GLT = DATA_TOP, GLT_MAX = NUM,
+		WARRIOR = SOLDIER, Warrior = SOLDIER, FIGHTER = SOLDIER,
+		MAGICIAN = MAGE, Magician = MAGE, WIZARD = MAGE,
+		Thief = THIEF, MINSTREL = BARD, Minstrel = BARD,
 	}
 
 	//ギルド
@@ -141,35 +147,4 @@ public class GameDataCommon
 	{
 		return (System.DayOfWeek)((int)_day - (int)DAY_OF_WEEK.SUN);
 	}
-
-	//------------------------------------------------------------
-	// 共通参照 (GameDataManager / PlayDataManager が設定する)
-	//------------------------------------------------------------
-	public static GDSText SystemText;
-	public static GDSText CharaText;
-	public static GDSText BattleText;
-	public static GDSExpression Expression;
-	public static GDSSoundData SoundData;
-	public static GDSCharaConfig CharaConfig;
-	public static GDSCharaBtlCmd CharaBattleCommand;
-	public static GDSEffectBtlCmd EffectBattleCommand;
-	public static GDSBtlStEff BattleStEffect;
-	public static GDSOutSideParam OutSideParam;
-	public static GDSRideConfig RideConfig;
-	public static GDSMapData MapData;
-	public static GDSText PrincessText;
-	public static GDSText TitleText;
-	public static GDSAchieveConfig AchieveConfig;
-	public static GDSText ItemText;
-	public static GDSAchieveTitleConfig AchieveTitleConfig;
-	public static GDSBannerConfig BannerConfig;
-	public static GDSStEffData SteffData;
-	public static GDSDungeonConfig DungeonConfig;
-
-	public static IGDDInventoryStatus InventoryStatus;
-	public static IGDDFlagStatus FlagStatus;
-	public static IGDDDungeonStatus DungeonStatus;
-
-	public static int BTL_ATTACK_STATUS_NUM;
-	public static int DROP_ITEM_TOTAL_NUM;
 }

@@ -612,7 +612,7 @@ public class GameDataManager
 				if (action != null) {
 					action();
 
-					while (!AssetLoader.IsLoadComplete()) {
+					while (AssetLoader.IsNowLoading()) {
 						yield return null;
 					}
 				}

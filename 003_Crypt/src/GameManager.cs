@@ -461,7 +461,7 @@ public class GameManager : MonoBehaviour
                                     bool isPreventEvent = InputTouch.GetTouchCount() > 0 ||//タッチしている間は無効
                                         MenuCommonButton.s_prevent_send_message_span_click > 0f ||
                                         current_page.IsLock ||
-                                        (current_page.MenuState != MenuStateCtrl.MenuState.Idle && current_page.MenuState != MenuStateCtrl.MenuState.Lock) ||
+                                        (current_page.MenuState != MenuStateCtrl.MenuState.Show && current_page.MenuState != MenuStateCtrl.MenuState.Lock) ||
                                         MenuFade.IsPlaying() || MenuFade.IsFadeOut() ||
                                         MenuLayerManager.IsObjectEnable(current_page.gameObject) == false
                                         ;
@@ -604,7 +604,7 @@ public class GameManager : MonoBehaviour
     /// <summary>
     /// スキップのうけつけを開始する
     /// </summary>
-    public static void StartSkipControl(float _start_delay = DefaultSkipSpeed, Action _skip_func = null, bool _is_skip_continue = false)
+    public static void StartSkipControl(float _start_delay = DefaultSkipSpeed, System.Action _skip_func = null, bool _is_skip_continue = false)
     {
         if (s_this == null)
         {
@@ -1176,7 +1176,7 @@ public class GameManager : MonoBehaviour
     public static void QualitySetting(GDDSettingData.GraphicConfigType _graphic_cfg)
     {
         // Strips the "ShadowOff" suffix from the current level name and adds it back when the
-        // setting is at or below the 70fps value, then picks the level with that name. When no
+        // setting is at or below Low, then picks the level with that name. When no
         // name matches, the current level stays.
         string shadowless = "ShadowOff";
         string[] names = QualitySettings.names;
@@ -1185,13 +1185,13 @@ public class GameManager : MonoBehaviour
         //一旦シャドウoff部を消す
         currentname = currentname.Replace(shadowless, string.Empty);
 
-        // Enum order matters here: settings at or below the 80fps value set the DOF flag.
-        bool postHigh = _graphic_cfg <= GDDSettingData.GraphicConfigType.Quality_80fps;
+        // Enum order matters here: settings at or below Middle set the DOF flag.
+        bool postHigh = _graphic_cfg <= GDDSettingData.GraphicConfigType.Middle;
         //DOF設定
         WFPostEffect.ForceDisableDOF = postHigh;
 
         //シャドウoff設定
-        bool current = _graphic_cfg <= GDDSettingData.GraphicConfigType.Quality_70fps;
+        bool current = _graphic_cfg <= GDDSettingData.GraphicConfigType.Low;
 
         currentname=(current)?currentname+shadowless:currentname;
           

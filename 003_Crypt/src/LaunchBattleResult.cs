@@ -10,7 +10,12 @@ public class LaunchBattleResult : MonoBehaviour {
 		m_result.gameObject.SetActive(true);
 		GDSQuestConfig.QuestBase quest_base = new GDSQuestConfig.QuestBase();
 		quest_base.map_id = PlayDataManager.PlayerData.LastTownID + 30000u;
-		m_result.ViewFameResult(500,200,PlayDataManager.PlayerData.LastTownID + 30000u, -672.0f, -200.0f, -432.0f);
+		MenuBattleResult.ResultInfo info = new MenuBattleResult.ResultInfo();
+		info.Reset();
+		info.prev_exp = 500;
+		info.get_exp = 200;
+		info.map_id = quest_base.map_id;
+		m_result.ViewFameResult(info, -672.0f, -200.0f, -432.0f);
 	}
 	
 	// Update is called once per frame

@@ -885,7 +885,7 @@ public class Letter : MainMenuBase
 				// message window has closed.
 				if (op.IsError())
 				{
-					if(op.GetErrorCode() == NetworkPacket.ErrorCode.INVENTORY_MAX)
+					if(op.GetErrorCode() == NetErrorCode.ErrorCode.item_too_many)
 					{
 						// The network layer may already be showing its own message. Waiting here
 						// keeps the two windows from stacking.
@@ -1156,7 +1156,7 @@ public class Letter : MainMenuBase
 			// SENDER_TYPE.
 			if(data_item_info.chara_id == 100100u)
 			{
-				item_info.sender_type = GDSLetterConfig.SENDER_TYPE.INFO;	
+				item_info.sender_type = GDSLetterConfig.SENDER_TYPE.GOD;	
 			}
 
 			item_info.title_str = GameDataManager.LetterText.SearchTextString(data_item_info.title_id);

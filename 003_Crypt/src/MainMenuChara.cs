@@ -827,7 +827,7 @@ public class MainMenuChara : MonoBehaviour
 			m_edit_chara.ChangeEnableShadow( false );
 		} else {
 			m_edit_chara.ChangeEnableShadow( true );
-			m_edit_chara.ChangeSilhouetteShader( false );
+			m_edit_chara.ChangeSilhouetteShader( false, 0.4f, 0.003f );
 		}
 
 		m_edit_chara.transform.parent.localPosition = Vector3.zero;
@@ -1180,13 +1180,13 @@ public class MainMenuChara : MonoBehaviour
         // Child and the LBIG skeleton share the child top position; only index 1 depends on the
         // menu mode.
         if ( _idx == 0 ) {
-            if ( m_edit_chara.skeletonType == EditSkeletonType.CHILD_SKELETON ) {
+            if ( m_edit_chara.skeletonType == GDSCharaPartsList.SkeletonType.ChildMan ) {
                 return m_CameraToPosList[ CameraIndexOfChildTop ];
             }
-            else if ( m_edit_chara.skeletonType == EditSkeletonType.LBIG_SKELETON ) {
+            else if ( m_edit_chara.skeletonType == GDSCharaPartsList.SkeletonType.ChildWoman ) {
                 return m_CameraToPosList[ CameraIndexOfChildTop ];
             }
-            else if ( m_edit_chara.skeletonType == EditSkeletonType.MACHO_SKELETON ) {
+            else if ( m_edit_chara.skeletonType == GDSCharaPartsList.SkeletonType.MachoMan ) {
                 return m_CameraToPosList[ CameraIndexOfMachoTop ];
             }
             else {
@@ -1200,7 +1200,7 @@ public class MainMenuChara : MonoBehaviour
             else if ( m_mode == Mode.Approach ) {
                 return m_CameraToPosList[ CameraIndexOfApproach ];
             }
-            else if ( m_edit_chara.skeletonType == EditSkeletonType.MACHO_SKELETON ) {
+            else if ( m_edit_chara.skeletonType == GDSCharaPartsList.SkeletonType.MachoMan ) {
                 return m_CameraToPosList[ CameraIndexOfMachoCenter ];
             } else {
                 return m_CameraToPosList[ CameraIndexOfNormalCenter ];

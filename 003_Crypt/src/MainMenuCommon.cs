@@ -199,12 +199,17 @@ public class MainMenuCommon
 					m_active = elem;
 				}
 			}
+			// 外れる要素を先に知らせてから、新しい要素を知らせる.
 			foreach( CursorElement elem in m_Elements )
 			{
-				if( elem != null )
+				if( elem != null && elem != m_active )
 				{
-					elem.SetActive( elem == m_active );
+					elem.SetActive( false );
 				}
+			}
+			if( m_active != null )
+			{
+				m_active.SetActive( true );
 			}
 		}
 	}

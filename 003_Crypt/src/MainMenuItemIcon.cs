@@ -844,11 +844,11 @@ public class MainMenuItemIcon : MonoBehaviour
 		if( _icon_info.m_is_equip ) {
 			GameObject equip_object = MenuLayoutParts.CreateChild( "equip", rune_parts.Null, rune_parts.Null.layer );
 			rune_parts.SpriteEquiped = MenuLayoutParts.CreateSprite(
-				child_object	: equip_object,
-				atlas_object	: _icon_info.m_parts_atlas,
-				pivot			: UIWidget.Pivot.TopLeft,
-				sprite_name		: "ico_equip",
-				depth			: 3
+				_game_object	: equip_object,
+				_atlas	: _icon_info.m_parts_atlas,
+				_pivot			: UIWidget.Pivot.TopLeft,
+				_sprite		: "ico_equip",
+				_depth			: 3
 				);
 			equip_object.transform.localPosition = new Vector3( 2.0f, -4.0f, -10.0f );
 		}
@@ -869,11 +869,11 @@ public class MainMenuItemIcon : MonoBehaviour
 			// 移動元用の未配置状態はデフォの空ベクターアイコンを出しておく
 			GameObject empty_blank = MenuLayoutParts.CreateChild( "rune_blank", rune_parts.Null, rune_parts.Null.layer );
 			rune_parts.SpriteIcon = MenuLayoutParts.CreateSprite(
-				child_object	: empty_blank,
-				atlas_object	: _icon_info.m_win_atlas,
-				pivot			: UIWidget.Pivot.TopLeft,
-				sprite_name		: "rune_blank",
-				depth			: 0
+				_game_object	: empty_blank,
+				_atlas	: _icon_info.m_win_atlas,
+				_pivot			: UIWidget.Pivot.TopLeft,
+				_sprite		: "rune_blank",
+				_depth			: 0
 				);
 			empty_blank.transform.localPosition = new Vector3( 14.0f, -9.0f, 5.0f );
 			empty_blank.transform.localScale = new Vector3( 100.0f, 100.0f, 1.0f );
@@ -884,11 +884,11 @@ public class MainMenuItemIcon : MonoBehaviour
 			// ロック自体はパーツで
 			GameObject lock_object = MenuLayoutParts.CreateChild( "lock1", rune_parts.Null, rune_parts.Null.layer );
 			rune_parts.SpriteLock = MenuLayoutParts.CreateSprite(
-				child_object	: lock_object,
-				atlas_object	: _icon_info.m_parts_atlas,
-				pivot			: UIWidget.Pivot.TopLeft,
-				sprite_name		: "lock1",
-				depth			: 2
+				_game_object	: lock_object,
+				_atlas	: _icon_info.m_parts_atlas,
+				_pivot			: UIWidget.Pivot.TopLeft,
+				_sprite		: "lock1",
+				_depth			: 2
 				);
 			lock_object.transform.localPosition = new Vector3( 37.0f, -20.0f, -10.0f );
 			lock_object.transform.localScale = new Vector3( 54.0f, 63.0f, 1.0f );
@@ -937,11 +937,11 @@ public class MainMenuItemIcon : MonoBehaviour
 		// 紋章ウィンドウ
 		GameObject win_object = MenuLayoutParts.CreateChild( "rune_win", rune_parts.Null, rune_parts.Null.layer );
 		rune_parts.SpriteWindow = MenuLayoutParts.CreateSprite(
-			child_object	: win_object,
-			atlas_object	: _icon_info.m_win_atlas,
-			pivot			: UIWidget.Pivot.TopLeft,
-			sprite_name		: "rune_win",
-			depth			: -1
+			_game_object	: win_object,
+			_atlas	: _icon_info.m_win_atlas,
+			_pivot			: UIWidget.Pivot.TopLeft,
+			_sprite		: "rune_win",
+			_depth			: -1
 			);
 		win_object.transform.localPosition = new Vector3( 0.0f, 0.0f, 0.0f );
 		win_object.transform.localScale = new Vector3( 130.0f, 174.0f, 1.0f );
@@ -1081,7 +1081,7 @@ public class MainMenuItemIcon : MonoBehaviour
 	}
 
 	/// <summary>装備済みの表示の切り替え.</summary>
-	public void SetVisibleEquip( bool _is_visible, bool _is_set_eff )
+	public void SetVisibleEquip( bool _is_visible, bool _is_set_eff = false )
 	{
 		if( EquipSprite == null )
 		{

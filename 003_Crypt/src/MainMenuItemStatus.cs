@@ -592,7 +592,7 @@ public class MainMenuItemStatus : MonoBehaviour
                 m_is_equip = _equip_data.is_equip;
 
                 // ３装備しているか？
-                m_is_equip_other = PlayDataManager.PlayerData.IsEquip(_handle);
+                m_is_equip_other = PlayDataManager.PlayerData.IsEquip(_handle, false);
 
                 m_producer_name = _equip_data.producer_name;
             }

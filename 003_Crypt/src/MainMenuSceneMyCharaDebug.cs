@@ -14,6 +14,6 @@ public class MainMenuSceneMyCharaDebug : MonoBehaviour
 		param.m_chara_status = PlayDataManager.PlayerData.PartyStatus[2];
 		param.m_money = 1000;
 
-		MenuBug.RunMainMenu( MenuBug.Menu.PartyIn, new object[]{ param } );
+		MenuBug.RunMainMenu( null, MenuBug.Menu.PartyIn, new object[]{ param } );
 	}
 }

@@ -682,8 +682,8 @@ public class MenuAchieve : MainMenuBase
 
         // リストをリセットする（座標以外）
         m_cur_achieve_conveyor.Reset(
-            reset_transform_interest: _mode != Mode.Detail,
-            reset_item: false);
+            _bKeepVirtualArea: _mode == Mode.Detail,
+            _bKeepSeparator: true);
 
         // 個数の指定と強制更新.
         m_cur_achieve_conveyor.ObjectNum = CurAchieveListObjNum;

@@ -481,7 +481,7 @@ public class MenuAgeSetting : MonoBehaviour
 			}
 		};
 		// _dlg_end runs from TimeAnimation's end callback after FadeDuration seconds.
-		yield return m_coroutine.StartChild( Enumerator.TimeAnimation( dlg_update, this, FadeDuration, 0.0f, ( object _obj ) => { if ( _dlg_end != null ) { _dlg_end(); } }, null ) );
+		yield return m_coroutine.StartChild( Enumerator.TimeAnimation( dlg_update, this, FadeDuration, 0.0f, ( object _obj ) => { if ( _dlg_end != null ) { _dlg_end(); } } ) );
 	}
 	#endregion
 

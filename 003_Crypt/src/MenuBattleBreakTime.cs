@@ -38,7 +38,7 @@ public class MenuBattleBreakTime : MonoBehaviour {
 		bool isActiveTurn = BattleManager.IsActiveTurn ();
 		MenuBattleMain battleMenu = BattleManager.MenuMain;
 		// battleMenu is used without a null check, so a main menu must exist.
-		if (isActiveTurn == false && MenuStateCtrl.GetMenuState(MenuStateCtrl.MenuMask.BattleMenuAll)==MenuStateCtrl.BaseState.CLOSE &&
+		if (isActiveTurn == false && MenuStateCtrl.GetMenuState(MenuStateCtrl.MenuMask.BattleMenuAll)==MenuStateCtrl.MenuState.Hide &&
 			battleMenu.IsShowEscapeWindow==false && battleMenu.IsOpenSelectWindow()==false)
 		{
 			// 明示的に更新しないようにした時以外は時間を進める

@@ -170,7 +170,7 @@ public class MenuBattleDropFever : MonoBehaviour
 				drop_fever_info = -1;
 			}
 			
-			GDSEncountConfig.Info result_info = GDSEncountConfig.LotDropItem(_item_id_list, null, 
+			GDSEncountConfig.ItemData result_info = GDSEncountConfig.LotDropItem(_item_id_list, null, 
 						GDSEncountConfig.DROP_ITEM.TYPE_FEVER, drop_fever_info );
 
 
@@ -321,7 +321,7 @@ public class MenuBattleDropFever : MonoBehaviour
 						get_pos.y = -(Screen.height - get_pos.y);
 						get_pos = (get_pos - new Vector3(width , 0, 0)) * rat;
 						
-						m_enemy_object.PlayReaction(null, 2u, false);
+						m_enemy_object.PlayReaction(null, 2u, false, false, false, false);
 						if (BattleManager.GetBattleType() == BattleManager.BTL_TYPE.DUNGEON)
 							PlayDataManager.DungeonStatus.DungeonResult.NormalItemCnt++;
 						StartCoroutine(GetItem(get_pos, nCnt));
@@ -375,7 +375,7 @@ public class MenuBattleDropFever : MonoBehaviour
 				
 		}
 
-		BattleManager.SetCharaActiveAll (false);
+		BattleManager.SetCharaActiveAll (false, false);
 		if (m_enemy_object != null)
 		{
 			m_enemy_object.gameObject.SetActive( true );

@@ -37,6 +37,15 @@ public partial class MenuBattleMain : MonoBehaviour
 	}
 
 	/// <summary>
+	/// 時間制限ターゲットの種類(バトルセーブの [TimeLimitType])
+	/// </summary>
+	private static class LIMIT_TYPE
+	{
+		public const int ATTACK = 0;			// 時間内に攻撃
+		public const int PROHIBITATTACK = 1;	// 時間内は攻撃禁止
+	}
+
+	/// <summary>
 	/// MenuOpenState
 	/// </summary>
 	private enum OpenState
@@ -171,7 +180,7 @@ public partial class MenuBattleMain : MonoBehaviour
 		{
 			if (MovieTexUseItem == null)
 			{
-				MovieTexUseItem = MovieManager.CreateRequestUITexture(MovieUseItem, ChildExtraPanel, MovieManager.SCALE.FULL, MovieManager.DIR.LEFT_TOP);
+				MovieTexUseItem = MovieManager.CreateRequestUITexture(MovieUseItem, ChildExtraPanel, MovieManager.SCALE.SCREEN_SIZE, MovieManager.DIR.DOWN);
 				MovieTexUseItem.pivot = UIWidget.Pivot.TopLeft;
 				MovieTexUseItem.depth = 80;    // 手持ちメダルの前面・アイコンの背面
 				MovieTexUseItem.transform.localPosition = POS_PLAER_MSG_BASE;
@@ -362,10 +371,10 @@ public partial class MenuBattleMain : MonoBehaviour
 
 		if (_sprite_atlas != null)
 		{
-			// With target AC, every living player target gets the medal, the effect and the node
+			// With target PARTY_ALL, every living player target gets the medal, the effect and the node
 			// change, and the sound is played only once. Otherwise only trg is handled, and trg
 			// must not be null.
-			if (trg_cmd == GDSBtlCmd.TARGET.AC)
+			if (trg_cmd == GDSBtlCmd.TARGET.PARTY_ALL)
 			{
 				foreach (MenuBattleMedalTarget _trg in player_list)
 				{

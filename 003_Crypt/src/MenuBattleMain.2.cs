@@ -2,7 +2,6 @@ using UnityEngine;
 using 	System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
-using Debug = UnityEngine.Debug;
 using Object = UnityEngine.Object;
 using MedalTargetList = System.Collections.Generic.List<MenuBattleMedalTarget>;
 
@@ -197,7 +196,7 @@ public partial class MenuBattleMain : MonoBehaviour
 		string str = string.Empty;
 
 		//メダル
-		GDSBtlCmd.DataList dataList = GameDataManager.BattleCommand.DataList;
+		var dataList = GameDataManager.BattleCommand.DataList;
 		int num = dataList.Count;
 		for (int id=0; id<num; ++id)
 		{
@@ -220,13 +219,13 @@ public partial class MenuBattleMain : MonoBehaviour
 		string str = string.Empty;
 
 		//スキルメダル
-		GDSBtlCmd.DataList dataList = GameDataManager.BattleCommand.DataList;
+		var dataList = GameDataManager.BattleCommand.DataList;
 		int num = dataList.Count;
 		
 		for (int id=0; id<num; ++id)
 		{
 			GDSBtlCmd.Data data = dataList.Array[id];
-			if (data.charaType != GDSBtlCmd.CHARA.FRIEND)
+			if (data.charaType != GDSBtlCmd.CHARA.PLAYER)
 			{	// 友好以外はスキップ
 				continue;
 			}
@@ -762,7 +761,7 @@ public partial class MenuBattleMain : MonoBehaviour
 			//フエバー中はポーズできないようにメニューが開かなくなっている
 			MenuStateCtrl.MenuState menu_state = MenuStateCtrl.GetMenuState(MenuStateCtrl.MenuMask.BattleMenu);
 			// The gauge drains only while the battle menu is closed and no tutorial text is shown.
-			bool add_fever_value = (menu_state == MenuStateCtrl.MenuState.CLOSE && MenuTutorial.IsShowingTutorialText()==false);
+			bool add_fever_value = (menu_state == MenuStateCtrl.MenuState.Hide && MenuTutorial.IsShowingTutorialText()==false);
 			if (add_fever_value)
 			{
 				// The drain per second is FeverMax / (FeverTime * FeverTimeRate), scaled by the
@@ -789,7 +788,7 @@ public partial class MenuBattleMain : MonoBehaviour
 	{
 		//メニューが消えたり、フェバー中はボタン見えない
 		MenuStateCtrl.MenuState state = MenuStateCtrl.GetMenuState(MenuStateCtrl.MenuMask.BattleMenu);
-		if (state == MenuStateCtrl.MenuState.CLOSE && !IsFeverMode)
+		if (state == MenuStateCtrl.MenuState.Hide && !IsFeverMode)
 		{
 			//躱すボタン
 			if (!ButtonAvoid.activeSelf)

@@ -52,7 +52,7 @@ public partial class MenuBattleMain : MonoBehaviour
 
 		// 個別メニューのチェック
 		MenuStateCtrl.MenuState ret = MenuStateCtrl.GetMenuState(MenuStateCtrl.MenuMask.BattleMenuAll);
-		if (ret == MenuStateCtrl.MenuState.Out
+		if (ret == MenuStateCtrl.MenuState.Hide
 			&& BattleManager.GetAttackerCharaIndex() >= 0
 			&& !IsFeverMode
 			)

@@ -139,12 +139,12 @@ public partial class MenuBattleMain
 	{
 		MenuBattleMedalTable.CmndSetParam ret = new MenuBattleMedalTable.CmndSetParam();
 		ret.time = m_NextCoolTime;  
-		ret.prohibit_cmnd = (int)CmndMedal.NONE;		// 禁止コマンドはなし
+		ret.prohibit_cmnd = 0;		// 禁止コマンドはなし
 		// フィーバー中はフィーバー用ダイアログのみを生成する
 		if(IsFeverMode)
 		{
 			m_NextDrawingMedalInfo.Clear();
-			ret.cmnd = (int)CmndMedal.COMBO;
+			ret.cmnd = (int)CmndMedal.Combo;
 			return ret;
 		}
 
@@ -175,20 +175,20 @@ public partial class MenuBattleMain
 		{
 			// In event battles, item and fairy are replaced by attack before the fairy-to-cure
 			// replacement, so the fairy rule does not apply there.
-			if( (int)CmndMedal.ITEM == ret.cmnd || (int)CmndMedal.FAIRY == ret.cmnd )
+			if( (int)CmndMedal.Heal == ret.cmnd || (int)CmndMedal.Fairy == ret.cmnd )
 			{
-				ret.cmnd = (int)CmndMedal.ATTACK;
+				ret.cmnd = (int)CmndMedal.Attack;
 			}
 		}
 
 		// 妖精勲章を表示しない場合は置き換える
-		if(!EnableFairyMedalPop && (int)CmndMedal.FAIRY == ret.cmnd)
+		if(!EnableFairyMedalPop && (int)CmndMedal.Fairy == ret.cmnd)
 		{
-			ret.cmnd = (int)CmndMedal.CURE;
+			ret.cmnd = (int)CmndMedal.Heal;
 		}
 
 		// 状態変化確認(キャラクターデータ引き出し)
-		BattleChara[] all_charactor = BattleManager.GetActiveBattleCharaAll();
+		BattleChara[] all_charactor = BattleManager.GetActiveBattleCharaAll(false);
 		if(null == all_charactor)
 		{
 			return ret;
@@ -204,8 +204,8 @@ public partial class MenuBattleMain
 			// is for them.
 			if(0UL == (data.SteffFlag & (0UL
 						| (ulong)BattleCharaDataBase.STEFF.NO_BOOST_MANA
-						| (ulong)BattleCharaDataBase.STEFF.NO_MAGIC
-						| (ulong)BattleCharaDataBase.STEFF.NO_MEGIC
+						| (ulong)BattleCharaDataBase.STEFF.HEAL_DISABLE
+						| (ulong)BattleCharaDataBase.STEFF.SKILL_DISABLE
 						| (ulong)BattleCharaDataBase.STEFF.NO_CALL
 						)))
 			{
@@ -215,29 +215,29 @@ public partial class MenuBattleMain
 			// 妖精禁止
 			CheckProhibitLot(data.SteffFlag,
 					   BattleCharaDataBase.STEFF.NO_BOOST_MANA,
-					   BattleIconType.Fairy,
-					   BattleIconType.Cure,
+					   BattleIconType.fairy,
+					   BattleIconType.heal,
 					   ref ret);
 
 			// 回復禁止
 			CheckProhibitLot(data.SteffFlag,
-					   BattleCharaDataBase.STEFF.NO_MAGIC,
-					   BattleIconType.Cure,
-					   BattleIconType.Item,
+					   BattleCharaDataBase.STEFF.HEAL_DISABLE,
+					   BattleIconType.heal,
+					   BattleIconType.heal,
 					   ref ret);
 
 			// アイテム禁止
 			CheckProhibitLot(data.SteffFlag,
-								BattleCharaDataBase.STEFF.NO_MEGIC,
-								BattleIconType.Item,
-								BattleIconType.Cure,
+								BattleCharaDataBase.STEFF.SKILL_DISABLE,
+								BattleIconType.heal,
+								BattleIconType.heal,
 								ref ret);
 
 			// スキル禁止
 			CheckProhibitLot(data.SteffFlag,
 					   BattleCharaDataBase.STEFF.NO_CALL,
-					   BattleIconType.Skill,
-					   BattleIconType.Cure,
+					   BattleIconType.skill,
+					   BattleIconType.heal,
 					   ref ret);
 
 		}
@@ -439,14 +439,14 @@ public partial class MenuBattleMain
 
 
 		// スキルボタンかどうか.
-		if( (medal_info.medal_no != (int)CmndMedal.SKILL) && (medal_info.medal_no != (int)CmndMedal.CURE) )
+		if( (medal_info.medal_no != (int)CmndMedal.Skill) && (medal_info.medal_no != (int)CmndMedal.Heal) )
 		{
 			return false;
 		}
 
 		ResetMenuBreakTime();
 
-		if( medal_info.medal_no == (int)CmndMedal.SKILL)
+		if( medal_info.medal_no == (int)CmndMedal.Skill)
 			m_coroutine.Start(SetSkillCommand(medal_info) );
 		else
 			m_coroutine.Start(SetHealCommand(medal_info) );
@@ -479,7 +479,7 @@ public partial class MenuBattleMain
 		m_IsCheckingMedalThrow = true;
 
 		// 攻撃可能キャラクターがいなくなったら処理を抜ける.
-		if(BattleManager.GetActiveCharaNum() <= 0)
+		if(BattleManager.GetActiveCharaNum(false) <= 0)
 		{
 			m_MedalThrowNum = 0;
 			m_IsCheckingMedalThrow = false;
@@ -542,7 +542,7 @@ public partial class MenuBattleMain
 		m_IsCheckingMedalThrow = true;
 
 		// 攻撃可能キャラクターがいなくなったら処理を抜ける.
-		if(BattleManager.GetActiveCharaNum() <= 0)
+		if(BattleManager.GetActiveCharaNum(false) <= 0)
 		{
 			m_MedalThrowNum = 0;
 			m_IsCheckingMedalThrow = false;
@@ -558,7 +558,7 @@ public partial class MenuBattleMain
 
 		// セレクト画面を表示.
 		yield return m_coroutine.StartChild(
-			SelectMenuItem(), 
+			ShowMenuPlayerStatus(), 
 			delegate ()
 			{
 				// エラー停止が起きた場合の処理.
@@ -658,7 +658,7 @@ public partial class MenuBattleMain
 		if(IsFeverMode)
 		{
 			// 妖精フィーバーは禁止.
-			if(_no == (int)CmndMedal.FAIRY)
+			if(_no == (int)CmndMedal.Fairy)
 			{
 				return false;
 			}
@@ -670,12 +670,12 @@ public partial class MenuBattleMain
 			bool accept_medal		= false;
 			// A target in its normal state takes any command. Cure outside a combo is also taken
 			// regardless of the target state. Anything else goes to part-aiming mode.
-			bool sus_point			= ((int)trg.GetTargetState() == (int)MenuBattleMedalTarget.TargetStates.NORMAL) || (_no == (int)CmndMedal.CURE && !IsCombo);
+			bool sus_point			= ((int)trg.GetTargetState() == (int)MenuBattleMedalTarget.TargetState.Normal) || (_no == (int)CmndMedal.Heal && !IsCombo);
 			if(sus_point)
 			{
 				int	next_op_chara_no	= BattleManager.GetAttackerCharaIndex();
 				long	mp					= m_menu_playerstatus.GetMP(next_op_chara_no);
-				if(medal_info.medal_no == (int)CmndMedal.SKILL)
+				if(medal_info.medal_no == (int)CmndMedal.Skill)
 				{
 					bool					chk_mp	= false;
 					if(next_op_chara_no == 0)
@@ -715,7 +715,7 @@ public partial class MenuBattleMain
 						accept_medal		= true;
 					}
 				}
-				else if(medal_info.medal_no == (int)CmndMedal.MAGIC)
+				else if(medal_info.medal_no == (int)CmndMedal.Special)
 				{
 					bool					chk_mp	= false;
 					BattleCharaData data = BattleManager.GetBattleData(BattleManager.GetCharaId(false, (uint)next_op_chara_no));
@@ -740,7 +740,7 @@ public partial class MenuBattleMain
 					}
 				}
 
-				if(medal_info.medal_no == (int)CmndMedal.CURE)
+				if(medal_info.medal_no == (int)CmndMedal.Heal)
 				{
 					// 確定演出のヒット演出に画面効果があるので、画面効果をロードしておく
 					GDSBtlCmd.Data cmnd_data = BattleManager.SearchBtlCmdData(42000010);
@@ -780,7 +780,7 @@ public partial class MenuBattleMain
 			{
 				// 部位狙い判定モード
 				// コンボではアイテムは受け付けない
-				if(trg.TargetType == MenuBattleMedalTarget.TargetTypes.Combo && _no == (int)CmndMedal.ITEM)
+				if(trg.TargetType == MenuBattleMedalTarget.TargetTypes.Combo && _no == (int)CmndMedal.Heal)
 				{
 					return false;
 				}

@@ -41,7 +41,7 @@ public partial class MenuBattleMain : MonoBehaviour
             type = MenuBattleMedalTarget.TargetTypes.Enemy;
         }
 
-        if (_info.medal_no == (int)CmndMedal.Combo || _info.medal_no == (int)CmndMedal.AP_Active)
+        if (_info.medal_no == (int)CmndMedal.Combo || _info.medal_no == (int)CmndMedal.Fairy)
         {
             // 必殺メダル投げ
             if (!IsSpecialMedalThrow)
@@ -101,7 +101,7 @@ public partial class MenuBattleMain : MonoBehaviour
         // ON⇔OFFでのメダル投は出来ない
         if ((!_is_fever && IsFeverMode) || (_is_fever && !IsFeverMode))
         {
-            if (_info.medal_no != (int)CmndMedal.AP_Active)
+            if (_info.medal_no != (int)CmndMedal.Fairy)
             {
                 // Clearing the throw count ends the multi-throw sequence, so the next throw starts
                 // from zero.
@@ -238,13 +238,13 @@ public partial class MenuBattleMain : MonoBehaviour
                     _trg.EventCallbackReset = EventCallbackResetTargetFrame;
                     PlayEffectAttachMedal(_trg.gameObject, Vector3.zero);
                 }
-                SoundManager.Play(SND_TYP.BATTLE, se_id);
+                SoundManager.Play(SND_TYP.SE, se_id);
             }
         }
         else
         {
             PlayEffectAttachMedal(_trg.gameObject, Vector3.zero);                         // スロット付属エフェクト
-            SoundManager.Play(SND_TYP.BATTLE, MenuBattleSoundDefine.MEDAL_IN_FEVER_MODE);
+            SoundManager.Play(SND_TYP.SE, MenuBattleSoundDefine.MEDAL_IN_FEVER_MODE);
             // The fever branch queues command 6 directly and clears the check flag. Nothing after
             // this point runs for fever throws.
             CreateThrowMedalInfo(_attack_id, _trg.TargetType, _trg.TargetID, 6, false);
@@ -265,7 +265,7 @@ public partial class MenuBattleMain : MonoBehaviour
         // FeverモードON⇒OFF/OFF⇒ON待ち
         while (m_IsCheckingMedalThrow)
         {
-            if (IsFeverModeReady && _info.medal_no != (int)CmndMedal.AP_Active)
+            if (IsFeverModeReady && _info.medal_no != (int)CmndMedal.Fairy)
             {
                 _trg.VanishingNode(false);
                 yield break;
@@ -281,7 +281,7 @@ public partial class MenuBattleMain : MonoBehaviour
         }
 
         // 従来のFever⇒メダル投げは追加１以外はNG
-        if (_info.medal_no == (int)CmndMedal.AP_Active)
+        if (_info.medal_no == (int)CmndMedal.Fairy)
         {
             _trg.VanishingNode(false);
             while (IsFeverMode || IsFeverModeReady)
@@ -347,7 +347,7 @@ public partial class MenuBattleMain : MonoBehaviour
         MedalThrowInfo throwInfo = SearchThrowMedalInfo(medal_hdl);
 
         // サブ情報を決定
-        if (_info.medal_no == (int)CmndMedal.MagicAttack)
+        if (_info.medal_no == (int)CmndMedal.Special)
         {
             // サブ情報がまだ未定
             throwInfo.sub_cmnd_no = SelectPartySkillCmd(BattleManager.GetCharaIndex(_attack_id));
@@ -367,7 +367,7 @@ public partial class MenuBattleMain : MonoBehaviour
             throwInfo.target_id = id;
         }
         // ルーレット召還獣の起動
-        else if (_info.medal_no == (int)CmndMedal.AP_Active)
+        else if (_info.medal_no == (int)CmndMedal.Fairy)
         {
             //メダル処理
             System.Action<int> GetResultRouletteFairy = (int x) =>
@@ -412,7 +412,7 @@ public partial class MenuBattleMain : MonoBehaviour
         if (_trg.IsTimeLimitProhibitAttack)
         {
             if (_info.medal_no == 0 ||
-                _info.medal_no == (int)CmndMedal.MagicAttack ||
+                _info.medal_no == (int)CmndMedal.Special ||
                 _info.medal_no == 3)
             {
                 // もう攻撃はさせないで終了
@@ -453,7 +453,7 @@ public partial class MenuBattleMain : MonoBehaviour
         throw_root_screen_point.z = aspect_camera.camera.nearClipPlane + 1f;
 
         int se_id = IsFeverMode ? MenuBattleSoundDefine.THROW_LINE_FEVER_MODE : MenuBattleSoundDefine.THROW_LINE;
-        SoundManager.Play(SND_TYP.BATTLE, se_id);
+        SoundManager.Play(SND_TYP.SE, se_id);
 
         // The drag direction only bends the arc. Its length is dropped by normalizing, and
         // m_spring sets the bend size per axis.
@@ -564,7 +564,7 @@ public partial class MenuBattleMain : MonoBehaviour
                     line.CreateSharingColorBuffer();
                     line.Vcolor = color_2nd;
                     line.AnimChangeColor(color_1st, color_2nd, anim_time, 0.0f, (!_is_fault) ? 1f : 0.6f, 0.8f);
-                    line.ChangeVertexColor(color_bgn, 0, 1);
+                    line.ChangeVertexColor(color_bgn, 0, 1, true);
                 }
 
                 // ビームエフェクト生成
@@ -655,7 +655,7 @@ public partial class MenuBattleMain : MonoBehaviour
         // shown afterwards.
         int player_index = BattleManager.GetAttackerCharaIndex();
 
-        SoundManager.Play(SND_TYP.BATTLE, MenuBattleSoundDefine.THROW_LINE);
+        SoundManager.Play(SND_TYP.SE, MenuBattleSoundDefine.THROW_LINE);
 
         Vector2 throw_intensity = Vector2.Scale(_throw_delta.normalized, m_spring);
         Liner line = null;
@@ -814,7 +814,7 @@ public partial class MenuBattleMain : MonoBehaviour
         if ( set_index < 0 )
         {
             //セットするものがなければ失敗
-            SoundManager.Play(SND_TYP.BATTLE, SNDID_TARGETMEDAL_FAILED);
+            SoundManager.Play(SND_TYP.SE, SNDID_TARGETMEDAL_FAILED);
 
             if ( _is_guard_telop )
             {
@@ -845,7 +845,7 @@ public partial class MenuBattleMain : MonoBehaviour
         {
             snd_id = SNDID_TARGETMEDAL_SUCCESS_TWO;
         }
-        SoundManager.Play(SND_TYP.BATTLE, snd_id);
+        SoundManager.Play(SND_TYP.SE, snd_id);
         ChangeTargetNodeFrameCircleIn(_trg, set_index);
         return true;
     }
@@ -876,7 +876,7 @@ public partial class MenuBattleMain : MonoBehaviour
         {
             snd_id = SNDID_TARGETMEDAL_SUCCESS_TWO;
         }
-        SoundManager.Play(SND_TYP.BATTLE, snd_id);
+        SoundManager.Play(SND_TYP.SE, snd_id);
         ChangeTargetNodeFrameCircleIn(_trg, set_index);
         return true;
     }
@@ -884,7 +884,7 @@ public partial class MenuBattleMain : MonoBehaviour
     // ガード成功
     private IEnumerator CompleteGuard(byte _attack_id, MenuBattleMedalTarget _trg, int _throw_index)
     {
-        uint medal_hdl = CreateThrowMedalInfo(_attack_id, _trg.TargetType, _trg.TargetID, (int)(CmndMedal.Guard), false);
+        uint medal_hdl = CreateThrowMedalInfo(_attack_id, _trg.TargetType, _trg.TargetID, (int)(CmndMedal.GuardBreak), false);
         MedalThrowInfo info = SearchThrowMedalInfo(medal_hdl);
         info.sub_cmnd_no = -1;
 

@@ -33,7 +33,7 @@ public partial class MenuBattleMain : MonoBehaviour
             TelopComboSkillLabel.text = data.GetCmdName();
         }
 		menu.PlayAnime();
-		SoundManager.Play(SND_TYP.SE, (uint)Constants.SE.SYS_COMBO_WORD, 1f, 0f, 0f);
+		SoundManager.Play(SND_TYP.SE, Constants.SE.SYS_COMBO_WORD, 1f, 0f, 0f);
 		yield return m_coroutine.StartWaitForSeconds(0.4f);
 		// Outline text key is the command text id offset by 1000000, formatted to 8 digits, e.g.
 		// 123 becomes "01000123".
@@ -223,7 +223,7 @@ public partial class MenuBattleMain : MonoBehaviour
 				}
 			}
 			TelopGuardBreak.gameObject.SetActive(true);
-			SoundManager.Play(SND_TYP.SE, (uint)Constants.SE.SYS_BREAK, 1f, 0f, 0f);
+			SoundManager.Play(SND_TYP.SE, Constants.SE.SYS_BREAK, 1f, 0f, 0f);
 
 		}else if(info.cmnd_no == 6)
 		{
@@ -421,7 +421,7 @@ public partial class MenuBattleMain : MonoBehaviour
 
 		//スキルを投げる際、演出用動画を追加
 		if((MovieUseSkill != null) && (MovieTexUseSkill == null)) {
-			MovieTexUseSkill = MovieManager.CreateRequestUITexture(MovieUseSkill, ChildExtraPanel, MovieManager.SCALE.RENDER, MovieManager.DIR.LEFT_UP);
+			MovieTexUseSkill = MovieManager.CreateRequestUITexture(MovieUseSkill, ChildExtraPanel, MovieManager.SCALE.MOVIE_SIZE, MovieManager.DIR.DOWN);
 			MovieTexUseSkill.pivot = UIWidget.Pivot.TopLeft;
 			MovieTexUseSkill.depth = 80;
 			MovieTexUseSkill.transform.localPosition = ANIME_THROW_SKILL_POS;
@@ -574,7 +574,7 @@ public partial class MenuBattleMain : MonoBehaviour
 					trg.SetMedal(sprite.atlas, sprite.spriteName, CmndMedal.Attack);
 				}
 				PlayEffectAttachMedal (trg.gameObject, Vector3.zero);
-				SoundManager.Play(SND_TYP.SE, (uint)Constants.SE.SYS_MEDAL_POP, 1f, 0f, 0f);
+				SoundManager.Play(SND_TYP.SE, Constants.SE.SYS_MEDAL_POP, 1f, 0f, 0f);
 				trg.VanishingNode (false);
 				wait_select_skill = true;
 				if(trg.IsTimeLimitProhibitAttack == true)
@@ -727,7 +727,7 @@ public partial class MenuBattleMain : MonoBehaviour
 						break;
 					}
 					//個別条件の場合は別処理
-					else if(info.conds[j].type == GDSBtlItemPriority.ItemPriorityCondType.HighHP)
+					else if(info.conds[j].type == GDSBtlItemPriority.ItemPriorityCondType.HP_LEAST)
 					{
 						is_group = true;
 						BattleCharaData target_param = BattleManager.GetBattleData(BattleManager.GetCharaId(false,(UInt32)i));
@@ -748,7 +748,7 @@ public partial class MenuBattleMain : MonoBehaviour
 							break;
 						}
 					}
-					else if(info.conds[j].type == GDSBtlItemPriority.ItemPriorityCondType.HighMP)
+					else if(info.conds[j].type == GDSBtlItemPriority.ItemPriorityCondType.MP_LEAST)
 					{
 						is_group = true;
 						BattleCharaData target_param = BattleManager.GetBattleData(BattleManager.GetCharaId(false,(UInt32)i));
@@ -769,7 +769,7 @@ public partial class MenuBattleMain : MonoBehaviour
 							break;
 						}
 					}
-					else if(info.conds[j].type == GDSBtlItemPriority.ItemPriorityCondType.DeadExist)
+					else if(info.conds[j].type == GDSBtlItemPriority.ItemPriorityCondType.DEAD)
 					{
 						// Once a member has matched a dead-exist row, further members are rejected
 						// so only the first dead member is chosen.
@@ -779,7 +779,7 @@ public partial class MenuBattleMain : MonoBehaviour
 							break;
 						}
 					}
-					else if(info.conds[j].type == GDSBtlItemPriority.ItemPriorityCondType.TotalHightHP)
+					else if(info.conds[j].type == GDSBtlItemPriority.ItemPriorityCondType.PARTY_HP_LESS_THAN)
 					{
 						int total_hp = 0;
 						int total_max_hp = 0;
@@ -814,7 +814,7 @@ public partial class MenuBattleMain : MonoBehaviour
 							break;
 						}
 					}
-					else if(info.conds[j].type == GDSBtlItemPriority.ItemPriorityCondType.TotalHightMP)
+					else if(info.conds[j].type == GDSBtlItemPriority.ItemPriorityCondType.PARTY_MP_LESS_THAN)
 					{
 						int total_mp = 0;
 						int total_max_mp = 0;
@@ -887,7 +887,7 @@ public partial class MenuBattleMain : MonoBehaviour
 
 		// Rates are floored percentages, e.g. 49 of 100 HP is 49, which passes a threshold of 50;
 		// dead members never pass.
-		if(_type == GDSBtlItemPriority.ItemPriorityCondType.LowHP)
+		if(_type == GDSBtlItemPriority.ItemPriorityCondType.HP_LESS_THAN)
 		{
 			float hprate = (float)param.Hp*100f/(float)param.MaxHp;
 			if(Mathf.FloorToInt(hprate) >= _value[0] || param.isDeath == true)
@@ -895,7 +895,7 @@ public partial class MenuBattleMain : MonoBehaviour
 				ret = false;
 			}
 		}
-		else if(_type == GDSBtlItemPriority.ItemPriorityCondType.LowMP)
+		else if(_type == GDSBtlItemPriority.ItemPriorityCondType.MP_LESS_THAN)
 		{
 			float mprate = (float)param.Mp*100f/(float)param.MaxMp;
 			if(Mathf.FloorToInt(mprate) >= _value[0] || param.isDeath == true)
@@ -903,49 +903,49 @@ public partial class MenuBattleMain : MonoBehaviour
 				ret = false;
 			}
 		}
-		else if(_type == GDSBtlItemPriority.ItemPriorityCondType.TotalHightMP)
+		else if(_type == GDSBtlItemPriority.ItemPriorityCondType.PARTY_MP_LESS_THAN)
 		{
 		}
-		else if(_type == GDSBtlItemPriority.ItemPriorityCondType.TotalHightHP)
+		else if(_type == GDSBtlItemPriority.ItemPriorityCondType.PARTY_HP_LESS_THAN)
 		{
 		}
-		else if(_type == GDSBtlItemPriority.ItemPriorityCondType.HighHP)
+		else if(_type == GDSBtlItemPriority.ItemPriorityCondType.HP_LEAST)
 		{
 		}
-		else if(_type == GDSBtlItemPriority.ItemPriorityCondType.HighMP)
+		else if(_type == GDSBtlItemPriority.ItemPriorityCondType.MP_LEAST)
 		{
 		}
-		else if(_type == GDSBtlItemPriority.ItemPriorityCondType.DeadExist)
+		else if(_type == GDSBtlItemPriority.ItemPriorityCondType.DEAD)
 		{
 			if(param.isDeath == false)
 			{
 				ret = false;
 			}
-		}else if(_type == GDSBtlItemPriority.ItemPriorityCondType.Poison)
+		}else if(_type == GDSBtlItemPriority.ItemPriorityCondType.STEFF_POISON)
 		{
 			if(param!=null && ((param.SteffFlag & 1UL) == 0))
 			{
 				ret = false;
 			}
-		}else if(_type == GDSBtlItemPriority.ItemPriorityCondType.Paralysis)
+		}else if(_type == GDSBtlItemPriority.ItemPriorityCondType.STEFF_PARALYSIS)
 		{
 			if(param!=null && ((param.SteffFlag & 4UL) == 0))
 			{
 				ret = false;
 			}
-		}else if(_type == GDSBtlItemPriority.ItemPriorityCondType.Silent)
+		}else if(_type == GDSBtlItemPriority.ItemPriorityCondType.STEFF_CONFUSION)
 		{
 			if(param!=null && ((param.SteffFlag & 16UL) == 0))
 			{
 				ret = false;
 			}
-		}else if(_type == GDSBtlItemPriority.ItemPriorityCondType.Sleep)
+		}else if(_type == GDSBtlItemPriority.ItemPriorityCondType.STEFF_SLEEP)
 		{
 			if(param!=null && ((param.SteffFlag & 8UL) == 0))
 			{
 				ret = false;
 			}
-		}else if(_type == GDSBtlItemPriority.ItemPriorityCondType.Darkness)
+		}else if(_type == GDSBtlItemPriority.ItemPriorityCondType.STEFF_DARK)
 		{
 			if(param!=null && ((param.SteffFlag & 2UL) == 0))
 			{

@@ -97,7 +97,7 @@ public partial class MenuBattleMain : MonoBehaviour
 		GDSBtlCmd.Data cmd_data = BattleManager.GetBtlCmd().SearchBtlCmdData(consume_info.GetBtlCmd());
 		GDSBtlCmd.TARGET trg_cmd = BattleManager.GetBtlCmd().GetMainTarget(cmd_data);
 
-		if (trg_cmd == GDSBtlCmd.TARGET.PLAYER)
+		if (trg_cmd == GDSBtlCmd.TARGET.SELF)
 		{
 			// 対象対象のキャラが切り替わるまでスキップ
 			int count = 0;
@@ -163,7 +163,7 @@ public partial class MenuBattleMain : MonoBehaviour
 			{
 				// The medal icon is set on every living player only when the item's main target is
 				// the whole party. Otherwise it is set on trg alone.
-				if (trg_cmd == GDSBtlCmd.TARGET.PLAYER)
+				if (trg_cmd == GDSBtlCmd.TARGET.SELF)
 				{
 					// 自分の生きているキャラ全体に設置
 					foreach (var temp in player_list)

@@ -214,7 +214,7 @@ public partial class MenuBattleMain : MonoBehaviour
 					//ムービーテクスチャ生成
 					MovieTexThrowMedal = MovieManager.CreateRequestUITexture( MovieThrowMedal
 																			, ChildExtraPanel
-																			, MovieManager.SCALE.SCALE_TYPE_1
+																			, MovieManager.SCALE.SCREEN_SIZE
 																			, MovieManager.DIR.RIGHT
 																			);
 					MovieTexThrowMedal.pivot = UIWidget.Pivot.TopLeft;
@@ -428,7 +428,7 @@ public partial class MenuBattleMain : MonoBehaviour
 		// is below FairyExecLimit.
 		if(_turn >= 8f && m_count_set_fairy_roulette < FairyExecLimit)
 		{
-			m_drawing_medal.SetAdjustRate(BattleIconType.FAIRY, 3.0f);
+			m_drawing_medal.SetAdjustRate(BattleIconType.fairy, 3.0f);
 		}
 	}
 
@@ -437,7 +437,7 @@ public partial class MenuBattleMain : MonoBehaviour
 		// A rate above 1.0 triggers the same fairy boost.
 		if(_dmg_rate > 1.0f && m_count_set_fairy_roulette < FairyExecLimit)
 		{
-			m_drawing_medal.SetAdjustRate(BattleIconType.FAIRY, 3.0f);
+			m_drawing_medal.SetAdjustRate(BattleIconType.fairy, 3.0f);
 		}
 	}
 

@@ -78,7 +78,7 @@ public partial class MenuBattleMain : MonoBehaviour {
 				} else {
 					Debug.LogError("*****[Grand Boss Telop Error]Party Status is Null!!!!!!");
 					param[i].player_name = "デカウス(仮)" + i.ToString("00");
-					param[i].job = GameDataCommon.JOB.BATTLE;
+					param[i].job = GameDataCommon.JOB.NONE;
 				}
 			}
 			bool is_first_phase = _phase == 0;
@@ -520,7 +520,7 @@ public partial class MenuBattleMain : MonoBehaviour {
 																data.ClearProhibitAttackMode();
 																data.nextActTime = 0.0f;
 																// カウントアップ音
-																SoundManager.Play(SND_TYP.STREAM, SNDID_TARGETMEDAL_TIMEUP);
+																SoundManager.Play(SND_TYP.SE, SNDID_TARGETMEDAL_TIMEUP);
 
 																//エンド攻撃開始
 																uint target_cmd = timeLimInfo.endCmdId;
@@ -604,7 +604,7 @@ public partial class MenuBattleMain : MonoBehaviour {
 													Debug.LogError("Roulette Menu is Abort");
 													
 													//やめた
-													MenuBattleMain.IsRunningExcludeMenu = false;
+													IsRunningExcludeMenu = false;
 													
 													m_IsCheckingMedalThrow = false;
 													ChildRouletteFairy.GetComponent<BattleRoulette>().AbortRoulette();
@@ -643,7 +643,7 @@ public partial class MenuBattleMain : MonoBehaviour {
 		m_MedalThrowNum = 0;
 		m_MedalThrowList2.Clear();
 		this.m_IsCheckingMedalThrow = false;
-		MenuBattleMain.IsRunningExcludeMenu = false;
+		IsRunningExcludeMenu = false;
 		
 		// タイムライン更新
 		m_menu_timeline.UpdatePhase(0, BattleManager.GetGrandBossPhase());

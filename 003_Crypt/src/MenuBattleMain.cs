@@ -15,7 +15,7 @@ public partial class MenuBattleMain : MonoBehaviour
     private GameObject[] m_icon_array;
     private GameObject[] m_stock_array;
     [SerializeField] private GameObject m_atlas_icon_go;
-    private MenuBattleMain.DrawingMedalType m_drawing_medal;
+    private DrawingMedalType m_drawing_medal;
     private bool m_is_initialized;
     private bool m_is_anim_telop;
     private bool m_is_wait_event;
@@ -357,7 +357,7 @@ public partial class MenuBattleMain : MonoBehaviour
         // Hands the dead-effect object to the player status display. The dead effect is therefore
         // owned by this menu's prefab and shown by the status display.
         this.m_menu_playerstatus.SetDeadEffectObject(this.MedalTableDeadEffect);
-        this.m_drawing_medal = new MenuBattleMain.DrawingMedalType();
+        this.m_drawing_medal = new DrawingMedalType();
         this.m_drawing_medal.Initialize();
         this.IsRunningExcludeMenu = false;
         // Reserves 10 slots but only ids 0 to 6 are filled here. Only cmd_fev (id 6) is registered
@@ -551,7 +551,7 @@ public partial class MenuBattleMain : MonoBehaviour
         // once its conditions clear.
         switch (MenuStateCtrl.GetMenuState(MenuStateCtrl.MenuMask.BattleMenuAll))
         {
-            case MenuStateCtrl.MenuState.Enabled:
+            case MenuStateCtrl.MenuState.Show:
                 // UI control is restored if anything switched it off while the menu was enabled.
                 if (!GameManager.IsEnableUIControl())
                     GameManager.EnableUIControl();

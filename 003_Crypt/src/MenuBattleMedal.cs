@@ -159,7 +159,7 @@ public class MenuBattleMedal : MonoBehaviour
 	/// <summary>
 	/// メニュー状態による制御無効指定マスク
 	/// </summary>
-	private MenuStateCtrl.MenuMask	m_DisableCtrlMask = MenuStateCtrl.MenuMask.None;
+	private MenuStateCtrl.MenuMask	m_DisableCtrlMask = 0;
 
 	/// <summary>
 	/// メダルの移動方向
@@ -418,7 +418,7 @@ public class MenuBattleMedal : MonoBehaviour
 
 		// The badge is shown only while the top sprite is visible and the faded bottom one is
 		// hidden, meaning the medal is not being held.
-		if( m_LabelDispFlg && menu_state == MenuStateCtrl.MenuState.Active ){
+		if( m_LabelDispFlg && menu_state == MenuStateCtrl.MenuState.Show ){
 			if( !m_SpriteMine.gameObject.activeSelf && this.m_SpriteTop.enabled && !this.m_SpriteBottom.enabled)
 			{
 				m_SpriteMine.gameObject.SetActive( true );
@@ -447,11 +447,11 @@ public class MenuBattleMedal : MonoBehaviour
 
 		// m_LastDisableCtrl makes the colour change and drag reset happen once per transition, not
 		// every frame.
-		if( !m_LastDisableCtrl && menu_state != MenuStateCtrl.MenuState.Active ){
+		if( !m_LastDisableCtrl && menu_state != MenuStateCtrl.MenuState.Show ){
 			this.m_SpriteTop.color = MenuStateCtrl.BasicColorDisable;
 			ResetDragging();
 			m_LastDisableCtrl = true;
-		}else if( m_LastDisableCtrl && menu_state == MenuStateCtrl.MenuState.Active ){
+		}else if( m_LastDisableCtrl && menu_state == MenuStateCtrl.MenuState.Show ){
 			this.m_SpriteTop.color = MenuStateCtrl.BasicColorEnable;
 			m_LastDisableCtrl = false;
 		}
@@ -847,7 +847,7 @@ public class MenuBattleMedal : MonoBehaviour
 	{
 		MenuStateCtrl.MenuState menu_state = MenuStateCtrl.GetMenuState( 
 			MenuStateCtrl.MenuMask.BattleMenuAll | DisableCtrlMask );
-		if( menu_state != MenuStateCtrl.MenuState.Active ){
+		if( menu_state != MenuStateCtrl.MenuState.Show ){
 			// ボタンが有効じゃない場合は抜けてしまう。
 			return;
 		}
@@ -899,7 +899,7 @@ public class MenuBattleMedal : MonoBehaviour
 	{
 		MenuStateCtrl.MenuState menu_state = MenuStateCtrl.GetMenuState( 
 			MenuStateCtrl.MenuMask.BattleMenuAll | DisableCtrlMask );
-		if( menu_state != MenuStateCtrl.MenuState.Active ){
+		if( menu_state != MenuStateCtrl.MenuState.Show ){
 			// ボタンが有効じゃない場合は抜けてしまう。
 			return;
 		}
@@ -926,7 +926,7 @@ public class MenuBattleMedal : MonoBehaviour
 	{
 		MenuStateCtrl.MenuState menu_state = MenuStateCtrl.GetMenuState( 
 			MenuStateCtrl.MenuMask.BattleMenuAll | DisableCtrlMask );
-		if( menu_state != MenuStateCtrl.MenuState.Active ){
+		if( menu_state != MenuStateCtrl.MenuState.Show ){
 			// ボタンが有効じゃない場合は抜けてしまう。
 			return;
 		}

@@ -701,7 +701,7 @@ public class MenuBattleMedalTarget : MonoBehaviour
 									UILabelGradation telopLbl = m_WaitAttackTelop.GetComponentInChildren<UILabelGradation>();
 									telopLbl.TopColor	  = new Color32(245,21,46,255);
 									telopLbl.BottomColor  = new Color32(255, 180, 0, 255);
-									telopLbl.effectStyle  = UILabelGradation.EffectGradation.outline8;
+									telopLbl.effectStyle  = UILabelGradation.EffectGradation.Outline;
 									telopLbl.effectColor	= new Color32(62,26,7,255);;
 									telopLbl.effectDistance = new Vector2(3,3);
 									telopLbl.gameObject.transform.localScale = new Vector3( 22.0f , 22.0f );

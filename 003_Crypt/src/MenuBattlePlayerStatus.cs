@@ -181,16 +181,16 @@ public class MenuBattlePlayerStatus : MonoBehaviour {
 		JobIcon.gameObject.SetActive (true);
 		string l_sprite_name = string.Empty;
 		switch (_job) {
-		case(GameDataCommon.JOB.JOB_WARRIOR):
+		case(GameDataCommon.JOB.SOLDIER):
 			l_sprite_name = "job01_warrior";
 			break;
-		case(GameDataCommon.JOB.JOB_MAGICIAN):
+		case(GameDataCommon.JOB.MAGE):
 			l_sprite_name = "job02_magician";
 			break;
-		case(GameDataCommon.JOB.JOB_THIEF):
+		case(GameDataCommon.JOB.THIEF):
 			l_sprite_name = "job03_thief";
 			break;
-		case(GameDataCommon.JOB.JOB_MINSTRL):
+		case(GameDataCommon.JOB.BARD):
 			l_sprite_name = "job04_minstrel";
 			break;
 		default:

@@ -919,7 +919,7 @@ public class MenuBattleResult : MonoBehaviour
         m_param_work.Copy(m_param);
         // The bonus telop is shown only when the EXP bit is set in BonusType. The wait ends when
         // its tween finishes, on skip, or if it has no tween.
-        if( (BonusType & (uint)GDDPlayerData.BONUS_TYPE.EXP) > 0 )
+        if( (BonusType & (uint)BattleManager.ResultBonusType.ExpBonus) > 0 )
         {
             ViewTelop( m_TelopBonus.gameObject );
             //----------------------------------------------

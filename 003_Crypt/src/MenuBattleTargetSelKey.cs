@@ -35,7 +35,7 @@ public class MenuBattleTargetSelKey : MonoBehaviour
 		}
 
 		// 位置を決める
-		if ( MedalTarget.GetTargetState() == MenuBattleMedalTarget.State.ENEMY ) {
+		if ( MedalTarget.TargetType == MenuBattleMedalTarget.TargetTypes.Enemy ) {
 			L1.transform.localPosition = new Vector3( -64, 0, -100 );
 			R1.transform.localPosition = new Vector3(  64, 0, -100 );
 		} else {

@@ -40,7 +40,9 @@ public class MenuBug : MonoBehaviour
 		Lot,
 		Book,
 		Achieve,
-		QuickMenu
+		QuickMenu,
+		// 呼び出し側での別名
+		MyCharaStatus = PartyIn, RankingCharaStatus = StatusCheck, FRIEND_STATUS_PARTY = PartyOut, FRIEND_STATUS_NOT_PARTY = PartyIn,
 	}
 
 	public enum MenuButtonType

@@ -424,10 +424,9 @@ public class MenuCharaApproach : MonoBehaviour
             NetTask.Unregist(task_id);
 
             bool request_enable = false;
-            // This is the default text. It remains the text when the response or its friendship
-            // info is missing.
+            // This is the default text. It remains the text when the response is missing.
             string res_text = GameDataManager.SystemText.SearchTextString("sys_network_error");
-            if (res != null && res.friendship_info != null)
+            if (res != null)
             {
                 switch (res.friendship_info.status_cd)
                 {

@@ -18,6 +18,10 @@ public class MenuCommonBar : MonoBehaviour
 
 	public GameObject Gauge { get { return m_Gauge; } set { m_Gauge = value; m_is_base = false; } }
 	public GameObject GaugeMask { get { return m_GaugeMask; } set { m_GaugeMask = value; } }
+	/// <summary>
+	/// バーが1秒に動く割合.
+	/// </summary>
+	public float Speed { get { return m_AnimeSpeed; } set { m_AnimeSpeed = value; } }
 
 	public void SetValue( int _value, int _max, bool _not_anim )
 	{

@@ -44,6 +44,10 @@ public class MenuCommonButton : MonoBehaviour
 	public class MenuStateReceiver
 	{
 		public GameObject	obj_button;
+		/// <summary>
+		/// 受け取り側が決めた遷移先. UNKNOWN のままなら今の状態を変えない.
+		/// </summary>
+		public GDDPlayerData.MENU_STATE	state = GDDPlayerData.MENU_STATE.UNKNOWN;
 	}
 
 	/// <summary>
@@ -124,6 +128,14 @@ public class MenuCommonButton : MonoBehaviour
 	public Action<GameObject> OnActionLockButtonClickCallback { get; set; }
 
 	public bool IsEnableSE { get { return m_is_enable_se && !IsDisableClickSE; } }
+
+	/// <summary>
+	/// メニューマスクから見た今の状態.
+	/// </summary>
+	public MenuStateCtrl.MenuState MenuState
+	{
+		get { return ( m_MenuMask != null && m_MenuMask.Length > 0 ) ? MenuStateCtrl.GetMenuState( MenuMaskAll ) : MenuStateCtrl.MenuState.Show; }
+	}
 
 	public BoxCollider ButtonCollider { get { return GetComponent<BoxCollider>(); } }
 
@@ -380,6 +392,14 @@ public class MenuCommonButton : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// 押されたことにする (戻るキーなど).
+	/// </summary>
+	public void ClickSimulate()
+	{
+		OnClick();
+	}
+
 	protected virtual void OnClick()
 	{
 		if( IsActionLock && OnActionLockButtonClickCallback != null )
@@ -390,6 +410,11 @@ public class MenuCommonButton : MonoBehaviour
 		if( !IsEnableClick() )
 		{
 			return;
+		}
+		MenuCommonButtonSound snd = GetComponent<MenuCommonButtonSound>();
+		if( snd != null && IsEnableSE )
+		{
+			snd.OnPlayClickSE();
 		}
 		ExecClickEvent();
 		PostSendMessageClick();
@@ -425,6 +450,10 @@ public class MenuCommonButton : MonoBehaviour
 			MenuStateReceiver msr = new MenuStateReceiver();
 			msr.obj_button = gameObject;
 			m_Object.SendMessage( "OnChangeMenu", msr, SendMessageOptions.DontRequireReceiver );
+			if( msr.state != GDDPlayerData.MENU_STATE.UNKNOWN )
+			{
+				PlayDataManager.PlayerData.CurMenuState = msr.state;
+			}
 		}
 	}
 }

@@ -381,7 +381,7 @@ public class MenuCommonItemTable : MonoBehaviour
 			yield break;
 		}
 
-		SoundManager.Play( SND_TYP.MGR_SE, 20010 );
+		SoundManager.Play( SND_TYP.SE, 20010 );
 
 		// インデックスを取得.
 		int idx = -1;
@@ -617,7 +617,7 @@ public class MenuCommonItemTable : MonoBehaviour
 		// 再生.
 		pop.Play(ClearPopup.Type.APPEAR, null);
 		//装備品取得時サウンドを鳴らす.
-		SoundManager.Play(SND_TYP.MGR_SE, 20214);
+		SoundManager.Play(SND_TYP.SE, 20214);
 
 		// 再生終了まで待つ.
 		while(pop.IsPlaying)

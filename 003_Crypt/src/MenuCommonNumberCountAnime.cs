@@ -72,7 +72,7 @@ public class MenuCommonNumberCountAnime : MonoBehaviour
 			// A sound plays only on frames where the shown value changed, so a slow count from 0
 			// to 3 over one second plays at most three times.
 			if( owner.Number != preNum && m_seCount != 0 ){
-				SoundManager.Play( SND_TYP.SYS, m_seCount, 1f );
+				SoundManager.Play( SND_TYP.SE, m_seCount, 1f );
 			}
 			preNum = owner.Number;
 			yield return null;

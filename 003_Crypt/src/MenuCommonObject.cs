@@ -28,6 +28,19 @@ public class MenuCommonObject : MonoBehaviour
 		m_scale = transform.localScale;
 	}
 
+	/// <summary>
+	/// 今のトランスフォームを基準にし、オフセットを戻す (親を変えた後など).
+	/// </summary>
+	public void Reset()
+	{
+		m_position = transform.localPosition;
+		m_rotation = transform.localRotation;
+		m_scale = transform.localScale;
+		m_offset_position = Vector3.zero;
+		m_offset_rotation = Quaternion.identity;
+		m_offset_scale = Vector3.one;
+	}
+
 	void LateUpdate()
 	{
 		Apply();

@@ -109,7 +109,7 @@ public class MenuCommonTalkMessage : MonoBehaviour
 			length_ = start_length + fixed_length;
 
 			if( talk_se_ == null ){
-				talk_se_ = SoundManager.Play( SND_TYP.SYS, m_se_id );
+				talk_se_ = SoundManager.Play( SND_TYP.SE, m_se_id );
 			}
 
 			if(rate_ >= 1.0f){

@@ -303,7 +303,7 @@ public class MenuFriend : MainMenuBase
     private void Start()
     {
         MenuEventManager.PushInfo(this);
-        MenuEventManager.ExecEvent(MenuEventManager.EventType.BUILD_MENU, null);
+        MenuEventManager.ExecEvent(MenuEventManager.EventType.BUILD_MENU, null, null, null);
     }
     
     /// <summary>
@@ -355,7 +355,7 @@ public class MenuFriend : MainMenuBase
         m_cur_mode = Mode.Friend;
         // The NG word data load starts early and is waited on before the screen is built. It is
         // then cleared in CloseMenu.
-        GameDataManager.LoadAsyncGameData(GameDataManager.DataType.NGWord, null);
+        GameDataManager.LoadAsyncGameData(GameDataManager.DataType.NGWord);
 
         //------------------------------
         // 招待コード
@@ -374,7 +374,7 @@ public class MenuFriend : MainMenuBase
         // フレンド最大数
         bool is_ok = false;
         yield return m_coroutiner.StartChild(
-            MenuUtil.GetStatusCardParam(GDSStatusCardConfig.ParamType.FRIEND, (bool _ret, int _max) =>
+            MenuUtil.GetStatusCardParam(GDSStatusCardConfig.ParamType.Friend, (bool _ret, int _max) =>
             {
                 is_ok   = _ret;
                 m_friend_max = _max;
@@ -384,7 +384,7 @@ public class MenuFriend : MainMenuBase
         if (!is_ok)
         {
             MenuEventManager.SetBuilding(false);
-            MenuEventManager.ExecEvent(MenuEventManager.EventType.CLOSE_MENU_PRE, null);
+            MenuEventManager.ExecEvent(MenuEventManager.EventType.CLOSE_MENU_PRE, null, null, null);
             yield break;
         }
 
@@ -1860,7 +1860,7 @@ public class MenuFriend : MainMenuBase
         //------------------------------
         // パーティーに加えた場合
         if (_result == MenuMyChara.Result.PartyIn
-            && _enable_type == MenuCharaApproach.AddEnableType.OK && is_ok)
+            && _enable_type == MenuCharaApproach.AddEnableType.Enable && is_ok)
         {
             // A newly recruited character is expected in the last party slot. For example, with
             // PartyNum 3 it uses slot 2 and the name "MainChara02". Its object is created hidden.
@@ -2047,7 +2047,7 @@ public class MenuFriend : MainMenuBase
 
         if (obj_win && obj_nxt)
         {
-            SoundManager.Play((SND_TYP)SoundMgrNgui.SND_TYP_SYS.FRIEND, SE_PRESENT, 1f, 0f, 0f);
+            SoundManager.Play(SND_TYP.SND_TYP_SE, SE_PRESENT, 1f, 0f, 0f);
 
             Vector3 pos = obj_win.transform.localPosition;
             pos.y += 85f;
@@ -2172,7 +2172,7 @@ public class MenuFriend : MainMenuBase
 
         msg_win.WinSpr.transform.localScale += Vector3.up * _ofs_y;
         // A sound id of 0 or below plays no sound, which callers use for neutral notices.
-        if (_se_id > 0) { SoundManager.Play((SND_TYP)SoundMgrNgui.SND_TYP_SYS.FRIEND, _se_id, 1.0f, 0.0f, 0.0f); }
+        if (_se_id > 0) { SoundManager.Play(SND_TYP.SND_TYP_SE, _se_id, 1.0f, 0.0f, 0.0f); }
         yield return m_coroutiner.StartChild(msg_win.ShowWindow(false));
 
         Destroy(obj);

@@ -128,7 +128,7 @@ public class MenuFriend_Chat : MenuManagerBase
 	private IEnumerator	SeqBuildMenu(MenuFriend.FriendInfoSet _friend_data)
 	{
 		// NGワードのロード.
-		GameDataManager.LoadAsyncGameData( GameDataManager.DataType.NGWord, null );
+		GameDataManager.LoadAsyncGameData( GameDataManager.DataType.NGWord );
 		while( GameDataManager.IsLoadingGameData )
 		{
 			yield return null;

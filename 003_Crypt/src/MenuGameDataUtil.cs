@@ -143,7 +143,7 @@ public class MenuGameDataUtil
 	//==============================================================================
 	public static IEnumerator	SendCoroutineBase<TRequest, TResponse>(System.Func<TRequest> _param, Action<TResponse> _response, Func<TRequest, Net.NetAction> _request_func, Func<Net.ActionResult, TResponse> _response_func, Action<bool> _on_responce, NetTask.GameDataType[] _update_list = null) where TRequest : Net.NetAction.RequestParam where TResponse : Net.ActionResult.Response
 	{
-		Log.PrintNetwork("[SendCoroutineBase][" + typeof(TRequest) + "][" + typeof(TResponse) + "] : Begin", Log.Level.INFO);
+		Log.PrintNetwork("[SendCoroutineBase][" + typeof(TRequest) + "][" + typeof(TResponse) + "] : Begin", Log.Level.Default);
 
 		bool	is_ok = true;
 
@@ -167,7 +167,7 @@ public class MenuGameDataUtil
 			if( (response != null)
 			&&	(response.is_ok == true) )
 			{
-				Log.PrintNetwork("[SendCoroutineBase][" + typeof(TRequest) + "][" + typeof(TResponse) + "] : Success", Log.Level.INFO);
+				Log.PrintNetwork("[SendCoroutineBase][" + typeof(TRequest) + "][" + typeof(TResponse) + "] : Success", Log.Level.Default);
 	
 				if( _response != null )
 				{
@@ -176,7 +176,7 @@ public class MenuGameDataUtil
 			}
 			else
 			{
-				Log.PrintNetwork("[SendCoroutineBase][" + typeof(TRequest) + "][" + typeof(TResponse) + "] : Failed", Log.Level.INFO);
+				Log.PrintNetwork("[SendCoroutineBase][" + typeof(TRequest) + "][" + typeof(TResponse) + "] : Failed", Log.Level.Default);
 			}
 			
 			is_ok = ( response != null ) && response.is_ok;
@@ -258,7 +258,7 @@ public class MenuGameDataUtil
 	public static IEnumerator SyncCommonItemServerToLocal(GDDInventoryStatus.DEL_CATEGORY_BIT _ctgy_bit, Action<bool> _onResponse = null)
 	{
 		Net.GameDataStoredAction.RequestParam_get_gamedata_by_name reqParam = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-		reqParam.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.COMMON_ITEM;
+		reqParam.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.common_item;
 
 		Action<Net.GameDataStoredAction.ResponseParam_get_gamedata_by_name> response = (Net.GameDataStoredAction.ResponseParam_get_gamedata_by_name x) =>
 		{
@@ -313,7 +313,7 @@ public class MenuGameDataUtil
 		// The vehicle code is sent as a 9-digit zero-padded string; for example, 123 becomes
 		// "000000123".
 		Net.ClientContextStoredAction.RequestParam_update_client_context req = new Net.ClientContextStoredAction.RequestParam_update_client_context();
-		req.overwrite_flag = Net.ApiCommonData.ClientContextDataType.BIT_VEHICLE;
+		req.overwrite_flag = Net.ApiCommonData.ClientContextDataType.Vehicle;
 		req.client_context_data.vehicle_info.vehicle_item_cd = _item_id.ToString("d9");
 
 		int task_id = NetTask.Regist(Net.ActionApi.ClientContextStored_update_client_context(req));
@@ -358,7 +358,7 @@ public class MenuGameDataUtil
 		{
 			// マウント用アイテム
 			Net.ClientContextStoredAction.RequestParam_update_client_context req = new Net.ClientContextStoredAction.RequestParam_update_client_context();
-			req.overwrite_flag = Net.ApiCommonData.ClientContextDataType.BIT_VEHICLE;
+			req.overwrite_flag = Net.ApiCommonData.ClientContextDataType.Vehicle;
 			req.client_context_data.vehicle_info.vehicle_item_cd = data.item_id.ToString("d9");
 
 			int task_id = NetTask.Regist(Net.ActionApi.ClientContextStored_update_client_context(req));
@@ -389,7 +389,7 @@ public class MenuGameDataUtil
 			}
 
 			Net.GameDataStoredAction.RequestParam_get_gamedata_by_name		battle_job_req = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-			battle_job_req.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.BATTLE_JOB;
+			battle_job_req.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.battle_job;
 
 			Net.ItemStoredAction.ResponseParam_use_consumption_item		use_res = null;
 			Net.GameDataStoredAction.ResponseParam_get_gamedata_by_name battle_job_res = null;
@@ -446,8 +446,8 @@ public class MenuGameDataUtil
 			}
 
 			Net.GameDataStoredAction.RequestParam_get_gamedata_by_name		progress_status_req = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-			progress_status_req.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.PROGRESS_STATUS;
-			progress_status_req.sub_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataSubType.BOOST_EFFECT;
+			progress_status_req.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.progress_status;
+			progress_status_req.sub_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataSubType.boost_effect;
 
 			Net.ItemStoredAction.ResponseParam_use_consumption_item		use_res = null;
 			Net.GameDataStoredAction.ResponseParam_get_gamedata_by_name progress_status_res = null;
@@ -474,7 +474,7 @@ public class MenuGameDataUtil
 			if( s_NetError == NET_ERROR.NONE )
 			{
 				// ブーストキャンペーン情報を反映させる
-				PlayDataManager.m_date_time_array[(int)PlayDataManager.ST_KEY.BOOST_DEVILS_COIN] = progress_status_res.progress_status.boost_effect.devils_coin.start_at +
+				PlayDataManager.m_date_time_array[(int)PlayDataManager.DATE_TIME.WARLOCK_COIN] = progress_status_res.progress_status.boost_effect.devils_coin.start_at +
 					TimeSpan.FromSeconds(progress_status_res.progress_status.boost_effect.devils_coin.duration);
 
 				PlayDataManager.Save();
@@ -565,7 +565,7 @@ public class MenuGameDataUtil
 		// 特殊処理
 		GDSItemConfig.BaseInfo baseInfo = GameDataManager.ItemConfig.SearchAll(data.item_id);
 		// Mount items are equipped instead of consumed, so the stack is left alone.
-		if( baseInfo != null && baseInfo.item_ctgy == (uint)GameDataCommon.ITEM_CATEGORY.USE_ITEM && baseInfo.item_type == (uint)GameDataCommon.USE_ITEM_TYPE.MOUNT)
+		if( baseInfo != null && baseInfo.item_ctgy == (uint)GDSItemConfig.CATEGORY.IMPORTANT && baseInfo.item_type == (uint)GDSItemConfig.TYPE.RIDE)
 		{
 			bCost = false;
 			PlayDataManager.PlayerData.MountItem = baseInfo.item_id;
@@ -947,7 +947,7 @@ public class MenuGameDataUtil
 				}
 				break;
 			
-			case (uint)GDSShopConfig.CURRENCY_TYPE.CHARGE:
+			case (uint)GDSShopConfig.CURRENCY_TYPE.REAL_MONEY:
 				break;
 			}
 		}
@@ -1210,7 +1210,7 @@ public class MenuGameDataUtil
 	public static IEnumerator	UpdateMonthlyTotal()
 	{
 		Net.GameDataStoredAction.RequestParam_get_gamedata_by_name		req = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-		req.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.CHARGE_STATUS;
+		req.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.charge_status;
 
 		int task_id = NetTask.Regist(Net.ActionApi.GameDataStored_get_gamedata_by_name(req));
 		while(NetTask.IsDone(task_id) == false)
@@ -1279,8 +1279,8 @@ public class MenuGameDataUtil
 	public static IEnumerator GetPurchasedOneTimeProductList( Action<string[]> _onEnd )
 	{
 		Net.GameDataStoredAction.RequestParam_get_gamedata_by_field reqParam = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_field();
-		reqParam.gamedata_field_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_field.GameDataFieldType.CHARGE_STATUS;
-		reqParam.charge_status.type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_field.ReqChargeStatusInfo.Type.ONE_TIME_CHARGE_LIST;
+		reqParam.gamedata_field_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_field.GameDataFieldType.charge_status;
+		reqParam.charge_status.type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_field.ReqChargeStatusInfo.Type.purchased_one_time_products;
 
 		int task_id = NetTask.Regist(	Net.ActionApi.GameDataStored_get_gamedata_by_field(reqParam));
 		while(NetTask.IsDone(task_id) == false)
@@ -1610,7 +1610,7 @@ public class MenuGameDataUtil
 		s_NetError = ( res != null && res.is_ok == true ) ? NET_ERROR.NONE : NET_ERROR.ERROR;
 		// The already-remakable error is treated as success. No ticket is removed locally, and the
 		// error state is cleared.
-		if( s_NetError == NET_ERROR.ERROR && res != null && res.error_code == NetErrorCode.ErrorCode.CHARGE_ALREADY_REMAKABLE)
+		if( s_NetError == NET_ERROR.ERROR && res != null && res.error_code == NetErrorCode.ErrorCode.charge_already_remakable)
 		{
 			Debug.Log("UseCharacterRemakeTicket " + "charge_alreay_remakable");
 			s_NetError = NET_ERROR.NONE;
@@ -1655,10 +1655,10 @@ public class MenuGameDataUtil
 
 		// 消費アイテム
 		GDDInventoryAggregate agg_consume = new GDDInventoryAggregate();
-		agg_consume.Make(GDDInventoryAggregate.INVAGG_TYPE.INDIVID | GDDInventoryAggregate.INVAGG_TYPE.ALL);
+		agg_consume.Make(GDDInventoryAggregate.INVAGG_TYPE.ALL);
 
 		GDDInventoryAggregate agg_over_consume = new GDDInventoryAggregate();
-		agg_over_consume.Make(GDDInventoryAggregate.INVAGG_TYPE.OVERFLOW | GDDInventoryAggregate.INVAGG_TYPE.ALL);
+		agg_over_consume.Make(GDDInventoryAggregate.INVAGG_TYPE.OVER | GDDInventoryAggregate.INVAGG_TYPE.ALL);
 
 		// The consume array holds the individual entries first, then the overflow entries, offset
 		// by consume_num.
@@ -1684,10 +1684,10 @@ public class MenuGameDataUtil
 
 		// 装備品
 		GDDInventoryAggregate agg_equip = new GDDInventoryAggregate();
-		agg_equip.Make(GDDInventoryAggregate.INVAGG_TYPE.EQUIP | GDDInventoryAggregate.INVAGG_TYPE.ALL);
+		agg_equip.Make(GDDInventoryAggregate.INVAGG_TYPE.ALL);
 
 		GDDInventoryAggregate agg_over_equip = new GDDInventoryAggregate();
-		agg_over_equip.Make(GDDInventoryAggregate.INVAGG_TYPE.EQUIP | GDDInventoryAggregate.INVAGG_TYPE.ALL);
+		agg_over_equip.Make(GDDInventoryAggregate.INVAGG_TYPE.OVER | GDDInventoryAggregate.INVAGG_TYPE.ALL);
 
 		int total_equip_num = agg_equip.DataList.Length + agg_over_equip.DataList.Length;
 
@@ -1822,9 +1822,9 @@ public class MenuGameDataUtil
 
 					// For confirm-type messages, anything not in the received state counts as
 					// unread, unless it has expired. In that case the stored read flag decides.
-					if( data.message_kind == (int)GameDataCommon.MESSAGE_KIND.CONFIRM )
+					if( data.message_kind == (int)Net.MasterDiffsAction.MessageInfo.MessageKind.Gift )
 					{
-						if(	rec_list_res.message_list[i].state != Net.GiftStoredAction.MessageInfo.State.ReceiveStatus_received )
+						if(	rec_list_res.message_list[i].state == Net.GiftStoredAction.MessageInfo.State.Receive )
 						{
 							is_read = true;
 						}
@@ -1892,11 +1892,11 @@ public class MenuGameDataUtil
 				for(int i = 0;i < res.present_info_list.Length;++i)
 				{
 					uint item_id = 0;
-					if( res.present_info_list[i].item_type == Net.ApiCommonData.ItemKind.CONSUMPTION )
+					if( res.present_info_list[i].item_type == Net.ApiCommonData.ItemKind.Consumption )
 					{
 						item_id = (uint)res.present_info_list[i].consume.item_cd;
 					}
-					else if( res.present_info_list[i].item_type == Net.ApiCommonData.ItemKind.EQUIPMENT )
+					else if( res.present_info_list[i].item_type == Net.ApiCommonData.ItemKind.Equipment )
 					{
 						item_id = (uint)res.present_info_list[i].equipment.equip_id;
 					}
@@ -1973,11 +1973,11 @@ public class MenuGameDataUtil
 			for(int i = 0;i < res.present_info_list.Length;++i)
 			{
 				uint item_id = 0;
-				if( res.present_info_list[i].item_type == Net.ApiCommonData.ItemKind.CONSUMPTION )
+				if( res.present_info_list[i].item_type == Net.ApiCommonData.ItemKind.Consumption )
 				{
 					item_id = (uint)res.present_info_list[i].consume.item_cd;
 				}
-				else if( res.present_info_list[i].item_type == Net.ApiCommonData.ItemKind.EQUIPMENT )
+				else if( res.present_info_list[i].item_type == Net.ApiCommonData.ItemKind.Equipment )
 				{
 					item_id = (uint)res.present_info_list[i].equipment.equip_id;
 				}
@@ -2044,16 +2044,16 @@ public class MenuGameDataUtil
 		switch( _bag_extend )
 		{
 		case GDDPlayerData.BAG_EXTEND.NORMAL:
-			req.target = Net.ApiCommonData.ItemExtraFrameType.POUCH_CONSUME;
+			req.target = Net.ApiCommonData.ItemExtraFrameType.max_pouch_consumption;
 			break;
 		case GDDPlayerData.BAG_EXTEND.EQUIP:
-			req.target = Net.ApiCommonData.ItemExtraFrameType.POUCH_EQUIP;
+			req.target = Net.ApiCommonData.ItemExtraFrameType.max_pouch_equipment;
 			break;
 		case GDDPlayerData.BAG_EXTEND.BANK_NORMAL:
-			req.target = Net.ApiCommonData.ItemExtraFrameType.STORAGE_ITEM;
+			req.target = Net.ApiCommonData.ItemExtraFrameType.max_storage_consumption;
 			break;
 		case GDDPlayerData.BAG_EXTEND.BANK_EQUIP:
-			req.target = Net.ApiCommonData.ItemExtraFrameType.STORAGE_EQUIP;
+			req.target = Net.ApiCommonData.ItemExtraFrameType.max_storage_equipment;
 			break;
 		}
 
@@ -2121,7 +2121,7 @@ public class MenuGameDataUtil
 			()=>
 			{
 				Net.BattleJobStoredAction.RequestParam_change req = new Net.BattleJobStoredAction.RequestParam_change();
-				req.job = _job;
+				req.job = (Net.ApiCommonData.JobType)_job;
 
 				return req;
 			},
@@ -2149,7 +2149,7 @@ public class MenuGameDataUtil
 			()=>
 			{
 				Net.BattleJobStoredAction.RequestParam_prepare_change req = new Net.BattleJobStoredAction.RequestParam_prepare_change();
-				req.job = _job;
+				req.job = (Net.ApiCommonData.JobType)_job;
 
 				return req;
 			},
@@ -2259,11 +2259,11 @@ public class MenuGameDataUtil
 		Net.ApiCommonData.RuneType rune_type;
 		if( GDSItemConfig.GetCategory(_rune_id) == GDSItemConfig.CATEGORY.SKILL_RUNE )
 		{
-			rune_type = Net.ApiCommonData.RuneType.ACTIVE;
+			rune_type = Net.ApiCommonData.RuneType.Skill;
 		}
 		else
 		{
-			rune_type = Net.ApiCommonData.RuneType.PASSIVE;
+			rune_type = Net.ApiCommonData.RuneType.Ability;
 		}
 
 		bool	result = true;
@@ -2311,7 +2311,7 @@ public class MenuGameDataUtil
 	//==============================================================================
 	public static IEnumerator	SendRuneLearnCoroutine(Net.ApiCommonData.RuneType _rune_type, uint _rune_id, Action<bool> _onResponce)
 	{
-		if( _rune_type == Net.ApiCommonData.RuneType.ACTIVE )
+		if( _rune_type == Net.ApiCommonData.RuneType.Skill )
 		{
 			return SendCoroutineBase<Net.RuneStoredAction.RequestParam_learn_active_rune, Net.RuneStoredAction.ResponseParam_learn_active_rune>
 			(
@@ -2477,7 +2477,7 @@ public class MenuGameDataUtil
 		// with the server.
 		if( (res != null)
 		&& (	(res.is_ok == true)
-			||	(res.error_code == NetErrorCode.ErrorCode.FELLOW_WARNING_ALREADY_EXCLUDE))
+			||	(res.error_code == NetErrorCode.ErrorCode.fellow_target_missing))
 		)
 		{
 			PlayDataManager.PlayerData.RemovePartyMember(_idx);
@@ -2813,7 +2813,7 @@ public class MenuGameDataUtil
 
 		// クエストステータス
 		Net.GameDataStoredAction.RequestParam_get_gamedata_by_name quest_status_request = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-		quest_status_request.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.QUEST_STATUS;
+		quest_status_request.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.quest_status;
 
 		Net.GameDataStoredAction.ResponseParam_get_gamedata_by_name responce = null;
 
@@ -3182,47 +3182,47 @@ public class MenuGameDataUtil
 
                 if( PlayDataManager.DungeonStatus.DungeonHaunt.IsEnable == true ) 
                 {
-                    request_param.event_kind = Net.ApiCommonData.EncountEventType.DEN;
+                    request_param.event_kind = Net.ApiCommonData.EncountEventType.Den;
 
                     DungeonState dungeonState_t = PlayDataManager.DungeonStatus.CurrentDungeonState;
-                    if( (int)dungeonState_t.CurrentPoint.Encount == (int)DungeonPoint.ENCOUNT_TYPE.BOSS )
+                    if( (int)dungeonState_t.CurrentPoint.Encount == (int)DungeonEncountType.BossEncount )
                     {
-                        request_param.event_kind = Net.ApiCommonData.EncountEventType.DEN_BOSS;
+                        request_param.event_kind = Net.ApiCommonData.EncountEventType.DenBoss;
                     }
                     
                     // ミミック系のみ
                     if( _is_mimic == true )
                     {
-                        request_param.event_kind = Net.ApiCommonData.EncountEventType.MIMIC;
+                        request_param.event_kind = Net.ApiCommonData.EncountEventType.TreasureBox;
                     }
 
                     request_param.object_id = (int)PlayDataManager.DungeonStatus.DungeonHaunt.ObjKey;
                 }
                 else
                 {
-                    request_param.event_kind = Net.ApiCommonData.EncountEventType.NORMAL;
+                    request_param.event_kind = Net.ApiCommonData.EncountEventType.Normal;
 
                     DungeonState dungeonState_t = PlayDataManager.DungeonStatus.CurrentDungeonState;
-                    if( (int)dungeonState_t.CurrentPoint.Encount == (int)DungeonPoint.ENCOUNT_TYPE.BOSS )
+                    if( (int)dungeonState_t.CurrentPoint.Encount == (int)DungeonEncountType.BossEncount )
                     {
                         if( (int)dungeonState_t.CurrentCourse.CourseType == (int)GDSDungeonConfig.Course.COURSE_TYPE.COURCE_TYPE_AFTER ) // ランクボス
                         {
-                            request_param.event_kind = Net.ApiCommonData.EncountEventType.DG_EV_RANK_BOSS;
+                            request_param.event_kind = Net.ApiCommonData.EncountEventType.RankBoss;
                         }
                         else if( (int)dungeonState_t.CurrentCourse.CourseType == (int)GDSDungeonConfig.Course.COURSE_TYPE.COURCE_TYPE_CUSTOM_EVENT ) // ブロックボス
                         {
-                            request_param.event_kind = Net.ApiCommonData.EncountEventType.DG_EV_ROUTE_BOSS;
+                            request_param.event_kind = Net.ApiCommonData.EncountEventType.SubBoss;
                         }
                         else // ルートボス
                         {
-                            request_param.event_kind = Net.ApiCommonData.EncountEventType.DG_BOSS;
+                            request_param.event_kind = Net.ApiCommonData.EncountEventType.GrandBoss;
                         }
                     }
                     
                     // ミミック系のみ
                     if( _is_mimic == true )
                     {
-                        request_param.event_kind = Net.ApiCommonData.EncountEventType.MIMIC;
+                        request_param.event_kind = Net.ApiCommonData.EncountEventType.TreasureBox;
                     }
                 }
 
@@ -3232,11 +3232,11 @@ public class MenuGameDataUtil
 			}
 			else
 			{
-                request_param.event_kind = Net.ApiCommonData.EncountEventType.NORMAL;
+                request_param.event_kind = Net.ApiCommonData.EncountEventType.Normal;
 			
 				if( _is_mimic == true )
 				{
-                	request_param.event_kind = Net.ApiCommonData.EncountEventType.MIMIC;
+                	request_param.event_kind = Net.ApiCommonData.EncountEventType.TreasureBox;
 				}
 			}
 
@@ -3352,45 +3352,45 @@ public class MenuGameDataUtil
 			DungeonState dungeonState = PlayDataManager.DungeonStatus.CurrentDungeonState;
 			int floor = dungeonState.CurrentCourse.GetPlaceIndex(dungeonState.CurrentPointId) + 1;
 			request_param.floor = floor;
-			request_param.event_kind = Net.ApiCommonData.EncountEventType.DEN;
+			request_param.event_kind = Net.ApiCommonData.EncountEventType.Den;
 			// The last point before the end of the course counts as the boss floor.
 			if( floor == dungeonState.CurrentCourse.PointList.Length - 1 )
 			{
-				request_param.event_kind = Net.ApiCommonData.EncountEventType.DEN_BOSS;
+				request_param.event_kind = Net.ApiCommonData.EncountEventType.DenBoss;
 			}
 			request_param.object_id = (int)PlayDataManager.DungeonStatus.DungeonHaunt.ObjKey;
 		}
-		else if( map_type == GDSMapConfig.MAP_TYPE.DUNGEON || map_type == GDSMapConfig.MAP_TYPE.DUNGEON_EVENT )
+		else if( map_type == GDSMapConfig.MAP_TYPE.DUNGEON || map_type == GDSMapConfig.MAP_TYPE.STORY_HAUNT )
 		{
 			DungeonState dungeonState = PlayDataManager.DungeonStatus.CurrentDungeonState;
 			int floor = dungeonState.CurrentCourse.GetPlaceIndex(dungeonState.CurrentPointId) + 1;
 			request_param.floor = floor;
-			request_param.event_kind = Net.ApiCommonData.EncountEventType.NORMAL;
+			request_param.event_kind = Net.ApiCommonData.EncountEventType.Normal;
 			if( floor == dungeonState.CurrentCourse.PointList.Length - 1 )
 			{
 				if( (int)dungeonState.CurrentCourse.CourseType == (int)GDSDungeonConfig.Course.COURSE_TYPE.COURCE_TYPE_AFTER ) // ランクボス
 				{
-					request_param.event_kind = Net.ApiCommonData.EncountEventType.DG_EV_RANK_BOSS;
+					request_param.event_kind = Net.ApiCommonData.EncountEventType.RankBoss;
 				}
 				else if( (int)dungeonState.CurrentCourse.CourseType == (int)GDSDungeonConfig.Course.COURSE_TYPE.COURCE_TYPE_CUSTOM_EVENT ) // ブロックボス
 				{
-					request_param.event_kind = Net.ApiCommonData.EncountEventType.DG_EV_ROUTE_BOSS;
+					request_param.event_kind = Net.ApiCommonData.EncountEventType.SubBoss;
 				}
 				else // ルートボス
 				{
-					request_param.event_kind = Net.ApiCommonData.EncountEventType.DG_BOSS;
+					request_param.event_kind = Net.ApiCommonData.EncountEventType.GrandBoss;
 				}
 			}
 		}
 		else
 		{
-			request_param.event_kind = Net.ApiCommonData.EncountEventType.NORMAL;
+			request_param.event_kind = Net.ApiCommonData.EncountEventType.Normal;
 		}
 
 		// A mimic enemy overrides every other event kind.
 		if( is_mimic == true )
 		{
-			request_param.event_kind = Net.ApiCommonData.EncountEventType.MIMIC;
+			request_param.event_kind = Net.ApiCommonData.EncountEventType.TreasureBox;
 		}
 
 		// 主人公
@@ -3612,7 +3612,7 @@ public class MenuGameDataUtil
         Net.GameDataStoredAction.RequestParam_get_gamedata_by_name request_prm = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
 
         {
-            request_prm.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.ACTOR_STATUS;
+            request_prm.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.gold;
         }
 
         int task_id = NetTask.Regist(Net.ActionApi.GameDataStored_get_gamedata_by_name(request_prm));
@@ -3738,7 +3738,7 @@ public class MenuGameDataUtil
 		{
             // 送信データのセット
             {
-                request_prm.overwrite_flag = Net.ApiCommonData.ClientContextDataType.BIT_ENEMY_DEFEAT;
+                request_prm.overwrite_flag = Net.ApiCommonData.ClientContextDataType.EnemyDefeat;
                 request_prm.client_context_data.enemy_defeat = _enemy_hunt;
             }
 		}
@@ -3769,7 +3769,7 @@ public class MenuGameDataUtil
         Net.GameDataStoredAction.RequestParam_get_gamedata_by_name request_prm = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
 
         {
-            request_prm.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.PROGRESS_STATUS;
+            request_prm.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.progress_status;
         }
 
 
@@ -3840,7 +3840,7 @@ public class MenuGameDataUtil
 	{
 		Net.ActionTask net_task = new Net.ActionTask();
 		Net.ClientContextStoredAction.RequestParam_update_client_context req = new Net.ClientContextStoredAction.RequestParam_update_client_context();
-		req.overwrite_flag = Net.ApiCommonData.ClientContextDataType.BIT_VEHICLE;
+		req.overwrite_flag = Net.ApiCommonData.ClientContextDataType.Vehicle;
 		req.client_context_data.vehicle_info.vehicle_item_cd = PlayDataManager.PlayerData.MountItem.ToString("d9");
 
 		int task_id = NetTask.Regist(Net.ActionApi.ClientContextStored_update_client_context(req));
@@ -4103,7 +4103,7 @@ public class MenuGameDataUtil
 		Net.DungeonOpenStoredAction.RequestParam_get_route	request = new Net.DungeonOpenStoredAction.RequestParam_get_route();
 		request.dungeon_id	= (int)_map_id;
 		request.rank		= GDSDungeonConfig.Rank.GetLv(_rank_id);
-		request.type		= GDSDungeonConfig.Rank.IsEvent(_rank_id) ? Net.ApiCommonData.DungeonType.DUNGEON_TYPE_EVENT : Net.ApiCommonData.DungeonType.DUNGEON_TYPE_NORMAL;
+		request.type		= GDSDungeonConfig.Rank.IsEvent(_rank_id) ? Net.ApiCommonData.DungeonType.Event : Net.ApiCommonData.DungeonType.Normal;
 		Net.DungeonOpenStoredAction.ResponseParam_get_route	response = null;
 
 		return SendCoroutineBase<Net.DungeonOpenStoredAction.RequestParam_get_route, Net.DungeonOpenStoredAction.ResponseParam_get_route>
@@ -4135,7 +4135,7 @@ public class MenuGameDataUtil
 		Net.DungeonOpenStoredAction.RequestParam_get_floor	request = new Net.DungeonOpenStoredAction.RequestParam_get_floor();
 		request.dungeon_id	= (int)_map_id;
 		request.rank		= GDSDungeonConfig.Rank.GetLv(_rank_id);
-		request.type		= GDSDungeonConfig.Rank.IsEvent(_rank_id) ? Net.ApiCommonData.DungeonType.DUNGEON_TYPE_EVENT : Net.ApiCommonData.DungeonType.DUNGEON_TYPE_NORMAL;
+		request.type		= GDSDungeonConfig.Rank.IsEvent(_rank_id) ? Net.ApiCommonData.DungeonType.Event : Net.ApiCommonData.DungeonType.Normal;
 		request.route_number= _point_no;
 		Net.DungeonOpenStoredAction.ResponseParam_get_floor	response = null;
 
@@ -4169,7 +4169,7 @@ public class MenuGameDataUtil
 		Net.DungeonOpenStoredAction.RequestParam_get_perfect_complete_bonus request = new Net.DungeonOpenStoredAction.RequestParam_get_perfect_complete_bonus();
 		request.dungeon_id	= (int)_map_id;
 		request.rank		= GDSDungeonConfig.Rank.GetLv(_rank_id);
-		request.type		= GDSDungeonConfig.Rank.IsEvent(_rank_id) ? Net.ApiCommonData.DungeonType.DUNGEON_TYPE_EVENT : Net.ApiCommonData.DungeonType.DUNGEON_TYPE_NORMAL;
+		request.type		= GDSDungeonConfig.Rank.IsEvent(_rank_id) ? Net.ApiCommonData.DungeonType.Event : Net.ApiCommonData.DungeonType.Normal;
 
 		// Starts as StorageAll and is replaced by the pouch type of the reward, when config data
 		// for it is found.
@@ -4191,7 +4191,7 @@ public class MenuGameDataUtil
 						item_id = ed.drop_item_list[11].item_id;
 					}
 					// カード入手ダイアログの準備
-					if(null != GameDataManager.ItemConfig.SearchEquip( item_id, GameDataCommon.JOB.WARRIOR ))
+					if(null != GameDataManager.ItemConfig.SearchEquip( item_id, GameDataCommon.JOB.SOLDIER ))
 					{
 						gd_type[0] = NetTask.GameDataType.PouchEquipment;
 					}
@@ -4259,7 +4259,7 @@ public class MenuGameDataUtil
 		Net.DungeonBattleStoredAction.RequestParam_rank_boss_reward_lot	request = new Net.DungeonBattleStoredAction.RequestParam_rank_boss_reward_lot();
 		request.dungeon_id	= (int)_map_id;
 		request.rank		= GDSDungeonConfig.Rank.GetLv(_rank_id);
-		request.type		= GDSDungeonConfig.Rank.IsEvent(_rank_id) ? Net.ApiCommonData.DungeonType.DUNGEON_TYPE_EVENT : Net.ApiCommonData.DungeonType.DUNGEON_TYPE_NORMAL;
+		request.type		= GDSDungeonConfig.Rank.IsEvent(_rank_id) ? Net.ApiCommonData.DungeonType.Event : Net.ApiCommonData.DungeonType.Normal;
 
 		return SendCoroutineBase<Net.DungeonBattleStoredAction.RequestParam_rank_boss_reward_lot, Net.DungeonBattleStoredAction.ResponseParam_rank_boss_reward_lot>
 		(
@@ -4286,7 +4286,7 @@ public class MenuGameDataUtil
 		Net.DungeonBattleStoredAction.RequestParam_route_boss_reward_lot	request = new Net.DungeonBattleStoredAction.RequestParam_route_boss_reward_lot();
 		request.dungeon_id	= (int)_map_id;
 		request.rank		= GDSDungeonConfig.Rank.GetLv(_rank_id);
-		request.type		= GDSDungeonConfig.Rank.IsEvent(_rank_id) ? Net.ApiCommonData.DungeonType.DUNGEON_TYPE_EVENT : Net.ApiCommonData.DungeonType.DUNGEON_TYPE_NORMAL;
+		request.type		= GDSDungeonConfig.Rank.IsEvent(_rank_id) ? Net.ApiCommonData.DungeonType.Event : Net.ApiCommonData.DungeonType.Normal;
 
 		return SendCoroutineBase<Net.DungeonBattleStoredAction.RequestParam_route_boss_reward_lot, Net.DungeonBattleStoredAction.ResponseParam_route_boss_reward_lot>
 		(
@@ -4330,7 +4330,7 @@ public class MenuGameDataUtil
 		Net.DungeonBattleStoredAction.RequestParam_route_give_up request = new Net.DungeonBattleStoredAction.RequestParam_route_give_up();
 		request.dungeon_id	= (int)_map_id;
 		request.rank		= GDSDungeonConfig.Rank.GetLv(_rank_id);
-		request.type		= GDSDungeonConfig.Rank.IsEvent(_rank_id) ? Net.ApiCommonData.DungeonType.DUNGEON_TYPE_EVENT : Net.ApiCommonData.DungeonType.DUNGEON_TYPE_NORMAL;
+		request.type		= GDSDungeonConfig.Rank.IsEvent(_rank_id) ? Net.ApiCommonData.DungeonType.Event : Net.ApiCommonData.DungeonType.Normal;
 		request.pointer_stone = _is_continue;
 
 		return SendCoroutineBase<Net.DungeonBattleStoredAction.RequestParam_route_give_up, Net.DungeonBattleStoredAction.ResponseParam_route_give_up>
@@ -4625,7 +4625,7 @@ public class MenuGameDataUtil
 		GnUtil.PlayerDataToEquipmentInfo( PlayDataManager.PlayerData, ref req );
 
 		// The helmet visibility is set after the equipment copy.
-		req.head_visible_type = PlayDataManager.PlayerData.PlayerStatus.HelmVisible;
+		req.head_visible_type = (Net.ApiCommonData.AvatartInfo.HeadVisibleType)PlayDataManager.PlayerData.PlayerStatus.HelmVisible;
 
 		return req;
 	}

@@ -202,7 +202,7 @@ public class MenuGet : MonoBehaviour
             _label.text = now_num.ToString();
             
 
-            SoundManager.Play( SND_TYP.BASE, 30190 );
+            SoundManager.Play( SND_TYP.SE, 30190 );
 
             yield return null;
         }

@@ -291,7 +291,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 			if(icon != null && icon.ItemInfo != null) {
 				int aggNum = 0;
 				if( node.ObjectIndex >= 0 && node.ObjectIndex < ItemInfo.Length && ItemInfo[node.ObjectIndex].m_inventory_data != null ) {
-					aggNum = ItemInfo[node.ObjectIndex].m_inventory_data.stack_num;
+					aggNum = (int)ItemInfo[node.ObjectIndex].m_inventory_data.stack_num;
 				}
 				// -1 tells the icon to hide the count for items whose stock is not shown.
 				if(!MenuUtil.IsItemStockNumView(icon.ItemInfo) ) {

@@ -94,7 +94,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
                     // 消されているはずだけど保険
                     if (m_main.TempTidyObject != null)
                     {
-                        DestroyImmediate(m_main.TempTidyObject.gameObject);
+                        GameObject.DestroyImmediate(m_main.TempTidyObject.gameObject);
                         m_main.TempTidyObject = null;
                     }
 
@@ -335,7 +335,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
         // 最後に移動する
         yield return null;
 
-        DestroyImmediate(temp_obj);
+        GameObject.DestroyImmediate(temp_obj);
 
         yield break;
     }
@@ -450,7 +450,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
         // 最後に移動する
         yield return null;
 
-        DestroyImmediate(temp_obj);
+        GameObject.DestroyImmediate(temp_obj);
 
         yield break;
     }
@@ -553,8 +553,8 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 
         // Destroy is deferred to the end of the frame, unlike the DestroyImmediate calls in the
         // other animations.
-        Destroy(src_temp_obj);
-        Destroy(dest_temp_obj);
+        GameObject.Destroy(src_temp_obj);
+        GameObject.Destroy(dest_temp_obj);
 
         yield break;
     }
@@ -792,7 +792,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
         // TempTidyObjectを削除
         if (m_main.TempTidyObject != null)
         {
-            DestroyImmediate(m_main.TempTidyObject.gameObject);
+            GameObject.DestroyImmediate(m_main.TempTidyObject.gameObject);
             m_main.TempTidyObject = null;
         }
 

@@ -46,7 +46,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop {
 			// アイテム使用処理
 			if ( m_CurrentItemInfo.m_inventory_data != null ) {
 				MenuNetBehaviour op = new MenuNetBehaviour( m_main.gameObject );
-				op.Run( MenuGameDataUtil.UseItemCoroutine( m_CurrentItemInfo.m_inventory_data.handle ) );
+				op.Run( MenuGameDataUtil.UseItemCoroutine( m_CurrentItemInfo.m_inventory_data.handle, null ) );
 				while ( op.CheckBusy() ) {
 					yield return null;
 				}

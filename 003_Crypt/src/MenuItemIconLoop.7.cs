@@ -554,7 +554,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 
 					item_equip				= new Net.ApiCommonData.ItemEquip();
 					item_equip.equip_id		= ( int )base_info.item_id;
-					item_equip.id			= ( int )eq_data.SrvID.Value;
+					item_equip.id			= eq_data.SrvID.Value;
 					item_equip.plus			= eq_data.item_lv;
 					item_equip.brand		= eq_data.producer_name;
 					item_equip.player		= eq_data.producer_code;

@@ -192,7 +192,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 		return false;
 	}
 	
-	public virtual void OnRebuildItem( bool _bKeepVirtualArea )
+	public virtual void OnRebuildItem( bool _bKeepVirtualArea = false )
 	{
 		// Old icons are removed before the conveyor callbacks are rebound and Reset runs, so
 		// RemoveIcon never sees icons from a previous build.

@@ -143,7 +143,7 @@ public class MenuMake : MainMenuBase
 		s_from_no_mainstatus = !MenuMainStatus.IsEnableMenu();
 		MenuMainStatus.EnableMenu();
 		
-		MenuBoost.SetPreset(MenuBoost.Preset.MENU);
+		MenuBoost.SetPreset(MenuBoost.Preset.Make);
 		
         // レシピ検索の場合、この処理は行わない.
         if (IsRecipeSearch) {
@@ -285,7 +285,7 @@ public class MenuMake : MainMenuBase
         // while the puzzle is active.
         m_root[(int)m_cur_sub].ResumeFromPuzzle(_result);
         
-        MenuBoost.SetPreset(MenuBoost.Preset.MENU);
+        MenuBoost.SetPreset(MenuBoost.Preset.Make);
         MenuBoost.SetVisible(true, true);
 		
         MenuFade.PlayFadeIn(true, MenuFade.FadeDepth.Top);
@@ -401,7 +401,7 @@ public class MenuMake : MainMenuBase
         {
         case MakeSubMenu.Make:
             
-            param.SelectMode = DefMenuItemScript.SELECT_MODE.EFF;
+            param.SelectMode = DefMenuItemScript.SELECT_MODE.RECIPE_MATERIAL_SELECT;
             param.BaseItemId = _item_id;
             
             // In Make, the handles already in use are excluded so one item cannot be chosen twice.
@@ -419,10 +419,10 @@ public class MenuMake : MainMenuBase
             if(_used_handle == null ||
                _used_handle.Length == 0)
             {
-                param.SelectMode = DefMenuItemScript.SELECT_MODE.BASE;
+                param.SelectMode = DefMenuItemScript.SELECT_MODE.RECIPE_BASE_SELECT;
             }
             else {
-                param.SelectMode = DefMenuItemScript.SELECT_MODE.MATERIAL;
+                param.SelectMode = DefMenuItemScript.SELECT_MODE.RECIPE_MERGE;
                 param.BaseItemHandle = _used_handle[0];
             }
             
@@ -432,10 +432,10 @@ public class MenuMake : MainMenuBase
             if(_used_handle == null ||
                _used_handle.Length == 0)
             {
-                param.SelectMode = DefMenuItemScript.SELECT_MODE.BASE;
+                param.SelectMode = DefMenuItemScript.SELECT_MODE.RECIPE_BASE_SELECT;
             }
             else {
-                param.SelectMode = DefMenuItemScript.SELECT_MODE.BP_ADD;
+                param.SelectMode = DefMenuItemScript.SELECT_MODE.RECIPE_COMPOSITE;
                 param.BaseItemHandle = _used_handle[0];
             }
             

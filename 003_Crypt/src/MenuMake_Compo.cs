@@ -403,7 +403,7 @@ public class MenuMake_Compo : MenuManagerBase
 		m_use_item_info[0].m_equip_data.SrvID.Value,
 		m_use_item_info[1].m_equip_data.SrvID.Value,
 		ProductionStoredAction.PuzzleResult.Success,
-		ProductionStoredAction.Roulette.Tertiary,
+		ProductionStoredAction.Roulette.Up_3,
 		delegate(bool _result, ProductionStoredAction.ResponseParam_composit _rep){
 			result = _result;
 		} ), null );
@@ -1077,7 +1077,7 @@ public class MenuMake_Compo : MenuManagerBase
 		m_is_levelup = false;
 
 		//主人公の装備.
-		GDSItemConfig.EquipInfo item_equip = GameDataManager.ItemConfig.SearchEquip( m_use_item_info[0].m_item_id, GameDataCommon.JOB.PC );
+		GDSItemConfig.EquipInfo item_equip = GameDataManager.ItemConfig.SearchEquip( m_use_item_info[0].m_item_id );
 		if( item_equip != null ) {
 			//装備の基本情報.
 			MenuUtil.SetupMenuItemLabel( m_base_item_name, item_equip, m_use_item_info[0].m_equip_data.item_lv, false );

@@ -278,7 +278,7 @@ public class MenuMake_RecipeCard : MenuManagerBase
 
 		// The panel and its cover are the objects animated by the open event.
 		GameObject[] act_obj = { m_panel.gameObject, m_panel_cover.gameObject };
-		MenuEventManager.ExecEvent( MenuEventManager.EventType.OPEN_MENU_PRE, gameObject, act_obj );
+		MenuEventManager.ExecEvent( MenuEventManager.EventType.OPEN_MENU_PRE, gameObject, act_obj, null );
 	}
 
 	//=========================================================================
@@ -422,7 +422,7 @@ public class MenuMake_RecipeCard : MenuManagerBase
 		string text = GameDataManager.SearchSystemTextString( "make_menu_not_have_tool", _make_type );
 		msg_win.WinText.text = text;
 		msg_win.IsUseBackDark = false;
-		SoundManager.Play( SND_TYP.SYS, 20070 );
+		SoundManager.Play( SND_TYP.SE, 20070 );
 		// Waits until the message window closes before destroying it and restoring the cover.
 		yield return m_coroutiner.StartChild( msg_win.ShowWindow(false) );
 		
@@ -475,7 +475,7 @@ public class MenuMake_RecipeCard : MenuManagerBase
 				}
 			}
 			// 作成開始
-			menu_make.OnRunPuzzle( m_recipe_info.make_condition[0].type, ref m_use_item_info, m_target_info.item_id, m_consume_cp, (int)m_recipe_info.recipe_id, material_sum );
+			menu_make.OnRunPuzzle( m_recipe_info.make_condition[0].type, ref m_use_item_info, m_target_info.item_id, m_consume_cp, (int)m_recipe_info.recipe_id, material_sum, 0 );
 		}
 	}
 
@@ -513,7 +513,7 @@ public class MenuMake_RecipeCard : MenuManagerBase
 			return;
 		}
 		// Either a completed puzzle or a recipe already made shows the target plate in full color.
-		if( (_result == PuzzleManager.Result.Complete) || PlayDataManager.PlayerData.IsMakedRecipe( (int)m_recipe_item_info.item_id ) ){
+		if( (_result == PuzzleManager.Result.Success) || PlayDataManager.PlayerData.IsMakedRecipe( (int)m_recipe_item_info.item_id ) ){
 			// アイテムアイコン設定
 			MenuUtil.SetupItemPlate( m_trg_item_bg, m_target_info );
 			m_trg_item_icon.color = Color.white;
@@ -571,7 +571,7 @@ public class MenuMake_RecipeCard : MenuManagerBase
 	private void ViewItemStatus( object _param )
 	{
 		int seid = GameDataManager.SoundData.SearchSEID( "se_sys_ok" );
-		SoundManager.Play( SND_TYP.SYS, seid );
+		SoundManager.Play( SND_TYP.SE, seid );
 
 		object[] param = (object[])_param;
 		MenuEventManager.CheckParamNum( ref param, 1 );

@@ -933,7 +933,7 @@ public class MenuMake_SubMake : MenuMake_SubBase
 	public override void ResumeFromPuzzle(PuzzleManager.Result _result)
 	{
 		//	入手済みの要素を制限
-		if (_result == PuzzleManager.Result.SUCCESS ) {
+		if (_result == PuzzleManager.Result.Success ) {
 			// A made important recipe cannot be made again, so its row is invalidated before the
 			// list rebuilds.
 			if (GDSItemConfig.GetCategory((uint)m_recipe_id_list[m_recipe_card_idx]) == GDSItemConfig.CATEGORY.RECIPE_IMPORTANT) {
@@ -968,7 +968,7 @@ public class MenuMake_SubMake : MenuMake_SubBase
 		}
 
 		//	入手済みの場合は、このレシピカードを消去
-		if (_result == PuzzleManager.Result.SUCCESS ) {
+		if (_result == PuzzleManager.Result.Success ) {
 			if (GDSItemConfig.GetCategory((uint)m_recipe_id_list[m_recipe_card_idx]) == GDSItemConfig.CATEGORY.RECIPE_IMPORTANT) {
 				GameManager.DisableUIControl();
 				m_coroutiner.Start(m_recipe_card.Exit(m_coroutiner, "make_menu_delete_recipe"));
@@ -988,7 +988,7 @@ public class MenuMake_SubMake : MenuMake_SubBase
 		while (!NetTask.IsDone(task_id)) yield return null;
 
 		//  response
-		Net.Response				ret = NetTask.GetResult(task_id);
+		Net.ActionResult			ret = NetTask.GetResult(task_id);
 		Net.ProductionStoredAction.ResponseParam_recipe_list res = Net.ActionApi.ProductionStored_recipe_listResponse(ret);
 		NetTask.Unregist(task_id);
 

@@ -470,7 +470,7 @@ public class MenuMyCharaRune : MonoBehaviour
 				    StartCoroutine(Common.Enumerator.TimeAnimation((p, r) => {
 				        float num = Mathf.Lerp((float)now_chip_num, (float)next_chip_num, r);
 				        m_LabelSkillChipNum.text = Mathf.RoundToInt(num).ToString();
-				    }));
+				    }, null, 0.25f));
 
 					rune_info.SetLearned(true);
 					m_RuneSelect.Setup(CharaStatus, m_RuneSelect.CurRuneMode, m_RuneSelect.CurCtrlMode, m_select_slot_idx, GetSlotRuneHandle(m_select_slot_idx), true);

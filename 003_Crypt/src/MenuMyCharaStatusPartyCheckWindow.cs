@@ -218,7 +218,7 @@ public class MenuMyCharaStatusPartyCheckWindow : MonoBehaviour
 		this.m_WindowParent.SetActive(false);
 
 		// 解雇できるならば解雇ウィンドウを表示.
-		if( Result == true && AddEnable == MenuCharaApproach.AddEnableType.ENABLE && PlayDataManager.PlayerData.PartyNum >= 3 ){
+		if( Result == true && AddEnable == MenuCharaApproach.AddEnableType.Enable && PlayDataManager.PlayerData.PartyNum >= 3 ){
 			yield return this.m_coroutine.StartChild( PlayPartyOut( (bool _out)=>{ Result = _out; } ), (Action)null );
 		}
 		// 使うと答えたら.
@@ -248,7 +248,7 @@ public class MenuMyCharaStatusPartyCheckWindow : MonoBehaviour
 			}
 
 			// キャラ追加.
-			if( AddEnable == MenuCharaApproach.AddEnableType.ENABLE ){
+			if( AddEnable == MenuCharaApproach.AddEnableType.Enable ){
 				bool is_ok = false;
 				yield return this.m_coroutine.StartChild( MenuGameDataUtil.AddPartyMember( CharaStatus, HireMoney, (bool b)=>{ is_ok = b; } ), (Action)null );
 				// OnPreFinish gets whether the add worked, while OnFinish below gets only the yes

@@ -249,7 +249,7 @@ public class MenuMyCharaUtility
 		}
 
 		// UI非アクティブ
-		public void SetDisable(bool _is_disable, bool _is_unknown)
+		public void SetDisable(bool _is_disable, bool _is_unknown = false)
 		{
 			// Every field is optional here, so each one is null-checked.
 			if (_is_disable) {

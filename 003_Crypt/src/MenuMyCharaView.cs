@@ -325,7 +325,7 @@ public class MenuMyCharaView : MonoBehaviour
 		GDSItemConfig.BaseInfo _item = null;
 		if(data.m_item_status != null)
 		{
-			int item_id = data.m_item_status.item_id;
+			uint item_id = data.m_item_status.item_id;
 
 			_item = GameDataManager.ItemConfig.SearchAll(item_id);
 			plus = data.m_item_status.item_lv;

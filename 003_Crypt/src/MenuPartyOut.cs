@@ -507,7 +507,7 @@ public class MenuPartyOut : MonoBehaviour
 						player_id = _player_id
 					}
 				),
-				retry_override : true
+				_not_show_err : true
 			);
 			while (!NetTask.IsDone(task_id)) yield return null;
 			var res	= Net.ActionApi.FriendStored_want_to_be_friendsResponse(NetTask.GetResult(task_id));

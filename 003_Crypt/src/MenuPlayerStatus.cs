@@ -314,7 +314,7 @@ public class MenuPlayerStatus : MonoBehaviour
 	 * @return	なし
 	 * @brief	アクティブプレイヤー切り替え
 	 */
-	public void ChangeActivePlayer( int _index, bool _is_no_anime )
+	public void ChangeActivePlayer( int _index = -1, bool _is_no_anime = true )
 	{
 		int beforeActivePlayer	= m_activePlayer;
 		m_activePlayer			= _index;

@@ -547,8 +547,8 @@ public class MenuPurpose : MainMenuBase
 
             // On any error the callback returns early and status stays null, so the character view
             // is skipped.
-            if (resp.is_ok == false || resp.error_code != Net.ErrorCode.Success)        { return; }
-            if (resp.game_data.content.job == Net.ApiCommonData.JobType.Invalid)  { return; }
+            if (resp.is_ok == false || resp.error_code != NetErrorCode.ErrorCode.is_ok)        { return; }
+            if (resp.game_data.content.job == Net.ApiCommonData.JobType.General)  { return; }
 
             // 装備情報リスト
             var equip_info = resp.game_data.equipment[(int)resp.game_data.content.job - 1];

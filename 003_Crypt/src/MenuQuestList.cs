@@ -472,7 +472,7 @@ public class MenuQuestList : MainMenuBase
 				item.transform.localPosition = Vector3.zero;
 				item.transform.localScale = Vector3.one;
 
-				QuestListItem.Type type = (m_tab_type == TabType.Todo) ? QuestListItem.Type.Todo: QuestListItem.Type.Normal;
+				QuestListItem.Type type = (m_tab_type == TabType.Todo) ? QuestListItem.Type.Todo: QuestListItem.Type.Quest;
 				item.Setup( m_main.FontSkipM, m_item_data_list[ _idx ], type);
 				item.CallBackObjectClickCardButton = m_main.gameObject;
 

@@ -644,7 +644,7 @@ public class MenuQuickMenu : MainMenuBase {
 
 		m_quest_card_ui.ViewQuestCard(
 			m_quest_data_list[item_idx].quest_id,
-			(m_cur_mode == Mode.QuestList) ? QuestCardUIRoot.ViewType.QUICK_LIST : QuestCardUIRoot.ViewType.QUICK_COMP,
+			(m_cur_mode == Mode.QuestList) ? QuestCardUIRoot.ViewType.QuickMenu : QuestCardUIRoot.ViewType.QuickMenuComp,
 			QuestCardUIRoot.AppearType.SlideL
 		);
 	}

@@ -1,11 +1,26 @@
 using UnityEngine;
 
 /// <summary>
-/// Static front over a single ResourceManager. Every static method goes through m_this, so an
-/// instance must have run Awake before any of them is called.
+/// Static front over a single ResourceManager. Every static method goes through Instance, which
+/// makes the manager object when none has run Awake yet.
 /// </summary>
 public class MenuResourceManager : MonoBehaviour {
     private static MenuResourceManager m_this = null;
+
+    // The scene holds no manager object, so the first static call makes one.
+    private static MenuResourceManager Instance
+    {
+        get
+        {
+            if (m_this == null)
+            {
+                GameObject obj = new GameObject("MenuResourceManager");
+                DontDestroyOnLoad(obj);
+                obj.AddComponent<MenuResourceManager>();
+            }
+            return m_this;
+        }
+    }
 
     public enum Group
     {
@@ -52,7 +67,7 @@ public class MenuResourceManager : MonoBehaviour {
     {
         Log.PrintMenu("[MenuManager] Load：" + _name);
 
-        GDSMenuData.MenuDataInfo info = m_this.SearchMenuDataInfo(_name);
+        GDSMenuData.MenuDataInfo info = Instance.SearchMenuDataInfo(_name);
         if (info != null) 
         { 
             //常駐アイテムは、一回でもロードできていたらロードしない
@@ -71,7 +86,7 @@ public class MenuResourceManager : MonoBehaviour {
        
 
         // Non-stationary items are requested again on every call.
-        return m_this.m_resMngr.LoadResourceRequest(_name, _groupId, GameDataManager.DataType.MenuData);
+        return Instance.m_resMngr.LoadResourceRequest(_name, _groupId, GameDataManager.DataType.MenuData);
     }
 
     public static void RemoveResource(string _name)
@@ -80,7 +95,7 @@ public class MenuResourceManager : MonoBehaviour {
 
         // Stationary items are never removed. Names with no menu data entry still go on to the
         // ResourceManager.
-        GDSMenuData.MenuDataInfo info = m_this.SearchMenuDataInfo(_name);
+        GDSMenuData.MenuDataInfo info = Instance.SearchMenuDataInfo(_name);
         if (info != null)
         {
             //常駐アイテムは削除しない
@@ -91,7 +106,7 @@ public class MenuResourceManager : MonoBehaviour {
             }
         }
 
-        m_this.m_resMngr.RemoveResource(_name);
+        Instance.m_resMngr.RemoveResource(_name);
     }
 
     /// <summary>
@@ -100,22 +115,22 @@ public class MenuResourceManager : MonoBehaviour {
     /// </summary>
     public static void RemoveResourceGroup( int _groupId )
     {
-        m_this.m_resMngr.ClearResourceGroup( _groupId );
+        Instance.m_resMngr.ClearResourceGroup( _groupId );
     }
 
     public static bool IsLoadedResource(string _name)
     {
-        return m_this.m_resMngr.IsResourceLoad(_name);
+        return Instance.m_resMngr.IsResourceLoad(_name);
     }
 
     public static bool IsLoadedResourceAll()
     {
-        return m_this.m_resMngr.IsResourceAllLoad();
+        return Instance.m_resMngr.IsResourceAllLoad();
     }
 
     public static GameObject GetResource(string _name)
     {
-        return m_this.m_resMngr.GetResource(_name);
+        return Instance.m_resMngr.GetResource(_name);
     }
     //生成
     public static GameObject CreateGameObject(string _name)

@@ -29,7 +29,7 @@ public class MenuRoyalRoomLoopEffect : MenuRoyalRoomLoop
     this.m_chara.CameraSlideRate = MenuRoyalRoomLoop.main.TalkCameraSlideRate;
     this.m_chara.IsCameraFourceUpdate = true;
     if (enableBgmFadeOut)
-      SoundManager.PauseBGM(true, new float?(0.5f));
+      SoundManager.PauseBGM(true, 0.5f);
     // UserParam is dereferenced here without a null check, unlike the checks above. Both effects
     // must be loaded before EffectRevival creates them.
     if (MenuRoyalRoomLoop.main.EffectMode == MenuRoyalRoomLoopEffect.Mode.Revival && !MenuRoyalRoomLoop.main.UserParam.is_skip_revive_eff)
@@ -73,7 +73,7 @@ public class MenuRoyalRoomLoopEffect : MenuRoyalRoomLoop
     bool isBgmFadeinEffectEnd = MenuRoyalRoomLoop.main.UserParam != null ? MenuRoyalRoomLoop.main.UserParam.enable_bgm_fadein_effect_end : true;
     if (!isBgmFadeinEffectEnd)
       return;
-    SoundManager.PauseBGM(false, new float?(3f));
+    SoundManager.PauseBGM(false, 3f);
   }
 
   private System.Collections.IEnumerator EffectDivide()

@@ -144,7 +144,7 @@ public class MenuRoyalRoomLoopSecretSelect : MenuRoyalRoomLoop
         component1.MethodName = string.Empty;
         MenuCommonButtonSound component2 = obj.Parent.GetComponent<MenuCommonButtonSound>();
         if ((UnityEngine.Object) component2 != (UnityEngine.Object) null)
-          component2.SoundIDOnClick = (SoundManager.CommonSEEnumID) 20070;
+          component2.SoundIDOnClick = 20070;
       }
     }
     else

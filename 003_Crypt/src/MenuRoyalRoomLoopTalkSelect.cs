@@ -412,9 +412,9 @@ public class MenuRoyalRoomLoopTalkSelect : MenuRoyalRoomLoop
 				if (basei_item != null)
 				{
 					// 実際にくれようとしているアイテムが、最大数を超えていないか.
-					if ((ulong)PlayDataManager.InventoryStatus.GetItemNum((int)basei_item.item_id) + (ulong)res.cmd.arg_item.num < (ulong)basei_item.stack_max)
+					if ((ulong)PlayDataManager.InventoryStatus.GetItemNum(basei_item.item_id) + (ulong)res.cmd.arg_item.num < (ulong)basei_item.stack_max)
 					{
-						INVENTORY_HANDLE[] handles = PlayDataManager.InventoryStatus.AddItem((int)basei_item.item_id, (uint)res.cmd.arg_item.num, ADD_ITEM_ATTR_BIT.NONE);
+						INVENTORY_HANDLE[] handles = PlayDataManager.InventoryStatus.AddItem(basei_item.item_id, (uint)res.cmd.arg_item.num, ADD_ITEM_ATTR_BIT.NONE);
 						if (handles != null)
 						{
 							GDDInventoryStatus.EquipData icon_data								= PlayDataManager.InventoryStatus.GetEquipData(handles[0]);

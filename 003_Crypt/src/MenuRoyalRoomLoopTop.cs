@@ -652,7 +652,7 @@ public class MenuRoyalRoomLoopTop : MenuRoyalRoomLoop
 
         // The got-item window is destroyed before the icon is stored, so the storing animation
         // plays without it.
-        Destroy(menu_get.gameObject);
+        GameObject.Destroy(menu_get.gameObject);
 
         itr = prize.PlayStoringItemSprite(MenuRoyalRoomLoop.main.transform.parent);
         while (itr.MoveNext())
@@ -806,7 +806,7 @@ public class MenuRoyalRoomLoopTop : MenuRoyalRoomLoop
             yield return null;
         }
         // The heal window is destroyed before the result talk.
-        Destroy(heal_win.gameObject);
+        GameObject.Destroy(heal_win.gameObject);
 
         //---
         bool is_result = false;

@@ -200,12 +200,12 @@ public class MenuRoyalRoomScript : MainMenuBase
 		// is taken as the full-bar length, so the scene must hold the bar at full length when
 		// Awake runs.
 		m_fp_bar_max_len = SpriteFpBar.transform.localScale.x;
-		// Each state id is linked to one loop object, so the ids in MenuRoyalRoomLoop.UI_STAT must
+		// Each state id is linked to one loop object, so the ids in MenuRoyalRoomLoop.Loop must
 		// stay one-to-one with these four loops.
-		m_controller.AddLoop( (int)MenuRoyalRoomLoop.UI_STAT.TOP,			m_loop_top			);
-		m_controller.AddLoop( (int)MenuRoyalRoomLoop.UI_STAT.TALK_SELECT,	m_loop_talk_sel		);
-		m_controller.AddLoop( (int)MenuRoyalRoomLoop.UI_STAT.SECRET_SELECT,	m_loop_secret_sel	);
-		m_controller.AddLoop( (int)MenuRoyalRoomLoop.UI_STAT.EFFECT,		m_loop_effect		);
+		m_controller.AddLoop( (int)MenuRoyalRoomLoop.Loop.Top,			m_loop_top			);
+		m_controller.AddLoop( (int)MenuRoyalRoomLoop.Loop.TalkSelect,	m_loop_talk_sel		);
+		m_controller.AddLoop( (int)MenuRoyalRoomLoop.Loop.SecretSelect,	m_loop_secret_sel	);
+		m_controller.AddLoop( (int)MenuRoyalRoomLoop.Loop.Effect,		m_loop_effect		);
 	}
 
 	/// <summary>

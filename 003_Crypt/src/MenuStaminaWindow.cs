@@ -262,8 +262,8 @@ public class MenuStaminaWindow : MonoBehaviour
 		{// HTTP通信
 			bool is_end = false;
 			// The recover type comes from the coin cost alone. A cost equal to the full-heal price
-			// sends ALL; any other cost sends TEN.
-			Net.ApiCommonData.StaminaRecoverType type = _delta_fairy_coin == GameDataManager.OutSideParam.Param.delta_fairy_coin_heal_stamina_all ? Net.ApiCommonData.StaminaRecoverType.ALL : Net.ApiCommonData.StaminaRecoverType.TEN;
+			// sends All; any other cost sends Single.
+			Net.ApiCommonData.StaminaRecoverType type = _delta_fairy_coin == GameDataManager.OutSideParam.Param.delta_fairy_coin_heal_stamina_all ? Net.ApiCommonData.StaminaRecoverType.All : Net.ApiCommonData.StaminaRecoverType.Single;
 			yield return m_coroutiner.StartChild( MenuGameDataUtil.SendStaminaHealCoroutine( type, _delta_fairy_coin, (bool _is_ok) => { is_end = true; } ), null );
 
 			// Continues once the send callback has fired, whatever it reported.

@@ -99,8 +99,8 @@ public class MenuStatusCardWindow : MonoBehaviour {
 
 		// The coin cost shown is read from the new card's row, and the next cost from the row
 		// after it.
-		used_coin = GameDataManager.StatusCardConfig.GetParam( _next_status_card, GDSStatusCardConfig.ParamType.ITEM_USED );
-		next_used_coin = GameDataManager.StatusCardConfig.GetParam( _next_status_card+1, GDSStatusCardConfig.ParamType.ITEM_USED );
+		used_coin = GameDataManager.StatusCardConfig.GetParam( _next_status_card, GDSStatusCardConfig.ParamType.UsedCoin );
+		next_used_coin = GameDataManager.StatusCardConfig.GetParam( _next_status_card+1, GDSStatusCardConfig.ParamType.UsedCoin );
 		string next_status_name = string.Empty;
 		string next_next_status_name = string.Empty;
 
@@ -111,28 +111,28 @@ public class MenuStatusCardWindow : MonoBehaviour {
 		
 		key_name = GameDataManager.SystemText.SearchTextString( "status_card_key_item",  _next_status_card);		
 
-		int prev_coin = GameDataManager.StatusCardConfig.GetParam( _prev_status_card, GDSStatusCardConfig.ParamType.ITEM_MONEY );
-		int next_coin = GameDataManager.StatusCardConfig.GetParam( _next_status_card, GDSStatusCardConfig.ParamType.ITEM_MONEY );
+		int prev_coin = GameDataManager.StatusCardConfig.GetParam( _prev_status_card, GDSStatusCardConfig.ParamType.Coin );
+		int next_coin = GameDataManager.StatusCardConfig.GetParam( _next_status_card, GDSStatusCardConfig.ParamType.Coin );
 
 		// Pieces are always five times the coin limit, so with limits of 300 and 500 the gain
 		// shown is 1000 pieces, to a total of 2500.
-		int prev_piece = GameDataManager.StatusCardConfig.GetParam( _prev_status_card, GDSStatusCardConfig.ParamType.ITEM_MONEY ) * 5;
-		int next_piece = GameDataManager.StatusCardConfig.GetParam( _next_status_card, GDSStatusCardConfig.ParamType.ITEM_MONEY ) * 5;
+		int prev_piece = GameDataManager.StatusCardConfig.GetParam( _prev_status_card, GDSStatusCardConfig.ParamType.Coin ) * 5;
+		int next_piece = GameDataManager.StatusCardConfig.GetParam( _next_status_card, GDSStatusCardConfig.ParamType.Coin ) * 5;
 
-		int prev_cosume_have = GameDataManager.StatusCardConfig.GetParam( _prev_status_card, GDSStatusCardConfig.ParamType.ITEM_CONSUME_HAVE );
-		int next_cosume_have = GameDataManager.StatusCardConfig.GetParam( _next_status_card, GDSStatusCardConfig.ParamType.ITEM_CONSUME_HAVE );
+		int prev_cosume_have = GameDataManager.StatusCardConfig.GetParam( _prev_status_card, GDSStatusCardConfig.ParamType.ConsumeHave );
+		int next_cosume_have = GameDataManager.StatusCardConfig.GetParam( _next_status_card, GDSStatusCardConfig.ParamType.ConsumeHave );
 
-		int prev_cosume_charge = GameDataManager.StatusCardConfig.GetParam( _prev_status_card, GDSStatusCardConfig.ParamType.ITEM_CONSUME_CHARGE );
-		int next_cosume_charge = GameDataManager.StatusCardConfig.GetParam( _next_status_card, GDSStatusCardConfig.ParamType.ITEM_CONSUME_CHARGE );
+		int prev_cosume_charge = GameDataManager.StatusCardConfig.GetParam( _prev_status_card, GDSStatusCardConfig.ParamType.ConsumeCharge );
+		int next_cosume_charge = GameDataManager.StatusCardConfig.GetParam( _next_status_card, GDSStatusCardConfig.ParamType.ConsumeCharge );
 
-		int prev_equip_have = GameDataManager.StatusCardConfig.GetParam( _prev_status_card, GDSStatusCardConfig.ParamType.ITEM_EQUIP_HAVE );
-		int next_equip_have = GameDataManager.StatusCardConfig.GetParam( _next_status_card, GDSStatusCardConfig.ParamType.ITEM_EQUIP_HAVE );
+		int prev_equip_have = GameDataManager.StatusCardConfig.GetParam( _prev_status_card, GDSStatusCardConfig.ParamType.EquipHave );
+		int next_equip_have = GameDataManager.StatusCardConfig.GetParam( _next_status_card, GDSStatusCardConfig.ParamType.EquipHave );
 
-		int prev_equip_charge = GameDataManager.StatusCardConfig.GetParam( _prev_status_card, GDSStatusCardConfig.ParamType.ITEM_EQUIP_CHARGE );
-		int next_equip_charge = GameDataManager.StatusCardConfig.GetParam( _next_status_card, GDSStatusCardConfig.ParamType.ITEM_EQUIP_CHARGE );
+		int prev_equip_charge = GameDataManager.StatusCardConfig.GetParam( _prev_status_card, GDSStatusCardConfig.ParamType.EquipCharge );
+		int next_equip_charge = GameDataManager.StatusCardConfig.GetParam( _next_status_card, GDSStatusCardConfig.ParamType.EquipCharge );
 
-		int prev_friend = GameDataManager.StatusCardConfig.GetParam( _prev_status_card, GDSStatusCardConfig.ParamType.ITEM_FRIEND );
-		int next_friend = GameDataManager.StatusCardConfig.GetParam( _next_status_card, GDSStatusCardConfig.ParamType.ITEM_FRIEND );
+		int prev_friend = GameDataManager.StatusCardConfig.GetParam( _prev_status_card, GDSStatusCardConfig.ParamType.Friend );
+		int next_friend = GameDataManager.StatusCardConfig.GetParam( _next_status_card, GDSStatusCardConfig.ParamType.Friend );
 
 		// The bag extension is added only to the totals; the gains use the card values alone,
 		// because the extension is the same before and after.

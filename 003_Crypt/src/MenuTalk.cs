@@ -1426,7 +1426,7 @@ public class MenuTalk : MenuManagerBase
 					talk_npc = CreateTalkWindow(talk_info);
 				}
 				
-				SoundManager.Play(SND_TYP.SOUND_SE, SE_WIN_CREATE, 1.0f);
+				SoundManager.Play(SND_TYP.SE, SE_WIN_CREATE, 1.0f);
 				
 				// Line and Secret balloons hold their text until the scroll to them finishes, and
 				// the callback releases it.
@@ -2884,7 +2884,7 @@ public class MenuTalk : MenuManagerBase
 		
 		MenuCommonTalkNPC talk_npc = __Chat_BuildWord(ref _word_data);
 			
-		SoundManager.Play(SND_TYP.SOUND_SE, SE_WIN_CREATE, 1.0f);
+		SoundManager.Play(SND_TYP.SE, SE_WIN_CREATE, 1.0f);
 			
 		yield return m_coroutiner.StartChild(ScrollToNewestWindow());
 	}

@@ -65,7 +65,7 @@ public class MenuTalkWindow : MonoBehaviour {
 		}
 		if ( _tex_merge_sys != null ) {
 			// リサイズはマージクラスで行う.
-			_tex_merge_sys.CreateRequestNGUIObject( _ctx, m_FaceIcon.gameObject );
+			_tex_merge_sys.CreateRequestNGUIObject( _ctx, m_FaceIcon.gameObject, null );
 		} else {
 			IconManager.CreateRequestNGUIObject( _ctx, gameObject, false );
 		}

@@ -315,7 +315,7 @@ public class MenuUtil
         }
         for (int i = 0; i < btl_cmd_data.stEffNum; ++i)
         {
-            if (GameDataManager.BattleCommand.stEff[btl_cmd_data.stEffIdx + i].trgType == GDSBtlCmd.TARGET.ALL)
+            if (GameDataManager.BattleCommand.stEff[btl_cmd_data.stEffIdx + i].trgType == GDSBtlCmd.TARGET.ENEMY_ALL)
             {
                 return true;
             }
@@ -386,7 +386,7 @@ public class MenuUtil
                 // An EXP book counts as usable only while the job level is not at its limit.
                 if (MenuUtil.IsItemTypeExp(base_info))  // 経験値の書
                 {
-                    if (PlayDataManager.PlayerData.PlayerStatus.IsLimitJobLv(GameDataCommon.JOB.JOB_NONE))
+                    if (PlayDataManager.PlayerData.PlayerStatus.IsLimitJobLv(GameDataCommon.JOB.NONE))
                     {
                         return false;
                     }
@@ -402,7 +402,7 @@ public class MenuUtil
                     return true;
                 }
                 if (base_info.item_ctgy == (uint)GDSItemConfig.CATEGORY.IMPORTANT &&    // マウント
-                    base_info.item_type == (uint)GDSItemConfig.TYPE.MOUNT)
+                    base_info.item_type == (uint)GDSItemConfig.TYPE.RIDE)
                 {
                     return true;
                 }
@@ -909,11 +909,7 @@ public class MenuUtil
         }
         if (_info != null && _info.item_ctgy == (uint)GDSItemConfig.CATEGORY.IMPORTANT)
         {
-            if (_info.item_type != (uint)GDSItemConfig.TYPE.PRESENT &&
-                _info.item_type != (uint)GDSItemConfig.TYPE.BOOST_MUSHROOM &&
-                _info.item_type != (uint)GDSItemConfig.TYPE.TREASURE_CHEST &&
-                _info.item_type != (uint)GDSItemConfig.TYPE.ITEM_TICKET &&
-                _info.item_type != (uint)GDSItemConfig.TYPE.CHARA_TICKET )
+            if (_info.item_type != (uint)GDSItemConfig.TYPE.PRESENT )
             {
                 return false;
             }
@@ -1244,7 +1240,7 @@ public class MenuUtil
     /// <return>装着可能ならtrue</return>
     public static bool IsCheckItemTypeToEquipParts(GDDCharaStatus.EQUIUP_PARTS _ctgy, uint _item_id)
     {
-        GDSItemConfig.EquipInfo item_info = GameDataManager.ItemConfig.SearchEquip(_item_id, GameDataCommon.JOB.JOB_NONE);
+        GDSItemConfig.EquipInfo item_info = GameDataManager.ItemConfig.SearchEquip(_item_id, GameDataCommon.JOB.NONE);
         if (item_info != null)
         {
             return IsCheckItemTypeToEquipParts(_ctgy, item_info);
@@ -1345,7 +1341,7 @@ public class MenuUtil
             if(prev_handle.IsNull && !_handle.IsNull)        // 装備を外した状態から変更したら（装備の最大変更値のみ差分を出す）
             {
                 GDDInventoryStatus.EquipData equip_data = PlayDataManager.InventoryStatus.GetEquipData(_handle);
-                GDSItemConfig.EquipInfo equip_info = equip_data != null ? GameDataManager.ItemConfig.SearchEquip(equip_data.item_id, GameDataCommon.JOB.JOB_NONE) : null;
+                GDSItemConfig.EquipInfo equip_info = equip_data != null ? GameDataManager.ItemConfig.SearchEquip(equip_data.item_id, GameDataCommon.JOB.NONE) : null;
                 if (equip_info != null)
                 {
                     GameDataCommon.JOB job_id = PlayDataManager.PlayerData.PlayerStatus.CurJobID;
@@ -1390,16 +1386,16 @@ public class MenuUtil
 	{
         switch (_job)
         {
-            case GameDataCommon.JOB.JOB_BUSHI:      // 戦士
+            case GameDataCommon.JOB.SOLDIER:      // 戦士
                 return "job01_warrior"; 
 
-            case GameDataCommon.JOB.JOB_MAHOTUKAI:  // 魔法使い
+            case GameDataCommon.JOB.MAGE:  // 魔法使い
                 return "job02_magician";
 
-            case GameDataCommon.JOB.JOB_SOUNIN:     // 盗賊
+            case GameDataCommon.JOB.THIEF:     // 盗賊
                 return "job03_thief";
 
-            case GameDataCommon.JOB.JOB_BARD:       // 吟遊詩人
+            case GameDataCommon.JOB.BARD:       // 吟遊詩人
                 return "job04_minstrel";
         }
 		return "job00_none";
@@ -1483,7 +1479,7 @@ public class MenuUtil
     public static string GetCategoryIconSpriteName(uint _item_ctgy, uint _item_type)
     {
         string tmp = string.Empty;
-        if (_item_ctgy == (uint)GDSItemConfig.CATEGORY.WEAPON && _item_type == (uint)GDSItemConfig.TYPE.ACCESSORY) // アクセサリ
+        if (_item_ctgy == (uint)GDSItemConfig.CATEGORY.WEAPON && _item_type == (uint)GDSItemConfig.TYPE.CRYSTAL) // クリスタル
         {
             tmp = "0415";
         }
@@ -1798,12 +1794,12 @@ public class MenuUtil
 
         if (_item_type == (uint)GDSItemConfig.TYPE.BOW ||           // 弓
             _item_type == (uint)GDSItemConfig.TYPE.AXE ||           // 斧
-            _item_type == (uint)GDSItemConfig.TYPE.BOOMERANG ||     // ブーメラン
+            _item_type == (uint)GDSItemConfig.TYPE.BOOK ||     // 本
             _item_type == (uint)GDSItemConfig.TYPE.SWORD ||         // 剣
-            _item_type == (uint)GDSItemConfig.TYPE.GUN ||           // 銃
-            _item_type == (uint)GDSItemConfig.TYPE.PICK ||          // ツルハシ
-            _item_type == (uint)GDSItemConfig.TYPE.LANCE ||         // 槍 
-            _item_type == (uint)GDSItemConfig.TYPE.GRVE ||          // 大鎌
+            _item_type == (uint)GDSItemConfig.TYPE.STAFF ||           // 杖
+            _item_type == (uint)GDSItemConfig.TYPE.DAGGER ||          // 短剣
+            _item_type == (uint)GDSItemConfig.TYPE.SPEAR ||         // 槍 
+            _item_type == (uint)GDSItemConfig.TYPE.BROOM ||          // 箒
             _item_type == (uint)GDSItemConfig.TYPE.HARP ||          // 楽器
             _item_type == (uint)GDSItemConfig.TYPE.STICK ||         // 杖
             _item_type == (uint)GDSItemConfig.TYPE.WHIP ||          // 鞭
@@ -1851,13 +1847,13 @@ public class MenuUtil
         {
             switch ((GDSItemConfig.TYPE)_item_type)
             {
-                case GDSItemConfig.TYPE.PICK:
-                case GDSItemConfig.TYPE.LANCE:
+                case GDSItemConfig.TYPE.DAGGER:
+                case GDSItemConfig.TYPE.SPEAR:
                     list.Add(new uint[] { (uint)GDSItemConfig.CATEGORY.WEAPON, (uint)GDSItemConfig.TYPE.MASHROOM });
                     break;
                 case GDSItemConfig.TYPE.MASHROOM:
-                    list.Add(new uint[] { (uint)GDSItemConfig.CATEGORY.WEAPON, (uint)GDSItemConfig.TYPE.PICK });
-                    list.Add(new uint[] { (uint)GDSItemConfig.CATEGORY.WEAPON, (uint)GDSItemConfig.TYPE.LANCE });
+                    list.Add(new uint[] { (uint)GDSItemConfig.CATEGORY.WEAPON, (uint)GDSItemConfig.TYPE.DAGGER });
+                    list.Add(new uint[] { (uint)GDSItemConfig.CATEGORY.WEAPON, (uint)GDSItemConfig.TYPE.SPEAR });
                     break;
             }
         }
@@ -1996,7 +1992,7 @@ public class MenuUtil
 		{
 			return false;
 		}
-		if (_item_type == (uint)GDSItemConfig.TYPE.MOUNT) // マウント
+		if (_item_type == (uint)GDSItemConfig.TYPE.RIDE) // マウント
 		{
 			return true;
 		}
@@ -2127,9 +2123,7 @@ public class MenuUtil
 		}
         if (_item_ctgy == (uint)GDSItemConfig.CATEGORY.IMPORTANT)  // 貴重品
         {
-            if (_item_type == (uint)GDSItemConfig.TYPE.CARD ||  // カード
-                _item_type == (uint)GDSItemConfig.TYPE.TICKET ||    // 進化チケット
-                _item_type == (uint)GDSItemConfig.TYPE.LIMIT_RELEASE)   // 限界突破素材
+            if (_item_type == (uint)GDSItemConfig.TYPE.ACTION_CARD)  // カード
             {
                 return true;
             }
@@ -2434,7 +2428,7 @@ public class MenuUtil
     public static IEnumerator LoadNGWordConfig(System.Action _finish)
     {
         // NGワードロード
-        GameDataManager.LoadAsyncGameData(GameDataManager.DataType.NGWord, null);
+        GameDataManager.LoadAsyncGameData(GameDataManager.DataType.NGWord);
 
         // ロード完了まで待機
         while (GameDataManager.IsLoadingGameData)
@@ -2705,10 +2699,10 @@ public class MenuUtil
 			// types keep the player's current job.
 			switch (_item_info.item_type)
 			{
-				case (uint)GDSItemConfig.TYPE.SWORD: 	job_id = GameDataCommon.JOB.JOB_BUSHI;break;    // 剣
-				case (uint)GDSItemConfig.TYPE.PICK: 	job_id = GameDataCommon.JOB.JOB_SOUNIN;break;   // ツルハシ
-				case (uint)GDSItemConfig.TYPE.GUN: 		job_id = GameDataCommon.JOB.JOB_MAHOTUKAI;break;// 銃
-				case (uint)GDSItemConfig.TYPE.LANCE: 	job_id = GameDataCommon.JOB.JOB_BARD;break;     // 槍
+				case (uint)GDSItemConfig.TYPE.SWORD: 	job_id = GameDataCommon.JOB.SOLDIER;break;    // 剣
+				case (uint)GDSItemConfig.TYPE.DAGGER: 	job_id = GameDataCommon.JOB.THIEF;break;   // 短剣
+				case (uint)GDSItemConfig.TYPE.STAFF: 		job_id = GameDataCommon.JOB.MAGE;break;// 杖
+				case (uint)GDSItemConfig.TYPE.SPEAR: 	job_id = GameDataCommon.JOB.BARD;break;     // 槍
 				default :break;
 			}
 		}
@@ -2734,7 +2728,7 @@ public class MenuUtil
 	{
         int task_id = NetTask.Regist(Net.ActionApi.GameDataStored_get_gamedata_by_name(new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name()
 		{
-			game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.STATUS_CARD
+			game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.card_status
 		}));
         while (NetTask.IsDone(task_id) == false)
         {
@@ -2944,7 +2938,7 @@ public class MenuUtil
 		bool ret = texture.LoadImage( buf );
         if (!ret)
         {
-            Log.PrintMenu("LoadError => 「" + (_path) + "」", Log.Level.PERMANENT);
+            Log.PrintMenu("LoadError => 「" + (_path) + "」", Log.Level.Error);
             return null;
         }
 		return texture;

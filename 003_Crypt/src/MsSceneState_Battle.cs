@@ -28,7 +28,7 @@ public class MsSceneState_Battle : MsSceneState_FieldBanner
 		MenuMainStatus.DisableMenu();
 		NoticeBanner.SwitchActive(false, false, false);
 
-		MenuBoost.SetPreset(MenuBoost.Preset.HIDE_NONE);
+		MenuBoost.SetPreset(MenuBoost.Preset.None);
 	}
 	public override bool BeginScene()
 	{

@@ -47,7 +47,7 @@ public class MsSceneState_Event : MsSceneState_GameScene
 		base.OnLoadScene();
 		MenuMainStatus.DisableMenu();
 		NoticeBanner.SwitchActive(false, false, false);
-		MenuBoost.SetPreset(MenuBoost.Preset.HIDE_NONE);
+		MenuBoost.SetPreset(MenuBoost.Preset.None);
 		is_end_load = true;
 	}
 	public override bool BeginScene()

@@ -15,7 +15,7 @@ public class MsSceneState_GodDice : MsSceneState_GameScene
         base.OnLoadScene();
         is_end_load = true;
         MenuMainStatus.DisableMenu();
-        MenuBoost.SetPreset(MenuBoost.Preset.NONE);
+        MenuBoost.SetPreset(MenuBoost.Preset.None);
         NoticeBanner.SwitchActive(false, false, false);
     }
 

@@ -106,7 +106,7 @@ public class MsSceneState_Title : MsSceneState_FieldBanner
                     scene = new MsSceneState_Town() { MapID = PlayDataManager.PlayerData.CurMapID, SpotType = spot, PointID = PlayDataManager.PlayerData.CurMapPoint };
                     break;
                 case GDSMapConfig.MAP_TYPE.DUNGEON:
-                case GDSMapConfig.MAP_TYPE.DEPTH:
+                case GDSMapConfig.MAP_TYPE.STORY_HAUNT:
                     scene = new MsSceneState_Dungeon() { MapID = PlayDataManager.PlayerData.CurMapID, PointID = PlayDataManager.PlayerData.CurMapPoint };
                     break;
                 default:

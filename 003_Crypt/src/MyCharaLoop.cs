@@ -27,7 +27,7 @@ public class MyCharaLoop : MainMenuLoopBase
     protected Func<bool> m_can_change_func;
 
     //! ループセットアップ.
-    public void LoopSetup(MenuMyChara _main, bool _is_use_main_status)
+    public void LoopSetup(MenuMyChara _main, bool _is_use_main_status = true)
     {
         // Must run before anything reads m_main; the loop id fetched next becomes this loop's sub
         // menu, so the enum order must match the controller's loop registration.

@@ -461,9 +461,9 @@ public class NetTask : MonoBehaviour {
 						if( !result.responses.is_ok &&
 							!m_task_list[i].is_no_show_error &&
 							m_mess_state == MessState.Hide ) {
-							// A zero error code counts as no error to show, so the item simply
-							// ends; a non-zero code ends it as an error and stops further polling.
-							if( result.responses.error_code != default( NetErrorCode.ErrorCode ) ) {
+							// A reply without an error code (is_ok) simply ends the item; any other
+							// code ends it as an error and stops further polling.
+							if( result.responses.error_code != NetErrorCode.ErrorCode.is_ok ) {
 								// Repeats the outer check; only the first failing item in a frame
 								// opens the window, since the state leaves Hide.
 								if( m_mess_state == MessState.Hide ) {

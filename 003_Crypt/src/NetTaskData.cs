@@ -1946,12 +1946,12 @@ public class NetTaskData
 		{
 			Dictionary<GameDataCommon.JOB, Crypt.cuint> jobBattle
 				= new Dictionary<GameDataCommon.JOB, Crypt.cuint>();
-			// defenemy_job and defgboss_job are read in the order KEN, SEN, YU, MA and need at
+			// defenemy_job and defgboss_job are read in JOB order (SOLDIER, MAGE, THIEF, BARD) and need at
 			// least 4 entries.
 			jobBattle.Add(GameDataCommon.JOB.SOLDIER, new Crypt.cuint((uint)param.client_context.defenemy_job[0]));
-			jobBattle.Add(GameDataCommon.JOB.THIEF, new Crypt.cuint((uint)param.client_context.defenemy_job[1]));
-			jobBattle.Add(GameDataCommon.JOB.BARD, new Crypt.cuint((uint)param.client_context.defenemy_job[2]));
-			jobBattle.Add(GameDataCommon.JOB.MAGE, new Crypt.cuint((uint)param.client_context.defenemy_job[3]));
+			jobBattle.Add(GameDataCommon.JOB.MAGE, new Crypt.cuint((uint)param.client_context.defenemy_job[1]));
+			jobBattle.Add(GameDataCommon.JOB.THIEF, new Crypt.cuint((uint)param.client_context.defenemy_job[2]));
+			jobBattle.Add(GameDataCommon.JOB.BARD, new Crypt.cuint((uint)param.client_context.defenemy_job[3]));
 			achievementData.JobMonsterBattleNum = jobBattle;
 		}
 		if (param.client_context.defgboss_job != null)
@@ -1959,9 +1959,9 @@ public class NetTaskData
 			Dictionary<GameDataCommon.JOB, Crypt.cuint> jobBattle
 				= new Dictionary<GameDataCommon.JOB, Crypt.cuint>();
 			jobBattle.Add(GameDataCommon.JOB.SOLDIER, new Crypt.cuint((uint)param.client_context.defgboss_job[0]));
-			jobBattle.Add(GameDataCommon.JOB.THIEF, new Crypt.cuint((uint)param.client_context.defgboss_job[1]));
-			jobBattle.Add(GameDataCommon.JOB.BARD, new Crypt.cuint((uint)param.client_context.defgboss_job[2]));
-			jobBattle.Add(GameDataCommon.JOB.MAGE, new Crypt.cuint((uint)param.client_context.defgboss_job[3]));
+			jobBattle.Add(GameDataCommon.JOB.MAGE, new Crypt.cuint((uint)param.client_context.defgboss_job[1]));
+			jobBattle.Add(GameDataCommon.JOB.THIEF, new Crypt.cuint((uint)param.client_context.defgboss_job[2]));
+			jobBattle.Add(GameDataCommon.JOB.BARD, new Crypt.cuint((uint)param.client_context.defgboss_job[3]));
 			achievementData.JobGrandbossBattleNum = jobBattle;
 		}
 		achievementData.BattleWinNum = (uint)param.client_context.battle_win_num;

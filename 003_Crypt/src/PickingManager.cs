@@ -271,7 +271,7 @@ public class PickingManager : MonoBehaviour {
 		uint[] item_num_array = new uint[REMINE_ITEM_MAX];
 
 		//調査タイプ
-		m_pickingType = s_encountInfo.picking_type;
+		m_pickingType = (PickingType)s_encountInfo.picking_type;
 
 		//	中身をセット
 		item_id_array[0] = (uint)s_encountInfo.item_list.list[0].item_cd;
@@ -382,7 +382,7 @@ public class PickingManager : MonoBehaviour {
 		// when no obtain list is set up; otherwise it runs after the obtain list closes.
 		System.Action fade_out = delegate() {
 			//ブーストメニューにプリセットを設定
-			MenuBoost.PushPreset(MenuBoost.Preset.SCENE_PICKING);
+			MenuBoost.PushPreset(MenuBoost.Preset.Picking);
 			
 			//ロード終了タイミングでオブジェクト側に反映する
 			CreateTargetCircle("t_0");
@@ -873,7 +873,7 @@ public class PickingManager : MonoBehaviour {
 		}
 
 		//妖精のコインを使用したGatherlActionList
-		m_user_action_array.Add(Net.GatherStoredAction.UserAction.CNS_USE_ITEM_COIN);
+		m_user_action_array.Add(Net.GatherStoredAction.UserAction.Coin);
 		m_is_use_fairy_coin = true;
 	}
 	
@@ -949,7 +949,7 @@ public class PickingManager : MonoBehaviour {
 			m_open_point_num++;
 
 			//ポイントの位置情報に成功or失敗を記録する	
-			m_user_action_array.Add(Net.GatherStoredAction.UserAction.CNS_GOT_POINT);
+			m_user_action_array.Add(Net.GatherStoredAction.UserAction.Open);
 		}
 
 		if(m_gp.Value < m_search_gp_delta)
@@ -1020,7 +1020,7 @@ public class PickingManager : MonoBehaviour {
 		m_picking_menu.CloseTopItemTable();
 		m_is_choice_turn = false;
 		m_is_perfect = true;
-		m_user_action_array.Add(Net.GatherStoredAction.UserAction.CNS_TOUCH_POINT);
+		m_user_action_array.Add(Net.GatherStoredAction.UserAction.Play);
 
 		//当たったとき抑制
 		m_drag_func = (x,y) => {};
@@ -1052,9 +1052,9 @@ public class PickingManager : MonoBehaviour {
 			{
 				shake.PlayRandom(m_timing_guage.gameObject.transform.localPosition, false, 3.0f, 0.3f, 10.0f);
 			}
-			// This overwrites the CNS_TOUCH_POINT that DragChoice appended for this spot, so the
+			// This overwrites the Play action that DragChoice appended for this spot, so the
 			// log keeps one entry per spot. The list must not be empty here.
-			m_user_action_array[m_user_action_array.Count - 1] = Net.GatherStoredAction.UserAction.CNS_POINT_OUT;
+			m_user_action_array[m_user_action_array.Count - 1] = Net.GatherStoredAction.UserAction.Failed;
 			//SE変更
 			se_id = 20220;
 			// On a break, the just-hit count is forced to the failure value, so the result request
@@ -2595,7 +2595,7 @@ public class PickingManager : MonoBehaviour {
 			// string.
 			if (!string.IsNullOrEmpty(response_prepare.route_info.route_clear_gather_inf.gather_cd))
 			{
-				PlayDataManager.DungeonStatus.PopupGatherType = ApiCommonData.DataUtil.ToPickingType(response_prepare.route_info.route_clear_gather_inf.gather_cd);
+				PlayDataManager.DungeonStatus.PopupGatherType = (GameDataCommon.PickingType)ApiCommonData.DataUtil.ToPickingType(response_prepare.route_info.route_clear_gather_inf.gather_cd);
 			}
 			else
 			{

@@ -413,7 +413,7 @@ public class PickingMenu : MonoBehaviour
 	{
 		MenuResourceManager.LoadResource(
 		"ItemTableWindow", 
-		(int)MenuResourceManager.MenucategoryFlag.NOBACK);
+		0);
 		
 		// The window can only be created after the asynchronous load finishes, so this polls once
 		// per frame.
@@ -429,7 +429,7 @@ public class PickingMenu : MonoBehaviour
 		m_item_table_window_object = item_table.GetComponent<MenuCommonItemTable>();
 		// Until this assignment the table reference is null, so the top menu calls before then do
 		// nothing.
-		m_item_table_window_object.Setup(_item_table, (int)MenuResourceManager.MenucategoryFlag.NOBACK);
+		m_item_table_window_object.Setup(_item_table, 0);
 		
 		// 座標調整.
 		m_item_table_window_object.SetWindowPos(new Vector3(320f, -185f));
@@ -692,7 +692,7 @@ public class PickingMenu : MonoBehaviour
 		// The short wait lets the telop start to fade in before the coin window appears.
 		yield return new WaitForSeconds(0.5f);
 		
-		MenuResourceManager.LoadResource(MENU_NAME_FAIRY_AID, (int)MenuResourceManager.MenucategoryFlag.NOBACK);
+		MenuResourceManager.LoadResource(MENU_NAME_FAIRY_AID, 0);
 		while (!MenuResourceManager.IsLoadedResource(MENU_NAME_FAIRY_AID)) {
 			yield return null; // ロード完了まで待つ.
 		}
@@ -960,7 +960,7 @@ public class PickingMenu : MonoBehaviour
 	{
 		// プレハブ化がせってい.
 		MenuResourceManager.LoadResource("MessageWindow",
-		(int)MenuResourceManager.MenucategoryFlag.NOBACK);
+		0);
 		
 		while (!MenuResourceManager.IsLoadedResource("MessageWindow")) {
 			yield return null;

@@ -73,7 +73,7 @@ public class PickingResultManager : MonoBehaviour {
 	private IEnumerator EffectWait(Vector3 _icon_pos)
 	{
 		// 結果確定
-		if (m_result.result == PickingManager.PickResult.GET_ITEM)
+		if (m_result.result == PickingManager.PikingItemResult.RESULT.SUCCESS)
 		{
 			// アイテムアイコンを出す数を算出
 			m_item_icon_array  = new PickItem[m_result.num];
@@ -119,7 +119,7 @@ public class PickingResultManager : MonoBehaviour {
 		string  result_message = string.Empty;
 		PickingResultMenu window = null;
 		// 採取成功
-		if(m_result.result == PickingManager.PickResult.GET_ITEM){
+		if(m_result.result == PickingManager.PikingItemResult.RESULT.SUCCESS){
 			m_telop_success.SetActive(true);
 			TweenPosition twn_pos = m_telop_success.GetComponent<TweenPosition>();
 			if(twn_pos != null){
@@ -171,7 +171,7 @@ public class PickingResultManager : MonoBehaviour {
 		{
 			Debug.Log(next_icon.name);
 			next_icon.transform.parent = gameObject.transform.parent;
-			next_icon.Position = (m_result.result == PickingManager.PickResult.GET_ITEM) ? m_success_window.transform.localPosition : m_faild_window.transform.localPosition;
+			next_icon.Position = (m_result.result == PickingManager.PikingItemResult.RESULT.SUCCESS) ? m_success_window.transform.localPosition : m_faild_window.transform.localPosition;
 			yield return StartCoroutine(next_icon.Play());
 		}
 
@@ -202,7 +202,7 @@ public class PickingResultManager : MonoBehaviour {
 		DestroyImmediate(result.gameObject);
 
 		// 素材を取得できた場合のみ
-		if(m_result.result == PickingManager.PickResult.GET_ITEM)
+		if(m_result.result == PickingManager.PikingItemResult.RESULT.SUCCESS)
 		{
 			m_lv_up_menu.gameObject.SetActive(false);
 			// Only a successful gather has icons to store in the bag.

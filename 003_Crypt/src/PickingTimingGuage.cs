@@ -123,7 +123,7 @@ public class PickingTimingGuage : MonoBehaviour {
 		if(Mathf.Abs(arrow_pos) <= TIMING_NICE_SPAN) {
 			result = TimingValue.NICE;
 			StartCoroutine(Flush_Coroutine(0.2f));
-		} else if(Mathf.Abs(arrow_pos) > TIMING_NICE_SPAN || Mathf.Abs(arrow_pos) <= 60.0f) {
+		} else if(Mathf.Abs(arrow_pos) > TIMING_NICE_SPAN && Mathf.Abs(arrow_pos) <= 60.0f) {
 			result = TimingValue.GOOD;
 		} else {
 			result = TimingValue.BAD;

@@ -137,7 +137,7 @@ public class PictorialBookMonsterList : MonoBehaviour
 		// フィルタ名表示ラベル
 		Transform trans = m_filter_button.transform.Find( FILTER_BUTTON );
 		if( trans != null ){
-			m_filter_label = trans.gameObject.GetComponentAtName<UILabel>( FILTER_BUTTON_LABEL );
+			m_filter_label = ComponentGetter.GetComponentAtName<UILabel>( trans.gameObject, FILTER_BUTTON_LABEL );
 		}
 
 		// コンベア
@@ -455,7 +455,7 @@ public class PictorialBookMonsterList : MonoBehaviour
 	/// <param name="_obj_name"></param>
 	/// <param name="_text"></param>
 	private void SetLabel( GameObject _parent_obj, string _obj_name, string _text ){
-		UILabel label = _parent_obj.GetComponentAtName<UILabel>( _obj_name );
+		UILabel label = ComponentGetter.GetComponentAtName<UILabel>( _parent_obj, _obj_name );
 		if( label != null ){
 			label.text = _text;
 		}

@@ -403,16 +403,16 @@ public class PictorialBookMonsterPage : MonoBehaviour
 		{
 			for( int i = 0; i < RANK_LINE_NUM; i++ )
 			{
-				list.Add( new MenuTransitioner.Pair( tw_data_display, m_display_object.MedalTop[i].gameObject ) );
-				list.Add( new MenuTransitioner.Pair( tw_data_display, m_display_object.MedalBottom[i].gameObject ) );
-				list.Add( new MenuTransitioner.Pair( tw_data_display, m_display_object.RankLine[i].gameObject ) );
+				list.Add( new MenuTransitioner.Pair( tw_data_display, m_display_object.MedalTop[i].gameObject, false ) );
+				list.Add( new MenuTransitioner.Pair( tw_data_display, m_display_object.MedalBottom[i].gameObject, false ) );
+				list.Add( new MenuTransitioner.Pair( tw_data_display, m_display_object.RankLine[i].gameObject, false ) );
 			}
 		}
 		if( m_display_object.Skill != null )
 		{
 			for( int i = 0; i < SKILL_NUM; i++ )
 			{
-				list.Add( new MenuTransitioner.Pair( tw_data_display, m_display_object.Skill[i].gameObject ) );
+				list.Add( new MenuTransitioner.Pair( tw_data_display, m_display_object.Skill[i].gameObject, false ) );
 			}
 		}
 		m_display_transition = list.ToArray();

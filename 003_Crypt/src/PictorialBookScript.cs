@@ -1022,12 +1022,12 @@ public sealed class PictorialBookScript : MainMenuBase
 			return GameDataManager.BookConfig.GetCameraInfo( GDSPictorialBookConfig.DefaultCameraCategory.GrandBoss );
 		}
 		if( _data.IsDeka ) {
-			return GameDataManager.BookConfig.GetCameraInfo( GDSPictorialBookConfig.DefaultCameraCategory.Large );
+			return GameDataManager.BookConfig.GetCameraInfo( GDSPictorialBookConfig.DefaultCameraCategory.Deka );
 		}
 		if( _data.IsBoss ) {
 			return GameDataManager.BookConfig.GetCameraInfo( GDSPictorialBookConfig.DefaultCameraCategory.Boss );
 		}
-		return GameDataManager.BookConfig.GetCameraInfo( GDSPictorialBookConfig.DefaultCameraCategory.Normal );
+		return GameDataManager.BookConfig.GetCameraInfo( GDSPictorialBookConfig.DefaultCameraCategory.Zako );
 	}
 	
 	private void Update3DViewAnime( PictorialBook3DView _3d_view )

@@ -232,10 +232,10 @@ public class PlayDataManager
 		if(!_keep_inventory)
 		{
 			PlayerData.ResetBagExtend();
-			SetInvLimit(INV_LIMIT.NORMAL      , (ushort)GameDataManager.StatusCardConfig.GetParam(1, GDSStatusCardConfig.ParamType.INV_NORMAL));
-			SetInvLimit(INV_LIMIT.BANK_NORMAL , (ushort)GameDataManager.StatusCardConfig.GetParam(1, GDSStatusCardConfig.ParamType.INV_BANK_NORMAL));
-			SetInvLimit(INV_LIMIT.EQUIP       , (ushort)GameDataManager.StatusCardConfig.GetParam(1, GDSStatusCardConfig.ParamType.INV_EQUIP));
-			SetInvLimit(INV_LIMIT.BANK_EQUIP  , (ushort)GameDataManager.StatusCardConfig.GetParam(1, GDSStatusCardConfig.ParamType.INV_BANK_EQUIP));
+			SetInvLimit(INV_LIMIT.NORMAL      , (ushort)GameDataManager.StatusCardConfig.GetParam(1, GDSStatusCardConfig.ParamType.ConsumeHave));
+			SetInvLimit(INV_LIMIT.BANK_NORMAL , (ushort)GameDataManager.StatusCardConfig.GetParam(1, GDSStatusCardConfig.ParamType.ConsumeCharge));
+			SetInvLimit(INV_LIMIT.EQUIP       , (ushort)GameDataManager.StatusCardConfig.GetParam(1, GDSStatusCardConfig.ParamType.EquipHave));
+			SetInvLimit(INV_LIMIT.BANK_EQUIP  , (ushort)GameDataManager.StatusCardConfig.GetParam(1, GDSStatusCardConfig.ParamType.EquipCharge));
 			InventoryStatus.ReflectLimiNum();
 		}
 
@@ -259,10 +259,10 @@ public class PlayDataManager
 		// ステータスカードによるインベントリ制限値の更新
 		PlayerData.StatusCard = 1;
 		PlayerData.ResetBagExtend();
-		SetInvLimit(INV_LIMIT.NORMAL     , (ushort)GameDataManager.StatusCardConfig.GetParam(1, GDSStatusCardConfig.ParamType.INV_NORMAL));
-		SetInvLimit(INV_LIMIT.BANK_NORMAL, (ushort)GameDataManager.StatusCardConfig.GetParam(1, GDSStatusCardConfig.ParamType.INV_BANK_NORMAL));
-		SetInvLimit(INV_LIMIT.EQUIP      , (ushort)GameDataManager.StatusCardConfig.GetParam(1, GDSStatusCardConfig.ParamType.INV_EQUIP));
-		SetInvLimit(INV_LIMIT.BANK_EQUIP , (ushort)GameDataManager.StatusCardConfig.GetParam(1, GDSStatusCardConfig.ParamType.INV_BANK_EQUIP));
+		SetInvLimit(INV_LIMIT.NORMAL     , (ushort)GameDataManager.StatusCardConfig.GetParam(1, GDSStatusCardConfig.ParamType.ConsumeHave));
+		SetInvLimit(INV_LIMIT.BANK_NORMAL, (ushort)GameDataManager.StatusCardConfig.GetParam(1, GDSStatusCardConfig.ParamType.ConsumeCharge));
+		SetInvLimit(INV_LIMIT.EQUIP      , (ushort)GameDataManager.StatusCardConfig.GetParam(1, GDSStatusCardConfig.ParamType.EquipHave));
+		SetInvLimit(INV_LIMIT.BANK_EQUIP , (ushort)GameDataManager.StatusCardConfig.GetParam(1, GDSStatusCardConfig.ParamType.EquipCharge));
 		InventoryStatus.ReflectLimiNum();
 
 		// 所持アイテムを設定
@@ -322,7 +322,7 @@ public class PlayDataManager
 		PlayerData.Money = 1000;
 
 		// 年期初期化
-		PlayerData.FairyCoinInfo.free_max = GameDataManager.StatusCardConfig.GetParam(1, GDSStatusCardConfig.ParamType.FAIRY_COIN);
+		PlayerData.FairyCoinInfo.free_max = GameDataManager.StatusCardConfig.GetParam(1, GDSStatusCardConfig.ParamType.Coin);
 		PlayerData.FairyPieceMax = (uint)((int)PlayerData.FairyCoinInfo.free_max * 5);
 		PlayerData.FreeFairyCoin = 30; // 無料年期を払い戻し
 
@@ -357,10 +357,10 @@ public class PlayDataManager
 		// ステータスカードによるインベントリ制限値の更新
 		PlayerData.StatusCard = 1;
 		PlayerData.ResetBagExtend();
-		SetInvLimit(INV_LIMIT.NORMAL, (ushort)GameDataManager.StatusCardConfig.GetParam(1, GDSStatusCardConfig.ParamType.INV_NORMAL));
-		SetInvLimit(INV_LIMIT.BANK_NORMAL, (ushort)GameDataManager.StatusCardConfig.GetParam(1, GDSStatusCardConfig.ParamType.INV_BANK_NORMAL));
-		SetInvLimit(INV_LIMIT.EQUIP, (ushort)GameDataManager.StatusCardConfig.GetParam(1, GDSStatusCardConfig.ParamType.INV_EQUIP));
-		SetInvLimit(INV_LIMIT.BANK_EQUIP, (ushort)GameDataManager.StatusCardConfig.GetParam(1, GDSStatusCardConfig.ParamType.INV_BANK_EQUIP));
+		SetInvLimit(INV_LIMIT.NORMAL, (ushort)GameDataManager.StatusCardConfig.GetParam(1, GDSStatusCardConfig.ParamType.ConsumeHave));
+		SetInvLimit(INV_LIMIT.BANK_NORMAL, (ushort)GameDataManager.StatusCardConfig.GetParam(1, GDSStatusCardConfig.ParamType.ConsumeCharge));
+		SetInvLimit(INV_LIMIT.EQUIP, (ushort)GameDataManager.StatusCardConfig.GetParam(1, GDSStatusCardConfig.ParamType.EquipHave));
+		SetInvLimit(INV_LIMIT.BANK_EQUIP, (ushort)GameDataManager.StatusCardConfig.GetParam(1, GDSStatusCardConfig.ParamType.EquipCharge));
 		InventoryStatus.ReflectLimiNum();
 
 		// マップ初期化
@@ -486,7 +486,7 @@ public class PlayDataManager
 				}
 
 				GDSMapConfig.MAP_TYPE map_type = GDSMapConfig.GetMapType(dest_map_id);
-				if(map_type == GDSMapConfig.MAP_TYPE.TOWN || map_type == GDSMapConfig.MAP_TYPE.WORLD || map_type == GDSMapConfig.MAP_TYPE.GROUND)
+				if(map_type == GDSMapConfig.MAP_TYPE.TOWN || map_type == GDSMapConfig.MAP_TYPE.FIELD || map_type == GDSMapConfig.MAP_TYPE.AREA)
 				{
 					GDSMapConfig.MapBase map_base = GameDataManager.MapConfig.SearchMapBase(dest_map_id);
 					if(map_base != null && _conv_base_id) dest_map_id = map_base.map_base_id;
@@ -951,17 +951,17 @@ public class PlayDataManager
 	{
 		if(PlayerData.StatusCard > _status_card) return;
 		PlayerData.StatusCard = _status_card;
-		int fay_max = GameDataManager.StatusCardConfig.GetParam(_status_card, GDSStatusCardConfig.ParamType.FAIRY_COIN);
-		int nor_max = GameDataManager.StatusCardConfig.GetParam(_status_card, GDSStatusCardConfig.ParamType.INV_NORMAL);
-		int bank_nor_max = GameDataManager.StatusCardConfig.GetParam(_status_card, GDSStatusCardConfig.ParamType.INV_BANK_NORMAL);
-		int equip_max = GameDataManager.StatusCardConfig.GetParam(_status_card, GDSStatusCardConfig.ParamType.INV_EQUIP);
-		int bank_equip_max = GameDataManager.StatusCardConfig.GetParam(_status_card, GDSStatusCardConfig.ParamType.INV_BANK_EQUIP);
+		int fay_max = GameDataManager.StatusCardConfig.GetParam(_status_card, GDSStatusCardConfig.ParamType.Coin);
+		int nor_max = GameDataManager.StatusCardConfig.GetParam(_status_card, GDSStatusCardConfig.ParamType.ConsumeHave);
+		int bank_nor_max = GameDataManager.StatusCardConfig.GetParam(_status_card, GDSStatusCardConfig.ParamType.ConsumeCharge);
+		int equip_max = GameDataManager.StatusCardConfig.GetParam(_status_card, GDSStatusCardConfig.ParamType.EquipHave);
+		int bank_equip_max = GameDataManager.StatusCardConfig.GetParam(_status_card, GDSStatusCardConfig.ParamType.EquipCharge);
 		//
 		// 拡張を含めた数に変更
-		nor_max			+= PlayerData.BagExtendInfo.extend[(int)INV_LIMIT.NORMAL];
-		bank_nor_max	+= PlayerData.BagExtendInfo.extend[(int)INV_LIMIT.BANK_NORMAL];
-		equip_max		+= PlayerData.BagExtendInfo.extend[(int)INV_LIMIT.EQUIP];
-		bank_equip_max	+= PlayerData.BagExtendInfo.extend[(int)INV_LIMIT.BANK_EQUIP];
+		nor_max			+= (int)PlayerData.BagExtendInfo.extend[(int)INV_LIMIT.NORMAL];
+		bank_nor_max	+= (int)PlayerData.BagExtendInfo.extend[(int)INV_LIMIT.BANK_NORMAL];
+		equip_max		+= (int)PlayerData.BagExtendInfo.extend[(int)INV_LIMIT.EQUIP];
+		bank_equip_max	+= (int)PlayerData.BagExtendInfo.extend[(int)INV_LIMIT.BANK_EQUIP];
 		//
 		PlayerData.FairyCoinInfo.free_max = fay_max;
 		PlayerData.FairyPieceMax          = (uint)((int)PlayerData.FairyCoinInfo.free_max * 5);

@@ -540,7 +540,7 @@ public class PurchaseManager : MonoBehaviour
                     // The server already has this transaction, so the slot is cleared without
                     // being counted as consumed. Any other error keeps the slot so it is retried
                     // on a later pass.
-                    if(op.GetErrorCode() == NetErrorCode.ErrorCode.ALREADY_COMPLETE_PURCHASE){
+                    if(op.GetErrorCode() == NetErrorCode.ErrorCode.charge_already_purchased){
                         // TransactionID重複エラーの場合はキャンセルとして扱う
                         nsd.chrgReserverProductIDArray[i] = string.Empty;
                         nsd.chrgTaskCDArray[i] = string.Empty;

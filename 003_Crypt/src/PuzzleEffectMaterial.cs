@@ -88,9 +88,9 @@ public class PuzzleEffectMaterial : MonoBehaviour {
             new Vector3( _pos.x, _pos.y - PuzzleManager.PANEL_GAP_H * 0.5f, -4.0f ),
             new Vector3( _pos.x, _pos.y - PuzzleManager.PANEL_GAP_H, -4.0f ),
         };
-        // For cooking and craft, a tile in the leftmost or rightmost column swerves one column
+        // For smithy and craft, a tile in the leftmost or rightmost column swerves one column
         // inward as it falls, so it stays within the board.
-        if( m_make_type == PuzzleManager.MakeType.Cooking || m_make_type == PuzzleManager.MakeType.Craft ) {
+        if( m_make_type == PuzzleManager.MakeType.Smithy || m_make_type == PuzzleManager.MakeType.Craft ) {
             // 端の場所に落ちていくルートを割り引く
             int w = _idx % PuzzleManager.PANEL_NUM_W;
             if( w == 0 ) {
@@ -296,7 +296,7 @@ public class PuzzleEffectMaterial : MonoBehaviour {
             // so the next launch can play it again.
             if( s_beam_se_is_played == false ) {
                 // see 081_魔女の湧水_錬金音
-                SoundManager.Play( SND_TYP.SE_DUNGEON, 30030, 1.0f, 0.0f, 0.0f );
+                SoundManager.Play( SND_TYP.SE, 30030, 1.0f, 0.0f, 0.0f );
                 s_beam_se_is_played = true;
             }
 

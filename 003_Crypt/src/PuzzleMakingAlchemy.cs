@@ -78,7 +78,7 @@ public class PuzzleMakingAlchemy : PuzzleMakingBase {
 
         // 光る演出
         // see 078_魔女の湧水_錬成光
-        SoundManager.Play( SND_TYP.SE_DUNGEON, 36016, 1.0f, 0.0f, 0.0f );
+        SoundManager.Play( SND_TYP.SE, 36016, 1.0f, 0.0f, 0.0f );
         CreateEffect( EFF_NAME_BLEND, m_obj_beam_dst, -30.0f, 300.0f);
     }
 

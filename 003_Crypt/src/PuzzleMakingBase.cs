@@ -109,7 +109,7 @@ public class PuzzleMakingBase : MonoBehaviour {
     public IEnumerator OnBeamArrived() {
         // see 075_魔女の湧水_素材到着
         if (s_is_arrive_se_played == false) {
-            SoundManager.Play(SND_TYP.SE_DUNGEON, 30230, 1.0f, 0.0f, 0.0f);
+            SoundManager.Play(SND_TYP.SE, 30230, 1.0f, 0.0f, 0.0f);
             s_is_arrive_se_played = true;
         }
         GameObject effect = EffectManager.CreateGameObject(PuzzleManager.EFF_NAME_MATERIAL_ARRIVE, new Vector3(0.0f, 0.0f, 0.0f), new Quaternion(), Vector3.zero);

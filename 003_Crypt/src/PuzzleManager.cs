@@ -1191,7 +1191,7 @@ public class PuzzleManager : MainMenuBase
             }
         }
 
-        MenuBoost.SetPreset(MenuBoost.Preset.CUT);
+        MenuBoost.SetPreset(MenuBoost.Preset.MakePuzzle);
         MenuBoost.SetVisible(false, false);
 
         // StartAction does not return until the opening help and tutorial are done and the state
@@ -1366,9 +1366,9 @@ public class PuzzleManager : MainMenuBase
         }
 
 
-        if (MenuBoost.GetPreset() != MenuBoost.Preset.CUT) {
+        if (MenuBoost.GetPreset() != MenuBoost.Preset.MakePuzzle) {
             // cutで起動されていない場合
-            MenuBoost.SetPreset(MenuBoost.Preset.CUT);
+            MenuBoost.SetPreset(MenuBoost.Preset.MakePuzzle);
         }
         else {
             MenuBoost.SetVisible(true, true);
@@ -1586,7 +1586,7 @@ public class PuzzleManager : MainMenuBase
                     // ルーレットを選択しない
                     bool net_success_ret = false;
                     object response_mtr = null;
-                    yield return StartCoroutine(SendSuccess(Net.ProductionStoredAction.Roulette.NoEffect,
+                    yield return StartCoroutine(SendSuccess(Net.ProductionStoredAction.Roulette.None,
                     delegate (bool _ret, object _res) {
                         net_success_ret = _ret;
                         response_mtr = _res;
@@ -1658,7 +1658,7 @@ public class PuzzleManager : MainMenuBase
                     // ルーレットを選択しない
                     bool net_success_ret = false;
                     object response_other = null;
-                    yield return StartCoroutine(SendSuccess(Net.ProductionStoredAction.Roulette.NoEffect,
+                    yield return StartCoroutine(SendSuccess(Net.ProductionStoredAction.Roulette.None,
                     delegate (bool _ret, object _res) {
                         net_success_ret = _ret;
                         response_other = _res;
@@ -1677,7 +1677,7 @@ public class PuzzleManager : MainMenuBase
                 // ルーレットを選択しない
                 bool net_success_ret = false;
                 object response = null;
-                yield return StartCoroutine(SendSuccess(Net.ProductionStoredAction.Roulette.NoEffect,
+                yield return StartCoroutine(SendSuccess(Net.ProductionStoredAction.Roulette.None,
                 delegate (bool _ret, object _res) {
                     net_success_ret = _ret;
                     response = _res;

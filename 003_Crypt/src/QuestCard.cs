@@ -384,7 +384,7 @@ public class QuestCard : MonoBehaviour
 
 					GDSQuestConfig.ACCEPT_COND_TYPE _type = GDSQuestConfig.ACCEPT_COND_TYPE.NONE;
 					int _idx = 0;
-					QuestUtil.ConvAcceptCondTypeToSomeTypeIdx (q_base.accept_cond [cond_count].type, ref _type, ref _idx);
+					QuestUtil.ConvAcceptCondTypeToSomeTypeIdx (q_base.accept_cond [cond_count].type, out _type, out _idx);
 
 					switch (_type) 
 					{
@@ -1554,7 +1554,7 @@ public class QuestCard : MonoBehaviour
 				pib.SetDepth(PrizeInBag.CameraDepth.NMQ);
 				// The layout is chosen by the item count, which only covers 1 to 3 items. No
 				// items, or more than 3, index outside posArrays.
-				yield return m_coroutiner.StartChild(pib.ViewItemIconArray(posArrays[item_num - 1], scale, item_list.ToArray()));
+				yield return m_coroutiner.StartChild(pib.ViewItemIconArray(posArrays[item_num - 1], scale, item_list.ToArray(), 0.1f, new Vector3(320, -568)));
 
 				while (!MenuResourceManager.IsLoadedResource(RES_MENU_GET))
 				{

@@ -274,7 +274,7 @@ public class QuestCardUIRoot : MenuManagerBase
 		string text = string.Empty;
 		if (ctgr == GDSQuestConfig.CATEGORY.STORY)
 		{
-			text = GameDataManager.QuestText.SearchTextString(GDSQuestConfig.GetQuestTextID(CurQuestID), GDSQuestText.Category.DETAIL);
+			text = GameDataManager.QuestText.SearchTextString(GDSQuestConfig.GetQuestTextID(CurQuestID), 4);	// 4: 詳細説明 (MenuPurpose と同じ)
 		}
 		MenuCommonUI.ShowWindow(MenuCommonUI.WindowType.Common, text, win_prm);
 	}
@@ -487,7 +487,7 @@ public class QuestCardUIRoot : MenuManagerBase
 
 		if (! IsDontChangeQuestData)
 		{
-			GameDataManager.QuestConfig.RemoveActiveQuest(_quest_id);
+			GameDataManager.QuestConfig.RemoveActiveQuest(_quest_id, false);
 		}
 		if (OnRetireQuest != null)
 		{
@@ -650,7 +650,7 @@ public class QuestCardUIRoot : MenuManagerBase
 					int add = 0;
 					// Quality is taken as 1-based, so start_idx is 0 to 2; a quality of 0 would
 					// wrap the uint to a huge value and skip the loop.
-					uint start_idx = GDSItemConfig.GetQuality(dlv.m_item_id) - 1;
+					uint start_idx = (uint)GDSItemConfig.GetQuality(dlv.m_item_id) - 1;
 					for (uint q = start_idx; q < 3; q ++)
 					{
 						if (q >= dlv.m_item_use_num.Length)

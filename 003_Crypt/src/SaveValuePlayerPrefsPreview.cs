@@ -2,7 +2,7 @@ using System.Text;
 using System.Collections.Generic;
 using UnityEngine;
 
-using PreviewLabs;
+using PlayerPrefs = PreviewLabs.PlayerPrefs;
 
 /// <summary>
 /// Key-value save backend over the PreviewLabs PlayerPrefs; every key is the current base tag

@@ -179,7 +179,7 @@ public class SceneRenderer : MonoBehaviour
 			if(IsUseRenderTextureSize()){
 				// High graphics settings pick the larger size; the texture is rebuilt only on
 				// change.
-				ResolusionType type = ((int)PlayDataManager.GraphicConfig >= (int)GraphicType.HIGH) ? ResolusionType.Res_1024x512 : ResolusionType.Res_800x400;
+				ResolusionType type = ((int)PlayDataManager.GraphicConfig >= (int)GDDSettingData.GraphicConfigType.High) ? ResolusionType.Res_1024x512 : ResolusionType.Res_800x400;
 				
 				if(m_res_type != type){
 					SetResolutionSize(type);

@@ -231,7 +231,7 @@ public class ShopScript : MonoBehaviour
 		yield return null;
 		
 		//メニュー遷移で重いのでブーストモード開始
-		MenuBoost.PushPreset( MenuBoost.Preset.MENU_TRANSITION );
+		MenuBoost.PushPreset( MenuBoost.Preset.Shop );
 
 		//	ショップ設定のセットアップ
 		yield return m_coroutiner.StartChild( LoadGameData( m_ShopId ) );

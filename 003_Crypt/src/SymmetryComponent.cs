@@ -30,7 +30,7 @@ using UnityEngine;
                 // unreadable mesh is reported once per tag in the list.
                 if (mesh == null || mesh.isReadable == false)
                 {
-                    Log.PrintChara("ERROR: Symmetry Mesh is not Readable. Require Readable setting. => " + (mesh != null ? mesh.name : "null"), Log.Level.warning);
+                    Log.PrintChara("ERROR: Symmetry Mesh is not Readable. Require Readable setting. => " + (mesh != null ? mesh.name : "null"), Log.Level.Warning);
                     continue;
                 }
 

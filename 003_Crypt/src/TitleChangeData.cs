@@ -37,7 +37,7 @@ public class TitleChangeData
 		{
 			m_text		= data.GetText();
 			m_is_special= data.IsSpecial;
-			m_color		= data.Color;
+			m_color		= (MarkColor)data.Color;
 		}
 		else
 		{

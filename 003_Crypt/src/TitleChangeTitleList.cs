@@ -76,7 +76,7 @@ public class TitleChangeTitleList : MonoBehaviour {
 		m_buttons	= _param.ButtonsParent;
 		m_yes_no_buttons	= _param.YesNoButtonsParent;
 		// Sorted order matters: EnableNozzle addresses these widgets by position.
-		m_nozzle_list	= ComponentGetter.GetComponentsSorted<UIWidget>( _param.NozzleParent );
+		m_nozzle_list	= ComponentGetter.GetComponentsSorted<UIWidget>( _param.NozzleParent, int.MaxValue );
 
 		// Every nozzle starts hidden; EnableNozzle later shows exactly one.
 		foreach( UISprite sprite in m_nozzle_list ){

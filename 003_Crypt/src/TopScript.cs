@@ -147,11 +147,11 @@ public class TopScript : MainMenuBase
 			this.m_ItemFull.SetActive(true);
 		}
 		GDSGuildConfig.GuildInfo guild = GameDataManager.GuildConfig.SearchGuild(PlayDataManager.PlayerData.PlayerStatus.CurGuildID);
-		// Falls back to GUILD01 when the current guild id has no entry, so guild is never null
+		// Falls back to the first guild (UNIT) when the current guild id has no entry, so guild is never null
 		// below.
 		if (guild == null)
 		{
-			guild = GameDataManager.GuildConfig.SearchGuild(GameDataCommon.GUILD.GUILD01);
+			guild = GameDataManager.GuildConfig.SearchGuild(GameDataCommon.GUILD.UNIT);
 		}
 		// Both loads are requested before the notice wait, so they run in parallel with it. Each
 		// handle is deleted once its asset is read, and the atlas component or texture is kept

@@ -167,6 +167,13 @@ public class Town3Script : MenuManagerBase {
 
 
     /// <summary>
+    /// 施設 (カメレース・グルタン・オークション・レアメタル・プレゼント).
+    /// </summary>
+    [SerializeField]
+    private TownInstitution m_Institution;
+
+
+    /// <summary>
     /// サイド矢印.
     /// </summary>
     [SerializeField]
@@ -419,11 +426,7 @@ public class Town3Script : MenuManagerBase {
         m_bug = MenuResourceManager.CreateGameObject("MenuBug").GetComponent<MenuBug>();
         m_bug.transform.parent = transform.parent;
         m_bug.PushIconInfo();
-        m_bug.EnableSetting = MenuBug.EnableMenu.TOP_CHANGE |
-                              MenuBug.EnableMenu.TOP_MENU |
-                              MenuBug.EnableMenu.TITLE |
-                              MenuBug.EnableMenu.MENU |
-                              MenuBug.EnableMenu.RETURN;
+        m_bug.EnableSetting = MenuBug.EnableMenu.All;
 
         // The status bar's back button is routed to OnBackButtonClick on this object.
         m_bug.BackEventObjReceiver = gameObject;
@@ -1161,6 +1164,19 @@ public class Town3Script : MenuManagerBase {
                     }));
                     is_jump = true;
                     break;
+                case GDSTownConfig.SPOT_TYPE.TURTLE:      // 施設.
+                case GDSTownConfig.SPOT_TYPE.MUSHROOM:
+                case GDSTownConfig.SPOT_TYPE.AUCTION:
+                case GDSTownConfig.SPOT_TYPE.RARE_METAL:
+                case GDSTownConfig.SPOT_TYPE.PRESENT:
+                    if(m_Institution) {
+                        m_coroutiner.Start(TopFadeOut(_game_object, delegate() {
+                            m_Institution.gameObject.SetActive(true);
+                            m_Institution.InstitutionIn(icon_type);
+                        }));
+                        is_jump = true;
+                    }
+                    break;
                 default:
                     if( DebugParam.IsTrial ) {
                         StartCoroutine (Trial_ShowConfirmWindow ("town_trial_disable_enter"));
@@ -1392,6 +1408,13 @@ public class Town3Script : MenuManagerBase {
         }
     }
 
+
+    /// <summary>
+    /// 施設から戻ってきた際の処理
+    /// </summary>
+    public void FromInstitution() {
+        m_coroutiner.Start(TopFadeIn(null, SpotType));
+    }
 
     /// <summary>
     /// 現場から戻ってきた際の処理
@@ -2045,7 +2068,7 @@ public class Town3Script : MenuManagerBase {
             label.text                 = _text[i].ToString();
             label.TopColor             = new Color32( 243, 198, 18, 255 );
             label.BottomColor          = new Color32( 236, 106, 0, 255 );
-            label.effectStyle          = UILabelGradation.EffectGradation.OutlineShadow;
+            label.effectStyle          = UILabelGradation.EffectGradation.ShadowOutline;
             label.effectDistance       = new Vector2(_dis, _dis);
             label.effectDistanceShadow = new Vector2(0.0f, 8.0f);
             label.effectColor          = new Color32( 57, 26, 12, 255 );
@@ -2620,7 +2643,7 @@ public class Town3Script : MenuManagerBase {
             // その他は単色.
             Color c = _lock ? ColorGlay : Color.white;
             if(m_obj_name_null != null) {
-                Common.UI.SetColorChildren(m_obj_name_null, c, true);
+                Common.UI.SetColorChildren(m_obj_name_null, c);
             }
             if(m_spr_btn != null) {
                 // Setting color overwrites alpha, so the current alpha is saved and restored to

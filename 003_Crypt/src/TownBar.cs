@@ -79,7 +79,7 @@ public class TownBar : MonoBehaviour
 		public DateTime m_last_received_at;
 		public bool m_shuffle_request = false;
 		public bool m_is_shuffled_once = false;		
-		public GDDCharaStatus.PARTY_CHARA_TYPE m_npc_type = GDDCharaStatus.PARTY_CHARA_TYPE.NONE;
+		public GDDCharaStatus.PARTY_CHARA_TYPE m_npc_type = GDDCharaStatus.PARTY_CHARA_TYPE.PLAYER;
 
 		public NetReceiveData()
 		{
@@ -599,7 +599,7 @@ public class TownBar : MonoBehaviour
 
 	private void Initialize()
 	{
-		m_Objects.m_MenuDrag.SetTarget(0f);
+		m_Objects.m_MenuDrag.SetTarget(0f, 0f);
 		m_Objects.m_MenuDrag.ResetObject();
 	}
 
@@ -611,7 +611,7 @@ public class TownBar : MonoBehaviour
 		
 		GameDataManager.LoadAsyncGameData(GameDataManager.DataType.NPCConfig, pathExt);
 		GameDataManager.LoadAsyncGameData(GameDataManager.DataType.NPCTalk, pathExt);
-		GameDataManager.LoadAsyncGameData(GameDataManager.DataType.BarCharaMotConfig, null);
+		GameDataManager.LoadAsyncGameData(GameDataManager.DataType.BarCharaMotConfig);
 
 		while(GameDataManager.IsLoadingGameData)
 		{
@@ -759,7 +759,7 @@ public class TownBar : MonoBehaviour
 		m_MasterNPC.name = NPC_OBJ_NAME;
 		Common.Utility.ResetTransform(m_MasterNPC.transform, m_Objects.m_MenuDrag.transform);
 		m_MasterNPC.transform.localPosition = m_npc_info.m_appear_pos.pos[0];
-		m_MasterNPC.Setup(m_npc_info.m_npc, m_Objects.m_FontSkip);	
+		m_MasterNPC.Setup(m_npc_info.m_npc, m_Objects.m_FontSkip, null, null, null);	
 		m_MasterNPC.AppearType = m_npc_info.m_appear.appear_type;
 		
 		MenuCommonButton button = m_MasterNPC.GetComponent<MenuCommonButton>();	
@@ -798,10 +798,7 @@ public class TownBar : MonoBehaviour
 		if(menu_bag) 
 		{
 			menu_bag.PushIconInfo();
-			menu_bag.EnableSetting = (
-				MenuBug.EnableMenu.BACK 
-				| MenuBug.EnableMenu.HELP
-				| MenuBug.EnableMenu.MEMORIAL);
+			menu_bag.EnableSetting = MenuBug.EnableMenu.Back;
 			menu_bag.BackClickEvent = OnButtonBackClick;
 			menu_bag.BackSEId = 0;
 			menu_bag.BackSpriteName = "cansel";
@@ -856,7 +853,7 @@ public class TownBar : MonoBehaviour
 		if (DebugParam.IsTrial)
 		{
 			Town3Script town = FindObjectOfType(typeof(Town3Script)) as Town3Script;
-			if (town.SpotType != -1)
+			if (town.SpotType != GDSTownConfig.SPOT_TYPE.NONE)
 			{
 				dp = MenuFade.FadeDepth.Top;
 			}
@@ -1004,7 +1001,7 @@ public class TownBar : MonoBehaviour
 					Debug.Log("[TownBar] Need EventNPC Update !!!");
 					Net.MasterDiffsAction.RequestParam_master_diffs req = new Net.MasterDiffsAction.RequestParam_master_diffs();
 					req.downloaded_version = string.Empty;
-					req.masterName = Net.MasterDiffsAction.RequestParam_master_diffs.MasterName.bar_event_npc;
+					req.masterName = Net.MasterDiffsAction.RequestParam_master_diffs.MasterName.EventNpc;
 					int api_task_id = NetTask.Regist(Net.ActionApi.MasterDiffs_master_diffs(req));
 					while(!NetTask.IsDone(api_task_id))
 					{

@@ -356,20 +356,7 @@ public class TownInstitution : MonoBehaviour {
 		if (m_menu_bag) {
 			// Saves the menu icon state so InstitutionOut can restore it with PopIconInfo.
 			m_menu_bag.PushIconInfo();
-			m_menu_bag.EnableSetting = (MenuBug.EnableMenu.Return
-			                            | MenuBug.EnableMenu.Customize
-			                            | MenuBug.EnableMenu.Shop
-			                            | MenuBug.EnableMenu.Tweet
-			                            | MenuBug.EnableMenu.ClearDailyQuest
-			                            | MenuBug.EnableMenu.Background
-			                            | MenuBug.EnableMenu.Lighting
-			                            | MenuBug.EnableMenu.SpeakerSE
-			                            | MenuBug.EnableMenu.Option
-			                            | MenuBug.EnableMenu.InfoDetail
-			                            | MenuBug.EnableMenu.ButtonInfo
-			                            | MenuBug.EnableMenu.BattleInfo
-			                            | MenuBug.EnableMenu.TownTutorial
-			                            );
+			m_menu_bag.EnableSetting = MenuBug.EnableMenu.Return;
 			m_menu_bag.TopSetting = MenuBug.EnableMenu.Return;
 			m_menu_bag.BackClickEvent = delegate(GameObject x) {
  				InstitutionOut();

@@ -1079,9 +1079,9 @@ public class TownLot : MonoBehaviour
 
 		if ( m_setup_param.mode == RunMode.Town && m_Bag != null ) {
 			m_Bag.PushIconInfo();
-			// XOR of distinct flags gives the same result as OR, so all six menus are enabled
+			// XOR of distinct flags gives the same result as OR, so these menus are all enabled
 			// here.
-			m_Bag.EnableSetting = MenuBug.EnableMenu.Back ^ MenuBug.EnableMenu.Portrait ^ MenuBug.EnableMenu.Link ^ MenuBug.EnableMenu.Skill ^ MenuBug.EnableMenu.Item ^ MenuBug.EnableMenu.Ok;
+			m_Bag.EnableSetting = MenuBug.EnableMenu.Back ^ MenuBug.EnableMenu.Bag ^ MenuBug.EnableMenu.MyChara;
 			m_Bag.BackClickEvent = OnButtonBackClick;
 			m_Bag.BackSpriteName = "cansel";
 			m_Bag.BackSEId = 20020;

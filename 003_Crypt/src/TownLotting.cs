@@ -47,7 +47,7 @@ public class TownLotting : MonoBehaviour
     private bool m_is_seq_end = false;
     private bool m_is_pop_end_10 = false;
 
-    private Prize.TBOX_TYPE m_tbox_type = Prize.TBOX_TYPE.NONE;
+    private Prize.TBOX_TYPE m_tbox_type = Prize.TBOX_TYPE.NORMAL;
 
     private uint m_item_id = 0;
     private uint m_dungeon_id = 0;
@@ -536,11 +536,11 @@ public class TownLotting : MonoBehaviour
             // (DungeonId 0) and the dungeon draw.
             var mode = show_item_info.rare_rank >= 3
                             ? (DungeonId == 0)
-                                ? MenuShareSNS.Mode.ITEM_TOWER_3
-                                : MenuShareSNS.Mode.ITEM_DUNG_3
+                                ? MenuShareSNS.Mode.LotteryGetU
+                                : MenuShareSNS.Mode.DungeonGetU
                             : (DungeonId == 0)
-                                ? MenuShareSNS.Mode.ITEM_TOWER_2
-                                : MenuShareSNS.Mode.ITEM_DUNG_2;
+                                ? MenuShareSNS.Mode.LotteryGetS
+                                : MenuShareSNS.Mode.DungeonGetS;
             var message = MenuShareSNS.GetMessage(mode).Replace("<ITEM>", show_item_info.GetName());
             
             StartCoroutine(

@@ -2245,7 +2245,7 @@ public class TownPlaza : MonoBehaviour
 		if (DebugParam.IsTrial)
 		{
 			var town = (FindObjectOfType(typeof(Town3Script)) as Town3Script);
-			if (town.SpotType != Town3Script.DISABLE_SPOT_TYPE )//実況
+			if (town.SpotType != GDSTownConfig.SPOT_TYPE.NONE )//実況
 			{
 				fadeDepth = MenuFade.FadeDepth.Top;
 			}
@@ -2330,7 +2330,7 @@ public class TownPlaza : MonoBehaviour
 				}
 				else
 				{// マップへ戻る方
-					town.BackFromPlace();
+					town.BackFromPlace(null);
 				}
 			}
 		}

@@ -132,7 +132,7 @@ public class TownPrevLife : TownShop
 	{
 		m_Mode = TOWN_SHOP_MODE.TOWN_SHOP_MODE_CHARAMAKE;
 		Town3Script.ChangeSceneParam param = new Town3Script.ChangeSceneParam();
-		param.next_scene = Town3Script.SceneName.Town3;
+		param.next_scene = (int)MsSceneState_Town.NEXT_SCENE.TO_CHARA_MAKE;
 		param.chara_make_mode = _mode;
 		SceneManager.RequestEndScene(gameObject, param);
 	}

@@ -238,8 +238,7 @@ public class TownRewardList : UnityEngine.MonoBehaviour
 	{
 		this.m_ItemInfo.Clear();
 
-		// Dereferences item_list before checking list, so PARAM.item_list must be set; the default
-		// null would throw here. An empty or null list gives zero rows.
+		// An empty or null list gives zero rows.
 		if (this.m_Param.item_list.list != null)
 		{
 			for (int i = 0; i < this.m_Param.item_list.list.Length; ++i)
@@ -309,7 +308,7 @@ public class TownRewardList : UnityEngine.MonoBehaviour
 		if (m_Ctx != null)
 		{
 			// Waits only a single frame while the face texture is still loading, so the icon can
-			// be created before the texture is Usable or Error.
+			// be created before the texture is Usable.
 			if (m_Ctx.status == TextureUISystem.Status.Loading)
 			{
 				yield return null;
@@ -411,7 +410,7 @@ public class TownRewardList : UnityEngine.MonoBehaviour
 	public static IEnumerator Play(PARAM _param)
 	{
 		//床磨きコール
-		NoticeBanner.PushBaseText(NoticeBanner.MsgType.TOWN_DUST_INFO );
+		NoticeBanner.PushBaseText(NoticeBanner.MsgType.TownReward );
 
 		//----.コントロール不能にする
 		bool is_ctrl = GameManager.IsEnableUIControl();

@@ -11,6 +11,8 @@ public class TownShop : MonoBehaviour
 		TOWN_SHOP_MODE_BUY,
 		TOWN_SHOP_MODE_SELL,
 		TOWN_SHOP_MODE_GAMAZON,
+		TOWN_SHOP_MODE_GRAND_BOSS,
+		TOWN_SHOP_MODE_CHARAMAKE,
 	}
 
 	[SerializeField]
@@ -248,14 +250,13 @@ public class TownShop : MonoBehaviour
 
 	protected virtual void SetupMenuBag(MenuBug _bag)
 	{
-		_bag.EnableSetting = MenuBug.EnableMenu.PARTY | MenuBug.EnableMenu.SHOP_ITEM | MenuBug.EnableMenu.Player
-			| MenuBug.EnableMenu.Icon | MenuBug.EnableMenu.Sound;
+		_bag.EnableSetting = MenuBug.EnableMenu.Bag | MenuBug.EnableMenu.MyChara;
 
 		// ×ボタン
 		_bag.BackSpriteName = "cansel";
 		_bag.BackSEId = 20020;
 
-		_bag.FadeIn(0.3f);
+		_bag.FadeIn(0.3f, null);
 	}
 
 	protected virtual void OnBuildBegin()
@@ -350,7 +351,7 @@ public class TownShop : MonoBehaviour
 
 		if (bag)
 		{
-			bag.FadeOut(0.3f);
+			bag.FadeOut(0.3f, null);
 		}
 
 		if( m_Banner != null )

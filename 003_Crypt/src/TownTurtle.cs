@@ -264,7 +264,7 @@ public class TownTurtle : MonoBehaviour
 			// プレイ時
 			bool is_wait = true;
 			// The error code starts as a system error, which the callback overwrites.
-			NetErrorCode.ErrorCode error_code = NetErrorCode.ErrorCode.ERROR_CODE_SYSTEM;
+			NetErrorCode.ErrorCode error_code = NetErrorCode.ErrorCode.default_erorr;
 			m_coroutiner.Start(MenuGameDataUtil.SendTurtleRaceResultCoroutine(
 			delegate(bool b, MenuGameDataUtil.TurtleRaceResultInfo info, NetErrorCode.ErrorCode err)
 			{
@@ -370,7 +370,7 @@ public class TownTurtle : MonoBehaviour
 			{
 				Common.Utility.ResetTransform(m_plaza_chara.transform, m_CommonPanel.transform);
 				m_plaza_chara.transform.localPosition = new Vector3(48.0f, -154.0f);
-				m_plaza_chara.Setup(npc, m_FontSkip);
+				m_plaza_chara.Setup(npc, m_FontSkip, null, null, null);
 				// The first child is recentred so that the NPC sits at the position set above.
 				m_plaza_chara.transform.GetChild(0).transform.localPosition = Vector3.zero;
 				m_plaza_chara.EnableTouch = false;
@@ -759,11 +759,11 @@ public class TownTurtle : MonoBehaviour
 		float single_rate = 0.0f;
 		// GetTopOdds writes the best odds of the current order into the ref values. Only the rate
 		// is shown.
-		GameDataManager.TurtleRace.GetTopOdds(GameDataManager.TurtleRace.CurrentOrder, GDSTurtleRace.OddsType.Single, ref single_id, ref single_rate);
+		GameDataManager.TurtleRace.GetTopOdds(GameDataManager.TurtleRace.CurrentOrder, GDSTurtleRace.OddsType.Single, out single_id, out single_rate);
 		m_ExpRateSingleLabel.text = GetRateText(single_rate);
 		int chain_id = 0;
 		float chain_rate = 0.0f;
-		GameDataManager.TurtleRace.GetTopOdds(GameDataManager.TurtleRace.CurrentOrder, GDSTurtleRace.OddsType.Chain, ref chain_id, ref chain_rate);
+		GameDataManager.TurtleRace.GetTopOdds(GameDataManager.TurtleRace.CurrentOrder, GDSTurtleRace.OddsType.Chain, out chain_id, out chain_rate);
 		m_ExpRateChainLabel.text = GetRateText(chain_rate);
 
 		GDSTalkText.LoadNormalTalk(GameDataManager.DataType.TalkText, m_npc_id, m_town_id, (uint)TOP_TALK_ID);
@@ -1027,7 +1027,7 @@ public class TownTurtle : MonoBehaviour
 		// 終了。リザルト情報取得
 		bool result = false;
 		bool is_wait = true;
-		NetErrorCode.ErrorCode err = NetErrorCode.ErrorCode.ERROR_CODE_SYSTEM;
+		NetErrorCode.ErrorCode err = NetErrorCode.ErrorCode.default_erorr;
 		m_coroutiner.Start(MenuGameDataUtil.SendTurtleRaceResultCoroutine(
 		delegate(bool b, MenuGameDataUtil.TurtleRaceResultInfo info, NetErrorCode.ErrorCode e)
 		{

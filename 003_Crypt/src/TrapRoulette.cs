@@ -231,7 +231,7 @@ public class TrapRoulette : MonoBehaviour
         game_data_list.Add(NetTask.GameDataType.CardStatus);
         // m_drop_item and m_drop_item_sub are only filled by RequestTrapRelease, so this step
         // relies on the challenge request having succeeded before the roulette starts.
-        if (m_drop_item.master_name == Net.EncounterTreasureboxStoredAction.ItemMasterType.POUCH_EQUIP || m_drop_item_sub.master_name == Net.EncounterTreasureboxStoredAction.ItemMasterType.POUCH_EQUIP)
+        if (m_drop_item.master_name == Net.EncounterTreasureboxStoredAction.ItemMasterType.Equipment || m_drop_item_sub.master_name == Net.EncounterTreasureboxStoredAction.ItemMasterType.Equipment)
         {
             game_data_list.Add(NetTask.GameDataType.PouchEquipment);
             is_sync_pouch_eq = true;
@@ -558,7 +558,7 @@ public class TrapRoulette : MonoBehaviour
 				StartCoroutine (
 					MenuGameDataUtil.RequestEncountInfo (
 						(int)LocationID,
-                        Net.ApiCommonData.EncountEventType.TRAP_RELEASE_SUCCESS,
+                        Net.ApiCommonData.EncountEventType.TreasureBox,
                         x => {
 							if (OnSetResponse != null) {
 								OnSetResponse( x );
@@ -588,7 +588,7 @@ public class TrapRoulette : MonoBehaviour
 						(int)PlayDataManager.DungeonStatus.DungeonHaunt.AreaId,
 						d.CurrentCourse.GetPlaceIndex(d.CurrentPointId),
 						0,
-                        Net.ApiCommonData.EncountEventType.TRAP_RELEASE_SUCCESS,
+                        Net.ApiCommonData.EncountEventType.TreasureBox,
                         x => {
 							if (OnSetResponse != null) {
 								OnSetResponse(x);
@@ -608,7 +608,7 @@ public class TrapRoulette : MonoBehaviour
 						(int)PlayDataManager.PlayerData.CurMapID,
 						d.CurrentCourse.GetPlaceIndex(d.CurrentPointId),
 						(int)d.CurrentRank.Lv,
-                        Net.ApiCommonData.EncountEventType.TRAP_RELEASE_SUCCESS,
+                        Net.ApiCommonData.EncountEventType.TreasureBox,
                         x => {
 							if (OnSetResponse != null) {
 								OnSetResponse(x);
@@ -682,22 +682,8 @@ public class TrapRoulette : MonoBehaviour
 
 		// 要素参照
 		var rult_component =new CommonRoulette.RouletteComponent[] {
-				new CommonRoulette.RouletteComponent(
-					result		: 2,
-					ratio		: 100,
-					coin_use	: false,
-					disabled	: true,
-					disabled_pett	: CommonRoulette.DisabledPettColor.Black,
-					block		: CommonRoulette.TargetColor.Blue,
-					is_stopper	: false ),
-				new CommonRoulette.RouletteComponent(
-					result		: 1,
-					ratio		: (int)(TrapRoulette.WIN_PERCENT[pattern] * 100),
-					coin_use	: true,
-					disabled	: false,
-					disabled_pett	: CommonRoulette.DisabledPettColor.Black,
-					block		: CommonRoulette.TargetColor.Yellow,
-					is_stopper	: false ),
+				new CommonRoulette.RouletteComponent(2, 100, false, true, 0 /* SE */, CommonRoulette.TargetColor.Blue, false),
+				new CommonRoulette.RouletteComponent(1, (int)(TrapRoulette.WIN_PERCENT[pattern] * 100), true, false, 0 /* SE */, CommonRoulette.TargetColor.Yellow, false),
 		};
 
 		// ルーレットセットアップ.

@@ -213,7 +213,10 @@ public enum SND_TYP
 	/// <summary>
 	/// SND_TYP_NUM is 3, the count of sound types.
 	/// </summary>
-	SND_TYP_NUM
+	SND_TYP_NUM,
+	// 短い名前 (呼び出し側の SND_TYP.SE / SND_TYP.BGM)
+	SE = SND_TYP_SE,
+	BGM = SND_TYP_BGM,
 }
 namespace AnimationOrTween
 {

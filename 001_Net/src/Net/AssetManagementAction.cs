@@ -55,10 +55,6 @@ namespace Net
             }
         }
 
-        /// <summary>
-        /// Unlike the other actions, this one never copies error_code into the response; only is_ok
-        /// is set.
-        /// </summary>
         public override ActionResult ResponseCallback(JSONObject _json)
         {
             ActionResult actionResult = new ActionResult();
@@ -134,6 +130,7 @@ namespace Net
                 actionResult.responses = new ActionResult.Response();
             }
             actionResult.responses.is_ok = is_ok;
+            actionResult.responses.error_code = error_code;
             return actionResult;
         }
 

@@ -1,0 +1,235 @@
+using UnityEngine;
+using Xunit;
+
+// Crafting: a recipe from the make table sets up the puzzle, whose board matches, clears and
+// refills under the engine stand-in's frames.
+public class CraftTests
+{
+	const int RECIPE = 7001;
+	const uint TARGET = 20000101, ORE = 30000101, WOOD = 30000201;
+
+	/// <summary>The make table as the game data holds it: one recipe, made by smithing at level 1.</summary>
+	static GDSMakeConfig.RecipeInfo ChooseRecipe()
+	{
+		if (GameDataManager.Instance == null) {
+			new GameDataManager();
+		}
+		GameDataManager.MakeConfig.Build(ParamBin.Make(
+			new object[] { "MAKE_RECIPE_LIST_BEG", 1 },
+			new object[] { "MAKE_RECIPE", RECIPE, (int)PuzzleManager.MakeType.Smithy, 1, -1, 0, (int)TARGET,
+				(int)ORE, 2, (int)WOOD, 1, 0, 0 }));
+		return GameDataManager.MakeConfig.SearchRecipe(RECIPE);
+	}
+
+	static T Widget<T>(GameObject _parent, string _name) where T : Component
+	{
+		return GatherScene.Child(_parent, _name).AddComponent<T>();
+	}
+
+	/// <summary>
+	/// The puzzle screen with its gauges, combo counter and panel layers, and the board's 49 panels
+	/// made from the panel prefab as the screen's start does. Its loading start waits on effect
+	/// resources that are not there, so the board is driven directly.
+	/// </summary>
+	static PuzzleManager Puzzle(MenuMake.UseItemInfo[] _use, int _use_num, uint _target)
+	{
+		if (PlayDataManager.Instance == null) {
+			new PlayDataManager();
+		}
+		if (GameDataManager.Instance == null) {
+			new GameDataManager();
+		}
+		// The player has 500 CP for the run.
+		PlayDataManager.PlayerData.PlayerStatus.BaseCreateStatus[(int)GDSCharaParam.CREATE_STATUS.CP] = 500;
+		GameObject root = new GameObject("Puzzle");
+		root.SetActive(false);
+		new GameObject("Effects").AddComponent<EffectManager>();
+		PuzzleManager pzl = root.AddComponent<PuzzleManager>();
+		GameObject panels_m = GatherScene.Child(root, "Panels_M");
+		PuzzleCombo combo = Widget<PuzzleCombo>(root, "Combo");
+		GatherScene.Set(combo, "m_puzzle_manager", pzl);
+		foreach (string name in new[] { "QUALITY_GAUGE", "QUALITY_GAUGE2" }) {
+			GatherScene.Set(pzl, name, Widget<UISprite>(root, name));
+		}
+		foreach (string name in new[] { "CLR_TWEEN_CP_NUM", "CLR_TWEEN_CP_BAR", "CLR_TWEEN_TIME", "CLR_TWEEN_PUZZLE_WIN", "CLR_TWEEN_QUALITY_GAUGE", "CLR_TWEEN_QUALITY_GAUGE2" }) {
+			GatherScene.Set(pzl, name, Widget<TweenColor>(root, name));
+		}
+		GatherScene.Set(pzl, "CP_GAUGE", Widget<UISlider>(root, "CP_GAUGE"));
+		GatherScene.Set(pzl, "CP_NUM", Widget<UILabelGradation>(root, "CP_NUM"));
+		GatherScene.Set(pzl, "LIMIT_COUNT", Widget<UILabelGradation>(root, "LIMIT_COUNT"));
+		GatherScene.Set(pzl, "MAKING_ICON_GAUGE", Widget<UITextureMultiScroll>(root, "MAKING_ICON_GAUGE"));
+		GatherScene.Set(pzl, "MATERIAL_ICON_U", new UISprite[3]);
+		GatherScene.Set(pzl, "MATERIAL_REST_NUM", new UILabelGradation[3]);
+		GatherScene.Set(pzl, "OBJ_COMBO", combo);
+		GatherScene.Set(pzl, "OBJ_PANELS_M", panels_m);
+		GatherScene.Set(pzl, "OBJ_PANELS_F", GatherScene.Child(root, "Panels_F"));
+		GatherScene.Set(pzl, "OBJ_MAKING", GatherScene.Child(root, "Making"));
+		GatherScene.Set(pzl, "ATLAS_NORMAL", Widget<UIAtlas>(root, "Atlas"));
+		root.SetActive(true);
+
+		// As the material menu hands the run over: the make type, then the used items and target.
+		pzl.PuzzleMakeType = PuzzleManager.MakeType.Smithy;
+		pzl.CreateMode = MenuMake.MakeSubMenu.Make;
+		pzl.RecipeID = RECIPE;
+		pzl.CpConsume = 10;
+		pzl.Setup(_use, _use_num, _target, 0, 0);
+
+		GameObject prefab = new GameObject("Panel");
+		prefab.SetActive(false);
+		prefab.AddComponent<UISprite>();
+		prefab.AddComponent<TweenColor>();
+		prefab.AddComponent<TweenPosition>().enabled = false;
+		prefab.AddComponent<TweenScale>().enabled = false;
+		prefab.AddComponent<PuzzlePanel>();
+		GameObject stars = GatherScene.Child(root, "Stars");
+		GameObject[] star = new GameObject[3];
+		for (int i = 0; i < 3; i++) {
+			star[i] = GatherScene.Child(stars, "Star" + i);
+			star[i].SetActive(false);
+		}
+		GatherScene.Set(pzl, "m_eff_material", star);
+		GatherScene.Set(pzl, "m_atlas_item_mtr", new UIAtlas[3]);
+		PuzzlePanel[] panel = new PuzzlePanel[PuzzleManager.PANEL_NUM];
+		PuzzleEffectDisappear[] disappear = new PuzzleEffectDisappear[PuzzleManager.PANEL_NUM];
+		for (int i = 0; i < PuzzleManager.PANEL_NUM; i++) {
+			GameObject eff = new GameObject("Disappear");
+			eff.SetActive(false);
+			disappear[i] = eff.AddComponent<PuzzleEffectDisappear>();
+			GatherScene.Set(disappear[i], "m_sprite_panel", Widget<UISprite>(eff, "sprite"));
+			GatherScene.Set(disappear[i], "m_obj_panel", GatherScene.Child(eff, "panel"));
+			disappear[i].Setup(i, root, GatherScene.Get<UIAtlas>(pzl, "ATLAS_NORMAL"));
+			GameObject obj = Object.Instantiate(prefab) as GameObject;
+			obj.SetActive(true);
+			panel[i] = obj.GetComponent<PuzzlePanel>();
+			panel[i].Setup(i, pzl, panels_m, disappear[i], GatherScene.Get<UIAtlas>(pzl, "ATLAS_NORMAL"));
+		}
+		GatherScene.Set(pzl, "m_panel", panel);
+		GatherScene.Set(pzl, "m_disappear_effect", disappear);
+		return pzl;
+	}
+
+	static string State(PuzzleManager _pzl)
+	{
+		return GatherScene.Get<object>(_pzl, "m_state").ToString();
+	}
+
+	[Fact]
+	public void RecipeSetsUpThePuzzleAndAMatchedLineIsClearedAndRefilled()
+	{
+		EngineLoop.Reset();
+		Random.InitState(5);
+		GDSMakeConfig.RecipeInfo recipe = ChooseRecipe();
+		Assert.Equal(TARGET, recipe.target_id);
+		Assert.Equal(PuzzleManager.MakeType.Smithy, recipe.make_condition[0].type);
+
+		// The recipe's two materials share the run's six material panels, three each.
+		MenuMake.UseItemInfo[] use = new MenuMake.UseItemInfo[3];
+		for (int i = 0; i < 2; i++) {
+			use[i].m_item_id = recipe.material_info[i].item_id;
+		}
+		PuzzleManager pzl = Puzzle(use, 2, recipe.target_id);
+		Assert.Equal(500, pzl.m_cp_cur);
+		PuzzleManager.MATERIAL_INFO[] info = GatherScene.Get<PuzzleManager.MATERIAL_INFO[]>(pzl, "m_material_info");
+		Assert.Equal(3, info[0].m_rest);
+		Assert.Equal(3, info[1].m_rest);
+		Assert.Equal(ORE, info[0].m_item_id);
+		Assert.Equal(WOOD, info[1].m_item_id);
+
+		// A board with no line but one: colour (column + 2 * row) % 5, and colour 4 across the
+		// first three panels of the top row. The panels have just settled, as after a fill.
+		PuzzlePanel[] panel = GatherScene.Get<PuzzlePanel[]>(pzl, "m_panel");
+		for (int i = 0; i < PuzzleManager.PANEL_NUM; i++) {
+			panel[i].m_clr_type = (sbyte)((i % 7 + 2 * (i / 7)) % 5);
+		}
+		panel[0].m_clr_type = panel[1].m_clr_type = panel[2].m_clr_type = 4;
+		GatherScene.Set(pzl, "m_state", PuzzleManager.PZL_STATE.FILL);
+
+		EngineLoop.Step();
+		Assert.Equal("DELETE", State(pzl));
+		Assert.Contains(panel[1].m_state, new[] { PuzzleManager.PNL_STATE.DELETE_RSV, PuzzleManager.PNL_STATE.DELETING });
+		Assert.True(GatherScene.Get<int>(pzl, "m_score") >= 100);
+
+		// The three panels disappear, new ones fall into the top row, and play returns to the
+		// player once no further line has formed.
+		Assert.True(EngineLoop.RunUntil(() => State(pzl) == "FREE", 600));
+		for (int i = 0; i < PuzzleManager.PANEL_NUM; i++) {
+			Assert.Equal(PuzzleManager.PNL_STATE.FREE, panel[i].m_state);
+			Assert.True(panel[i].m_clr_type >= 0);
+		}
+		Assert.True(GatherScene.Get<UISprite>(pzl, "QUALITY_GAUGE").fillAmount > 0f);
+	}
+
+	/// <summary>The run as the board leaves it idle, with both materials' panels all collected or not.</summary>
+	static PuzzleManager IdleRun(bool _materials_collected, int _quality)
+	{
+		EngineLoop.Reset();
+		MenuMake.UseItemInfo[] use = new MenuMake.UseItemInfo[3];
+		use[0].m_item_id = ORE;
+		use[1].m_item_id = WOOD;
+		PuzzleManager pzl = Puzzle(use, 2, TARGET);
+		PuzzlePanel[] panel = GatherScene.Get<PuzzlePanel[]>(pzl, "m_panel");
+		for (int i = 0; i < PuzzleManager.PANEL_NUM; i++) {
+			panel[i].m_clr_type = (sbyte)((i % 7 + 2 * (i / 7)) % 5);
+		}
+		if (_materials_collected) {
+			PuzzleManager.MATERIAL_INFO[] info = GatherScene.Get<PuzzleManager.MATERIAL_INFO[]>(pzl, "m_material_info");
+			info[0].m_rest = info[0].m_stock = 0;
+			info[1].m_rest = info[1].m_stock = 0;
+		}
+		pzl.AddScore(_quality);
+		GatherScene.Set(pzl, "m_state", PuzzleManager.PZL_STATE.FREE);
+		return pzl;
+	}
+
+	[Fact]
+	public void TimeUpWithEveryMaterialCollectedSucceedsRankedByQuality()
+	{
+		// Without a rare rank the gauges are 50000 each: 60000 fills the first, a great success.
+		PuzzleManager pzl = IdleRun(true, 60000);
+		EngineLoop.Step();
+		Assert.Equal("FREE", State(pzl));
+		pzl.m_time_cur = 0f;
+		EngineLoop.Step();
+		Assert.Equal("END_SUCCESS", State(pzl));
+		Assert.Equal(1, GatherScene.Get<int>(pzl, "m_success_rank"));
+	}
+
+	[Fact]
+	public void RunningOutOfCpWithMaterialsMissingFails()
+	{
+		PuzzleManager pzl = IdleRun(false, 60000);
+		pzl.m_cp_cur = 0;
+		EngineLoop.Step();
+		Assert.Equal("END_FAIL", State(pzl));
+		Assert.Equal(-1, GatherScene.Get<int>(pzl, "m_success_rank"));
+	}
+
+	[Fact]
+	public void ComboGrowsWithinItsWindowAndRestartsAfterIt()
+	{
+		EngineLoop.Reset();
+		MenuMake.UseItemInfo[] use = new MenuMake.UseItemInfo[3];
+		use[0].m_item_id = ORE;
+		PuzzleCombo combo = GatherScene.Get<PuzzleCombo>(Puzzle(use, 1, TARGET), "OBJ_COMBO");
+		Assert.Equal(0, combo.Add());
+		EngineLoop.Run(30);
+		Assert.Equal(1, combo.Add());
+		EngineLoop.Run((int)(PuzzleManager.TIME_COMBO / Time.fixedDeltaTime) + 2);
+		Assert.Equal(0, combo.Add());
+	}
+
+	[Fact]
+	public void RecipeRowTooShortEndsTheTable()
+	{
+		GDSMakeConfig table = new GDSMakeConfig();
+		table.Build(ParamBin.Make(
+			new object[] { "MAKE_RECIPE_LIST_BEG", 3 },
+			new object[] { "MAKE_RECIPE", 1, 0, 1, -1, 0, 100, 200, 1, 0, 0, 0, 0 },
+			new object[] { "MAKE_RECIPE", 2, 0, 1, -1, 0, 101, 201, 1, 0, 0 },
+			new object[] { "MAKE_RECIPE", 3, 0, 1, -1, 0, 102, 202, 1, 0, 0, 0, 0 }));
+		Assert.True(table.IsBuilt);
+		Assert.Equal(100u, table.SearchRecipe(1).target_id);
+		Assert.Null(table.SearchRecipe(2));
+		Assert.Null(table.SearchRecipe(3));
+	}
+}

@@ -1,0 +1,67 @@
+using Xunit;
+
+// Achievements as the battle and the friend screen feed them: the table comes from the achieve
+// config script, GDDAchieveStatus counts the events under the names their callers use, and the
+// achievement screen claims the reward of a reached stage.
+[Collection("Menus")]
+public class AchieveTests
+{
+	const uint ACHIEVE_ID = 7;
+
+	static GDDAchieveStatus Setup(int _purpose, uint _need)
+	{
+		if (GameDataManager.Instance == null) { new GameDataManager(); }
+		GameDataManager.AchieveConfig.Build(ParamBin.Make(
+			new object[] { "ACHIVE_DATA_LIST_BEG", 1 },
+			new object[] { "ACHIVE_DATA", (int)ACHIEVE_ID, 1, _purpose, 0, 0, 0, 0, 0 },
+			new object[] { "ACHIVE_DATA_DETAIL_LIST_BEG", 1 },
+			new object[] { "ACHIVE_DATA_DETAIL", 1, 1, (int)_need, "ico", 0, 0 }));
+		return new GDDAchieveStatus();
+	}
+
+	[Fact]
+	public void RareDropsWonInBattleReachTheStageAndItsRewardIsClaimed()
+	{
+		GDDAchieveStatus status = Setup(0x1f, 2);		// [31] レアドロップ入手
+
+		status.UpdateAchieve(GDSAchieveConfig.ACHIEVE_PURPOSE.RARE_WIN);
+		Assert.False(status.IsAchievement(ACHIEVE_ID, 1));
+		Assert.False(status.HasCompletePurpose);
+
+		status.UpdateAchieve(GDSAchieveConfig.ACHIEVE_PURPOSE.RARE_WIN);
+		Assert.Equal(2u, status.RareDropNum);
+		Assert.True(status.IsAchievement(ACHIEVE_ID, 1));
+		Assert.True(status.HasCompletePurpose);
+
+		status.SetReciveRewardItem(ACHIEVE_ID, 1);
+		Assert.True(status.IsReciveRewardItem(ACHIEVE_ID, 1));
+		Assert.False(status.HasCompletePurpose);
+		Assert.Null(status.GetCurrentDetail(ACHIEVE_ID));
+	}
+
+	[Fact]
+	public void EventsWhileTheTableIsBuiltAreDropped()
+	{
+		GDDAchieveStatus status = Setup(0x1e, 1);		// [30] 通常ドロップ入手
+		status.IsBuilding = true;
+		status.UpdateAchieve(GDSAchieveConfig.ACHIEVE_PURPOSE.COMMON_WIN, 5u);
+		status.IsBuilding = false;
+		Assert.Equal(0u, status.NormalDropNum);
+
+		status.UpdateAchieve(GDSAchieveConfig.ACHIEVE_PURPOSE.COMMON_WIN, 5u);
+		Assert.Equal(5u, status.NormalDropNum);
+	}
+
+	[Fact]
+	public void FriendCountIsSetToTheTotalNotAdded()
+	{
+		GDDAchieveStatus status = Setup(0x3d, 3);		// [61] 仲間の所持数
+		status.UpdateAchieve(GDSAchieveConfig.ACHIEVE_PURPOSE.FRIEND_POINT, 2);
+		status.UpdateAchieve(GDSAchieveConfig.ACHIEVE_PURPOSE.FRIEND_POINT, 2);
+		Assert.Equal(2u, status.FriendNum);
+		Assert.False(status.IsAchievement(ACHIEVE_ID, 1));
+
+		status.UpdateAchieve(GDSAchieveConfig.ACHIEVE_PURPOSE.FRIEND_POINT, 3);
+		Assert.True(status.IsAchievement(ACHIEVE_ID, 1));
+	}
+}

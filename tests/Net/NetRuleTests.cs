@@ -1,0 +1,101 @@
+using libgss;
+using Net;
+using Xunit;
+
+// The rules the network jobs rest on: the request signature, error codes, retry and maintenance.
+[Collection("Net")]
+public class NetRuleTests
+{
+	[Fact]
+	public void SignatureCoversBodyAndSessionButNotQuery()
+	{
+		Network net = Network.instance;
+		net.consumerSecret = "secret";
+		net.signatureKey = "key";
+		net.authToken = "token";
+		string signed = net.CreateSignature("http://127.0.0.1:1/api/1.0.0/actions.json?auth_token=token", "{\"inputs\":[]}");
+		Assert.Equal(signed, net.CreateSignature("http://127.0.0.1:1/api/1.0.0/actions.json?auth_token=other", "{\"inputs\":[]}"));
+		Assert.NotEqual(signed, net.CreateSignature("http://127.0.0.1:1/api/1.0.0/actions.json", "{\"inputs\":[1]}"));
+		net.signatureKey = "other";
+		Assert.NotEqual(signed, net.CreateSignature("http://127.0.0.1:1/api/1.0.0/actions.json", "{\"inputs\":[]}"));
+	}
+
+	[Fact]
+	public void UnsignedBatchIsRefusedAsAuthorizationFailure()
+	{
+		using (ServerFixture server = new ServerFixture()) {
+			NetScene.Login(server.Url);
+			Network.instance.signatureKey = "not-the-session-key";
+			ActionResult result = NetScene.Run(ActionApi.GetServerTime_get_time());
+			Assert.Equal(libGSSCode.AuthorizationFailed, result.responseCode);
+			Assert.False(result.success);
+		}
+	}
+
+	[Fact]
+	public void ErrorTextOfAnActionGivesItsErrorCode()
+	{
+		using (ServerFixture server = new ServerFixture()) {
+			NetScene.Login(server.Url);
+			StaminaStoredAction.RequestParam_recover_by_fairy_coin req = new StaminaStoredAction.RequestParam_recover_by_fairy_coin();
+			req.num = 1;
+			ActionResult result = NetScene.Run(ActionApi.StaminaStored_recover_by_fairy_coin(req));
+			Assert.True(result.success);
+			StaminaStoredAction.ResponseParam_recover_by_fairy_coin res = ActionApi.StaminaStored_recover_by_fairy_coinResponse(result);
+			Assert.False(res.is_ok);
+			Assert.Equal(NetErrorCode.ErrorCode.fairy_coin_shortage, res.error_code);
+		}
+	}
+
+	[Fact]
+	public void RetriedTaskIsSentAgainOnceTheServerAnswers()
+	{
+		string store = System.IO.Path.GetTempFileName();
+		System.IO.File.Delete(store);
+		GameServer.Server first = new GameServer.Server(new GameServer.Options { StoreFile = store });
+		first.Start();
+		try {
+			NetScene.Login(first.Url);
+		} finally {
+			first.Stop();
+		}
+		// The session's server is down: the batch fails as a line failure, which NetTask retries
+		// through TaskPlayer.RetryTask once the player closes the message.
+		ActionTask task = new ActionTask();
+		ActionResult result = null;
+		task.Add(ActionApi.GetServerTime_get_time(), (r, a) => result = r);
+		int id = TaskPlayer.RegistTask(task);
+		Assert.True(NetScene.RunUntil(() => TaskPlayer.IsEndTask(id)));
+		Assert.False(result.success);
+
+		GameServer.Server back = new GameServer.Server(new GameServer.Options { StoreFile = store, Port = first.Port });
+		back.Start();
+		try {
+			result = null;
+			TaskPlayer.RetryTask(id);
+			Assert.True(NetScene.RunUntil(() => result != null && TaskPlayer.IsEndTask(id)));
+			Assert.True(result.success);
+			Assert.True(ActionApi.GetServerTime_get_timeResponse(result).is_ok);
+		} finally {
+			back.Stop();
+			System.IO.File.Delete(store);
+		}
+	}
+
+	[Fact]
+	public void MaintenanceRefusesLoginAndTellsItsMessage()
+	{
+		using (ServerFixture server = new ServerFixture(true)) {
+			NetScene.Open();
+			int code = 0;
+			Network.instance.initWithConfigServer(server.Url, "1.0.0", "android", (c, m) => code = c);
+			Assert.True(NetScene.RunUntil(() => code != 0));
+			Assert.Equal(libGSSCode.ServerMaintenance, code);
+
+			string message = null;
+			Network.instance.requestMaintenanceStatus((c, m) => message = m);
+			Assert.True(NetScene.RunUntil(() => message != null));
+			Assert.False(string.IsNullOrEmpty(message));
+		}
+	}
+}

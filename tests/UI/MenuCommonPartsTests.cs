@@ -1,0 +1,59 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// The tab set and the cursor that the character making loops switch their pages and items with.
+public class MenuCommonPartsTests
+{
+	enum Page { Sex, Body }
+
+	static MainMenuCommon.CursorElement Element(string name, List<string> log)
+	{
+		var elem = new MainMenuCommon.CursorElement();
+		elem.m_Parent = new GameObject(name);
+		elem.m_ActiveChangeFunc = (e, on) => log.Add(e.Name + (on ? "+" : "-"));
+		return elem;
+	}
+
+	[Fact]
+	public void CursorKeepsOneElementActiveAndReportsEachChange()
+	{
+		EngineLoop.Reset();
+		var log = new List<string>();
+		var cursor = new MainMenuCommon.Cursor();
+		cursor.m_Elements = new[] { Element("001", log), Element("002", log) };
+
+		cursor.SetActiveCursor(cursor.m_Elements[1].m_Parent);
+		Assert.Same(cursor.m_Elements[1], cursor.ActiveElement);
+		cursor.SetActiveCursor("001");
+		Assert.Same(cursor.m_Elements[0], cursor.ActiveElement);
+		cursor.SetActiveCursor(string.Empty);
+		Assert.Null(cursor.ActiveElement);
+		Assert.Equal(new[] { "002+", "002-", "001+", "001-" }, log);
+	}
+
+	[Fact]
+	public void ActiveTabCarriesItsLoopAndCannotBePressedAgain()
+	{
+		EngineLoop.Reset();
+		var tabs = new MainMenuCommon.TabSet();
+		tabs.m_Tabs = new MainMenuCommon.TabObj[2];
+		for (int i = 0; i < 2; ++i)
+		{
+			var go = new GameObject("tab" + i);
+			tabs.m_Tabs[i] = new MainMenuCommon.TabObj { m_Parent = go, m_Button = go.AddComponent<MenuCommonButton>() };
+		}
+		tabs.m_Tabs[0].m_Param = Page.Sex;
+		tabs.m_Tabs[1].m_Param = Page.Body;
+		tabs.Setup();
+		Assert.Same(tabs.m_Tabs[0], tabs.ActiveTab);
+
+		tabs.SetActiveTab(tabs.m_Tabs[1].m_Button.gameObject);
+		Assert.Equal((int)Page.Body, (int)tabs.ActiveTab.m_Param);
+		Assert.True(tabs.m_Tabs[1].m_Button.IsButtonLock);
+		Assert.False(tabs.m_Tabs[0].m_Button.IsButtonLock);
+
+		tabs.IsActive = false;
+		Assert.False(tabs.m_Tabs[0].m_Parent.activeSelf);
+	}
+}
