@@ -154,7 +154,7 @@ public class BitConverterEx
 			// range checks to BitConverter.
 			Array.Copy( _bytes, _startIndex, endian, 0, _size );
 
-			return endian.Reverse().ToArray();
+			return Enumerable.Reverse(endian).ToArray();
 		}
 		else
 		{

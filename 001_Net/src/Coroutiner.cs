@@ -37,7 +37,7 @@ public class Coroutiner
         return item.EnumratorID;
     }
 
-    public int StartImmediate(IEnumerator _enumrator, Action _onAvort)
+    public int StartImmediate(IEnumerator _enumrator, Action _onAvort = null)
     {
         if (!_enumrator.MoveNext())
         {
@@ -54,7 +54,7 @@ public class Coroutiner
         return new CoroutinerEnumrator(this, item.EnumratorID);
     }
 
-    public IEnumerator StartChildImmediate(IEnumerator _enumrator, Action _onAbort)
+    public IEnumerator StartChildImmediate(IEnumerator _enumrator, Action _onAbort = null)
     {
         if (!_enumrator.MoveNext())
         {

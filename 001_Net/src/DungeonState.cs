@@ -678,7 +678,7 @@ public class DungeonState
 			IsCleared			= false;
 			IsOpened			= false;
 			CurrentPointId		= 0;
-			EncountSeed			= GDSEncountConfig.INVALID_RAND_SEED;
+			EncountSeed			= -1;	// 無効値 (GDSEncountConfig.INVALID_RAND_SEED と同じ)
 
 			int roomNum = (int)_room_num;
 			this.RandomSeed = _seed;

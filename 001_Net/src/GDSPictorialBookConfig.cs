@@ -215,9 +215,7 @@ public class GDSPictorialBookConfig : GDSBase
 		int length = _args[ 0 ].IntValue;
 		if( 0 < length ) {
 			GDSPictorialBookConfig sel = ( GDSPictorialBookConfig )_param;
-			// This sizes the category camera list, not the personal one, although the tag opens
-			// the personal list.
-			sel.m_camera_data.Setup( length );
+			sel.m_personal_camera_data.Setup( length );
 		}
 		return ScriptInterpreter.Result.Success;
 	}

@@ -204,6 +204,7 @@ public class NetErrorCode
 		friend_cant_request,
 		gift_num_overrun,
 		storybonus_no_item,
+		STAMINA_POINT_MAX,
 	};
 
 	/// <summary>
@@ -552,6 +553,9 @@ public class NetErrorCode
 		new ErrorCodeInfo(ErrorCode.friend_cant_request				, new string[]{"上限に達しているためフレンド申請できませんでした"}			, (int)ErrorCdSysTxtID.friend_cant_request),
 		new ErrorCodeInfo(ErrorCode.gift_num_overrun					, new string[]{"アイテムの所持上限を超えるため、受け取ることができません" }),
 		new ErrorCodeInfo(ErrorCode.storybonus_no_item				, new string[]{"受け取り可能なボーナスがありません"}							, (int)ErrorCdSysTxtID.storybonus_no_item),
+		// The server's text for a full stamina is not known here, so this entry has none and is
+		// never matched.
+		new ErrorCodeInfo(ErrorCode.STAMINA_POINT_MAX					, null),
 	};
 
 	/// <summary>

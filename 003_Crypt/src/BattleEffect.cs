@@ -94,10 +94,11 @@ public partial class BattleEffect : UnityEngine.MonoBehaviour
 	}
 	/// <summary>
 	/// Works out an effect's scale, rotation and position from its table entry: POS picks the actor
-	/// or the first target (feet or centre, the MIN kinds at the smaller of the two heights), OFFSET
+	/// or the first target (feet or centre, the MIN kinds at the smaller of the two heights; DEFAULT
+	/// is the actor's feet, or the target's centre for a hit), OFFSET
 	/// moves it to the waist or half a body width towards the other side, ROT takes the actor's or the
-	/// target's facing and SCALE the actor's, the target's or the smaller scale. What an entry leaves
-	/// at its default stays as passed in.
+	/// target's facing and SCALE the actor's, the target's or the smaller scale. A rotation or scale
+	/// the entry leaves at its default stays as passed in.
 	/// </summary>
 	public static void GetEffectSQT(ref UnityEngine.Vector3 _scale, ref UnityEngine.Quaternion _rot, ref UnityEngine.Vector3 _pos, bool _isHit, GDSEffectBtlCmd.Effect _eff, BattleChara _btlChara, BattleChara[] _trgBtlCharaAry)
 	{
@@ -106,12 +107,13 @@ public partial class BattleEffect : UnityEngine.MonoBehaviour
 		if (_trgBtlCharaAry != null) foreach (BattleChara t in _trgBtlCharaAry) { if (t != null) { trg = t; break; } }
 		BattleChara chara = _eff.IsPlayerPos(_isHit) ? _btlChara : (trg ?? _btlChara);
 		BattleChara other = (chara == _btlChara) ? trg : _btlChara;
-		if (chara != null && (_eff.pos != GDSEffectBtlCmd.POS.DEFAULT || _isHit))
+		if (chara != null)
 		{
 			UnityEngine.Vector3 pos = chara.transform.position;
 			switch (_eff.pos)
 			{
 			case GDSEffectBtlCmd.POS.P_GROUND: case GDSEffectBtlCmd.POS.T_GROUND: break;
+			case GDSEffectBtlCmd.POS.DEFAULT: if (_isHit) pos.y += chara.charaHeight * 0.5f; break;
 			case GDSEffectBtlCmd.POS.P_MIN_CENTER: case GDSEffectBtlCmd.POS.T_MIN_CENTER:
 				pos.y += ((other != null) ? UnityEngine.Mathf.Min(chara.charaHeight, other.charaHeight) : chara.charaHeight) * 0.5f; break;
 			default: pos.y += chara.charaHeight * 0.5f; break;

@@ -417,7 +417,7 @@ public partial class BattleManager : MonoBehaviour
 
                 // An enemy with no queued command gets a new random command only after the demo
                 // has ended.
-                if (charaData.GetCommand(1) == 0 && m_startBattlePlay == true) {
+                if (charaData.GetCommand(1) == 0 && m_IsDemoEnd == true) {
                     charaData.AddTurnCount();
                     charaData.ResetWaitTime();
                     charaData.RandomCommand();

@@ -30,6 +30,9 @@ public partial class BattleManager : MonoBehaviour
 	// 戦闘終了フラグ
 	private bool m_IsEnd = false;
 
+	// デモ戦闘の終了フラグ(デモ戦闘を流す場所は無いので立たない)
+	private bool m_IsDemoEnd = false;
+
 	// 戦闘ポーズフラグ
 	private bool m_IsPause = false;
 

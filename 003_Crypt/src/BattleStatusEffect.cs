@@ -162,7 +162,7 @@ public class BattleStatusEffect
 	}
 
 	/// <summary>
-	/// Magic HP damage. NON_MAGIC makes it miss unless the command forces a hit. The element comes
+	/// Magic HP damage. PERFECT_AVOID makes it miss unless the command forces a hit. The element comes
 	/// only from param 0, and there is no agility hit roll.
 	/// </summary>
 	public bool BtlStEffMagHpDamage()
@@ -1103,7 +1103,7 @@ public class BattleStatusEffect
 	}
 
 	/// <summary>
-	/// Hit order: forced hit, then a conditional forced hit, then NON_MAGIC (always misses), then a
+	/// Hit order: forced hit, then a conditional forced hit, then PERFECT_AVOID (always misses), then a
 	/// null command (always hits), then an agility roll.
 	/// </summary>
 	private bool CheckHit(int _act_agi, int _react_agi, ulong _steff_flg, ulong _reactor_steff_flg, GDSBtlCmd.Data _data)

@@ -408,7 +408,7 @@ namespace Common
 		/// <summary>
 		/// 任意の処理を行う列挙子(時間置き)
 		/// </summary>
-		public static IEnumerator TimeAnimation(Action<object, float> _func, object _param, float _time, float _deray = 0.0f, Action<object> _finish = null) {
+		public static IEnumerator TimeAnimation(Action<object, float> _func, object _param, float _time, float _deray = 0.0f, Action<object> _finish = null, Func<object, float, bool> _is_end = null) {
 			// 遅延を行う場合
 			if (_deray > 0.0f) {
 				float time = 0.0f;
@@ -427,6 +427,10 @@ namespace Common
 					// _func sees rate in (0, 1] and always gets exactly 1 on the last frame. With
 					// _time <= 0 it is called once with 1.
 					_func(_param, (time / _time));
+					// _is_end ends the animation early, as soon as it answers true.
+					if (_is_end != null && _is_end(_param, (time / _time))) {
+						break;
+					}
 					yield return null;
 				}
 			} else {

@@ -7,6 +7,8 @@ public class DebugParam
 	public static int BattleHitRateValue = 225; //! 命中率
 	public static int BattleLoopMapChoice = 0; //! 戦闘ループマップ
 	public static int DropDiceSpot = 0; // ドロップ数
+	public static int MapLuckeyMeterAddRate = 1; //! ラッキーメーターの歩数倍率
+	public static int RouletteMenuHitNumber = -1; //! ルーレットの当たり番号 (-1: 指定なし)
 
 	//-------------------------------------------------
 	//! キャラクタ再配置

@@ -211,7 +211,7 @@ public class DungeonLoopFloor : DungeonLoopBase
 		// ネット情報を初期化
 		m_main.IsNetReciveEncountEnd = false;
 		m_main.IsNetReciveEncountOk = false;
-		m_main.NetReciveEncountErr = NetErrorCode.ErrorCode.UNDEFINED;
+		m_main.NetReciveEncountErr = NetErrorCode.ErrorCode.default_erorr;
 
 		switch (m_main.SelectEncountEvent)
 		{
@@ -222,8 +222,8 @@ public class DungeonLoopFloor : DungeonLoopBase
 						Net.GatherStoredAction.DungeonGatherInfo param = new Net.GatherStoredAction.DungeonGatherInfo();
 
 						param.dungeon_id       = (int)m_main.MapId;
-						param.picking_type     = m_main.State.CurrentCourse.EncountPickType;	// ピッキング種類
-						param.dungeon_type	   = (m_main.State.CurrentRank.IsEvent) ? Net.ApiCommonData.DungeonType.EVENT_DUNGEON : Net.ApiCommonData.DungeonType.NORMAL_DUNGEON;
+						param.picking_type     = (Net.ApiCommonData.PickingType)m_main.State.CurrentCourse.EncountPickType;	// ピッキング種類
+						param.dungeon_type	   = (m_main.State.CurrentRank.IsEvent) ? Net.ApiCommonData.DungeonType.Event : Net.ApiCommonData.DungeonType.Normal;
 						param.rank			   = m_main.State.CurrentRank.Id;
 
 						// 通信開始
@@ -234,7 +234,7 @@ public class DungeonLoopFloor : DungeonLoopBase
 							m_main.GatherInfo = res.encount_info;
 							// The mining callbacks read res before checking it for null, so the
 							// null test on the ok flag further down never protects these lines.
-							picking_type = res.encount_info.picking_type;
+							picking_type = (PickingManager.PickingType)res.encount_info.picking_type;
 							
 							bool is_enableEnter = PickingManager.IsEnableEnterPicking((byte)m_main.GetPickPointLv(picking_type), picking_type);
 							
@@ -261,7 +261,7 @@ public class DungeonLoopFloor : DungeonLoopBase
 						{
 							// 結果保存
 							m_main.GatherInfo = res.encount_info;
-							picking_type = res.encount_info.picking_type;
+							picking_type = (PickingManager.PickingType)res.encount_info.picking_type;
 							
 							bool is_enableEnter = PickingManager.IsEnableEnterPicking((byte)m_main.GetPickPointLv(picking_type), picking_type);
 							
@@ -333,7 +333,7 @@ public class DungeonLoopFloor : DungeonLoopBase
 
 		// From here on the request has succeeded, so the chosen point becomes permanent unless the
 		// event data below says not to move.
-		DungeonScript.EncountEventType encount = course.CurrentPoint.Encount;
+		DungeonEncountType encount = course.CurrentPoint.Encount;
 		// 現在イベントを消化済みに
 		course.CurrentPoint.IsEncountOpened = true;
 
@@ -382,7 +382,7 @@ public class DungeonLoopFloor : DungeonLoopBase
 		}
 
 		// クエストのチェック
-		if (course.CurrentPoint.Encount == DungeonScript.EncountEventType.BossEncount)
+		if (course.CurrentPoint.Encount == DungeonEncountType.BossEncount)
 		{	// クエスト実行完了フラグ
 			bool is_cmpc = false;
 			// クエスト実行（進行クエストのみのチェック）
@@ -1058,14 +1058,14 @@ public class DungeonLoopFloor : DungeonLoopBase
 			// 事前の通信
 			m_main.IsNetReciveEncountEnd = false;
 			m_main.IsNetReciveEncountOk = false;
-			m_main.NetReciveEncountErr = NetErrorCode.ErrorCode.UNDEFINED;
+			m_main.NetReciveEncountErr = NetErrorCode.ErrorCode.default_erorr;
 			if(!m_main.IsHauntDungeon)
 			{
 				Net.GatherStoredAction.DungeonGatherInfo param = new Net.GatherStoredAction.DungeonGatherInfo();
 
 				param.dungeon_id   = (int)m_main.MapId;
-				param.picking_type = m_main.State.CurrentCourse.PickType;	// ピッキング種類
-				param.dungeon_type = (m_main.State.CurrentRank.IsEvent) ? Net.ApiCommonData.DungeonType.EVENT_DUNGEON : Net.ApiCommonData.DungeonType.NORMAL_DUNGEON;
+				param.picking_type = (Net.ApiCommonData.PickingType)m_main.State.CurrentCourse.PickType;	// ピッキング種類
+				param.dungeon_type = (m_main.State.CurrentRank.IsEvent) ? Net.ApiCommonData.DungeonType.Event : Net.ApiCommonData.DungeonType.Normal;
 				param.rank		   = m_main.State.CurrentRank.Id;
 
 				// 通信開始
@@ -1074,7 +1074,7 @@ public class DungeonLoopFloor : DungeonLoopBase
 				{
 					m_main.IsNetReciveEncountOk = (res != null) && res.is_ok;
 					m_main.IsNetReciveEncountEnd = true;
-					m_main.NetReciveEncountErr = (res != null) ? res.error_code : NetErrorCode.ErrorCode.UNDEFINED;
+					m_main.NetReciveEncountErr = (res != null) ? res.error_code : NetErrorCode.ErrorCode.default_erorr;
 				}));
 			}
 			else
@@ -1085,7 +1085,7 @@ public class DungeonLoopFloor : DungeonLoopBase
 				{
 					m_main.IsNetReciveEncountOk = (res != null) && res.is_ok;
 					m_main.IsNetReciveEncountEnd = true;
-					m_main.NetReciveEncountErr = (res != null) ? res.error_code : NetErrorCode.ErrorCode.UNDEFINED;
+					m_main.NetReciveEncountErr = (res != null) ? res.error_code : NetErrorCode.ErrorCode.default_erorr;
 				}));
 			}
 		}

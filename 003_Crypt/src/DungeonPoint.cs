@@ -558,7 +558,7 @@ public class DungeonPoint : MonoBehaviour{
 		// grows the chest without touching the sprite's own values.
 		SyncTransform sync = MineSprite.gameObject.AddComponent<SyncTransform>();
 		sync.SyncScale = mine_tween.transform;
-		SoundManager.Play(SND_TYP.ONESHOT, SE_SMOKE_EFF);
+		SoundManager.Play(SND_TYP.SE, SE_SMOKE_EFF);
 
 		GameObject effect = Instantiate(MinePopupEffect) as GameObject;
 		effect.transform.parent = ModelRoot.transform;
@@ -607,7 +607,7 @@ public class DungeonPoint : MonoBehaviour{
 		UISprite popup_spr = MenuLayoutParts.CreateSprite(popup_obj, DungeonCommonAtlas, UIWidget.Pivot.Center, "discover", 2);
 		popup_obj.transform.localPosition = new Vector3(0.0f, 105, -1f);
 
-		SoundManager.Play(SND_TYP.ONESHOT, SE_DISCOVER_POPUP);
+		SoundManager.Play(SND_TYP.SE, SE_DISCOVER_POPUP);
 
 		popup_tween_pos.Play(true);
 		popup_tween_scl.Play(true);

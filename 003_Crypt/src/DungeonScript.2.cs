@@ -52,9 +52,9 @@ public partial class DungeonScript : MenuManagerBase
 	public MainMenuLoopController Controller { get { return m_controller; } }
 	public Coroutiner Coroutine { get { return m_coroutiner; } }
 
-	public bool IsNormalDungeon		{ get { return m_dug_type == DungeonType.NORMAL; } }
-	public bool IsHauntDungeon		{ get { return m_dug_type == DungeonType.HAUNT; } }
-	public bool IsStoryHaunt		{ get { return m_dug_type == DungeonType.STORY_HAUNT; } }
+	public bool IsNormalDungeon		{ get { return m_dug_type == DungeonType.Default; } }
+	public bool IsHauntDungeon		{ get { return m_dug_type == DungeonType.Haunt; } }
+	public bool IsStoryHaunt		{ get { return m_dug_type == DungeonType.StoryHaunt; } }
 
 
 	//バトル情報
@@ -450,7 +450,7 @@ public partial class DungeonScript : MenuManagerBase
 			| MenuStateCtrl.MenuMask.FieldMenuSubBanner
 			);
 
-		MenuBoost.SetPreset(MenuBoost.Preset.FIELD_MENU );
+		MenuBoost.SetPreset(MenuBoost.Preset.Field );
 
 		//メニュー状態クラスの生成
 		if( !MenuMainStatus.IsExistInstance )
@@ -462,27 +462,7 @@ public partial class DungeonScript : MenuManagerBase
 			MenuMainStatus.EnableMenu();
 		}
 		//必要なもの
-		m_bug.EnableSetting = (MenuBug.EnableMenu)
-			(( 1 << ( (int)MenuBug.EnableMenu.TOP                    ) ) |	// ＴＯＰ									1
-			 ( 1 << ( (int)MenuBug.EnableMenu.STATUS                 ) ) |	// ステータス								1
-			 ( 1 << ( (int)MenuBug.EnableMenu.CARD_EQUIP             ) ) |	// カード装備管理							1
-			 ( 1 << ( (int)MenuBug.EnableMenu.MAGIC                  ) ) |	// カード装備魔方陣その１ - マジック -		1
-			 ( 1 << ( (int)MenuBug.EnableMenu.SUPPORT                ) ) |	// カード装備魔方陣その１ - サポートカード -	1
-			 ( 1 << ( (int)MenuBug.EnableMenu.SUPPORT_PROF_LIST      ) ) |	// カード装備魔方陣その１ - 魔法陣プロフィール -	1
-			 ( 1 << ( (int)MenuBug.EnableMenu.IMAGIN_CORE            ) ) |	// カード装備魔方陣その１ - イマジンコア -	1
-			 ( 1 << ( (int)MenuBug.EnableMenu.FRIEND                 ) ) |	// メニュー ともだち	  　				1
-			 ( 1 << ( (int)MenuBug.EnableMenu.FRIEND_SKILL_BOOST     ) ) |	// メニュー ともだち友情パワーブースト	  　	1
-			 ( 1 << ( (int)MenuBug.EnableMenu.PARTY                  ) ) |	// パーティ		  　					1
-			 ( 1 << ( (int)MenuBug.EnableMenu.PARTY_EDIT             ) ) |	// パーティ編集	  　					1
-			 ( 1 << ( (int)MenuBug.EnableMenu.HISTORY                ) ) |	// ショップ	 - ともきちのミニ図鑑-		1
-			 ( 1 << ( (int)MenuBug.EnableMenu.DESCRIPTION            ) ) |	// 遊び方							  	1
-			 ( 1 << ( (int)MenuBug.EnableMenu.LOGIN_BONUS            ) ) |	// ログインボーナス					  　1
-			 ( 1 << ( (int)MenuBug.EnableMenu.SETTING                ) ) |	// 設定								  　1
-			 ( 1 << ( (int)MenuBug.EnableMenu.GACHADIAL              ) ) |	// キセキポイント変換						✓		1
-			 ( 1 << ( (int)MenuBug.EnableMenu.EVENT_GACHA            ) ) |	// 瞬間ガチャ								✓		1
-			 ( 1 << ( (int)MenuBug.EnableMenu.LOAD_SAVE              ) ) |	// 預かり所画面		  					1
-			 ( 1 << ( (int)MenuBug.EnableMenu.LOAD_SAVE_HELP         ) ) )	// 預かり所ヘルプ			  				1
-			;
+		m_bug.EnableSetting = MenuBug.EnableMenu.All;
 
 		m_bug.BackClickEvent = OnBackButtonClick;
 
@@ -667,15 +647,9 @@ public partial class DungeonScript : MenuManagerBase
 		if( bug != null ){
 			bug.IsWaitEndFadeIn = true;
 		}
-		System.Collections.Generic.Dictionary<MenuBug.EnableMenu, MenuTweenGeneric> current = MenuBug.curMenuDict;
-		if( current != null && current.Count > 0 ){
-			foreach( System.Collections.Generic.KeyValuePair<MenuBug.EnableMenu, MenuTweenGeneric> pair in current){
-				if( pair.Key == MenuBug.EnableMenu.MAIN ){
-					pair.Value.PlayForward();
-					break;
-				}
-			}
-		}	
+		if( bug != null ){
+			bug.FadeIn( 0.3f, null );
+		}
 
 		StartCoroutine(WaitCharaDrawBuilding());
 		print("OnEnable");
@@ -773,7 +747,7 @@ public partial class DungeonScript : MenuManagerBase
 	{
 		// Back presses are passed to the loops only while the sub-menu back state is enabled;
 		// otherwise they are just logged.
-		if( MenuStateCtrl.GetMenuState(MenuStateCtrl.MenuMask.SubMenuBack) == MenuStateCtrl.MenuState.ENABLE ) {
+		if( MenuStateCtrl.GetMenuState(MenuStateCtrl.MenuMask.SubMenuBack) == MenuStateCtrl.MenuState.Show ) {
 			m_controller.CallEvent("OnBackButtonClick",_obj);
 		}
 		else{

@@ -3,9 +3,6 @@ using System.Collections;
 using System;
 using System.Collections.Generic;
 using Common;
-using Range = UnityConsts.Range;
-using Layer = UnityConsts.Layer;
-using Color = UnityConsts.Color;
 
 public partial class DungeonScript : MenuManagerBase
 {
@@ -421,7 +418,7 @@ public partial class DungeonScript : MenuManagerBase
 		Net.DungeonOpenStoredAction.ResponseParam_get_rank res = Net.ActionApi.DungeonOpenStored_get_rankResponse(NetTask.GetResult(_tank_id));
 		// On a missing or failed response the player leaves the dungeon, and this coroutine then
 		// waits forever, so the state below is never touched and _dlg is never called.
-		if (res == null || res.error_code != Net.ActionResult.ErrorCode.None)
+		if (res == null || !res.is_ok)
 		{
 			StartCoroutine(ToLeaveDungeon(ReturnType.Escape));
 			while (true)
@@ -472,15 +469,15 @@ public partial class DungeonScript : MenuManagerBase
 		if (m_dug_type == DungeonType.Haunt)
 		{
 			Net.GameDataStoredAction.RequestParam_get_gamedata_by_name param = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-			param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.Progress;
+			param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.progress_status;
 			hdl = NetTask.Regist(Net.ActionApi.GameDataStored_get_gamedata_by_name(param), null, false, false, 0u);
 		}
 		else
 		{
 			Net.GameDataStoredAction.RequestParam_get_gamedata_by_name name_param = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-			name_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.Progress;
+			name_param.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.progress_status;
 			Net.GameDataStoredAction.RequestParam_get_gamedata_by_field field_param = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_field();
-			field_param.gamedata_field_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_field.GameDataFieldType.Dungeon;
+			field_param.gamedata_field_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_field.GameDataFieldType.dungeon_status;
 			field_param.dungeon.SetupLocationID((int)m_cur_map_id);
 			Net.ActionTask task = new Net.ActionTask();
 			// Outside the Haunt type, progress and dungeon field data are fetched in one task; the
@@ -545,12 +542,12 @@ public partial class DungeonScript : MenuManagerBase
 
 		if (is_single_course)
 		{
-			// In single-course mode only the first Tutorial course is kept, at a fixed position.
+			// In single-course mode only the first Boss course is kept, at a fixed position.
 			// If the rank has none, the one slot stays null.
 			m_course_list = new CourseInfo[1];
 			for (int i = 0; i < rank.CourseList.Length; i++)
 			{
-				if (rank.CourseList[i].CourseType != DungeonState.CourseType.Tutorial)
+				if (rank.CourseList[i].CourseType != DungeonCourseType.Boss)
 				{
 					continue;
 				}
@@ -701,7 +698,7 @@ public partial class DungeonScript : MenuManagerBase
 		m_is_boss_cleared = false;
 		// The boss counts as beaten only when nothing is left to pick and the current point has no
 		// next point; the last encounter id is reset then too.
-		if (course.PickType == DungeonState.PickType.None && course.SearchNextPoint(m_dug_state.CurrentPointId) == null)
+		if (course.PickType == GameDataCommon.PickingType.None && course.SearchNextPoint(m_dug_state.CurrentPointId) == null)
 		{
 			PlayDataManager.DungeonStatus.LastEncountID = 0ul;
 			course.IsCleared = true;

@@ -379,7 +379,7 @@ public partial class DungeonScript : MenuManagerBase
 
         // A locked next rank gets no open animation. Only ranks already unlocked and present in
         // m_rank_table are shown opening.
-        if (next_rank != null && !next_rank.IsLock && next_rank.RankLockType() != DungeonState.Rank.LockType.LOCK)
+        if (next_rank != null && !next_rank.IsLock && next_rank.RankLockType() != GDSDungeonCommon.RANK_LOCK_TYPE.FRAME)
         {
             next_info = m_rank_table[next_rank.Id];
         }
@@ -405,10 +405,10 @@ public partial class DungeonScript : MenuManagerBase
 
         switch (m_dug_state.CurrentCourse.CourseType)
         {
-            case DungeonCourseType.GOLD_AREA:
+            case DungeonCourseType.Gold:
                 clearName = "dug_clear_gold";
                 break;
-            case DungeonCourseType.BOSS:
+            case DungeonCourseType.Boss:
                 clearName = "dug_clear_boss";
                 break;
             default:
@@ -630,6 +630,14 @@ public partial class DungeonScript : MenuManagerBase
         }
     }
 
+    /// <summary>
+    /// ルートクリア後の採掘 (進行は aip.MoveNext).
+    /// </summary>
+    private IEnumerator RouteClearMineSearch()
+    {
+        return new aip { ojx = this };
+    }
+
     public IEnumerator PlayClearTelop(
         DungeonTelop.TelopInfo[] _info,
         bool _is_skip_continue = false,
@@ -701,7 +709,7 @@ public partial class DungeonScript : MenuManagerBase
 
         var c = m_dug_state.CurrentRank.SearchCourse(_info.m_id);
 
-        string sprite_name = GetCourseName(DungeonCourseType.NORMAL);
+        string sprite_name = GetCourseName(DungeonCourseType.Normal);
         MenuLayoutParts.CreateButton(
             button_object,
             _layer,
@@ -709,7 +717,7 @@ public partial class DungeonScript : MenuManagerBase
             sprite_name,
             sprite_name,
             0,
-            (int)MenuEvCtrl.EventMenuId.OnCourseButtonClick,
+            20010,
             base.gameObject
             );
 
@@ -762,28 +770,28 @@ public partial class DungeonScript : MenuManagerBase
 
 		// The repeat count is appended only to gold and boss course labels. Other course types
 		// keep an empty label.
-		int repeat = PlayDataManager.DungeonStatus.DungeonRepeat.CurrentClear;
+		int repeat = (int)m_dug_state.CurrentRank.ClearCount;
 
         switch (c.CourseType)
         {
-            case DungeonCourseType.GOLD_AREA:
+            case DungeonCourseType.Gold:
 				text_string = GameDataManager.SystemText.SearchTextString("dug_menu_course_gold");
 
 				if (repeat > 0)
 				{
-					string repeatStr = GLOBAL.TEXT_REPEAT_CNT + repeat;
+					string repeatStr = "×" + repeat;
 					text_string += repeatStr;
 				}
 
                 top_color = new Color32(0xff, 0xc3, 0x05, 0xff);
                 bottom_color = new Color32(0xf6, 0xfb, 0x67, 0xff);
                 break;
-            case DungeonCourseType.BOSS:
+            case DungeonCourseType.Boss:
 				text_string = GameDataManager.SystemText.SearchTextString("dug_menu_course_boss");
 
 				if (repeat > 0)
 				{
-					string repeatStr = GLOBAL.TEXT_REPEAT_CNT + repeat;
+					string repeatStr = "×" + repeat;
 					text_string += repeatStr;
 				}
 

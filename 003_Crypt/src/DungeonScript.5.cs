@@ -79,7 +79,7 @@ public partial class DungeonScript : MenuManagerBase
         return new CoroutineTask(BackCourseSelect(true))
             .ContinuousTask(ZoomSelectScreenIn(true))
             .ContinuousTask(ClearPop())
-            .ContinuousTask(BackCamera.FoundMine())
+            .ContinuousTask(FoundMine(true))
             .ContinuousTask(ShowReturnCheck())
             .ContinuousTask(ZoomSelectScreenOut(true));
     }
@@ -88,7 +88,7 @@ public partial class DungeonScript : MenuManagerBase
     {
         return new CoroutineTask(BackCourseSelect(true))
             .ContinuousTask(ZoomSelectScreenIn(true))
-            .ContinuousTask(BackCamera.FoundMine(false))
+            .ContinuousTask(FoundMine(false))
             .ContinuousTask(ZoomSelectScreenOut(false));
     }
 
@@ -145,7 +145,7 @@ public partial class DungeonScript : MenuManagerBase
             }
             else
             {
-                MapManager.SetCurrentLight();
+                MapManager.SetCurrentLight(DungeonUtility.LIGHT_DATA_DEFAULT);
             }
         }
 
@@ -186,6 +186,27 @@ public partial class DungeonScript : MenuManagerBase
             MenuFade.PlayFadeOut(true, m_FadeTime, MenuFade.FadeDepth.Bottom, true);
         }
         while( MenuFade.IsPlaying() ) yield return null;
+    }
+
+    /// <summary>
+    /// ルート選択画面を表示する.
+    /// </summary>
+    public IEnumerator ShowRouteSelect()
+    {
+        m_dug_state.CurrentScreen = DungeonState.Screen.Select;
+        SetScreenState(DungeonState.Screen.Select);
+        yield return StartCoroutine(ChangeScreenActive(DungeonState.Screen.Select, true));
+    }
+
+    /// <summary>
+    /// 採掘ポイント発見: 背景カメラの自動アニメを止めて, 見つけた所を少しの間見せる.
+    /// </summary>
+    private IEnumerator FoundMine(bool _is_popup)
+    {
+        CameraAnime anime = m_BackCamera.GetComponent<CameraAnime>();
+        if (anime != null) anime.enabled = false;
+        yield return new WaitForSeconds(_is_popup ? 1.0f : 0.5f);
+        if (anime != null) anime.enabled = true;
     }
 
     public IEnumerator BackCourseSelect(bool _is_check_back)
@@ -382,12 +403,12 @@ public partial class DungeonScript : MenuManagerBase
             {
                 switch (course_type)
                 {
-                    case DungeonCourseType.EVENT1:
+                    case DungeonCourseType.Boss:
                     {
                         param.m_type = DoorEvent.TelopType.BOSS;
                     }
                     break;
-                    case DungeonCourseType.EVENT2:
+                    case DungeonCourseType.Gold:
                     {
                         param.m_type = DoorEvent.TelopType.GOLD;
                     }
@@ -478,12 +499,12 @@ public partial class DungeonScript : MenuManagerBase
             DungeonCourseType course_type = m_dug_state.CurrentCourse.CourseType;
             switch (course_type)
             {
-                case DungeonCourseType.EVENT1:
+                case DungeonCourseType.Boss:
                     {
                         param.m_type = DoorEvent.TelopType.BOSS;
                     }
                     break;
-                case DungeonCourseType.EVENT2:
+                case DungeonCourseType.Gold:
                     {
                         param.m_type = DoorEvent.TelopType.GOLD;
                     }
@@ -556,6 +577,15 @@ public partial class DungeonScript : MenuManagerBase
             return ret;
         }
     }
+    /// <summary>
+    /// ダンジョン画面のデータ読み込み. 扉のリソースを読み込んでから _dlg を呼ぶ.
+    /// </summary>
+    public IEnumerator LoadData(Action _dlg)
+    {
+        yield return StartCoroutine(LoadDoorResource(null));
+        if (_dlg != null) _dlg();
+    }
+
     //リソース読み込み
     public IEnumerator LoadDoorResource(Action _dlg)
     {
@@ -570,7 +600,7 @@ public partial class DungeonScript : MenuManagerBase
         string model_id = "md00011";
         if (IsNormalDungeon)
         {
-            model_id =  DungeonUtility.GetMapModelId(0, DungeonCourseType.NONE, DungeonEncountType.NONE);
+            model_id =  DungeonUtility.GetMapModelId(0, DungeonCourseType.Unkown, DungeonEncountType.None);
         }
         else
         {
@@ -579,7 +609,7 @@ public partial class DungeonScript : MenuManagerBase
         }
 
         string path = GDSDungeonConfig.GetMapResPath(model_id, "_door.prefab");
-        int hdl = AssetLoader.LoadRequest(path, null, AssetLoader.LOAD_TYPE.RESOURCE_WITH_PATH);
+        int hdl = AssetLoader.LoadRequest(path, null);
         while (!AssetLoader.IsDone(hdl))
         {
             yield return null;
@@ -803,89 +833,26 @@ public partial class DungeonScript : MenuManagerBase
         }
     }
 
+    /// <summary>
+    /// 迷宮の入口が開く: 迷宮の結果を見せてから画面を戻す.
+    /// </summary>
     public IEnumerator PlayOpenEntrance( bool _is_check_coin = true )
     {
-        bool isCongratsShown = false;
-        Popup popup = null;
-        NpcEventTable.EventData event_data;
-        // If the first search finds nothing, a second search is made with an extra 0 argument. The
-        // event data it returns is used without a further check.
-        if (!NpcEventUtility.SearchNpcEvent("end_haunt", out event_data))
-        {
-            NpcEventUtility.SearchNpcEvent("end_haunt", out event_data, 0);
-        }
-        CoroutineHandlerWithResult<int> req = AssetLoader.Instance.LoadRequest(event_data.voice_path, null, AssetLoader.LOAD_TYPE.RESOURCE_WITH_PATH);
-        while (!req.IsDone)
-        {
-            yield return null;
-        }
-        // The wait lasts as long as the voice plus half a second, and can be skipped.
-        yield return GameManager.WaitForSecondsWithSkip(SoundManager.PlayEventVoice(event_data, false, req.Result)+0.5f);
-        if (DatabaseManager.HauntApi != null)
-        {
-            DatabaseManager.HauntApi.Calc();
-            // The congratulation popup appears only when the server answers OK. In every other
-            // case, including no HauntApi, the level-up popup is shown.
-            if (DatabaseManager.HauntApi.SendCalc(PlayDataManager.RouteScheduleID) == System.Net.HttpStatusCode.OK)
-            {
-                isCongratsShown = true;
-                GameObject prefab = AssetLoader.Load(PopupHauntCongratulation.ResourceName, typeof(GameObject), AssetLoader.LOAD_TYPE.RESOURCE_WITH_PATH) as GameObject;
-                if (prefab != null)
-                {
-                    popup = (UnityEngine.Object.Instantiate(prefab) as GameObject).GetComponent<Popup>();
-                    popup.Show();
-                    popup.PushButtonLockForTips();
-                    // The popup is expected to destroy itself when it closes; Unity's null check
-                    // on a destroyed object ends this loop.
-                    while (popup != null)
-                    {
-                        yield return null;
-                    }
-                    MenuFade.PlayFadeIn(false);
-                    while (MenuFade.IsPlaying()) yield return null;
-                    // Only the congratulation path pops the menu state.
-                    GameStateMain.GetMainState().PopStateMenuNoCheck();
-                }
-            }
-        }
-        if (!isCongratsShown)
-        {
-            PopupLevelUp.Parameter parameter = new PopupLevelUp.Parameter();
-            parameter.LevelUpRewardId = PlayDataManager.UserRewardId;
-            GameObject prefab = AssetLoader.Load(PopupLevelUp.ResourceName, typeof(GameObject), AssetLoader.LOAD_TYPE.RESOURCE_WITH_PATH) as GameObject;
-            if (prefab != null)
-            {
-                popup = (UnityEngine.Object.Instantiate(prefab) as GameObject).GetComponent<Popup>();
-                popup.Argument = parameter;
-                popup.Show();
-                popup.PushButtonLockForTips();
-                while (popup != null)
-                {
-                    yield return null;
-                }
-                MenuFade.PlayFadeIn(false);
-                while (MenuFade.IsPlaying()) yield return null;
-            }
-        }
+        yield return StartCoroutine(PlayDungeonResult());
+        MenuFade.PlayFadeIn(false);
+        while (MenuFade.IsPlaying()) yield return null;
     }
 
+    /// <summary>
+    /// 迷宮の終わり: 少し待ってからフェードアウトし, フェードが終わるのを待つ.
+    /// </summary>
     public IEnumerator PlayExplodeEntrance()
     {
-        GameObject picker = UnityEngine.Object.Instantiate((UnityEngine.Object)AssetLoader.Load("Prefab/Editor/Editor_VoiceChange", typeof(GameObject))) as GameObject;
-        picker.SetActive(true);
-        VoiceChanger voice_comp = picker.GetComponent<VoiceChanger>();
-        if (voice_comp != null){
-            voice_comp.Init();
-            yield return new WaitForSeconds(1.5f);
-            MenuFade.PlayFadeOut(false);
-            voice_comp.PlayExplosion();                    // 迷宮は終了。ボイスを爆破ボイスに変換してフェード。
-            // The timing waits line the explosion effect up with the fade and voice; changing them
-            // puts them out of step.
-            yield return new WaitForSeconds(1.4f);
-            EffectManager.PlayEffectForUIC(picker.transform, "ef_ui_end_dunjyon01", AssetLoader.LOAD_TYPE.RESOURCE_WITH_PATH);
-            voice_comp.OffsetVoice();
-            while (MenuFade.IsPlaying()) yield return null;
-            yield return new WaitForSeconds(1.0f);
-        }
+        yield return new WaitForSeconds(1.5f);
+        MenuFade.PlayFadeOut(false);
+        // The waits line the fade up with the clear sound that is still playing.
+        yield return new WaitForSeconds(1.4f);
+        while (MenuFade.IsPlaying()) yield return null;
+        yield return new WaitForSeconds(1.0f);
     }
 }

@@ -199,13 +199,13 @@ public partial class DungeonScript : MenuManagerBase
 	public class RankInfo {
 		public byte					m_id	= 0;
 		public DungeonLankButton	m_btn	= null;
-		public DungeonLankButton.Lock m_lock = null;
+		public DungeonLankButton.Lock m_lock;
 	}
 
 	public IEnumerator PlayDungeonResult()
 	{
 		Banner.SetDepthLevel(Banner.DepthLevel.Status);
-		MenuBoost.SetPreset(MenuBoost.Preset.MENU);
+		MenuBoost.SetPreset(MenuBoost.Preset.Dungeon);
 
 		Camera	camera	= m_RouteNameRoot.GetComponentInChildren<Camera>();
 		float	tmp_depth	= -1f;
@@ -276,7 +276,7 @@ public partial class DungeonScript : MenuManagerBase
 		yield return null;
 
 		Banner.SetDepthLevel(Banner.DepthLevel.Menu);
-		MenuBoost.SetPreset(MenuBoost.Preset.GLOBAL);
+		MenuBoost.SetPreset(MenuBoost.Preset.DungeonTop);
 
 		if(camera){
 			camera.depth = tmp_depth;
@@ -303,7 +303,7 @@ public partial class DungeonScript : MenuManagerBase
 			MenuTutorial.ShowTutorialText(MenuTutorial.MESSAGE_TYPE.STAMINA);
 		}
 		//スタミナが足らなかったとき
-		if (NetReciveEncountErr == NetErrorCode.ErrorCode.E_ENCOUNT_NOSTAMINA)
+		if (NetReciveEncountErr == NetErrorCode.ErrorCode.stamina_shortage)
 		{
 			StaminaWindow.Show();
 		}
@@ -529,7 +529,7 @@ public partial class DungeonScript : MenuManagerBase
 		// triggers no encounter.
 		if (m_dug_state.CurrentCourse.IsCleared){return false;}
 
-		if (p.Encount==DungeonEncountType.BATTLE || p.Encount == DungeonEncountType.BOSS_BATTLE) { return true; }
+		if (p.Encount==DungeonEncountType.BattleEncount || p.Encount == DungeonEncountType.BossEncount) { return true; }
 		return false;
 	}
 	private bool IsEncountHauntBattle(GameObject _obj)
@@ -537,7 +537,7 @@ public partial class DungeonScript : MenuManagerBase
 		DungeonState.Point p = m_dug_state.CurrentPoint;
 		if (m_dug_state.CurrentCourse.IsCleared){return false;}
 
-		if (p.Encount == DungeonEncountType.HAUNT_BATTLE) { return true; }
+		if (p.Encount == DungeonEncountType.BattleEncount) { return true; }
 		return false;
 	}
 	private bool IsEncountPickingBattle(GameObject _obj)
@@ -545,7 +545,7 @@ public partial class DungeonScript : MenuManagerBase
 		DungeonState.Point p = m_dug_state.CurrentPoint;
 		if (m_dug_state.CurrentCourse.IsCleared){return false;}
 
-		if (p.Encount == DungeonEncountType.PICKING_BATTLE) { return true; }
+		if (p.Encount == DungeonEncountType.MineEncount) { return true; }
 		return false;
 	}
 	private bool IsEncountSearch(GameObject _obj)
@@ -553,7 +553,7 @@ public partial class DungeonScript : MenuManagerBase
 		DungeonState.Point p = m_dug_state.CurrentPoint;
 		if (m_dug_state.CurrentCourse.IsCleared) { return false; }
 
-		if (p.Encount==DungeonEncountType.SEARCH) { return true; }
+		if (p.Encount==DungeonEncountType.TrapEncount) { return true; }
 		return false;
 	}
 	private bool IsPickPopupPoint(GameObject _obj) {
@@ -615,11 +615,11 @@ public partial class DungeonScript : MenuManagerBase
 	public IEnumerator SendRequestBattleInfo( Action<bool, NetErrorCode.ErrorCode> _onResponse ) {
 
 		if( IsHauntDungeon ) {
-			Net.ApiCommonData.EncountEventType	_type	= global::Net.ApiCommonData.EncountEventType.HAUNT_ENCOUNT;
+			Net.ApiCommonData.EncountEventType	_type	= global::Net.ApiCommonData.EncountEventType.DenNormal;
 			// A boss point in a haunt dungeon uses the haunt boss type; every other point uses the
 			// plain haunt encounter.
-			if( m_dug_state.CurrentPoint.Encount == DungeonEncountType.BOSS_BATTLE ) {
-				_type	= global::Net.ApiCommonData.EncountEventType.HAUNT_BOSS_ENCOUNT;
+			if( m_dug_state.CurrentPoint.Encount == DungeonEncountType.BossEncount ) {
+				_type	= global::Net.ApiCommonData.EncountEventType.DenBoss;
 			}
 			return MenuGameDataUtil.RequestEncountInfo(
 				(int)PlayDataManager.DungeonStatus.DungeonHaunt.AreaId,
@@ -631,18 +631,18 @@ public partial class DungeonScript : MenuManagerBase
 				 m_dug_state.CurrentCourse.GetPlaceIndex( m_dug_state.CurrentPointId ) == 0 );
 		}
 		else {
-			Net.ApiCommonData.EncountEventType	_type	= global::Net.ApiCommonData.EncountEventType.ENCOUNT;
-			if( m_dug_state.CurrentPoint.Encount == DungeonEncountType.BOSS_BATTLE ) {
-				// For a boss point, the course type picks the request type: SUBJUGATION uses BOSS,
-				// GUARDIAN uses GRD, and any other type uses MIMIC.
-				if( m_dug_state.CurrentCourse.CourseType == DungeonCourseType.SUBJUGATION ) {
-					_type	= global::Net.ApiCommonData.EncountEventType.BOSS_ENCOUNT;
+			Net.ApiCommonData.EncountEventType	_type	= global::Net.ApiCommonData.EncountEventType.Normal;
+			if( m_dug_state.CurrentPoint.Encount == DungeonEncountType.BossEncount ) {
+				// For a boss point, the course type picks the request type: a Boss course uses RankBoss,
+				// a Gold course uses GoldBoss, and any other type uses SubBoss.
+				if( m_dug_state.CurrentCourse.CourseType == DungeonCourseType.Boss ) {
+					_type	= global::Net.ApiCommonData.EncountEventType.RankBoss;
 				}
-				else if( m_dug_state.CurrentCourse.CourseType == DungeonCourseType.GUARDIAN ) {
-					_type	= global::Net.ApiCommonData.EncountEventType.GRD_ENCOUNT;
+				else if( m_dug_state.CurrentCourse.CourseType == DungeonCourseType.Gold ) {
+					_type	= global::Net.ApiCommonData.EncountEventType.GoldBoss;
 				}
 				else {
-					_type	= global::Net.ApiCommonData.EncountEventType.MIMIC;
+					_type	= global::Net.ApiCommonData.EncountEventType.SubBoss;
 				}
 			}
 

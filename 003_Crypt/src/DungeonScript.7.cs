@@ -23,7 +23,7 @@ public partial class DungeonScript : MenuManagerBase
         // 次のシーン遷移準備
         DungeonEncountType	_encount_type = m_dug_state.CurrentPoint.Encount;
         bool				_is_escape_boss = false;
-        if( DungeonEncountType.BOSS == _encount_type )
+        if( DungeonEncountType.BossEncount == _encount_type )
         {
             if (IsNormalDungeon)
             {
@@ -103,12 +103,12 @@ public partial class DungeonScript : MenuManagerBase
 
         // シーン遷移情報
         _param.next_scene       = 1;
-        _param.is_boss_eocount  = (DungeonEncountType.BOSS == _encount_type);
+        _param.is_boss_eocount  = (DungeonEncountType.BossEncount == _encount_type);
         _param.is_gold_root     = m_dug_state.CurrentCourse.IsInGoldRoot();
         _param.is_mimic         = _is_mimic;
         // A boss point on the boss route takes its encounter id from the quest first; the lookups
         // below run only when that id is still zero.
-        if (course_type == DungeonCourseType.BOSS_ROUTE && place_type == DungeonEncountType.BOSS)
+        if (course_type == DungeonCourseType.Boss && place_type == DungeonEncountType.BossEncount)
         {
             _param.encount_id = GetQuestBattleEncountId();
         }
@@ -124,14 +124,14 @@ public partial class DungeonScript : MenuManagerBase
             else if (false == IsHauntDungeon)
             {
                 var _encount_config_type = GDSEncountConfig.TYPE.ZAKO;
-                if (place_type == DungeonEncountType.BOSS)
+                if (place_type == DungeonEncountType.BossEncount)
                 {
                     switch (course_type)
                     {
-                    case DungeonCourseType.GOLD_ROUTE:
+                    case DungeonCourseType.Gold:
                         _encount_config_type = GDSEncountConfig.TYPE.GOLD_BOSS;
                         break;
-                    case DungeonCourseType.BOSS_ROUTE:
+                    case DungeonCourseType.Boss:
                         _encount_config_type = GDSEncountConfig.TYPE.BIG_BOSS;
                         break;
                     default:
@@ -144,7 +144,7 @@ public partial class DungeonScript : MenuManagerBase
             else
             {
                 var _den_encount_type = GDSEncountConfig.TYPE.DEN_ZAKO;
-                if (place_type == DungeonEncountType.BOSS)
+                if (place_type == DungeonEncountType.BossEncount)
                 {
                     _den_encount_type = GDSEncountConfig.TYPE.DEN_BOSS;
                 }
@@ -153,7 +153,7 @@ public partial class DungeonScript : MenuManagerBase
         }
 
         // ストーリー討伐のボス戦用マップ
-        if (IsStoryHaunt && place_type == DungeonEncountType.BOSS && false == string.IsNullOrEmpty(m_cur_map.haunt_boss_map_id))
+        if (IsStoryHaunt && place_type == DungeonEncountType.BossEncount && false == string.IsNullOrEmpty(m_cur_map.haunt_boss_map_id))
         {
             bool is_boss_map_load = false;
             MapManager.CreateMainMap(m_cur_map.haunt_boss_map_id, true, () => { is_boss_map_load = true; });
@@ -197,7 +197,7 @@ public partial class DungeonScript : MenuManagerBase
 
                 var _telop =new DoorEvent.TelopParam ();
                 _telop.m_type = DoorEvent.TelopType.BOSS_BATTLE;
-                if (course_type == DungeonCourseType.BOSS_ROUTE) _telop.m_type = DoorEvent.TelopType.BOSS_BATTLE;
+                if (course_type == DungeonCourseType.Boss) _telop.m_type = DoorEvent.TelopType.BOSS_BATTLE;
                 else                                             _telop.m_type = DoorEvent.TelopType.SUB_BOSS_BATTLE;  
                 _doorevent.SetupDoorEvent(m_route_door_res, DoorEvent.DoorAnimeType.BOSS, _telop );
 
@@ -254,11 +254,11 @@ public partial class DungeonScript : MenuManagerBase
 		int task_id	= -1;
 		// task_id stays -1 on any screen other than Rank or Route, and then the sync wait at the
 		// end is skipped.
-		if( m_dug_state.CurrentScreen == State.Rank )
+		if( m_dug_state.CurrentScreen == DungeonState.Screen.Rank )
 		{
 			task_id	= SyncStateRankBegin();
 		}
-		else if( m_dug_state.CurrentScreen == State.Route )
+		else if( m_dug_state.CurrentScreen == DungeonState.Screen.Select )
 		{
 			task_id	= SyncStateRouteBegin();
 		}
@@ -469,11 +469,11 @@ public partial class DungeonScript : MenuManagerBase
 			bool is_req_done = false;
             // The end step matches the begin step that was chosen from the same CurrentScreen
             // above.
-            if( m_dug_state.CurrentScreen == State.Rank )
+            if( m_dug_state.CurrentScreen == DungeonState.Screen.Rank )
             {
                 m_coroutiner.Start( SyncStateRankEnd( task_id, () => {is_req_done = true;} ) );
             }
-            else if( m_dug_state.CurrentScreen == State.Route )
+            else if( m_dug_state.CurrentScreen == DungeonState.Screen.Select )
             {
                 m_coroutiner.Start( SyncStateRouteEnd( task_id, () => {is_req_done = true;} ) );
             }
@@ -497,13 +497,13 @@ public partial class DungeonScript : MenuManagerBase
 
 		// On screens other than Route, the callback still runs, so a caller waiting on it does not
 		// hang.
-		if (m_dug_state.CurrentScreen != State.Route) 
+		if (m_dug_state.CurrentScreen != DungeonState.Screen.Select) 
         {
 			if( _dlg != null ) _dlg();
 			yield break;
 		}
 
-        if (m_dug_type == GDSDungeonConfig.DUNGEON_TYPE.MULTI)
+        if (m_dug_type == DungeonType.Haunt)
         {
 		    while(NetTask.IsDone(_task_id) == false)
             {
@@ -607,13 +607,13 @@ public partial class DungeonScript : MenuManagerBase
 
                     // rank情報のconvert保持
                     var place_sub_index_list                = m_dug_state.GetPlaceSubIndexList( m_dug_state.CurrentRankId, m_dug_state.CurrentCourseId );
-                    GnUtil.ConvertRankFromDungeonProgress( m_sync_res_dug.dungeon_inf, ref m_dug_state, m_cur_map.point_type == GDSMapConfig.POINT_TYPE.RANDOM );
+                    GnUtil.ConvertRankFromDungeonProgress( m_sync_res_dug.dungeon_inf, ref m_dug_state, m_cur_map.point_type == GDSMapConfig.POINT_TYPE.DUNGEON );
 
                     var         _rank   = m_dug_state.RankList[rank_idx];
                     var         _net_progress = m_sync_res_dug.dungeon_inf.ranks[rank_idx].rank_progress.route_info;
 
                     // 強制進行指示ルートを入力する
-                    GnUtil.ConvertRouteFromDungeonProgress( _net_progress, ref _rank, m_cur_map.point_type == GDSMapConfig.POINT_TYPE.RANDOM );
+                    GnUtil.ConvertRouteFromDungeonProgress( _net_progress, ref _rank, m_cur_map.point_type == GDSMapConfig.POINT_TYPE.DUNGEON );
                     var    _course  = m_dug_state.CurrentCourse;
                     GnUtil.ConverFloorFromDungeonProgress(_net_progress, ref _course, place_sub_index_list );
 

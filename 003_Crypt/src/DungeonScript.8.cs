@@ -61,7 +61,7 @@ public partial class DungeonScript : MenuManagerBase
 			// A missing course still saves; only a boss course that is already cleared skips the
 			// save.
 			odl = ody.m_dug_state.CurrentCourse;
-			if (odl == null || odl.CourseType != GDEDungeonCourseType.Boss || !odl.IsCleared)
+			if (odl == null || odl.CourseType != DungeonCourseType.Boss || !odl.IsCleared)
 			{
 				PlayDataManager.Save(PlayDataManager.SAVE_MODE.NORMAL, true);
 			}
@@ -214,7 +214,7 @@ public partial class DungeonScript : MenuManagerBase
 			{
 				owner.HideChara();
 			}
-			else if (owner.m_dug_state.CurrentPoint.Encount == GDEDungeonPointType.Gather)
+			else if (owner.m_dug_state.CurrentPoint.Encount == DungeonEncountType.MineEncount)
 			{
 				owner.HideChara();
 			}
@@ -628,7 +628,7 @@ public partial class DungeonScript : MenuManagerBase
 				}
 				// On an encounter error the route state is resynced, then the screen fades in and
 				// UI control is restored at steps 3 and 4, instead of changing scene.
-				if (owner.NetReciveEncountErr != DungeonState.ErrorType.NONE)
+				if (owner.NetReciveEncountErr != NetErrorCode.ErrorCode.is_ok)
 				{
 					current = owner.StartCoroutine(owner.SyncStateRoute(null));
 					step = 3;
@@ -638,7 +638,7 @@ public partial class DungeonScript : MenuManagerBase
 				// other name.
 				pickIndex = int.Parse(_obj.name);
 				owner.m_dug_state.CurrentCourse.SetPickIdx(pickIndex, 0);
-				current = owner.StartCoroutine(owner.ChangeSceneToMine(owner.m_dug_state.CurrentCourse.PickType));
+				current = owner.StartCoroutine(owner.ChangeSceneToMine((PickingManager.PickingType)owner.m_dug_state.CurrentCourse.PickType));
 				step = 5;
 				return true;
 			}
@@ -727,7 +727,7 @@ public partial class DungeonScript : MenuManagerBase
 				// Entry needs both an enabled picking type and a level that IsEnableEnterPicking
 				// accepts. Otherwise the gather is exited on the network before the failure event
 				// plays.
-				pickingType = owner.GatherInfo.picking_type;
+				pickingType = (PickingManager.PickingType)owner.GatherInfo.picking_type;
 				floorIcon = _obj.GetComponent<DungeonFloorIcon>();
 				isEnterable = PickingManager.IsEnableEnterPicking((byte)owner.GetPickPointLv(pickingType), pickingType);
 				if (PickingManager.IsEnablePickingType(pickingType) && isEnterable)

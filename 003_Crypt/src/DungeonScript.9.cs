@@ -87,7 +87,7 @@ public partial class DungeonScript : MenuManagerBase {
 				if (IsNormalDungeon) {
 					yes_window.ResetParam ();
 					yes_window.WinText.text = GameDataManager.SystemText.SearchTextString ("dug_menu_course_resign");
-					if (m_dug_state.CurrentCourse.CourseType == DungeonState.Course.Type.Boss) {
+					if (m_dug_state.CurrentCourse.CourseType == DungeonCourseType.Boss) {
 
 						yes_window.WinText.text = GameDataManager.SystemText.SearchTextString ("dug_menu_course_resign_boss");
 						yes_window.WinText.font = m_SkipStdFontSpacingY_5;
@@ -252,7 +252,7 @@ public partial class DungeonScript : MenuManagerBase {
 				// request_route is sent with no fields set in the story and normal branches.
 				request_lot.dungeon_id = (int)m_cur_map_id;
 				request_lot.rank = GDSDungeonConfig.Rank.GetLv(m_dug_state.CurrentRankId);
-				request_lot.type = GDSDungeonConfig.Rank.IsEvent(m_dug_state.CurrentRankId) ? Net.ApiCommonData.DungeonType.EVENT : Net.ApiCommonData.DungeonType.NORMAL;
+				request_lot.type = GDSDungeonConfig.Rank.IsEvent(m_dug_state.CurrentRankId) ? Net.ApiCommonData.DungeonType.Event : Net.ApiCommonData.DungeonType.Normal;
 
 				Net.DungeonBattleStoredAction.ResponseParam_rank_boss_reward_lot lot_response = null;
 				Net.DungeonBattleStoredAction.ResponseParam_route_complete route_response = null;
@@ -281,7 +281,7 @@ public partial class DungeonScript : MenuManagerBase {
 				}
 				PlayDataManager.AchieveStatus.UpdateAchieve(GDSAchieveConfig.ACHIEVE_PURPOSE.MONSTERDEN_ALL_CLEAR);
 			} else {
-				if (m_dug_state.CurrentCourse.CourseType == DungeonState.Course.Type.Boss) {
+				if (m_dug_state.CurrentCourse.CourseType == DungeonCourseType.Boss) {
 					//ボスのゲートの開放処理と、抽選処理しとかないといけないので
 					//ここで通信入れておく
 					var request_lot = new Net.DungeonBattleStoredAction.RequestParam_rank_boss_reward_lot();
@@ -291,7 +291,7 @@ public partial class DungeonScript : MenuManagerBase {
 					request_lot.dungeon_id = (int)m_cur_map_id;
 					request_lot.rank = GDSDungeonConfig.Rank.GetLv(m_dug_state.CurrentRankId);
 					request_lot.type = GDSDungeonConfig.Rank.IsEvent(m_dug_state.CurrentRankId) ?
-						 Net.ApiCommonData.DungeonType.EVENT : Net.ApiCommonData.DungeonType.NORMAL;
+						 Net.ApiCommonData.DungeonType.Event : Net.ApiCommonData.DungeonType.Normal;
 					request_rank.dungeon_id = request_lot.dungeon_id;
 
 					Net.DungeonBattleStoredAction.ResponseParam_rank_boss_reward_lot lot_response = null;
@@ -345,7 +345,7 @@ public partial class DungeonScript : MenuManagerBase {
 					request_lot.dungeon_id = (int)m_cur_map_id;
 					request_lot.rank = GDSDungeonConfig.Rank.GetLv(m_dug_state.CurrentRankId);
 					request_lot.type = GDSDungeonConfig.Rank.IsEvent(m_dug_state.CurrentRankId) ?
-						Net.ApiCommonData.DungeonType.EVENT : Net.ApiCommonData.DungeonType.NORMAL;
+						Net.ApiCommonData.DungeonType.Event : Net.ApiCommonData.DungeonType.Normal;
 					request_rank.dungeon_id = request_lot.dungeon_id;
 					request_route_open.dungeon_id = request_lot.dungeon_id;
 					request_route_open.rank = request_lot.rank;
@@ -381,7 +381,7 @@ public partial class DungeonScript : MenuManagerBase {
 					// A route already cleared by a duel comes back as this error code. It is
 					// handled as an escape and checked before the is_ok test, so it does not send
 					// the player to the title screen.
-					if (route_response_open != null && route_response_open.error_code == (int)ActionCommon.Error_code.MISSION_DUEL_CLEARED) {
+					if (route_response_open != null && route_response_open.error_code == NetErrorCode.ErrorCode.dungeon_choose_route_cleared) {
 						return_type = ReturnType.Escape;
 					} else if (!lot_response.is_ok || !route_response.is_ok || !rank_response.is_ok || !route_response_open.is_ok) {
 						m_coroutiner.Start(MenuGameDataUtil.ReturnToTitle());
@@ -444,14 +444,14 @@ public partial class DungeonScript : MenuManagerBase {
 		if (cur_course == null) {
 			yield break;
 		}
-		if (m_dug_state.CurrentCourse.CourseType != DungeonState.Course.Type.Boss || !cur_course.IsCleared) {
+		if (m_dug_state.CurrentCourse.CourseType != DungeonCourseType.Boss || !cur_course.IsCleared) {
 			yield break;
 		}
 		string rank_text_key = "dug_clear_rank";
 		string complete_text_key = "dug_clear_complete";
 		m_is_rank_clear = true;
 		PlayDataManager.DungeonStatus.DungeonResult.ClearCnt++;
-		SoundManager.Play(SND_TYP.CORE, SE_LANK_CLEAR, 1f, 0f, 0f);
+		SoundManager.Play(SND_TYP.SE, SE_LANK_CLEAR, 1f, 0f, 0f);
 
 		var rank = m_dug_state.CurrentRank;
 		// Both flags are read before AddClearCount changes the rank. A rank with PerfClearCount of
@@ -485,7 +485,7 @@ public partial class DungeonScript : MenuManagerBase {
 		// In this trial map the sound plays as a player effect and the BGM is not interrupted.
 		// Afterwards the scene ends after one second.
 		if (DebugParam.IsTrial && m_cur_map_id == 1011100) {
-			complete_sound = SoundManager.Play(SND_TYP.PLAYER, SE_LANK_COMP, 1f, 0f, 0f);
+			complete_sound = SoundManager.Play(SND_TYP.SE, SE_LANK_COMP, 1f, 0f, 0f);
 		} else {
 			complete_sound = SoundManager.InterruptBGM(SE_LANK_COMP, 0f);
 		}

@@ -455,20 +455,20 @@ public partial class DungeonScript : MenuManagerBase
             // course is not completed.
             for( ; ques_idx < course.PickList.Length; ques_idx++ )
             {
-                if( course.PickType != PickingManager.PickingType.None && course.IsPickPopup( ques_idx ) == true )
+                if( course.PickType != GameDataCommon.PickingType.None && course.IsPickPopup( ques_idx ) == true )
                 {
-                    CreateFloorIcon( m_dug_state.CurrentPoint, ques_idx, DungeonEncountType.POPUP );
+                    CreateFloorIcon( m_dug_state.CurrentPoint, ques_idx, DungeonEncountType.MineEncount );
                 }
             }
             
             //ドアアイコン
             if( course.IsCompleted == false )
             {
-                CreateFloorIcon( m_dug_state.CurrentPoint, ques_idx, DungeonEncountType.EXIT );
+                CreateFloorIcon( m_dug_state.CurrentPoint, ques_idx, DungeonEncountType.Exit );
             }
 
             //採取地アイコン生成
-            if( course.PickType != PickingManager.PickingType.None )
+            if( course.PickType != GameDataCommon.PickingType.None )
             {
                 CreateEventIconMine( course );
             }
@@ -560,7 +560,7 @@ public partial class DungeonScript : MenuManagerBase
         floor_icon.DragEvent = OnCameraDrag;
 
         // Exit icons reuse the question click slot but send it to the exit handler.
-        if( _encount == DungeonEncountType.EXIT )
+        if( _encount == DungeonEncountType.Exit )
         {
             floor_icon.QuesClickEvent = OnExitClick;
         }
@@ -598,7 +598,7 @@ public partial class DungeonScript : MenuManagerBase
         floor_icon.Setup( m_dug_state.CurrentCourse, _encount, _idx );
         // Only doors that are not the exit get a sub index. It is calculated from the icon's slot
         // index.
-        if( floor_icon.Type == DungeonFloorIcon.IconType.Door && _encount != DungeonEncountType.EXIT )
+        if( floor_icon.Type == DungeonFloorIcon.IconType.Door && _encount != DungeonEncountType.Exit )
         {
             floor_icon.SubId = State.CurrentCourse.CalcPlaceSubIndex( _idx );
         }
@@ -624,7 +624,7 @@ public partial class DungeonScript : MenuManagerBase
             //採取地は移動先を指し示す
             Common.Utility.SetActive( effect_obj, true );
         }
-        else if( _encount == DungeonEncountType.EXIT )
+        else if( _encount == DungeonEncountType.Exit )
         {
             //ドアアイコンは移動先を指し示す
             floor_icon.PlayPopup();
@@ -645,13 +645,13 @@ public partial class DungeonScript : MenuManagerBase
         {
             //対象のアイコンタイプ取得
             var icon_type = DungeonEventIconRoot.IconType.None;
-            // Only EVENT encounters become boxes and only ADVENT encounters become question icons.
+            // Only TrapEncount encounters become boxes and only PrincessEncount encounters become question icons.
             // Other encounter types are skipped.
-            if( ( DungeonEncountType )_point.EncountList[ i ] == DungeonEncountType.EVENT )
+            if( ( DungeonEncountType )_point.EncountList[ i ] == DungeonEncountType.TrapEncount )
             {
                 icon_type = DungeonEventIconRoot.IconType.Box;
             }
-            else if( ( DungeonEncountType )_point.EncountList[ i ] == DungeonEncountType.ADVENT )
+            else if( ( DungeonEncountType )_point.EncountList[ i ] == DungeonEncountType.PrincessEncount )
             {
                 icon_type = DungeonEventIconRoot.IconType.Ques;
             }
@@ -725,8 +725,8 @@ public partial class DungeonScript : MenuManagerBase
             // The sound here follows the current course type, not the clicked course.
             switch( m_dug_state.CurrentCourse.CourseType )
             {
-                case DungeonCourseType.BOSS: SoundManager.Play( SND_TYP.SE, SE_BOSS_ROUTE ); break;
-                case DungeonCourseType.GOLD: SoundManager.Play( SND_TYP.SE, SE_GOLD_ROUTE ); break;
+                case DungeonCourseType.Boss: SoundManager.Play( SND_TYP.SE, SE_BOSS_ROUTE ); break;
+                case DungeonCourseType.Gold: SoundManager.Play( SND_TYP.SE, SE_GOLD_ROUTE ); break;
                 default: SoundManager.Play( SND_TYP.SE, SE_LEVEL_ROUTE ); break;
             }
             yield break;
@@ -769,8 +769,8 @@ public partial class DungeonScript : MenuManagerBase
         var appear_se = -1;
         switch( m_dug_state.CurrentCourse.CourseType )
         {
-            case DungeonCourseType.BOSS: is_appear = true; appear_se = SE_BOSS_ROUTE; break;
-            case DungeonCourseType.GOLD: is_appear = true; appear_se = SE_GOLD_ROUTE; break;
+            case DungeonCourseType.Boss: is_appear = true; appear_se = SE_BOSS_ROUTE; break;
+            case DungeonCourseType.Gold: is_appear = true; appear_se = SE_GOLD_ROUTE; break;
             default: appear_se = SE_LEVEL_ROUTE; break;
         }
 
@@ -810,8 +810,8 @@ public partial class DungeonScript : MenuManagerBase
     /// <summary>シーン状態変化</summary>
     public IEnumerator ChangeScreenState( DungeonState.Screen _state )
     {
-        //選択画面か見送り画面へ諸々入れ替え
-        if( ( _state & ( DungeonState.Screen.SELECT | DungeonState.Screen.BISYO ) ) > 0 )
+        //選択画面へ諸々入れ替え
+        if( _state == DungeonState.Screen.Select )
         {
             //位置とサイズを初期化
             yield return StartCoroutine( ResetSelectScreen() );
@@ -833,29 +833,24 @@ public partial class DungeonScript : MenuManagerBase
     /// <summary>シーン状態変化</summary>
     public IEnumerator ChangeScreenActive( DungeonState.Screen _state, bool _is_active )
     {
-        foreach( var enum_val in System.Enum.GetValues( typeof( DungeonState.Screen ) ) )
+        switch( _state )
         {
-            var state = ( DungeonState.Screen )enum_val;
-            // State is a flag set. Each value it contains is handled in enum order.
-            if( ( _state & state ) <= 0 ) continue;
-
-            switch( state )
-            {
-                //ルートを選択する画面
-                case DungeonState.Screen.SELECT: yield return StartCoroutine( ChangeCourseSelect( _is_active ) ); break;
-                //ルートの見送りをする画面
-                case DungeonState.Screen.BISYO: yield return StartCoroutine( ChangeCourseConfirm( _is_active ) ); break;
-                //ダンジョンパーツを見せる画面
-                case DungeonState.Screen.FLOOR: DungeonPlace.IsRender = _is_active; break;
-                //フロアを見せる画面
-                case DungeonState.Screen.COURSE: DungeonFloorPlace.IsRender = _is_active; break;
-                //ゴールドテロップ
-                case DungeonState.Screen.GOLD_TELOP: m_controller.CallEvent( "GoldTelopActive", _is_active ); break;
-            }
-
-            // A bottom-depth fade-out starts once for each flag that matched.
-            MenuFade.PlayFadeOut( false, MenuFade.FadeDepth.Bottom );
+            //階層・ルートを選択する画面
+            case DungeonState.Screen.Rank:
+            case DungeonState.Screen.Select:
+                Common.Utility.SetActive( m_SelectRoot, _is_active );
+                break;
+            //フロアを見せる画面
+            case DungeonState.Screen.Search:
+                Common.Utility.SetActive( m_SearchRoot, _is_active );
+                Common.Utility.SetActive( m_ClearSearchRoot, _is_active );
+                Common.Utility.SetActive( m_CharaRoot, _is_active );
+                break;
         }
+
+        // A bottom-depth fade-out starts once the screen's roots are switched.
+        MenuFade.PlayFadeOut( false, MenuFade.FadeDepth.Bottom );
+        yield break;
     }
     
     /// <summary>ルート名セットアップ</summary>
@@ -887,7 +882,7 @@ public partial class DungeonScript : MenuManagerBase
         map_text.text = _text;
         map_text.TopColor = col;
         map_text.BottomColor = col;
-        map_text.effectStyle = UILabelGradation.EffectGradation.None_1px;
+        map_text.effectStyle = UILabelGradation.EffectGradation.None;
         map_text.effectColor = Color.black;
         map_text.effectDistance = Vector2.one * 2.0f;
         map_text.effectDistanceShadow = Vector2.one * 5.0f;
@@ -913,7 +908,7 @@ public partial class DungeonScript : MenuManagerBase
             if( mdQuest != null )
             {
                 var stamina_ico = MenuLayoutParts.CreateChild( "stamina_ico", _parent, t_layer );
-                MenuLayoutParts.CreateSprite( stamina_ico, m_DungeonCommon2Atlas, UIWidget.Pivot.TopLeft, "ico_stamina" );
+                MenuLayoutParts.CreateSprite( stamina_ico, m_DungeonCommon2Atlas, UIWidget.Pivot.TopLeft, "ico_stamina", 0 );
                 stamina_ico.transform.localPosition = new Vector3( 26.0f, -174.0f, 0.0f );
             }
        
@@ -928,7 +923,7 @@ public partial class DungeonScript : MenuManagerBase
                 num.text = costStr;
                 num.TopColor = col;
                 num.BottomColor = col;
-                num.effectStyle = UILabelGradation.EffectGradation.Shadow_raw;
+                num.effectStyle = UILabelGradation.EffectGradation.Shadow;
                 num.effectColor = new Color32( 0x1B, 0x1B, 0x1B, 0xFF );
                 num.effectDistance = Vector2.one * 2.0f;
                 num.transform.localPosition = new Vector3( 160.0f, -188.0f, 0.0f );

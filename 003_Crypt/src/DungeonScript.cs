@@ -21,7 +21,7 @@ public partial class DungeonScript : MenuManagerBase
 			new DungeonScript.EncountEvent(DungeonScript.EncountEventType.MineEncount, true, false, (GameObject _obj) => _obj.GetComponent<DungeonMineEncount>() != null, new Func<GameObject, IEnumerator>(this.ToMineEncount)),
 			new DungeonScript.EncountEvent(DungeonScript.EncountEventType.PrincessEncount, true, true, (GameObject _obj) => _obj.GetComponent<DungeonPrincess>() != null, new Func<GameObject, IEnumerator>(this.ToBattleEncount)),
 			new DungeonScript.EncountEvent(DungeonScript.EncountEventType.Mine, true, false, (GameObject _obj) => _obj.GetComponent<DungeonMine>() != null, new Func<GameObject, IEnumerator>(this.ToMineEvent)),
-			new DungeonScript.EncountEvent(DungeonScript.EncountEventType.Exit, false, false, (GameObject _obj) => _obj == this.m_DungeonPlace.ExitObj, new Func<GameObject, IEnumerator>(this.ToExitEvent))
+			new DungeonScript.EncountEvent(DungeonScript.EncountEventType.Exit, false, false, (GameObject _obj) => _obj.GetComponent<DungeonFloorIcon>() != null && _obj.GetComponent<DungeonFloorIcon>().Type == DungeonFloorIcon.IconType.Door, new Func<GameObject, IEnumerator>(this.ToExitEvent))
 		};
 	}
 
@@ -237,7 +237,7 @@ public partial class DungeonScript : MenuManagerBase
 						prm.object_id = PlayDataManager.PlayerData.TrBoxInfo.m_object_id;
 					}
 					prm.rank = PlayDataManager.PlayerData.TrBoxInfo.m_rank_cd;
-					prm.fairy_coin_pattern = EncounterTreasureboxStoredAction.RequestParam_encounter_treasurebox_result.FairyCoinPattern.NotFairyCoin;
+					prm.fairy_coin_pattern = EncounterTreasureboxStoredAction.RequestParam_encounter_treasurebox_result.FairyCoinPattern.NoUse;
 					NetTask.NoSaveSyncFlag = true;
 					NetTask.NoAssetCheckOnce = true;
 					id = NetTask.Regist(ActionApi.EncounterTreasureboxStored_encounter_treasurebox_result(prm), null, false, true, 0u);
@@ -268,7 +268,7 @@ public partial class DungeonScript : MenuManagerBase
 
 	private IEnumerator ToBattleEncount(GameObject _obj)
 	{
-		yield return base.StartCoroutine(this.ToBattleEncountWithBlurCamera(_obj, null, false));
+		yield return base.StartCoroutine(this.StartBattleEncunt(false, _obj, null));
 		yield break;
 	}
 
@@ -351,7 +351,7 @@ public partial class DungeonScript : MenuManagerBase
 			{
 				this.ChangeScreenState(DungeonState.Screen.Top)
 			}));
-			base.StartCoroutine(this.ToBattleEncountWithBlurCamera(_obj, _tresure_box.TreasureCamera, true));
+			base.StartCoroutine(this.StartBattleEncunt(true, _obj, _tresure_box.TreasureCamera));
 		}
 		else
 		{

@@ -1,14 +1,6 @@
 using UnityEngine;
 
 /// <summary>
-/// エフェクトの強さ(0.0～1.0、それ以上も可)
-/// </summary>
-public class EffectParam
-{
-	public float power = 1.0f;
-}
-
-/// <summary>
 /// パワー指定のあるエフェクト: 強さに合わせてエフェクトの大きさを m_minScale 倍(強さ0)から
 /// m_maxScale 倍(強さ1)の間で変える.
 /// </summary>

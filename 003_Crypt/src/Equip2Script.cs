@@ -298,7 +298,7 @@ public partial class Equip2Script : MonoBehaviour {
 				GDSItemConfig.EquipInfo item_info = GameDataManager.ItemConfig.SearchEquip( item_id, job_id );
 				if ( item_info != null
 					&& item_info.item_ctgy == ( uint )GDSItemConfig.CATEGORY.ARMOR
-					&& item_info.item_type == ( uint )GDSItemConfig.TYPE.ARMOR_MAX_WHOLE ) {
+					&& item_info.item_type == ( uint )GDSItemConfig.TYPE.BODYSET ) {
 					return true;
 				}
 			}
@@ -928,7 +928,7 @@ public partial class Equip2Script : MonoBehaviour {
 		GameDataCommon.JOB job_id = CharaStatus.CurJobID;
 		byte job_lv = CharaStatus.CurJobLv;
 		GDDInventoryAggregate _inv_agg_item = new GDDInventoryAggregate();
-		_inv_agg_item.Make( GDDInventoryAggregate.INVAGG_TYPE.EQUIPMENT );
+		_inv_agg_item.Make( GDDInventoryAggregate.INVAGG_TYPE.WEAPON | GDDInventoryAggregate.INVAGG_TYPE.ARMOR );
 		foreach ( GDDInventoryAggregate.Data drop_item in _inv_agg_item.DataList ) {
 			GDSItemConfig.EquipInfo info = ( GDSItemConfig.EquipInfo )drop_item.item_info;
 			// 装備できない場合ジョブレベル1未満かどうか判定.
@@ -994,13 +994,13 @@ public partial class Equip2Script : MonoBehaviour {
 					if ( _item_type == ( uint )GDSItemConfig.TYPE.BODY ) {
 						return true;
 					}
-					if ( _item_type == ( uint )GDSItemConfig.TYPE.BODY_MAX ) {
+					if ( _item_type == ( uint )GDSItemConfig.TYPE.WAIST ) {
 						return true;
 					}
-					if ( _item_type == ( uint )GDSItemConfig.TYPE.ARMOR_MAX_HYBRID ) {
+					if ( _item_type == ( uint )GDSItemConfig.TYPE.NECK_UNDER ) {
 						return true;
 					}
-					if ( _item_type == ( uint )GDSItemConfig.TYPE.ARMOR_MAX_WHOLE ) {
+					if ( _item_type == ( uint )GDSItemConfig.TYPE.BODYSET ) {
 						return true;
 					}
 				}
@@ -1022,19 +1022,19 @@ public partial class Equip2Script : MonoBehaviour {
 			case TabType.Accessory:
 				if ( _item_ctgy == ( uint )GDSItemConfig.CATEGORY.ARMOR ) {
 					//装飾品.
-					if ( _item_type == ( uint )GDSItemConfig.TYPE.ACCESSORY ) {
+					if ( _item_type == ( uint )GDSItemConfig.TYPE.EARRING ) {
 						return true;
 					}
-					if ( _item_type == ( uint )GDSItemConfig.TYPE.ACCESSORY2 ) {
+					if ( _item_type == ( uint )GDSItemConfig.TYPE.NECKLACE ) {
 						return true;
 					}
-					if ( _item_type == ( uint )GDSItemConfig.TYPE.ACCESSORY3 ) {
+					if ( _item_type == ( uint )GDSItemConfig.TYPE.SEAL ) {
 						return true;
 					}
-					if ( _item_type == ( uint )GDSItemConfig.TYPE.ACCESSORY_MAX ) {
+					if ( _item_type == ( uint )GDSItemConfig.TYPE.GLASSES ) {
 						return true;
 					}
-					if ( _item_type == ( uint )GDSItemConfig.TYPE.ACCESSORY_MAX_WHOLE ) {
+					if ( _item_type == ( uint )GDSItemConfig.TYPE.RING ) {
 						return true;
 					}
 				}
@@ -2413,24 +2413,24 @@ public partial class Equip2Script : MonoBehaviour {
 				// こうしないに、全身ハガネの鎧の時にキャラの外見が正しくレンダリングされないですた(ぉ
 				bool check_re_load = false;
 				if ( equip_info.item_type == ( uint )GDSItemConfig.TYPE.BODY
-					|| equip_info.item_type == ( uint )GDSItemConfig.TYPE.BODY_MAX
+					|| equip_info.item_type == ( uint )GDSItemConfig.TYPE.WAIST
 					|| equip_info.item_type == ( uint )GDSItemConfig.TYPE.ARM
 					|| equip_info.item_type == ( uint )GDSItemConfig.TYPE.LEG ) {
 					// ハイブリットアーマーの場合(タイプによる).
 					if ( hand_item_info != null ) {
 						// マックスアウトの場合.
-						if ( hand_item_info.item_type == ( uint )GDSItemConfig.TYPE.ARMOR_MAX_HYBRID ) {
-							if ( equip_info.item_type != ( uint )GDSItemConfig.TYPE.BODY_MAX
+						if ( hand_item_info.item_type == ( uint )GDSItemConfig.TYPE.NECK_UNDER ) {
+							if ( equip_info.item_type != ( uint )GDSItemConfig.TYPE.WAIST
 								&& equip_info.item_type != ( uint )GDSItemConfig.TYPE.ARM
 								&& equip_info.item_type != ( uint )GDSItemConfig.TYPE.LEG ) {
 								// レッグ部分ロード.
 								CharaManager.LoadCharaParts( m_edit_chara, EditChara.Parts.Leg, CharaMakeUtility.GetEmptyModelId( EditChara.Parts.Leg ) );
 							}
-							if ( equip_info.item_type == ( uint )GDSItemConfig.TYPE.BODY_MAX ) {
+							if ( equip_info.item_type == ( uint )GDSItemConfig.TYPE.WAIST ) {
 								// ボディ部分のロード.
 								CharaManager.LoadCharaParts( m_edit_chara, EditChara.Parts.Body, CharaMakeUtility.GetEmptyModelId( EditChara.Parts.Body ) );
 							}
-						} else if ( hand_item_info.item_type == ( uint )GDSItemConfig.TYPE.ARMOR_MAX_WHOLE ) {
+						} else if ( hand_item_info.item_type == ( uint )GDSItemConfig.TYPE.BODYSET ) {
 							// フルアーマーの場合.
 							GDDCharaStatus.EQUIUP_PARTS parts_slot = MenuUtil.GetEquipPartsFromItemType( equip_info.item_ctgy, equip_info.item_type );
 							// ボディ部分のロード.
@@ -2450,17 +2450,17 @@ public partial class Equip2Script : MonoBehaviour {
 						}
 					}
 					check_re_load = true;
-				} else if ( equip_info.item_type == ( uint )GDSItemConfig.TYPE.ARMOR_MAX_HYBRID ) {
+				} else if ( equip_info.item_type == ( uint )GDSItemConfig.TYPE.NECK_UNDER ) {
 					// マックスアウトの場合.
 					CharaManager.LoadCharaParts( m_edit_chara, EditChara.Parts.Leg, model_id );
 					if ( hand_item_info != null ) {
-						if ( hand_item_info.item_type == ( uint )GDSItemConfig.TYPE.ARMOR_MAX_WHOLE ) {
+						if ( hand_item_info.item_type == ( uint )GDSItemConfig.TYPE.BODYSET ) {
 							CharaManager.LoadCharaParts( m_edit_chara, EditChara.Parts.Arm, CharaMakeUtility.GetEmptyModelId( EditChara.Parts.Arm ) );
 							CharaManager.LoadCharaParts( m_edit_chara, EditChara.Parts.Foot, CharaMakeUtility.GetEmptyModelId( EditChara.Parts.Foot ) );
 						}
 					}
 					check_re_load = true;
-				} else if ( equip_info.item_type == ( uint )GDSItemConfig.TYPE.ARMOR_MAX_WHOLE ) {
+				} else if ( equip_info.item_type == ( uint )GDSItemConfig.TYPE.BODYSET ) {
 					// フルアーマーの場合.
 					CharaManager.LoadCharaParts( m_edit_chara, EditChara.Parts.Leg, model_id );
 					CharaManager.LoadCharaParts( m_edit_chara, EditChara.Parts.Arm, model_id );
@@ -2481,8 +2481,8 @@ public partial class Equip2Script : MonoBehaviour {
 				&& _info.m_Category != GDDCharaStatus.EQUIUP_PARTS.ACCESSORY3
 				&& hand_item_info != null ) {
 				// 外すパーツ以外.
-				bool is_max_armor = hand_item_info.item_type == ( uint )GDSItemConfig.TYPE.ARMOR_MAX_HYBRID
-					|| hand_item_info.item_type == ( uint )GDSItemConfig.TYPE.ARMOR_MAX_WHOLE;
+				bool is_max_armor = hand_item_info.item_type == ( uint )GDSItemConfig.TYPE.NECK_UNDER
+					|| hand_item_info.item_type == ( uint )GDSItemConfig.TYPE.BODYSET;
 				if ( is_max_armor && _info.m_Category == GDDCharaStatus.EQUIUP_PARTS.HEAD ) {
 					// ヘッドのロード.
 					CharaManager.LoadCharaParts( m_edit_chara, EditChara.Parts.Head, CharaMakeUtility.GetEmptyModelId( EditChara.Parts.Head ) );
@@ -3767,21 +3767,21 @@ public partial class Equip2Script : MonoBehaviour {
 			// count as interchangeable, so any of them can swap with the others in the body slot.
 			if ( item1.item_ctgy == item2.item_ctgy && item1.item_ctgy == 5 ) {
 				if ( item1.item_type == (uint)GDSItemConfig.TYPE.BODY ) {
-					if ( item2.item_type == (uint)GDSItemConfig.TYPE.ARMOR_MAX_HYBRID ) {
+					if ( item2.item_type == (uint)GDSItemConfig.TYPE.NECK_UNDER ) {
 						return true;
-					} else if ( item2.item_type == (uint)GDSItemConfig.TYPE.ARMOR_MAX_WHOLE ) {
-						return true;
-					}
-				} else if ( item1.item_type == (uint)GDSItemConfig.TYPE.ARMOR_MAX_HYBRID ) {
-					if ( item2.item_type == (uint)GDSItemConfig.TYPE.BODY ) {
-						return true;
-					} else if ( item2.item_type == (uint)GDSItemConfig.TYPE.ARMOR_MAX_WHOLE ) {
+					} else if ( item2.item_type == (uint)GDSItemConfig.TYPE.BODYSET ) {
 						return true;
 					}
-				} else if ( item1.item_type == (uint)GDSItemConfig.TYPE.ARMOR_MAX_WHOLE ) {
+				} else if ( item1.item_type == (uint)GDSItemConfig.TYPE.NECK_UNDER ) {
 					if ( item2.item_type == (uint)GDSItemConfig.TYPE.BODY ) {
 						return true;
-					} else if ( item2.item_type == (uint)GDSItemConfig.TYPE.ARMOR_MAX_HYBRID ) {
+					} else if ( item2.item_type == (uint)GDSItemConfig.TYPE.BODYSET ) {
+						return true;
+					}
+				} else if ( item1.item_type == (uint)GDSItemConfig.TYPE.BODYSET ) {
+					if ( item2.item_type == (uint)GDSItemConfig.TYPE.BODY ) {
+						return true;
+					} else if ( item2.item_type == (uint)GDSItemConfig.TYPE.NECK_UNDER ) {
 						return true;
 					}
 				}

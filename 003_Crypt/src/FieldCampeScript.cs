@@ -1192,7 +1192,7 @@ public class FieldCampeScript
         }
         else
         {
-            if (m_FieldCampMenu.BaseWindow.NowShowState == FieldCampBaseWindow.ShowType.None)
+            if (m_FieldCampMenu.BaseWindow.NowShowState == FieldCampBaseWindow.ShowType.Nondisplay)
             {
                 ShowAndEnableMenuBug();
                 ShowAndEnableCampMenu();
@@ -1215,7 +1215,7 @@ public class FieldCampeScript
             m_FieldCampCamera.NoMove = true;
         }
         
-        if (m_FieldCampMenu.BaseWindow.NowShowState == FieldCampBaseWindow.ShowType.None)
+        if (m_FieldCampMenu.BaseWindow.NowShowState == FieldCampBaseWindow.ShowType.Nondisplay)
         {            
             SyncCharaDisplayAll();
             if (!m_to_back_main || m_pre_action_play)
@@ -1556,11 +1556,11 @@ public class FieldCampeScript
                 // 効果音
                 if (!hp_f)
                 {
-                    SoundManager.Play(SND_TYP.SND_2D, hp_sound_id, 1f, 0);
+                    SoundManager.Play(SND_TYP.SE, hp_sound_id, 1f, 0);
                 }
                 else if (!mp_f)
                 {
-                    SoundManager.Play(SND_TYP.SND_2D, mp_sound_id, 1f, 0);
+                    SoundManager.Play(SND_TYP.SE, mp_sound_id, 1f, 0);
                 }
 
                 PlayDataManager.Save(PlayDataManager.SAVE_MODE.NORMAL, true);
@@ -1682,7 +1682,7 @@ public class FieldCampeScript
         }
 
         // Circle shadows are used at graphics setting TYPE_1 or lower.
-        m_is_circle_shadow = PlayDataManager.SettingData.GraphicConfig <= GameGraphicConfig.TYPE.TYPE_1;
+        m_is_circle_shadow = PlayDataManager.SettingData.GraphicConfig <= GDDSettingData.GraphicConfigType.Low;
         
         foreach (EditChara _chara in m_charaArray)
         {
@@ -1844,7 +1844,7 @@ public class FieldCampeScript
     {
         for (int i = 0; i < m_charaArray.Length; ++i)
         {
-            CharaManager.LoadCharaMotion(m_charaArray[i], 0, true, (GameObject _obj, bool _ret) => { m_loadNum--; });
+            CharaManager.LoadCharaMotion(m_charaArray[i], (CharaManager.WeaponCategory)0, true, (GameObject _obj, bool _ret) => { m_loadNum--; });
             ++m_loadNum;
         }
     }
@@ -2018,7 +2018,7 @@ public class FieldCampeScript
             string eb_id = "eb080" + ((int)_wep) + id;
             eb_id += i;
 
-            GDSEffectData.EffectData data = GameDataManager.EffectData.SearchData(eb_id);
+            GDSEffectData.EffectDataInfo data = GameDataManager.EffectData.SearchData(eb_id);
             if (data == null)
             {
                 continue;
@@ -2908,7 +2908,7 @@ public class FieldCampeScript
                             }
                         }
 
-                        if(PlayDataManager.SettingData.GraphicConfig <= GameGraphicConfig.TYPE.TYPE_1 && chara != null)
+                        if(PlayDataManager.SettingData.GraphicConfig <= GDDSettingData.GraphicConfigType.Low && chara != null)
                         {
                             chara.DrawCircleShadow = _render_enable;
                         }

@@ -67,7 +67,7 @@ public class FieldEventGrandBossAppear : FieldEvent
         });
         ControlMessage.SetupImage("f_pop_graboss", ControlMessage.DepthLevel.System, ControlMessage.ApperPos.Top);
         ControlMessage.Open();
-        SoundManager.Play(SND_TYP.UI, 20387, 1.0f, 0.0f, 0.0f);
+        SoundManager.Play(SND_TYP.SE, 20387, 1.0f, 0.0f, 0.0f);
 
         return true;
     }

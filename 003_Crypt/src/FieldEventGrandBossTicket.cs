@@ -45,7 +45,7 @@ public class FieldEventGrandBossTicket : FieldEvent
 
         ControlMessage.Setup("control_message_grand_boss_ticket", ControlMessage.DepthLevel.System, ControlMessage.ApperPos.MakePuzzle, ControlMessage.ColorPresetType.Heal);
         ControlMessage.Open();
-        SoundManager.Play(SND_TYP.UI, 20210, 1.0f, 0.0f, 0.0f);
+        SoundManager.Play(SND_TYP.SE, 20210, 1.0f, 0.0f, 0.0f);
 
         return true;
     }

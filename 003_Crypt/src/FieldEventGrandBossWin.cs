@@ -58,7 +58,7 @@ public class FieldEventGrandBossWin : FieldEvent
         m_touch_wait_window.IsUseDark = false;
         m_touch_wait_window.SetupAutoResize();
         m_touch_wait_window.ShowByMyself();
-        SoundManager.Play(SND_TYP.UI, 20210, 1.0f, 0.0f, 0.0f);
+        SoundManager.Play(SND_TYP.SE, 20210, 1.0f, 0.0f, 0.0f);
         // The menu lock starts only once the window is up. FieldPoint and FieldCamp are not in
         // this mask, and End clears the same set.
         MenuStateCtrl.SetMenuStateDisable(MenuStateCtrl.MenuMask.SubMenuMain

@@ -78,7 +78,7 @@ public class FieldGroundBoss : MonoBehaviour {
 		{
 			m_player_id = _friend_info.player_id;
 			m_name = _friend_info.name;
-			m_job = _friend_info.job;
+			m_job = (JOB)_friend_info.job;
 			m_level = _friend_info.level;
 			m_bar_message = _friend_info.bar_message;
 		}
@@ -575,7 +575,7 @@ public class FieldGroundBoss : MonoBehaviour {
 	private PhaseInfo m_temp_phase_info = null;
 
 	private int m_net_task_hdl = 0;
-	private NetErrorCode.ErrorCode m_cur_net_err = NetErrorCode.ErrorCode.Ok;
+	private NetErrorCode.ErrorCode m_cur_net_err = NetErrorCode.ErrorCode.is_ok;
 	private Queue<NetType> m_net_task = new Queue<NetType>();
 	private NetType m_cur_net_type = NetType.None;
 	private MemberSelectMode m_member_select_mode = MemberSelectMode.Friend;
@@ -948,8 +948,8 @@ public class FieldGroundBoss : MonoBehaviour {
 		var chara_info = GameDataManager.CharaConfig.SearchMonsterBase(monster_info.base_id);
 
 		var monster_icon_path = "Menu/EnemyIcon/"+chara_info.model_data_name+".png";
-		var monster_icon_request_id = AssetLoader.LoadRequest(monster_icon_path,null,PRIORITY.HIGH);
-		var help_icon_request_id = AssetLoader.LoadRequest("Menu/Image/Update/help_graboss.png",null,PRIORITY.HIGH);
+		var monster_icon_request_id = AssetLoader.LoadRequest(monster_icon_path,null,AssetLoader.COMMON_PRIORITY);
+		var help_icon_request_id = AssetLoader.LoadRequest("Menu/Image/Update/help_graboss.png",null,AssetLoader.COMMON_PRIORITY);
 
 		m_bgm_sound_set = SoundManager.LoadSoundSet("BGM6");
 
@@ -2711,7 +2711,7 @@ public class FieldGroundBoss : MonoBehaviour {
 		if(m_phase_list.Count != PHASE_MAX) return;
 		if(m_battle_member_list.Count != BATTLE_MEMBER_MAX) return;
 
-		if(!PlayDataManager.PlayerData.IsUsageStamina(DELTA_STAMINA))
+		if(!PlayDataManager.PlayerData.IsUsageStamina(DELTA_STAMINA, false))
 		{
 			GameManager.ShowErrorMessage(
 				GameDataManager.SystemText.SearchTextString("stamina_less_message_into_grand_boss"),
@@ -2782,12 +2782,12 @@ public class FieldGroundBoss : MonoBehaviour {
 
 		// Stamina is deducted only once the server accepts the prepared deck, so a failed prepare
 		// costs nothing.
-		PlayDataManager.PlayerData.UseStamina(DELTA_STAMINA);
+		PlayDataManager.PlayerData.UseStamina(DELTA_STAMINA, false);
 
 		// 戦闘情報取得
 		{
 			bool is_enc_wait = true;
-			NetErrorCode.ErrorCode error_code = NetErrorCode.ErrorCode.Ok;
+			NetErrorCode.ErrorCode error_code = NetErrorCode.ErrorCode.is_ok;
 
 			uint chapterCd = GDSEncountConfig.GetEncountLocationID(m_param.m_enc_id);
 
@@ -2813,7 +2813,7 @@ public class FieldGroundBoss : MonoBehaviour {
 
 			// On an encounter-info failure the sequence stops after stamina has already been used.
 			// m_result stays at Cansel.
-			if(error_code != NetErrorCode.ErrorCode.Ok) {
+			if(error_code != NetErrorCode.ErrorCode.is_ok) {
 				yield break;
 			}
 
@@ -2995,15 +2995,15 @@ public class FieldGroundBoss : MonoBehaviour {
 								param.members[i].player_id = status.PlayerID;
 								if(m_friend_chara_list.Exists(x=>(x.m_player_id == status.PlayerID)))
 								{
-									param.members[i].type = Net.ApiCommonData.GrandBossMemberType.FRIEND;
+									param.members[i].type = Net.ApiCommonData.GrandBossMemberType.friend;
 								}
 								else if(GetPartyIndex(status.PlayerID) >= 0)
 								{
-									param.members[i].type = Net.ApiCommonData.GrandBossMemberType.NPC;
+									param.members[i].type = Net.ApiCommonData.GrandBossMemberType.world_shuffle;
 								}
 								else
 								{
-									param.members[i].type = Net.ApiCommonData.GrandBossMemberType.OTHER;
+									param.members[i].type = Net.ApiCommonData.GrandBossMemberType.fellow;
 								}
 							}
 
@@ -3054,12 +3054,12 @@ public class FieldGroundBoss : MonoBehaviour {
 						break;
 				}
 				if(task.TaskListNum > 0) {
-					m_cur_net_err = NetErrorCode.ErrorCode.Ok;
+					m_cur_net_err = NetErrorCode.ErrorCode.is_ok;
 					m_net_task_hdl = NetTask.Regist(task);
 				}
 				else
 				{
-					m_cur_net_err = NetErrorCode.ErrorCode.Ok;
+					m_cur_net_err = NetErrorCode.ErrorCode.is_ok;
 					m_cur_net_type = NetType.None;
 				}
 			}
@@ -3073,7 +3073,7 @@ public class FieldGroundBoss : MonoBehaviour {
 
 	bool IsNetworkError()
 	{
-		return ( m_cur_net_err != NetErrorCode.ErrorCode.Ok );
+		return ( m_cur_net_err != NetErrorCode.ErrorCode.is_ok );
 	}
 
 	/// <summary>
@@ -3086,11 +3086,11 @@ public class FieldGroundBoss : MonoBehaviour {
 	void OnReciveCharaStatus(Net.ActionResult _result,object _param)
 	{
 		var item = Net.ActionApi.GetData_get_player_dataResponse(_result);
-		if(item.is_ok && item.error_code == NetErrorCode.ErrorCode.Ok)
+		if(item.is_ok && item.error_code == NetErrorCode.ErrorCode.is_ok)
 		{
 			string player_id = (string)_param;
 
-			if(item.game_data.content.job == Net.ApiCommonData.JobType.NONE)
+			if(item.game_data.content.job == Net.ApiCommonData.JobType.General)
 			{
 				return;
 			}
@@ -3128,7 +3128,7 @@ public class FieldGroundBoss : MonoBehaviour {
 		}
 		else
 		{
-			if(m_cur_net_err == NetErrorCode.ErrorCode.Ok)
+			if(m_cur_net_err == NetErrorCode.ErrorCode.is_ok)
 			{
 				m_cur_net_err = item.error_code;
 			}
@@ -3246,16 +3246,12 @@ public class FieldGroundBoss : MonoBehaviour {
 
 		prm.game_data_type_list = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType[] 
 		{
-			Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.CONTENT_DATA,
-			Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.JOB_STATUS_DATA,
-			Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.JOB_EQUIPMENT,
-			Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.RELATION,
-			Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.RARE_ITEM,
-			Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.USER_DECK,
-			Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.USER_DECK2,
-			Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.USER_DECK3,
-			Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.EQUIPMENT,
-			Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.MEDIUM_ITEM
+			Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.content,
+			Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.battle_job,
+			Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.avatar_information,
+			Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.card_status,
+			Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.battle_skill,
+			Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.equipment
 		};
 		return prm;
 	}

@@ -197,84 +197,52 @@ public partial class FieldResumeMenu : MonoBehaviour {
 	// HPMP回復アイテムチェック
 	public IEnumerator ShowHealCheck()
 	{
-		// 現在のアイテム所有数を調べて、０個のタイプは候補から除外
-		GDSBtlItemPriority.HealPriorityInfo[] info_array = GameDataManager.BattleItemPriority.HealPriorityInfoArray;
-		List< GDDPlayerData.ItemUseInfo >itemlist = new List<GDDPlayerData.ItemUseInfo>();
-		List< string >pass_name_list = new List<string>();
-		// The priority table sets the order of the dialog's icons. Items the player holds none of
-		// are left out.
-		foreach( GDSBtlItemPriority.HealPriorityInfo info in info_array ){
-			if( PlayDataManager.InventoryStatus.GetItemNum( info.item_id ) > 0 ){
-				int page_no = GameDataManager.ItemConfig.GetItemPage( info.item_id );
-				string pass = PlayDataManager.InventoryStatus.GetPassName( info.item_id );
-				// パスがかぶっていたらリストに残さない
-				bool is_same_pass = false;
-				foreach( string name in pass_name_list ){
-					if( name == pass ){
-						is_same_pass = true;
-						break;
-					}
-				}
-				if( !is_same_pass ){
-					GDDPlayerData.ItemUseInfo element;
-					element.item_id = info.item_id;
-					element.page_no = page_no;
-					element.param_id = 0; // 読みだす経路のIDではないので、ダミー
-					element.user_chara_id = GDEnum.Chara.Empty;  // 指定はない
-
-					itemlist.Add(element);
-					pass_name_list.Add(pass);
-				}
-			}
-		}
-		GDDPlayerData.ItemUseInfo [] info_bag = itemlist.ToArray();
-
-		// With no usable items, no window opens, and the button colliders stay enabled because
-		// they are disabled only further down.
-		if( info_bag.Length == 0 ){
+		// 自動回復で使うアイテム (優先順・所持しているもののみ)
+		GDDPlayerData.ItemUseInfo[] use_infos = PlayDataManager.PlayerData.UseHealItemAuto( HealItemList() );
+		// With no usable items, no window opens.
+		if( use_infos == null || use_infos.Length == 0 ){
 			yield break;
 		}
 
-		// 片手持ち一覧生成
-		string Text_Title = GameDataManager.SystemText.SearchTextString("Menu_Item_touse");
-		string Text_A = GameDataManager.SystemText.SearchTextString("Menu_Item_Dst_All");
-        string Text_Info;
-        int menu_cancel_no = 99;// 使わない
-		MenuItemIcon[] icon_array = new MenuItemIcon[info_bag.Length];
-		for( int i=0; i<info_bag.Length; i++ ){
-            icon_array[i] = CreateMenuItemIcon(menu_cancel_no, info_bag[i], out Text_Info);
-            icon_array[i].SetActiveCache(true);
+		// 以降はウインドウなので、配下のコライダを操作したい
+		MenuCommonButton [] btn_array = this.GetComponentsInChildren<MenuCommonButton>();
+		foreach( MenuCommonButton obj in btn_array )
+		{
+			obj.GetComponent<Collider>().enabled = false;
 		}
 
-		GDSItemConfig.ConsumeInfo touse_info = GameDataManager.GetConsumeInfoResume();
-		string disc_text = GameDataManager.SystemText.SearchTextString( touse_info.description );
-		string info_text;
-		// When the item is consumed, the description gets a red note showing a cost of 1.
-		info_text = touse_info.is_consume?disc_text+"<color=red>（"+1+"<sprite index=4>"+"消費）</color>":disc_text;
+		MenuYesNoWindow window = MenuResourceManager.CreateGameObject("YesNoWindow").GetComponent<MenuYesNoWindow>();
+		window.ResetParam();
+		window.WinText.text = GameDataManager.SystemText.SearchTextString("Menu_Item_touse");
+		yield return StartCoroutine( window.ShowWindow() );
+		bool result = window.Result;
+		GameObject.DestroyImmediate( window.gameObject );
 
-        // 以降はウインドウなので、配下のコライダを操作したい
-        MenuCommonButton [] btn_array = this.GetComponentsInChildren<MenuCommonButton>();
-        foreach( MenuCommonButton obj in btn_array )
-        {
-            obj.GetComponent<Collider>().enabled = false;
-        }
+		if( result ){
+			// サーバーへ送ってからパーティに反映する
+			foreach( GDDPlayerData.ItemUseInfo info in use_infos ){
+				bool is_ok = false;
+				foreach( int target in info.m_use_table.Keys ){
+					yield return StartCoroutine( MenuGameDataUtil.SendItemUseCoroutine( info.m_item_id, info.m_use_num,
+						PlayDataManager.PlayerData.PartyStatus[target], (b) => { is_ok = b; } ) );
+					break;
+				}
+				if( !is_ok ){
+					break;
+				}
+				foreach( KeyValuePair<int, int> use in info.m_use_table ){
+					for( int i = 0; i < use.Value; ++i ){
+						PlayDataManager.PlayerData.PartyStatus[use.Key].UseHealItem( info.m_item_id );
+					}
+				}
+			}
+		}
 
-
-        // The dialog is looked up as a child named "YesNo_N" under the heal button's parent, so
-        // the scene must keep that name and hierarchy.
-        MenuYesNoWindow window = GameObjectUtil.FindChildGameObject(m_ResumeHeal.gameObject.transform.parent.gameObject, "YesNo_N").GetComponent<MenuYesNoWindow>();
-        if (window == null)
-        {
-            Debug.Assert(false);  // ここには来てはいけない
-            yield break;          // 終了
-        }
-
-        window.TabMargineY = 20.0f; // 隙間大きくして、上部のタブと近づかないようにする
-        window.SetupMenu(Text_Title, Text_A, icon_array);
-        window.YesNo.SetupTextData(MenuYesNo.YesNoTextType.Custom, info_text, "使う");
-        window.YesNo.YesNoEvent = null;
-
-        yield break;
+		foreach( MenuCommonButton obj in btn_array )
+		{
+			obj.GetComponent<Collider>().enabled = true;
+		}
+		SetHealButtonEnable();
 	}
 
 	// 回復アイテムを持っているかどうか

@@ -3264,6 +3264,9 @@ public class GDSItemConfig : GDSBase
 
 		FURNITURE	= 30,		// 家具
 		RECIPE_FURNITURE = 40,	// レシピ（家具）
+
+		// 呼び出し側の別名
+		WEP = WEAPON, ARM = ARMOR,
 	}
 
 	// エフェクトタイプ
@@ -3361,6 +3364,7 @@ public class GDSItemConfig : GDSBase
 		WEAPON_MAX  = ( 15 * 10 )/10,   // 武器属性の数
 
 		TRANSFORM	= ( 99 * 10 )/10,	// 装着時変身
+		WEP_SHIELD	= SHIELD,			// 呼び出し側の別名
 
 		// 装備アイテム：アーマー
 		HEAD		= ( 1 * 10 )/10,	// 頭

@@ -42,6 +42,9 @@ public class GDSQuestConfig : GDSBase
         POPULAR,
 
         DAIMASEKI,
+
+        // 呼び出し側の別名
+        NONE = UNKNOWN, INVALID = UNKNOWN, REPORT = CLEAR,
     }
     
     public enum ACCEPT_COND_TYPE

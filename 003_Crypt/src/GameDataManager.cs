@@ -105,6 +105,7 @@ public class GameDataManager
 		BannerConfig,
 		ControlMessageCond,
 		DataVersion,			// データバージョン情報
+		TitleConfig,
 
 		/// <summary>
 		/// Count of kinds, used only to size the table; never a valid index.
@@ -244,6 +245,7 @@ public class GameDataManager
 		SetGameData(DataType.AchieveConfig, new GDSAchieveConfig());
 		SetGameData(DataType.AchieveTitleConfig, new GDSAchieveTitleConfig());
 		SetGameData(DataType.AchieveTitleText, new GDSText());
+		SetGameData(DataType.TitleConfig, new GDSTitleConfig());
 		SetGameData(DataType.BalloonConfig, new GDSBalloonConfig());
 		SetGameData(DataType.BannerConfig, new GDSBannerConfig());
 		SetGameData(DataType.ControlMessageCond, new GDSControlMessage());
@@ -401,6 +403,7 @@ public class GameDataManager
 	public static GDSPictorialBookConfig BookConfig { get { return GetGameData<GDSPictorialBookConfig>(DataType.BookConfig); } }
 	public static GDSAchieveConfig AchieveConfig { get { return GetGameData<GDSAchieveConfig>(DataType.AchieveConfig); } }
 	public static GDSAchieveTitleConfig AchieveTitleConfig { get { return GetGameData<GDSAchieveTitleConfig>(DataType.AchieveTitleConfig); } }
+	public static GDSTitleConfig TitleConfig { get { return GetGameData<GDSTitleConfig>(DataType.TitleConfig); } }
 	/// <summary>
 	/// Named TitleText but backed by the AchieveTitleText slot.
 	/// </summary>
@@ -526,6 +529,7 @@ public class GameDataManager
 		LoadGameData(DataType.AchieveConfig, ext);
 		LoadGameData(DataType.AchieveTitleConfig, ext);
 		LoadGameData(DataType.AchieveTitleText, ext);
+		LoadGameData(DataType.TitleConfig, ext);
 		LoadGameData(DataType.BalloonConfig, ext);
 		LoadGameData(DataType.ControlMessageCond, ext);
 		// Kinds missing from this list (MapPoint, field, area, town, dungeon, NPC, shop and
@@ -847,6 +851,7 @@ public class GameDataManager
 			case GameDataManager.DataType.AchieveConfig: filePath = "Data/Achievement/achievement.cfg.bytes"; break;
 			case GameDataManager.DataType.AchieveTitleConfig: filePath = "Data/Achievement/title.cfg.bytes"; break;
 			case GameDataManager.DataType.AchieveTitleText: filePath = "Data/Achievement/title_text_<LG>.cfg.bytes"; break;
+			case GameDataManager.DataType.TitleConfig: filePath = "Data/Chara/title_config.cfg.bytes"; break;
 			case GameDataManager.DataType.BalloonConfig: filePath = "Data/Map/balloon_config.cfg.bytes"; break;
 			case GameDataManager.DataType.BannerConfig: filePath = "Data/System/banner_config.cfg.bytes"; break;
 			case GameDataManager.DataType.ControlMessageCond: filePath = "Data/Menu/control_message_cond.cfg.bytes"; break;

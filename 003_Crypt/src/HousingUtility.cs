@@ -106,7 +106,7 @@ public class HousingUtility
 		CharaMakeParam charaMake = CharaMakeParam.CreateByCharaStatus(_status);
 		charaMake.is_mot_btl = false;	// モーションはバトル用を使わない。
 
-		return CharaMakeUtility.CreateChara(_obj_name, charaMake, null, _loadModeDefault ? CharaMakeUtility.LoadMode.Default : CharaMakeUtility.LoadMode.Common);
+		return CharaMakeUtility.CreateChara(_obj_name, charaMake, null, _loadModeDefault ? CharaMakeUtility.LoadMode.Default : CharaMakeUtility.LoadMode.None);
 	}
 
 	/// <summary>
@@ -120,7 +120,7 @@ public class HousingUtility
 		c.Reset();
 		c.m_sex_type					= (byte)_sex;
 		c.m_body_type					= (byte)_body;
-		c.SetPreset( GameDataManager.CharaMake.GetPreset( GDSCharaMake.SexType.MALE, GDSCharaMake.BodyType.O )[ 0 ] );
+		c.SetPreset( GameDataManager.CharaMake.GetPreset( GDSCharaMake.SexType.MALE, GDSCharaMake.BodyType.Normal )[ 0 ] );
 		c.HairID						= 12;				// コンビネーションでshortにしているのをキャンセル
 		c.EyeID							= 0;
 		c.BrowID						= 0;

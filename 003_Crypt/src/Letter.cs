@@ -1295,7 +1295,7 @@ public class Letter : MainMenuBase
 			// expired at the fetched server time. Because of this, the time request must finish
 			// before this loop.
 			if (letter_data.message_kind == 2
-			 && res.message_list[i].state == Net.GiftStoredAction.MessageInfo.State.NotYetReceive
+			 && res.message_list[i].state == Net.GiftStoredAction.MessageInfo.State.Receive
 			 && !letter_data.IsExpire(m_ServerTime))
 			{
 				PRESENT_INFO present_info = new PRESENT_INFO();

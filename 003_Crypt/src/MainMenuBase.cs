@@ -60,7 +60,7 @@ public class MainMenuBase : MenuManagerBase
 	/// <summary>
 	/// メニューを見せる. 画面のフェードインを待ち、操作を戻す.
 	/// </summary>
-	protected IEnumerator FadeIn( bool _is_fade = true )
+	public IEnumerator FadeIn( bool _is_fade = true )
 	{
 		MenuFade.PlayFadeIn( true, _is_fade ? MenuFade.FadeTime : 0.0f, MenuFade.FadeDepth.Bottom );
 		while( !MenuFade.IsFadeIn() )

@@ -14,6 +14,8 @@ public class MainMenuCommon
 	{
 		public GameObject		m_Parent;
 		public MenuCommonButton	m_Button;
+		public UISprite			m_Icon;
+		public UILabel			m_Text;
 		/// <summary>
 		/// タブが表す値 (例えば切り替え先のループ).
 		/// </summary>
@@ -108,6 +110,36 @@ public class MainMenuCommon
 			foreach( TabObj tab in m_Tabs )
 			{
 				if( tab.m_Parent != null && tab.m_Parent.name == _name )
+				{
+					SetActive( tab );
+					return;
+				}
+			}
+		}
+
+		/// <summary>
+		/// ひとつ前 (先頭なら末尾) の押せるタブへ.
+		/// </summary>
+		public void ChanagePrevTab()
+		{
+			ChangeTab( -1 );
+		}
+
+		/// <summary>
+		/// ひとつ後 (末尾なら先頭) の押せるタブへ.
+		/// </summary>
+		public void ChanageNextTab()
+		{
+			ChangeTab( 1 );
+		}
+
+		private void ChangeTab( int _step )
+		{
+			int index = Array.IndexOf( m_Tabs, m_active );
+			for( int i = 1; i < m_Tabs.Length; ++i )
+			{
+				TabObj tab = m_Tabs[ ( ( index + _step * i ) % m_Tabs.Length + m_Tabs.Length ) % m_Tabs.Length ];
+				if( !tab.Lock )
 				{
 					SetActive( tab );
 					return;

@@ -521,7 +521,7 @@ public class MainMenuItemIcon : MonoBehaviour
 						equip.GetTransBaseID() != 0 ){
 						// 召喚士用装備は中身を召喚士に書き換えて良い
 						equip = GameDataManager.ItemConfig.SearchEquip(	equip.GetTransBaseID(),
-																		GameDataCommon.JOB.SUMMONER );
+																		GameDataCommon.JOB.NONE );
 						id_str = equip.GetIconID().ToString( "d9" );
 					}else{
 						id_str = _icon_info.m_item.GetIconID().ToString( "d9" );
@@ -821,7 +821,7 @@ public class MainMenuItemIcon : MonoBehaviour
 			label_comp.font = _icon_info.m_rodin_font;											// フォント設定
 			(label_comp as UIWidget).pivot = pivot;												// ウィジット・ピボット
 			label_comp.effectColor = new Color32( 27, 27, 27, 255 );							// シャドー色
-			label_comp.effectStyle = UILabelGradation.EffectGradation.Outline8;					// シャドーの形式設定
+			label_comp.effectStyle = UILabelGradation.EffectGradation.Outline;					// シャドーの形式設定
 			// The outline offset is 2 units in both x and y.
 			label_comp.effectDistance = Vector2.one * 2.0f;										// 深度的な奴
 			return label_comp;
@@ -1013,7 +1013,7 @@ public class MainMenuItemIcon : MonoBehaviour
 
 	/// <summary>アイコンのリロード.</summary>
 	/// <param name="_job">職業タイプ.</param>
-	public void ReloadIcon( GameDataCommon.JOB _job = GameDataCommon.JOB.SUMMONER )
+	public void ReloadIcon( GameDataCommon.JOB _job = GameDataCommon.JOB.NONE )
 	{
 		if( IconSprite == null )
 		{
@@ -1326,16 +1326,16 @@ public class MainMenuItemIcon : MonoBehaviour
 		}else{
 			// 基礎ステータス
 			string bf_text = string.Empty;
-			Color32 after_color;
+			Color after_color;
 			if( now_equip_item_info != null )
 			{
-				bf_text = MenuUtil.GetStatusValueText( 0,
+				bf_text = MainMenuItemStatus.GetStatusValueText( 0,
 				                                       MenuUtil.CalcEquipBaseParam( now_equip_item_info, n, now_lv, equip_skill_list ),
 				                                       MenuUtil.CalcEquipBaseParam( equip_item_info, n, (byte)Plus, EquipSkillList ),
 				                                       out after_color );
 			}else{
 				// With nothing comparable equipped, the comparison baseline is 0.
-				bf_text = MenuUtil.GetStatusValueText( 0, 0, MenuUtil.CalcEquipBaseParam( equip_item_info, n, (byte)Plus, EquipSkillList) , out after_color );
+				bf_text = MainMenuItemStatus.GetStatusValueText( 0, 0, MenuUtil.CalcEquipBaseParam( equip_item_info, n, (byte)Plus, EquipSkillList) , out after_color );
 			}
 			
 			// 色構成

@@ -1924,7 +1924,7 @@ public class MainMenuItemStatus : MonoBehaviour
                 if (_rune_info.item_type != 0)
                 {
                     string base_text = GameDataManager.SearchSystemTextString("itm_sta_info_private_weapon");
-                    string weapon_type_text = MenuUtil.GetCategoryText((int)GameDataCommon.ITEM_CTGY.EQUIP_04, _rune_info.item_type);
+                    string weapon_type_text = MenuUtil.GetCategoryText((uint)GDSItemConfig.CATEGORY.WEAPON, _rune_info.item_type);
                     m_PrivateWeaponLabel.text = base_text.Replace("<WEAPON_TYPE>", weapon_type_text);
 
                     m_PrivateWeaponLabel.gameObject.SetActive(true);
@@ -1955,8 +1955,8 @@ public class MainMenuItemStatus : MonoBehaviour
                     {
                         GDSBtlCmd.StEff _steff = GameDataManager.BattleCommand.stEff[ _data.stEffIdx + i ];
                         if (
-                            (_steff.stEff.id == (uint)GameDataCommon.DISP_SKILL_EFFECT_NAME.DMG) ||
-                            (_steff.stEff.id == (uint)GameDataCommon.DISP_SKILL_EFFECT_NAME.DMG2)
+                            (_steff.stEff.id == (uint)DEF_BTL_STATUS_EFFECT_DEF.HP_DAMAGE) ||
+                            (_steff.stEff.id == (uint)DEF_BTL_STATUS_EFFECT_DEF.MAG_HP_DAMAGE)
                         )
                         {
                             GameDataCommon.ELEMENT _element_type = (GameDataCommon.ELEMENT)_steff.GetParamInt(0);

@@ -32,6 +32,7 @@ public class MaterialAnimePlayer : MonoBehaviour
 		Eye,
 		Eyebrow,
 		Mouth,
+		All,
 	}
 
 	public static PlayerType ConvertPlayerTypeFromString (string _type_name)

@@ -28,7 +28,7 @@ public class MenuBonusTab : MonoBehaviour
     void Update() {
         // メニューが表示の時は非表示、メニューが非表示の時は表示
         MenuStateCtrl.MenuState state = MenuStateCtrl.GetMenuState(MenuStateCtrl.MenuMask.BattleMenuAll);
-        if(state == MenuStateCtrl.MenuState.DISABLE) {
+        if(state == MenuStateCtrl.MenuState.Hide) {
             Show();
         } else {
             Hide();

@@ -1156,29 +1156,29 @@ public class MenuBug : MonoBehaviour
 		}
 		param.PushState();
 		m_loop_stack.Push(param);
-		MenuBoost.PushPreset(MenuBoost.Preset.MAIN_MENU, true);
-		MenuCommonBG.PushState(false, MenuCommonBG.Depth.DEFAULT);
+		MenuBoost.PushPreset(MenuBoost.Preset.NormalA, true);
+		MenuCommonBG.PushState(false, MenuCommonBG.Depth.Default);
 		switch (_menu_type)
 		{
 		case Menu.Bug:
 			NoticeBanner.PushBaseText(NoticeBanner.MsgType.BAG);
-			MenuCommonBG.SetState(true, MenuCommonBG.Depth.DEFAULT);
+			MenuCommonBG.SetState(true, MenuCommonBG.Depth.Default);
 			break;
 		case Menu.MyChara:
-			MenuBoost.SetPreset(MenuBoost.Preset.DEFAULT);
-			MenuCommonBG.SetState(true, MenuCommonBG.Depth.DEFAULT);
+			MenuBoost.SetPreset(MenuBoost.Preset.NormalA);
+			MenuCommonBG.SetState(true, MenuCommonBG.Depth.Default);
 			break;
 		case Menu.Letter:
-			MenuBoost.SetPreset(MenuBoost.Preset.FRIEND_GRID);
+			MenuBoost.SetPreset(MenuBoost.Preset.NormalB);
 			break;
 		case Menu.Friend:
-			MenuBoost.SetPreset(MenuBoost.Preset.FRIEND_GRID);
+			MenuBoost.SetPreset(MenuBoost.Preset.NormalB);
 			break;
 		case Menu.FairyShop:
-			MenuBoost.SetPreset(MenuBoost.Preset.FAIRY_SHOP);
+			MenuBoost.SetPreset(MenuBoost.Preset.FairyShop);
 			break;
 		case Menu.Make:
-			MenuBoost.SetPreset(MenuBoost.Preset.FRIEND_GRID);
+			MenuBoost.SetPreset(MenuBoost.Preset.NormalB);
 			break;
 		case Menu.PartyIn:
 		{
@@ -1191,8 +1191,8 @@ public class MenuBug : MonoBehaviour
 					menuMyChara3.Param = (_args[0] as MenuMyChara.MenuParam);
 				}
 			}
-			MenuBoost.SetPreset(MenuBoost.Preset.MY_CHARA_PARTY_SETUP);
-			MenuCommonBG.SetState(true, MenuCommonBG.Depth.DEFAULT);
+			MenuBoost.SetPreset(MenuBoost.Preset.Status);
+			MenuCommonBG.SetState(true, MenuCommonBG.Depth.Default);
 			break;
 		}
 		case Menu.PartyOut:
@@ -1206,8 +1206,8 @@ public class MenuBug : MonoBehaviour
 					menuMyChara2.Param = (_args[0] as MenuMyChara.MenuParam);
 				}
 			}
-			MenuBoost.SetPreset(MenuBoost.Preset.MY_CHARA_PARTY_SETUP);
-			MenuCommonBG.SetState(true, MenuCommonBG.Depth.DEFAULT);
+			MenuBoost.SetPreset(MenuBoost.Preset.Status);
+			MenuCommonBG.SetState(true, MenuCommonBG.Depth.Default);
 			break;
 		}
 		case Menu.StatusCheck:
@@ -1221,8 +1221,8 @@ public class MenuBug : MonoBehaviour
 					menuMyChara.Param = (_args[0] as MenuMyChara.MenuParam);
 				}
 			}
-			MenuBoost.SetPreset(MenuBoost.Preset.MY_CHARA_PARTY_SETUP);
-			MenuCommonBG.SetState(true, MenuCommonBG.Depth.DEFAULT);
+			MenuBoost.SetPreset(MenuBoost.Preset.Status);
+			MenuCommonBG.SetState(true, MenuCommonBG.Depth.Default);
 			break;
 		}
 		case Menu.Purpose:
@@ -1244,7 +1244,7 @@ public class MenuBug : MonoBehaviour
 			NoticeBanner.PushBaseText(NoticeBanner.MsgType.ACHIEVE);
 			break;
 		case Menu.QuickMenu:
-			MenuCommonBG.SetState(true, MenuCommonBG.Depth.DEFAULT);
+			MenuCommonBG.SetState(true, MenuCommonBG.Depth.Default);
 			break;
 		case Menu.Lot:
 		{
@@ -1261,11 +1261,11 @@ public class MenuBug : MonoBehaviour
 				type_sub = 0
 			};
 			mainMenuLotLoader.Build(param2);
-			MenuBoost.SetPreset(MenuBoost.Preset.LOT_ROULETTE);
+			MenuBoost.SetPreset(MenuBoost.Preset.Shop);
 			break;
 		}
 		case Menu.Book:
-			MenuBoost.SetPreset(MenuBoost.Preset.MAIN_MENU);
+			MenuBoost.SetPreset(MenuBoost.Preset.NormalA);
 			break;
 		}
 		// The whole scene root is hidden while a submenu is shown; EndSubMenu and EndMainMenu show

@@ -433,13 +433,13 @@ public class MenuCharaApproach : MonoBehaviour
                     case Net.ApiCommonData.FriendshipInfo.FriendState.Friend:
                         res_text = GameDataManager.SystemText.SearchTextString("friend_search_already_friend");
                         break;
-                    case Net.ApiCommonData.FriendshipInfo.FriendState.Requesting:
-                    case Net.ApiCommonData.FriendshipInfo.FriendState.Requested:
+                    case Net.ApiCommonData.FriendshipInfo.FriendState.ReqestRequester:
+                    case Net.ApiCommonData.FriendshipInfo.FriendState.ReqestAccepter:
                         string apply_id;
-                        // When "Requesting", the requester is checked; otherwise the accepter is.
+                        // When "ReqestRequester", the requester is checked; otherwise the accepter is.
                         // If that id is the local player, the message says the local player
                         // already applied. If not, it says the other side did.
-                        if (res.friendship_info.status_cd == Net.ApiCommonData.FriendshipInfo.FriendState.Requesting)
+                        if (res.friendship_info.status_cd == Net.ApiCommonData.FriendshipInfo.FriendState.ReqestRequester)
                         {
                             apply_id = res.friendship_info.requester_id;
                         }
@@ -456,15 +456,15 @@ public class MenuCharaApproach : MonoBehaviour
                             res_text = GameDataManager.SystemText.SearchTextString("friend_search_already_applied");
                         }
                         break;
-                    case Net.ApiCommonData.FriendshipInfo.FriendState.Blocking:
-                    case Net.ApiCommonData.FriendshipInfo.FriendState.Blocked:
+                    case Net.ApiCommonData.FriendshipInfo.FriendState.BlockRequester:
+                    case Net.ApiCommonData.FriendshipInfo.FriendState.BlockAccepter:
                     // No request is sent for these states, so the text set above remains.
-                    case Net.ApiCommonData.FriendshipInfo.FriendState.Withdrawn:
+                    case Net.ApiCommonData.FriendshipInfo.FriendState.BlockMutual:
                         break;
                     case Net.ApiCommonData.FriendshipInfo.FriendState.None:
                     // A request is only allowed when there is no relationship or a previous one
                     // was rejected.
-                    case Net.ApiCommonData.FriendshipInfo.FriendState.Rejected:
+                    case Net.ApiCommonData.FriendshipInfo.FriendState.Other:
                         request_enable = true;
                         break;
                 }

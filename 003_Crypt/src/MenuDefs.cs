@@ -9,6 +9,6 @@ public class MenuDefs
 	public enum eSHOP_ID : uint
 	{
 		SHOP_PIECE	= ShopUtil.MECOMARS_SHOP_ID,				// かけらの交換所 (品ぞろえは設定のまま)
-		SHOP_LEGEND	= TownRewardList.TOWN_REWARD_SHOP_ID,		// 伝説の報酬 (品ぞろえはサーバーの報酬リスト)
+		SHOP_LEGEND	= 20,		// 伝説の報酬 (TownRewardList.TOWN_REWARD_SHOP_ID, 品ぞろえはサーバーの報酬リスト)
 	}
 }

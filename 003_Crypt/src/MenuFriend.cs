@@ -593,11 +593,11 @@ public class MenuFriend : MainMenuBase
             uint item_id = 0;
             // Only consumable and equipment gifts with a nonzero id get an icon reload. Panels
             // already released from the list are skipped.
-            if (info.m_present.item_type == ApiCommonData.ItemKind.CONSUME)
+            if (info.m_present.item_type == ApiCommonData.ItemKind.Consumption)
             {
                 item_id = (uint)info.m_present.consume.item_cd;
             }
-            else if (info.m_present.item_type == ApiCommonData.ItemKind.EQUIPMENT)
+            else if (info.m_present.item_type == ApiCommonData.ItemKind.Equipment)
             {
                 item_id = (uint)info.m_present.equipment.equip_id;
             }
@@ -669,7 +669,7 @@ public class MenuFriend : MainMenuBase
 			{
 				bool is_ok = false;
 				// Agreeing is refused locally at the friend cap. The server can still reject with
-				// FRIEND_OWNER_NUM_OVER, which AgreeApplication reports with its own text.
+				// friend_max_player, which AgreeApplication reports with its own text.
 				if (m_friend_num >= m_friend_max)
 				{
 					yield return m_coroutiner.StartChild(RunMessageWindow("friend_agree_one_error1", _panel_idx, 0f, SE_NEGATIVE));
@@ -788,7 +788,7 @@ public class MenuFriend : MainMenuBase
 
                 // 所持しているか
                 bool is_full_inv;
-                if (info.m_present.item_type == ApiCommonData.ItemKind.CONSUME)
+                if (info.m_present.item_type == ApiCommonData.ItemKind.Consumption)
                 {
                     is_full_inv = PlayDataManager.InventoryStatus.GetInvCategoryCount(GDDInventoryStatus.INV_CATEGORY.NORMAL) >=
                        MenuUtil.GetPlayerInvCategoryMaxNum(GDDInventoryStatus.INV_CATEGORY.NORMAL);
@@ -1146,21 +1146,21 @@ public class MenuFriend : MainMenuBase
 				bool panel_active = true;
 				switch (friendship.status_cd)
 				{
-					case ApiCommonData.FriendshipInfo.FriendState.FRIEND:
+					case ApiCommonData.FriendshipInfo.FriendState.Friend:
 						m_friend_panel_list[0].ObjViewStatus = MenuFriend_FriendPanel.ViewObj.Flag_Status | MenuFriend_FriendPanel.ViewObj.Flag_Apply | MenuFriend_FriendPanel.ViewObj.Flag_Friend;
 		    			m_friend_panel_list[0].gameObject.SetActive(true);
                         MenuUtil.ButtonAction(m_friend_panel_list[0].ApplyButton, false);
 		    			m_friend_panel_list[0].gameObject.SetActive(false);
 						yield return m_coroutiner.StartChild(RunMessageWindow("friend_search_already_friend", 0, 0f, SE_NEGATIVE));
 						break;
-					case ApiCommonData.FriendshipInfo.FriendState.REQUESTING:
-					case ApiCommonData.FriendshipInfo.FriendState.REQUESTED:
+					case ApiCommonData.FriendshipInfo.FriendState.ReqestRequester:
+					case ApiCommonData.FriendshipInfo.FriendState.ReqestAccepter:
 						string apply_id;
 						// For an open request, the side that counts as the applicant depends on
-						// the state. In REQUESTING it is the requester, and in REQUESTED it is the
+						// the state. In ReqestRequester it is the requester, and in ReqestAccepter it is the
 						// accepter. If that side is the local player, the "already applying" text
 						// is used; otherwise the "already applied" text is used.
-						if (friendship.status_cd == ApiCommonData.FriendshipInfo.FriendState.REQUESTING)
+						if (friendship.status_cd == ApiCommonData.FriendshipInfo.FriendState.ReqestRequester)
 						{
 							apply_id = friendship.requester_id;
 						} else {
@@ -1179,16 +1179,16 @@ public class MenuFriend : MainMenuBase
 							yield return m_coroutiner.StartChild(RunMessageWindow("friend_search_already_applied", 0, 0f, SE_NEGATIVE));
 						}
 						break;
-					case ApiCommonData.FriendshipInfo.FriendState.BLOCKING:
-					case ApiCommonData.FriendshipInfo.FriendState.REQUEST_BLOCKED:
-					case ApiCommonData.FriendshipInfo.FriendState.BLOCKED:
+					case ApiCommonData.FriendshipInfo.FriendState.BlockRequester:
+					case ApiCommonData.FriendshipInfo.FriendState.BlockMutual:
+					case ApiCommonData.FriendshipInfo.FriendState.BlockAccepter:
 						// For any block state the panel is never shown, and the same text as "not
 						// found" is used, so the result looks identical to a missing player.
 						panel_active = false;
 						yield return m_coroutiner.StartChild(RunMessageWindow("friend_search_error", -1, 0f, SE_NEGATIVE));
 						break;
-					case ApiCommonData.FriendshipInfo.FriendState.NONE:
-					case ApiCommonData.FriendshipInfo.FriendState.OWN:
+					case ApiCommonData.FriendshipInfo.FriendState.None:
+					case ApiCommonData.FriendshipInfo.FriendState.Other:
 						yield return m_coroutiner.StartChild(RunMessageWindow("friend_search_exist", 0, 0f, SE_POSITIVE));
 						break;
 					default:
@@ -1921,7 +1921,7 @@ public class MenuFriend : MainMenuBase
         {
             MenuItemScript.SELECT_MODE_PARAM param = new MenuItemScript.SELECT_MODE_PARAM();
             param.Reset();
-            param.SelectMode = DefMenuItemScript.SELECT_MODE.FRIEND;
+            param.SelectMode = DefMenuItemScript.SELECT_MODE.PRESENT;
             param.Delivery = m_friend_data_list[data_idx].m_info.name;
             param.PlayerID = m_friend_data_list[data_idx].m_info.player_id;
             item_menu.SetupSelect(param);
@@ -1960,7 +1960,7 @@ public class MenuFriend : MainMenuBase
 			yield break;
 		}
 
-        if (friend_data.m_present.item_type == ApiCommonData.ItemKind.CONSUME)
+        if (friend_data.m_present.item_type == ApiCommonData.ItemKind.Consumption)
         {
             PlayDataManager.InventoryStatus.AddItem((uint)friend_data.m_present.consume.item_cd,
                                                 (uint)friend_data.m_present.consume.num, ADD_ITEM_ATTR_BIT.NONE);
@@ -1997,12 +1997,12 @@ public class MenuFriend : MainMenuBase
         uint item_id = 0;
         uint item_num = 0;
         int item_plus = 0;
-        if (friend_data.m_present.item_type == ApiCommonData.ItemKind.CONSUME)
+        if (friend_data.m_present.item_type == ApiCommonData.ItemKind.Consumption)
         {
             item_id = (uint)friend_data.m_present.consume.item_cd;
             item_num = (uint)friend_data.m_present.consume.num;
         }
-        else if (friend_data.m_present.item_type == ApiCommonData.ItemKind.EQUIPMENT)
+        else if (friend_data.m_present.item_type == ApiCommonData.ItemKind.Equipment)
         {
             item_id = (uint)friend_data.m_present.equipment.equip_id;
             // An equipment gift counts as one item when its id is set and zero otherwise. The
@@ -2356,15 +2356,15 @@ public class MenuFriend : MainMenuBase
         if (!res.is_ok)
         {
             // A full friend list on the server side gets its own text. Other errors show the
-            // generic text, with the error code appended unless the code is UNKNOWN.
-            if (res.error_code == NetErrorCode.ErrorCode.FRIEND_OWNER_NUM_OVER)
+            // generic text, with the error code appended unless the code is default_erorr.
+            if (res.error_code == NetErrorCode.ErrorCode.friend_max_player)
             {
                 yield return m_coroutiner.StartChild(RunMessageWindow("friend_agree_one_error2", 0, 0f, SE_NEGATIVE));
             }
             else
             {
                 string err_text = GnUtil.GetErroCodeSystemText(res.error_code);
-                string err_code = (res.error_code != NetErrorCode.ErrorCode.UNKNOWN) ? NetErrorCode.GetErrorCodeText(res.error_code) : string.Empty;
+                string err_code = (res.error_code != NetErrorCode.ErrorCode.default_erorr) ? NetErrorCode.GetErrorCodeText(res.error_code) : string.Empty;
                 yield return m_coroutiner.StartChild(__RunMessageWindow(err_text + err_code, 0, 0f, SE_NEGATIVE));
             }
         }
@@ -3078,16 +3078,13 @@ public class MenuFriend : MainMenuBase
         GetDataAction.RequestParam_get_player_data req_prm = new GetDataAction.RequestParam_get_player_data();
         GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType[] type_list =
         {
-            GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.CONTENT,
-            GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.JOB,
-            GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.EQUIPMENT,
-            GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.COMMON_ITEM,
-            GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.VEHICLE,
-            GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.FRIEND,
-            GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.PLAYZONE_SET,
-            GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.BAR_MESSAGE_SET,
-            GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.GENDER,
-            GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.GENDER_EXPANSIONS,
+            GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.content,
+            GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.battle_job,
+            GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.equipment,		// 乗り物も含む
+            GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.common_item,
+            GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.bar_message,
+            GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.gender,
+            GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.avatar_information,
         };
         req_prm.player_id = _player_id;
         req_prm.game_data_type_list = type_list;
@@ -3228,11 +3225,11 @@ public class MenuFriend : MainMenuBase
         {
             FriendInfoSet info = m_friend_data_list[i];
             uint item_id = 0;
-            if (info.m_present.item_type == ApiCommonData.ItemKind.CONSUME)
+            if (info.m_present.item_type == ApiCommonData.ItemKind.Consumption)
             {
                 item_id = (uint)info.m_present.consume.item_cd;
             }
-            else if (info.m_present.item_type == ApiCommonData.ItemKind.EQUIPMENT)
+            else if (info.m_present.item_type == ApiCommonData.ItemKind.Equipment)
             {
                 item_id = (uint)info.m_present.equipment.equip_id;
             }

@@ -334,12 +334,12 @@ public class MenuFriend_FriendPanel : MonoBehaviour
 
 			// どちらかが0じゃなければ、送られたアイテム.
 			if( _friend_data.m_present.item_type == Net.ApiCommonData.
-				ItemKind.CONSUME )
+				ItemKind.Consumption )
 			{
 				item = (uint)_friend_data.m_present.consume.item_cd;
 			}else
 			if( _friend_data.m_present.item_type == Net.ApiCommonData.
-				ItemKind.EQUIPMENT )
+				ItemKind.Equipment )
 			{
 				item = (uint)_friend_data.m_present.equipment.equip_id;
 			}

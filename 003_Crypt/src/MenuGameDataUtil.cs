@@ -3205,13 +3205,13 @@ public class MenuGameDataUtil
                     DungeonState dungeonState_t = PlayDataManager.DungeonStatus.CurrentDungeonState;
                     if( (int)dungeonState_t.CurrentPoint.Encount == (int)DungeonEncountType.BossEncount )
                     {
-                        if( (int)dungeonState_t.CurrentCourse.CourseType == (int)GDSDungeonConfig.Course.COURSE_TYPE.COURCE_TYPE_AFTER ) // ランクボス
+                        if( (int)dungeonState_t.CurrentCourse.CourseType == (int)DungeonCourseType.Boss ) // ランクボス
                         {
                             request_param.event_kind = Net.ApiCommonData.EncountEventType.RankBoss;
                         }
-                        else if( (int)dungeonState_t.CurrentCourse.CourseType == (int)GDSDungeonConfig.Course.COURSE_TYPE.COURCE_TYPE_CUSTOM_EVENT ) // ブロックボス
+                        else if( (int)dungeonState_t.CurrentCourse.CourseType == (int)DungeonCourseType.Gold ) // ゴールドボス
                         {
-                            request_param.event_kind = Net.ApiCommonData.EncountEventType.SubBoss;
+                            request_param.event_kind = Net.ApiCommonData.EncountEventType.GoldBoss;
                         }
                         else // ルートボス
                         {
@@ -3368,13 +3368,13 @@ public class MenuGameDataUtil
 			request_param.event_kind = Net.ApiCommonData.EncountEventType.Normal;
 			if( floor == dungeonState.CurrentCourse.PointList.Length - 1 )
 			{
-				if( (int)dungeonState.CurrentCourse.CourseType == (int)GDSDungeonConfig.Course.COURSE_TYPE.COURCE_TYPE_AFTER ) // ランクボス
+				if( (int)dungeonState.CurrentCourse.CourseType == (int)DungeonCourseType.Boss ) // ランクボス
 				{
 					request_param.event_kind = Net.ApiCommonData.EncountEventType.RankBoss;
 				}
-				else if( (int)dungeonState.CurrentCourse.CourseType == (int)GDSDungeonConfig.Course.COURSE_TYPE.COURCE_TYPE_CUSTOM_EVENT ) // ブロックボス
+				else if( (int)dungeonState.CurrentCourse.CourseType == (int)DungeonCourseType.Gold ) // ゴールドボス
 				{
-					request_param.event_kind = Net.ApiCommonData.EncountEventType.SubBoss;
+					request_param.event_kind = Net.ApiCommonData.EncountEventType.GoldBoss;
 				}
 				else // ルートボス
 				{
@@ -4035,8 +4035,8 @@ public class MenuGameDataUtil
 			return SendHauntRouteBossRewardCoroutine(dungeonHaunt.AreaId, dungeonHaunt.ObjKey, _onResponce);
 		}
 
-		if( ((int)dungeonState.CurrentCourse.CourseType) == (int)DungeonCourse.COURCE_TYPE.COURCE_TYPE_BASE ||
-			((int)PlayDataManager.PlayerData.CurDugType) == (int)GDSDungeonConfig.dungeonType_eventClear )
+		if( ((int)dungeonState.CurrentCourse.CourseType) == (int)DungeonCourseType.Boss ||
+			((int)PlayDataManager.PlayerData.CurDugType) == (int)DungeonType.StoryHaunt )
 		{
 			return SendDungeonRankBossRewardCoroutine(PlayDataManager.PlayerData.CurMapID, dungeonState.CurrentRankId, _onResponce);
 		}

@@ -636,7 +636,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
         int all_count = 0;
         int disp_count = 0;
         // ショップからの読み込み
-        if (m_main.MenuMode == DefMenuItemScript.Mode.SHOP_BUY ) {
+        if (m_main.MenuMode == DefMenuItemScript.Mode.ShopBuy ) {
 
             if ((_item_inv_type &
                     DefMenuItemScript.ITEM_INVAGG_TYPE.OVER) != 0)
@@ -721,7 +721,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
                     {
                         GDSItemConfig.EquipInfo einfo = GameDataManager.ItemConfig.SearchEquip( info.item_id,(GameDataCommon.JOB)0 );
                         if( einfo != null ) {
-				            if( einfo.item_ctgy == (uint)GDSItemConfig.CATEGORY.WEP && einfo.item_type != (uint)GDSItemConfig.TYPE.WEP_SHIELD ) {
+				            if( einfo.item_ctgy == (uint)GDSItemConfig.CATEGORY.WEAPON && einfo.item_type != (uint)GDSItemConfig.TYPE.SHIELD ) {
                                 menu_item_info.strength = MenuUtil.CalcEquipRsltParam( einfo, GDSCharaParam.BTL_STATUS.ATK, item_lv, einfo.init_eskill ); 
                                 // param is the base attack with no level or skills. It feeds the
                                 // category sort order, while strength, which includes level and
@@ -730,8 +730,8 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
                             }
 				            // Shields are in the weapon category but are ranked by defence, like
 				            // armour.
-				            if( einfo.item_ctgy == (uint)GDSItemConfig.CATEGORY.ARM || 
-                                (einfo.item_ctgy == (uint)GDSItemConfig.CATEGORY.WEP && einfo.item_type == (uint)GDSItemConfig.TYPE.WEP_SHIELD) ) {
+				            if( einfo.item_ctgy == (uint)GDSItemConfig.CATEGORY.ARMOR || 
+                                (einfo.item_ctgy == (uint)GDSItemConfig.CATEGORY.WEAPON && einfo.item_type == (uint)GDSItemConfig.TYPE.SHIELD) ) {
                                 menu_item_info.strength = MenuUtil.CalcEquipRsltParam( einfo, GDSCharaParam.BTL_STATUS.DEF, item_lv, einfo.init_eskill ); 
                                 param = MenuUtil.CalcEquipRsltParam( einfo, GDSCharaParam.BTL_STATUS.DEF, 0, null ); 
                             }
@@ -785,7 +785,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
             // ゲームプレイからの読み込み
             GDDInventoryAggregate aggInv = new GDDInventoryAggregate();
             // Loan mode adds the bank inventory to the requested categories.
-            if (m_main.MenuMode == DefMenuItemScript.Mode.LOAN){
+            if (m_main.MenuMode == DefMenuItemScript.Mode.BankTake){
                 aggInv.Make( MenuItemScript.SearchInvAggType( _item_inv_type ) | GDDInventoryAggregate.INVAGG_TYPE.BANK );
             }else{
                 aggInv.Make( MenuItemScript.SearchInvAggType( _item_inv_type ) );
@@ -816,7 +816,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
                 // 放置クエスト開始アイテムはフラグが立たないと表示しない
                 if (info.item_ctgy == (int)GDSItemConfig.CATEGORY.IMPORTANT) 
                 {
-                    if (info.item_type == (int)GDSItemConfig.TYPE.ITEM_IDLE)
+                    if (info.item_type == (int)GDSItemConfig.TYPE.FREE_ITEM)
                     {
                         GDSItemConfig.ImportantInfo imInfo = info as GDSItemConfig.ImportantInfo;
                         if ( imInfo != null ){
@@ -854,12 +854,12 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
                     {
                         GDSItemConfig.EquipInfo einfo = GameDataManager.ItemConfig.SearchEquip( info.item_id, (GameDataCommon.JOB)0 );
                         if( einfo != null ) {
-				            if( einfo.item_ctgy == (uint)GDSItemConfig.CATEGORY.WEP && einfo.item_type != (uint)GDSItemConfig.TYPE.WEP_SHIELD ) {
+				            if( einfo.item_ctgy == (uint)GDSItemConfig.CATEGORY.WEAPON && einfo.item_type != (uint)GDSItemConfig.TYPE.SHIELD ) {
                                 menu_item_info.strength = MenuUtil.CalcEquipRsltParam( einfo, GDSCharaParam.BTL_STATUS.ATK, item_lv, eskill_list ); 
                                 param = MenuUtil.CalcEquipRsltParam( einfo, GDSCharaParam.BTL_STATUS.ATK, 0, null ); 
                             }
-				            if( einfo.item_ctgy == (uint)GDSItemConfig.CATEGORY.ARM || 
-                                (einfo.item_ctgy == (uint)GDSItemConfig.CATEGORY.WEP && einfo.item_type == (uint)GDSItemConfig.TYPE.WEP_SHIELD) ) {
+				            if( einfo.item_ctgy == (uint)GDSItemConfig.CATEGORY.ARMOR || 
+                                (einfo.item_ctgy == (uint)GDSItemConfig.CATEGORY.WEAPON && einfo.item_type == (uint)GDSItemConfig.TYPE.SHIELD) ) {
                                 menu_item_info.strength = MenuUtil.CalcEquipRsltParam( einfo, GDSCharaParam.BTL_STATUS.DEF, item_lv, eskill_list ); 
                                 param = MenuUtil.CalcEquipRsltParam( einfo, GDSCharaParam.BTL_STATUS.DEF, 0, null ); 
                             }
@@ -900,14 +900,14 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
                     menu_item_info.selecting = false;
 
                     // 選択アイテム
-                    if( m_main.MenuMode == DefMenuItemScript.Mode.SELECT_ITEM ) {
+                    if( m_main.MenuMode == DefMenuItemScript.Mode.RecipeMaterialSelect ) {
                         if( info.item_id == m_main.SelectModeInfo.ItemId ) {
                             menu_item_info.appoint = true;
                         }
                     }
 
                     // 選択アイテムレベル付き
-                    if( m_main.MenuMode == DefMenuItemScript.Mode.SELECT_ITEMLV ) {
+                    if( m_main.MenuMode == DefMenuItemScript.Mode.RecipeMerge ) {
                         if( info.item_id == m_main.SelectModeInfo.ItemId && menu_item_info.m_inventory_data != null &&
                             menu_item_info.m_inventory_data.item_lv == m_main.SelectModeInfo.ItemLv )
                         {
@@ -916,7 +916,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
                     }
 
                     // アイテムカテゴリ指定
-                    if( m_main.MenuMode == DefMenuItemScript.Mode.SELECT_ITEM_BASE_CATEGORY ) {
+                    if( m_main.MenuMode == DefMenuItemScript.Mode.RecipeComposite ) {
                         if( info.item_ctgy == (uint) m_main.SelectModeInfo.BaseSelectItemCategory &&
                             info.item_type == (uint) m_main.SelectModeInfo.BaseSelectItemType )
                         {
@@ -998,7 +998,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
     // ショップ：アイテム数更新
     private void ShopUpdateItemList()
     {
-		if( m_main.MenuMode == DefMenuItemScript.Mode.SHOP_BUY ) {
+		if( m_main.MenuMode == DefMenuItemScript.Mode.ShopBuy ) {
 
 			MenuCommonConveyorNode[] allObjectList = m_main.DragConveyor.GetComponentsInChildren<MenuCommonConveyorNode>();
 
@@ -1049,10 +1049,10 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
     /// </summary>
     private bool IsCurrentTidyAnimationState()
     {
-        if (m_main.MenuMode == DefMenuItemScript.Mode.TIDY)
+        if (m_main.MenuMode == DefMenuItemScript.Mode.Tidy)
         {
-            if (m_main.TidyMode == DefMenuItemScript.TIDY_MODE.SEL ||
-                m_main.TidyMode == DefMenuItemScript.TIDY_MODE.SEL_AFTER_MOVE)
+            if (m_main.TidyMode == DefMenuItemScript.TIDY_MODE.ITEM_SELECT ||
+                m_main.TidyMode == DefMenuItemScript.TIDY_MODE.ITEM_SELECT)
             {
                 return true;
             }
@@ -1145,7 +1145,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 
     public bool IsTrashView()
     {
-        if ( m_main.MenuMode == DefMenuItemScript.Mode.TRASH )
+        if ( m_main.MenuMode == DefMenuItemScript.Mode.Trash )
         {
             return true;
         }
@@ -1272,7 +1272,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 
     public bool IsTidyView()
     {
-        if ( m_main.MenuMode == DefMenuItemScript.Mode.TIDY )
+        if ( m_main.MenuMode == DefMenuItemScript.Mode.Tidy )
         {
             return true;
         }

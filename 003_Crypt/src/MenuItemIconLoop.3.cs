@@ -10,11 +10,11 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 {
 	private bool IsIconLightDownState()
 	{
-		if (m_main.MenuMode == DefMenuItemScript.Mode.EQUIP)
+		if (m_main.MenuMode == DefMenuItemScript.Mode.ShopSell)
 		{
 			return true;
 		}
-		if (m_main.MenuMode == DefMenuItemScript.Mode.ITEMLIST_SELECT)
+		if (m_main.MenuMode == DefMenuItemScript.Mode.BankPut)
 		{
 			return true;
 		}
@@ -48,66 +48,66 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 			}
 			if( _info.m_inventory_data.is_equip_other )
 			{
-				return DefMenuItemScript.RECIPE_ERROR.EQUIP_OTHER;
+				return DefMenuItemScript.RECIPE_ERROR.OTHER_JOB_EQUIP;
 			}
 			if( _info.m_inventory_data.item_info.IsAttr(GDSItemConfig.ATTR_BIT.DISABLE_TRANSFER) )
 			{
-				return DefMenuItemScript.RECIPE_ERROR.CANT_SET;
+				return DefMenuItemScript.RECIPE_ERROR.DISABLE_PRESENT;
 			}
 		}
-		if (m_main.MenuMode == DefMenuItemScript.Mode.RECIPE_MEMORY_SELECT) {
+		if (m_main.MenuMode == DefMenuItemScript.Mode.RecipeMaterialSelect) {
 			if(_info.m_inventory_data.is_equip)
 			{
 				return DefMenuItemScript.RECIPE_ERROR.EQUIP;
 			}
 			if( _info.m_inventory_data.is_equip_other )
 			{
-				return DefMenuItemScript.RECIPE_ERROR.EQUIP_OTHER;
+				return DefMenuItemScript.RECIPE_ERROR.OTHER_JOB_EQUIP;
 			}
 			// Memory selection accepts only the same item id as the selected item, and then
-			// rejects handles in RejectItemHandleList, also reported as OTHER_ITEMID.
+			// rejects handles in RejectItemHandleList, also reported as DISABLE_MATERIAL.
 			if (_info.m_inventory_data.item_id != m_main.SelectModeInfo.ItemId) {
-				return DefMenuItemScript.RECIPE_ERROR.OTHER_ITEMID;
+				return DefMenuItemScript.RECIPE_ERROR.DISABLE_MATERIAL;
 			}
 			for(int i=0; i< m_main.SelectModeParam.RejectItemHandleList.Count; i++){
 				if(_info.m_inventory_data.handle.key == m_main.SelectModeParam.RejectItemHandleList[i].key){
-					return DefMenuItemScript.RECIPE_ERROR.OTHER_ITEMID;
+					return DefMenuItemScript.RECIPE_ERROR.DISABLE_MATERIAL;
 				}
 			}
 		}
-		if (m_main.MenuMode == DefMenuItemScript.Mode.RECIPE_TARGET_SELECT ||
-			m_main.MenuMode == DefMenuItemScript.Mode.RECIPE_SECONDARY_EXP_SELECT)
+		if (m_main.MenuMode == DefMenuItemScript.Mode.RecipeMerge ||
+			m_main.MenuMode == DefMenuItemScript.Mode.RecipeComposite)
 		{
 			// The base item itself can never be its own material.
 			if (_info.m_inventory_data.handle.key == m_main.SelectModeParam.BaseItemHandle.key) 
 			{
-				return DefMenuItemScript.RECIPE_ERROR.BASE;
+				return DefMenuItemScript.RECIPE_ERROR.SAME_BASE;
 			}
-			if (m_main.MenuMode == DefMenuItemScript.Mode.RECIPE_TARGET_SELECT) 
+			if (m_main.MenuMode == DefMenuItemScript.Mode.RecipeMerge) 
 			{
 				if (_info.m_inventory_data.item_id != m_main.SelectModeInfo.ItemId ||
 					_info.m_inventory_data.item_lv != m_main.SelectModeInfo.ItemLv)
 				{
-					return DefMenuItemScript.RECIPE_ERROR.OTHER_ITEMLV;
+					return DefMenuItemScript.RECIPE_ERROR.COMPOSITE_ITEM;
 				}
 			}
-			if (m_main.MenuMode == DefMenuItemScript.Mode.RECIPE_SECONDARY_EXP_SELECT)
+			if (m_main.MenuMode == DefMenuItemScript.Mode.RecipeComposite)
 			{
-				// In secondary selection a same id and level match is reported as CAN_SECONDARY,
+				// In secondary selection a same id and level match is reported as WRONG_COMPOSITE_ITEM,
 				// which is not NONE, so it is dimmed too.
 				if (_info.m_inventory_data.item_id == m_main.SelectModeInfo.ItemId && _info.m_inventory_data.item_lv == m_main.SelectModeInfo.ItemLv)
 				{
-					return DefMenuItemScript.RECIPE_ERROR.CAN_SECONDARY;
+					return DefMenuItemScript.RECIPE_ERROR.WRONG_COMPOSITE_ITEM;
 				}
 
 				if ( !MenuUtil.IsItemTypeAccessory(_info.m_inventory_data.item_info) && !MenuUtil.IsItemCategoryType(_info.item_id, m_main.SelectModeInfo.BaseSelectItemCategory, m_main.SelectModeInfo.BaseSelectItemType))
 				{
-					return DefMenuItemScript.RECIPE_ERROR.NO_SECONDARY;
+					return DefMenuItemScript.RECIPE_ERROR.WRONG_CATEGORY;
 				}
 			}
 			if (_info.m_inventory_data.item_info != null && _info.m_inventory_data.item_info.IsAttr(GDSItemConfig.ATTR_BIT.DISABLE_COMBINE))
 			{
-				return DefMenuItemScript.RECIPE_ERROR.NO_PARENT;
+				return DefMenuItemScript.RECIPE_ERROR.DISABLE_COMBINE;
 			}
 
 			if( _info.m_inventory_data.is_equip )
@@ -116,37 +116,37 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 			}
 			if( _info.m_inventory_data.is_equip_other )
 			{
-				return DefMenuItemScript.RECIPE_ERROR.EQUIP_OTHER;
+				return DefMenuItemScript.RECIPE_ERROR.OTHER_JOB_EQUIP;
 			}
 		}
-		else if (m_main.MenuMode == DefMenuItemScript.Mode.RECIPE_MATERIAL_GOLD_SELECT)
+		else if (m_main.MenuMode == DefMenuItemScript.Mode.RecipeBaseSelect)
 		{
 			// Level 3 and above, and all accessories, are excluded as gold materials.
 			if (_info.m_inventory_data.item_lv >= 3)
 			{
-				return DefMenuItemScript.RECIPE_ERROR.OTHER_ITEMID;
+				return DefMenuItemScript.RECIPE_ERROR.DISABLE_MATERIAL;
 			}
 			if (MenuUtil.IsItemTypeAccessory(_info.m_inventory_data.item_info))
 			{
-				return DefMenuItemScript.RECIPE_ERROR.OTHER_ITEMID;
+				return DefMenuItemScript.RECIPE_ERROR.DISABLE_MATERIAL;
 			}
 			if (_info.m_inventory_data.item_info != null && _info.m_inventory_data.item_info.IsAttr(GDSItemConfig.ATTR_BIT.DISABLE_COMBINE))
 			{
-				return DefMenuItemScript.RECIPE_ERROR.NO_PARENT;
+				return DefMenuItemScript.RECIPE_ERROR.DISABLE_COMBINE;
 			}
 		}
-		if (m_main.MenuMode == DefMenuItemScript.Mode.RECIPE_REMAKE_SELECT)
+		if (m_main.MenuMode == DefMenuItemScript.Mode.QuestProductSelect)
 		{
 			// Remake accepts only items flagged is_make with the selected id that are not
 			// equipped.
 			if (!_info.m_inventory_data.is_make || _info.item_id != m_main.SelectModeInfo.ItemId ||
 				_info.m_inventory_data.is_equip)
 			{
-				return DefMenuItemScript.RECIPE_ERROR.OTHER_ITEMID;
+				return DefMenuItemScript.RECIPE_ERROR.DISABLE_MATERIAL;
 			}
 			if( _info.m_inventory_data.is_equip_other )
 			{
-				return DefMenuItemScript.RECIPE_ERROR.EQUIP_OTHER;
+				return DefMenuItemScript.RECIPE_ERROR.OTHER_JOB_EQUIP;
 			}
 		}
 		return DefMenuItemScript.RECIPE_ERROR.NONE;
@@ -166,7 +166,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 	/// </summary>
 	private bool IsEquipedLightDown( MENU_ITEM_INFO _info)
 	{
-		if(m_main.MenuMode != DefMenuItemScript.Mode.EQUIP && m_main.MenuMode != DefMenuItemScript.Mode.ITEMLIST_SELECT) return false;
+		if(m_main.MenuMode != DefMenuItemScript.Mode.ShopSell && m_main.MenuMode != DefMenuItemScript.Mode.BankPut) return false;
 
 		// このアイテムを装備している／されているかを、赤表示する。
 		if( _info.m_inventory_data != null ){
@@ -176,7 +176,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 				return true;
 			}
 		}
-		if( m_main.MenuMode == DefMenuItemScript.Mode.ITEMLIST_SELECT ){
+		if( m_main.MenuMode == DefMenuItemScript.Mode.BankPut ){
 			// そもそも装備不可な場合も赤表示する
 			GDSItemConfig.BaseInfo baseInfo = GameDataManager.ItemConfig.SearchAll(_info.item_id);
 			if (baseInfo != null)
@@ -187,7 +187,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 				}
 			}
 		}
-		if( m_main.MenuMode == DefMenuItemScript.Mode.EQUIP )
+		if( m_main.MenuMode == DefMenuItemScript.Mode.ShopSell )
 		{
 			GDSItemConfig.BaseInfo baseInfo = GameDataManager.ItemConfig.SearchAll(_info.item_id);
 			// 売却不可のものは薄く表示する
@@ -228,15 +228,15 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 	{
 		base.OnSetMode(_mode);
 		switch (_mode) {
-		case DefMenuItemScript.Mode.TIDY:
+		case DefMenuItemScript.Mode.Tidy:
 			SetTidyViewItemList (true);
 			break;
-		case DefMenuItemScript.Mode.TRASH_VIEW:
+		case DefMenuItemScript.Mode.Trash:
 			SetTrashViewItemList (true);
 			SetTrashAnimationViewItemList (true);
 			break;
-		case DefMenuItemScript.Mode.ITEMLIST_SELECT:
-		case DefMenuItemScript.Mode.ITEMLIST_SELECT_NO_ANIM:
+		case DefMenuItemScript.Mode.BankPut:
+		case DefMenuItemScript.Mode.BankTake:
 			// Entering item-list select rebuilds without separator nodes.
 			OnRebuildItem(false);
 			break;
@@ -248,11 +248,11 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 	{
 		base.OnLeaveMode (_mode);
 		switch (_mode) {
-		case DefMenuItemScript.Mode.TIDY:
+		case DefMenuItemScript.Mode.Tidy:
 			SetTidyViewItemList (false);
 			ResetPressInfo ();
 			break;
-		case DefMenuItemScript.Mode.TRASH_VIEW:
+		case DefMenuItemScript.Mode.Trash:
 			SetTrashViewItemList (false);
 			SetTrashAnimationViewItemList (false);
 			break;
@@ -264,14 +264,14 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 	{
 		// The top button colliders are turned off only for the CURRENT tidy mode and turned back
 		// on when that mode is left.
-		if (_mode == DefMenuItemScript.TIDY_MODE.CURRENT ) {
+		if (_mode == DefMenuItemScript.TIDY_MODE.MOVE ) {
 			m_main.SetTopButtonCollider (false);
 		}
 		base.OnSetTidyMode( _mode );
 	}
 	public override void OnLeaveTidyMode( DefMenuItemScript.TIDY_MODE _mode )
 	{
-		if (_mode == DefMenuItemScript.TIDY_MODE.CURRENT ) {
+		if (_mode == DefMenuItemScript.TIDY_MODE.MOVE ) {
 			m_main.SetTopButtonCollider (true );
 		}		
 		base.OnLeaveTidyMode (_mode);
@@ -314,13 +314,13 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 	{
 		m_ItemInfo.Clear();
 
-		if (m_main.MenuMode  == DefMenuItemScript.Mode.TRASH ||
-			m_main.MenuMode  == DefMenuItemScript.Mode.EQUIP
+		if (m_main.MenuMode  == DefMenuItemScript.Mode.Trash ||
+			m_main.MenuMode  == DefMenuItemScript.Mode.ShopSell
 		) {
 			DefMenuItemScript.ITEM_INVAGG_TYPE[] numTableAggList = {
 				DefMenuItemScript.ITEM_INVAGG_TYPE.WEAPON,
 				DefMenuItemScript.ITEM_INVAGG_TYPE.ARMOR,
-				DefMenuItemScript.ITEM_INVAGG_TYPE.SHIELD,
+				DefMenuItemScript.ITEM_INVAGG_TYPE.SUIT,
 				DefMenuItemScript.ITEM_INVAGG_TYPE.ACCESSORY,
 			};
 			DefMenuItemScript.ITEM_INVAGG_TYPE[] aggTypeList;
@@ -345,7 +345,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 			if( m_main.IsExchangeShop() == false ){
 				// 右下の２つ（貴重品と、クエスト）は別扱いなので、特別に足す。
 				int impNum = AddImpoartantAggTypeDataList (true);
-				if(m_main.MenuMode != DefMenuItemScript.Mode.TRASH ){
+				if(m_main.MenuMode != DefMenuItemScript.Mode.Trash ){
 					// Trash mode counts only important items in slot 5; quest items are added in
 					// the other modes.
 					impNum += AddQuestAggTypeDataList (true);
@@ -361,53 +361,53 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 		{
 			DefMenuItemScript.ITEM_INVAGG_TYPE[] numTableAggList = {
 				DefMenuItemScript.ITEM_INVAGG_TYPE.WEAPON,
-				DefMenuItemScript.ITEM_INVAGG_TYPE.WEAPON_OVER,
+				(DefMenuItemScript.ITEM_INVAGG_TYPE.WEAPON | DefMenuItemScript.ITEM_INVAGG_TYPE.OVER),
 				DefMenuItemScript.ITEM_INVAGG_TYPE.ARMOR,
-				DefMenuItemScript.ITEM_INVAGG_TYPE.ARMOR_OVER,
-				DefMenuItemScript.ITEM_INVAGG_TYPE.SHIELD,
-				DefMenuItemScript.ITEM_INVAGG_TYPE.SHIELD_OVER,
+				(DefMenuItemScript.ITEM_INVAGG_TYPE.ARMOR | DefMenuItemScript.ITEM_INVAGG_TYPE.OVER),
+				DefMenuItemScript.ITEM_INVAGG_TYPE.SUIT,
+				(DefMenuItemScript.ITEM_INVAGG_TYPE.SUIT | DefMenuItemScript.ITEM_INVAGG_TYPE.OVER),
 				DefMenuItemScript.ITEM_INVAGG_TYPE.ACCESSORY,
-				DefMenuItemScript.ITEM_INVAGG_TYPE.ACCESSORY_OVER,
+				(DefMenuItemScript.ITEM_INVAGG_TYPE.ACCESSORY | DefMenuItemScript.ITEM_INVAGG_TYPE.OVER),
 			};
 			DefMenuItemScript.ITEM_INVAGG_TYPE[] atachItemAtachList = {
-				DefMenuItemScript.ITEM_INVAGG_TYPE.SHIELD,
-				DefMenuItemScript.ITEM_INVAGG_TYPE.SHIELD_OVER,
+				DefMenuItemScript.ITEM_INVAGG_TYPE.SUIT,
+				(DefMenuItemScript.ITEM_INVAGG_TYPE.SUIT | DefMenuItemScript.ITEM_INVAGG_TYPE.OVER),
 				DefMenuItemScript.ITEM_INVAGG_TYPE.ACCESSORY,
-				DefMenuItemScript.ITEM_INVAGG_TYPE.ACCESSORY_OVER,
+				(DefMenuItemScript.ITEM_INVAGG_TYPE.ACCESSORY | DefMenuItemScript.ITEM_INVAGG_TYPE.OVER),
 			};
 			DefMenuItemScript.ITEM_INVAGG_TYPE[] atachShieldAtachList = {
-				DefMenuItemScript.ITEM_INVAGG_TYPE.SHIELD,
-				DefMenuItemScript.ITEM_INVAGG_TYPE.SHIELD_OVER,
+				DefMenuItemScript.ITEM_INVAGG_TYPE.SUIT,
+				(DefMenuItemScript.ITEM_INVAGG_TYPE.SUIT | DefMenuItemScript.ITEM_INVAGG_TYPE.OVER),
 			};
 			DefMenuItemScript.ITEM_INVAGG_TYPE[] atachAccessoryAtachList = {
 				DefMenuItemScript.ITEM_INVAGG_TYPE.ACCESSORY,
-				DefMenuItemScript.ITEM_INVAGG_TYPE.ACCESSORY_OVER,
+				(DefMenuItemScript.ITEM_INVAGG_TYPE.ACCESSORY | DefMenuItemScript.ITEM_INVAGG_TYPE.OVER),
 			};
 			DefMenuItemScript.ITEM_INVAGG_TYPE[] equipAtachList = {
 				DefMenuItemScript.ITEM_INVAGG_TYPE.WEAPON,
-				DefMenuItemScript.ITEM_INVAGG_TYPE.WEAPON_OVER,
+				(DefMenuItemScript.ITEM_INVAGG_TYPE.WEAPON | DefMenuItemScript.ITEM_INVAGG_TYPE.OVER),
 				DefMenuItemScript.ITEM_INVAGG_TYPE.ARMOR,
-				DefMenuItemScript.ITEM_INVAGG_TYPE.ARMOR_OVER,
-				DefMenuItemScript.ITEM_INVAGG_TYPE.SHIELD,
-				DefMenuItemScript.ITEM_INVAGG_TYPE.SHIELD_OVER,
+				(DefMenuItemScript.ITEM_INVAGG_TYPE.ARMOR | DefMenuItemScript.ITEM_INVAGG_TYPE.OVER),
+				DefMenuItemScript.ITEM_INVAGG_TYPE.SUIT,
+				(DefMenuItemScript.ITEM_INVAGG_TYPE.SUIT | DefMenuItemScript.ITEM_INVAGG_TYPE.OVER),
 				DefMenuItemScript.ITEM_INVAGG_TYPE.ACCESSORY,
-				DefMenuItemScript.ITEM_INVAGG_TYPE.ACCESSORY_OVER,
-				DefMenuItemScript.ITEM_INVAGG_TYPE.IMP_STORY_TRASH
+				(DefMenuItemScript.ITEM_INVAGG_TYPE.ACCESSORY | DefMenuItemScript.ITEM_INVAGG_TYPE.OVER),
+				(DefMenuItemScript.ITEM_INVAGG_TYPE.IMPORTANT | DefMenuItemScript.ITEM_INVAGG_TYPE.QUEST)
 			};
 			DefMenuItemScript.ITEM_INVAGG_TYPE[] aggTypeList;
 			if (m_main.IsExchangeShop()) {
 				aggTypeList = m_main.ShopAllInvaggList;
 			} else
-			if (m_main.MenuMode == DefMenuItemScript.Mode.TRASH ) {
+			if (m_main.MenuMode == DefMenuItemScript.Mode.Trash ) {
 				aggTypeList = equipAtachList;
 			} else
-			if (m_main.MenuMode == DefMenuItemScript.Mode.RECIPE_MATERIAL_GOLD_SELECT)
+			if (m_main.MenuMode == DefMenuItemScript.Mode.RecipeBaseSelect)
 			{
 				aggTypeList = atachItemAtachList;
 			} else
-			if (m_main.MenuMode == DefMenuItemScript.Mode.RECIPE_TARGET_SELECT ||
-				m_main.MenuMode == DefMenuItemScript.Mode.RECIPE_SECONDARY_EXP_SELECT ||
-				m_main.MenuMode == DefMenuItemScript.Mode.RECIPE_MEMORY_SELECT ) {
+			if (m_main.MenuMode == DefMenuItemScript.Mode.RecipeMerge ||
+				m_main.MenuMode == DefMenuItemScript.Mode.RecipeComposite ||
+				m_main.MenuMode == DefMenuItemScript.Mode.RecipeMaterialSelect ) {
 				// Weapon bases list shields; any other base category lists accessories.
 				if( m_main.SelectModeInfo.BaseSelectItemCategory == GDSItemConfig.CATEGORY.WEAPON ){
 					aggTypeList = atachShieldAtachList;
@@ -433,7 +433,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 				
 			// Important and quest sections are added only in the modes where the persisted order
 			// below is also saved.
-			if( m_main.MenuMode != DefMenuItemScript.Mode.EQUIP && !m_main.IsRecipeMode() && m_main.MenuMode!= DefMenuItemScript.Mode.TRASH && !m_main.IsPresentMode()) {
+			if( m_main.MenuMode != DefMenuItemScript.Mode.ShopSell && !m_main.IsRecipeMode() && m_main.MenuMode!= DefMenuItemScript.Mode.Trash && !m_main.IsPresentMode()) {
 				if (_bCreateSeparatorNode)
 				{
 					AddImpoartantSeparatorAggTypeDataList ();
@@ -461,7 +461,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 			}
 		}
 		else 
-		if (m_item_agg_type == DefMenuItemScript.ITEM_INVAGG_TYPE.IMP_STORY_TRASH)
+		if (m_item_agg_type == (DefMenuItemScript.ITEM_INVAGG_TYPE.IMPORTANT | DefMenuItemScript.ITEM_INVAGG_TYPE.QUEST))
 		{
 			// Important/story trash type has no over variant, so only the one list is added.
 			AddAggTypeDataList (m_item_agg_type, GDSItemConfig.TYPE.NONE, false);
@@ -471,11 +471,11 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 			AddAggTypeDataList (m_item_agg_type, GDSItemConfig.TYPE.NONE, false);
 			if (_bCreateSeparatorNode) {
 				// このアイテム種別に対して、過検出版があったら表示してよい。
-				AddSeparactorAggTypeDataList (m_item_agg_type | DefMenuItemScript.ITEM_INVAGG_TYPE.BIT_OVER, GDSItemConfig.TYPE.NONE);
+				AddSeparactorAggTypeDataList (m_item_agg_type | DefMenuItemScript.ITEM_INVAGG_TYPE.OVER, GDSItemConfig.TYPE.NONE);
 			}
 			else
 			{
-				AddAggTypeDataList (m_item_agg_type | DefMenuItemScript.ITEM_INVAGG_TYPE.BIT_OVER, GDSItemConfig.TYPE.NONE, false);
+				AddAggTypeDataList (m_item_agg_type | DefMenuItemScript.ITEM_INVAGG_TYPE.OVER, GDSItemConfig.TYPE.NONE, false);
 			}
 		}
 
@@ -486,13 +486,13 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 			// 並び順を埋める
 			switch (m_sort_type)
 			{
-			case DefMenuItemScript.SORT_TYPE.CATEGORY:
+			case DefMenuItemScript.SORT_TYPE.SORT_CATEGORY:
 				m_ItemInfo.Sort(CompareSortCategory);
 				break;
-			case DefMenuItemScript.SORT_TYPE.STRENGTH:
+			case DefMenuItemScript.SORT_TYPE.SORT_STRENGTH:
 				m_ItemInfo.Sort(CompareSortStrength);
 				break;
-			case DefMenuItemScript.SORT_TYPE.SET:
+			case DefMenuItemScript.SORT_TYPE.SORT_SET:
 				m_ItemInfo.Sort(CompareSet);
 				break;
 			case DefMenuItemScript.SORT_TYPE.PRICE_HIGH:
@@ -572,9 +572,9 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 			}
 			// The new order is persisted only in the plain list modes; equip, recipe, trash and
 			// gift modes sort for display without touching saved order.
-			if (m_main.MenuMode != DefMenuItemScript.Mode.EQUIP
+			if (m_main.MenuMode != DefMenuItemScript.Mode.ShopSell
 			    && !m_main.IsRecipeMode()
-			    && m_main.MenuMode != DefMenuItemScript.Mode.TRASH
+			    && m_main.MenuMode != DefMenuItemScript.Mode.Trash
 			    && !m_main.IsPresentMode()
 			) {
 				for (int i = 0; i < m_ItemInfo.Count; i++) {
@@ -602,7 +602,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 	private int AddImpoartantSeparatorAggTypeDataList()
 	{
 		int totalNum = 0;
-		if( m_main.MenuMode == DefMenuItemScript.Mode.TRASH ){
+		if( m_main.MenuMode == DefMenuItemScript.Mode.Trash ){
 			totalNum = AddSeparactorAggTypeDataList( DefMenuItemScript.ITEM_INVAGG_TYPE.IMPORTANT, GDSItemConfig.TYPE.NONE );
 		} else {
 			// Outside trash mode the important items are split into one section per type in
@@ -616,8 +616,8 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 	private int AddImpoartantAggTypeDataList(bool _read_only)
 	{
 		int totalNum = 0;
-		if( m_main.MenuMode == DefMenuItemScript.Mode.TRASH ){
-			totalNum = AddAggTypeDataList (DefMenuItemScript.ITEM_INVAGG_TYPE.IMP_STORY_TRASH, GDSItemConfig.TYPE.NONE, _read_only);
+		if( m_main.MenuMode == DefMenuItemScript.Mode.Trash ){
+			totalNum = AddAggTypeDataList ((DefMenuItemScript.ITEM_INVAGG_TYPE.IMPORTANT | DefMenuItemScript.ITEM_INVAGG_TYPE.QUEST), GDSItemConfig.TYPE.NONE, _read_only);
 		} else {
 			for( int i= 0; i< s_all_important_type_list.Length; i++){
 				totalNum += AddAggTypeDataList (DefMenuItemScript.ITEM_INVAGG_TYPE.IMPORTANT, s_all_important_type_list[i],_read_only);
@@ -628,20 +628,20 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 	private int AddQuestSeparatorAggTypeDataList()
 	{
 		int totalNum = 0;
-		if( m_main.MenuMode == DefMenuItemScript.Mode.TRASH ){
-			totalNum = AddSeparactorAggTypeDataList( DefMenuItemScript.ITEM_INVAGG_TYPE.STORY_ITEM, GDSItemConfig.TYPE.NONE );
+		if( m_main.MenuMode == DefMenuItemScript.Mode.Trash ){
+			totalNum = AddSeparactorAggTypeDataList( DefMenuItemScript.ITEM_INVAGG_TYPE.QUEST, GDSItemConfig.TYPE.NONE );
 		} else {
-			totalNum = AddSeparactorAggTypeDataList (DefMenuItemScript.ITEM_INVAGG_TYPE.STORY_ITEM, GDSItemConfig.TYPE.NONE);
+			totalNum = AddSeparactorAggTypeDataList (DefMenuItemScript.ITEM_INVAGG_TYPE.QUEST, GDSItemConfig.TYPE.NONE);
 		}
 		return totalNum;
 	}
 	private int AddQuestAggTypeDataList(bool _read_only)
 	{
 		int totalNum = 0;
-		if( m_main.MenuMode == DefMenuItemScript.Mode.TRASH ){
-			totalNum = AddAggTypeDataList (DefMenuItemScript.ITEM_INVAGG_TYPE.STORY_ITEM, GDSItemConfig.TYPE.NONE, _read_only);
+		if( m_main.MenuMode == DefMenuItemScript.Mode.Trash ){
+			totalNum = AddAggTypeDataList (DefMenuItemScript.ITEM_INVAGG_TYPE.QUEST, GDSItemConfig.TYPE.NONE, _read_only);
 		} else {
-			totalNum = AddAggTypeDataList( DefMenuItemScript.ITEM_INVAGG_TYPE.STORY_ITEM, GDSItemConfig.TYPE.NONE, _read_only );
+			totalNum = AddAggTypeDataList( DefMenuItemScript.ITEM_INVAGG_TYPE.QUEST, GDSItemConfig.TYPE.NONE, _read_only );
 		}
 		return totalNum;
 	}
@@ -656,14 +656,14 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 		case DefMenuItemScript.ITEM_INVAGG_TYPE.ARMOR:
 			name = GameDataManager.SearchSystemTextString ("itm_tab_name", 2);
 			break;
-		case DefMenuItemScript.ITEM_INVAGG_TYPE.SHIELD:
+		case DefMenuItemScript.ITEM_INVAGG_TYPE.SUIT:
 			name = GameDataManager.SearchSystemTextString ("itm_tab_name", 3);
 			break;
 		case DefMenuItemScript.ITEM_INVAGG_TYPE.ACCESSORY:
 			name = GameDataManager.SearchSystemTextString ("itm_tab_name", 4);
 			break;
 		case DefMenuItemScript.ITEM_INVAGG_TYPE.IMPORTANT:
-		case DefMenuItemScript.ITEM_INVAGG_TYPE.IMP_STORY_TRASH:
+		case (DefMenuItemScript.ITEM_INVAGG_TYPE.IMPORTANT | DefMenuItemScript.ITEM_INVAGG_TYPE.QUEST):
 			// TYPE.NONE stands for the whole important tab; story and free items share the other
 			// label; any other type looks up its label by its own numeric value.
 			if( _type == GDSItemConfig.TYPE.NONE )
@@ -679,19 +679,19 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 				name = GameDataManager.SearchSystemTextString ("itm_sta_info_important", (int)_type);
 			}
 			break;
-		case DefMenuItemScript.ITEM_INVAGG_TYPE.MEMORY_DOME_N:
+		case DefMenuItemScript.ITEM_INVAGG_TYPE.RECIPE_RECOVER:
 			name = GameDataManager.SearchSystemTextString ("memory_dome_tab_name", 1);
 			break;
-		case DefMenuItemScript.ITEM_INVAGG_TYPE.MEMORY_DOME_R:
+		case DefMenuItemScript.ITEM_INVAGG_TYPE.RECIPE_MATERIAL:
 			name = GameDataManager.SearchSystemTextString ("memory_dome_tab_name", 2);
 			break;
-		case DefMenuItemScript.ITEM_INVAGG_TYPE.MEMORY_DOME_T:
+		case DefMenuItemScript.ITEM_INVAGG_TYPE.RECIPE_WEAPON:
 			name = GameDataManager.SearchSystemTextString ("memory_dome_tab_name", 3);
 			break;
-		case DefMenuItemScript.ITEM_INVAGG_TYPE.MEMORY_DOME_O:
+		case DefMenuItemScript.ITEM_INVAGG_TYPE.RECIPE_ARMOR:
 			name = GameDataManager.SearchSystemTextString ("memory_dome_tab_name", 4);
 			break;
-		case DefMenuItemScript.ITEM_INVAGG_TYPE.STORY_ITEM:
+		case DefMenuItemScript.ITEM_INVAGG_TYPE.QUEST:
 			name = GameDataManager.SearchSystemTextString ("itm_sta_info_other");
 			break;
 		}
@@ -702,7 +702,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 		MenuItemSeparator separator;
 		// The over header ignores the category name and count: it shows the shared over label,
 		// passes -1 for the count and uses its own background.
-		if ((_item_inv_type & DefMenuItemScript.ITEM_INVAGG_TYPE.BIT_OVER) != 0)
+		if ((_item_inv_type & DefMenuItemScript.ITEM_INVAGG_TYPE.OVER) != 0)
 		{
 			name = GameDataManager.SearchSystemTextString ("itm_sta_over");
 			separator = m_main.CreateSeparator (go, name, -1, "over_bg",_aggTypeTopIndex);

@@ -57,15 +57,15 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 		// item limit, no money. Only the first match decides which notice is shown later.
 		if (_info.m_shop_item_info.m_soldout)
 		{
-			buy_error = DefMenuItemScript.BUY_ERROR.NO_MORE;
+			buy_error = DefMenuItemScript.BUY_ERROR.SOLDOUT;
 		}
 		else if (PlayDataManager.InventoryStatus.GetInvCategoryCount(inv_ctgy) >= MenuUtil.GetPlayerInvCategoryMaxNum(inv_ctgy) && addable_num < _info.item_num)
 		{
-			buy_error = DefMenuItemScript.BUY_ERROR.INV_FULL;
+			buy_error = DefMenuItemScript.BUY_ERROR.BAG_FULL;
 		}
 		else if (addable_num < _info.item_num)
 		{
-			buy_error = DefMenuItemScript.BUY_ERROR.ENABLE_OVER;
+			buy_error = DefMenuItemScript.BUY_ERROR.ITEM_LIMIT;
 		}
 		else if (saleable_max == 0)
 		{
@@ -74,7 +74,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 		// An exchange shop stops at once when the item is sold out and never opens a selection
 		// dialog. A normal shop instead opens the dialog and shows the notice only after the
 		// player confirms.
-		if (this.m_main.IsExchangeShop() && buy_error == DefMenuItemScript.BUY_ERROR.NO_MORE)
+		if (this.m_main.IsExchangeShop() && buy_error == DefMenuItemScript.BUY_ERROR.SOLDOUT)
 		{
 			this.ResetTouchWaitWindow();
 			this.m_main.TouchWaitWindow.WinText.text = GameDataManager.SearchSystemTextString((!this.m_main.IsPieceShop()) ? "exchange_shop_win_no_more" : "memory_dome_win_no_more");
@@ -161,21 +161,21 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 		if (bBuy && buy_error != DefMenuItemScript.BUY_ERROR.NONE)
 		{
 			yield return this.m_main.StartCoroutine(this.m_main.ItemStatus.Hide(null));
-			if (buy_error == DefMenuItemScript.BUY_ERROR.NO_MORE)
+			if (buy_error == DefMenuItemScript.BUY_ERROR.SOLDOUT)
 			{
 				this.ResetTouchWaitWindow();
 				this.m_main.TouchWaitWindow.WinText.text = GameDataManager.SearchSystemTextString((!this.m_main.IsPieceShop()) ? "exchange_shop_win_no_more" : "memory_dome_win_no_more");
 				this.m_main.TouchWaitWindow.Win.transform.localPosition = DefMenuItemScript.SHOP_TOUCH_WAIT_CENTER_POSITION;
 				yield return this.m_main.StartCoroutine(this.m_main.TouchWaitWindow.Show());
 			}
-			else if (buy_error == DefMenuItemScript.BUY_ERROR.INV_FULL)
+			else if (buy_error == DefMenuItemScript.BUY_ERROR.BAG_FULL)
 			{
 				this.ResetTouchWaitWindow();
 				this.m_main.TouchWaitWindow.WinText.text = GameDataManager.SearchSystemTextString((!this.m_main.IsExchangeShop()) ? "shop_win_over" : "exchange_shop_win_over");
 				this.m_main.TouchWaitWindow.Win.transform.localPosition = DefMenuItemScript.SHOP_TOUCH_WAIT_CENTER_POSITION;
 				yield return this.m_main.StartCoroutine(this.m_main.TouchWaitWindow.Show());
 			}
-			else if (buy_error == DefMenuItemScript.BUY_ERROR.ENABLE_OVER)
+			else if (buy_error == DefMenuItemScript.BUY_ERROR.ITEM_LIMIT)
 			{
 				this.ResetTouchWaitWindow();
 				this.m_main.TouchWaitWindow.WinText.text = GameDataManager.SearchSystemTextString("shop_win_item_limit");
@@ -693,7 +693,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 		this.m_main.ItemStatus.OnErrorDiscardFunc = new Action(this.OnErrorDiscardFunc);
 		this.m_main.ItemStatus.OnErrorUseFunc = new Action(this.OnErrorUseFunc);
 		this.m_main.ItemStatus.OnShowFunc = new Action<bool>(this.OnShowFunc);
-		if (this.m_main.MenuMode == DefMenuItemScript.Mode.SHOP_BUY)
+		if (this.m_main.MenuMode == DefMenuItemScript.Mode.ShopBuy)
 		{
 			// Buying disables UI control before the coroutine starts, and PlayShopBuy turns it
 			// back on once its dialogs are ready.
@@ -702,7 +702,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 			ShopSaleIcon shopSaleIcon = node.GetComponentInChildren<ShopSaleIcon>();
 			this.m_main.StartCoroutine(this.PlayShopBuy(this.ItemInfo[idx], shopSaleIcon));
 		}
-		else if (this.m_main.MenuMode == DefMenuItemScript.Mode.SHOP_SELL)
+		else if (this.m_main.MenuMode == DefMenuItemScript.Mode.ShopSell)
 		{
 			this.FadePanelIn();
 			this.m_main.StartCoroutine(this.PlayShopSell(this.ItemInfo[idx]));
@@ -746,16 +746,16 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 			param.m_plus = inventory_data.item_lv;
 			INVENTORY_HANDLE zero = new INVENTORY_HANDLE(0);
 			param.SetupInventoryInfo(zero);
-			if (this.m_main.MenuMode == DefMenuItemScript.Mode.NORMAL)
+			if (this.m_main.MenuMode == DefMenuItemScript.Mode.Normal)
 			{
 				this.m_main.ItemStatus.SetupItem(param);
 				this.SetPartyUseButtonEnable();
 				this.m_main.SetDetailCancelButtonEnable(true, false);
 			}
-			else if (this.m_main.MenuMode == DefMenuItemScript.Mode.TIDY)
+			else if (this.m_main.MenuMode == DefMenuItemScript.Mode.Tidy)
 			{
 				// In tidy mode, details open only while an item is being selected.
-				if (this.m_main.TidyMode != DefMenuItemScript.TIDY_MODE.SELECT)
+				if (this.m_main.TidyMode != DefMenuItemScript.TIDY_MODE.ITEM_SELECT)
 				{
 					return true;
 				}
@@ -763,13 +763,13 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 				this.SetDivButtonEnable();
 				this.m_main.SetDetailCancelButtonEnable(true, false);
 			}
-			else if (this.m_main.MenuMode == DefMenuItemScript.Mode.DISCARD)
+			else if (this.m_main.MenuMode == DefMenuItemScript.Mode.Trash)
 			{
 				this.m_main.ItemStatus.OnDiscardFunc = new Action(this.OnDiscardFunc);
 				this.m_main.ItemStatus.SetupDiscard(param);
 				this.m_main.SetDetailCancelButtonEnable(true, false);
 			}
-			else if (this.m_main.MenuMode == DefMenuItemScript.Mode.PUT)
+			else if (this.m_main.MenuMode == DefMenuItemScript.Mode.BankPut)
 			{
 				// In put, take and recipe modes, an item that fails its check opens no details;
 				// the check methods handle any notice.
@@ -781,7 +781,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 				this.m_main.ItemStatus.SetupPut(param);
 				this.m_main.SetDetailCancelButtonEnable(true, false);
 			}
-			else if (this.m_main.MenuMode == DefMenuItemScript.Mode.TAKE)
+			else if (this.m_main.MenuMode == DefMenuItemScript.Mode.BankTake)
 			{
 				if (this.CheckTakeError(this.ItemInfo[idx]))
 				{
@@ -829,6 +829,6 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 
 	private bool IsConveyorEventOnClick()
 	{
-		return this.m_main.MenuMode != DefMenuItemScript.Mode.SHOP_BUY;
+		return this.m_main.MenuMode != DefMenuItemScript.Mode.ShopBuy;
 	}
 }

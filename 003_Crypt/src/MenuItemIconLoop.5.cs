@@ -59,9 +59,9 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 
         // Pickup happens only while swapping icons and while the grid is in SELECT. In TEMP, API
         // or API_ANIMATION a second drag never starts another pickup.
-        if (m_main.MenuMode == DefMenuItemScript.Mode.IconSwap)
+        if (m_main.MenuMode == DefMenuItemScript.Mode.Tidy)
         {
-            if (m_main.TidyMode == DefMenuItemScript.TIDY_MODE.SELECT)
+            if (m_main.TidyMode == DefMenuItemScript.TIDY_MODE.ITEM_SELECT)
             {
 
                 // The item must have config data, must be swappable and must have inventory data
@@ -139,7 +139,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
                     m_ReserveIgnoreClick = true;
 
                     // Temp Objectアイテムを取得したのでTempTidyにする
-                    m_main.SetTidyMode(DefMenuItemScript.TIDY_MODE.TEMP);
+                    m_main.SetTidyMode(DefMenuItemScript.TIDY_MODE.UNIT);
                 }
             }
             return true;
@@ -149,7 +149,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 
     private bool EventOnDragAction(Vector2 _delta)
     {
-        if (m_main.MenuMode == DefMenuItemScript.Mode.Check)
+        if (m_main.MenuMode == DefMenuItemScript.Mode.ShopBuy)
         {
             // In Check mode every shop icon on the conveyor is flagged as dragging, not only the
             // one under the finger.
@@ -217,13 +217,13 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
         m_main.RebuildCall(true);
 
         // 操作可能に変更
-        m_main.SetTidyMode(DefMenuItemScript.TIDY_MODE.SELECT);
+        m_main.SetTidyMode(DefMenuItemScript.TIDY_MODE.ITEM_SELECT);
     }
 
     private void RunUnit(MenuItemIconLoop.MENU_ITEM_INFO _dest, MenuItemIconLoop.MENU_ITEM_INFO _src)
     {
         // カード操作不能に変更
-        m_main.SetTidyMode(DefMenuItemScript.TIDY_MODE.API);
+        m_main.SetTidyMode(DefMenuItemScript.TIDY_MODE.MOVE);
 
         m_main.StartCoroutine(PlayUnit(_dest, _src));
     }
@@ -254,7 +254,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
         m_main.RebuildCall(true);
 
         // 操作可能に変更
-        m_main.SetTidyMode(DefMenuItemScript.TIDY_MODE.SELECT);
+        m_main.SetTidyMode(DefMenuItemScript.TIDY_MODE.ITEM_SELECT);
 
         // This pairs with the DisableUIControl in RunMove. Every path that disables UI control
         // must reach an enable like this one.
@@ -270,7 +270,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
         GameManager.DisableUIControl();
 
         // カード操作不能に変更
-        m_main.SetTidyMode(DefMenuItemScript.TIDY_MODE.API_ANIMATION);
+        m_main.SetTidyMode(DefMenuItemScript.TIDY_MODE.MOVE);
 
         if (IsCurrentTidyAnimationState() == true)
         {
@@ -351,7 +351,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
         m_main.RebuildCall(true);
 
         // 操作可能に変更
-        m_main.SetTidyMode(DefMenuItemScript.TIDY_MODE.SELECT);
+        m_main.SetTidyMode(DefMenuItemScript.TIDY_MODE.ITEM_SELECT);
 
         GameManager.EnableUIControl();
 
@@ -363,7 +363,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
         GameManager.DisableUIControl();
 
         // カード操作不能に変更
-        m_main.SetTidyMode(DefMenuItemScript.TIDY_MODE.API_ANIMATION);
+        m_main.SetTidyMode(DefMenuItemScript.TIDY_MODE.MOVE);
 
         m_main.StartCoroutine(PlayMoveCancel(_info, _object_index, _tempTidyPosition));
     }
@@ -634,7 +634,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
         m_main.RebuildCall(true);
 
         // 操作可能に変更
-        m_main.SetTidyMode(DefMenuItemScript.TIDY_MODE.SELECT);
+        m_main.SetTidyMode(DefMenuItemScript.TIDY_MODE.ITEM_SELECT);
 
         GameManager.EnableUIControl();
 
@@ -646,7 +646,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
         GameManager.DisableUIControl();
 
         // カード操作不能に変更
-        m_main.SetTidyMode(DefMenuItemScript.TIDY_MODE.API_ANIMATION);
+        m_main.SetTidyMode(DefMenuItemScript.TIDY_MODE.MOVE);
 
         m_main.StartCoroutine(PlaySwap(_dest_info, _src_info, _dest_object_index, _src_object_index));
     }
@@ -800,7 +800,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
         if (current_base_data == null)
         {
             // 予期しないケースなので、選択状態に強制復帰。
-            m_main.SetTidyMode(DefMenuItemScript.TIDY_MODE.SELECT);
+            m_main.SetTidyMode(DefMenuItemScript.TIDY_MODE.ITEM_SELECT);
             return;
         }
 
@@ -955,7 +955,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 
         // The reserved flag must be copied before MoveTempTidyObject runs, because the drop leaves
         // TEMP mode.
-        if (m_main.MenuMode == DefMenuItemScript.Mode.IconSwap && m_main.TidyMode == DefMenuItemScript.TIDY_MODE.TEMP)
+        if (m_main.MenuMode == DefMenuItemScript.Mode.Tidy && m_main.TidyMode == DefMenuItemScript.TIDY_MODE.UNIT)
         {
             m_IgnoreClick = m_ReserveIgnoreClick;
         }
@@ -963,7 +963,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
         // 指を放した時に、もしテンポラリがあった場合は配置を行って、Tidyに復帰
 
         // テンポラリを掴んでいることを確認するためにTidyMode == TEMP をチェック
-        if (m_main.MenuMode == DefMenuItemScript.Mode.IconSwap && m_main.TidyMode == DefMenuItemScript.TIDY_MODE.TEMP)
+        if (m_main.MenuMode == DefMenuItemScript.Mode.Tidy && m_main.TidyMode == DefMenuItemScript.TIDY_MODE.UNIT)
         {
             // 配置できる物はやる
             MoveTempTidyObject();

@@ -442,8 +442,8 @@ public partial class MenuItemIconLoop : MenuItemTabLoop {
 		} else {
 			// オリジナル装備解析は確認画面を出さず直接使用する
 			GDSItemConfig.BaseInfo base_info = GameDataManager.ItemConfig.SearchAll( m_CurrentItemInfo.item_id );
-			// Enchant items in the ITEM category are used at once, with no prompt.
-			if ( base_info != null && base_info.item_ctgy == (uint)GDSItemConfig.CATEGORY.ITEM && base_info.item_type == (uint)GDSItemConfig.ITEM_TYPE.ITEM_ENCHANT ) {
+			// Other consumables (equipment analysis) are used at once, with no prompt.
+			if ( base_info != null && base_info.item_ctgy == (uint)GDSItemConfig.CATEGORY.CONSUME && base_info.item_type == (uint)GDSItemConfig.TYPE.CONSUME_OTHER ) {
 				m_main.StartCoroutine( DirectUseItem() );
 			} else {
 				m_main.StartCoroutine( ShowUseItemQuestion() );
@@ -746,12 +746,12 @@ public partial class MenuItemIconLoop : MenuItemTabLoop {
 	}
 
 	/// <summary>
-	/// Returns false only for OK. An error without a text key still opens the window, keeping
+	/// Returns false only for NONE. An error without a text key still opens the window, keeping
 	/// whatever text it already had.
 	/// </summary>
 	public bool CheckRecipeError( MENU_ITEM_INFO _info ) {
 		DefMenuItemScript.RECIPE_ERROR recipeError = GetRecipeError( _info );
-		if ( recipeError == DefMenuItemScript.RECIPE_ERROR.OK ) {
+		if ( recipeError == DefMenuItemScript.RECIPE_ERROR.NONE ) {
 			return false;
 		}
 		ResetTouchWaitWindow();
@@ -781,7 +781,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop {
 		case DefMenuItemScript.RECIPE_ERROR.DISABLE_PRESENT:
 			text = "itm_recipe_error_disable_present";
 			break;
-		case DefMenuItemScript.RECIPE_ERROR.OTHER_JOB:
+		case DefMenuItemScript.RECIPE_ERROR.OTHER_JOB_EQUIP:
 			text = "itm_recipe_error_other_job";
 			break;
 		default:

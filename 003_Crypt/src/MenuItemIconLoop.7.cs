@@ -509,7 +509,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 		int selectNum = 1;
 
 		//ギフトの場合はアイテム数を聞く
-		if( m_main.MenuMode == DefMenuItemScript.Mode.Present )
+		if( m_main.MenuMode == DefMenuItemScript.Mode.PresentSelect )
 		{
 			MenuNumSelect.NUM_SELECT_PARAM	numSelectParam = new MenuNumSelect.NUM_SELECT_PARAM();
 
@@ -544,11 +544,11 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 
 				// Weapons and armor are sent as equipment and everything else as a consumable; the
 				// unused record stays as a fresh default.
-				Net.ApiCommonData.ItemKind	item_kind = ( base_info.item_ctgy == ( uint )GameDataCommon.HOLD_ITEM_CATEGORY.WEAPON || base_info.item_ctgy == ( uint )GameDataCommon.HOLD_ITEM_CATEGORY.ARMOR ) ? Net.ApiCommonData.ItemKind.EQUIP : Net.ApiCommonData.ItemKind.CONSUME;
+				Net.ApiCommonData.ItemKind	item_kind = ( base_info.item_ctgy == ( uint )GDSItemConfig.CATEGORY.WEAPON || base_info.item_ctgy == ( uint )GDSItemConfig.CATEGORY.ARMOR ) ? Net.ApiCommonData.ItemKind.Equipment : Net.ApiCommonData.ItemKind.Consumption;
 				ApiCommonData.ItemConsume	item_consume = new Net.ApiCommonData.ItemConsume();
 				ApiCommonData.ItemEquip		item_equip = new Net.ApiCommonData.ItemEquip();
 
-				if( item_kind == ApiCommonData.ItemKind.EQUIP )
+				if( item_kind == ApiCommonData.ItemKind.Equipment )
 				{
 					GDDInventoryStatus.EquipData	eq_data = PlayDataManager.InventoryStatus.GetEquipData( _info.m_inventory_data.handle );
 
@@ -583,7 +583,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 						{
 							// The skill list ends at the first NONE entry; later slots are not
 							// read.
-							if( eq_data.eskill_list[i].type == ( uint )GameDataCommon.ESKILL.NONE)
+							if( eq_data.eskill_list[i].IsNull )
 							{
 								break;
 							}
@@ -659,7 +659,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 		// アイテム情報を先に消す.
 		yield return m_main.StartCoroutine( m_main.ItemStatus.Hide( null ) );
 
-		if( m_main.MenuMode == DefMenuItemScript.Mode.Present )
+		if( m_main.MenuMode == DefMenuItemScript.Mode.PresentSelect )
 		{
 			// プレゼント処理.
 			SoundUtil.PlaySE( "se_itm_present_select", 1.0f );
@@ -924,14 +924,14 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 	{
 		switch( m_main.MenuMode )
 		{
-		case DefMenuItemScript.Mode.Bank:
-			m_main.SetMode( DefMenuItemScript.Mode.AdjBank, false );
+		case DefMenuItemScript.Mode.BankPut:
+			m_main.SetMode( DefMenuItemScript.Mode.BankTake, false );
 			break ;
-		case DefMenuItemScript.Mode.AdjBank:
-			m_main.SetMode( DefMenuItemScript.Mode.Bank, false );
+		case DefMenuItemScript.Mode.BankTake:
+			m_main.SetMode( DefMenuItemScript.Mode.BankPut, false );
 			break ;
 		default:
-			m_main.SetMode( DefMenuItemScript.Mode.AdjBank, false );
+			m_main.SetMode( DefMenuItemScript.Mode.BankTake, false );
 			break ;
 		}
 	}
@@ -993,7 +993,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 	private bool IsTidyItemSelect()
 	{
 		if( m_main.MenuMode == DefMenuItemScript.Mode.Tidy
-		&&	m_main.TidyMode == DefMenuItemScript.TIDY_MODE.Select )
+		&&	m_main.TidyMode == DefMenuItemScript.TIDY_MODE.ITEM_SELECT )
 		{
 			return( true );
 		}

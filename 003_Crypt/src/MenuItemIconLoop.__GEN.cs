@@ -23,7 +23,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 		}
 		MenuUtil.StopColorAnimation( m_main.TabSet.m_Tabs[0].m_Icon.gameObject );
 
-		if ( m_main.MenuMode == DefMenuItemScript.Mode.ITEM_BAG )
+		if ( m_main.MenuMode == DefMenuItemScript.Mode.BankPut )
 		{
 			int bank_item_max_num = MenuUtil.GetPlayerInvCategoryMaxNum( GDDInventoryStatus.INV_CATEGORY.BANK_NORMAL );
 			int bank_equip_max_num = MenuUtil.GetPlayerInvCategoryMaxNum( GDDInventoryStatus.INV_CATEGORY.BANK_EQUIP );
@@ -41,12 +41,12 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 			int max_item = 0;
 			int max_equip = 0;
 			DefMenuItemScript.ITEM_INVAGG_TYPE[] agg_type_item_table = 
-			{ DefMenuItemScript.ITEM_INVAGG_TYPE.NORMAL,
+			{ DefMenuItemScript.ITEM_INVAGG_TYPE.RECOVER,
 			  DefMenuItemScript.ITEM_INVAGG_TYPE.OVER,
 			};
 			DefMenuItemScript.ITEM_INVAGG_TYPE[] agg_type_equip_table =
-			{ DefMenuItemScript.ITEM_INVAGG_TYPE.EQUIP_WEAPON,
-			  DefMenuItemScript.ITEM_INVAGG_TYPE.EQUIP_ARMOR,
+			{ DefMenuItemScript.ITEM_INVAGG_TYPE.WEAPON,
+			  DefMenuItemScript.ITEM_INVAGG_TYPE.ARMOR,
 			};
 			
 			for ( i = 0 ; i < agg_type_item_table.Length ; i++ )
@@ -131,12 +131,12 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 			m_main.SetEquipNum( max_equip + equip_over_num, equip_max_num, ( is_over_equip_display ) || ( max_equip >= equip_max_num ) );
 		}
 		
-		if ( m_main.MenuMode == DefMenuItemScript.Mode.ITEM_BANK )
+		if ( m_main.MenuMode == DefMenuItemScript.Mode.BankTake )
 		{
 			if ( m_main.BankWindow != null ) m_main.BankWindow.UpdateBankMode();
 		}
 		else
-		if ( m_main.MenuMode == DefMenuItemScript.Mode.ITEM_BAG )
+		if ( m_main.MenuMode == DefMenuItemScript.Mode.BankPut )
 		{
 			if ( m_main.BankWindow != null ) m_main.BankWindow.UpdateBagMode();
 		}
@@ -154,11 +154,11 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 		
 		
 		// These aggregate types always have sorting off, whatever the item count.
-		if ( m_item_agg_type == DefMenuItemScript.ITEM_INVAGG_TYPE.NORMAL_EQUIP_STORE_BACKUP ||
-			 m_item_agg_type == DefMenuItemScript.ITEM_INVAGG_TYPE.SHOP_PIECE               ||
-			 m_item_agg_type == DefMenuItemScript.ITEM_INVAGG_TYPE.BANK_BACKUP              ||
-			 m_item_agg_type == DefMenuItemScript.ITEM_INVAGG_TYPE.SHOP_FIGURE              ||
-			 m_item_agg_type == DefMenuItemScript.ITEM_INVAGG_TYPE.SHOP_EXCHANGE )
+		if ( m_item_agg_type == DefMenuItemScript.ITEM_INVAGG_TYPE.BANK ||
+			 m_item_agg_type == DefMenuItemScript.ITEM_INVAGG_TYPE.BANK               ||
+			 m_item_agg_type == DefMenuItemScript.ITEM_INVAGG_TYPE.BANK              ||
+			 m_item_agg_type == DefMenuItemScript.ITEM_INVAGG_TYPE.BANK              ||
+			 m_item_agg_type == DefMenuItemScript.ITEM_INVAGG_TYPE.BANK )
 		{
 			MenuUtil.ButtonAction( m_main.SortButton, false );
 		}
@@ -250,7 +250,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 	
 	private void RemoveIcon( int idx, Transform _trns )
 	{
-		if ( m_main.MenuMode == DefMenuItemScript.Mode.SHOP )
+		if ( m_main.MenuMode == DefMenuItemScript.Mode.ShopBuy )
 		{
 			for ( int i = 0; i < _trns.childCount; ++i )
 			{
@@ -273,7 +273,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 		// The conveyor may ask for slots outside ItemInfo; those stay empty.
 		if (idx < 0 || idx >= ItemInfo.Length) return;
 		
-		if ( m_main.MenuMode == DefMenuItemScript.Mode.SHOP )
+		if ( m_main.MenuMode == DefMenuItemScript.Mode.ShopBuy )
 		{
 			ShopSaleIcon obj = Object.Instantiate( m_main.ShopSaleIconPrefab ) as ShopSaleIcon;
 			obj.gameObject.SetActive( true );
@@ -316,7 +316,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 				{
 					if (recipe_info != null)
 					{
-						GDSItemConfig.EquipInfo equip_info = GameDataManager.ItemConfig.SearchEquip(recipe_info.TargetID, GameDataCommon.JOB.BATTLER);
+						GDSItemConfig.EquipInfo equip_info = GameDataManager.ItemConfig.SearchEquip(recipe_info.TargetID, GameDataCommon.JOB.NONE);
 						if (equip_info != null)
 						{
 							MenuUtil.SetupMenuItemLabel(obj.NameLabel, equip_info);
@@ -408,7 +408,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 				// 点滅(コピー)
 				{
 					TweenColor trg = win.WinSprite.gameObject.GetComponent<TweenColor>();
-					TweenColor src = m_main.TabSet.GetActiveTab().m_Icon.GetComponent<TweenColor>();
+					TweenColor src = m_main.TabSet.ActiveTab.m_Icon.GetComponent<TweenColor>();
 
 					// Every tab and every icon tween is reset and restarted together so all blinks
 					// stay in phase with each other when a new icon appears.

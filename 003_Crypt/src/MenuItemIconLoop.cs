@@ -60,12 +60,12 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
             case GDSItemConfig.CATEGORY.CONSUME:
                 switch (_item_type)
                 {
-                    case GDSItemConfig.TYPE.CHARGE: return DefMenuItemScript.SORT_CATEGORY.COOK;
-                    case GDSItemConfig.TYPE.MASHROOM: return DefMenuItemScript.SORT_CATEGORY.MUSH;
+                    case GDSItemConfig.TYPE.CHARGE: return DefMenuItemScript.SORT_CATEGORY.CHARGE;
+                    case GDSItemConfig.TYPE.MASHROOM: return DefMenuItemScript.SORT_CATEGORY.MASHROOM;
                     case GDSItemConfig.TYPE.PRESENT: return DefMenuItemScript.SORT_CATEGORY.PRESENT;
-                    case GDSItemConfig.TYPE.MAGIC_SHINE: return DefMenuItemScript.SORT_CATEGORY.MAGIC;
-                    case GDSItemConfig.TYPE.CONSUME_QUEST: return DefMenuItemScript.SORT_CATEGORY.QUEST;
-                    case GDSItemConfig.TYPE.MATERIAL_OTHER: return DefMenuItemScript.SORT_CATEGORY.MATERIAL;
+                    case GDSItemConfig.TYPE.MAGIC_SHINE: return DefMenuItemScript.SORT_CATEGORY.MAGIC_SHINE;
+                    case GDSItemConfig.TYPE.CONSUME_QUEST: return DefMenuItemScript.SORT_CATEGORY.STORY_QUEST;
+                    case GDSItemConfig.TYPE.MATERIAL_OTHER: return DefMenuItemScript.SORT_CATEGORY.MATERIAL_OTHER;
                     default: break;
                 }
                 break;
@@ -79,20 +79,20 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
                     return (DefMenuItemScript.SORT_CATEGORY)((Int32)_item_type * 1000 + _no * 100 + _variation);
                 } else if (_item_type == GDSItemConfig.TYPE.CONSUME_QUEST) {
                     // ペンスイオーブはWEAPONですがクエスト品なので
-                    return DefMenuItemScript.SORT_CATEGORY.KAGI;
+                    return DefMenuItemScript.SORT_CATEGORY.KEY;
                 }
                 else if ( _item_type == GDSItemConfig.TYPE.MAGIC_SHINE ) {
-                    return DefMenuItemScript.SORT_CATEGORY.TREASURE_MAGIC;
+                    return DefMenuItemScript.SORT_CATEGORY.MAGIC_SHINE;
                 }
                 // Any other weapon type maps to type*1000, which keeps weapon types apart from the
                 // small plain enum values returned for the other categories.
                 return (DefMenuItemScript.SORT_CATEGORY)((Int32)_item_type * 1000);
             case GDSItemConfig.CATEGORY.ARMOR:
                 switch (_item_type) {
-                    case GDSItemConfig.TYPE.MAGIC_SHINE: return DefMenuItemScript.SORT_CATEGORY.TREASURE_MAGIC;
-                    case GDSItemConfig.TYPE.CONSUME_QUEST: return DefMenuItemScript.SORT_CATEGORY.KAGI;
-                    case GDSItemConfig.TYPE.MATERIAL_OTHER: return DefMenuItemScript.SORT_CATEGORY.AMULET;
-                    case GDSItemConfig.TYPE.AXE: return DefMenuItemScript.SORT_CATEGORY.ARASHIKO;
+                    case GDSItemConfig.TYPE.MAGIC_SHINE: return DefMenuItemScript.SORT_CATEGORY.MAGIC_SHINE;
+                    case GDSItemConfig.TYPE.CONSUME_QUEST: return DefMenuItemScript.SORT_CATEGORY.KEY;
+                    case GDSItemConfig.TYPE.MATERIAL_OTHER: return DefMenuItemScript.SORT_CATEGORY.BODYSET;
+                    case GDSItemConfig.TYPE.AXE: return DefMenuItemScript.SORT_CATEGORY.NECK_UNDER;
                     default: break;
                 }
                 break;
@@ -131,15 +131,15 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
                     }
                     Int32 weapon_type = (Int32)_item_type;
                     if (_item_type == GDSItemConfig.TYPE.CHARGE) {
-                        weapon_type = (Int32)DefMenuItemScript.SORT_CATEGORY.COOK;
+                        weapon_type = (Int32)DefMenuItemScript.SORT_CATEGORY.CHARGE;
                     } else if (_item_type == GDSItemConfig.TYPE.MASHROOM) {
-                        weapon_type = (Int32)DefMenuItemScript.SORT_CATEGORY.MUSH;
+                        weapon_type = (Int32)DefMenuItemScript.SORT_CATEGORY.MASHROOM;
                     } else {
-                        weapon_type = (Int32)DefMenuItemScript.SORT_CATEGORY.WEAPON;
+                        weapon_type = (Int32)DefMenuItemScript.SORT_CATEGORY.MINE;
                     }
                     // Packs the key as ((group*1000 + order) * 10000) + (9999 - param), so a
                     // higher equip param gives a smaller value and sorts first within a group.
-                    // Weapon groups always fall into COOK, MUSH or WEAPON; for other types the
+                    // Weapon groups always fall into CHARGE, MASHROOM or MINE; for other types the
                     // type value computed above is overwritten.
                     return ((weapon_type * 1000 + wonderful_order) * 10000 + (9999 - (Int32)_equip_param));
                 }
@@ -226,7 +226,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
             SetPartyUseButtonEnable();
         }
 
-        if( m_main.MenuMode == DefMenuItemScript.Mode.SHOP_BUY )
+        if( m_main.MenuMode == DefMenuItemScript.Mode.ShopBuy )
         {
             MenuCommonConveyorNode [] conveyor_node_set =
                     m_main.DragConveyor.GetComponentsInChildren<MenuCommonConveyorNode>();
@@ -294,15 +294,15 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 		if( DiscardState != DISCARD_STATE.NONE )
 			return;
         // In chara or card equip tidy mode, back is not handled here at all.
-        if (m_main.TidyMode == DefMenuItemScript.TIDY_MODE.CHARA_EQUIP || m_main.TidyMode == DefMenuItemScript.TIDY_MODE.CARD_EQUIP) {
+        if (m_main.TidyMode == DefMenuItemScript.TIDY_MODE.MOVE || m_main.TidyMode == DefMenuItemScript.TIDY_MODE.MOVE) {
             return;
         }
-        if (m_main.MenuMode == DefMenuItemScript.Mode.SHOP_BUY || m_main.MenuMode == DefMenuItemScript.Mode.SHOP_SELL) {
+        if (m_main.MenuMode == DefMenuItemScript.Mode.ShopBuy || m_main.MenuMode == DefMenuItemScript.Mode.ShopSell) {
             // When _windowOut is true the caller is already closing the window, so the menu end is
             // not started a second time.
             if (!_windowOut) m_main.StartCoroutine(m_main.EndItemMenu());
         }
-        else if (m_main.MenuMode == DefMenuItemScript.Mode.BANK_PUT || m_main.MenuMode == DefMenuItemScript.Mode.BANK_TAKE) {
+        else if (m_main.MenuMode == DefMenuItemScript.Mode.BankPut || m_main.MenuMode == DefMenuItemScript.Mode.BankTake) {
             // In bank modes back first closes an open item status, and only then leaves the menu.
             if (m_main.ItemStatus.IsVisible) {
                 m_main.StartCoroutine(CloseItemStatus());
@@ -325,14 +325,14 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
                 return;
             }
 
-            if (m_main.MenuMode == DefMenuItemScript.Mode.NORMAL_SELECT) {
+            if (m_main.MenuMode == DefMenuItemScript.Mode.Normal) {
                 if (m_main.ItemStatus.IsVisible)
                 {
                     m_main.StartCoroutine(CloseItemStatus());
                     return;
                 }
             }
-            if(m_main.MenuMode == DefMenuItemScript.Mode.ITEM_SELECT )
+            if(m_main.MenuMode == DefMenuItemScript.Mode.RecipeMaterialSelect )
             {
                 if( m_main.ItemStatus.IsVisible )
                 {
@@ -463,19 +463,19 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
     {
         string str = String.Empty;
         switch (_sortType) {
-            case DefMenuItemScript.SORT_TYPE.GET:
+            case DefMenuItemScript.SORT_TYPE.SORT_SET:
                 str = GameDataManager.SearchSystemTextString("itm_btn_sort_list", 3);
                 break;
-            case DefMenuItemScript.SORT_TYPE.WEAPON:
+            case DefMenuItemScript.SORT_TYPE.SORT_STRENGTH:
                 str = GameDataManager.SearchSystemTextString("itm_btn_sort_list", 2);
                 break;
-            case DefMenuItemScript.SORT_TYPE.CATEGORY:
+            case DefMenuItemScript.SORT_TYPE.SORT_CATEGORY:
                 str = GameDataManager.SearchSystemTextString("itm_btn_sort_list", 4);
                 break;
-            case  DefMenuItemScript.SORT_TYPE.HIGH:
+            case  DefMenuItemScript.SORT_TYPE.PRICE_HIGH:
                 str = GameDataManager.SearchSystemTextString("shop_sort_price_high");
                 break;
-            case DefMenuItemScript.SORT_TYPE.LOW:
+            case DefMenuItemScript.SORT_TYPE.PRICE_LOW:
                 str = GameDataManager.SearchSystemTextString("shop_sort_price_low");
                 break;
         }
@@ -498,23 +498,23 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
         // entries used.
         var typeNum = 0;
         if (IsEquipItemAggType()) {
-            m_main.SortTypeSet[typeNum++] = DefMenuItemScript.SORT_TYPE.GET;
-            m_main.SortTypeSet[typeNum++] = DefMenuItemScript.SORT_TYPE.WEAPON;
+            m_main.SortTypeSet[typeNum++] = DefMenuItemScript.SORT_TYPE.SORT_SET;
+            m_main.SortTypeSet[typeNum++] = DefMenuItemScript.SORT_TYPE.SORT_STRENGTH;
 
             switch (this.m_item_agg_type)
             {
-                case DefMenuItemScript.ITEM_INVAGG_TYPE.ITEM_BOX:
-                case DefMenuItemScript.ITEM_INVAGG_TYPE.WEAPON_ITEM:
-                case DefMenuItemScript.ITEM_INVAGG_TYPE.ARMOR_ITEM:
-                    m_main.SortTypeSet[typeNum++] = DefMenuItemScript.SORT_TYPE.CATEGORY; break;
+                case DefMenuItemScript.ITEM_INVAGG_TYPE.ALL:
+                case DefMenuItemScript.ITEM_INVAGG_TYPE.WEAPON:
+                case DefMenuItemScript.ITEM_INVAGG_TYPE.ARMOR:
+                    m_main.SortTypeSet[typeNum++] = DefMenuItemScript.SORT_TYPE.SORT_CATEGORY; break;
             }
         } else {
-            m_main.SortTypeSet[typeNum++] = DefMenuItemScript.SORT_TYPE.GET;
+            m_main.SortTypeSet[typeNum++] = DefMenuItemScript.SORT_TYPE.SORT_SET;
         }
-        if( m_main.MenuMode == DefMenuItemScript.Mode.SHOP_BUY )
+        if( m_main.MenuMode == DefMenuItemScript.Mode.ShopBuy )
         {
-            this.m_main.SortTypeSet[typeNum++] = DefMenuItemScript.SORT_TYPE.HIGH;
-            this.m_main.SortTypeSet[typeNum++] = DefMenuItemScript.SORT_TYPE.LOW;
+            this.m_main.SortTypeSet[typeNum++] = DefMenuItemScript.SORT_TYPE.PRICE_HIGH;
+            this.m_main.SortTypeSet[typeNum++] = DefMenuItemScript.SORT_TYPE.PRICE_LOW;
         }
         // With only one sort option there is nothing to choose, so it is applied directly and no
         // window is shown.
@@ -580,7 +580,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 
     private bool IsBankBagExtend()
     {
-        if (m_main.MenuMode == DefMenuItemScript.Mode.BANK_TAKE)
+        if (m_main.MenuMode == DefMenuItemScript.Mode.BankTake)
         {
             return true;
         }
@@ -627,15 +627,16 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
         UInt32 equip_extend_count = 0;
         // Counts are how many purchases have been made, which is the stored extension amount
         // divided by the step. For example, an extension of 30 with a step of 10 gives 3. When the
-        // step is zero both counts stay 0 and the division is skipped.
+        // step is zero both counts stay 0 and the division is skipped. The extensions are kept as
+        // bag consume, bag equip, bank consume, bank equip.
         if (GameDataManager.OutSideParam.Param.bag_extend_num != 0) {
             if (!is_bank) {
-                normal_extend_count = PlayDataManager.PlayerData.BagExtendInfo.extend[(int)DefMenuItemScript.BAG_EXTEND_INDEX.CONSUME]/(uint)GameDataManager.OutSideParam.Param.bag_extend_num;
-                equip_extend_count = PlayDataManager.PlayerData.BagExtendInfo.extend[(int)DefMenuItemScript.BAG_EXTEND_INDEX.EQUIP]/(uint)GameDataManager.OutSideParam.Param.bag_extend_num;
+                normal_extend_count = PlayDataManager.PlayerData.BagExtendInfo.extend[0]/(uint)GameDataManager.OutSideParam.Param.bag_extend_num;
+                equip_extend_count = PlayDataManager.PlayerData.BagExtendInfo.extend[1]/(uint)GameDataManager.OutSideParam.Param.bag_extend_num;
             }
             else {
-                normal_extend_count = PlayDataManager.PlayerData.BagExtendInfo.extend[(int)DefMenuItemScript.BAG_EXTEND_INDEX.BANK_CONSUME]/(uint)GameDataManager.OutSideParam.Param.bag_extend_num;
-                equip_extend_count = PlayDataManager.PlayerData.BagExtendInfo.extend[(int)DefMenuItemScript.BAG_EXTEND_INDEX.BANK_EQUIP]/(uint)GameDataManager.OutSideParam.Param.bag_extend_num;
+                normal_extend_count = PlayDataManager.PlayerData.BagExtendInfo.extend[2]/(uint)GameDataManager.OutSideParam.Param.bag_extend_num;
+                equip_extend_count = PlayDataManager.PlayerData.BagExtendInfo.extend[3]/(uint)GameDataManager.OutSideParam.Param.bag_extend_num;
             }
         }
         // A button is enabled only if the player can afford one purchase and that bag has not

@@ -442,7 +442,7 @@ public class MenuItemList : MonoBehaviour
 	/// </summary>
 	public static ItemGroup[] CollectRareRank(uint[] _item_list)
 	{
-		// Prize ids are split by rarity into four groups. Items whose rank is none of SS, S, A or
+		// Prize ids are split by rarity (rare_rank 4 SS, 3 S, 2 A, 1 B) into four groups. Items whose rank is none of SS, S, A or
 		// B, and ids with no item entry, are not listed.
 		List<GDSItemConfig.BaseInfo> list_ex = new List<GDSItemConfig.BaseInfo>();
 		List<GDSItemConfig.BaseInfo> list_s  = new List<GDSItemConfig.BaseInfo>();
@@ -457,10 +457,10 @@ public class MenuItemList : MonoBehaviour
 
 			switch(item_info.rare_rank)
 			{
-			case(byte)GDSItemConfig.RANK.SS: list_ex.Add(item_info); break;
-			case(byte)GDSItemConfig.RANK.S:  list_s.Add(item_info); break;
-			case(byte)GDSItemConfig.RANK.A:  list_a.Add(item_info); break;
-			case(byte)GDSItemConfig.RANK.B:  list_b.Add(item_info); break;
+			case 4: list_ex.Add(item_info); break;
+			case 3: list_s.Add(item_info); break;
+			case 2: list_a.Add(item_info); break;
+			case 1: list_b.Add(item_info); break;
 			}
 		}
 

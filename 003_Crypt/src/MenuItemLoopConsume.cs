@@ -11,7 +11,7 @@ public class MenuItemLoopConsume : MenuItemIconLoop
 	public override void	OnSetup()
 	{
 		// Sets the category before base setup, which may read it.
-		m_item_agg_type	= DefMenuItemScript.ITEM_INVAGG_TYPE.CONSUME;
+		m_item_agg_type	= DefMenuItemScript.ITEM_INVAGG_TYPE.RECOVER;
 		base.OnSetup();
 	}
 }

@@ -17,7 +17,7 @@ public class MenuItemScript : MainMenuBase
 
   public DefMenuItemScript.SORT_TYPE[] SortTypeSet = new DefMenuItemScript.SORT_TYPE[5];
 
-  public DefMenuItemScript.TIDY_MODE m_TidyMode = DefMenuItemScript.TIDY_MODE.NORMAL;
+  public DefMenuItemScript.TIDY_MODE m_TidyMode = DefMenuItemScript.TIDY_MODE.NONE;
   public DefMenuItemScript.TIDY_MODE TidyMode
   {
     get { return m_TidyMode; }
@@ -316,7 +316,7 @@ public class MenuItemScript : MainMenuBase
       }
       // In Babel reorganize selection the window also gets the hierarchy tag from
       // MenuLayerManager.
-      if( MenuMode == DefMenuItemScript.Mode.SELECT_BABEL_REORGANIZE ) {
+      if( MenuMode == DefMenuItemScript.Mode.QuestProductSelect ) {
         MenuLayerManager.SetTagInHierarchy( obj );
       }
       m_YesNoWindow = obj.GetComponent< MenuYesNoWindow >();
@@ -563,7 +563,7 @@ public class MenuItemScript : MainMenuBase
     // In an exchange shop, the tabs come from ShopAllInvaggList instead of the fixed categories.
     // Tab 0 is always ALL, and list entry i goes to tab i + 1.
     if( IsExchangeShop() ){
-      m_controller.AddLoop( (int)DefMenuItemScript.LoopIndex.ALL, m_loop_all );
+      m_controller.AddLoop( (int)DefMenuItemScript.LoopIndex.All, m_loop_all );
       
       for( int i = 0; i < ShopAllInvaggList.Length; ++i ) {
         int IndexNo = i + 1;
@@ -575,10 +575,10 @@ public class MenuItemScript : MainMenuBase
           break;
           
         // An INIT entry gets no loop. Its tab still gets a caption in the loop below.
-        case DefMenuItemScript.ITEM_INVAGG_TYPE.INIT:
+        case DefMenuItemScript.ITEM_INVAGG_TYPE.NONE:
           break;
           
-        case DefMenuItemScript.ITEM_INVAGG_TYPE.CONSUME:
+        case DefMenuItemScript.ITEM_INVAGG_TYPE.RECOVER:
           m_controller.AddLoop( IndexNo, m_loop_consume ); 
           break;
           
@@ -629,13 +629,13 @@ public class MenuItemScript : MainMenuBase
       // Tabs after the last used one are locked and hidden. For example, with 5 list entries, tabs
       // 1 to 5 are used and tabs 6 up to NUM − 1 are switched off. This assumes the list has fewer
       // than NUM entries. Otherwise tab i + 1 in the caption loop below would go out of range.
-      for( int i = ItemLimit + 1; i < (int)DefMenuItemScript.LoopIndex.NUM; ++i ) {
+      for( int i = ItemLimit + 1; i < (int)DefMenuItemScript.LoopIndex.Num; ++i ) {
         m_TabSet.m_Tabs[ i ].Lock = true;
         m_TabNullSet[ i ].gameObject.SetActive( false );
       }
 
       // タブ名表示
-      m_TabSet.m_Tabs[ (int)DefMenuItemScript.LoopIndex.ALL ].m_Text.text
+      m_TabSet.m_Tabs[ (int)DefMenuItemScript.LoopIndex.All ].m_Text.text
         = GameDataManager.SearchSystemTextString( "memory_dome_tab_name" , 0);
 
       for( int i = 0; i < m_ShopAllInvaggList.Length; ++i ) {
@@ -645,19 +645,19 @@ public class MenuItemScript : MainMenuBase
     else {
       // The normal layout has six fixed tabs. In BUY mode, the important tab shows the shop's
       // important list instead of the player's important items.
-      m_controller.AddLoop( (int)DefMenuItemScript.LoopIndex.ALL, m_loop_all );
-      m_controller.AddLoop( (int)DefMenuItemScript.LoopIndex.CONSUME, m_loop_consume );
-      m_controller.AddLoop( (int)DefMenuItemScript.LoopIndex.MATERIAL, m_loop_material );
-      m_controller.AddLoop( (int)DefMenuItemScript.LoopIndex.WEAPON, m_loop_weapon );
-      m_controller.AddLoop( (int)DefMenuItemScript.LoopIndex.ARMOR, m_loop_armor );
+      m_controller.AddLoop( (int)DefMenuItemScript.LoopIndex.All, m_loop_all );
+      m_controller.AddLoop( (int)DefMenuItemScript.LoopIndex.Consume, m_loop_consume );
+      m_controller.AddLoop( (int)DefMenuItemScript.LoopIndex.Material, m_loop_material );
+      m_controller.AddLoop( (int)DefMenuItemScript.LoopIndex.Weapon, m_loop_weapon );
+      m_controller.AddLoop( (int)DefMenuItemScript.LoopIndex.Armor, m_loop_armor );
 
-      if( MenuMode == DefMenuItemScript.Mode.BUY ){
-        m_controller.AddLoop( (int)DefMenuItemScript.LoopIndex.IMPORTANT, m_loop_shop_important );
+      if( MenuMode == DefMenuItemScript.Mode.ShopBuy ){
+        m_controller.AddLoop( (int)DefMenuItemScript.LoopIndex.Important, m_loop_shop_important );
       } else {
-        m_controller.AddLoop( (int)DefMenuItemScript.LoopIndex.IMPORTANT, m_loop_important );
+        m_controller.AddLoop( (int)DefMenuItemScript.LoopIndex.Important, m_loop_important );
       }
     
-      for( int i = 0; i < (int)DefMenuItemScript.LoopIndex.NUM; ++i ) {
+      for( int i = 0; i < (int)DefMenuItemScript.LoopIndex.Num; ++i ) {
         string Key = "itm_tab_name";
       
         m_TabSet.m_Tabs[ i ].m_Text.text = GameDataManager.SearchSystemTextString( Key , i );
@@ -666,12 +666,12 @@ public class MenuItemScript : MainMenuBase
 
     // Tabs 0 to 5 carry their own index as a parameter, and that index matches the loop index
     // given to AddLoop. In an exchange shop, tabs beyond 5 get no parameter here.
-    m_TabSet.m_Tabs[ (int)DefMenuItemScript.LoopIndex.ALL ].m_Param = (int)DefMenuItemScript.LoopIndex.ALL;
-    m_TabSet.m_Tabs[ (int)DefMenuItemScript.LoopIndex.CONSUME ].m_Param = (int)DefMenuItemScript.LoopIndex.CONSUME;
-    m_TabSet.m_Tabs[ (int)DefMenuItemScript.LoopIndex.MATERIAL ].m_Param = (int)DefMenuItemScript.LoopIndex.MATERIAL;
-    m_TabSet.m_Tabs[ (int)DefMenuItemScript.LoopIndex.WEAPON ].m_Param = (int)DefMenuItemScript.LoopIndex.WEAPON;
-    m_TabSet.m_Tabs[ (int)DefMenuItemScript.LoopIndex.ARMOR ].m_Param = (int)DefMenuItemScript.LoopIndex.ARMOR;
-    m_TabSet.m_Tabs[ (int)DefMenuItemScript.LoopIndex.IMPORTANT ].m_Param = (int)DefMenuItemScript.LoopIndex.IMPORTANT;
+    m_TabSet.m_Tabs[ (int)DefMenuItemScript.LoopIndex.All ].m_Param = (int)DefMenuItemScript.LoopIndex.All;
+    m_TabSet.m_Tabs[ (int)DefMenuItemScript.LoopIndex.Consume ].m_Param = (int)DefMenuItemScript.LoopIndex.Consume;
+    m_TabSet.m_Tabs[ (int)DefMenuItemScript.LoopIndex.Material ].m_Param = (int)DefMenuItemScript.LoopIndex.Material;
+    m_TabSet.m_Tabs[ (int)DefMenuItemScript.LoopIndex.Weapon ].m_Param = (int)DefMenuItemScript.LoopIndex.Weapon;
+    m_TabSet.m_Tabs[ (int)DefMenuItemScript.LoopIndex.Armor ].m_Param = (int)DefMenuItemScript.LoopIndex.Armor;
+    m_TabSet.m_Tabs[ (int)DefMenuItemScript.LoopIndex.Important ].m_Param = (int)DefMenuItemScript.LoopIndex.Important;
 
     // The quest items are added and hidden before the loops are set up and the first tab is built,
     // so the first listing already includes them.
@@ -680,46 +680,46 @@ public class MenuItemScript : MainMenuBase
 
     // Giving and present selection cannot use the important tab. It is locked, dimmed and made
     // unclickable.
-    if( MenuMode == DefMenuItemScript.Mode.GIVE || IsPresentMode() ) {
-      m_TabSet.m_Tabs[ (int)DefMenuItemScript.LoopIndex.IMPORTANT ].Lock = true;
-      MenuUtil.SetLightDown( m_TabSet.m_Tabs[ (int)DefMenuItemScript.LoopIndex.IMPORTANT ].m_Parent, true );
-      MenuUtil.ButtonAction( m_TabSet.m_Tabs[ (int)DefMenuItemScript.LoopIndex.IMPORTANT ].m_Button, false );
+    if( MenuMode == DefMenuItemScript.Mode.ShopSell || IsPresentMode() ) {
+      m_TabSet.m_Tabs[ (int)DefMenuItemScript.LoopIndex.Important ].Lock = true;
+      MenuUtil.SetLightDown( m_TabSet.m_Tabs[ (int)DefMenuItemScript.LoopIndex.Important ].m_Parent, true );
+      MenuUtil.ButtonAction( m_TabSet.m_Tabs[ (int)DefMenuItemScript.LoopIndex.Important ].m_Button, false );
     }
     
     // Recipe-style selection can only choose equipment. The consume, material and important tabs
     // are closed.
     if( IsRecipeMode() ) {
-      int[] Index = { (int)DefMenuItemScript.LoopIndex.CONSUME, (int)DefMenuItemScript.LoopIndex.MATERIAL,
-        (int)DefMenuItemScript.LoopIndex.IMPORTANT };
+      int[] Index = { (int)DefMenuItemScript.LoopIndex.Consume, (int)DefMenuItemScript.LoopIndex.Material,
+        (int)DefMenuItemScript.LoopIndex.Important };
       
       for( int i = 0; i < Index.Length; ++i ) {
         m_TabSet.m_Tabs[ Index[ i ] ].Lock = true;
         MenuUtil.SetLightDown( m_TabSet.m_Tabs[ Index[ i ] ].m_Parent, true );
         MenuUtil.ButtonAction( m_TabSet.m_Tabs[ Index[ i ] ].m_Button, false );
       }
-      if( MenuMode == DefMenuItemScript.Mode.SELECT_RECIPE ||
-          MenuMode == DefMenuItemScript.Mode.SELECT_SHOP_WEAPON_USERS ||
-          MenuMode == DefMenuItemScript.Mode.SELECT_RECIPE_WEAPON_USERS ){
+      if( MenuMode == DefMenuItemScript.Mode.RecipeMaterialSelect ||
+          MenuMode == DefMenuItemScript.Mode.RecipeComposite ||
+          MenuMode == DefMenuItemScript.Mode.RecipeMerge ){
         GDSItemConfig.CATEGORY category = SelectModeInfo.BaseSelectItemCategory;
         
         // A weapon base also closes the armour tab, except in shop weapon-user selection. An
         // armour base closes the weapon tab.
         if( category == GDSItemConfig.CATEGORY.WEAPON &&
-            MenuMode != DefMenuItemScript.Mode.SELECT_SHOP_WEAPON_USERS ){
-          m_TabSet.m_Tabs[ (int)DefMenuItemScript.LoopIndex.ARMOR ].Lock = true;
-          MenuUtil.SetLightDown( m_TabSet.m_Tabs[ (int)DefMenuItemScript.LoopIndex.ARMOR ].m_Parent, true );
-          MenuUtil.ButtonAction( m_TabSet.m_Tabs[ (int)DefMenuItemScript.LoopIndex.ARMOR ].m_Button, false );
+            MenuMode != DefMenuItemScript.Mode.RecipeComposite ){
+          m_TabSet.m_Tabs[ (int)DefMenuItemScript.LoopIndex.Armor ].Lock = true;
+          MenuUtil.SetLightDown( m_TabSet.m_Tabs[ (int)DefMenuItemScript.LoopIndex.Armor ].m_Parent, true );
+          MenuUtil.ButtonAction( m_TabSet.m_Tabs[ (int)DefMenuItemScript.LoopIndex.Armor ].m_Button, false );
         } else if( category == GDSItemConfig.CATEGORY.ARMOR ) {
-          m_TabSet.m_Tabs[ (int)DefMenuItemScript.LoopIndex.WEAPON ].Lock = true;
-          MenuUtil.SetLightDown( m_TabSet.m_Tabs[ (int)DefMenuItemScript.LoopIndex.WEAPON ].m_Parent, true );
-          MenuUtil.ButtonAction( m_TabSet.m_Tabs[ (int)DefMenuItemScript.LoopIndex.WEAPON ].m_Button, false );
+          m_TabSet.m_Tabs[ (int)DefMenuItemScript.LoopIndex.Weapon ].Lock = true;
+          MenuUtil.SetLightDown( m_TabSet.m_Tabs[ (int)DefMenuItemScript.LoopIndex.Weapon ].m_Parent, true );
+          MenuUtil.ButtonAction( m_TabSet.m_Tabs[ (int)DefMenuItemScript.LoopIndex.Weapon ].m_Button, false );
         }
       }
     }
 
-    if( MenuMode == DefMenuItemScript.Mode.BUY ) {
+    if( MenuMode == DefMenuItemScript.Mode.ShopBuy ) {
       DefMenuItemScript.ITEM_INVAGG_TYPE[] ItemTypeList = new DefMenuItemScript.ITEM_INVAGG_TYPE[] {
-        DefMenuItemScript.ITEM_INVAGG_TYPE.CONSUME,
+        DefMenuItemScript.ITEM_INVAGG_TYPE.RECOVER,
           DefMenuItemScript.ITEM_INVAGG_TYPE.MATERIAL,
           DefMenuItemScript.ITEM_INVAGG_TYPE.WEAPON,
           DefMenuItemScript.ITEM_INVAGG_TYPE.ARMOR,
@@ -793,10 +793,10 @@ public class MenuItemScript : MainMenuBase
           m_loop_all.CharaMakeSetup( this, m_TabSet );
           break;
           
-        case DefMenuItemScript.ITEM_INVAGG_TYPE.INIT:
+        case DefMenuItemScript.ITEM_INVAGG_TYPE.NONE:
           break;
           
-        case DefMenuItemScript.ITEM_INVAGG_TYPE.CONSUME:
+        case DefMenuItemScript.ITEM_INVAGG_TYPE.RECOVER:
           m_loop_consume.CharaMakeSetup( this, m_TabSet );
           break;
           
@@ -849,7 +849,7 @@ public class MenuItemScript : MainMenuBase
       m_loop_weapon.CharaMakeSetup( this, m_TabSet );
       m_loop_armor.CharaMakeSetup( this, m_TabSet );
 
-      if( MenuMode == DefMenuItemScript.Mode.BUY ){
+      if( MenuMode == DefMenuItemScript.Mode.ShopBuy ){
         m_loop_shop_important.CharaMakeSetup( this, m_TabSet );
       } else {
         m_loop_important.CharaMakeSetup( this, m_TabSet );
@@ -860,24 +860,24 @@ public class MenuItemScript : MainMenuBase
     // selection opens the tab for the base item's category, falling back to ALL. Everything else
     // opens CONSUME.
     uint Select;
-    if( MenuMode == DefMenuItemScript.Mode.BUY ) {
-      Select = (int)DefMenuItemScript.LoopIndex.ALL;
-    } else if( MenuMode == DefMenuItemScript.Mode.SELECT_LEVEL_UP ) {
-      Select = (int)DefMenuItemScript.LoopIndex.WEAPON;
-    } else if( MenuMode == DefMenuItemScript.Mode.SELECT_RECIPE ||
-               MenuMode == DefMenuItemScript.Mode.SELECT_SHOP_WEAPON_USERS ||
-               MenuMode == DefMenuItemScript.Mode.SELECT_RECIPE_WEAPON_USERS ) {
+    if( MenuMode == DefMenuItemScript.Mode.ShopBuy ) {
+      Select = (int)DefMenuItemScript.LoopIndex.All;
+    } else if( MenuMode == DefMenuItemScript.Mode.RecipeBaseSelect ) {
+      Select = (int)DefMenuItemScript.LoopIndex.Weapon;
+    } else if( MenuMode == DefMenuItemScript.Mode.RecipeMaterialSelect ||
+               MenuMode == DefMenuItemScript.Mode.RecipeComposite ||
+               MenuMode == DefMenuItemScript.Mode.RecipeMerge ) {
       GDSItemConfig.CATEGORY category = SelectModeInfo.BaseSelectItemCategory;
       
       if( category == GDSItemConfig.CATEGORY.WEAPON ) {
-        Select = (int)DefMenuItemScript.LoopIndex.WEAPON;
+        Select = (int)DefMenuItemScript.LoopIndex.Weapon;
       } else if( category == GDSItemConfig.CATEGORY.ARMOR ) {
-        Select = (int)DefMenuItemScript.LoopIndex.ARMOR;
+        Select = (int)DefMenuItemScript.LoopIndex.Armor;
       } else {
-        Select = (int)DefMenuItemScript.LoopIndex.ALL;
+        Select = (int)DefMenuItemScript.LoopIndex.All;
       }
     } else {
-      Select = (int)DefMenuItemScript.LoopIndex.CONSUME;
+      Select = (int)DefMenuItemScript.LoopIndex.Consume;
     }
     
     // The tab is marked active before the controller is set up. ChangeLoop(Select, false) then
@@ -932,7 +932,7 @@ public class MenuItemScript : MainMenuBase
   { 
     // Finger-following for an item picked up in tidy drag mode. It runs only while that item
     // exists and a finger is down. If the touch ends, the item stays where it was last placed.
-    if( m_mode == DefMenuItemScript.Mode.TIDY && TidyMode == DefMenuItemScript.TIDY_MODE.DRAG &&
+    if( m_mode == DefMenuItemScript.Mode.Tidy && TidyMode == DefMenuItemScript.TIDY_MODE.UNIT &&
         TempTidyObject != null ) {
       if( InputTouch.GetTouchCount() == 0 ){ return; }
       
@@ -1157,10 +1157,10 @@ public class MenuItemScript : MainMenuBase
     }
     
     // アイテムメニュー再利用の為、反応判定を殺す
-    if( MenuMode == DefMenuItemScript.Mode.BUY  ||        // ショップ
-        MenuMode == DefMenuItemScript.Mode.GIVE ||        // プレゼント
-        MenuMode == DefMenuItemScript.Mode.SAVE   ||      // 保管
-        MenuMode == DefMenuItemScript.Mode.UNSAVE ||      // 保管解除
+    if( MenuMode == DefMenuItemScript.Mode.ShopBuy  ||        // ショップ
+        MenuMode == DefMenuItemScript.Mode.ShopSell ||        // プレゼント
+        MenuMode == DefMenuItemScript.Mode.BankPut   ||      // 保管
+        MenuMode == DefMenuItemScript.Mode.BankTake ||      // 保管解除
         IsSelectMode() ){                                // 選択画面
       gameObject.SetActive( false );
     }
@@ -1222,27 +1222,27 @@ public class MenuItemScript : MainMenuBase
   {
     switch( _state )
     { 
-      case DefMenuItemScript.LoopIndex.ALL:
+      case DefMenuItemScript.LoopIndex.All:
         m_CategoryIcons[ 0 ].gameObject.SetActive( true );
         m_CategoryIcons[ 1 ].gameObject.SetActive( false );
         m_CategoryIcons[ 2 ].gameObject.SetActive( false );
         m_CategoryLabel.text = GameDataManager.SearchSystemTextString( "itm_stack_type" , 0);
         break;
-      case DefMenuItemScript.LoopIndex.CONSUME:
-      case DefMenuItemScript.LoopIndex.MATERIAL:
+      case DefMenuItemScript.LoopIndex.Consume:
+      case DefMenuItemScript.LoopIndex.Material:
         m_CategoryIcons[ 0 ].gameObject.SetActive( true );
         m_CategoryIcons[ 1 ].gameObject.SetActive( false );
         m_CategoryIcons[ 2 ].gameObject.SetActive( false );
         m_CategoryLabel.text = GameDataManager.SearchSystemTextString( "itm_stack_type" , 0);
         break;
-      case DefMenuItemScript.LoopIndex.WEAPON:
-      case DefMenuItemScript.LoopIndex.ARMOR:
+      case DefMenuItemScript.LoopIndex.Weapon:
+      case DefMenuItemScript.LoopIndex.Armor:
         m_CategoryIcons[ 0 ].gameObject.SetActive( false );
         m_CategoryIcons[ 1 ].gameObject.SetActive( true );
         m_CategoryIcons[ 2 ].gameObject.SetActive( false );
         m_CategoryLabel.text = GameDataManager.SearchSystemTextString( "itm_stack_type" , 1);
         break;
-      case DefMenuItemScript.LoopIndex.IMPORTANT:
+      case DefMenuItemScript.LoopIndex.Important:
         m_CategoryIcons[ 0 ].gameObject.SetActive( false );
         m_CategoryIcons[ 1 ].gameObject.SetActive( false );
         m_CategoryIcons[ 2 ].gameObject.SetActive( true );
@@ -1259,13 +1259,13 @@ public class MenuItemScript : MainMenuBase
   /// </summary>
   public void LeaveMode( DefMenuItemScript.Mode _mode )
   { 
-    if( _mode == DefMenuItemScript.Mode.TIDY ) { 
+    if( _mode == DefMenuItemScript.Mode.Tidy ) { 
       if( TempTidyObject != null ) {
         DestroyImmediate( TempTidyObject.gameObject );
         TempTidyObject = null;
       }
       m_DragConveyor.SetScrollLock( false );
-      SetTidyMode( DefMenuItemScript.TIDY_MODE.NORMAL );
+      SetTidyMode( DefMenuItemScript.TIDY_MODE.NONE );
     }
     StateController.CallEvent( "OnLeaveMode", new object[]{ _mode } );
   }
@@ -1298,12 +1298,12 @@ public class MenuItemScript : MainMenuBase
     LeaveMode( m_mode );
     
     switch( _mode ) {
-      case DefMenuItemScript.Mode.NORMAL:
+      case DefMenuItemScript.Mode.Normal:
         SetDefaultModeButton();
         break;
 
-      case DefMenuItemScript.Mode.BUY:
-      case DefMenuItemScript.Mode.GIVE:
+      case DefMenuItemScript.Mode.ShopBuy:
+      case DefMenuItemScript.Mode.ShopSell:
         m_TidyButton.gameObject.SetActive( false );
         m_TrashButton.gameObject.SetActive( false );
         
@@ -1318,7 +1318,7 @@ public class MenuItemScript : MainMenuBase
 
       // Scrolling is locked in TIDY so drags move items instead of the list. LeaveMode unlocks it
       // again.
-      case DefMenuItemScript.Mode.TIDY:
+      case DefMenuItemScript.Mode.Tidy:
         m_TrashButton.gameObject.SetActive( true );
         m_TidyButton.gameObject.SetActive( true );
         
@@ -1335,11 +1335,11 @@ public class MenuItemScript : MainMenuBase
         
         m_SortButtonLabel.text = GameDataManager.SearchSystemTextString( "itm_btn_sort" );
         
-        SetTidyMode( DefMenuItemScript.TIDY_MODE.NORMAL );
+        SetTidyMode( DefMenuItemScript.TIDY_MODE.NONE );
         m_DragConveyor.SetScrollLock( true );
         break;
 
-      case DefMenuItemScript.Mode.TRASH:
+      case DefMenuItemScript.Mode.Trash:
         m_TidyButton.gameObject.SetActive( true );
         m_TrashButton.gameObject.SetActive( true );
         
@@ -1357,8 +1357,8 @@ public class MenuItemScript : MainMenuBase
         m_SortButtonLabel.text = GameDataManager.SearchSystemTextString( "itm_btn_sort" );
         break;
 
-      case DefMenuItemScript.Mode.SAVE:
-      case DefMenuItemScript.Mode.UNSAVE:
+      case DefMenuItemScript.Mode.BankPut:
+      case DefMenuItemScript.Mode.BankTake:
         m_TidyButton.gameObject.SetActive( false );
         m_TrashButton.gameObject.SetActive( false );
         
@@ -1368,12 +1368,12 @@ public class MenuItemScript : MainMenuBase
         m_SortButtonLabel.text = GameDataManager.SearchSystemTextString( "itm_btn_sort" );
         break;
 
-      case DefMenuItemScript.Mode.SELECT_BABEL_REORGANIZE:
-      case DefMenuItemScript.Mode.SELECT_SHOP_WEAPON_USERS:
-      case DefMenuItemScript.Mode.SELECT_LEVEL_UP:
-      case DefMenuItemScript.Mode.SELECT_RECIPE:
-      case DefMenuItemScript.Mode.SELECT_RECIPE_WEAPON_USERS:
-      case DefMenuItemScript.Mode.SELECT_PRESENT:
+      case DefMenuItemScript.Mode.QuestProductSelect:
+      case DefMenuItemScript.Mode.RecipeComposite:
+      case DefMenuItemScript.Mode.RecipeBaseSelect:
+      case DefMenuItemScript.Mode.RecipeMaterialSelect:
+      case DefMenuItemScript.Mode.RecipeMerge:
+      case DefMenuItemScript.Mode.PresentSelect:
         m_TidyButton.gameObject.SetActive( false );
         m_TrashButton.gameObject.SetActive( false );
         
@@ -1387,7 +1387,7 @@ public class MenuItemScript : MainMenuBase
     // The extend button uses the second background only in UNSAVE. All other modes reset it to the
     // first.
     if( ExtendButtonBackground != null ){
-      if( _mode == DefMenuItemScript.Mode.UNSAVE ) {
+      if( _mode == DefMenuItemScript.Mode.BankTake ) {
         ExtendButtonBackground.spriteName = "btn_extend2";
         
       } else {
@@ -1397,7 +1397,7 @@ public class MenuItemScript : MainMenuBase
     m_mode = _mode;
     // BUY and GIVE never show a banner or telop. With _immediate set, the title is switched at
     // once instead of being animated.
-    if( _mode != DefMenuItemScript.Mode.BUY && _mode != DefMenuItemScript.Mode.GIVE ) {
+    if( _mode != DefMenuItemScript.Mode.ShopBuy && _mode != DefMenuItemScript.Mode.ShopSell ) {
       if( _immediate ) {
         SetModeTitle( _mode );
       }
@@ -1412,14 +1412,14 @@ public class MenuItemScript : MainMenuBase
   public void SetModeTitle( DefMenuItemScript.Mode _mode )
   {
     switch( _mode ) {
-      case DefMenuItemScript.Mode.NORMAL:
+      case DefMenuItemScript.Mode.Normal:
         m_TitleNormalSprite.gameObject.SetActive( true );
         m_TitleTrashSprite.gameObject.SetActive( false );
         m_TitleTidySprite.gameObject.SetActive( false );
         m_MenuTopBgR.spriteName = "menu_top_bg";
         m_MenuTopBgL.spriteName = "menu_top_bg";
         break;
-      case DefMenuItemScript.Mode.BUY:
+      case DefMenuItemScript.Mode.ShopBuy:
         if( m_UseTitleTexture ){
           m_TitleNormalSprite.gameObject.SetActive( false );
           m_TitleTexture.gameObject.SetActive( true );
@@ -1434,35 +1434,35 @@ public class MenuItemScript : MainMenuBase
         m_TitleTrashSprite.gameObject.SetActive( false );
         m_TitleTidySprite.gameObject.SetActive( false );
         break;
-      case DefMenuItemScript.Mode.GIVE:
+      case DefMenuItemScript.Mode.ShopSell:
         m_TitleNormalSprite.gameObject.SetActive( true );
         m_TitleTrashSprite.gameObject.SetActive( false );
         m_TitleTidySprite.gameObject.SetActive( false );
         m_MenuTopBgR.spriteName = "menu_top_bg";
         m_MenuTopBgL.spriteName = "menu_top_bg";
         break;
-      case DefMenuItemScript.Mode.TIDY:
+      case DefMenuItemScript.Mode.Tidy:
         m_TitleNormalSprite.gameObject.SetActive( false );
         m_TitleTrashSprite.gameObject.SetActive( false );
         m_TitleTidySprite.gameObject.SetActive( true );
         m_MenuTopBgR.spriteName = "menu_top_bg2";
         m_MenuTopBgL.spriteName = "menu_top_bg2";
         break;
-      case DefMenuItemScript.Mode.TRASH:
+      case DefMenuItemScript.Mode.Trash:
         m_TitleNormalSprite.gameObject.SetActive( false );
         m_TitleTrashSprite.gameObject.SetActive( true );
         m_TitleTidySprite.gameObject.SetActive( false );
         m_MenuTopBgR.spriteName = "menu_top_bg3";
         m_MenuTopBgL.spriteName = "menu_top_bg3";
         break;
-      case DefMenuItemScript.Mode.SAVE:
+      case DefMenuItemScript.Mode.BankPut:
         m_TitleNormalSprite.gameObject.SetActive( true );
         m_TitleTrashSprite.gameObject.SetActive( false );
         m_TitleTidySprite.gameObject.SetActive( false );
         m_MenuTopBgR.spriteName = "menu_top_bg";
         m_MenuTopBgL.spriteName = "menu_top_bg";
         break;
-      case DefMenuItemScript.Mode.UNSAVE:
+      case DefMenuItemScript.Mode.BankTake:
         m_TitleNormalSprite.gameObject.SetActive( false );
         m_TitleTrashSprite.gameObject.SetActive( false );
         m_TitleTidySprite.gameObject.SetActive( true );
@@ -1470,12 +1470,12 @@ public class MenuItemScript : MainMenuBase
         m_MenuTopBgL.spriteName = "menu_top_bg4";
         break;
 
-      case DefMenuItemScript.Mode.SELECT_BABEL_REORGANIZE:
-      case DefMenuItemScript.Mode.SELECT_SHOP_WEAPON_USERS:
-      case DefMenuItemScript.Mode.SELECT_LEVEL_UP:
-      case DefMenuItemScript.Mode.SELECT_RECIPE:
-      case DefMenuItemScript.Mode.SELECT_RECIPE_WEAPON_USERS:
-      case DefMenuItemScript.Mode.SELECT_PRESENT:
+      case DefMenuItemScript.Mode.QuestProductSelect:
+      case DefMenuItemScript.Mode.RecipeComposite:
+      case DefMenuItemScript.Mode.RecipeBaseSelect:
+      case DefMenuItemScript.Mode.RecipeMaterialSelect:
+      case DefMenuItemScript.Mode.RecipeMerge:
+      case DefMenuItemScript.Mode.PresentSelect:
         m_TitleNormalSprite.gameObject.SetActive( true );
         m_TitleTrashSprite.gameObject.SetActive( false );
         m_TitleTidySprite.gameObject.SetActive( false );
@@ -1734,43 +1734,43 @@ public class MenuItemScript : MainMenuBase
   private void SetupBanner( DefMenuItemScript.Mode _mode )
   {
     switch( _mode ) {
-      case DefMenuItemScript.Mode.NORMAL:
+      case DefMenuItemScript.Mode.Normal:
         m_BannerTitleNormalSprite.gameObject.SetActive( true );
         m_BannerTitleTrashSprite.gameObject.SetActive( false );
         m_BannerTitleTidySprite.gameObject.SetActive( false );
         m_BannerMenuTopBgR.spriteName = "menu_top_bg";
         m_BannerMenuTopBgL.spriteName = "menu_top_bg";
         break;
-      case DefMenuItemScript.Mode.BUY:
-      case DefMenuItemScript.Mode.GIVE:
+      case DefMenuItemScript.Mode.ShopBuy:
+      case DefMenuItemScript.Mode.ShopSell:
         m_BannerTitleNormalSprite.gameObject.SetActive( true );
         m_BannerTitleTrashSprite.gameObject.SetActive( false );
         m_BannerTitleTidySprite.gameObject.SetActive( false );
         m_BannerMenuTopBgR.spriteName = "menu_top_bg";
         m_BannerMenuTopBgL.spriteName = "menu_top_bg";
         break;
-      case DefMenuItemScript.Mode.TIDY:
+      case DefMenuItemScript.Mode.Tidy:
         m_BannerTitleNormalSprite.gameObject.SetActive( false );
         m_BannerTitleTrashSprite.gameObject.SetActive( false );
         m_BannerTitleTidySprite.gameObject.SetActive( true );
         m_BannerMenuTopBgR.spriteName = "menu_top_bg2";
         m_BannerMenuTopBgL.spriteName = "menu_top_bg2";
         break;
-      case DefMenuItemScript.Mode.TRASH:
+      case DefMenuItemScript.Mode.Trash:
         m_BannerTitleNormalSprite.gameObject.SetActive( false );
         m_BannerTitleTrashSprite.gameObject.SetActive( true );
         m_BannerTitleTidySprite.gameObject.SetActive( false );
         m_BannerMenuTopBgR.spriteName = "menu_top_bg3";
         m_BannerMenuTopBgL.spriteName = "menu_top_bg3";
         break;
-      case DefMenuItemScript.Mode.SAVE:
+      case DefMenuItemScript.Mode.BankPut:
         m_BannerTitleNormalSprite.gameObject.SetActive( true );
         m_BannerTitleTrashSprite.gameObject.SetActive( false );
         m_BannerTitleTidySprite.gameObject.SetActive( false );
         m_BannerMenuTopBgR.spriteName = "menu_top_bg";
         m_BannerMenuTopBgL.spriteName = "menu_top_bg";
         break;
-      case DefMenuItemScript.Mode.UNSAVE:
+      case DefMenuItemScript.Mode.BankTake:
         m_BannerTitleNormalSprite.gameObject.SetActive( false );
         m_BannerTitleTrashSprite.gameObject.SetActive( false );
         m_BannerTitleTidySprite.gameObject.SetActive( true );
@@ -1823,22 +1823,22 @@ public class MenuItemScript : MainMenuBase
   {
     m_TelopNormalLabel.gameObject.SetActive( true );
     switch( _mode ) {
-      case DefMenuItemScript.Mode.NORMAL:
+      case DefMenuItemScript.Mode.Normal:
         m_TelopNormalLabel.text = GameDataManager.SearchSystemTextString( "itm_telop_item" );
         break;
-      case DefMenuItemScript.Mode.BUY:
-      case DefMenuItemScript.Mode.GIVE:
+      case DefMenuItemScript.Mode.ShopBuy:
+      case DefMenuItemScript.Mode.ShopSell:
         break;
-      case DefMenuItemScript.Mode.TIDY:
+      case DefMenuItemScript.Mode.Tidy:
         m_TelopNormalLabel.text = GameDataManager.SearchSystemTextString( "itm_telop_tidy" );
         break;
-      case DefMenuItemScript.Mode.TRASH:
+      case DefMenuItemScript.Mode.Trash:
         m_TelopNormalLabel.text = GameDataManager.SearchSystemTextString( "itm_telop_trash" );
         break;
-      case DefMenuItemScript.Mode.SAVE:
+      case DefMenuItemScript.Mode.BankPut:
         m_TelopNormalLabel.text = GameDataManager.SearchSystemTextString( "bank_telop_put" );
         break;
-      case DefMenuItemScript.Mode.UNSAVE:
+      case DefMenuItemScript.Mode.BankTake:
         m_TelopNormalLabel.text = GameDataManager.SearchSystemTextString( "bank_telop_take" );
         break;
     }
@@ -1878,7 +1878,7 @@ public class MenuItemScript : MainMenuBase
   /// </summary>
   public bool IsPieceShop()
   {
-    if( MenuMode != DefMenuItemScript.Mode.BUY ) {
+    if( MenuMode != DefMenuItemScript.Mode.ShopBuy ) {
       return false;
     }
 
@@ -1898,7 +1898,7 @@ public class MenuItemScript : MainMenuBase
   /// </summary>
   public bool IsExchangeShop()
   {
-    if( MenuMode != DefMenuItemScript.Mode.BUY ) {
+    if( MenuMode != DefMenuItemScript.Mode.ShopBuy ) {
       return false;
     }
 
@@ -1918,10 +1918,10 @@ public class MenuItemScript : MainMenuBase
   /// </summary>
   public bool IsAppointMode()
   {
-    if( MenuMode == DefMenuItemScript.Mode.SELECT_RECIPE_WEAPON_USERS ||
-        MenuMode == DefMenuItemScript.Mode.SELECT_SHOP_WEAPON_USERS ||
-        MenuMode == DefMenuItemScript.Mode.SELECT_RECIPE ||
-        MenuMode == DefMenuItemScript.Mode.SELECT_BABEL_REORGANIZE ) {
+    if( MenuMode == DefMenuItemScript.Mode.RecipeMerge ||
+        MenuMode == DefMenuItemScript.Mode.RecipeComposite ||
+        MenuMode == DefMenuItemScript.Mode.RecipeMaterialSelect ||
+        MenuMode == DefMenuItemScript.Mode.QuestProductSelect ) {
       return true;
     }
 
@@ -1930,11 +1930,11 @@ public class MenuItemScript : MainMenuBase
 
   public bool IsRecipeMode()
   {
-    if( MenuMode == DefMenuItemScript.Mode.SELECT_RECIPE ||
-        MenuMode == DefMenuItemScript.Mode.SELECT_LEVEL_UP ||
-        MenuMode == DefMenuItemScript.Mode.SELECT_RECIPE_WEAPON_USERS ||
-        MenuMode == DefMenuItemScript.Mode.SELECT_SHOP_WEAPON_USERS ||
-        MenuMode == DefMenuItemScript.Mode.SELECT_BABEL_REORGANIZE ) {
+    if( MenuMode == DefMenuItemScript.Mode.RecipeMaterialSelect ||
+        MenuMode == DefMenuItemScript.Mode.RecipeBaseSelect ||
+        MenuMode == DefMenuItemScript.Mode.RecipeMerge ||
+        MenuMode == DefMenuItemScript.Mode.RecipeComposite ||
+        MenuMode == DefMenuItemScript.Mode.QuestProductSelect ) {
       return true;
     }
 
@@ -1951,7 +1951,7 @@ public class MenuItemScript : MainMenuBase
 
   public bool IsPresentMode()
   {
-    return ( MenuMode == DefMenuItemScript.Mode.SELECT_PRESENT );
+    return ( MenuMode == DefMenuItemScript.Mode.PresentSelect );
   }
 
   /// <summary>
@@ -1959,8 +1959,8 @@ public class MenuItemScript : MainMenuBase
   /// </summary>
   public bool IsTabOverAnimationMode()
   {
-    if( MenuMode == DefMenuItemScript.Mode.BUY ||
-        MenuMode == DefMenuItemScript.Mode.UNSAVE ) {
+    if( MenuMode == DefMenuItemScript.Mode.ShopBuy ||
+        MenuMode == DefMenuItemScript.Mode.BankTake ) {
       return false;
     }
     
@@ -1993,9 +1993,9 @@ public class MenuItemScript : MainMenuBase
     m_PlayerStatusInstance.SetupPlayerNum( (uint)PlayDataManager.PlayerData.PartyNum );
 
     m_PlayerStatusInstance.EnableAutoUpdate = (
-      m_mode == DefMenuItemScript.Mode.NORMAL ||
-      m_mode == DefMenuItemScript.Mode.TIDY ||
-      m_mode == DefMenuItemScript.Mode.TRASH
+      m_mode == DefMenuItemScript.Mode.Normal ||
+      m_mode == DefMenuItemScript.Mode.Tidy ||
+      m_mode == DefMenuItemScript.Mode.Trash
     ) ? true : false;
 
     UpdateCharaStatus();
@@ -2011,26 +2011,26 @@ public class MenuItemScript : MainMenuBase
   {
     SelectModeParam = _param;
     switch( SelectModeParam.SelectMode ) {
-    case DefMenuItemScript.SELECT_MODE.RECIPE:
-      SetMode( DefMenuItemScript.Mode.SELECT_RECIPE, true );
+    case DefMenuItemScript.SELECT_MODE.RECIPE_MATERIAL_SELECT:
+      SetMode( DefMenuItemScript.Mode.RecipeMaterialSelect, true );
       break;
-    case DefMenuItemScript.SELECT_MODE.SHOP_WEAPON_USERS:
-      SetMode( DefMenuItemScript.Mode.SELECT_SHOP_WEAPON_USERS, true );
+    case DefMenuItemScript.SELECT_MODE.RECIPE_COMPOSITE:
+      SetMode( DefMenuItemScript.Mode.RecipeComposite, true );
       break;
-    case DefMenuItemScript.SELECT_MODE.RECIPE_WEAPON_USERS:
-      SetMode( DefMenuItemScript.Mode.SELECT_RECIPE_WEAPON_USERS, true );
+    case DefMenuItemScript.SELECT_MODE.RECIPE_MERGE:
+      SetMode( DefMenuItemScript.Mode.RecipeMerge, true );
       break;
-    case DefMenuItemScript.SELECT_MODE.LEVELUP:
-      SetMode( DefMenuItemScript.Mode.SELECT_LEVEL_UP, true );
+    case DefMenuItemScript.SELECT_MODE.RECIPE_BASE_SELECT:
+      SetMode( DefMenuItemScript.Mode.RecipeBaseSelect, true );
       break;
-    case DefMenuItemScript.SELECT_MODE.PRESENT_LIST:
-      SetMode( DefMenuItemScript.Mode.SELECT_PRESENT, true );
+    case DefMenuItemScript.SELECT_MODE.PRESENT:
+      SetMode( DefMenuItemScript.Mode.PresentSelect, true );
       break;
-    case DefMenuItemScript.SELECT_MODE.BABEL_REORGANIZE:
-      SetMode( DefMenuItemScript.Mode.SELECT_BABEL_REORGANIZE, true );
+    case DefMenuItemScript.SELECT_MODE.QUEST_PRODUCT:
+      SetMode( DefMenuItemScript.Mode.QuestProductSelect, true );
       break;
     default:
-      SetMode( DefMenuItemScript.Mode.SELECT_LEVEL_UP, true );
+      SetMode( DefMenuItemScript.Mode.RecipeBaseSelect, true );
       break;
     }
     SelectModeInfo.Reset();
@@ -2038,7 +2038,7 @@ public class MenuItemScript : MainMenuBase
     // The base item is found differently per mode. RECIPE looks up the id in the item table, and
     // an unknown id leaves category and type at NONE. BABEL_REORGANIZE derives them from the id
     // directly. All other modes read them from the inventory handle.
-    if( SelectModeParam.SelectMode == DefMenuItemScript.SELECT_MODE.RECIPE ) {
+    if( SelectModeParam.SelectMode == DefMenuItemScript.SELECT_MODE.RECIPE_MATERIAL_SELECT ) {
       SelectModeInfo.ItemId = _param.BaseItemId;
       GDSItemConfig.BaseInfo item_info = GameDataManager.ItemConfig.SearchAll(
         SelectModeInfo.ItemId );
@@ -2046,7 +2046,7 @@ public class MenuItemScript : MainMenuBase
         SelectModeInfo.BaseSelectItemCategory = (GDSItemConfig.CATEGORY)item_info.item_ctgy;
         SelectModeInfo.BaseSelectItemType = (GDSItemConfig.TYPE)item_info.item_type;
       }
-    } else if( SelectModeParam.SelectMode == DefMenuItemScript.SELECT_MODE.BABEL_REORGANIZE ) {
+    } else if( SelectModeParam.SelectMode == DefMenuItemScript.SELECT_MODE.QUEST_PRODUCT ) {
       SelectModeInfo.ItemId = SelectModeParam.BaseItemId;
       SelectModeInfo.BaseSelectItemCategory = GDSItemConfig.GetCategory( SelectModeParam.BaseItemId );
       SelectModeInfo.BaseSelectItemType = GDSItemConfig.GetType( SelectModeParam.BaseItemId );
@@ -2091,7 +2091,7 @@ public class MenuItemScript : MainMenuBase
     
     public void Reset()
     {
-      SelectMode = DefMenuItemScript.SELECT_MODE.LEVELUP;
+      SelectMode = DefMenuItemScript.SELECT_MODE.RECIPE_BASE_SELECT;
       BaseItemHandle = new INVENTORY_HANDLE( 0 );
       Delivery = string.Empty;
       PlayerID = string.Empty;
@@ -2152,7 +2152,7 @@ public class MenuItemScript : MainMenuBase
   {
     // Button events are blocked only while an item is being dragged in tidy mode. Every other case
     // returns true.
-    if( m_mode == DefMenuItemScript.Mode.TIDY && TidyMode == DefMenuItemScript.TIDY_MODE.DRAG ) {
+    if( m_mode == DefMenuItemScript.Mode.Tidy && TidyMode == DefMenuItemScript.TIDY_MODE.UNIT ) {
       return false;
     }
     
@@ -2198,7 +2198,7 @@ public class MenuItemScript : MainMenuBase
   {
     switch( _item_ctgy ) {
     case GDSItemConfig.CATEGORY.CONSUME:
-      return DefMenuItemScript.ITEM_INVAGG_TYPE.CONSUME;
+      return DefMenuItemScript.ITEM_INVAGG_TYPE.RECOVER;
     case GDSItemConfig.CATEGORY.MATERIAL:
       return DefMenuItemScript.ITEM_INVAGG_TYPE.MATERIAL;
     case GDSItemConfig.CATEGORY.WEAPON:
@@ -2215,7 +2215,7 @@ public class MenuItemScript : MainMenuBase
     case GDSItemConfig.CATEGORY.QUEST:
       return DefMenuItemScript.ITEM_INVAGG_TYPE.IMPORTANT;
     }
-    return DefMenuItemScript.ITEM_INVAGG_TYPE.INIT;
+    return DefMenuItemScript.ITEM_INVAGG_TYPE.NONE;
   }
 
   /// <summary>
@@ -2245,18 +2245,18 @@ public class MenuItemScript : MainMenuBase
     // Both flags have to be removed, because a value with either flag set would match no case.
     DefMenuItemScript.ITEM_INVAGG_TYPE type = _item_invagg_type & ~(DefMenuItemScript.ITEM_INVAGG_TYPE.OVER | DefMenuItemScript.ITEM_INVAGG_TYPE.BANK);
     switch( type ){
-      case DefMenuItemScript.ITEM_INVAGG_TYPE.CONSUME:    invagg_type = GDDInventoryAggregate.INVAGG_TYPE.RECOVER;    break;  // "cons"
+      case DefMenuItemScript.ITEM_INVAGG_TYPE.RECOVER:    invagg_type = GDDInventoryAggregate.INVAGG_TYPE.RECOVER;    break;  // "cons"
       case DefMenuItemScript.ITEM_INVAGG_TYPE.MATERIAL:   invagg_type = GDDInventoryAggregate.INVAGG_TYPE.MATERIAL;   break;  // "mat"
       case DefMenuItemScript.ITEM_INVAGG_TYPE.WEAPON:     invagg_type = GDDInventoryAggregate.INVAGG_TYPE.WEAPON;     break;  // "weapon"
       case DefMenuItemScript.ITEM_INVAGG_TYPE.ARMOR:      invagg_type = GDDInventoryAggregate.INVAGG_TYPE.ARMOR;      break;  // "armor"
       case DefMenuItemScript.ITEM_INVAGG_TYPE.IMPORTANT:
       case DefMenuItemScript.ITEM_INVAGG_TYPE.QUEST:      invagg_type = GDDInventoryAggregate.INVAGG_TYPE.IMPORTANT;  break;  // "important" or "quest"
-      case DefMenuItemScript.ITEM_INVAGG_TYPE.ORNAMENT:   invagg_type = GDDInventoryAggregate.INVAGG_TYPE.ARMOR;      break;
-      case DefMenuItemScript.ITEM_INVAGG_TYPE.SUIT:       invagg_type = GDDInventoryAggregate.INVAGG_TYPE.EQUIP;      break;
-      case DefMenuItemScript.ITEM_INVAGG_TYPE.ACCESSORY:  invagg_type = GDDInventoryAggregate.INVAGG_TYPE.EQUIP;      break;
+      case DefMenuItemScript.ITEM_INVAGG_TYPE.OTHER:   invagg_type = GDDInventoryAggregate.INVAGG_TYPE.ARMOR;      break;
+      case DefMenuItemScript.ITEM_INVAGG_TYPE.SUIT:       invagg_type = GDDInventoryAggregate.INVAGG_TYPE.WEAPON | GDDInventoryAggregate.INVAGG_TYPE.ARMOR; break;
+      case DefMenuItemScript.ITEM_INVAGG_TYPE.ACCESSORY:  invagg_type = GDDInventoryAggregate.INVAGG_TYPE.WEAPON | GDDInventoryAggregate.INVAGG_TYPE.ARMOR; break;
       case DefMenuItemScript.ITEM_INVAGG_TYPE.RECIPE:     invagg_type = GDDInventoryAggregate.INVAGG_TYPE.RECIPE;     break;  // "recipe"
-      case DefMenuItemScript.ITEM_INVAGG_TYPE.LEGEND:     invagg_type = GDDInventoryAggregate.INVAGG_TYPE.LEGEND;     break;
-      case DefMenuItemScript.ITEM_INVAGG_TYPE.SHOP_IMPORTANT: invagg_type = GDDInventoryAggregate.INVAGG_TYPE.IMPORTANT_SHOP; break;
+      case DefMenuItemScript.ITEM_INVAGG_TYPE.LEGEND:     invagg_type = GDDInventoryAggregate.INVAGG_TYPE.RECOVER | GDDInventoryAggregate.INVAGG_TYPE.IMPORTANT; break;
+      case DefMenuItemScript.ITEM_INVAGG_TYPE.SHOP_IMPORTANT: invagg_type = GDDInventoryAggregate.INVAGG_TYPE.IMPORTANT | GDDInventoryAggregate.INVAGG_TYPE.RECIPE; break;
     }
 
     if( ( _item_invagg_type & DefMenuItemScript.ITEM_INVAGG_TYPE.OVER ) != 0) invagg_type |= GDDInventoryAggregate.INVAGG_TYPE.OVER;

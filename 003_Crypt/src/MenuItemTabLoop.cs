@@ -45,26 +45,26 @@ public class MenuItemTabLoop : MainMenuLoopBase
 
 	public virtual void OnTrashButtonClick( UnityEngine.GameObject _obj )
 	{
-		// Pressing trash while in delete mode returns to NONE; from any other mode, tidy included,
-		// it switches straight to delete.
+		// Pressing trash while in trash mode returns to Normal; from any other mode, tidy included,
+		// it switches straight to trash.
 		switch( m_main.MenuMode )
 		{
-			case DefMenuItemScript.Mode.DELETE:		m_main.SetMode( DefMenuItemScript.Mode.NONE, false );		break;
-			default:								m_main.SetMode( DefMenuItemScript.Mode.DELETE, false );		break;
+			case DefMenuItemScript.Mode.Trash:		m_main.SetMode( DefMenuItemScript.Mode.Normal, false );		break;
+			default:								m_main.SetMode( DefMenuItemScript.Mode.Trash, false );		break;
 		}
 	}
 
 	public virtual void OnTidyButtonClick( UnityEngine.GameObject _obj ) {
 		switch( m_main.MenuMode )
 		{
-			// Same toggle as trash: tidy goes back to NONE, any other mode jumps to tidy.
-			case DefMenuItemScript.Mode.TIDY:		m_main.SetMode( DefMenuItemScript.Mode.NONE, false );		break;
-			default:								m_main.SetMode( DefMenuItemScript.Mode.TIDY, false );		break;
+			// Same toggle as trash: tidy goes back to Normal, any other mode jumps to tidy.
+			case DefMenuItemScript.Mode.Tidy:		m_main.SetMode( DefMenuItemScript.Mode.Normal, false );		break;
+			default:								m_main.SetMode( DefMenuItemScript.Mode.Tidy, false );		break;
 		}
 	}
 	public virtual void OnItemButtonClick( UnityEngine.GameObject _obj )
 	{
-		m_main.SetMode( DefMenuItemScript.Mode.NONE, false );
+		m_main.SetMode( DefMenuItemScript.Mode.Normal, false );
 	}
 	public virtual void OnBackButtonClick( UnityEngine.GameObject _obj )
 	{

@@ -200,27 +200,27 @@ public class MenuMainStatus : MonoBehaviour {
 	public static void UpdateStatusCard( ApiCommonData.CardStatus _card_status )
 	{
 		switch(_card_status){
-		case ApiCommonData.CardStatus.SILVER: //シルバーカード
+		case ApiCommonData.CardStatus.Silver: //シルバーカード
 			s_Instance.m_StatusCardNode.gameObject.SetActive(true);
 			s_Instance.m_StatusCardSprite.spriteName = "status_silver";
 			break;
-		case ApiCommonData.CardStatus.GOLD: //ゴールドカード			
+		case ApiCommonData.CardStatus.Gold: //ゴールドカード			
 			s_Instance.m_StatusCardNode.gameObject.SetActive(true);
 			s_Instance.m_StatusCardSprite.spriteName = "status_gold";
 			break;
-		case ApiCommonData.CardStatus.PLATINUM: //プラチナカード
+		case ApiCommonData.CardStatus.Platina: //プラチナカード
 			s_Instance.m_StatusCardNode.gameObject.SetActive(true);
 			s_Instance.m_StatusCardSprite.spriteName = "status_platinum";
 			break;
-		case ApiCommonData.CardStatus.BLACK: //ブラックカード
+		case ApiCommonData.CardStatus.Black: //ブラックカード
 			s_Instance.m_StatusCardNode.gameObject.SetActive(true);
 			s_Instance.m_StatusCardSprite.spriteName = "status_black";
 			break;
-		case ApiCommonData.CardStatus.DIAMOND: //ダイヤモンドカード
+		case ApiCommonData.CardStatus.Diamond: //ダイヤモンドカード
 			s_Instance.m_StatusCardNode.gameObject.SetActive(true);
 			s_Instance.m_StatusCardSprite.spriteName = "status_diamond";
 			break;
-		case ApiCommonData.CardStatus.WONDER: //ワンダーカード
+		case ApiCommonData.CardStatus.Wonder: //ワンダーカード
 			s_Instance.m_StatusCardNode.gameObject.SetActive(true);
 			s_Instance.m_StatusCardSprite.spriteName = "status_wonder";
 			break;

@@ -452,9 +452,9 @@ public class MenuMyCharaMainStatus : MonoBehaviour
 			//直接確認
 			if( m_ctx != null )
 			{
-				// True while a capture exists and has not reached SUCCESS; false when there is no
+				// True while a capture exists and has not become Usable; false when there is no
 				// capture context.
-				return !( m_ctx.status == EasyCapture.Status.SUCCESS );
+				return !( m_ctx.status == EasyCapture.Status.Usable );
 			}
 			
 			return false;

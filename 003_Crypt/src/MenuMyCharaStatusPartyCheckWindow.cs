@@ -227,7 +227,7 @@ public class MenuMyCharaStatusPartyCheckWindow : MonoBehaviour
 			yield return this.m_coroutine.StartChild( this.CreateTouchWaitWindow(), (Action)null );
 			// SE.
 			if( this.SEYes != 0 ){
-				SoundManager.Play( SND_TYP.SYSTEM, this.SEYes );
+				SoundManager.Play( SND_TYP.SE, this.SEYes );
 			}
 			bool	is_end = false;
 			// With IsAutoResize set, this position and text fix where the message box grows from.

@@ -413,7 +413,7 @@ public class MenuPartyOut : MonoBehaviour
 			yield return m_coroutine.StartChild(wait_win.Show());
 		}
 		//フレンド申請を許可する場合は、フレンドかどうかを調べる
-		if (yn_win.Result && type == GDDCharaStatus.PARTY_CHARA_TYPE.KUDEN_PARTY)
+		if (yn_win.Result && type == GDDCharaStatus.PARTY_CHARA_TYPE.PLAYER_NPC)
 		{
 			int task_id = NetTask.Regist(
 				Net.ActionApi.FriendStored_get_friendship(
@@ -426,9 +426,9 @@ public class MenuPartyOut : MonoBehaviour
 
 			//フレンドじゃないなら
 			if (res.friendship_info.status_cd == Net.ApiCommonData.
-						FriendshipInfo.FriendState.rejected
+						FriendshipInfo.FriendState.Other
 				|| res.friendship_info.status_cd == Net.ApiCommonData.
-						FriendshipInfo.FriendState.no_application)
+						FriendshipInfo.FriendState.None)
 			{
 				//申請を確認するシーケンス
 

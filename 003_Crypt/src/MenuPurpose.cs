@@ -482,10 +482,6 @@ public class MenuPurpose : MainMenuBase
         int ntask_rank = -1;
         Net.ActionTask task = new Net.ActionTask();
         {
-            Net.GameDataStoredAction.RequestParam_get_gamedata_by_name req = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name() {
-                game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.ranking_stored,
-                sub_type       = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataSubType.point };
-
             task.Add(Net.ActionApi.RankingStored_rank(), NetTaskData.UpdateRanking);
             ntask_rank = NetTask.Regist(task);
         }
@@ -648,16 +644,13 @@ public class MenuPurpose : MainMenuBase
             player_id = _player_id,
             game_data_type_list =
             new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType[] {
-                Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.chara_data ,
-                Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.member_chara_setting ,
-                Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.member_setting ,
+                Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.content ,
+                Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.battle_job ,
+                Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.equipment ,		// 乗り物も含む
+                Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.common_item ,
                 Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.bar_message ,
-                Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.vehicle_setting ,
-                Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.animation_setting ,
-                Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.title_setting ,
-                Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.ranking_stored ,
-                Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.stamina ,
-                Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.member_chara_equip_info,
+                Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.gender ,
+                Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.avatar_information,
             },
         };
     }
@@ -818,7 +811,7 @@ public class MenuPurpose : MainMenuBase
         if (string.IsNullOrEmpty(_data.icon_name))
         {
             //クリアメインストーリーは小のアイコンはクリア表示
-            if (_quest.type == GDSQuestConfig.QUEST_TYPE.STORY_MAIN || _status.PhaseType == GDDQuestStatus.PHASE.COMPLETE)
+            if (_quest.category == GDSQuestConfig.CATEGORY.STORY || _status.PhaseType == GDDQuestStatus.PHASE.COMPLETE)
             {
                 sprite_name = "btn_s_s01";
             }
@@ -831,7 +824,7 @@ public class MenuPurpose : MainMenuBase
         else
         {
             //クリアメインストーリーは小のアイコンはクリア表示
-            if (_quest.type == GDSQuestConfig.QUEST_TYPE.STORY_MAIN || _status.PhaseType == GDDQuestStatus.PHASE.COMPLETE)
+            if (_quest.category == GDSQuestConfig.CATEGORY.STORY || _status.PhaseType == GDDQuestStatus.PHASE.COMPLETE)
             {
                 sprite_name = _data.icon_name;
             }

@@ -131,7 +131,7 @@ public class MenuQuestList : MainMenuBase
 
 	private void LoadResource()
 	{
-		MenuResourceManager.LoadResource( RES_QUEST_CARD_UI_ROOT, (int)MenuResourceManager.Category.MAIN_MENU );
+		MenuResourceManager.LoadResource( RES_QUEST_CARD_UI_ROOT, 0 );
 	}
 	
 	private void UnloadResource()
@@ -544,7 +544,7 @@ public class MenuQuestList : MainMenuBase
 			foreach( var acs in PlayDataManager.QuestStatus.ActiveStatusList )
 			{
 				if( acs == null ) continue;
-				if( GDSQuestConfig.GetQuestType( acs.quest_id ) == GDSQuestConfig.TYPE.STORY ) continue;
+				if( GDSQuestConfig.GetCatergory( acs.quest_id ) == GDSQuestConfig.CATEGORY.STORY ) continue;
 				sort_list.Add( acs );
 			}
 			// Sorts by category ascending, then by quest id descending.
@@ -591,7 +591,7 @@ public class MenuQuestList : MainMenuBase
 			foreach( var acs in PlayDataManager.QuestStatus.ActiveStatusList )
 			{
 				if( acs == null ) continue;
-				if( GDSQuestConfig.GetQuestType( acs.quest_id ) == GDSQuestConfig.TYPE.STORY ) continue;
+				if( GDSQuestConfig.GetCatergory( acs.quest_id ) == GDSQuestConfig.CATEGORY.STORY ) continue;
 
 				GDSQuestConfig.CATEGORY category = GDSQuestConfig.GetCatergory( acs.quest_id );
 				if( category == GDSQuestConfig.CATEGORY.NORMAL ||
@@ -612,7 +612,7 @@ public class MenuQuestList : MainMenuBase
 			foreach( var qcfg in GameDataManager.QuestConfig.QuestList )
 			{
 				if( qcfg == null ) continue;
-				if( qcfg.type == GDSQuestConfig.TYPE.STORY ) continue;
+				if( qcfg.category != GDSQuestConfig.CATEGORY.STORY ) continue;
 
 				GDDQuestStatus.StoryStatus stat = PlayDataManager.QuestStatus.GetStoryStatus( qcfg.id );
 				if( stat == null ) continue;

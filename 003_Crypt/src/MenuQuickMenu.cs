@@ -79,7 +79,7 @@ public class MenuQuickMenu : MainMenuBase {
 		// This releases the face texture that LoadTalkData requested for the same character and
 		// face, so both places must use the same id and face.
 		GDSCharaConfig.CharaBase chara_base = GameDataCommon.CharaConfig.SearchCharaBase(NPC_GOD_ID);
-		string chara_icon_path = chara_base.GetSpritePath(GDSCharaConfig.CHARA_FACE.NOTICE);
+		string chara_icon_path = chara_base.GetSpritePath(GDSCharaConfig.CHARA_FACE.NORMAL);
 		TextureUIHelper.UnloadRequestTexture(chara_icon_path);
 
 		GDSTalkText.ClearTalk(GameDataManager.DataType.TalkText);
@@ -241,7 +241,7 @@ public class MenuQuickMenu : MainMenuBase {
 		m_npc_chara.transform.localPosition = new Vector3(40f, -120f);
 
 		GDSCharaConfig.CharaBase chara_base = GameDataCommon.CharaConfig.SearchCharaBase(NPC_GOD_ID);
-		string chara_icon_path = chara_base.GetSpritePath(GDSCharaConfig.CHARA_FACE.NOTICE);
+		string chara_icon_path = chara_base.GetSpritePath(GDSCharaConfig.CHARA_FACE.NORMAL);
 		m_chara_tex_ctx = TextureUIHelper.LoadRequestTexture(chara_icon_path);
 		m_npc_chara.CreateCharaIcon(m_chara_tex_ctx, null, false, MenuCommonTalkNPC.Type.Normal);
 		m_npc_chara.SetupName(chara_base.GetName(), m_quest_item_font);

@@ -48,7 +48,7 @@ public class MenuRoyalRoomLoop : MainMenuLoopBase
 		if (main.UserParam != null && main.UserParam.princess_id != 0)
 		{
 			main.PrincessData = GameDataManager.PrincessConfig.SearchData(main.UserParam.princess_id);
-			MenuBoost.SetPreset(MenuBoost.Preset.CHARA_STATUS);
+			MenuBoost.SetPreset(MenuBoost.Preset.Status);
 		}
 		main.CharaBase = GameDataManager.CharaConfig.SearchCharaBase(main.PrincessData.chara_id);
 		main.MainPlane.material = new UnityEngine.Material(main.ShadowShader);

@@ -290,8 +290,8 @@ public class MenuRoyalRoomLoopTalkSelect : MenuRoyalRoomLoop
 		// ブーストチェック.
 		GameDataStoredAction.RequestParam_get_gamedata_by_name req_gd	= new GameDataStoredAction.RequestParam_get_gamedata_by_name();
 		GameDataStoredAction.ResponseParam_get_gamedata_by_name res_gd	= null;
-		req_gd.game_data_type											= GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.TEAM;
-		req_gd.sub_type													= GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataSubType.NONE;
+		req_gd.game_data_type											= GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.progress_status;
+		req_gd.sub_type													= GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataSubType.none;
 
 		// The command request and the team data request are sent as one task and waited on
 		// together.

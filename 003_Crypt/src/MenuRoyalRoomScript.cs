@@ -288,7 +288,7 @@ public class MenuRoyalRoomScript : MainMenuBase
 	// 声の再生
 	public SoundData PlayVoice(int _id)
 	{
-		return SoundManager.Play(SND_TYP.VOICE, CharaVoice, _id);
+		return SoundManager.Play(SND_TYP.SE, CharaVoice, _id);
 	}
 	
 	// パラメータの更新

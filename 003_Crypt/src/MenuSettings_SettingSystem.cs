@@ -231,13 +231,13 @@ public partial class MenuSettings
 			m_sound_se.onValueChange	+= OnValueChangeSe;
 		}
 		/// <summary>
-		/// SE volume also drives the NoChange category.
+		/// SE volume also drives category 0, which no named category uses (NoChange).
 		/// </summary>
 		public void OnValueChangeSe( float val )
 		{
 			PlayDataManager.SoundSE_Vol	= val;
 			SoundManager.SetMasterVolume( SND_CATEGORY.SE, val );
-			SoundManager.SetMasterVolume( SND_CATEGORY.NoChange, val );
+			SoundManager.SetMasterVolume( (SND_CATEGORY)0, val );
 		}
 		private void GraphicSliderSetup()
 		{

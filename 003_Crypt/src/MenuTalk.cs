@@ -277,73 +277,25 @@ public class MenuTalk : MenuManagerBase
 	}
 	
 	/// <summary>
-	/// The order of steps matters. The quest requests run first, then finishing the battle, the
-	/// transaction, runes, stamina, items, letters and condition flags. The battle-restore
-	/// reservation covers the span between reserve and release.
+	/// The order of steps matters. The quest requests run first, then runes, items, letters and
+	/// condition flags.
 	/// </summary>
 	public IEnumerator Request(System.Action _on_end = null)
 	{
 		yield return StartCoroutine(RequestQuest(null));
-
-		/* 通信リクエストの終了 */
-		yield return StartCoroutine(NetUtil.ReqFinishBattle(2, null));
-
-		TransactionDataContainer.reserveBattleRestore();
-
-		yield return StartCoroutine(MenuGameDataUtil.ReqTransaction(
-				new TransactionDataContainer.ReqInfo(TransactionDataContainer.CurProxyInfo.QuestResult)
-				{
-					acheive	= true,
-					totalGettingExp	= BattleInfo.TotalGettingExp,
-					totalGettingGold = BattleInfo.TotalGettingGold,
-					achieveItemIdList	= BattleInfo.achieveItemIdList,
-					subQuestResultList	= BattleInfo.subQuestResultList
-					,
-					rideMagicNum = 0,
-
-				}
-			));
 
 		foreach (uint item_id in m_learn_rune_list)
 		{
 			yield return StartCoroutine(LearnRune(item_id, null));
 		}
 
-		yield return StartCoroutine(NetUtil.ReqFinishQuestStamina());
-
-		Timer.StartTimer(PlayDataManager.BaseStatus.timer_id);
-		Timer.SetUseCount(1, PlayDataManager.BaseStatus.timer_id, ServerDateTime.Now, -1, false);
-
-		m_before_skill_list = null;
-		m_before_ability_list = null;
-
-		if (PlayDataManager.SubscriptionStatus.GetAgreement() == GDMSubscriptionStatus.AGREEMENT.ENTER)
-		{
-			if (Timer.CanUseTimer(PlayDataManager.SubscriptionStatus.timer_id))
-			{
-				if (!Timer.IsRunning(PlayDataManager.SubscriptionStatus.timer_id))
-				{
-					Timer.StartTimer(PlayDataManager.SubscriptionStatus.timer_id);
-				}
-
-				// The subscription timer count is 20 minutes times (cur_quest_cnt_inc + 1). For
-				// example, an increment of 0 gives 1200 and 1 gives 2400.
-				Timer.SetUseCount(1, PlayDataManager.SubscriptionStatus.timer_id, ServerDateTime.Now, 60 * 20 * (int)(PlayDataManager.BaseStatus.cur_quest_cnt_inc + 1), false);
-			}
-		}
+		ResetRuneParam();
 
 		yield return StartCoroutine(RequestGetItem(null));
 
 		yield return StartCoroutine(RequestSendLetter(null));
 
 		yield return StartCoroutine(RequestUpdateConditionStore(null));
-
-        Adjust.SubPurchaseErrorscount = 0;
-		Adjust.AccumaReviewActionCount = 0;
-		Adjust.SaveSubscCount();
-		Adjust.SubscActionFlag = false;
-
-		TransactionDataContainer.releaseBattleRestore();
 		
 		if (_on_end != null)
 			_on_end();
@@ -425,75 +377,21 @@ public class MenuTalk : MenuManagerBase
 		{
 			ActionTask task = new ActionTask();
 
-			GDItemStatus.BaseStatus status = new GDItemStatus.BaseStatus();
+			GDSItemConfig.BaseInfo item_base = GameDataManager.ItemConfig.SearchAll(item.item_id);
 
-			GDItemConfig.ItemBase item_base = PlayDataManager.GetMasterItemBase(item.item_id);
-
+			// The item is already in the local inventory (AddItemResult), so the reply is only
+			// checked.
 			if (item_base != null)
-				status.Type = item_base.type;
-			else
-				status.Type = GDItemConfig.ITEM_TYPE.NONE;
-
-			if (status.Type != GDItemConfig.ITEM_TYPE.NONE)
 			{
 				ItemStoredAction.RequestParam_get_condition_item req = new ItemStoredAction.RequestParam_get_condition_item();
-				req.results = new ItemStoredAction.RequestParam_get_condition_item.Results[1];
-				req.results[0] = new ItemStoredAction.RequestParam_get_condition_item.Results();
-				req.results[0].item_id = item.item_id;
-
-				//念のためサーバーから送られてこなかった場合は
-				req.results[0].num = (UInt32)Mathf.Abs(item.val);
+				req.item_inf.item_cd = item.item_id.ToString();
+				req.item_inf.num = Mathf.Abs(item.val);
 
 				task.Add(ActionApi.ItemStored_get_condition_item(req), delegate(ActionResult result_, System.Object obj)
 						{
-							ItemStoredAction.ResponseParam_get_condition_item res = ActionApi.ItemStored_get_condition_item_response(result_);
+							ItemStoredAction.ResponseParam_get_condition_item res = ActionApi.ItemStored_get_condition_itemResponse(result_);
 
-							if (res.is_ok)
-							{
-								ItemStoredAction.ResponseParam_get_condition_item.Results results = res.results[0];
-
-								if (results.num != 0)
-								{
-									// A zero val records the server's count in the global sub-item
-									// list: it adds a new entry or overwrites an existing one. A
-									// positive val adds the server count to the inventory. A
-									// negative val does nothing locally.
-									if (item.val == 0)
-									{
-										GlobalSerialize gs = GameManager.GlobalSerialize;
-
-										GlobalSerialize.DataItemSub data = gs.DatalItemSubList.Find
-										(
-											delegate(GlobalSerialize.DataItemSub a)
-											{
-												return a.ItemID == results.item_id;
-											}
-										);
-
-										if (data == null)
-										{
-											data = new GlobalSerialize.DataItemSub();
-											data.ItemID = results.item_id;
-											data.Num = (int)results.num;
-
-											gs.DatalItemSubList.Add(data);
-										}
-										else
-										{
-											data.Num = (int)results.num;
-										}
-									}
-									else if (item.val > 0)
-									{
-										PlayDataManager.InventoryStatus.AddItem(results.item_id, results.num, ADD_ITEM_ATTR_BIT.NONE);
-									}
-									else
-									{
-										//とりあえず0以上は行かないと思うので処理を飛ばす
-									}
-								}
-							}
-							else
+							if (!res.is_ok)
 							{
 								result = false;
 							}
@@ -501,8 +399,8 @@ public class MenuTalk : MenuManagerBase
 				);
 			}
 
-			// The task is registered even when the item type is NONE and nothing was added, so
-			// each entry still costs one wait.
+			// The task is registered even when the item is not in the master and nothing was
+			// added, so each entry still costs one wait.
 			int req_hndl = NetTask.Regist(task, null);
 
 			while (!NetTask.IsDone(req_hndl))
@@ -1143,11 +1041,11 @@ public class MenuTalk : MenuManagerBase
 				// clip height of 1000 gives a range of 800, so a balloon 400 above the centre gets
 				// alpha 0.5, and one 800 or more above it reaches 0 or below.
 				float alpha = (1.0f - (diff - diff_border) / diff_range);
-				Common.UI.SetColorChildren(talk_npc.gameObject, new Color(1.0f, 1.0f, 1.0f, alpha), false);
+				Common.UI.SetColorChildren(talk_npc.gameObject, new Color(1.0f, 1.0f, 1.0f, alpha));
 			}
 			else
 			{
-				Common.UI.SetColorChildren(talk_npc.gameObject, new Color(1.0f, 1.0f, 1.0f, 1.0f), false);
+				Common.UI.SetColorChildren(talk_npc.gameObject, new Color(1.0f, 1.0f, 1.0f, 1.0f));
 			}
 		}
 	}
@@ -1207,7 +1105,7 @@ public class MenuTalk : MenuManagerBase
 			if (m_menu_bug == false)
 			{
 				m_menu_bug = (MenuBug)FindObjectOfType(typeof(MenuBug));
-				m_menu_bug_settings = new MenuBug.IconInfo(MenuBug.EnableMenu.MISSION_MENU | MenuBug.EnableMenu.TOWN_MENU | MenuBug.EnableMenu.FRIEND_MENU | MenuBug.EnableMenu.SCOUT | MenuBug.EnableMenu.BATTLE_GOTO | MenuBug.EnableMenu.CART | MenuBug.EnableMenu.BATTLE | MenuBug.EnableMenu.FORMATION, MenuBug.EnableMenu.None, MenuBug.DepthLevel.Talk, new Vector3(0f, -93f, 0f), gameObject, "OnQuitButtonClick");
+				m_menu_bug_settings = new MenuBug.IconInfo(MenuBug.EnableMenu.Bag | MenuBug.EnableMenu.MyChara | MenuBug.EnableMenu.Purpose | MenuBug.EnableMenu.Make | MenuBug.EnableMenu.MyHome, MenuBug.EnableMenu.None, MenuBug.DepthLevel.Talk, new Vector3(0f, -93f, 0f), gameObject, "OnQuitButtonClick");
 			}
 
 			if(m_menu_bug != false && m_on_enabled == false)
@@ -2406,11 +2304,11 @@ public class MenuTalk : MenuManagerBase
 				//　メッセージクリエイターの「主人公を入れる」を治す
 				Talker talker = new Talker();
 				
-				GDSCharaConfig.CharaBase chara_base = (GDSCharaConfig.CharaBase)GameDataManager.CharaConfig.SearchCharaBase(talk_text.chara_id);
-				Debug.Assert(chara_base != null, "吹き出し主の立ち絵取得失敗");
+				GDSCharaConfig.CharaBase chara_base = (GDSCharaConfig.CharaBase)GameDataManager.CharaConfig.SearchCharaBase(talk_text.talker_id);
+				UnityEngine.Debug.Assert(chara_base != null, "吹き出し主の立ち絵取得失敗");
 				if (chara_base == null)
 				{
-					Debug.LogWarning("talk_text.TalkerType : " + talk_text.TalkerType + ", talk_text.chara_id : " + talk_text.chara_id + ", talk_text.text : " + talk_text.text);
+					Debug.LogWarning("talk_text.TalkerType : " + talk_text.TalkerType + ", talk_text.talker_id : " + talk_text.talker_id + ", talk_text.text : " + talk_text.text);
 				}
 				
 				talker.chara_base = chara_base;
@@ -2425,12 +2323,29 @@ public class MenuTalk : MenuManagerBase
 		// Five faces are loaded for every talker, including those set up before this call.
 		foreach (Talker talker in _talker_list.Values)
 		{
-			yield return m_coroutiner.StartChildImmediate(MenuUtility.LoadCharaIcon(talker.GetCtx(GDSCharaConfig.CHARA_FACE.NEUTRAL), GDSCharaConfig.CHARA_FACE.NEUTRAL));
-			yield return m_coroutiner.StartChildImmediate(MenuUtility.LoadCharaIcon(talker.GetCtx(GDSCharaConfig.CHARA_FACE.SMILE), GDSCharaConfig.CHARA_FACE.SMILE));
-			yield return m_coroutiner.StartChildImmediate(MenuUtility.LoadCharaIcon(talker.GetCtx(GDSCharaConfig.CHARA_FACE.TROUBLE), GDSCharaConfig.CHARA_FACE.TROUBLE));
-			yield return m_coroutiner.StartChildImmediate(MenuUtility.LoadCharaIcon(talker.GetCtx(GDSCharaConfig.CHARA_FACE.MAD), GDSCharaConfig.CHARA_FACE.MAD));
-			yield return m_coroutiner.StartChildImmediate(MenuUtility.LoadCharaIcon(talker.GetCtx(GDSCharaConfig.CHARA_FACE.TEAR), GDSCharaConfig.CHARA_FACE.TEAR));
+			yield return m_coroutiner.StartChildImmediate(LoadCharaIcon(talker, GDSCharaConfig.CHARA_FACE.NORMAL));
+			yield return m_coroutiner.StartChildImmediate(LoadCharaIcon(talker, GDSCharaConfig.CHARA_FACE.GLAD));
+			yield return m_coroutiner.StartChildImmediate(LoadCharaIcon(talker, GDSCharaConfig.CHARA_FACE.ANGRY));
+			yield return m_coroutiner.StartChildImmediate(LoadCharaIcon(talker, GDSCharaConfig.CHARA_FACE.SAD));
+			yield return m_coroutiner.StartChildImmediate(LoadCharaIcon(talker, GDSCharaConfig.CHARA_FACE.JOY));
 		}
+	}
+	
+	/// <summary>
+	/// Loads one face of a talker into the merge system and keeps it on the talker. A face already
+	/// stored, or a talker without a character, is skipped.
+	/// </summary>
+	private IEnumerator LoadCharaIcon(Talker _talker, GDSCharaConfig.CHARA_FACE _face)
+	{
+		if (_talker.chara_base == null || _talker.GetCtx(_face) != null) yield break;
+
+		string path = _talker.chara_base.GetSpritePath(_face);
+		if (path == null) yield break;
+
+		TexMergeCtx ctx = m_objects.merge.LoadRequestTexture(path);
+		_talker.SetCtx(ctx, _face);
+
+		while (ctx != null && ctx.status == TextureMergeSystem.Status.Loading) yield return null;
 	}
 	
 	private TalkInfo CreateTalkInfo(GDSTalkText.TalkText _talk_text)
@@ -2901,7 +2816,7 @@ public class MenuTalk : MenuManagerBase
 			_word.m_is_my_word ? m_chat_icn_ctx_mine : m_chat_icn_ctx_friend,
 			m_objects.merge,
 			false,
-			_word.m_is_my_word ? MenuCommonTalkNPC.Type.Player : MenuCommonTalkNPC.Type.Other
+			_word.m_is_my_word ? MenuCommonTalkNPC.Type.ChatR : MenuCommonTalkNPC.Type.ChatL
 		);
 
 		talk_npc.SetupName(_word.m_is_my_word ? PlayDataManager.PlayerData.PlayerStatus.Name : m_chat_friend_data.m_info.name, m_fontBody);
@@ -2910,12 +2825,12 @@ public class MenuTalk : MenuManagerBase
 		
 		talk_npc.NPCEmotion = MenuCommonNPC.EMOTION.NORMAL;
 		talk_npc.SetupWindow(
-			_word.m_is_my_word ? MenuCommonTalkWindow.WindowType.Player : MenuCommonTalkWindow.WindowType.Other,
+			_word.m_is_my_word ? MenuCommonTalkWindow.WindowType.Player : MenuCommonTalkWindow.WindowType.Normal,
 			_word.m_is_my_word ? MenuCommonTalkWindow.Direct.Right : MenuCommonTalkWindow.Direct.Left,
 			_word.m_string,
 			m_fontTalk,
 			false,
-			_word.m_is_my_word ? MenuCommonTalkNPC.Type.Player : MenuCommonTalkNPC.Type.Other
+			_word.m_is_my_word ? MenuCommonTalkNPC.Type.ChatR : MenuCommonTalkNPC.Type.ChatL
 		);
 		if (_word.m_is_my_word)
 		{

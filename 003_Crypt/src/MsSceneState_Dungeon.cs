@@ -52,12 +52,12 @@ public class MsSceneState_Dungeon : MsSceneState_FieldBanner
 
 		is_data_load = false;
 
-		if (Type == DungeonType.NEW)
+		if (Type == DungeonType.Default)
 		{
 			GameDataManager.ClearGameData(GameDataManager.DataType.DungeonCommon);
 			GameDataManager.ClearGameData(GameDataManager.DataType.DungeonConfig);
 		}
-		if (Type == DungeonType.DUGTREASURE || Type == DungeonType.AREA)
+		if (Type == DungeonType.StoryHaunt || Type == DungeonType.Haunt)
 		{
 			GameDataManager.ClearGameData(GameDataManager.DataType.AreaConfig);
 		}
@@ -138,11 +138,11 @@ public class MsSceneState_Dungeon : MsSceneState_FieldBanner
 
 		NoticeBanner.SwitchActive(false,false ,false);
 		NoticeBanner.SwitchActive(true,false,false);
-		if(Type == DungeonType.NEW)
-			NoticeBanner.SetBaseText(NoticeBanner.MsgType.DUN_3);
+		if(Type == DungeonType.Default)
+			NoticeBanner.SetBaseText(NoticeBanner.MsgType.DungeonRank);
 
 		MenuMainStatus.UpdateMainStatusMenu(true);
-		MenuBoost.SetPreset(MenuBoost.Preset.HIDE_NONE);
+		MenuBoost.SetPreset(MenuBoost.Preset.Dungeon);
 
 		//お知らせ確認
 		NoticeCheck.Request();
@@ -171,10 +171,10 @@ public class MsSceneState_Dungeon : MsSceneState_FieldBanner
 		}
 		if (!is_gmd_load)
 		{
-			if(Type == DungeonType.NEW)
+			if(Type == DungeonType.Default)
 			{
 				GameDataManager.MakePathExt pe = new GameDataManager.MakePathExt();
-				// If MapID is not in MapConfig, pe keeps its defaults and the NEW data is still
+				// If MapID is not in MapConfig, pe keeps its defaults and the dungeon data is still
 				// requested with them.
 				GDSMapConfig.MapBase mb = GameDataManager.MapConfig.SearchMapBase(MapID);
 				if(mb != null)
@@ -186,21 +186,21 @@ public class MsSceneState_Dungeon : MsSceneState_FieldBanner
 				GameDataManager.LoadAsyncGameData(GameDataManager.DataType.DungeonCommon, pe);
 				GameDataManager.LoadAsyncGameData(GameDataManager.DataType.DungeonConfig, pe);
 			}
-			if (Type == DungeonType.AREA)
+			if (Type == DungeonType.Haunt)
 			{
 				GameDataManager.MakePathExt pe = new GameDataManager.MakePathExt();
 				GDSMapConfig.MapBase mb = GameDataManager.MapConfig.SearchMapBase(MapID);
-				// For AREA nothing is loaded when the map base is not found.
+				// For Haunt nothing is loaded when the map base is not found.
 				if (mb != null)
 				{
 					pe.field_id = mb.field_id;
 					GameDataManager.LoadAsyncGameData(GameDataManager.DataType.AreaConfig, pe);
 				}
 			}
-			if (Type == DungeonType.DUGTREASURE)
+			if (Type == DungeonType.StoryHaunt)
 			{
 				GameDataManager.MakePathExt pe = new GameDataManager.MakePathExt();
-				// DUGTREASURE always uses field 1, whatever MapID is.
+				// StoryHaunt always uses field 1, whatever MapID is.
 				pe.field_id = 1;
 
 				GameDataManager.LoadAsyncGameData(GameDataManager.DataType.AreaConfig, pe);
@@ -249,7 +249,7 @@ public class MsSceneState_Dungeon : MsSceneState_FieldBanner
 			if(player_menu != null)
 			{
 				player_menu.SetupPlayerNum(2);
-				player_menu.ChangeActivePlayer();
+				player_menu.ChangeActivePlayer(0, true);
 			}
 
 			DungeonScript scene_script = root_go.GetComponentInChildren<DungeonScript>();
@@ -355,7 +355,7 @@ public class MsSceneState_Dungeon : MsSceneState_FieldBanner
 			}
 			else
 			{
-				if (Type == DungeonType.DUGTREASURE)
+				if (Type == DungeonType.StoryHaunt)
 				{
 					if (string.IsNullOrEmpty(PlayDataManager.PlayerData.CurMapPoint))
 					{

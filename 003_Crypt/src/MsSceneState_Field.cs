@@ -353,7 +353,7 @@ public class MsSceneState_Field : MsSceneState_GameScene
 			next_scene = new MsSceneState_Dungeon(){ MapID=ccp.map_id , PointID=ccp.point_id };
 			PlayDataManager.PlayerData.CurDugType = ccp.dug_type;
 			switch( PlayDataManager.PlayerData.CurDugType ) {
-				case DungeonType.NORMAL:
+				case DungeonType.Default:
 					// Entering the dungeon marked to continue opens the boost menu; in either case
 					// the continue marker is cleared.
 					if( PlayDataManager.DungeonStatus.ContinueDungeonId == ccp.map_id )
@@ -366,11 +366,11 @@ public class MsSceneState_Field : MsSceneState_GameScene
 					}
 					PlayDataManager.DungeonStatus.ContinueDungeonId = 0;
 					break;
-				case DungeonType.HEROLIST_CONTINUE:
+				case DungeonType.Haunt:
 					PlayDataManager.DungeonStatus.CurrentScreen = DungeonState.Screen.MENU_NORMAL_BOOST;
 					PlayDataManager.DungeonStatus.ContinueDungeonId = 0;					
 					break;
-				case DungeonType.HEROLIST:
+				case DungeonType.StoryHaunt:
 					PlayDataManager.DungeonStatus.CurrentScreen = DungeonState.Screen.MENU_NORMAL_BOOST;
 					break;
 			}
@@ -381,7 +381,7 @@ public class MsSceneState_Field : MsSceneState_GameScene
 			// ピッキングへ
 			next_scene = new MsSceneState_Picking();
 			((MsSceneState_Picking)next_scene).LastScene = this;
-			PickingManager.SetPickingType( (PickingManager.PickType)ccp.pick_type );
+			PickingManager.SetPickingType( (PickingManager.PickingType)ccp.pick_type );
 			PickingManager.SetItemTable( ccp.encount_id );
 		}else
 		if( ccp.next_scene == (int)NEXT_SCENE.TO_CHARA_MAKE ) {

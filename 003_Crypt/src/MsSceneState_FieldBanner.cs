@@ -34,41 +34,41 @@ public class MsSceneState_FieldBanner : MsSceneState_GameScene
         }
 
         //プレハブ使用はファイル数削減用
-        if (Galvitia.Banner.BannerSprite.atlas == null && banner_handle < 0)
+        if (Banner.BannerSprite.atlas == null && banner_handle < 0)
         {
-            banner_handle = Galvitia.AssetLoader.LoadRequest(GameDataManager.MapConfig.GetBannerAtlasPath(field_id), null, 10);
+            banner_handle = AssetLoader.LoadRequest(GameDataManager.MapConfig.GetBannerAtlasPath(field_id), null, 10);
         }
-        else if (Galvitia.Banner.BannerSprite.atlas != null)
+        else if (Banner.BannerSprite.atlas != null)
         {
-            UIAtlas atlas = Galvitia.Banner.BannerSprite.atlas;
-            Galvitia.Banner.SetActive(true);
+            UIAtlas atlas = Banner.BannerSprite.atlas;
+            Banner.SetActive(true);
             // The text key is "map_f" plus a two-digit id; field_id 1 gives "map_f01".
-            Galvitia.Banner.Setup(Galvitia.Banner.MenuType.Field, atlas, GameDataManager.MapConfig.GetBannerName(field_id), GameDataManager.SystemText.SearchTextString("map_f" + field_id.ToString("d2")));
+            Banner.Setup(Banner.MenuType.Field, atlas, GameDataManager.MapConfig.GetBannerName(field_id), GameDataManager.SystemText.SearchTextString("map_f" + field_id.ToString("d2")));
             if (is_banner_delay)
             {
                 GameManager.Instance.StartCoroutine(Common.Enumerator.DelayCall(() =>
                 {
-                    GameManager.Instance.StartCoroutine(Galvitia.Banner.BannerIn());
+                    GameManager.Instance.StartCoroutine(Banner.BannerIn());
                 }, 0.25f));
             }
             else
             {
-                GameManager.Instance.StartCoroutine(Galvitia.Banner.BannerIn());
+                GameManager.Instance.StartCoroutine(Banner.BannerIn());
             }
             is_banner_init = true;
         }
         // The handle is released right after the asset is read. If no atlas is found, the end step
         // still completes, without a banner.
-        if (!is_banner_init && banner_handle >= 0 && Galvitia.AssetLoader.IsDone(banner_handle))
+        if (!is_banner_init && banner_handle >= 0 && AssetLoader.IsDone(banner_handle))
         {
-            GameObject banner = Galvitia.AssetLoader.GetAsset<GameObject>(banner_handle);
+            GameObject banner = AssetLoader.GetAsset<GameObject>(banner_handle);
             UIAtlas atlas = banner.GetComponent<UIAtlas>();
-            Galvitia.AssetLoader.Delete(banner_handle);
+            AssetLoader.Delete(banner_handle);
             if (atlas != null)
             {
-                Galvitia.Banner.SetActive(true);
-                Galvitia.Banner.Setup(Galvitia.Banner.MenuType.Field, atlas, GameDataManager.MapConfig.GetBannerName(field_id), GameDataManager.SystemText.SearchTextString("map_f" + field_id.ToString("d2")));
-                GameManager.Instance.StartCoroutine(Galvitia.Banner.BannerIn());
+                Banner.SetActive(true);
+                Banner.Setup(Banner.MenuType.Field, atlas, GameDataManager.MapConfig.GetBannerName(field_id), GameDataManager.SystemText.SearchTextString("map_f" + field_id.ToString("d2")));
+                GameManager.Instance.StartCoroutine(Banner.BannerIn());
             }
             is_banner_init = true;
         }

@@ -29,7 +29,7 @@ public class MsSceneState_Picking : MsSceneState_FieldBanner
 		NoticeBanner.SwitchActive(false, false, false);
 		NoticeBanner.SwitchActive(true, false, false);
 		NoticeBanner.SetBaseText(NoticeBanner.MsgType.POINT_1);
-		MenuBoost.SetPreset(MenuBoost.Preset.Picking);
+		MenuBoost.SetPreset(MenuBoost.Preset.None);
 	}
 	public override bool BeginScene()
 	{

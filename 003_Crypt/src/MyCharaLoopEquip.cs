@@ -206,7 +206,7 @@ public class MyCharaLoopEquip : MyCharaLoop
             if (m_is_captured)
             {
                 EasyCapCtx ctx = CharaManager.GetMainCharaCapCtx(true, 0);
-                if (ctx != null && ctx.status != EasyCapture.Status.FINISH)
+                if (ctx != null && ctx.status != EasyCapture.Status.Usable)
                 {
                     return false;
                 }

@@ -42,9 +42,9 @@ public class MyCharaLoopStatus : MyCharaLoop
     {
         get
         {
-            // Leaving is not allowed while the capture is still READY, meaning it has not started,
+            // Leaving is not allowed while the capture is still Prepare, meaning it has not run,
             // or while the status panel is loading.
-            if (m_chara_info != null && m_chara_info.m_cap_ctx != null && m_chara_info.m_cap_ctx.status == EasyCapture.Status.READY)
+            if (m_chara_info != null && m_chara_info.m_cap_ctx != null && m_chara_info.m_cap_ctx.status == EasyCapture.Status.Prepare)
             {
                 return false;
             }
@@ -113,7 +113,7 @@ public class MyCharaLoopStatus : MyCharaLoop
         base.OnUpdate();
         if (m_chara_info.m_cap_ctx != null && m_chara_info.m_edit_chara != null)
         {
-            if (m_chara_info.m_cap_ctx.status != EasyCapture.Status.READY)
+            if (m_chara_info.m_cap_ctx.status != EasyCapture.Status.Prepare)
             {
                 m_chara_info.m_edit_chara.transform.localPosition = Vector3.zero;
             }

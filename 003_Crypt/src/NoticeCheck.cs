@@ -55,7 +55,7 @@ public class NoticeCheck : MonoBehaviour
 
 			if ((m_check_mask & CHECK_MASK.NEWS) == 0) {
 				Net.MasterDiffsAction.RequestParam_master_diffs param = new Net.MasterDiffsAction.RequestParam_master_diffs();
-				param.masterName			= Net.MasterDiffsAction.RequestParam_master_diffs.MasterName.NEWS;
+				param.masterName			= Net.MasterDiffsAction.RequestParam_master_diffs.MasterName.News;
 				param.downloaded_version	= PlayDataManager.NewsStatus.DownloadVersion;
 			
 				task.Add(Net.ActionApi.MasterDiffs_master_diffs(param),

@@ -125,7 +125,7 @@ public class PickingResultManager : MonoBehaviour {
 			if(twn_pos != null){
 				twn_pos.Play(true);
 			}
-			UI.SetColorChildren(m_telop_success,Color.white,false);
+			UI.SetColorChildren(m_telop_success,Color.white);
 			result_message = GameDataManager.SystemText.SearchTextString("picking_item_get_text");
 			window = m_success_window;
 			SoundManager.Play(SND_TYP.SE, 20130);

@@ -52,6 +52,7 @@ public class PictorialBook3DView
 			m_camera_point = m_refernce_point.Find( _param.CameraPointName );
 		}
 		m_chara_parent = _param.ModelParent;
+		m_initial_camera_angle = _param.InitialCameraAngle;
 
 		// ライト設定.
 		m_light = UnityEngine.Object.Instantiate( CharaManager.GetResMenuLight() ) as GameObject;
@@ -165,8 +166,7 @@ public class PictorialBook3DView
 		m_delta.RefPosition = Vector3.zero;
 
 		// The model and the camera turn by opposite amounts of the initial angle, so they differ
-		// by twice that angle. m_initial_camera_angle stays 10 unless a caller sets it, since
-		// InitialParam.InitialCameraAngle is never read.
+		// by twice that angle.
 		CharaRotation = new Vector3( 0.0f, m_initial_camera_angle, 0.0f );
 		m_next.CharaRotation = this.CharaRotation;
 		m_delta.CharaRotation = Vector3.zero;

@@ -370,8 +370,7 @@ public class PictorialBookMenuList : MonoBehaviour
         public Color ShadowColor = Color.white;
         public Shader ShadowShader;
         /// <summary>
-        /// These are copied into InitialParam by the caller. The view itself reads only the camera
-        /// angle from its own public field.
+        /// These are copied into InitialParam by the caller.
         /// </summary>
         public float LargeHeight;
         public float LargeWidth;

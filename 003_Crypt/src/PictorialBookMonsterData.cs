@@ -266,9 +266,9 @@ public class PictorialBookMonsterData
 							is_daimaseki = true;
 						}else{
 							GDSMapConfig.MapBase map_base = GameDataManager.MapConfig.SearchMapBase( id_data[i] );
-							// SOUL point dungeons are only flagged. Later locations may still give
+							// STORY_HAUNT point dungeons are only flagged. Later locations may still give
 							// a normal dungeon label.
-							if( map_base != null && map_base.point_type == GDSMapConfig.POINT_TYPE.SOUL ){
+							if( map_base != null && map_base.point_type == GDSMapConfig.POINT_TYPE.STORY_HAUNT ){
 								is_maso_tose = true;
 							}else{
 								level_text = "　" + DUNGEON_RANK + level;
@@ -280,7 +280,7 @@ public class PictorialBookMonsterData
 				}
 			}
 			
-			// This fallback runs only if no location broke the loop. A SOUL dungeon takes priority
+			// This fallback runs only if no location broke the loop. A STORY_HAUNT dungeon takes priority
 			// over the event flag, and both use location 0, not the one that set the flag.
 			if( 1 <= id_data.Length && !is_destroy_check ){
 				if( is_maso_tose ){
@@ -315,7 +315,7 @@ public class PictorialBookMonsterData
 		// Only monsters flagged appear_in_book are listed. ALL drops the element check.
 		for( int i=0; i<GameDataManager.CharaConfig.MonsterBaseList.Length; i++ ){
 			GDSCharaConfig.MonsterBase data = GameDataManager.CharaConfig.MonsterBaseList[i];
-			if( _type == GDSCharaConfig.MONSTER_TYPE.ALL ){
+			if( _type == GDSCharaConfig.MONSTER_TYPE.NONE ){
 				if( data.appear_in_book ){
 					list.Add( data.id );
 				}

@@ -166,8 +166,8 @@ public class PictorialBookMonsterFilter : MonoBehaviour
 			}
 			index ++;
 		}
-		// An object that is none of the filter buttons maps to ALL.
-		return GDSCharaConfig.MONSTER_TYPE.ALL;
+		// An object that is none of the filter buttons maps to NONE (all types).
+		return GDSCharaConfig.MONSTER_TYPE.NONE;
 	}
 
 	/// <summary>

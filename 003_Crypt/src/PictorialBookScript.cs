@@ -122,7 +122,7 @@ public sealed class PictorialBookScript : MainMenuBase
 	/// <summary>
 	/// フィルター状態のモンスターの属性.
 	/// </summary>
-	private GDSCharaConfig.MONSTER_TYPE m_filter_type = GDSCharaConfig.MONSTER_TYPE.ALL;
+	private GDSCharaConfig.MONSTER_TYPE m_filter_type = GDSCharaConfig.MONSTER_TYPE.NONE;
 	
 	/// <summary>
 	/// コルーチン実行.
@@ -499,7 +499,7 @@ public sealed class PictorialBookScript : MainMenuBase
 		
 		string all_show = GameDataManager.SystemText.SearchTextString( "pictorial_book_monster_filter_type" );
 		m_top.Show( delegate () {
-			SetMonsterListType( GDSCharaConfig.MONSTER_TYPE.ALL, all_show );
+			SetMonsterListType( GDSCharaConfig.MONSTER_TYPE.NONE, all_show );
 		} );
 		
 		// ボタン参照を変更.

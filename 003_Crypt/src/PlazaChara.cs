@@ -607,7 +607,7 @@ public class PlazaChara : MonoBehaviour
 				yield return null;
 			}
 
-			SoundManager.Play(SND_TYP.DECISION_0, 20091);
+			SoundManager.Play(SND_TYP.SE, 20091);
 
 			yield return m_coroutiner.StartWaitForSeconds( 1.0f );
 			particle_sys.emissionRate = 0;

@@ -102,7 +102,7 @@ public class PrizeInBag : MonoBehaviour
 		}, false);
 		// Steps run strictly in order: slide in, store, close, slide out, then the bag object is
 		// destroyed.
-		this.m_task = new CoroutineTask(this.SlideBag(PrizeInBag.Slide.In, Vector3.zero), null);
+		this.m_task = new CoroutineTask(this.SlideBag(PrizeInBag.Slide.In, Vector3.zero));
 		if (this.IsViewItem)
 		{
 			this.m_task = this.m_task.ContinuousTask(this.StoreMoneyAndItem());
@@ -309,7 +309,7 @@ public class PrizeInBag : MonoBehaviour
 			// m_BagTrans y is read before the slide begins, so the offset is the bag's starting
 			// height, not its final one.
 			base.StartCoroutine(this.SlideBag(PrizeInBag.Slide.In, (!_move_pos) ? Vector3.zero : new Vector3(0f, this.m_BagTrans.transform.localPosition.y, 0f)));
-			this.m_task = new CoroutineTask(this.StoreItem_Coroutine(this.m_Item.gameObject, this.m_ItemTweenerY), null);
+			this.m_task = new CoroutineTask(this.StoreItem_Coroutine(this.m_Item.gameObject, this.m_ItemTweenerY));
 			this.m_task = this.m_task.ContinuousTask(this.CloseAndSlideOutBag(_move_pos));
 			this.m_task = this.m_task.OnComplete(delegate(CoroutineTask x)
 			{
@@ -318,7 +318,7 @@ public class PrizeInBag : MonoBehaviour
 		}
 		else
 		{
-			this.m_task = new CoroutineTask(this.SlideBag(PrizeInBag.Slide.In, (!_move_pos) ? Vector3.zero : new Vector3(0f, this.m_BagTrans.transform.localPosition.y, 0f)), null);
+			this.m_task = new CoroutineTask(this.SlideBag(PrizeInBag.Slide.In, (!_move_pos) ? Vector3.zero : new Vector3(0f, this.m_BagTrans.transform.localPosition.y, 0f)));
 			this.m_task = this.m_task.ContinuousTask(this.StoreItem_Coroutine(this.m_Item.gameObject, this.m_ItemTweenerY));
 			this.m_task = this.m_task.ContinuousTask(this.CloseBag());
 			this.m_task = this.m_task.ContinuousTask(this.SlideBag(PrizeInBag.Slide.Out, (!_move_pos) ? Vector3.zero : new Vector3(0f, this.m_BagTrans.transform.localPosition.y, 0f)));
@@ -356,7 +356,7 @@ public class PrizeInBag : MonoBehaviour
 		if (GameManager.IsEnableSkipControl())
 		{
 			base.StartCoroutine(this.SlideBag(PrizeInBag.Slide.In, (!_move_pos) ? Vector3.zero : new Vector3(0f, this.m_BagTrans.transform.localPosition.y, 0f)));
-			this.m_task = new CoroutineTask(this.StoreItem_Coroutine(this.m_ItemIcon.gameObject, this.m_ItemTweenerY), null);
+			this.m_task = new CoroutineTask(this.StoreItem_Coroutine(this.m_ItemIcon.gameObject, this.m_ItemTweenerY));
 			this.m_task = this.m_task.ContinuousTask(this.CloseAndSlideOutBag(_move_pos));
 			this.m_task = this.m_task.OnComplete(delegate(CoroutineTask x)
 			{
@@ -365,7 +365,7 @@ public class PrizeInBag : MonoBehaviour
 		}
 		else
 		{
-			this.m_task = new CoroutineTask(this.SlideBag(PrizeInBag.Slide.In, (!_move_pos) ? Vector3.zero : new Vector3(0f, this.m_BagTrans.transform.localPosition.y, 0f)), null);
+			this.m_task = new CoroutineTask(this.SlideBag(PrizeInBag.Slide.In, (!_move_pos) ? Vector3.zero : new Vector3(0f, this.m_BagTrans.transform.localPosition.y, 0f)));
 			this.m_task = this.m_task.ContinuousTask(this.StoreItem_Coroutine(this.m_ItemIcon.gameObject, this.m_ItemTweenerY));
 			this.m_task = this.m_task.ContinuousTask(this.CloseBag());
 			this.m_task = this.m_task.ContinuousTask(this.SlideBag(PrizeInBag.Slide.Out, (!_move_pos) ? Vector3.zero : new Vector3(0f, this.m_BagTrans.transform.localPosition.y, 0f)));
@@ -404,7 +404,7 @@ public class PrizeInBag : MonoBehaviour
 		if (GameManager.IsEnableSkipControl())
 		{
 			base.StartCoroutine(this.SlideBag(PrizeInBag.Slide.In, (!_move_pos) ? Vector3.zero : new Vector3(0f, this.m_BagTrans.transform.localPosition.y, 0f)));
-			this.m_task = new CoroutineTask(this.StoreSomeItems_Coroutine(this.m_ItemIconArray, _store_span), null);
+			this.m_task = new CoroutineTask(this.StoreSomeItems_Coroutine(this.m_ItemIconArray, _store_span));
 			this.m_task = this.m_task.ContinuousTask(this.CloseAndSlideOutBag(_move_pos));
 			this.m_task = this.m_task.OnComplete(delegate(CoroutineTask x)
 			{
@@ -418,7 +418,7 @@ public class PrizeInBag : MonoBehaviour
 		}
 		else
 		{
-			this.m_task = new CoroutineTask(this.SlideBag(PrizeInBag.Slide.In, (!_move_pos) ? Vector3.zero : new Vector3(0f, this.m_BagTrans.transform.localPosition.y, 0f)), null);
+			this.m_task = new CoroutineTask(this.SlideBag(PrizeInBag.Slide.In, (!_move_pos) ? Vector3.zero : new Vector3(0f, this.m_BagTrans.transform.localPosition.y, 0f)));
 			this.m_task = this.m_task.ContinuousTask(this.StoreSomeItems_Coroutine(this.m_ItemIconArray, _store_span));
 			this.m_task = this.m_task.ContinuousTask(this.CloseBag());
 			this.m_task = this.m_task.ContinuousTask(this.SlideBag(PrizeInBag.Slide.Out, (!_move_pos) ? Vector3.zero : new Vector3(0f, this.m_BagTrans.transform.localPosition.y, 0f)));
@@ -978,7 +978,7 @@ public class PrizeInBag : MonoBehaviour
 
 	public IEnumerator PlayCloseAndSlideOut()
 	{
-		this.m_task = new CoroutineTask(this.CloseBag(), null);
+		this.m_task = new CoroutineTask(this.CloseBag());
 		this.m_task = this.m_task.ContinuousTask(this.SlideBag(PrizeInBag.Slide.Out, Vector3.zero));
 		this.m_task = this.m_task.OnComplete(delegate(CoroutineTask x)
 		{

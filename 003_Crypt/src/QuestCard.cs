@@ -307,7 +307,7 @@ public class QuestCard : MonoBehaviour
 
 		// クエスト種別
 		GDSQuestConfig.SHOW_TYPE show_type = GDSQuestConfig.GetShowType(_quest.type);
-		if (show_type != GDSQuestConfig.SHOW_TYPE.INVALID)
+		if (show_type != GDSQuestConfig.SHOW_TYPE.UNKNOWN)
 		{
 			// Show types from OBTAIN onward map one to one onto QuestTypeTexts, so index 0 is
 			// "obtain". Changing the enum order changes which text and which sprite are picked.
@@ -573,7 +573,7 @@ public class QuestCard : MonoBehaviour
 			show_type_todo = GDSQuestConfig.GetShowType(cur_todo_type);
 		}
 
-		if (show_type_todo != GDSQuestConfig.SHOW_TYPE.INVALID)
+		if (show_type_todo != GDSQuestConfig.SHOW_TYPE.UNKNOWN)
 		{
 			int type_idx = (int)show_type_todo - (int)GDSQuestConfig.SHOW_TYPE.OBTAIN;
 			// This range check keeps CLEAR or any type past "report" from indexing beyond
@@ -855,7 +855,7 @@ public class QuestCard : MonoBehaviour
 			MenuItemScript.SELECT_MODE_PARAM param = new MenuItemScript.SELECT_MODE_PARAM();
 			param.Reset();
 			param.BaseItemId = _param.item_id;
-			param.SelectMode = DefMenuItemScript.SELECT_MODE.EQUIP_REPORT_TO_QUEST;
+			param.SelectMode = DefMenuItemScript.SELECT_MODE.QUEST_PRODUCT;
 			item_menu.SetupSelect(param);
 
 			MenuLayerManager.SetTagInHierarchy(obj);

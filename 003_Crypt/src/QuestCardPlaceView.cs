@@ -225,11 +225,11 @@ public class QuestCardPlaceView : MonoBehaviour
 			switch(map_type)
 			{
 			case GDSMapConfig.MAP_TYPE.AREA:
-			case GDSMapConfig.MAP_TYPE.SUB_AREA:
+			case GDSMapConfig.MAP_TYPE.STORY_HAUNT:
 				GDSMapConfig.AreaBase area_base = null;
 				// A sub-area takes its name from its map but its picture and circle marker from
 				// the parent area.
-				if(map_type == GDSMapConfig.MAP_TYPE.SUB_AREA)
+				if(map_type == GDSMapConfig.MAP_TYPE.STORY_HAUNT)
 				{
 					GDSMapConfig.MapBase map_base = GameDataManager.MapConfig.SearchMapBase(GDSMapConfig.GetMapBaseID(dest_id));
 					if(map_base != null)
@@ -266,8 +266,8 @@ public class QuestCardPlaceView : MonoBehaviour
 					}
 				}
 				break;
-			case GDSMapConfig.MAP_TYPE.MAP_A:
-			case GDSMapConfig.MAP_TYPE.MAP_B:
+			case GDSMapConfig.MAP_TYPE.TOWN:
+			case GDSMapConfig.MAP_TYPE.DUNGEON:
 				GDSMapConfig.MapBase mapbase = GameDataManager.MapConfig.SearchMapBase(GDSMapConfig.GetMapBaseID(dest_id));
 				if(mapbase != null)
 				{

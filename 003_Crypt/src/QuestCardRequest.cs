@@ -76,7 +76,7 @@ public class QuestCardRequest : MonoBehaviour
 	private readonly string HintTitleTextIDBase	= "quest_card_info_place_";
 	private readonly string EffAppearIcon		= "eo001800";
 
-	private GDSQuestConfig.SHOW_TYPE	m_type		= GDSQuestConfig.SHOW_TYPE.NONE;
+	private GDSQuestConfig.SHOW_TYPE	m_type		= GDSQuestConfig.SHOW_TYPE.UNKNOWN;
 	private TexMergeCtx			m_ctx				= null;
 	private UISprite			m_target_sprite		= null;
 	private QuestCard			m_card				= null;
@@ -119,7 +119,7 @@ public class QuestCardRequest : MonoBehaviour
 
 		// A purpose with no display type leaves the card unset; the labels, gauge and button keep
 		// their prefab state.
-		if ( m_type == GDSQuestConfig.SHOW_TYPE.NONE ) return;
+		if ( m_type == GDSQuestConfig.SHOW_TYPE.UNKNOWN ) return;
 
 		if ( m_SpriteGauge != null )
 		{

@@ -1337,7 +1337,7 @@ public class QuestCardUIRoot : MenuManagerBase
 		CurCard = CreateQuestCard(m_quest_id_list[_new_card_idx], m_view_type);
 		// SEは再生しない
 		ViewCard(CurCard, true, _app_type);
-		SoundManager.Play(SND_TYP.UI, 20050, 1f);
+		SoundManager.Play(SND_TYP.SE, 20050, 1f);
 	}
 
 	IEnumerator __ViewQuestProgress(uint _quest_id, QuestCard.Telop _telop, float _delay = 0f)
@@ -1688,7 +1688,7 @@ public class QuestCardUIRoot : MenuManagerBase
 			if (quest_card.PurposeType == GDSQuestConfig.PPS_TYPE.PRODUCT)
 			{
 				MenuEventManager.SetSuspending(true);
-				SoundManager.Play (SND_TYP.UI, 20010, 1f);
+				SoundManager.Play (SND_TYP.SE, 20010, 1f);
 				uint recipe_id = GDSItemConfig.GetRecipeID(quest_card.PurposeItemID);
 
 				// 中断が終わったらレシピ表示させる

@@ -224,10 +224,10 @@ public class QuestListItem : MonoBehaviour
 		GDSQuestConfig.Purpose purpose;
 		purpose = _data.Purpose;
 		GDSQuestConfig.SHOW_TYPE showType;
-		// A cleared entry is always shown as REPORT whatever its purpose type, so the title and
+		// A cleared entry is always shown as CLEAR whatever its purpose type, so the title and
 		// summary point to reporting instead of the goal.
-		showType = _data.IsCompleted ? GDSQuestConfig.SHOW_TYPE.REPORT : GDSQuestConfig.GetShowType( purpose.type );
-		if( showType == GDSQuestConfig.SHOW_TYPE.NONE )
+		showType = _data.IsCompleted ? GDSQuestConfig.SHOW_TYPE.CLEAR : GDSQuestConfig.GetShowType( purpose.type );
+		if( showType == GDSQuestConfig.SHOW_TYPE.UNKNOWN )
 		{
 			return;
 		}
@@ -302,9 +302,9 @@ public class QuestListItem : MonoBehaviour
 
 				// 概要「xxで報告しよう」.
 				int idx;
-				// Same 1-based mapping as the title: REPORT minus one picks the summary text ID
+				// Same 1-based mapping as the title: CLEAR minus one picks the summary text ID
 				// for a cleared to-do.
-				idx = (int)GDSQuestConfig.SHOW_TYPE.REPORT - 1;
+				idx = (int)GDSQuestConfig.SHOW_TYPE.CLEAR - 1;
 				m_LabelSummary.text = m_LabelSummary.ReplaceTag( GameDataManager.SystemText.SearchTextString( TEXT_ID_PPS_SUMMARY[ idx ] ) );
 			}
 			else
@@ -340,7 +340,7 @@ public class QuestListItem : MonoBehaviour
 		showType = GDSQuestConfig.GetShowTypeQuick( subPurpose.type );
 		// A quick goal is skipped only when it has neither a known show type nor its own quest
 		// text; either one is enough to build a title.
-		if( showType == GDSQuestConfig.SHOW_TYPE.NONE &&
+		if( showType == GDSQuestConfig.SHOW_TYPE.UNKNOWN &&
 			subPurpose.purpose_text_crc <= 0 )
 		{
 			return;

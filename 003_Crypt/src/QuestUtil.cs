@@ -224,19 +224,19 @@ public class QuestUtil
 	/// </summary>
 	public static void ConvAcceptCondTypeToSomeTypeIdx(GDSQuestConfig.ACCEPT_COND_TYPE _type, out GDSQuestConfig.ACCEPT_COND_TYPE _out_type, out int _out_idx ) 
 	{
-		if (_type >= GDSQuestConfig.ACCEPT_COND_TYPE.TYPE_PRODUCT_BEGIN && _type <= GDSQuestConfig.ACCEPT_COND_TYPE.TYPE_PRODUCT_END) {
+		if (_type >= GDSQuestConfig.ACCEPT_COND_TYPE.PRODUCT_BGN && _type <= GDSQuestConfig.ACCEPT_COND_TYPE.PRODUCT_END) {
 			_out_type = GDSQuestConfig.ACCEPT_COND_TYPE.TYPE_PRODUCT;
-			_out_idx = (int)_type - (int)GDSQuestConfig.ACCEPT_COND_TYPE.TYPE_PRODUCT_BEGIN;
+			_out_idx = (int)_type - (int)GDSQuestConfig.ACCEPT_COND_TYPE.PRODUCT_BGN;
 		}
-		else if (_type >= GDSQuestConfig.ACCEPT_COND_TYPE.TYPE_PICK_BEGIN && _type <= GDSQuestConfig.ACCEPT_COND_TYPE.TYPE_PICK_END) {
+		else if (_type >= GDSQuestConfig.ACCEPT_COND_TYPE.PICK_BGN && _type <= GDSQuestConfig.ACCEPT_COND_TYPE.PICK_END) {
 			_out_type = GDSQuestConfig.ACCEPT_COND_TYPE.TYPE_PICK;
-			_out_idx = (int)_type - (int)GDSQuestConfig.ACCEPT_COND_TYPE.TYPE_PICK_BEGIN;
+			_out_idx = (int)_type - (int)GDSQuestConfig.ACCEPT_COND_TYPE.PICK_BGN;
 		}
-		else if (_type >= GDSQuestConfig.ACCEPT_COND_TYPE.TYPE_JOB_BEGIN && _type <= GDSQuestConfig.ACCEPT_COND_TYPE.TYPE_JOB_END) {
+		else if (_type >= GDSQuestConfig.ACCEPT_COND_TYPE.JOB_BGN && _type <= GDSQuestConfig.ACCEPT_COND_TYPE.JOB_END) {
 			_out_type = GDSQuestConfig.ACCEPT_COND_TYPE.TYPE_JOB;
 			// Job indices are offset by GLT so they line up with JOB values; a type two past
-			// TYPE_JOB_BEGIN maps to GLT+2.
-			_out_idx = (int)_type - (int)GDSQuestConfig.ACCEPT_COND_TYPE.TYPE_JOB_BEGIN + (int)GameDataCommon.JOB.GLT;
+			// JOB_BGN maps to GLT+2.
+			_out_idx = (int)_type - (int)GDSQuestConfig.ACCEPT_COND_TYPE.JOB_BGN + (int)GameDataCommon.JOB.GLT;
 		}
 		else {
 			_out_type = _type;
@@ -578,7 +578,7 @@ public class QuestUtil
 		}
 		else
 		{
-			_face = GDSCharaConfig.CHARA_FACE.SMILE;
+			_face = GDSCharaConfig.CHARA_FACE.GLAD;
 		}
 	}
 

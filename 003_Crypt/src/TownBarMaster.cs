@@ -1498,7 +1498,7 @@ public class TownBarMaster : MonoBehaviour
 		// BagObjectがあれば表示させる
 		if (m_MenuBag)
 		{
-			m_MenuBag.FadeIn(0);
+			m_MenuBag.FadeIn(0, null);
 		}
 	}
 
@@ -1519,11 +1519,8 @@ public class TownBarMaster : MonoBehaviour
 			// The bag's current icon setup is saved here and restored by PopIconInfo when the menu
 			// closes. Every true call needs a matching false call.
 			m_MenuBag.PushIconInfo();
-			m_MenuBag.EnableSetting =	MenuBug.EnableMenu.Sleep |
-										MenuBug.EnableMenu.Status |
-										MenuBug.EnableMenu.Soubi |
-										MenuBug.EnableMenu.Item |
-										MenuBug.EnableMenu.Walk |
+			m_MenuBag.EnableSetting =	MenuBug.EnableMenu.Bag |
+										MenuBug.EnableMenu.MyChara |
 										MenuBug.EnableMenu.Return;
 			m_MenuBag.TopSetting = MenuBug.EnableMenu.Return;
 
@@ -2797,16 +2794,16 @@ public class TownBarMaster : MonoBehaviour
 					NetReceive.FriendStatus status = NetReceive.FriendStatus.None;
 					switch (res.friendship_info.status_cd)
 					{
-						case Net.ApiCommonData.FriendshipInfo.FriendState.FRIEND :
+						case Net.ApiCommonData.FriendshipInfo.FriendState.Friend :
 							// 成立
 							status = NetReceive.FriendStatus.Friend;
 							break;
-						case Net.ApiCommonData.FriendshipInfo.FriendState.REQUESTED :
-						case Net.ApiCommonData.FriendshipInfo.FriendState.ACCEPTED :
+						case Net.ApiCommonData.FriendshipInfo.FriendState.ReqestRequester :
+						case Net.ApiCommonData.FriendshipInfo.FriendState.ReqestAccepter :
 							string apply_id;
 							// For pending states the relevant ID depends on the state: the
 							// requester for REQUESTED, the accepter for ACCEPTED.
-							if( res.friendship_info.status_cd == Net.ApiCommonData.FriendshipInfo.FriendState.REQUESTED )
+							if( res.friendship_info.status_cd == Net.ApiCommonData.FriendshipInfo.FriendState.ReqestRequester )
 							{
 								apply_id = res.friendship_info.requester_id;
 							}
@@ -2829,17 +2826,17 @@ public class TownBarMaster : MonoBehaviour
 							}
 							break;
 
-						case Net.ApiCommonData.FriendshipInfo.FriendState.RESERVE_CANCEL :
-						case Net.ApiCommonData.FriendshipInfo.FriendState.CANCEL :
-						case Net.ApiCommonData.FriendshipInfo.FriendState.REJECT :
+						case Net.ApiCommonData.FriendshipInfo.FriendState.BlockRequester :
+						case Net.ApiCommonData.FriendshipInfo.FriendState.BlockAccepter :
+						case Net.ApiCommonData.FriendshipInfo.FriendState.BlockMutual :
 							// 自分が申請不可能 
 							status = NetReceive.FriendStatus.Block;
 							break;
 
 						// Unknown and service-stopped relations show as None, so these players can
 						// get a request.
-						case Net.ApiCommonData.FriendshipInfo.FriendState.UNKNOWN :
-						case Net.ApiCommonData.FriendshipInfo.FriendState.SERVICE_STOP :
+						case Net.ApiCommonData.FriendshipInfo.FriendState.None :
+						case Net.ApiCommonData.FriendshipInfo.FriendState.Other :
 							// 申請できる
 							status = NetReceive.FriendStatus.None;
 							break;
@@ -2864,8 +2861,8 @@ public class TownBarMaster : MonoBehaviour
 		// by RequestBarMessage afterwards.
 		info.game_data_type_list = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType[]
 		{
-			Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.CONTENT,
-			Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.BAR_MESSAGE,
+			Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.content,
+			Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.bar_message,
 		};
 
 		int task_id = NetTask.Regist( Net.ActionApi.GetData_get_player_data(info), null, false, false );
@@ -2883,7 +2880,7 @@ public class TownBarMaster : MonoBehaviour
 
 		// 情報要求
 		Net.GameDataStoredAction.RequestParam_get_gamedata_by_name info = new Net.GameDataStoredAction.RequestParam_get_gamedata_by_name();
-		info.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.BAR_MESSAGE;
+		info.game_data_type = Net.GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.bar_message;
 
 		int task_id = NetTask.Regist( Net.ActionApi.GameDataStored_get_gamedata_by_name(info), null, false, false );
 
@@ -3036,7 +3033,7 @@ public class TownBarMaster : MonoBehaviour
 			for (int i = 0; i < exp_info.jobsets.Length; ++i )
 			{
 				NetReceive.JobExpSet job_exp;
-				job_exp.job = hire_exp.exp[i].type;
+				job_exp.job = (GameDataCommon.JOB)hire_exp.exp[i].type;
 				job_exp.exp = (uint)hire_exp.exp[i].value;
 				exp_info.jobsets[i] = job_exp;
 			}
@@ -3090,11 +3087,11 @@ public class TownBarMaster : MonoBehaviour
 			hire_info.player_id = _hire_info.target_id;
 			hire_info.name = _hire_info.npc.avatar_info.char_name;
 			hire_info.lv = (byte)_hire_info.npc.content_info.level;
-			hire_info.job = _hire_info.npc.content_info.job;
+			hire_info.job = (GameDataCommon.JOB)_hire_info.npc.content_info.job;
 			hire_info.money = (uint)_hire_info.gold;
 			// The row's job comes from the hire record, not from the hired NPC's current job in
 			// content_info.
-			hire_info.jobset.job = _hire_info.job;
+			hire_info.jobset.job = (GameDataCommon.JOB)_hire_info.job;
 			hire_info.jobset.exp = (uint)_hire_info.exp;
 			// Friend state starts as None. RequestFriendInfo fills in the real value afterwards.
 			hire_info.friend = NetReceive.FriendStatus.None;
@@ -3119,7 +3116,7 @@ public class TownBarMaster : MonoBehaviour
 		Net.GetDataAction.ResponseParam_get_player_data data = Net.ActionApi.GetData_get_player_dataResponse(NetTask.GetResult(_task_id));
 		if (data != null && data.is_ok)
 		{
-			info.job = data.game_data.content.job;
+			info.job = (GameDataCommon.JOB)data.game_data.content.job;
 			info.lv = (byte)data.game_data.content.level;
 			info.message = data.game_data.bar_message;
 		}

@@ -1798,7 +1798,7 @@ public class TownLot : MonoBehaviour
 			while ( SoundManager.IsPushing() ) {
 				yield return null;
 			}
-			SoundManager.Play( SND_TYP.PLAY_BGM, lot_bgm_id );
+			SoundManager.Play( SND_TYP.BGM, lot_bgm_id );
 		}
 	}
 }

@@ -299,7 +299,7 @@ public class TownLotting : MonoBehaviour
     private IEnumerator _PlayExec(TownLottingProperty.EffectTelopInfo _info, float _fade_in_time)
     {
         // The sound starts with the fade; the shake runs only after the fade-in completes.
-        SoundManager.Play(SND_TYP.ADV, "snd30230");
+        SoundManager.Play(SND_TYP.SE, "snd30230");
 
         yield return StartCoroutine(_FadeWithScale(_info, _fade_in_time));
 
@@ -437,7 +437,7 @@ public class TownLotting : MonoBehaviour
 
         // BGM is paused while the jingle plays and resumed with a 1 s fade.
         SoundManager.PauseBGM(true, 0.01f);
-        m_sd = SoundManager.Play(SND_TYP.ADV, se_id);
+        m_sd = SoundManager.Play(SND_TYP.SE, se_id);
         while (m_sd != null && m_sd.IsPlaying())
         {
             yield return null;       
@@ -679,7 +679,7 @@ public class TownLotting : MonoBehaviour
 		
 			StartCoroutine( AnimExit() );
 
-SoundManager.Play(SND_TYP.ADV, SE_GET_ITEM);
+SoundManager.Play(SND_TYP.SE, SE_GET_ITEM);
 
             StartCoroutine(Stop());
         }

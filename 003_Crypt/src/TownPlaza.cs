@@ -301,7 +301,7 @@ public class TownPlaza : MonoBehaviour
 		public void SetQuest(GDSQuestConfig.QuestWithPriority _story, GDSQuestConfig.QuestWithPriority _other){
 			StoryQuest = _story;
 			OtherQuest = _other;
-			Priority = (int)GDSQuestConfig.Priority.COMMON_CHARA;
+			Priority = (int)GDSQuestConfig.Priority.RANDOM_UN_ACCEPT;
 			// A lower value means higher priority. An NPC with no quest gets RANDOM_UN_ACCEPT;
 			// otherwise it gets the smallest of COMMON_CHARA and its quests' priorities.
 			if (_story==null && _other==null)
@@ -326,7 +326,7 @@ public class TownPlaza : MonoBehaviour
 	private class LoadTalkInfo
 	{
 		public bool one_word = false;
-		public GDSNPCTalk.TalkType talk_type = GDSNPCTalk.TalkType.NORMAL_ONOE;
+		public GDSNPCTalk.TalkType talk_type = GDSNPCTalk.TalkType.Normal;
 		public uint quest_id = 0;
 		public uint talk_id = 0;
 		public uint chara_id = 0;
@@ -378,8 +378,8 @@ public class TownPlaza : MonoBehaviour
 			}
 
 			// 音鳴らす
-			SoundManager.Play(SND_TYP.JINGLE, 20010, 1.0f, 0.0f, 0.0f);
-			SoundManager.Play(SND_TYP.JINGLE, 30046, 1.0f, 0.0f, 0.0f);
+			SoundManager.Play(SND_TYP.SE, 20010, 1.0f, 0.0f, 0.0f);
+			SoundManager.Play(SND_TYP.SE, 30046, 1.0f, 0.0f, 0.0f);
 
 			AppearNPC(true, true);
 		}
@@ -389,7 +389,7 @@ public class TownPlaza : MonoBehaviour
 			string text = shuffle;
 			MenuCommonUI.ShowWindow(MenuCommonUI.WindowType.Common, text);
 			// 音鳴らす
-			SoundManager.Play(SND_TYP.JINGLE, 20070, 1.0f, 0.0f, 0.0f);
+			SoundManager.Play(SND_TYP.SE, 20070, 1.0f, 0.0f, 0.0f);
 		}
 	}
 
@@ -584,7 +584,7 @@ public class TownPlaza : MonoBehaviour
 		load_info.one_word = info.one_word;
 		load_info.talk_id = info.talk_id;
 
-		if (load_info.talk_type != GDSNPCTalk.TalkType.SPECIAL && load_info.talk_type != GDSNPCTalk.TalkType.EXCHANGE)
+		if (load_info.talk_type != GDSNPCTalk.TalkType.Special && load_info.talk_type != GDSNPCTalk.TalkType.Exchange)
 		{// メニューを隠す
 			BagFadeOut();
 			SimpleQuestCardSlideOut();
@@ -855,13 +855,13 @@ public class TownPlaza : MonoBehaviour
 		if (npcTalk != null)
 		{
 			GDSNPCTalk.TalkInfo hasInfo = npcTalk.SelectCurrentTalk();
-			if(hasInfo != null && hasInfo.talk_type == GDSNPCTalk.TalkType.EXCHANGE)
+			if(hasInfo != null && hasInfo.talk_type == GDSNPCTalk.TalkType.Exchange)
 			{
 				chr.CharaType = PlazaChara.Type.Exchange;
 				chr.UpdateBalloon(null);
 			}
 			foreach(var spTalk in npcTalk.TalkList){
-				if(spTalk.talk_type == GDSNPCTalk.TalkType.SPECIAL){
+				if(spTalk.talk_type == GDSNPCTalk.TalkType.Special){
 					if (PlazaChara.IsSpotTalkID(spTalk.talk_id)){
 						//条件を満たしているなら
 						bool validCond = true;
@@ -931,7 +931,7 @@ public class TownPlaza : MonoBehaviour
 			effect.SendMessage("AutoDelete", SendMessageOptions.DontRequireReceiver);
 			Common.Utility.ChangeLayerInChildren(effect, chr.gameObject.layer);
 
-			SoundManager.Play(SND_TYP.JINGLE, 20091, 1.0f, 0.0f, 0.0f);
+			SoundManager.Play(SND_TYP.SE, 20091, 1.0f, 0.0f, 0.0f);
 		}, _delay));				
 		// Add throws if this chara id is already in the list. Callers only create NPCs that are
 		// not yet placed.
@@ -1012,8 +1012,8 @@ public class TownPlaza : MonoBehaviour
 			ccd.appear_type = appear.appear_type;
 
 			//クエストを設定  -> ランダムクエストを抽選するのはAppearNPCの直前のため（先着優先）
-			GDSQuestConfig.QuestWithPriority foundStory, foundOther;
-			GameDataManager.QuestConfig.SearchNPCQuest(npc.chara_id, out foundStory, out foundOther);
+			GDSQuestConfig.QuestWithPriority foundStory = null, foundOther = null;
+			GameDataManager.QuestConfig.SearchNPCQuest(npc.chara_id, ref foundStory, ref foundOther);
 			ccd.SetQuest(foundStory,foundOther);
 			create_data.Add(ccd);
 		}
@@ -1094,7 +1094,7 @@ public class TownPlaza : MonoBehaviour
 		GDSBase.DataLot<CharaCreateData> lot = new GDSBase.DataLot<CharaCreateData>();
 		// Only priorities below COMMON_CHARA are placed here. This relies on create_list being
 		// sorted ascending, so a lower value means higher priority.
-		for (int prio = 0; prio < (int)GDSQuestConfig.Priority.COMMON_CHARA; ++prio)
+		for (int prio = 0; prio < (int)GDSQuestConfig.Priority.RANDOM_UN_ACCEPT; ++prio)
 		{
 			// ソートが終わっているので優先度(値)が同じ人を探して抽選リスト作成
 			foreach (CharaCreateData ccd in create_list)
@@ -1204,12 +1204,12 @@ public class TownPlaza : MonoBehaviour
 		{
 			return ;
 		}
-		GDSQuestConfig.QuestWithPriority story, other;
+		GDSQuestConfig.QuestWithPriority story = null, other = null;
 		
 		//---------------------------------------------
 		// クエストを検索して
 		//---------------------------------------------
-		GameDataManager.QuestConfig.SearchNPCQuest(_chr.CharaID, out story, out other);
+		GameDataManager.QuestConfig.SearchNPCQuest(_chr.CharaID, ref story, ref other);
 		// An NPC with no quest gives up its order right. One with a quest may take one from the
 		// pool.
 		if ((story==null) && (other==null))
@@ -1522,7 +1522,7 @@ public class TownPlaza : MonoBehaviour
 		if (_spot_type == GDSTownConfig.SPOT_TYPE.CASTLE)
 		{// 王城は先に大広場に行っていたらプレゼント獲得があったりするので、ここで処理しておく
 			// 台帳許可が降りているならば、台帳取得の処理を行う
-			if (PlayDataManager.FlagStatus.GetLocalBitFlagByCRC(GDSFlagStatus.Flag.NOTEBOOK_IN_CASTLE))
+			if (PlayDataManager.FlagStatus.GetLocalBitFlag("NOTEBOOK_IN_CASTLE"))
 			{
 				ActionTask task = new ActionTask();
 				NetTaskData.SetTaskRewardsList(task);
@@ -1552,7 +1552,7 @@ public class TownPlaza : MonoBehaviour
 			GDSNPCTalk.NPCTalk talk = GameDataManager.NPCTalk.SearchNPCTalk((uint)chr.NPC.key);
 			if (talk!=null) foreach (var info in talk.TalkList)
 			{
-				if (info.talk_type != GDSNPCTalk.TalkType.SPECIAL)
+				if (info.talk_type != GDSNPCTalk.TalkType.Special)
 					continue;
 				if (!PlazaChara.IsSpotTalkID(info.talk_id))
 					continue;
@@ -2148,7 +2148,7 @@ public class TownPlaza : MonoBehaviour
 					Destroy(card_viewer.gameObject);
 					
 					// 受注中クエストから外す
-					GameDataManager.QuestConfig.RemoveActiveQuest(real_upd_data.quest.id);
+					GameDataManager.QuestConfig.RemoveActiveQuest(real_upd_data.quest.id, false);
 					
 					// クエスト結果があれば表示する
 					bool is_end_result = false;
@@ -2346,7 +2346,7 @@ public class TownPlaza : MonoBehaviour
 	private void TalkIn(PlazaChara _chr, LoadTalkInfo _load_info, bool _is_quest, uint _talk_id = 0, bool _force_line=false)
 	{
 		// 1ワードか
-		if (_load_info.talk_type==GDSNPCTalk.TalkType.AISATSU_ONOE || _load_info.one_word){
+		if (_load_info.talk_type==GDSNPCTalk.TalkType.Once || _load_info.one_word){
 			// With _force_line set, one-word and special talks fall through to the full line talk.
 			if (_force_line==false){
 				// 一行会話
@@ -2356,7 +2356,7 @@ public class TownPlaza : MonoBehaviour
 			}
 		}
 
-		if ((_load_info.talk_type==GDSNPCTalk.TalkType.SPECIAL) || (_load_info.talk_type==GDSNPCTalk.TalkType.EXCHANGE))
+		if ((_load_info.talk_type==GDSNPCTalk.TalkType.Special) || (_load_info.talk_type==GDSNPCTalk.TalkType.Exchange))
 		{
 			if (_force_line==false){
 				// スペシャル会話 or 納品
@@ -2671,8 +2671,8 @@ public class TownPlaza : MonoBehaviour
 		// 前回の占い時刻を取得
 		//---------------------------------------------
 		GameDataStoredAction.RequestParam_get_gamedata_by_name before_param = new GameDataStoredAction.RequestParam_get_gamedata_by_name();
-		before_param.game_data_type = GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.ProgressStatus;
-		before_param.sub_type = GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataSubType.BoostEffect;
+		before_param.game_data_type = GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataType.progress_status;
+		before_param.sub_type = GameDataStoredAction.RequestParam_get_gamedata_by_name.GameDataSubType.boost_effect;
 		int before_task_id = NetTask.Regist(ActionApi.GameDataStored_get_gamedata_by_name(before_param), null, false, false, 0);
 		while (!NetTask.IsDone(before_task_id))
 		{
@@ -2940,7 +2940,7 @@ public class TownPlaza : MonoBehaviour
 		{
 			// An exchange NPC with real text gets a one-line talk. A blank exchange or a special
 			// talk runs its commands directly.
-			if (_load_info.talk_type==GDSNPCTalk.TalkType.EXCHANGE && !string.Equals(talk_text.text, "[BLANK]"))
+			if (_load_info.talk_type==GDSNPCTalk.TalkType.Exchange && !string.Equals(talk_text.text, "[BLANK]"))
 			{
 				// メニューを隠す
 				MenuFadeOut();
@@ -3064,14 +3064,14 @@ public class TownPlaza : MonoBehaviour
 	{
 		MenuBug menu_bag =  FindObjectOfType(typeof(MenuBug)) as MenuBug;
 		if (menu_bag){
-			menu_bag.FadeIn(BAG_FADE);
+			menu_bag.FadeIn(BAG_FADE, null);
 		}
 	}
 	private void BagFadeOut()
 	{
 		MenuBug menu_bag =  FindObjectOfType(typeof(MenuBug)) as MenuBug;
 		if (menu_bag){
-			menu_bag.FadeOut(BAG_FADE);
+			menu_bag.FadeOut(BAG_FADE, null);
 		}
 	}
 	private void SimpleQuestCardSlideIn(SimpleQuestList.ShowType _type=SimpleQuestList.ShowType.Normal, bool _is_update=true)

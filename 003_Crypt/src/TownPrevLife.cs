@@ -209,40 +209,40 @@ public class TownPrevLife : TownShop
 	}
 
 	/// <summary>
-	/// Returns true only when a context exists and is neither Usable nor IN_PROGRESS; a null
+	/// Returns true only when a context exists and is neither Usable nor Loading; a null
 	/// context never holds the build back.
 	/// </summary>
 	protected override bool IsBuildBusy()
 	{
 		// 通常商店
 		if (MergeCtx != null) {
-			if ((MergeCtx.status != TextureUISystem.Status.Usable) && (MergeCtx.status != TextureUISystem.Status.IN_PROGRESS)) {
+			if ((MergeCtx.status != TextureUISystem.Status.Usable) && (MergeCtx.status != TextureUISystem.Status.Loading)) {
 				return true;
 			}
 		}
 		if (TicketMergeCtx != null) {
-			if ((TicketMergeCtx.status != TextureUISystem.Status.Usable) && (TicketMergeCtx.status != TextureUISystem.Status.IN_PROGRESS)) {
+			if ((TicketMergeCtx.status != TextureUISystem.Status.Usable) && (TicketMergeCtx.status != TextureUISystem.Status.Loading)) {
 				return true;
 			}
 		}
 		if (GrandBossMergeCtx != null) {
-			if ((GrandBossMergeCtx.status != TextureUISystem.Status.Usable) && (GrandBossMergeCtx.status != TextureUISystem.Status.IN_PROGRESS)) {
+			if ((GrandBossMergeCtx.status != TextureUISystem.Status.Usable) && (GrandBossMergeCtx.status != TextureUISystem.Status.Loading)) {
 				return true;
 			}
 		}
 		if (m_Ctx != null) {
-			if ((m_Ctx.status != TextureUISystem.Status.Usable) && (m_Ctx.status != TextureUISystem.Status.IN_PROGRESS)) {
+			if ((m_Ctx.status != TextureUISystem.Status.Usable) && (m_Ctx.status != TextureUISystem.Status.Loading)) {
 				return true;
 			}
 		}
 		// 特殊商店
 		if (ExMergeCtx != null) {
-			if ((ExMergeCtx.status != TextureUISystem.Status.Usable) && (ExMergeCtx.status != TextureUISystem.Status.IN_PROGRESS)) {
+			if ((ExMergeCtx.status != TextureUISystem.Status.Usable) && (ExMergeCtx.status != TextureUISystem.Status.Loading)) {
 				return true;
 			}
 		}
 		if (ExGrandBossMergeCtx != null) {
-			if ((ExGrandBossMergeCtx.status != TextureUISystem.Status.Usable) && (ExGrandBossMergeCtx.status != TextureUISystem.Status.IN_PROGRESS)) {
+			if ((ExGrandBossMergeCtx.status != TextureUISystem.Status.Usable) && (ExGrandBossMergeCtx.status != TextureUISystem.Status.Loading)) {
 				return true;
 			}
 		}
@@ -321,7 +321,7 @@ public class TownPrevLife : TownShop
 		_bag.EnableSetting = MenuBug.EnableMenu.Back;
 		_bag.BackSpriteName = "cansel";
 		_bag.BackSEId = 20020;
-		_bag.FadeIn(0.3f);
+		_bag.FadeIn(0.3f, null);
 	}
 
 	/// <summary>
@@ -433,7 +433,7 @@ public class TownPrevLife : TownShop
 	/// </summary>
 	private IEnumerator PlayWarning(string id_str)
 	{
-		MenuResourceManager.LoadResource(RES_NAME_TOUCH_WAIT_WIN, MenuResourceGroup.Menu);
+		MenuResourceManager.LoadResource(RES_NAME_TOUCH_WAIT_WIN);
 		while(MenuResourceManager.IsLoadedResource(RES_NAME_TOUCH_WAIT_WIN) == false)
 		{
 			yield return null;

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using Xunit;
 
@@ -6,48 +5,45 @@ public class SaveDataTests
 {
 	// The settings keep their values in Crypt types (cint, cfloat, cbool). They are saved through
 	// SaveData into the file-backed PreviewLabs store that the game sets as its save backend, and
-	// a fresh settings object loads the same values back.
+	// a fresh settings object loads the same values back; arrays are packed several to an int.
 	[Fact]
 	public void SettingsSavedThroughSaveDataLoadTheSameValues()
 	{
 		EngineLoop.Reset();
-		Type saveData = GameTypes.Get("SaveData");
-		GameTypes.Add(new GameObject("SaveData"), "SaveData");
-		GameTypes.Call(saveData, null, "SetSaveImpl", GameTypes.New("SaveValuePlayerPrefsPreview"), true);
-		GameTypes.Call(saveData, null, "EnableSave");
+		new GameObject("SaveData").AddComponent<SaveData>();
+		SaveData.SetSaveImpl(new SaveValuePlayerPrefsPreview(), true);
+		SaveData.EnableSave();
 
-		object setting = GameTypes.New("GDDSettingData");
-		GameTypes.Prop(setting, "SoundBGM_Vol", 0.25f);
-		GameTypes.Prop(setting, "GraphicConfig", Enum.Parse(GameTypes.Get("GDDSettingData+GraphicConfigType"), "Low"));
-		GameTypes.Prop(setting, "SysPrincessWord_Flag", false);
+		var setting = new GDDSettingData();
+		setting.SoundBGM_Vol = 0.25f;
+		setting.GraphicConfig = GDDSettingData.GraphicConfigType.Low;
+		setting.SysPrincessWord_Flag = false;
 		sbyte[] encount = { -1, 5, -128, 127, 3 };
 		bool[] opened = new bool[40];
 		opened[0] = opened[33] = opened[39] = true;
-		GameTypes.Call(saveData, null, "BeginSave", true);
-		GameTypes.Call(setting.GetType(), setting, "Save");
-		GameTypes.Call(saveData, null, "SaveValueSByteArray", "[EncountList]", encount);	// packed four to an int
-		GameTypes.Call(saveData, null, "SaveValueBoolArray", "[Opened]", opened);		// packed 32 to an int
-		GameTypes.Call(saveData, null, "EndSave", true);
-		object common = Enum.Parse(GameTypes.Get("SaveData+SaveType"), "Common");
-		Assert.True((bool)GameTypes.Call(saveData, null, "SaveDataFileExist", common));
+		SaveData.BeginSave(true);
+		setting.Save();
+		SaveData.SaveValueSByteArray("[EncountList]", encount);
+		SaveData.SaveValueBoolArray("[Opened]", opened);
+		SaveData.EndSave(true);
+		Assert.True(SaveData.SaveDataFileExist(SaveData.SaveType.Common));
 
-		object loaded = GameTypes.New("GDDSettingData");
-		GameTypes.Call(loaded.GetType(), loaded, "Load");
-		Assert.Equal(0.25f, (float)GameTypes.Prop(loaded, "SoundBGM_Vol"));
-		Assert.Equal("Low", GameTypes.Prop(loaded, "GraphicConfig").ToString());
-		Assert.False((bool)GameTypes.Prop(loaded, "SysPrincessWord_Flag"));
-		Assert.Equal(encount, (sbyte[])GameTypes.Call(saveData, null, "LoadValueSByteArray", "[EncountList]"));
-		Assert.Equal(opened, (bool[])GameTypes.Call(saveData, null, "LoadValueBoolArray", "[Opened]"));
+		var loaded = new GDDSettingData();
+		loaded.Load();
+		Assert.Equal(0.25f, loaded.SoundBGM_Vol);
+		Assert.Equal(GDDSettingData.GraphicConfigType.Low, loaded.GraphicConfig);
+		Assert.False(loaded.SysPrincessWord_Flag);
+		Assert.Equal(encount, SaveData.LoadValueSByteArray("[EncountList]"));
+		Assert.Equal(opened, SaveData.LoadValueBoolArray("[Opened]"));
 	}
 
 	[Fact]
 	public void WritesOutsideBeginAndEndSaveAreDropped()
 	{
 		EngineLoop.Reset();
-		Type saveData = GameTypes.Get("SaveData");
-		GameTypes.Add(new GameObject("SaveData"), "SaveData");
-		GameTypes.Call(saveData, null, "EnableSave");
-		GameTypes.Call(saveData, null, "SaveValueInt", "[Outside]", 7);
-		Assert.Equal(0, (int)GameTypes.Call(saveData, null, "LoadValueInt", "[Outside]"));
+		new GameObject("SaveData").AddComponent<SaveData>();
+		SaveData.EnableSave();
+		SaveData.SaveValueInt("[Outside]", 7);
+		Assert.Equal(0, SaveData.LoadValueInt("[Outside]"));
 	}
 }

@@ -1,26 +1,32 @@
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 // Start-up as the first scene runs it: the managers, and the loader with its logos, under the
-// engine stand-in's frame loop. The game's classes are taken by name, as the engine takes a
-// scene's scripts, so this file builds even while they are pending.
+// engine stand-in's frame loop.
 public class StartupTests
 {
+	static void Set(Component c, string field, object value)
+	{
+		c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(c, value);
+	}
+
 	[Fact]
 	public void MainLoaderShowsTheLogosLoadsAndEnds()
 	{
 		EngineLoop.Reset();
-		foreach (string name in new[] { "GameManager", "SceneLoader", "SceneManager" })
-			GameTypes.Add(new GameObject(name), name);
+		new GameObject("GameManager").AddComponent<GameManager>();
+		new GameObject("SceneLoader").AddComponent<SceneLoader>();
+		new GameObject("SceneManager").AddComponent<SceneManager>();
 		var scene = new GameObject("SceneInfo");
 		var loaderObject = new GameObject("MainLoader");
 		loaderObject.SetActive(false);
-		Component loader = GameTypes.Add(loaderObject, "MainLoader");
+		MainLoader loader = loaderObject.AddComponent<MainLoader>();
 		GameObject logo = new GameObject("Logo"), cri = new GameObject("LogoCRI"), loading = new GameObject("Loading");
 		foreach (GameObject go in new[] { logo, cri, loading }) go.transform.parent = loaderObject.transform;
-		GameTypes.Field(loader, "m_TaltetiaLogo", logo);
-		GameTypes.Field(loader, "m_CRILogo", cri);
-		GameTypes.Field(loader, "m_Loading", loading);
+		Set(loader, "m_TaltetiaLogo", logo);
+		Set(loader, "m_CRILogo", cri);
+		Set(loader, "m_Loading", loading);
 		loaderObject.SetActive(true);
 
 		Assert.False(scene.activeSelf);			// hidden while the logos show
@@ -29,8 +35,8 @@ public class StartupTests
 
 		// The data managers were made (the data files are missing: the tables stay empty) and the
 		// scene is shown again.
-		Assert.NotNull(GameTypes.Call(GameTypes.Get("GameDataManager"), null, "get_Instance"));
-		Assert.NotNull(GameTypes.Call(GameTypes.Get("PlayDataManager"), null, "get_Instance"));
+		Assert.NotNull(GameDataManager.Instance);
+		Assert.NotNull(PlayDataManager.Instance);
 		Assert.True(scene.activeSelf);
 	}
 }

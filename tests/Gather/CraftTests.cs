@@ -23,7 +23,7 @@ public class CraftTests
 
 	static T Widget<T>(GameObject _parent, string _name) where T : Component
 	{
-		return GatherScene.Child(_parent, _name).AddComponent<T>();
+		return Wiring.Child(_parent, _name).AddComponent<T>();
 	}
 
 	/// <summary>
@@ -33,11 +33,11 @@ public class CraftTests
 	/// </summary>
 	static PuzzleManager Puzzle(MenuMake.UseItemInfo[] _use, int _use_num, uint _target)
 	{
-		if (PlayDataManager.Instance == null) {
-			new PlayDataManager();
-		}
 		if (GameDataManager.Instance == null) {
 			new GameDataManager();
+		}
+		if (PlayDataManager.Instance == null) {
+			new PlayDataManager();
 		}
 		// The player has 500 CP for the run.
 		PlayDataManager.PlayerData.PlayerStatus.BaseCreateStatus[(int)GDSCharaParam.CREATE_STATUS.CP] = 500;
@@ -45,26 +45,28 @@ public class CraftTests
 		root.SetActive(false);
 		new GameObject("Effects").AddComponent<EffectManager>();
 		PuzzleManager pzl = root.AddComponent<PuzzleManager>();
-		GameObject panels_m = GatherScene.Child(root, "Panels_M");
+		GameObject panels_m = Wiring.Child(root, "Panels_M");
 		PuzzleCombo combo = Widget<PuzzleCombo>(root, "Combo");
-		GatherScene.Set(combo, "m_puzzle_manager", pzl);
+		Wiring.Set(combo, "m_puzzle_manager", pzl);
 		foreach (string name in new[] { "QUALITY_GAUGE", "QUALITY_GAUGE2" }) {
-			GatherScene.Set(pzl, name, Widget<UISprite>(root, name));
+			Wiring.Set(pzl, name, Widget<UISprite>(root, name));
 		}
 		foreach (string name in new[] { "CLR_TWEEN_CP_NUM", "CLR_TWEEN_CP_BAR", "CLR_TWEEN_TIME", "CLR_TWEEN_PUZZLE_WIN", "CLR_TWEEN_QUALITY_GAUGE", "CLR_TWEEN_QUALITY_GAUGE2" }) {
-			GatherScene.Set(pzl, name, Widget<TweenColor>(root, name));
+			GameObject tinted = Wiring.Child(root, name);
+			tinted.AddComponent<UISprite>();
+			Wiring.Set(pzl, name, tinted.AddComponent<TweenColor>());
 		}
-		GatherScene.Set(pzl, "CP_GAUGE", Widget<UISlider>(root, "CP_GAUGE"));
-		GatherScene.Set(pzl, "CP_NUM", Widget<UILabelGradation>(root, "CP_NUM"));
-		GatherScene.Set(pzl, "LIMIT_COUNT", Widget<UILabelGradation>(root, "LIMIT_COUNT"));
-		GatherScene.Set(pzl, "MAKING_ICON_GAUGE", Widget<UITextureMultiScroll>(root, "MAKING_ICON_GAUGE"));
-		GatherScene.Set(pzl, "MATERIAL_ICON_U", new UISprite[3]);
-		GatherScene.Set(pzl, "MATERIAL_REST_NUM", new UILabelGradation[3]);
-		GatherScene.Set(pzl, "OBJ_COMBO", combo);
-		GatherScene.Set(pzl, "OBJ_PANELS_M", panels_m);
-		GatherScene.Set(pzl, "OBJ_PANELS_F", GatherScene.Child(root, "Panels_F"));
-		GatherScene.Set(pzl, "OBJ_MAKING", GatherScene.Child(root, "Making"));
-		GatherScene.Set(pzl, "ATLAS_NORMAL", Widget<UIAtlas>(root, "Atlas"));
+		Wiring.Set(pzl, "CP_GAUGE", Widget<UISlider>(root, "CP_GAUGE"));
+		Wiring.Set(pzl, "CP_NUM", Widget<UILabelGradation>(root, "CP_NUM"));
+		Wiring.Set(pzl, "LIMIT_COUNT", Widget<UILabelGradation>(root, "LIMIT_COUNT"));
+		Wiring.Set(pzl, "MAKING_ICON_GAUGE", Widget<UITextureMultiScroll>(root, "MAKING_ICON_GAUGE"));
+		Wiring.Set(pzl, "MATERIAL_ICON_U", new UISprite[3]);
+		Wiring.Set(pzl, "MATERIAL_REST_NUM", new UILabelGradation[3]);
+		Wiring.Set(pzl, "OBJ_COMBO", combo);
+		Wiring.Set(pzl, "OBJ_PANELS_M", panels_m);
+		Wiring.Set(pzl, "OBJ_PANELS_F", Wiring.Child(root, "Panels_F"));
+		Wiring.Set(pzl, "OBJ_MAKING", Wiring.Child(root, "Making"));
+		Wiring.Set(pzl, "ATLAS_NORMAL", Widget<UIAtlas>(root, "Atlas"));
 		root.SetActive(true);
 
 		// As the material menu hands the run over: the make type, then the used items and target.
@@ -81,36 +83,36 @@ public class CraftTests
 		prefab.AddComponent<TweenPosition>().enabled = false;
 		prefab.AddComponent<TweenScale>().enabled = false;
 		prefab.AddComponent<PuzzlePanel>();
-		GameObject stars = GatherScene.Child(root, "Stars");
+		GameObject stars = Wiring.Child(root, "Stars");
 		GameObject[] star = new GameObject[3];
 		for (int i = 0; i < 3; i++) {
-			star[i] = GatherScene.Child(stars, "Star" + i);
+			star[i] = Wiring.Child(stars, "Star" + i);
 			star[i].SetActive(false);
 		}
-		GatherScene.Set(pzl, "m_eff_material", star);
-		GatherScene.Set(pzl, "m_atlas_item_mtr", new UIAtlas[3]);
+		Wiring.Set(pzl, "m_eff_material", star);
+		Wiring.Set(pzl, "m_atlas_item_mtr", new UIAtlas[3]);
 		PuzzlePanel[] panel = new PuzzlePanel[PuzzleManager.PANEL_NUM];
 		PuzzleEffectDisappear[] disappear = new PuzzleEffectDisappear[PuzzleManager.PANEL_NUM];
 		for (int i = 0; i < PuzzleManager.PANEL_NUM; i++) {
 			GameObject eff = new GameObject("Disappear");
 			eff.SetActive(false);
 			disappear[i] = eff.AddComponent<PuzzleEffectDisappear>();
-			GatherScene.Set(disappear[i], "m_sprite_panel", Widget<UISprite>(eff, "sprite"));
-			GatherScene.Set(disappear[i], "m_obj_panel", GatherScene.Child(eff, "panel"));
-			disappear[i].Setup(i, root, GatherScene.Get<UIAtlas>(pzl, "ATLAS_NORMAL"));
+			Wiring.Set(disappear[i], "m_sprite_panel", Widget<UISprite>(eff, "sprite"));
+			Wiring.Set(disappear[i], "m_obj_panel", Wiring.Child(eff, "panel"));
+			disappear[i].Setup(i, root, Wiring.Get<UIAtlas>(pzl, "ATLAS_NORMAL"));
 			GameObject obj = Object.Instantiate(prefab) as GameObject;
 			obj.SetActive(true);
 			panel[i] = obj.GetComponent<PuzzlePanel>();
-			panel[i].Setup(i, pzl, panels_m, disappear[i], GatherScene.Get<UIAtlas>(pzl, "ATLAS_NORMAL"));
+			panel[i].Setup(i, pzl, panels_m, disappear[i], Wiring.Get<UIAtlas>(pzl, "ATLAS_NORMAL"));
 		}
-		GatherScene.Set(pzl, "m_panel", panel);
-		GatherScene.Set(pzl, "m_disappear_effect", disappear);
+		Wiring.Set(pzl, "m_panel", panel);
+		Wiring.Set(pzl, "m_disappear_effect", disappear);
 		return pzl;
 	}
 
 	static string State(PuzzleManager _pzl)
 	{
-		return GatherScene.Get<object>(_pzl, "m_state").ToString();
+		return Wiring.Get<object>(_pzl, "m_state").ToString();
 	}
 
 	[Fact]
@@ -129,7 +131,7 @@ public class CraftTests
 		}
 		PuzzleManager pzl = Puzzle(use, 2, recipe.target_id);
 		Assert.Equal(500, pzl.m_cp_cur);
-		PuzzleManager.MATERIAL_INFO[] info = GatherScene.Get<PuzzleManager.MATERIAL_INFO[]>(pzl, "m_material_info");
+		PuzzleManager.MATERIAL_INFO[] info = Wiring.Get<PuzzleManager.MATERIAL_INFO[]>(pzl, "m_material_info");
 		Assert.Equal(3, info[0].m_rest);
 		Assert.Equal(3, info[1].m_rest);
 		Assert.Equal(ORE, info[0].m_item_id);
@@ -137,17 +139,17 @@ public class CraftTests
 
 		// A board with no line but one: colour (column + 2 * row) % 5, and colour 4 across the
 		// first three panels of the top row. The panels have just settled, as after a fill.
-		PuzzlePanel[] panel = GatherScene.Get<PuzzlePanel[]>(pzl, "m_panel");
+		PuzzlePanel[] panel = Wiring.Get<PuzzlePanel[]>(pzl, "m_panel");
 		for (int i = 0; i < PuzzleManager.PANEL_NUM; i++) {
 			panel[i].m_clr_type = (sbyte)((i % 7 + 2 * (i / 7)) % 5);
 		}
 		panel[0].m_clr_type = panel[1].m_clr_type = panel[2].m_clr_type = 4;
-		GatherScene.Set(pzl, "m_state", PuzzleManager.PZL_STATE.FILL);
+		Wiring.Set(pzl, "m_state", PuzzleManager.PZL_STATE.FILL);
 
 		EngineLoop.Step();
 		Assert.Equal("DELETE", State(pzl));
 		Assert.Contains(panel[1].m_state, new[] { PuzzleManager.PNL_STATE.DELETE_RSV, PuzzleManager.PNL_STATE.DELETING });
-		Assert.True(GatherScene.Get<int>(pzl, "m_score") >= 100);
+		Assert.True(Wiring.Get<int>(pzl, "m_score") >= 100);
 
 		// The three panels disappear, new ones fall into the top row, and play returns to the
 		// player once no further line has formed.
@@ -156,7 +158,7 @@ public class CraftTests
 			Assert.Equal(PuzzleManager.PNL_STATE.FREE, panel[i].m_state);
 			Assert.True(panel[i].m_clr_type >= 0);
 		}
-		Assert.True(GatherScene.Get<UISprite>(pzl, "QUALITY_GAUGE").fillAmount > 0f);
+		Assert.True(Wiring.Get<UISprite>(pzl, "QUALITY_GAUGE").fillAmount > 0f);
 	}
 
 	/// <summary>The run as the board leaves it idle, with both materials' panels all collected or not.</summary>
@@ -167,17 +169,17 @@ public class CraftTests
 		use[0].m_item_id = ORE;
 		use[1].m_item_id = WOOD;
 		PuzzleManager pzl = Puzzle(use, 2, TARGET);
-		PuzzlePanel[] panel = GatherScene.Get<PuzzlePanel[]>(pzl, "m_panel");
+		PuzzlePanel[] panel = Wiring.Get<PuzzlePanel[]>(pzl, "m_panel");
 		for (int i = 0; i < PuzzleManager.PANEL_NUM; i++) {
 			panel[i].m_clr_type = (sbyte)((i % 7 + 2 * (i / 7)) % 5);
 		}
 		if (_materials_collected) {
-			PuzzleManager.MATERIAL_INFO[] info = GatherScene.Get<PuzzleManager.MATERIAL_INFO[]>(pzl, "m_material_info");
+			PuzzleManager.MATERIAL_INFO[] info = Wiring.Get<PuzzleManager.MATERIAL_INFO[]>(pzl, "m_material_info");
 			info[0].m_rest = info[0].m_stock = 0;
 			info[1].m_rest = info[1].m_stock = 0;
 		}
 		pzl.AddScore(_quality);
-		GatherScene.Set(pzl, "m_state", PuzzleManager.PZL_STATE.FREE);
+		Wiring.Set(pzl, "m_state", PuzzleManager.PZL_STATE.FREE);
 		return pzl;
 	}
 
@@ -191,7 +193,7 @@ public class CraftTests
 		pzl.m_time_cur = 0f;
 		EngineLoop.Step();
 		Assert.Equal("END_SUCCESS", State(pzl));
-		Assert.Equal(1, GatherScene.Get<int>(pzl, "m_success_rank"));
+		Assert.Equal(1, Wiring.Get<int>(pzl, "m_success_rank"));
 	}
 
 	[Fact]
@@ -201,7 +203,7 @@ public class CraftTests
 		pzl.m_cp_cur = 0;
 		EngineLoop.Step();
 		Assert.Equal("END_FAIL", State(pzl));
-		Assert.Equal(-1, GatherScene.Get<int>(pzl, "m_success_rank"));
+		Assert.Equal(-1, Wiring.Get<int>(pzl, "m_success_rank"));
 	}
 
 	[Fact]
@@ -210,7 +212,7 @@ public class CraftTests
 		EngineLoop.Reset();
 		MenuMake.UseItemInfo[] use = new MenuMake.UseItemInfo[3];
 		use[0].m_item_id = ORE;
-		PuzzleCombo combo = GatherScene.Get<PuzzleCombo>(Puzzle(use, 1, TARGET), "OBJ_COMBO");
+		PuzzleCombo combo = Wiring.Get<PuzzleCombo>(Puzzle(use, 1, TARGET), "OBJ_COMBO");
 		Assert.Equal(0, combo.Add());
 		EngineLoop.Run(30);
 		Assert.Equal(1, combo.Add());

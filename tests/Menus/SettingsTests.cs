@@ -8,6 +8,7 @@ public class SettingsTests
 	[Fact]
 	public void BgmVolumeSetOnTheSliderIsKeptInTheSaveData()
 	{
+		new UnityEngine.GameObject("SaveData").AddComponent<SaveData>();
 		SaveData.SetSaveImpl(new SaveValuePlayerPrefsPreview(), true);
 		if (PlayDataManager.Instance == null) { new PlayDataManager(); }
 

@@ -16,6 +16,10 @@ public static class NetScene
 	public static GameObject Open()
 	{
 		if (s_scene == null) {
+			// Requests, the stand-in server and unpacking each block a pool thread while they run.
+			ThreadPool.SetMinThreads(32, 32);
+			// The engine's requests send their body at once, with no "Expect: 100-continue" wait.
+			System.Net.ServicePointManager.Expect100Continue = false;
 			s_scene = new GameObject("Net");
 			UnityEngine.Object.DontDestroyOnLoad(s_scene);
 			s_scene.AddComponent<UtHttpClient>();

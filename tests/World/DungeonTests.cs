@@ -54,7 +54,7 @@ public class DungeonTests
 				: i % 2 == 0 ? RandomDungeonGenerator.PART_CATEGORY.ROOM : RandomDungeonGenerator.PART_CATEGORY.PASS;
 			Assert.Equal(want, parts[i].m_cateogry);
 			// each part is entered from the side the previous one left by
-			if (i > 0) Assert.Equal(RandomDungeonGenerator.DIR.NUM - parts[i - 1].m_out_dir, parts[i].m_in_dir);
+			if (i > 0) Assert.Equal((RandomDungeonGenerator.DIR)(RandomDungeonGenerator.DIR.NUM - parts[i - 1].m_out_dir), parts[i].m_in_dir);
 		}
 		Assert.Equal(new[] { "0>2 via 1", "2>4 via 3", "4>6 via 5" },
 			output.m_out_path.Select(p => p.m_from_id + ">" + p.m_to_id + " via " + p.m_route_id));
@@ -124,7 +124,7 @@ public class DungeonTests
 
 		// a branch start gets two battles, the list is sorted and each extra type comes at most once
 		Assert.Equal(2, first.Count(e => e == (sbyte)DungeonEncountType.BattleEncount));
-		Assert.Equal(first.OrderBy(e => e), first);
+		Assert.Equal(first.OrderBy(e => e).ToArray(), first);
 		Assert.Equal(first.Length, first.Distinct().Count() + 1);
 		Assert.Equal(2, point.FloorNum);
 

@@ -44,14 +44,14 @@ public class FieldTests
 
 	class Arrival : FieldEvent
 	{
-		public readonly List<string> Log;
+		readonly List<string> m_log;
 		readonly string m_name;
 		public Arrival(TYPE _type, string _name, List<string> _log, float _play) : base(_type)
 		{
-			m_name = _name; Log = _log; playTime = _play;
+			m_name = _name; m_log = _log; playTime = _play;
 		}
-		protected override bool Begin() { Log.Add("begin " + m_name); return true; }
-		protected override bool End() { Log.Add("end " + m_name); return true; }
+		protected override bool Begin() { m_log.Add("begin " + m_name); return true; }
+		protected override bool End() { m_log.Add("end " + m_name); return true; }
 	}
 
 	[Fact]
@@ -79,7 +79,7 @@ public class FieldTests
 		FieldEvent.AddEvent(new Arrival(FieldEvent.TYPE.STONE, "stone", log, 0f));
 		Assert.Equal(2u, FieldEvent.eventNum);
 		Assert.True(FieldEvent.Update());
-		Assert.Equal(new[] { "begin stone", "end stone", "begin move", "end move" }, log);
+		Assert.Equal(new[] { "begin stone", "end stone", "begin move", "end move" }, log.ToArray());
 		Assert.False(FieldEvent.IsExistStackEvent());
 	}
 
@@ -91,7 +91,7 @@ public class FieldTests
 		FieldEvent.AddEvent(new Arrival(FieldEvent.TYPE.MENU_EVENT, "menu", log, 10f));
 		FieldEvent.AddEvent(new Arrival(FieldEvent.TYPE.RANKING, "ranking", log, 0f));
 		Assert.False(FieldEvent.Update());
-		Assert.Equal(new[] { "begin menu" }, log);
+		Assert.Equal(new[] { "begin menu" }, log.ToArray());
 		Assert.True(FieldEvent.IsStackEvent(FieldEvent.TYPE.RANKING));
 
 		// clearing keeps the running event and drops the waiting ones

@@ -3,11 +3,13 @@ using System.IO;
 using System.Text;
 
 // Writes game-data records (a tag name and int, float or string arguments) in the binary layout that
-// ScriptInterpreter.Parse reads, so a test can build a table as the game's data files hold it.
+// ScriptInterpreter.Parse reads, so a test can build a table as the game's data files hold it. The
+// table is plain (not encrypted), so the decryption a started game registers is taken off first.
 static class GdsBytes
 {
 	public static byte[] Make(params object[][] _records)
 	{
+		ScriptInterpreter.ClearCallbackOnDecrypt();
 		var text = new MemoryStream();
 		var body = new MemoryStream();
 		var w = new BinaryWriter(body);

@@ -70,6 +70,8 @@ public class ShopTests
 	[Fact]
 	public void PaidItemIsRefusedByTheStore()
 	{
+		// the purchase manager stands in the first scene, as the start program puts it there
+		new UnityEngine.GameObject("PurchaseManager").AddComponent<PurchaseManager>();
 		PurchasePlugin.Setup();    // the store is up, and still nothing is paid for
 		Assert.False(PurchaseManager.RequestPayment("fairy_coin_pack_1"));
 		Assert.False(PurchaseManager.IsSuccessPayment());

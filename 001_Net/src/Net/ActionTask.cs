@@ -223,11 +223,10 @@ namespace Net
                     {
                         m_actionRequest.setCallback(ActionCallback);
 
-                        // The callback is set before sending so a reply cannot arrive without a
-                        // handler.
-                        libgss.Network.instance.send(m_actionRequest);
-
+                        // The callback and the wait state are set before sending, so a reply
+                        // cannot arrive without a handler nor be overwritten by the wait.
                         m_moveState = MoveState.WaitResponse;
+                        libgss.Network.instance.send(m_actionRequest);
                         break;
                     }
 
