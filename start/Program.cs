@@ -29,22 +29,25 @@ static class Program
 		}
 		SetConfigServer(server);
 
-		// The first scene: the managers first, then the loader with its logos and loading objects
-		// (blank placeholders), which hides the rest of the scene while it shows the logos.
-		foreach (string name in new[] { "GameManager", "SoundManager", "SceneLoader", "SceneManager", "PurchaseManager" })
-			Add(new GameObject(name), name);
-		GameObject logo = new GameObject("Logo"), logoCri = new GameObject("LogoCRI"), loading = new GameObject("Loading");
-		GameObject sceneMain = new GameObject("SceneMain");
-		Component main = Add(sceneMain, "SceneMain");
-		Set(main, "m_Logo", logo);
-		Set(main, "m_LogoCRI", logoCri);
-		Set(main, "m_SceneInfo", new GameObject("SceneInfo"));
-		GameObject loaderObject = new GameObject("MainLoader");
+		// The first scene. Its root holds the managers and the game manager's HTTP client (an
+		// inspector reference); the logos hang below it, so the loader, which hides the scene while
+		// the logos show, turns the root back on and the managers keep running while it loads.
+		GameObject root = new GameObject("SceneMain");
+		foreach (string name in new[] { "GameManager", "SoundManager", "SceneLoader", "SceneManager", "PurchaseManager", "SaveData", "Net.AssetDownloader", "Net.TaskPlayer", "SceneMain" })
+			Add(root, name);
+		Set(root.GetComponent("GameManager"), "m_HttpClient", Add(root, "UtHttpClient"));
+		GameObject logo = new GameObject("Logo"), logoCri = new GameObject("LogoCRI"), info = new GameObject("SceneInfo");
+		foreach (GameObject go in new[] { logo, logoCri, info }) go.transform.parent = root.transform;
+		Set(root.GetComponent("SceneMain"), "m_Logo", logo);
+		Set(root.GetComponent("SceneMain"), "m_LogoCRI", logoCri);
+		Set(root.GetComponent("SceneMain"), "m_SceneInfo", info);
+		// The startup component logs in once the loader ("MAIN") is gone, then reserves the title.
+		Add(new GameObject("SceneState_MainScene"), "SceneState_MainScene");
+		GameObject loaderObject = new GameObject("MAIN"), loading = new GameObject("Loading");
 		loaderObject.SetActive(false);
-		Component loader = Add(loaderObject, "MainLoader");
-		logo.transform.parent = loaderObject.transform;
-		logoCri.transform.parent = loaderObject.transform;
+		loaderObject.transform.parent = root.transform;
 		loading.transform.parent = loaderObject.transform;
+		Component loader = Add(loaderObject, "MainLoader");
 		Set(loader, "m_TaltetiaLogo", logo);
 		Set(loader, "m_CRILogo", logoCri);
 		Set(loader, "m_Loading", loading);
@@ -52,10 +55,15 @@ static class Program
 
 		DateTime end = DateTime.Now.AddSeconds(seconds);
 		int frame = 0;
+		string state = "";
 		while (frame < frames && DateTime.Now < end && !EngineLoop.QuitRequested)
 		{
 			EngineLoop.Step();
 			frame++;
+			// The game's own Debug class prints nothing, so the scene state it reaches is told here.
+			ISceneState now = global::SceneManager.Instance != null ? global::SceneManager.Instance.NowSceneState : null;
+			if (now != null && now.SceneName() != state)
+				UnityEngine.Debug.Log("start: frame " + frame + ": scene state " + (state = now.SceneName()));
 		}
 		UnityEngine.Debug.Log("start: stopped after " + frame + " frames (" + Time.time.ToString("0.0") + " s of game time)");
 		if (local != null) local.Stop();

@@ -200,6 +200,7 @@ public class MainLoader : MonoBehaviour
       GameDataManager.SetEnableRegistLoadRequestList(true) ;// ExportSoundをすべて読み込ませる
       gdMngr.Start() ;
       playDataMngr.Start() ;// 他のインスタンス生成もスタートさせる
+      GameDataManager.SetEnableRegistLoadRequestList(false) ;// the list is replayed below: a replayed load must run, not register again
       // This is not awaited here, so the game data loads while the bundle downloads; it is awaited
       // at the end.
       loadGameData = StartCoroutine( GameDataManager.LoadGameDataFromList() ) ;// AssetBundle読み込み完了待ちしない

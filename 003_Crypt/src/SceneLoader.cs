@@ -90,6 +90,9 @@ public class SceneLoader : MonoBehaviour
 		
 		m_scene_reg_list = new List<SceneRegList>( 32 );
 		m_sleep_scene_go = new Stack<GameObject>( 4 );
+		// Each scene type loads the scene of its name, whose root object is SCENE_<name>.
+		foreach( SceneManager.SceneType type in Enum.GetValues( typeof( SceneManager.SceneType ) ) )
+			RegistScene( (int)type, "Scene/" + type + ".unity", "SCENE_" + type );
 	}
 	
 	public void RegistScene( int type, string scene_path, string prefab_name, string asset_bundle_path="" ){

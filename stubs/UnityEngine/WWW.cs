@@ -27,7 +27,8 @@ namespace UnityEngine
 	{
 		private static readonly List<WWW> s_Pending = new List<WWW>();
 		private readonly ManualResetEvent m_Finished = new ManualResetEvent(false);
-		private volatile bool m_Done;
+		private volatile bool m_Fetched;
+		private bool m_Done;
 		private string m_Error;
 		private byte[] m_Bytes = new byte[0];
 		private Dictionary<string, string> m_ResponseHeaders = new Dictionary<string, string>();
@@ -75,6 +76,8 @@ namespace UnityEngine
 				{
 					if (string.Equals(kv.Key, "Content-Type", StringComparison.OrdinalIgnoreCase)) req.ContentType = kv.Value;
 					else if (string.Equals(kv.Key, "User-Agent", StringComparison.OrdinalIgnoreCase)) req.UserAgent = kv.Value;
+					else if (string.Equals(kv.Key, "Accept", StringComparison.OrdinalIgnoreCase)) req.Accept = kv.Value;
+					else if (string.Equals(kv.Key, "Range", StringComparison.OrdinalIgnoreCase) && kv.Value.StartsWith("bytes=") && kv.Value.EndsWith("-")) req.AddRange(long.Parse(kv.Value.Substring(6, kv.Value.Length - 7)));
 					else if (postData != null || !string.Equals(kv.Key, "Content-Length", StringComparison.OrdinalIgnoreCase)) req.Headers[kv.Key] = kv.Value;
 				}
 				if (postData != null)
@@ -108,19 +111,24 @@ namespace UnityEngine
 			catch (Exception e) { m_Error = e.Message; }
 			finally
 			{
-				m_Done = true;
+				m_Fetched = true;
 				m_Finished.Set();
-				lock (s_Pending) s_Pending.Remove(this);
 			}
 		}
 
 		// The frame loop waits at the start of each frame for the requests made before it, so a
-		// request is done by the next frame, as on a fast network.
+		// request is done by the next frame, as on a fast network; it shows as done only from
+		// there, never in the middle of a frame.
 		internal static void WaitPending()
 		{
 			WWW[] pending;
 			lock (s_Pending) pending = s_Pending.ToArray();
-			foreach (WWW w in pending) w.m_Finished.WaitOne(35000);
+			foreach (WWW w in pending)
+			{
+				w.m_Finished.WaitOne(35000);
+				w.m_Done = w.m_Fetched;
+				if (w.m_Done) lock (s_Pending) s_Pending.Remove(w);
+			}
 		}
 
 		public string url { get { return m_Url; } }

@@ -67,11 +67,16 @@ public class BattleTests
 	{
 		BattleCharaData enemy = Fighter(ENEMY_1, 100, 0, 500);
 		BattleCharaData player = Fighter(PLAYER_1, 0, 50, 1000);
+		enemy.m_baseStatus.Agi = 100;                        // a sure hit roll: 100 agility against 1
+		player.m_baseStatus.Agi = 1;
 		player.isEnableGuard = true;
 		player.m_baseStatus.shieldRate = 100;                // guard chance 30% + 100%
-		BattleStatusEffect.Result result = Run("BtlStEffHpDamage", FORCE_HIT, enemy, player, 0, 100, -1000);
+		BattleStatusEffect.Result result = Run("BtlStEffHpDamage", 0, enemy, player, 0, 100, -1000);
 		Assert.True(result.isGuard);
 		Assert.Equal(75, result.hpDamage);
+
+		// A command that forces its hit cannot be guarded.
+		Assert.False(Run("BtlStEffHpDamage", FORCE_HIT, enemy, player, 0, 100, -1000).isGuard);
 	}
 
 	[Fact]

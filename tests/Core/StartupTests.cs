@@ -3,7 +3,8 @@ using UnityEngine;
 using Xunit;
 
 // Start-up as the first scene runs it: the managers, and the loader with its logos, under the
-// engine stand-in's frame loop.
+// engine stand-in's frame loop. The logos hang below the game manager's object, which the loader
+// turns back on, so the asset loader keeps running while the data loads.
 public class StartupTests
 {
 	static void Set(Component c, string field, object value)
@@ -15,7 +16,8 @@ public class StartupTests
 	public void MainLoaderShowsTheLogosLoadsAndEnds()
 	{
 		EngineLoop.Reset();
-		new GameObject("GameManager").AddComponent<GameManager>();
+		GameObject root = new GameObject("GameManager");
+		root.AddComponent<GameManager>();
 		new GameObject("SceneLoader").AddComponent<SceneLoader>();
 		new GameObject("SceneManager").AddComponent<SceneManager>();
 		var scene = new GameObject("SceneInfo");
@@ -23,7 +25,8 @@ public class StartupTests
 		loaderObject.SetActive(false);
 		MainLoader loader = loaderObject.AddComponent<MainLoader>();
 		GameObject logo = new GameObject("Logo"), cri = new GameObject("LogoCRI"), loading = new GameObject("Loading");
-		foreach (GameObject go in new[] { logo, cri, loading }) go.transform.parent = loaderObject.transform;
+		foreach (GameObject go in new[] { logo, cri }) go.transform.parent = root.transform;
+		loading.transform.parent = loaderObject.transform;
 		Set(loader, "m_TaltetiaLogo", logo);
 		Set(loader, "m_CRILogo", cri);
 		Set(loader, "m_Loading", loading);

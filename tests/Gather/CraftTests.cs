@@ -3,7 +3,7 @@ using Xunit;
 
 // Crafting: a recipe from the make table sets up the puzzle, whose board matches, clears and
 // refills under the engine stand-in's frames.
-public class CraftTests
+public class GatherCraftTests
 {
 	const int RECIPE = 7001;
 	const uint TARGET = 20000101, ORE = 30000101, WOOD = 30000201;
@@ -59,7 +59,10 @@ public class CraftTests
 		Wiring.Set(pzl, "CP_GAUGE", Widget<UISlider>(root, "CP_GAUGE"));
 		Wiring.Set(pzl, "CP_NUM", Widget<UILabelGradation>(root, "CP_NUM"));
 		Wiring.Set(pzl, "LIMIT_COUNT", Widget<UILabelGradation>(root, "LIMIT_COUNT"));
-		Wiring.Set(pzl, "MAKING_ICON_GAUGE", Widget<UITextureMultiScroll>(root, "MAKING_ICON_GAUGE"));
+		UITextureMultiScroll making_gauge = Widget<UITextureMultiScroll>(root, "MAKING_ICON_GAUGE");
+		making_gauge.mainTexture = new Texture2D(64, 64);
+		Wiring.Set(making_gauge, "m_TextureAdd", new Texture2D(64, 64));
+		Wiring.Set(pzl, "MAKING_ICON_GAUGE", making_gauge);
 		Wiring.Set(pzl, "MATERIAL_ICON_U", new UISprite[3]);
 		Wiring.Set(pzl, "MATERIAL_REST_NUM", new UILabelGradation[3]);
 		Wiring.Set(pzl, "OBJ_COMBO", combo);
@@ -221,7 +224,7 @@ public class CraftTests
 	}
 
 	[Fact]
-	public void RecipeRowTooShortEndsTheTable()
+	public void RecipeRowTooShortIsRefusedAndTheRestIsRead()
 	{
 		GDSMakeConfig table = new GDSMakeConfig();
 		table.Build(ParamBin.Make(
@@ -232,6 +235,6 @@ public class CraftTests
 		Assert.True(table.IsBuilt);
 		Assert.Equal(100u, table.SearchRecipe(1).target_id);
 		Assert.Null(table.SearchRecipe(2));
-		Assert.Null(table.SearchRecipe(3));
+		Assert.Equal(202u, table.SearchRecipe(3).material_info[0].item_id);
 	}
 }

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 // The timing gauge's rules: how a strike is judged and how the arrow sweeps.
-public class GaugeTests
+public class GatherGaugeTests
 {
 	[Fact]
 	public void GaugeJudgesAStrikeByTheArrowsDistanceFromTheCentre()

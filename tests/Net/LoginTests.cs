@@ -11,7 +11,10 @@ public class LoginTests
 	public void StartupLogsInThroughTheConfigServer()
 	{
 		using (ServerFixture server = new ServerFixture()) {
-			NetScene.Open();
+			UnityEngine.GameObject scene = NetScene.Open();
+			if (scene.GetComponent<SaveData>() == null) {
+				scene.AddComponent<SaveData>();
+			}
 			SaveData.SetSaveImpl(new SaveValuePlayerPrefsPreview(), true);
 			if (PlayDataManager.Instance == null) {
 				new PlayDataManager();

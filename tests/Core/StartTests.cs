@@ -1,0 +1,42 @@
+using System;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// The start as start/Program.cs lays out the first scene: after the loader, the startup component
+// logs in against the stand-in game server and reserves the title, whose scene is then loaded.
+[Collection("Net")]
+public class StartTests
+{
+	static void Set(Component c, string field, object value)
+	{
+		c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(c, value);
+	}
+
+	[Fact]
+	public void FirstSceneLogsInAndReachesTheTitle()
+	{
+		using (ServerFixture server = new ServerFixture()) {
+			EngineLoop.Reset();
+			GDDNetworkSystemData.httpServers[0].config_server = server.Url;
+			libgss.Network.instance.authToken = "";
+			GameObject root = new GameObject("SceneMain");
+			foreach (Type t in new[] { typeof(GameManager), typeof(SoundManager), typeof(SceneLoader), typeof(SceneManager), typeof(SaveData), typeof(Net.AssetDownloader), typeof(Net.TaskPlayer) })
+				root.AddComponent(t);
+			Set(root.GetComponent<GameManager>(), "m_HttpClient", root.AddComponent<UtHttpClient>());
+			new GameObject("SceneState_MainScene").AddComponent<SceneState_MainScene>();
+			GameObject loaderObject = new GameObject("MAIN");
+			loaderObject.SetActive(false);
+			MainLoader loader = loaderObject.AddComponent<MainLoader>();
+			GameObject logo = new GameObject("Logo"), cri = new GameObject("LogoCRI");
+			logo.transform.parent = root.transform;
+			cri.transform.parent = root.transform;
+			Set(loader, "m_TaltetiaLogo", logo);
+			Set(loader, "m_CRILogo", cri);
+			loaderObject.SetActive(true);
+
+			Assert.True(EngineLoop.RunUntil(() => SceneManager.Instance.NowSceneState is MsSceneState_Title, 1500));
+			Assert.False(string.IsNullOrEmpty(libgss.Network.instance.authToken));
+		}
+	}
+}
