@@ -33,6 +33,7 @@ public class TitleScreenTests
 			gm.SetActive(false);
 			gm.AddComponent<GameManager>().enabled = false;
 			gm.SetActive(true);
+			new GameObject("NetTask").AddComponent<NetTask>();
 			new GameObject("CharaManager").AddComponent<CharaManager>();
 			var rows = new List<object[]> { new object[] { "CHARA_PARAM_LIST_BEG", 4 } };
 			for (int job = 1; job <= 4; ++job) {
