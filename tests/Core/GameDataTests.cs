@@ -33,7 +33,6 @@ public class GameDataTests
 	[Fact]
 	public void UnknownTagIsSkippedAndTheRestIsBuilt()
 	{
-		ScriptInterpreter.ClearCallbackOnDecrypt();	// plain bytes: a start-up run before may have set the game data's decryption
 		var text = new GDSText();
 		text.Build(ParamBin.Make(
 			new object[] { "NO_SUCH_TAG", 1 },

@@ -6,10 +6,12 @@ using System.Text;
 // Writes the binary tag script that ScriptInterpreter.Parse(byte[], ...) reads: a 16-byte header
 // (record count, text offset, text size, node count), the records (inverted CRC32 tag id, param
 // count, 2-bit type codes, 4-byte values, each part 4-aligned) and a zero-terminated text block.
+// The table is plain (not encrypted), so the decryption a started game registers is taken off first.
 static class ParamBin
 {
 	public static byte[] Make(params object[][] records)
 	{
+		ScriptInterpreter.ClearCallbackOnDecrypt();
 		var text = new MemoryStream();
 		var body = new MemoryStream();
 		foreach (object[] rec in records)
