@@ -11,6 +11,7 @@ public class AchieveTests
 	static GDDAchieveStatus Setup(int _purpose, uint _need)
 	{
 		if (GameDataManager.Instance == null) { new GameDataManager(); }
+		ScriptInterpreter.ClearCallbackOnDecrypt();		// the tables here are plain, not encrypted
 		GameDataManager.AchieveConfig.Build(ParamBin.Make(
 			new object[] { "ACHIVE_DATA_LIST_BEG", 1 },
 			new object[] { "ACHIVE_DATA", (int)ACHIEVE_ID, 1, _purpose, 0, 0, 0, 0, 0 },

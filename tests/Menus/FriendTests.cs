@@ -10,6 +10,7 @@ public class FriendTests
 	{
 		if (GameDataManager.Instance == null) { new GameDataManager(); }
 		if (PlayDataManager.Instance == null) { new PlayDataManager(); }
+		ScriptInterpreter.ClearCallbackOnDecrypt();		// the table here is plain, not encrypted
 		string key = "main_menu_enable_" + ((int)MenuBug.MenuButtonType.Frined).ToString("d3");
 		GameDataManager.FlagConfig.Build(ParamBin.Make(
 			new object[] { "LOCAL_BIT_FLAG_LIST_BEG", 1 },

@@ -10,6 +10,7 @@ public class LetterTests
 	{
 		if (GameDataManager.Instance == null) { new GameDataManager(); }
 		if (PlayDataManager.Instance == null) { new PlayDataManager(); }
+		ScriptInterpreter.ClearCallbackOnDecrypt();		// the table here is plain, not encrypted
 		GameDataManager.LetterConfig.Build(ParamBin.Make(
 			new object[] { "LETTER_INFO_LIST_BEG", 2 },
 			new object[] { "LETTER_INFO", 1, 100100, "ltr_t1", "ltr_b1", 0, 5 },

@@ -9,6 +9,7 @@ public class PictorialBookTests
 	public void BookListsShownMonstersInBookOrderAndFiltersByType()
 	{
 		if (GameDataManager.Instance == null) { new GameDataManager(); }
+		ScriptInterpreter.ClearCallbackOnDecrypt();		// the table here is plain, not encrypted
 		int beast = (int)GDSCharaConfig.MONSTER_TYPE.BEAST, fairy = (int)GDSCharaConfig.MONSTER_TYPE.FAIRY;
 		GameDataManager.CharaConfig.Build(ParamBin.Make(
 			new object[] { "MONSTER_BASE_LIST_BEG", 3 },

@@ -8,6 +8,7 @@ public class TitleTests
 {
 	static GDSAchieveTitleConfig Build()
 	{
+		ScriptInterpreter.ClearCallbackOnDecrypt();		// the table here is plain, not encrypted
 		var config = new GDSAchieveTitleConfig();
 		config.Build(ParamBin.Make(
 			new object[] { "ACHIEVE_TITLE_DATA_LIST_BEG", 3 },

@@ -2,9 +2,9 @@ using System;
 using System.Reflection;
 using UnityEngine;
 
-// Fills a component's inspector fields (public or [SerializeField]) as its prefab would hold them: each unset field of a
-// GameObject or component type gets a child object of its own (with that component) under the
-// component's object, named after the field.
+// Fills a component's inspector fields (public or [SerializeField]) as its prefab would hold them:
+// each unset field of a GameObject or component type gets a child object of its own (with that
+// component) under the component's object, named after the field.
 static class Prefab
 {
 	public static T Fill<T>(T _component) where T : Component
@@ -23,5 +23,15 @@ static class Prefab
 			}
 		}
 		return _component;
+	}
+
+	/// <summary>A new object holding a filled T, woken (Awake) only once its fields are set, as a prefab's instance is.</summary>
+	public static T Make<T>(string _name) where T : Component
+	{
+		GameObject go = new GameObject(_name);
+		go.SetActive(false);
+		T component = Fill(go.AddComponent<T>());
+		go.SetActive(true);
+		return component;
 	}
 }

@@ -62,13 +62,20 @@ public class TitleScreenTests
 		using (ServerFixture server = new ServerFixture()) {
 			OpenScene(server);
 			libgss.Network.instance.authToken = string.Empty;
+			var errors = new List<string>();
+			Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(text); };
+			Application.logMessageReceived += log;
 			TitleScript title = OpenTitle();
 			UIPanel common = Wiring.Get<UIPanel>(title, "m_CommonMenu");
 
 			EngineLoop.Step();
 			Assert.False(UICtrlManager.IsEnableControl(ControlType.Menu));
 			Assert.False(Wiring.Get<UIPanel>(title, "m_TitlePanel").gameObject.activeSelf);
-			Assert.True(NetScene.RunUntil(() => common.gameObject.activeSelf && MenuFade.IsFadeIn()));
+			bool shown = NetScene.RunUntil(() => common.gameObject.activeSelf && MenuFade.IsFadeIn());
+			Application.logMessageReceived -= log;
+			UICtrlManager.EnableControl();                 // the title gives control back only after the menu character
+			Assert.Empty(errors);
+			Assert.True(shown);
 
 			GDDNetworkSystemData nsys = PlayDataManager.NetworkSystemData;
 			Assert.False(string.IsNullOrEmpty(libgss.Network.instance.authToken));
@@ -77,5 +84,27 @@ public class TitleScreenTests
 			Assert.False(Wiring.Get<UIPanel>(title, "m_TouchStartPanel").gameObject.activeSelf);
 			Assert.False(title.ExistsChara);
 		}
+	}
+
+	static ISceneState LeaveTitle(MsSceneState_Title.NEXT_SCENE _next)
+	{
+		Wiring.Set(SceneManager.Instance, "m_next_scene_state", null);
+		new MsSceneState_Title().RequestEndScene(null, new TitleScript.ChangeSceneParam { next_scene = (int)_next });
+		return Wiring.Get<ISceneState>(SceneManager.Instance, "m_next_scene_state");
+	}
+
+	[Fact]
+	public void NewStartGoesToCharacterMakingAndAFirstGameStartToTheOpening()
+	{
+		EngineLoop.Reset();
+		if (PlayDataManager.Instance == null) {
+			new PlayDataManager();
+		}
+		if (SceneManager.Instance == null) {
+			GameObject go = new GameObject("SceneManager");
+			go.AddComponent<SceneManager>().enabled = false;   // holds the reservation, changes no scene
+		}
+		Assert.IsType<MsSceneState_CharaMake>(LeaveTitle(MsSceneState_Title.NEXT_SCENE.TO_CHARA_MAKE));
+		Assert.IsType<MsSceneState_GodDice>(LeaveTitle(MsSceneState_Title.NEXT_SCENE.TO_GAME_START));
 	}
 }
