@@ -18,12 +18,12 @@ public class BattleJobTests
 	{
 		if (GameDataManager.Instance == null) { new GameDataManager(); }
 		if (BattleManager.SearchBtlCmdData(PLAYER_ATTACK) != null) { return; }    // the tables add, they are built once
-		GameDataManager.BattleStEffect.Build(GdsBytes.Make(
+		GameDataManager.BattleStEffect.Build(ParamBin.Make(
 			new object[] { "BTL_STATUS_EFFECT_DATA_LIST_BEG", 1 },
 			new object[] { "BTL_STATUS_EFFECT_DATA", HP_DAMAGE, (int)GDSBtlStEff.TYPE.DAMAGE, "BtlStEffHpDamage" }));
 		// Each command: id, text, side, type, mp, range, special rate, -, -, base id, hits, rank;
 		// then its effect: target, effect id, element, attack rate %, critical rate (none).
-		GameDataManager.BattleCommand.Build(GdsBytes.Make(
+		GameDataManager.BattleCommand.Build(ParamBin.Make(
 			new object[] { "BTL_CMD_STEFF_NUM", 2 },
 			new object[] { "BTL_CMD_DATA_LIST_BEG", 2 },
 			new object[] { "BTL_CMD_DATA", (int)PLAYER_ATTACK, 0, (int)GDSBtlCmd.CHARA.PLAYER, (int)GDSBtlCmd.TYPE.ATTACK, 0, 1f, 0, 0, 0, 0, 1, 0 },
@@ -32,7 +32,7 @@ public class BattleJobTests
 			new object[] { "BTL_CMD_DATA_STEFF0", (int)GDSBtlCmd.TARGET.PARTY, HP_DAMAGE, 0, 100, -100 },
 			new object[] { "BTL_CMD_DATA_LIST_END" }));
 		// A party member's hit: (atk * 2 - def) * 3 * 2/3, with no random base part.
-		GameDataManager.BattleDamageParam.Build(GdsBytes.Make(
+		GameDataManager.BattleDamageParam.Build(ParamBin.Make(
 			new object[] { "DAMAGE_COEFF_DATA_LIST_BEG", 4 },
 			new object[] { "DAMAGE_COEFF_DATA", "base_damage", 0, 0 },
 			new object[] { "DAMAGE_COEFF_DATA", "atk_coeff", 0, 2 },
@@ -135,7 +135,7 @@ public class BattleJobTests
 		BattleCharaData enemy = Fighter(0x11, 100, 0, 50, 500);
 		BattleCharaData player = Fighter(1, 75, 20, 50, 400);
 		Scene(player, enemy);
-		GameDataManager.StEffectData.Build(GdsBytes.Make(
+		GameDataManager.StEffectData.Build(ParamBin.Make(
 			new object[] { "ST_EFF_PARAM_DATA_LIST_BEG", 1 },
 			new object[] { "ST_EFF_PARAM_DATA", 0, 10f }));      // poison, 10 seconds
 		GDSBtlCmd.StEff poison = new GDSBtlCmd.StEff();
@@ -163,7 +163,7 @@ public class BattleJobTests
 	{
 		EngineLoop.Reset();
 		if (GameDataManager.Instance == null) { new GameDataManager(); }
-		GameDataManager.BattleComboCmd.Build(GdsBytes.Make(
+		GameDataManager.BattleComboCmd.Build(ParamBin.Make(
 			new object[] { "BTL_COMBO_CMD_DATA_LIST_BEG", 1 },
 			new object[] { "BTL_COMBO_CMD_DATA", (int)MenuBattleMain.CmndMedal.Skill, (int)MenuBattleMain.CmndMedal.Attack, (int)MenuBattleMain.CmndMedal.Attack, 17000005 }));
 		MenuBattleMedalTarget target = new GameObject("ComboTarget").AddComponent<MenuBattleMedalTarget>();

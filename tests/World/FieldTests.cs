@@ -13,7 +13,7 @@ public class FieldTests
 	static GDSMapPoint LoadMap()
 	{
 		var map = new GDSMapPoint();
-		map.Build(GdsBytes.Make(
+		map.Build(ParamBin.Make(
 			new object[] { "POINT_NUM", 4 },
 			new object[] { "POINT_DATA", "A", 0f, 0f },
 			new object[] { "POINT_DATA", "B", 100f, 0f },

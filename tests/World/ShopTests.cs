@@ -12,7 +12,7 @@ public class ShopTests
 	{
 		new GameDataManager();
 		GDSShopConfig shop = GameDataManager.ShopConfig;
-		shop.Build(GdsBytes.Make(
+		shop.Build(ParamBin.Make(
 			new object[] { "SHOP_INFO" },
 			new object[] { "SHOP_INFO_CURRENCY_LIST_BEG" },
 			new object[] { "SHOP_INFO_CURRENCY", 0, 0 },

@@ -10,7 +10,7 @@ public class TownTests
 	static GDSTownConfig LoadTown()
 	{
 		var town = new GDSTownConfig();
-		town.Build(GdsBytes.Make(
+		town.Build(ParamBin.Make(
 			new object[] { "TOWN_INFO_LIST_BEG", 1 },
 			new object[] { "TOWN_INFO", (int)TOWN },
 			new object[] { "TOWN_INFO_SPOT_LIST_BEG", 4 },
