@@ -47,6 +47,7 @@ namespace GameServer
 			{ "ChargeItemRubyStoredScript/reset_active_runes_with_fairy_coin", FairyCoinShortage },
 			{ "ChargeItemRubyStoredScript/add_extra_frame", FairyCoinShortage },
 			{ "StaminaRubyStoredScript/recover_by_fairy_coin", FairyCoinShortage },
+			{ "ChargeItemRubyStoredScript/use_character_remake_ticket", ChargeInvalidParam },
 		};
 
 		readonly Options m_options;
@@ -310,6 +311,12 @@ namespace GameServer
 			string call = script + "/" + key;
 			if (Paid.ContainsKey(call)) {
 				return new JsonData(Paid[call]);
+			}
+			// Calls that spend fairy coins only when their args say so (a lot cast with coins, a
+			// treasure box opened with UseFive or UseThree) are refused the same way.
+			if (args != null && args.IsObject && ((Has(args, "fairy_coin") && args["fairy_coin"].IsBoolean && (bool)args["fairy_coin"])
+					|| (Has(args, "fairy_coin_pattern") && args["fairy_coin_pattern"].IsInt && (int)args["fairy_coin_pattern"] != 0))) {
+				return new JsonData(FairyCoinShortage);
 			}
 			if (Reads.ContainsKey(call)) {
 				JsonData field = GetPath(gameData, Reads[call]);

@@ -8,11 +8,6 @@ using Xunit;
 [Collection("Net")]
 public class StartTests
 {
-	static void Set(Component c, string field, object value)
-	{
-		c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(c, value);
-	}
-
 	[Fact]
 	public void FirstSceneLogsInAndReachesTheTitle()
 	{
@@ -23,7 +18,7 @@ public class StartTests
 			GameObject root = new GameObject("SceneMain");
 			foreach (Type t in new[] { typeof(GameManager), typeof(SoundManager), typeof(SceneLoader), typeof(SceneManager), typeof(SaveData), typeof(Net.AssetDownloader), typeof(Net.TaskPlayer) })
 				root.AddComponent(t);
-			Set(root.GetComponent<GameManager>(), "m_HttpClient", root.AddComponent<UtHttpClient>());
+			Wiring.Set(root.GetComponent<GameManager>(), "m_HttpClient", root.AddComponent<UtHttpClient>());
 			new GameObject("SceneState_MainScene").AddComponent<SceneState_MainScene>();
 			GameObject loaderObject = new GameObject("MAIN");
 			loaderObject.SetActive(false);
@@ -31,8 +26,8 @@ public class StartTests
 			GameObject logo = new GameObject("Logo"), cri = new GameObject("LogoCRI");
 			logo.transform.parent = root.transform;
 			cri.transform.parent = root.transform;
-			Set(loader, "m_TaltetiaLogo", logo);
-			Set(loader, "m_CRILogo", cri);
+			Wiring.Set(loader, "m_TaltetiaLogo", logo);
+			Wiring.Set(loader, "m_CRILogo", cri);
 			loaderObject.SetActive(true);
 
 			Assert.True(EngineLoop.RunUntil(() => SceneManager.Instance.NowSceneState is MsSceneState_Title, 1500));

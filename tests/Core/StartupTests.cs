@@ -7,11 +7,6 @@ using Xunit;
 // turns back on, so the asset loader keeps running while the data loads.
 public class StartupTests
 {
-	static void Set(Component c, string field, object value)
-	{
-		c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(c, value);
-	}
-
 	[Fact]
 	public void MainLoaderShowsTheLogosLoadsAndEnds()
 	{
@@ -27,9 +22,9 @@ public class StartupTests
 		GameObject logo = new GameObject("Logo"), cri = new GameObject("LogoCRI"), loading = new GameObject("Loading");
 		foreach (GameObject go in new[] { logo, cri }) go.transform.parent = root.transform;
 		loading.transform.parent = loaderObject.transform;
-		Set(loader, "m_TaltetiaLogo", logo);
-		Set(loader, "m_CRILogo", cri);
-		Set(loader, "m_Loading", loading);
+		Wiring.Set(loader, "m_TaltetiaLogo", logo);
+		Wiring.Set(loader, "m_CRILogo", cri);
+		Wiring.Set(loader, "m_Loading", loading);
 		loaderObject.SetActive(true);
 
 		Assert.False(scene.activeSelf);			// hidden while the logos show

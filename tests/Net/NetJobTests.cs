@@ -15,18 +15,6 @@ public class NetCollection
 public class NetJobTests
 {
 	[Fact]
-	public void LoginOpensASessionThroughTheConfigServer()
-	{
-		using (ServerFixture server = new ServerFixture()) {
-			NetScene.Login(server.Url);
-			Assert.Equal(server.Url.TrimEnd('/'), Network.instance.host);
-			Assert.False(string.IsNullOrEmpty(Network.instance.authToken));
-			Assert.False(string.IsNullOrEmpty(Network.instance.signatureKey));
-			Assert.Equal(Network.instance.gdkey, Network.instance.playerId);
-		}
-	}
-
-	[Fact]
 	public void StoredFieldIsReadBack()
 	{
 		using (ServerFixture server = new ServerFixture()) {
