@@ -1,6 +1,6 @@
 // The start program: does the engine's part and no more. It builds the first scene's objects from the
 // project's own classes, found by name as the engine finds a scene's scripts, points the config server
-// at the stand-in game server on loopback, and runs the frame loop until the game quits or the limit.
+// at the stand-in game server on loopback, and runs the frame loop up to the limit of frames or seconds.
 //   dotnet build start/Start.csproj -nologo -v q && mono start/bin/Debug/net48/Start.exe [--frames N] [--seconds S] [--server URL]
 // Without --server it starts the stand-in game server (stubs/GameServer) in this process.
 using System;
@@ -56,7 +56,7 @@ static class Program
 		DateTime end = DateTime.Now.AddSeconds(seconds);
 		int frame = 0;
 		string state = "";
-		while (frame < frames && DateTime.Now < end && !EngineLoop.QuitRequested)
+		while (frame < frames && DateTime.Now < end)
 		{
 			EngineLoop.Step();
 			frame++;

@@ -403,7 +403,7 @@ public class MenuMake_Compo : MenuManagerBase
 		m_use_item_info[0].m_equip_data.SrvID.Value,
 		m_use_item_info[1].m_equip_data.SrvID.Value,
 		ProductionStoredAction.PuzzleResult.Success,
-		ProductionStoredAction.Roulette.Up_3,
+		ProductionStoredAction.Roulette.None,
 		delegate(bool _result, ProductionStoredAction.ResponseParam_composit _rep){
 			result = _result;
 		} ), null );

@@ -80,7 +80,6 @@ namespace UnityEngine
 		}
 
 		public void Call(string methodName, params object[] args) { Invoke(m_instance, methodName, args); }
-		public T Call<T>(string methodName, params object[] args) { return As<T>(Invoke(m_instance, methodName, args)); }
 		public void CallStatic(string methodName, params object[] args) { Invoke(null, methodName, args); }
 		public T CallStatic<T>(string methodName, params object[] args) { return As<T>(Invoke(null, methodName, args)); }
 		public T GetStatic<T>(string fieldName) { return As<T>(Field(null, fieldName)); }

@@ -1,18 +1,13 @@
 // Stand-ins for the Java plug-ins that the game reaches through AndroidJavaClass/AndroidJavaObject:
 // the billing plug-in (com.unityplugin.PurchasePlugin), the engine's player class and the remarketing ping.
-using System.Collections.Generic;
-
 namespace AndroidPlugins
 {
 	/// <summary>
 	/// com.unityplugin.PurchasePlugin. Nothing is paid here: the store lists no product and takes no
-	/// payment, unless a test names a product that may be bought.
+	/// payment.
 	/// </summary>
 	public static class PurchasePluginJava
 	{
-		/// <summary>Products a test has allowed to be paid for; empty unless a test adds one.</summary>
-		public static readonly HashSet<string> PayableProducts = new HashSet<string>();
-
 		public static bool IsSetup { get; private set; }
 
 		public static void Setup() { IsSetup = true; }
@@ -22,7 +17,7 @@ namespace AndroidPlugins
 		/// <summary>The query is taken once set up; it finds no product to sell.</summary>
 		public static bool RequestProduct(string productIds) { return IsSetup; }
 
-		public static bool RequestPayment(string productId) { return IsSetup && PayableProducts.Contains(productId); }
+		public static bool RequestPayment(string productId) { return false; }
 
 		/// <summary>Nothing was bought, so there is nothing to consume.</summary>
 		public static bool RequestConsumeInventory() { return false; }
@@ -34,11 +29,9 @@ namespace AndroidPlugins
 		public static UnityPlayerJava currentActivity { get; } = new UnityPlayerJava();
 	}
 
-	/// <summary>com.valdera.unity.google.GoogleRemarketingPing: counts its pings and sends nothing.</summary>
+	/// <summary>com.valdera.unity.google.GoogleRemarketingPing: sends nothing.</summary>
 	public class GoogleRemarketingPingJava
 	{
-		public static int PingCount { get; private set; }
-
-		public void RemarketingPing(UnityPlayerJava activity) { PingCount++; }
+		public void RemarketingPing(UnityPlayerJava activity) { }
 	}
 }

@@ -270,8 +270,6 @@ public class UIScrollBar : MonoBehaviour
 	public UISprite background { get { return mBG; } set { mBG = value; ForceUpdate(); } }
 	public UISprite foreground { get { return mFG; } set { mFG = value; ForceUpdate(); } }
 
-	public Direction direction { get { return mDir; } set { mDir = value; ForceUpdate(); } }
-
 	/// <summary> Where the bar is, 0 (start) to 1 (end). </summary>
 	public float scrollValue
 	{

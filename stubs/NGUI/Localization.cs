@@ -1,5 +1,4 @@
-// Stand-in for the NGUI library: Localization, the texts of keys from the language files ("key = value" lines) it is given.
-using System.Collections.Generic;
+// Stand-in for the NGUI library: Localization, which keeps the current language, chosen among the language files it is given.
 using UnityEngine;
 
 public class Localization : MonoBehaviour
@@ -29,17 +28,16 @@ public class Localization : MonoBehaviour
 	/// <summary> One text file per language, named after the language. </summary>
 	public TextAsset[] languages;
 
-	Dictionary<string, string> mDictionary = new Dictionary<string, string>();
 	string mLanguage;
 
-	/// <summary> The language whose texts are loaded; setting it loads the language file of that name. </summary>
+	/// <summary> The current language; setting it picks the language file of that name. </summary>
 	public string currentLanguage
 	{
 		get { return mLanguage; }
 		set
 		{
 			if (mLanguage == value) return;
-			if (string.IsNullOrEmpty(value)) { mDictionary.Clear(); mLanguage = value; return; }
+			if (string.IsNullOrEmpty(value)) { mLanguage = value; return; }
 			if (languages != null)
 			{
 				foreach (TextAsset asset in languages)
@@ -61,26 +59,5 @@ public class Localization : MonoBehaviour
 
 	void OnDestroy () { if (mInstance == this) mInstance = null; }
 
-	void Load (TextAsset asset)
-	{
-		mLanguage = asset.name;
-		mDictionary.Clear();
-		foreach (string raw in asset.text.Split('\n'))
-		{
-			string line = raw.TrimEnd('\r');
-			if (line.StartsWith("//")) continue;
-			int eq = line.IndexOf('=');
-			if (eq <= 0) continue;
-			string key = line.Substring(0, eq).Trim();
-			string val = line.Substring(eq + 1).Trim().Replace("\\n", "\n");
-			mDictionary[key] = val;
-		}
-	}
-
-	/// <summary> The text of the key in the current language, or the key itself when none is loaded. </summary>
-	public string Get (string key)
-	{
-		string val;
-		return key != null && mDictionary.TryGetValue(key, out val) ? val : key;
-	}
+	void Load (TextAsset asset) { mLanguage = asset.name; }
 }

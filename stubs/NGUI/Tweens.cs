@@ -424,15 +424,4 @@ public class SpringPosition : IgnoreTimeScale
 				eventReceiver.SendMessage(callWhenFinished, this, SendMessageOptions.DontRequireReceiver);
 		}
 	}
-
-	public static SpringPosition Begin (GameObject go, Vector3 pos, float strength)
-	{
-		SpringPosition sp = go.GetComponent<SpringPosition>();
-		if (sp == null) sp = go.AddComponent<SpringPosition>();
-		sp.target = pos;
-		sp.strength = strength;
-		sp.onFinished = null;
-		if (!sp.enabled) sp.enabled = true;
-		return sp;
-	}
 }

@@ -8,7 +8,6 @@ namespace UnityEngine
 	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
 	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 	public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
-	public enum AnimationBlendMode { Blend = 0, Additive = 1 }
 	public enum AnimationCullingType { AlwaysAnimate = 0, BasedOnRenderers = 1 }
 
 	[Serializable]
@@ -23,12 +22,9 @@ namespace UnityEngine
 	public class AnimationCurve
 	{
 		public Keyframe[] keys = new Keyframe[0];
-		public WrapMode preWrapMode, postWrapMode;
 		public AnimationCurve() { }
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 		public int length { get { return keys.Length; } }
-		public Keyframe this[int index] { get { return keys[index]; } }
-		public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
 		public int AddKey(Keyframe key)
 		{
 			List<Keyframe> l = new List<Keyframe>(keys);
@@ -39,7 +35,6 @@ namespace UnityEngine
 			return i;
 		}
 		public void RemoveKey(int index) { List<Keyframe> l = new List<Keyframe>(keys); l.RemoveAt(index); keys = l.ToArray(); }
-		public int MoveKey(int index, Keyframe key) { RemoveKey(index); return AddKey(key); }
 		// Cubic Hermite between keys, as the tangents describe.
 		public float Evaluate(float time)
 		{
@@ -58,36 +53,12 @@ namespace UnityEngine
 			float s = (valueEnd - valueStart) / (timeEnd - timeStart);
 			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, s), new Keyframe(timeEnd, valueEnd, s, 0f));
 		}
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-		}
-	}
-
-	public sealed class AnimationEvent
-	{
-		public float time { get; set; }
-		public string functionName { get; set; }
-		public string stringParameter { get; set; }
-		public float floatParameter { get; set; }
-		public int intParameter { get; set; }
-		public Object objectReferenceParameter { get; set; }
 	}
 
 	public sealed class AnimationClip : Object
 	{
-		private readonly List<AnimationEvent> m_Events = new List<AnimationEvent>();
 		public float length { get; set; }
-		public float frameRate { get; set; } = 60f;
 		public WrapMode wrapMode { get; set; }
-		public bool legacy { get; set; } = true;
-		public AnimationEvent[] events { get { return m_Events.ToArray(); } set { m_Events.Clear(); if (value != null) m_Events.AddRange(value); } }
-		public void AddEvent(AnimationEvent e) { m_Events.Add(e); }
-		public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
-		{
-			if (curve != null && curve.length > 0) length = Mathf.Max(length, curve.keys[curve.length - 1].time);
-		}
-		public void SampleAnimation(GameObject go, float time) { }
 	}
 
 	[Serializable]
@@ -108,13 +79,8 @@ namespace UnityEngine
 		public float time { get; set; }
 		public float normalizedTime { get { return length > 0f ? time / length : 0f; } set { time = value * length; } }
 		public float speed { get; set; } = 1f;
-		public float normalizedSpeed { get { return length > 0f ? speed / length : 0f; } set { speed = value * length; } }
 		public float length { get { return clip != null ? clip.length : 0f; } }
 		public int layer { get; set; }
-		public AnimationBlendMode blendMode { get; set; }
-		public void AddMixingTransform(Transform mix) { }
-		public void AddMixingTransform(Transform mix, bool recursive) { }
-		public void RemoveMixingTransform(Transform mix) { }
 	}
 
 	// Keeps which state plays; a played state runs its time with the frames and stops at the clip's end unless it loops.
@@ -124,10 +90,7 @@ namespace UnityEngine
 		public AnimationClip clip { get; set; }
 		public bool playAutomatically { get; set; } = true;
 		public WrapMode wrapMode { get; set; }
-		public bool animatePhysics { get; set; }
 		public AnimationCullingType cullingType { get; set; }
-		public bool animateOnlyIfVisible { get; set; }
-		public Bounds localBounds { get; set; }
 
 		public AnimationState this[string name] { get { return m_States.Find(s => s.name == name); } }
 		public int GetClipCount() { return m_States.Count; }
@@ -137,10 +100,7 @@ namespace UnityEngine
 			RemoveClip(newName);
 			m_States.Add(new AnimationState { m_Owner = this, clip = clip, name = newName, wrapMode = clip != null ? clip.wrapMode : WrapMode.Default });
 		}
-		public void AddClip(AnimationClip clip, string newName, int firstFrame, int lastFrame) { AddClip(clip, newName); }
-		public void AddClip(AnimationClip clip, string newName, int firstFrame, int lastFrame, bool addLoopFrame) { AddClip(clip, newName); }
 		public void RemoveClip(string name) { m_States.RemoveAll(s => s.name == name); }
-		public void RemoveClip(AnimationClip clip) { m_States.RemoveAll(s => s.clip == clip); }
 
 		private float Clock() { return Time.time; }
 		private float m_LastTick;
@@ -160,8 +120,6 @@ namespace UnityEngine
 
 		public bool isPlaying { get { Tick(); return m_States.Exists(s => s.enabled); } }
 		public bool IsPlaying(string name) { Tick(); AnimationState s = this[name]; return s != null && s.enabled; }
-		public bool Play() { return clip != null ? Play(clip.name) : (m_States.Count > 0 && Play(m_States[0].name)); }
-		public bool Play(PlayMode mode) { return Play(); }
 		public bool Play(string animation) { return Play(animation, PlayMode.StopSameLayer); }
 		public bool Play(string animation, PlayMode mode)
 		{
@@ -176,47 +134,19 @@ namespace UnityEngine
 		public void CrossFade(string animation, float fadeLength) { Play(animation); }
 		public void CrossFade(string animation, float fadeLength, PlayMode mode) { Play(animation, mode); }
 		public AnimationState PlayQueued(string animation) { Play(animation); return this[animation]; }
-		public AnimationState PlayQueued(string animation, QueueMode queue) { Play(animation); return this[animation]; }
 		public AnimationState PlayQueued(string animation, QueueMode queue, PlayMode mode) { Play(animation, mode); return this[animation]; }
 		public AnimationState CrossFadeQueued(string animation) { return PlayQueued(animation); }
 		public AnimationState CrossFadeQueued(string animation, float fadeLength) { return PlayQueued(animation); }
-		public AnimationState CrossFadeQueued(string animation, float fadeLength, QueueMode queue) { return PlayQueued(animation); }
-		public AnimationState CrossFadeQueued(string animation, float fadeLength, QueueMode queue, PlayMode mode) { return PlayQueued(animation, queue, mode); }
-		public void Blend(string animation) { Play(animation); }
-		public void Blend(string animation, float targetWeight) { Play(animation); }
-		public void Blend(string animation, float targetWeight, float fadeLength) { Play(animation); }
 		public void Stop() { foreach (AnimationState s in m_States) { s.enabled = false; s.time = 0f; } }
 		public void Stop(string name) { AnimationState s = this[name]; if (s != null) { s.enabled = false; s.time = 0f; } }
 		public void Rewind() { foreach (AnimationState s in m_States) s.time = 0f; }
 		public void Rewind(string name) { AnimationState s = this[name]; if (s != null) s.time = 0f; }
-		public void Sample() { }
-		public void SyncLayer(int layer) { }
 		public IEnumerator GetEnumerator() { Tick(); return m_States.ToArray().GetEnumerator(); }
-	}
-
-	public class RuntimeAnimatorController : Object { }
-
-	public struct AnimatorStateInfo
-	{
-		internal int m_Hash; internal float m_Time, m_Length;
-		public bool IsName(string name) { return Animator.StringToHash(name) == m_Hash; }
-		public int nameHash { get { return m_Hash; } }
-		public int shortNameHash { get { return m_Hash; } }
-		public float normalizedTime { get { return m_Length > 0f ? m_Time / m_Length : m_Time; } }
-		public float length { get { return m_Length; } }
-		public bool loop { get { return false; } }
-		public bool IsTag(string tag) { return false; }
 	}
 
 	public class Animator : Behaviour
 	{
 		private readonly Dictionary<int, object> m_Params = new Dictionary<int, object>();
-		private int m_State;
-		private float m_StateStart;
-		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-		public float speed { get; set; } = 1f;
-		public bool applyRootMotion { get; set; }
-		public int layerCount { get { return 1; } }
 		public static int StringToHash(string name)
 		{
 			// a stable hash of the name (FNV-1a)
@@ -224,32 +154,7 @@ namespace UnityEngine
 			foreach (char c in name) { h ^= c; h *= 16777619; }
 			return (int)h;
 		}
-		public void SetBool(string name, bool v) { m_Params[StringToHash(name)] = v; }
-		public void SetBool(int id, bool v) { m_Params[id] = v; }
-		public bool GetBool(string name) { return GetBool(StringToHash(name)); }
-		public bool GetBool(int id) { object v; return m_Params.TryGetValue(id, out v) && v is bool && (bool)v; }
-		public void SetFloat(string name, float v) { m_Params[StringToHash(name)] = v; }
-		public void SetFloat(int id, float v) { m_Params[id] = v; }
-		public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
-		public float GetFloat(int id) { object v; return m_Params.TryGetValue(id, out v) && v is float ? (float)v : 0f; }
-		public void SetInteger(string name, int v) { m_Params[StringToHash(name)] = v; }
-		public void SetInteger(int id, int v) { m_Params[id] = v; }
-		public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
-		public int GetInteger(int id) { object v; return m_Params.TryGetValue(id, out v) && v is int ? (int)v : 0; }
 		public void SetTrigger(string name) { m_Params[StringToHash(name)] = true; }
-		public void SetTrigger(int id) { m_Params[id] = true; }
-		public void ResetTrigger(string name) { m_Params.Remove(StringToHash(name)); }
-		public void ResetTrigger(int id) { m_Params.Remove(id); }
-		public void Play(string stateName) { Play(StringToHash(stateName), -1, 0f); }
-		public void Play(string stateName, int layer) { Play(StringToHash(stateName), layer, 0f); }
-		public void Play(string stateName, int layer, float normalizedTime) { Play(StringToHash(stateName), layer, normalizedTime); }
-		public void Play(int stateNameHash, int layer, float normalizedTime) { m_State = stateNameHash; m_StateStart = Time.time - normalizedTime; }
-		public void CrossFade(string stateName, float transitionDuration) { Play(stateName); }
-		public void CrossFade(string stateName, float transitionDuration, int layer) { Play(stateName, layer); }
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { m_Hash = m_State, m_Time = Time.time - m_StateStart }; }
-		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
-		public bool IsInTransition(int layerIndex) { return false; }
 		public void Update(float deltaTime) { }
-		public void Rebind() { m_Params.Clear(); }
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (not Unity): the frame loop that runs the behaviours' messages, coroutines, invokes and pending destroys.
+// Stand-in for the Unity engine (not Unity): the frame loop that runs the behaviours' messages, coroutines and pending destroys.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,18 +11,9 @@ namespace UnityEngine
 	{
 		private static readonly List<GameObject> s_Objects = new List<GameObject>();
 		private static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
-		private static readonly List<Invocation> s_Invokes = new List<Invocation>();
 		private static readonly List<KeyValuePair<Object, float>> s_PendingDestroy = new List<KeyValuePair<Object, float>>();
 		private static readonly Dictionary<string, MethodInfo> s_Methods = new Dictionary<string, MethodInfo>();
 		private static string s_DataRoot;
-
-		private sealed class Invocation
-		{
-			public MonoBehaviour Target;
-			public string Method;
-			public float Time;
-			public float Repeat;
-		}
 
 		/// <summary>Seconds per frame (default 1/30).</summary>
 		public static float FrameTime = 1f / 30f;
@@ -45,8 +36,6 @@ namespace UnityEngine
 
 		internal static Action LevelLoad;
 
-		/// <summary>Set by Application.Quit; the start program stops running frames when it is set.</summary>
-		public static bool QuitRequested;
 
 		public static void Step()
 		{
@@ -64,7 +53,6 @@ namespace UnityEngine
 			Time.InFixedStep = false;
 			ResumeCoroutines(Coroutine.Phase.Fixed);
 			CallAll("Update");
-			RunInvokes();
 			ResumeCoroutines(Coroutine.Phase.Update);
 			CallAll("LateUpdate");
 			ResumeCoroutines(Coroutine.Phase.EndOfFrame);
@@ -96,10 +84,8 @@ namespace UnityEngine
 				if (go.transform.parent == null) Object.DestroyImmediate(go);
 			s_Objects.Clear();
 			s_Coroutines.Clear();
-			s_Invokes.Clear();
 			s_PendingDestroy.Clear();
 			LevelLoad = null;
-			QuitRequested = false;
 			Time.ResetClock();
 		}
 
@@ -185,14 +171,13 @@ namespace UnityEngine
 			if (mb != null)
 			{
 				mb.StopAllCoroutines();
-				CancelInvoke(mb, null);
 				if (mb.m_Awoken) Call(mb, "OnDestroy");
 			}
 			c.m_Destroyed = true;
 			c.gameObject.ComponentList.Remove(c);
 		}
 
-		// ---- coroutines and invokes ----
+		// ---- coroutines ----
 		internal static void AddCoroutine(Coroutine c) { s_Coroutines.Add(c); }
 
 		private static void ResumeCoroutines(Coroutine.Phase phase)
@@ -203,24 +188,6 @@ namespace UnityEngine
 				if (c.Ready(phase)) c.Resume();
 			}
 			s_Coroutines.RemoveAll(c => c.m_Done || c.m_Owner.m_Destroyed);
-		}
-
-		internal static void AddInvoke(MonoBehaviour b, string method, float delay, float repeat)
-		{
-			s_Invokes.Add(new Invocation { Target = b, Method = method, Time = Time.time + delay, Repeat = repeat });
-		}
-		internal static void CancelInvoke(MonoBehaviour b, string method) { s_Invokes.RemoveAll(i => i.Target == (object)b && (method == null || i.Method == method)); }
-		internal static bool IsInvoking(MonoBehaviour b, string method) { return s_Invokes.Exists(i => i.Target == (object)b && (method == null || i.Method == method)); }
-
-		private static void RunInvokes()
-		{
-			foreach (Invocation inv in s_Invokes.ToArray())
-			{
-				if (!s_Invokes.Contains(inv) || inv.Time > Time.time) continue;
-				if (inv.Repeat > 0f) inv.Time += inv.Repeat; else s_Invokes.Remove(inv);
-				if (inv.Target.m_Destroyed) { s_Invokes.Remove(inv); continue; }
-				if (inv.Target.gameObject.activeInHierarchy) Invoke(inv.Target, inv.Method, null, false);
-			}
 		}
 
 		// ---- messages by name ----
@@ -251,7 +218,7 @@ namespace UnityEngine
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); return null; }
 		}
 
-		/// <summary>Calls a method by name on a behaviour (SendMessage, Invoke). Returns whether the method exists.</summary>
+		/// <summary>Calls a method by name on a behaviour (SendMessage). Returns whether the method exists.</summary>
 		internal static bool Invoke(Component target, string name, object arg, bool withArg)
 		{
 			MethodInfo m = FindMethod(target.GetType(), name, withArg);
@@ -278,16 +245,6 @@ namespace UnityEngine
 		{
 			foreach (MonoBehaviour b in Behaviours())
 				if (!b.m_Destroyed && b.gameObject.activeInHierarchy) Invoke(b, name, arg, true);
-		}
-
-		internal static Type FindType(string name)
-		{
-			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				Type t = a.GetType(name, false);
-				if (t != null) return t;
-			}
-			return null;
 		}
 	}
 }

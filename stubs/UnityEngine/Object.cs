@@ -6,8 +6,6 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
-
 	public class Object
 	{
 		private static int s_NextId;
@@ -18,7 +16,6 @@ namespace UnityEngine
 		public string name { get { return GetName(); } set { SetName(value); } }
 		internal virtual string GetName() { return m_Name; }
 		internal virtual void SetName(string value) { m_Name = value; }
-		public HideFlags hideFlags { get; set; }
 		public int GetInstanceID() { return m_InstanceID; }
 
 		private static bool IsNull(Object o) { return (object)o == null || o.m_Destroyed; }
@@ -42,14 +39,8 @@ namespace UnityEngine
 		// ---- Instantiate ----
 		public static Object Instantiate(Object original) { return CloneObject(original, null, false, false, Vector3.zero, Quaternion.identity); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return CloneObject(original, null, false, true, position, rotation); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return CloneObject(original, parent, true, true, position, rotation); }
-		public static Object Instantiate(Object original, Transform parent) { return CloneObject(original, parent, false, false, Vector3.zero, Quaternion.identity); }
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return CloneObject(original, parent, instantiateInWorldSpace, false, Vector3.zero, Quaternion.identity); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Instantiate((Object)original, position, rotation, parent); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Instantiate((Object)original, parent, worldPositionStays); }
 
 		internal virtual Object CopyAsset() { return (Object)MemberwiseClone(); }
 
@@ -119,7 +110,6 @@ namespace UnityEngine
 			if (IsNull(obj)) return;
 			obj.DestroyNow();
 		}
-		public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
 		public static void DestroyObject(Object obj) { Destroy(obj, 0f); }
 		internal virtual void DestroyNow() { m_Destroyed = true; }
 
@@ -165,8 +155,6 @@ namespace UnityEngine
 			for (int i = 0; i < all.Length; i++) r[i] = (T)all[i];
 			return r;
 		}
-		public static Object[] FindSceneObjectsOfType(Type type) { return FindObjectsOfType(type); }
-		public static Object[] FindObjectsOfTypeAll(Type type) { return FindObjectsOfType(type); }
 	}
 
 	internal sealed class RefComparer : IEqualityComparer<object>

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (not Unity): particle systems and trail/line renderers keep their state and emit nothing.
+// Stand-in for the Unity engine (not Unity): particle systems keep their state and emit nothing.
 namespace UnityEngine
 {
 	public sealed class ParticleSystem : Component
@@ -13,12 +13,9 @@ namespace UnityEngine
 		public float startLifetime { get; set; } = 5f;
 		public float startSpeed { get; set; } = 5f;
 		public float startSize { get; set; } = 1f;
-		public float startRotation { get; set; }
-		public Color startColor { get; set; } = Color.white;
 		public float emissionRate { get; set; } = 10f;
 		public bool enableEmission { get; set; } = true;
 		public float gravityModifier { get; set; }
-		public int maxParticles { get; set; } = 1000;
 		public int particleCount { get { return 0; } }
 		public ParticleSystemSimulationSpace simulationSpace { get; set; }
 		public int GetParticles(Particle[] particles) { return 0; }
@@ -28,20 +25,11 @@ namespace UnityEngine
 		{
 			public Vector3 position { get; set; }
 			public Vector3 velocity { get; set; }
-			public float lifetime { get; set; }
-			public float startLifetime { get; set; }
 			public float size { get; set; }
-			public float rotation { get; set; }
-			public float angularVelocity { get; set; }
-			public Color32 color { get; set; }
 			public uint randomSeed { get; set; }
 		}
-		public float time { get { return m_Playing ? Time.time - m_StartedAt : 0f; } set { m_StartedAt = Time.time - value; } }
 		public bool isPlaying { get { return m_Playing && !m_Paused && (loop || Time.time - m_StartedAt < duration + startLifetime); } }
-		public bool isPaused { get { return m_Paused; } }
-		public bool isStopped { get { return !isPlaying && !m_Paused; } }
 		public bool IsAlive() { return isPlaying; }
-		public bool IsAlive(bool withChildren) { return isPlaying; }
 		private void ForTree(bool withChildren, System.Action<ParticleSystem> a)
 		{
 			if (!withChildren) { a(this); return; }
@@ -53,33 +41,7 @@ namespace UnityEngine
 		public void Stop(bool withChildren) { ForTree(withChildren, p => { p.m_Playing = false; p.m_Paused = false; }); }
 		public void Pause() { Pause(true); }
 		public void Pause(bool withChildren) { ForTree(withChildren, p => { if (p.m_Playing) p.m_Paused = true; }); }
-		public void Clear() { }
-		public void Clear(bool withChildren) { }
-		public void Simulate(float t) { }
-		public void Simulate(float t, bool withChildren) { }
-		public void Simulate(float t, bool withChildren, bool restart) { }
-		public void Emit(int count) { }
 	}
 
 	public enum ParticleSystemSimulationSpace { Local = 0, World = 1 }
-
-	public sealed class ParticleSystemRenderer : Renderer { }
-
-	public sealed class TrailRenderer : Renderer
-	{
-		public float time { get; set; } = 5f;
-		public float startWidth { get; set; } = 1f;
-		public float endWidth { get; set; } = 1f;
-		public bool autodestruct { get; set; }
-	}
-
-	public sealed class LineRenderer : Renderer
-	{
-		private Vector3[] m_Positions = new Vector3[2];
-		public bool useWorldSpace { get; set; } = true;
-		public void SetVertexCount(int count) { System.Array.Resize(ref m_Positions, count); }
-		public void SetPosition(int index, Vector3 position) { m_Positions[index] = position; }
-		public void SetWidth(float start, float end) { }
-		public void SetColors(Color start, Color end) { }
-	}
 }

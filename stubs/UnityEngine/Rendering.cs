@@ -17,11 +17,7 @@ namespace UnityEngine
 		public virtual int height { get { return m_Height; } set { m_Height = value; } }
 		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
 		public TextureWrapMode wrapMode { get; set; }
-		public int anisoLevel { get; set; } = 1;
-		public float mipMapBias { get; set; }
 		public int GetNativeTextureID() { return GetInstanceID(); }
-		public IntPtr GetNativeTexturePtr() { return new IntPtr(GetInstanceID()); }
-		public Vector2 texelSize { get { return new Vector2(m_Width > 0 ? 1f / m_Width : 0f, m_Height > 0 ? 1f / m_Height : 0f); } }
 	}
 
 	public class Texture2D : Texture
@@ -29,7 +25,6 @@ namespace UnityEngine
 		private Color32[] m_Pixels;
 		private byte[] m_Encoded;
 		public TextureFormat format { get; private set; }
-		public int mipmapCount { get { return 1; } }
 
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
@@ -37,16 +32,9 @@ namespace UnityEngine
 			m_Width = width; m_Height = height; this.format = format;
 			m_Pixels = new Color32[Math.Max(0, width * height)];
 		}
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap, bool linear) : this(width, height, format, mipmap) { }
-
-		public static Texture2D whiteTexture { get { Texture2D t = new Texture2D(4, 4); t.SetPixels(Fill(16, Color.white)); return t; } }
-		public static Texture2D blackTexture { get { Texture2D t = new Texture2D(4, 4); t.SetPixels(Fill(16, Color.black)); return t; } }
-		private static Color[] Fill(int n, Color c) { Color[] a = new Color[n]; for (int i = 0; i < n; i++) a[i] = c; return a; }
 
 		public bool Resize(int width, int height) { m_Width = width; m_Height = height; m_Pixels = new Color32[width * height]; return true; }
-		public bool Resize(int width, int height, TextureFormat format, bool hasMipMap) { this.format = format; return Resize(width, height); }
 		public Color GetPixel(int x, int y) { return m_Pixels[Mathf.Clamp(y, 0, m_Height - 1) * m_Width + Mathf.Clamp(x, 0, m_Width - 1)]; }
-		public Color GetPixelBilinear(float u, float v) { return GetPixel((int)(u * m_Width), (int)(v * m_Height)); }
 		public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < m_Width && y < m_Height) m_Pixels[y * m_Width + x] = color; }
 		public Color[] GetPixels() { Color[] r = new Color[m_Pixels.Length]; for (int i = 0; i < r.Length; i++) r[i] = m_Pixels[i]; return r; }
 		public Color[] GetPixels(int x, int y, int w, int h)
@@ -57,13 +45,8 @@ namespace UnityEngine
 		}
 		public void SetPixels(Color[] colors) { for (int i = 0; i < colors.Length && i < m_Pixels.Length; i++) m_Pixels[i] = colors[i]; }
 		public void SetPixels(int x, int y, int w, int h, Color[] colors) { for (int j = 0; j < h; j++) for (int i = 0; i < w; i++) SetPixel(x + i, y + j, colors[j * w + i]); }
-		public Color32[] GetPixels32() { return (Color32[])m_Pixels.Clone(); }
-		public void SetPixels32(Color32[] colors) { Array.Copy(colors, m_Pixels, Math.Min(colors.Length, m_Pixels.Length)); }
 		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
-		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 		public void ReadPixels(Rect source, int destX, int destY) { }
-		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) { }
 		public void Compress(bool highQuality) { }
 
 		// Packs the textures in rows (tallest first) into this texture, at most maxSize wide, and returns each one's rect in 0..1.
@@ -108,8 +91,6 @@ namespace UnityEngine
 			m_Encoded = (byte[])data.Clone();
 			return true;
 		}
-		public bool LoadImage(byte[] data, bool markNonReadable) { return LoadImage(data); }
-		public void LoadRawTextureData(byte[] data) { }
 		public byte[] GetRawTextureData() { byte[] b = new byte[m_Pixels.Length * 4]; for (int i = 0; i < m_Pixels.Length; i++) { b[i * 4] = m_Pixels[i].r; b[i * 4 + 1] = m_Pixels[i].g; b[i * 4 + 2] = m_Pixels[i].b; b[i * 4 + 3] = m_Pixels[i].a; } return b; }
 		public byte[] EncodeToPNG() { return m_Encoded != null ? (byte[])m_Encoded.Clone() : PngWriter.Encode(m_Width, m_Height, GetRawTextureData()); }
 
@@ -195,12 +176,7 @@ namespace UnityEngine
 		public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite) : this(width, height, depth, format) { }
 		public int depth { get; set; }
 		public RenderTextureFormat format { get; set; }
-		public bool isCreated { get; private set; }
-		public bool Create() { isCreated = true; return true; }
-		public void Release() { isCreated = false; }
-		public bool IsCreated() { return isCreated; }
 		public static RenderTexture active { get; set; }
-		public static RenderTexture GetTemporary(int width, int height) { return new RenderTexture(width, height, 0); }
 		public static RenderTexture GetTemporary(int width, int height, int depth) { return new RenderTexture(width, height, depth); }
 		public static RenderTexture GetTemporary(int width, int height, int depth, RenderTextureFormat format) { return new RenderTexture(width, height, depth, format); }
 		public static RenderTexture GetTemporary(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite) { return new RenderTexture(width, height, depth, format); }
@@ -209,16 +185,8 @@ namespace UnityEngine
 
 	public class Shader : Object
 	{
-		private static readonly Dictionary<string, int> s_Ids = new Dictionary<string, int>();
 		public static Shader Find(string name) { return new Shader { name = name }; }
-		public static int PropertyToID(string name) { int id; if (!s_Ids.TryGetValue(name, out id)) { id = s_Ids.Count + 1; s_Ids[name] = id; } return id; }
-		public bool isSupported { get { return true; } }
-		public int renderQueue { get; set; } = 2000;
 		public static void WarmupAllShaders() { }
-		public static void SetGlobalColor(string name, Color c) { } 
-		public static void SetGlobalFloat(string name, float v) { }
-		public static void SetGlobalTexture(string name, Texture t) { }
-		public static void SetGlobalVector(string name, Vector4 v) { }
 	}
 
 	public class Material : Object
@@ -228,36 +196,27 @@ namespace UnityEngine
 		private int m_RenderQueue = -1;
 		public Material(Shader shader) { m_Shader = shader; }
 		public Material(Material source) { m_Shader = source.m_Shader; m_Props = new Dictionary<string, object>(source.m_Props); m_RenderQueue = source.m_RenderQueue; name = source.name; }
-		public Material(string contents) { m_Shader = new Shader(); }
 		internal override Object CopyAsset() { return new Material(this); }
 
 		public Shader shader { get { return m_Shader; } set { m_Shader = value; } }
-		public int renderQueue { get { return m_RenderQueue >= 0 ? m_RenderQueue : (m_Shader != null ? m_Shader.renderQueue : 2000); } set { m_RenderQueue = value; } }
-		public int passCount { get { return 1; } }
-		public void CopyPropertiesFromMaterial(Material mat) { foreach (KeyValuePair<string, object> kv in mat.m_Props) m_Props[kv.Key] = kv.Value; }
 		public bool HasProperty(string name) { return m_Props.ContainsKey(name); }
 		private T Get<T>(string name, T def) { object v; return m_Props.TryGetValue(name, out v) && v is T ? (T)v : def; }
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
 		public void SetColor(string name, Color c) { m_Props[name] = c; }
 		public Color GetColor(string name) { return Get(name, Color.white); }
 		public void SetFloat(string name, float v) { m_Props[name] = v; }
 		public float GetFloat(string name) { return Get(name, 0f); }
-		public void SetInt(string name, int v) { m_Props[name] = (float)v; }
-		public int GetInt(string name) { return (int)Get(name, 0f); }
 		public void SetVector(string name, Vector4 v) { m_Props[name] = v; }
 		public Vector4 GetVector(string name) { return Get(name, Vector4.zero); }
 		public void SetTexture(string name, Texture t) { m_Props[name] = t; }
 		public Texture GetTexture(string name) { return Get<Texture>(name, null); }
 		public void SetMatrix(string name, Matrix4x4 m) { m_Props[name] = m; }
-		public Matrix4x4 GetMatrix(string name) { return Get(name, Matrix4x4.identity); }
 		public void SetTextureOffset(string name, Vector2 v) { m_Props[name + "_ST.offset"] = v; }
 		public Vector2 GetTextureOffset(string name) { return Get(name + "_ST.offset", Vector2.zero); }
 		public void SetTextureScale(string name, Vector2 v) { m_Props[name + "_ST.scale"] = v; }
 		public Vector2 GetTextureScale(string name) { return Get(name + "_ST.scale", Vector2.one); }
-		public bool SetPass(int pass) { return true; }
 	}
 
 	public sealed class Mesh : Object
@@ -295,8 +254,6 @@ namespace UnityEngine
 			subMeshCount = mergeSubMeshes ? 1 : combine.Length;
 			RecalculateBounds();
 		}
-		public void Clear() { vertices = new Vector3[0]; normals = new Vector3[0]; uv = new Vector2[0]; colors = new Color[0]; colors32 = new Color32[0]; triangles = new int[0]; }
-		public void Clear(bool keepVertexLayout) { Clear(); }
 		public void RecalculateBounds()
 		{
 			if (vertices.Length == 0) { bounds = new Bounds(); return; }
@@ -305,10 +262,7 @@ namespace UnityEngine
 			bounds = b;
 		}
 		public void RecalculateNormals() { }
-		public void MarkDynamic() { }
-		public int[] GetTriangles(int submesh) { return triangles; }
 		public void SetTriangles(int[] t, int submesh) { triangles = t; }
-		public int[] GetIndices(int submesh) { return triangles; }
 		public void Optimize() { }
 	}
 
@@ -323,7 +277,6 @@ namespace UnityEngine
 		private Material[] m_Materials = new Material[0];
 		private bool m_Enabled = true;
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-		public bool isVisible { get { return m_Enabled && gameObject.activeInHierarchy; } }
 		[NonSerialized] private readonly List<Material> m_Own = new List<Material>();
 		// The first read of material(s) gives this renderer its own copies, as the engine does.
 		private Material Own(int i)
@@ -347,14 +300,8 @@ namespace UnityEngine
 		}
 		public Material[] sharedMaterials { get { return (Material[])m_Materials.Clone(); } set { m_Materials = value != null ? (Material[])value.Clone() : new Material[0]; } }
 		public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
-		public int sortingOrder { get; set; }
-		public int sortingLayerID { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
 		public bool castShadows { get; set; }
 		public bool receiveShadows { get; set; }
-		public int lightmapIndex { get; set; } = -1;
-		public Vector4 lightmapScaleOffset { get; set; }
-		public bool useLightProbes { get; set; }
 	}
 
 	public class MeshRenderer : Renderer { }
@@ -364,9 +311,7 @@ namespace UnityEngine
 		public Mesh sharedMesh { get; set; }
 		public Transform[] bones { get; set; } = new Transform[0];
 		public Transform rootBone { get; set; }
-		public bool updateWhenOffscreen { get; set; }
 		public Bounds localBounds { get; set; }
-		public void BakeMesh(Mesh mesh) { if (sharedMesh != null) { mesh.vertices = sharedMesh.vertices; mesh.triangles = sharedMesh.triangles; } }
 	}
 
 	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
@@ -377,21 +322,17 @@ namespace UnityEngine
 		public float fieldOfView { get; set; } = 60f;
 		public float nearClipPlane { get; set; } = 0.3f;
 		public float near { get { return nearClipPlane; } set { nearClipPlane = value; } }
-		public float far { get { return farClipPlane; } set { farClipPlane = value; } }
 		public bool isOrthoGraphic { get { return orthographic; } set { orthographic = value; } }
 		public float farClipPlane { get; set; } = 1000f;
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
 		public float depth { get; set; }
 		public int cullingMask { get; set; } = -1;
-		public int eventMask { get; set; } = -1;
 		public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
 		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
 		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 		public RenderTexture targetTexture { get; set; }
 		public float aspect { get { return pixelWidth / (float)pixelHeight; } set { } }
-		public bool useOcclusionCulling { get; set; }
-		public bool hdr { get; set; }
 		public DepthTextureMode depthTextureMode { get; set; }
 		public Rect pixelRect { get { Rect r = rect; return new Rect(r.x * Screen.width, r.y * Screen.height, r.width * Screen.width, r.height * Screen.height); } set { rect = new Rect(value.x / Screen.width, value.y / Screen.height, value.width / Screen.width, value.height / Screen.height); } }
 		public int pixelWidth { get { return Mathf.Max(1, (int)(rect.width * (targetTexture != null ? targetTexture.width : Screen.width))); } }
@@ -400,8 +341,6 @@ namespace UnityEngine
 		public Camera() { s_Cameras.Add(this); }
 		public static Camera main { get { foreach (Camera c in s_Cameras) if (c && c.isActiveAndEnabled && c.gameObject.CompareTag("MainCamera")) return c; return null; } }
 		public static Camera current { get { return main; } }
-		public static Camera[] allCameras { get { return s_Cameras.FindAll(c => c && c.isActiveAndEnabled).ToArray(); } }
-		public static int allCamerasCount { get { return allCameras.Length; } }
 
 		public Matrix4x4 projectionMatrix
 		{
@@ -413,7 +352,6 @@ namespace UnityEngine
 			set { }
 		}
 		public Matrix4x4 worldToCameraMatrix { get { return Matrix4x4.Scale(new Vector3(1f, 1f, -1f)) * transform.worldToLocalMatrix; } set { } }
-		public Matrix4x4 cameraToWorldMatrix { get { return worldToCameraMatrix.inverse; } }
 
 		public Vector3 WorldToViewportPoint(Vector3 p)
 		{
@@ -432,7 +370,6 @@ namespace UnityEngine
 		public Vector3 WorldToScreenPoint(Vector3 p) { Vector3 v = WorldToViewportPoint(p); Rect r = pixelRect; return new Vector3(r.x + v.x * r.width, r.y + v.y * r.height, v.z); }
 		public Vector3 ScreenToWorldPoint(Vector3 p) { return ViewportToWorldPoint(ScreenToViewportPoint(p)); }
 		public Vector3 ScreenToViewportPoint(Vector3 p) { Rect r = pixelRect; return new Vector3((p.x - r.x) / r.width, (p.y - r.y) / r.height, p.z); }
-		public Vector3 ViewportToScreenPoint(Vector3 p) { Rect r = pixelRect; return new Vector3(r.x + p.x * r.width, r.y + p.y * r.height, p.z); }
 		public Ray ViewportPointToRay(Vector3 p)
 		{
 			Vector3 a = ViewportToWorldPoint(new Vector3(p.x, p.y, nearClipPlane));
@@ -464,52 +401,35 @@ namespace UnityEngine
 		public Color color { get; set; } = Color.white;
 		public float intensity { get; set; } = 1f;
 		public float range { get; set; } = 10f;
-		public float spotAngle { get; set; } = 30f;
 		public LightShadows shadows { get; set; }
-		public int cullingMask { get; set; } = -1;
 	}
 
 	public static class RenderSettings
 	{
 		public static bool fog { get; set; }
 		public static Color fogColor { get; set; }
-		public static float fogDensity { get; set; }
 		public static float fogStartDistance { get; set; }
 		public static float fogEndDistance { get; set; } = 300f;
 		public static FogMode fogMode { get; set; } = FogMode.ExponentialSquared;
 		public static Color ambientLight { get; set; }
-		public static Material skybox { get; set; }
 	}
 
 	public enum FogMode { Linear = 1, Exponential = 2, ExponentialSquared = 3 }
 
 	public static class QualitySettings
 	{
-		public static int vSyncCount { get; set; }
 		public static string[] names { get { return new[] { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" }; } }
-		public static int antiAliasing { get; set; }
-		public static int masterTextureLimit { get; set; }
 		public static float shadowDistance { get; set; }
 		public static int GetQualityLevel() { return s_Level; }
 		private static int s_Level;
 		public static void SetQualityLevel(int index) { s_Level = index; }
-		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { s_Level = index; }
 	}
 
 	public static class SystemInfo
 	{
-		public static string deviceUniqueIdentifier { get { return "00000000000000000000000000000000"; } }
 		public static string deviceModel { get { return "stand-in"; } }
-		public static string deviceName { get { return Environment.MachineName; } }
 		public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
 		public static int systemMemorySize { get { return 2048; } }
-		public static int graphicsMemorySize { get { return 512; } }
-		public static string graphicsDeviceName { get { return "none"; } }
-		public static int processorCount { get { return Environment.ProcessorCount; } }
-		public static bool supportsImageEffects { get { return false; } }
 		public static bool supportsShadows { get { return false; } }
-		public static bool supportsRenderTextures { get { return true; } }
-		public static int maxTextureSize { get { return 4096; } }
-		public static bool SupportsRenderTextureFormat(RenderTextureFormat format) { return true; }
 	}
 }

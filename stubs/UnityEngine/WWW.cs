@@ -15,7 +15,6 @@ namespace UnityEngine
 		private readonly Dictionary<string, string> m_Headers = new Dictionary<string, string>();
 		public WWWForm() { m_Headers["Content-Type"] = "application/x-www-form-urlencoded"; }
 		public void AddField(string fieldName, string value) { m_Fields.Add(WWW.EscapeURL(fieldName) + "=" + WWW.EscapeURL(value ?? "")); }
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 		public void AddBinaryData(string fieldName, byte[] contents) { AddField(fieldName, Convert.ToBase64String(contents)); }
 		public void AddBinaryData(string fieldName, byte[] contents, string fileName) { AddBinaryData(fieldName, contents); }
 		public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType) { AddBinaryData(fieldName, contents); }
@@ -36,7 +35,6 @@ namespace UnityEngine
 
 		public WWW(string url) : this(url, null, (Dictionary<string, string>)null) { }
 		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-		public WWW(string url, byte[] postData) : this(url, postData, (Dictionary<string, string>)null) { }
 		public WWW(string url, byte[] postData, Hashtable headers) : this(url, postData, ToDict(headers)) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
@@ -134,19 +132,10 @@ namespace UnityEngine
 		public string url { get { return m_Url; } }
 		public bool isDone { get { return m_Done; } }
 		public float progress { get { return m_Done ? 1f : 0f; } }
-		public float uploadProgress { get { return m_Done ? 1f : 0f; } }
-		public int bytesDownloaded { get { return m_Done ? m_Bytes.Length : 0; } }
 		public string error { get { return m_Done ? m_Error : null; } }
 		public byte[] bytes { get { return m_Done ? m_Bytes : new byte[0]; } }
-		public int size { get { return bytes.Length; } }
 		public string text { get { byte[] b = bytes; int skip = b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF ? 3 : 0; return Encoding.UTF8.GetString(b, skip, b.Length - skip); } }
 		public Dictionary<string, string> responseHeaders { get { return m_Done ? m_ResponseHeaders : new Dictionary<string, string>(); } }
-		public Texture2D texture { get { Texture2D t = new Texture2D(2, 2); t.LoadImage(bytes); return t; } }
-		public Texture2D textureNonReadable { get { return texture; } }
-		public void LoadImageIntoTexture(Texture2D tex) { tex.LoadImage(bytes); }
-		public AudioClip audioClip { get { return GetAudioClip(false); } }
-		public AudioClip GetAudioClip(bool threeD) { return new AudioClip { name = Path.GetFileNameWithoutExtension(m_Url) }; }
-		public AudioClip GetAudioClip(bool threeD, bool stream) { return GetAudioClip(threeD); }
 		public AssetBundle assetBundle
 		{
 			get
@@ -155,59 +144,18 @@ namespace UnityEngine
 				return null;
 			}
 		}
-		public ThreadPriority threadPriority { get; set; }
 		public void Dispose() { }
 
-		public static WWW LoadFromCacheOrDownload(string url, int version) { return new BundleWWW(url); }
-		public static WWW LoadFromCacheOrDownload(string url, int version, uint crc) { return new BundleWWW(url); }
-
-		private sealed class BundleWWW : WWW
-		{
-			public BundleWWW(string url) : base("bundle:" + url) { }
-		}
-
 		public static string EscapeURL(string s) { return Uri.EscapeDataString(s ?? "").Replace("%20", "+"); }
-		public static string EscapeURL(string s, Encoding e) { return EscapeURL(s); }
-		public static string UnEscapeURL(string s) { return Uri.UnescapeDataString((s ?? "").Replace('+', ' ')); }
-		public static string UnEscapeURL(string s, Encoding e) { return UnEscapeURL(s); }
-	}
-
-	public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
-
-	public class AssetBundleRequest : AsyncOperation
-	{
-		public Object asset { get { return null; } }
-		public Object[] allAssets { get { return new Object[0]; } }
-	}
-
-	public class AssetBundleCreateRequest : AsyncOperation
-	{
-		public AssetBundle assetBundle { get { return null; } }
 	}
 
 	// No bundles are built: every load fails with a warning.
 	public sealed class AssetBundle : Object
 	{
 		private AssetBundle() { }
-		private static void Fail(string what) { Debug.LogWarning("AssetBundle: no asset bundles are built (" + what + ")"); }
-		public static AssetBundle CreateFromFile(string path) { Fail(path); return null; }
-		public static AssetBundle LoadFromFile(string path) { Fail(path); return null; }
-		public static AssetBundle CreateFromMemoryImmediate(byte[] binary) { Fail("memory"); return null; }
-		public static AssetBundleCreateRequest CreateFromMemory(byte[] binary) { Fail("memory"); return new AssetBundleCreateRequest { m_Done = true }; }
-		public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary) { Fail("memory"); return new AssetBundleCreateRequest { m_Done = true }; }
 		public Object mainAsset { get { return null; } }
-		public bool Contains(string name) { return false; }
-		public Object Load(string name) { return null; }
-		public Object Load(string name, Type type) { return null; }
-		public Object LoadAsset(string name) { return null; }
-		public Object LoadAsset(string name, Type type) { return null; }
-		public T LoadAsset<T>(string name) where T : Object { return null; }
-		public AssetBundleRequest LoadAsync(string name, Type type) { return new AssetBundleRequest { m_Done = true }; }
-		public AssetBundleRequest LoadAssetAsync(string name, Type type) { return new AssetBundleRequest { m_Done = true }; }
 		public Object[] LoadAll() { return new Object[0]; }
 		public Object[] LoadAll(Type type) { return new Object[0]; }
-		public Object[] LoadAllAssets() { return new Object[0]; }
-		public string[] GetAllAssetNames() { return new string[0]; }
 		public void Unload(bool unloadAllLoadedObjects) { }
 	}
 }
