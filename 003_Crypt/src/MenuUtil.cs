@@ -1361,8 +1361,8 @@ public class MenuUtil
 		_diff_chara_status[1] += chara_status.CalcBtlRsltDef(_without_set_eff, false, _without_rank_eff) - prev_status[1];
 		_diff_chara_status[2] += chara_status.CalcBtlRsltMag(_without_set_eff, false, _without_rank_eff) - prev_status[2];
 		_diff_chara_status[3] += chara_status.CalcBtlRsltAgi(_without_set_eff, false, _without_rank_eff) - prev_status[3];
-		_diff_chara_status[4] += chara_status.GetCre(_without_set_eff, false, _without_rank_eff) - prev_status[4];
-		_diff_chara_status[5] += chara_status.GetGat(_without_set_eff, false, _without_rank_eff) - prev_status[5];
+		_diff_chara_status[4] += chara_status.GetCre(true, _without_set_eff, _without_rank_eff) - prev_status[4];
+		_diff_chara_status[5] += chara_status.GetGat(true, _without_set_eff, _without_rank_eff) - prev_status[5];
 
         // 装備を元に戻しておく
         player_data.SetEquip(_parts, prev_handle, true);

@@ -37,4 +37,129 @@ public class CharaScreenTests
 			menu.gameObject.SetActive(false);		// its Start (the resource loading) is not run here
 		}
 	}
+
+	const uint HELM = 50100001;          // an armour piece for the head: DEF +7
+	const uint CRE_RUNE = 90100001;      // an ability rune: CRE +5 (skill type 9)
+
+	// The item table as the game data holds it: one helm and one ability rune.
+	static void Items()
+	{
+		if (GameDataManager.Instance == null) { new GameDataManager(); }
+		PlayDataManager.DeleteInstance();		// a fresh inventory and party for each test
+		new PlayDataManager();
+		GameDataManager.ItemConfig.Build(ParamBin.Make(
+			new object[] { "ITEM_EQUIP_LIST_BEG", 1 },
+			new object[] { "ITEM_EQUIP", (int)HELM, "name_helm", "desc_helm", 1, 1, 1, 0, 0, 100, 50, 1,
+				"helm", 0, 0, 0, 0, 0, 7, 0, 0, 10, 0, 0, 0, 0, 0, 0 },
+			new object[] { "ITEM_RUNE_LIST_BEG", 1 },
+			new object[] { "ITEM_RUNE", (int)CRE_RUNE, "name_rune", "desc_rune", 1, 1, 1, 0, 0, 100, 50, 2 },
+			new object[] { "ITEM_RUNE_SKILL", 9, 5 }));
+	}
+
+	// Equipment change: the screen puts the item on through MenuUtil.SetEquipCharaStatus, which
+	// reports how each status moves and leaves the item worn.
+	[Fact]
+	public void EquippingAnItemRaisesItsStatusAndReportsTheChange()
+	{
+		Items();
+		GDDPlayerData player = PlayDataManager.PlayerData;
+		GDDCharaStatus status = player.PlayerStatus;
+		INVENTORY_HANDLE helm = PlayDataManager.InventoryStatus.AddItem(HELM)[0];
+		int def = status.CalcBtlRsltDef();
+		int[] diff = new int[6];
+		int[] max = new int[4];
+
+		MenuUtil.SetEquipCharaStatus(GDDCharaStatus.EQUIUP_PARTS.HEAD, helm, diff, max);
+
+		Assert.Equal(helm.key, player.CurEquipHandle.equip_slot[(int)GDDCharaStatus.EQUIUP_PARTS.HEAD].key);
+		Assert.Equal(def + 7, status.CalcBtlRsltDef());
+		Assert.Equal(7, diff[1]);
+		Assert.Equal(7, max[1]);
+		player.RemoveEquip(GDDCharaStatus.EQUIUP_PARTS.HEAD);
+	}
+
+	// Runes: an ability rune set in a slot adds its skill's status, and cleared again takes it off.
+	[Fact]
+	public void AbilityRuneSetAddsItsStatusAndClearedTakesItOff()
+	{
+		Items();
+		GDDPlayerData player = PlayDataManager.PlayerData;
+		GDDCharaStatus status = player.PlayerStatus;
+		INVENTORY_HANDLE rune = PlayDataManager.InventoryStatus.AddItem(CRE_RUNE)[0];
+		int cre = status.GetCre();
+
+		player.SetAbility(status.AbilityNum, rune, true);
+		Assert.Equal(cre + 5, status.GetCre());
+		int[] diff = new int[6];
+		MenuUtil.SetEquipCharaStatus(GDDCharaStatus.EQUIUP_PARTS.HEAD, PlayDataManager.InventoryStatus.AddItem(HELM)[0], diff, null);
+		Assert.Equal(0, diff[4]);		// the equipment screen's change leaves the rune's CRE on both sides
+		player.RemoveEquip(GDDCharaStatus.EQUIUP_PARTS.HEAD);
+		Assert.Equal(rune.key, player.CurEquipHandle.ability_slot[0].key);
+
+		player.RemoveAbility(0, true);
+		Assert.Equal(cre, status.GetCre());
+		Assert.True(player.CurEquipHandle.ability_slot[0].IsNull);
+		Assert.Equal(0, status.AbilityNum);
+	}
+
+	// A skill rune not yet learned is not set by the rune screen (which does not open it).
+	[Fact]
+	public void UnlearnedSkillRuneIsNotSet()
+	{
+		if (GameDataManager.Instance == null) { new GameDataManager(); }
+		if (PlayDataManager.Instance == null) { new PlayDataManager(); }
+		const uint SKILL_RUNE = 80100001;
+		GameDataManager.ItemConfig.Build(ParamBin.Make(
+			new object[] { "ITEM_RUNE_LIST_BEG", 1 },
+			new object[] { "ITEM_RUNE", (int)SKILL_RUNE, "name_skill", "desc_skill", 1, 1, 1, 0, 0, 100, 50, 1 }));
+		GameDataManager.FlagConfig.Build(ParamBin.Make(
+			new object[] { "GLOBAL_BIT_FLAG_LIST_BEG", 1 },
+			new object[] { "GLOBAL_BIT_FLAG", "skill_rune_get_080100001", 5 }));
+		GameDataManager.ItemConfig.SearchRune(SKILL_RUNE).SetLearned(false);
+		GDDPlayerData player = PlayDataManager.PlayerData;
+		INVENTORY_HANDLE rune = PlayDataManager.InventoryStatus.AddItem(SKILL_RUNE)[0];
+		int slot = player.PlayerStatus.SkillNum;
+
+		player.SetSkill(slot, rune, false);
+
+		Assert.NotEqual(rune.key, player.CurEquipHandle.skill_slot[slot].key);
+		Assert.Equal(slot, player.PlayerStatus.SkillNum);
+	}
+
+	// Party in and out: a member joins at the end of the party; one who leaves is dropped and the
+	// members after close up.
+	[Fact]
+	public void MemberJoinsAndLeavesTheParty()
+	{
+		if (PlayDataManager.Instance == null) { new PlayDataManager(); }
+		GDDPlayerData player = PlayDataManager.PlayerData;
+		player.PartyNum = 1;
+		GDDCharaStatus ann = player.CreateCharaStatus("Ann", GameDataCommon.JOB.NONE);
+		GDDCharaStatus bob = player.CreateCharaStatus("Bob", GameDataCommon.JOB.NONE);
+
+		Assert.True(player.AddPartyMember(ann));
+		Assert.True(player.AddPartyMember(bob));
+		Assert.Equal(3, player.PartyNum);
+		Assert.True(player.IsExistPartyMember(ann.PlayerID));
+
+		Assert.True(player.RemovePartyMember(1));
+		Assert.Equal(2, player.PartyNum);
+		Assert.Same(bob, player.PartyStatus[1]);
+		Assert.False(player.IsExistPartyMember(ann.PlayerID));
+		player.PartyNum = 1;
+	}
+
+	// The party holds three, and the player at its head never leaves it.
+	[Fact]
+	public void FullPartyTakesNoOneAndThePlayerCannotLeave()
+	{
+		if (PlayDataManager.Instance == null) { new PlayDataManager(); }
+		GDDPlayerData player = PlayDataManager.PlayerData;
+		player.PartyNum = 3;
+
+		Assert.False(player.AddPartyMember(player.CreateCharaStatus("Cid", GameDataCommon.JOB.NONE)));
+		Assert.False(player.RemovePartyMember(0));
+		Assert.Equal(3, player.PartyNum);
+		player.PartyNum = 1;
+	}
 }
