@@ -121,19 +121,7 @@ public class CharaMakeTests
 	public void ChoicesAreKeptForEachSexAndBodyAndComeBackWithThem()
 	{
 		CharaMakeLogic logic = Open();
-		// The six working sets and the first one (man, big), as Start makes them.
-		var table = Wiring.Get<CharaMakeLogic.LoopParam[][]>(logic, "m_loop_data_table");
-		foreach (GDSCharaMake.SexType sex in new[] { GDSCharaMake.SexType.MALE, GDSCharaMake.SexType.FEMALE }) {
-			foreach (GDSCharaMake.BodyType body in new[] { GDSCharaMake.BodyType.BASE, GDSCharaMake.BodyType.FAT, GDSCharaMake.BodyType.SLIM }) {
-				CharaMakeData data = new CharaMakeData();
-				data.Reset();
-				data.SetPreset(GameDataManager.CharaMake.GetDefaultPresset(sex, body));
-				data.m_sex_type = (byte)sex;
-				data.m_body_type = (byte)body;
-				table[(int)sex][(int)body] = new CharaMakeLogic.LoopParam(data, 1);
-			}
-		}
-		Wiring.Get<Stack<CharaMakeLogic.LoopParam>>(logic, "m_loop_data_stack").Push(table[(int)GDSCharaMake.SexType.MALE][(int)GDSCharaMake.BodyType.FAT]);
+		WorkingSets(logic);
 
 		logic.SetLoopValU(CharaMakeLogic.Loop.Job, (uint)GameDataCommon.JOB.MAGE);
 		logic.SetLoopValU(CharaMakeLogic.Loop.FaceSelectEye, 5);
@@ -156,6 +144,40 @@ public class CharaMakeTests
 	/// Open with the game data the pages list (two female-big eyes, two hair colours, the four jobs),
 	/// the six working sets with man-big current, and every page registered and set up as Start does.
 	/// </summary>
+	// One parameter row with its starting equipment for each of the four jobs.
+	internal static void JobParams()
+	{
+		var rows = new List<object[]> { new object[] { "CHARA_PARAM_LIST_BEG", 4 } };
+		for (int job = 1; job <= 4; ++job) {
+			var prm = new object[38];
+			prm[0] = "CHARA_PARAM";
+			prm[1] = job;
+			for (int i = 2; i < prm.Length; ++i) {
+				prm[i] = 1;
+			}
+			rows.Add(prm);
+			rows.Add(new object[] { "CHARA_PARAM_INIT_EQUIP", 10000 + job, 0, 0, 0 });
+		}
+		GameDataManager.CharaParam.Build(ParamBin.Make(rows.ToArray()));
+	}
+
+	// The six working sets of sex and body, and the first one (man, big) current, as Start makes them.
+	static void WorkingSets(CharaMakeLogic logic)
+	{
+		var table = Wiring.Get<CharaMakeLogic.LoopParam[][]>(logic, "m_loop_data_table");
+		foreach (GDSCharaMake.SexType sex in new[] { GDSCharaMake.SexType.MALE, GDSCharaMake.SexType.FEMALE }) {
+			foreach (GDSCharaMake.BodyType body in new[] { GDSCharaMake.BodyType.BASE, GDSCharaMake.BodyType.FAT, GDSCharaMake.BodyType.SLIM }) {
+				CharaMakeData data = new CharaMakeData();
+				data.Reset();
+				data.SetPreset(GameDataManager.CharaMake.GetDefaultPresset(sex, body));
+				data.m_sex_type = (byte)sex;
+				data.m_body_type = (byte)body;
+				table[(int)sex][(int)body] = new CharaMakeLogic.LoopParam(data, 1);
+			}
+		}
+		Wiring.Get<Stack<CharaMakeLogic.LoopParam>>(logic, "m_loop_data_stack").Push(table[(int)GDSCharaMake.SexType.MALE][(int)GDSCharaMake.BodyType.FAT]);
+	}
+
 	static CharaMakeLogic OpenPages()
 	{
 		CharaMakeLogic logic = Open();
@@ -182,31 +204,9 @@ public class CharaMakeTests
 		GameDataManager.CharaMake.Build(ParamBin.Make(make.ToArray()));
 		// The model's skeleton is listed; its asset is not there.
 		GameDataManager.CharaParts.Build(ParamBin.Make(new object[] { "CHARA_PARTS_PARTS", "cb0000", "Chara/cb0000_##" }));
-		var rows = new List<object[]> { new object[] { "CHARA_PARAM_LIST_BEG", 4 } };
-		for (int job = 1; job <= 4; ++job) {
-			var prm = new object[38];
-			prm[0] = "CHARA_PARAM";
-			prm[1] = job;
-			for (int i = 2; i < prm.Length; ++i) {
-				prm[i] = 1;
-			}
-			rows.Add(prm);
-			rows.Add(new object[] { "CHARA_PARAM_INIT_EQUIP", 10000 + job, 0, 0, 0 });
-		}
-		GameDataManager.CharaParam.Build(ParamBin.Make(rows.ToArray()));
+		JobParams();
 
-		var table = Wiring.Get<CharaMakeLogic.LoopParam[][]>(logic, "m_loop_data_table");
-		foreach (GDSCharaMake.SexType sex in new[] { GDSCharaMake.SexType.MALE, GDSCharaMake.SexType.FEMALE }) {
-			foreach (GDSCharaMake.BodyType body in new[] { GDSCharaMake.BodyType.BASE, GDSCharaMake.BodyType.FAT, GDSCharaMake.BodyType.SLIM }) {
-				CharaMakeData data = new CharaMakeData();
-				data.Reset();
-				data.SetPreset(GameDataManager.CharaMake.GetDefaultPresset(sex, body));
-				data.m_sex_type = (byte)sex;
-				data.m_body_type = (byte)body;
-				table[(int)sex][(int)body] = new CharaMakeLogic.LoopParam(data, 1);
-			}
-		}
-		Wiring.Get<Stack<CharaMakeLogic.LoopParam>>(logic, "m_loop_data_stack").Push(table[(int)GDSCharaMake.SexType.MALE][(int)GDSCharaMake.BodyType.FAT]);
+		WorkingSets(logic);
 
 		// The game's managers the pages use: the item icons' loader and the character manager that holds the model.
 		new GameObject("GameManager").AddComponent<GameManager>();

@@ -23,19 +23,7 @@ public class TitleScreenTests
 		}
 		new GameObject("NetTask").AddComponent<NetTask>();
 		new UICtrlManager().Initialize();                  // as GameManager does
-		// One parameter row with its starting equipment for each of the four jobs.
-		var rows = new List<object[]> { new object[] { "CHARA_PARAM_LIST_BEG", 4 } };
-		for (int job = 1; job <= 4; ++job) {
-			var prm = new object[38];
-			prm[0] = "CHARA_PARAM";
-			prm[1] = job;
-			for (int i = 2; i < prm.Length; ++i) {
-				prm[i] = 1;
-			}
-			rows.Add(prm);
-			rows.Add(new object[] { "CHARA_PARAM_INIT_EQUIP", 10000 + job, 0, 0, 0 });
-		}
-		GameDataManager.CharaParam.Build(ParamBin.Make(rows.ToArray()));
+		CharaMakeTests.JobParams();
 
 		GDDNetworkSystemData.httpServers[0].config_server = _server.Url;
 		GDDNetworkSystemData nsys = PlayDataManager.NetworkSystemData;
