@@ -59,7 +59,7 @@ public class SnsPostTwitter : SnsPost
 		Hashtable header = new Hashtable();
 		// The form headers, including its content type, are kept and the Authorization header is
 		// added to them.
-		header = new Hashtable( form.headers );
+		header = form.headers;
 		Dictionary<string,string> param = new Dictionary<string, string>();
 		SnsSystemTwitter.AddDefaultOauthParam( param ,m_AppKey ,m_AppSecret );
 		param.Add("oauth_token", _AccessToken);
@@ -122,7 +122,7 @@ public class SnsPostTwitter : SnsPost
 		form.AddBinaryData("media[]", _Data, "media.png", "image/png");
 
 		Hashtable header = new Hashtable();
-		header = new Hashtable( form.headers );
+		header = form.headers;
 		Dictionary<string,string> param = new Dictionary<string, string>();
 		SnsSystemTwitter.AddDefaultOauthParam( param ,m_AppKey ,m_AppSecret );
 		param.Add("oauth_token", _AccessToken);

@@ -12,13 +12,13 @@ namespace UnityEngine
 	public sealed class WWWForm
 	{
 		private readonly List<string> m_Fields = new List<string>();
-		private readonly Dictionary<string, string> m_Headers = new Dictionary<string, string>();
+		private readonly Hashtable m_Headers = new Hashtable();
 		public WWWForm() { m_Headers["Content-Type"] = "application/x-www-form-urlencoded"; }
 		public void AddField(string fieldName, string value) { m_Fields.Add(WWW.EscapeURL(fieldName) + "=" + WWW.EscapeURL(value ?? "")); }
 		public void AddBinaryData(string fieldName, byte[] contents) { AddField(fieldName, Convert.ToBase64String(contents)); }
 		public void AddBinaryData(string fieldName, byte[] contents, string fileName) { AddBinaryData(fieldName, contents); }
 		public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType) { AddBinaryData(fieldName, contents); }
-		public Dictionary<string, string> headers { get { return m_Headers; } }
+		public Hashtable headers { get { return m_Headers; } }
 		public byte[] data { get { return Encoding.UTF8.GetBytes(string.Join("&", m_Fields.ToArray())); } }
 	}
 
@@ -34,7 +34,7 @@ namespace UnityEngine
 		private readonly string m_Url;
 
 		public WWW(string url) : this(url, null, (Dictionary<string, string>)null) { }
-		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
+		public WWW(string url, WWWForm form) : this(url, form.data, ToDict(form.headers)) { }
 		public WWW(string url, byte[] postData, Hashtable headers) : this(url, postData, ToDict(headers)) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{

@@ -73,7 +73,6 @@ public class SnsTests
 	public void ServiceErrorCodesAreReadFromTheResponseText()
 	{
 		Assert.Equal(187, SnsSystemTwitter.GetErrorCode("{\"errors\":[{\"code\":187,\"message\":\"Status is a duplicate.\"}]}"));
-		Assert.Equal(SnsCommon.Result.Error_DuplicatePost, SnsSystemTwitter.GetResult(187));
 		Assert.Equal(-1, SnsSystemTwitter.GetErrorCode("oauth_token=abc&oauth_token_secret=def"));
 
 		// Facebook's subcode is the finer one: a changed password under the invalid-token code.

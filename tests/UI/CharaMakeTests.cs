@@ -140,10 +140,6 @@ public class CharaMakeTests
 		Assert.Equal((byte)GDSCharaMake.BodyType.FAT, made.m_body_type);
 	}
 
-	/// <summary>
-	/// Open with the game data the pages list (two female-big eyes, two hair colours, the four jobs),
-	/// the six working sets with man-big current, and every page registered and set up as Start does.
-	/// </summary>
 	// One parameter row with its starting equipment for each of the four jobs.
 	internal static void JobParams()
 	{
@@ -178,6 +174,10 @@ public class CharaMakeTests
 		Wiring.Get<Stack<CharaMakeLogic.LoopParam>>(logic, "m_loop_data_stack").Push(table[(int)GDSCharaMake.SexType.MALE][(int)GDSCharaMake.BodyType.FAT]);
 	}
 
+	/// <summary>
+	/// Open with the game data the pages list (two female-big eyes, two hair colours, the four jobs),
+	/// the six working sets with man-big current, and every page registered and set up as Start does.
+	/// </summary>
 	static CharaMakeLogic OpenPages()
 	{
 		CharaMakeLogic logic = Open();
