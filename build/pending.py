@@ -69,7 +69,7 @@ while True:
     r = subprocess.run(['dotnet', 'build', '-nologo', '-v', 'q', 'Game.csproj'], capture_output=True, text=True)
     if r.returncode == 0:
         break
-    found = errors(files, ['cat', '/dev/null']) or {}
+    found = {}
     for line in (r.stdout + r.stderr).splitlines():
         m = re.search(r'(\d{3}_\w+/src/[^(]+\.cs)\(\d+,\d+\): error (CS\d+): (.*?) \[', line)
         if m:
