@@ -57,45 +57,30 @@ while True:
     files = [f for f in files if f not in found]
     print(len(files), 'compile,', len(pending), 'pending', file=sys.stderr)
 
-def write():
-    body = ''.join('    <PendingFile Include="%s" Reason=%s />\n' % (f, sx.quoteattr(pending[f][:160]))
-                   for f in sorted(pending))
-    text = re.sub(r'(<ItemGroup Label="Pending">\n).*?(  </ItemGroup>)', lambda m: m.group(1) + body + m.group(2),
-                  open('Game.csproj', encoding='utf-8').read(), flags=re.S)
-    open('Game.csproj', 'w', encoding='utf-8').write(text)
+def settle(project, label, item, path, waiting):
+    """Writes `waiting` into the project's item group `label`, builds the project, and adds the
+    files the compiler still names (their path matched by `path`) until the build passes."""
+    while True:
+        body = ''.join('    <%s Include="%s" Reason=%s />\n' % (item, f, sx.quoteattr(waiting[f][:160])) for f in sorted(waiting))
+        text = re.sub(r'(<ItemGroup Label="%s">\n).*?(  </ItemGroup>)' % label, lambda m: m.group(1) + body + m.group(2),
+                      open(project, encoding='utf-8').read(), flags=re.S)
+        open(project, 'w', encoding='utf-8').write(text)
+        r = subprocess.run(['dotnet', 'build', '-nologo', '-v', 'q', project], capture_output=True, text=True)
+        if r.returncode == 0:
+            return
+        found = {}
+        for line in (r.stdout + r.stderr).splitlines():
+            m = re.search(path + r'\(\d+,\d+\): error (CS\d+): (.*?) \[', line)
+            if m:
+                found.setdefault(m.group(1), m.group(2) + ': ' + m.group(3))
+        if not found:
+            sys.exit((r.stdout + r.stderr)[-3000:])
+        waiting.update(found)
 
-while True:
-    write()
-    r = subprocess.run(['dotnet', 'build', '-nologo', '-v', 'q', 'Game.csproj'], capture_output=True, text=True)
-    if r.returncode == 0:
-        break
-    found = {}
-    for line in (r.stdout + r.stderr).splitlines():
-        m = re.search(r'(\d{3}_\w+/src/[^(]+\.cs)\(\d+,\d+\): error (CS\d+): (.*?) \[', line)
-        if m:
-            found.setdefault(m.group(1), m.group(2) + ': ' + m.group(3))
-    if not found:
-        sys.exit((r.stdout + r.stderr)[-3000:])
-    pending.update(found)
-    files = [f for f in files if f not in found]
-print(len(files), 'compile,', len(pending), 'pending', file=sys.stderr)
+settle('Game.csproj', 'Pending', 'PendingFile', r'(\d{3}_\w+/src/[^(]+\.cs)', pending)
+print(len([f for f in files if f not in pending]), 'compile,', len(pending), 'pending', file=sys.stderr)
 
 # The tests of classes that are still pending wait in the PendingTests group of tests/Tests.csproj.
 tests = {}
-while True:
-    text = re.sub(r'(<ItemGroup Label="PendingTests">\n).*?(  </ItemGroup>)', lambda m: m.group(1) + ''.join(
-        '    <PendingTest Include="%s" Reason=%s />\n' % (f, sx.quoteattr(tests[f][:160])) for f in sorted(tests)) + m.group(2),
-        open('tests/Tests.csproj', encoding='utf-8').read(), flags=re.S)
-    open('tests/Tests.csproj', 'w', encoding='utf-8').write(text)
-    r = subprocess.run(['dotnet', 'build', '-nologo', '-v', 'q', 'tests/Tests.csproj'], capture_output=True, text=True)
-    if r.returncode == 0:
-        break
-    found = {}
-    for line in (r.stdout + r.stderr).splitlines():
-        m = re.search(r'/tests/([^(]+\.cs)\(\d+,\d+\): error (CS\d+): (.*?) \[', line)
-        if m:
-            found.setdefault(m.group(1), m.group(2) + ': ' + m.group(3))
-    if not found:
-        sys.exit((r.stdout + r.stderr)[-3000:])
-    tests.update(found)
+settle('tests/Tests.csproj', 'PendingTests', 'PendingTest', r'/tests/([^(]+\.cs)', tests)
 print(len(tests), 'tests pending', file=sys.stderr)
