@@ -145,10 +145,10 @@ public class GameDataManager
 	void CreateInstance()
 	{
 		byte[] salt = Encoding.UTF8.GetBytes(
-			"CRYPT_KEY_PLACEHOLDER"
+			"CRYPT_KEY_PLACEHOLDER__32_BYTES_"
 		);
 		byte[] slat = Encoding.UTF8.GetBytes(
-			"CRYPT_SALT_PLACEHOLDER"
+			"CRYPT_SALT_PLACEHOLDER_32_BYTES_"
 		);
 		m_cryptor = new Cryptor();
 		// The decryptor must exist before Start registers OnDecrypt, since that callback uses it

@@ -282,8 +282,9 @@ namespace UnityEngine
 		private Material Own(int i)
 		{
 			Material m = m_Materials[i];
-			if (m == null || m_Own.Contains(m)) return m;
-			m = new Material(m) { name = m.name + " (Instance)" };
+			if (m_Own.Contains(m)) return m;
+			// An empty slot gets an instance of the stand-in's default shader, as the engine fills it.
+			m = m != null ? new Material(m) { name = m.name + " (Instance)" } : new Material(Shader.Find("Default")) { name = "Default (Instance)" };
 			m_Own.Add(m);
 			return m_Materials[i] = m;
 		}
