@@ -318,6 +318,9 @@ namespace GameServer
 					|| (Has(args, "fairy_coin_pattern") && args["fairy_coin_pattern"].IsInt && (int)args["fairy_coin_pattern"] != 0))) {
 				return new JsonData(FairyCoinShortage);
 			}
+			if (call == "BattleEncounterRubyStoredScript/battle_result") {
+				return BattleResult(gameData, args);
+			}
 			if (Reads.ContainsKey(call)) {
 				JsonData field = GetPath(gameData, Reads[call]);
 				return field != null ? Clone(field) : Obj();
@@ -373,6 +376,23 @@ namespace GameServer
 			}
 			// A stored script whose rules this stand-in doesn't run: it succeeds and changes nothing.
 			return new JsonData("OK");
+		}
+
+		/// <summary>
+		/// BattleEncounterStoredAction battle_result: the leader's HP and MP after the fight are kept in
+		/// GameData's content, where the player's content is read back. Nothing is capped here, so no
+		/// gold or item runs over ("gold_excess" 0, no "items_excess").
+		/// </summary>
+		static JsonData BattleResult(JsonData _gameData, JsonData _args)
+		{
+			if (_args == null || !_args.IsObject || !Has(_args, "hp") || !Has(_args, "mp")) {
+				return Error(InvalidArgs, "hp and mp");
+			}
+			SetPath(_gameData, "content.hp", Clone(_args["hp"]));
+			SetPath(_gameData, "content.mp", Clone(_args["mp"]));
+			var result = Obj();
+			result["gold_excess"] = 0;
+			return result;
 		}
 
 		/// <summary>

@@ -1,43 +1,19 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// A battle's exchange to its result. BattleManager's own setup (Start) makes its menus from the
-// MenuPlayerStatus and MenuBattleMain prefabs, which are not built, so the fight runs through the
-// parts the battle joins: the manager (its state and rules), the command and status-effect tables
-// built from the game's data format, the fighters' command choice and BattleStatusEffect, with the
-// hits landed on the fighters as PlayHit lands them; fleeing runs the battle's own escape task.
-[Collection("EngineLoop")]
+// The battle: a fight from BattleManager's own start (BattleScene) won through the battle menu's
+// commands, and the rules it runs on: an ailment's chance, the combo table, fleeing.
+[Collection("Net")]
 public class BattleJobTests
 {
-	const uint PLAYER_ATTACK = 12000001;     // the command a fighter without skills gets
-	const uint ENEMY_BITE = 21000001;
-	const int HP_DAMAGE = 1;
+	const uint ENEMY_BITE = BattleScene.ENEMY_BITE;
 
 	static void BuildTables()
 	{
 		if (GameDataManager.Instance == null) { new GameDataManager(); }
-		if (BattleManager.SearchBtlCmdData(PLAYER_ATTACK) != null) { return; }    // the tables add, they are built once
-		GameDataManager.BattleStEffect.Build(ParamBin.Make(
-			new object[] { "BTL_STATUS_EFFECT_DATA_LIST_BEG", 1 },
-			new object[] { "BTL_STATUS_EFFECT_DATA", HP_DAMAGE, (int)GDSBtlStEff.TYPE.DAMAGE, "BtlStEffHpDamage" }));
-		// Each command: id, text, side, type, mp, range, special rate, -, -, base id, hits, rank;
-		// then its effect: target, effect id, element, attack rate %, critical rate (none).
-		GameDataManager.BattleCommand.Build(ParamBin.Make(
-			new object[] { "BTL_CMD_STEFF_NUM", 2 },
-			new object[] { "BTL_CMD_DATA_LIST_BEG", 2 },
-			new object[] { "BTL_CMD_DATA", (int)PLAYER_ATTACK, 0, (int)GDSBtlCmd.CHARA.PLAYER, (int)GDSBtlCmd.TYPE.ATTACK, 0, 1f, 0, 0, 0, 0, 1, 0 },
-			new object[] { "BTL_CMD_DATA_STEFF0", (int)GDSBtlCmd.TARGET.ENEMY, HP_DAMAGE, 0, 150, -100 },
-			new object[] { "BTL_CMD_DATA", (int)ENEMY_BITE, 0, (int)GDSBtlCmd.CHARA.ENEMY, (int)GDSBtlCmd.TYPE.ATTACK, 0, 1f, 0, 0, 0, 0, 1, 0 },
-			new object[] { "BTL_CMD_DATA_STEFF0", (int)GDSBtlCmd.TARGET.PARTY, HP_DAMAGE, 0, 100, -100 },
-			new object[] { "BTL_CMD_DATA_LIST_END" }));
-		// A party member's hit: (atk * 2 - def) * 3 * 2/3, with no random base part.
-		GameDataManager.BattleDamageParam.Build(ParamBin.Make(
-			new object[] { "DAMAGE_COEFF_DATA_LIST_BEG", 4 },
-			new object[] { "DAMAGE_COEFF_DATA", "base_damage", 0, 0 },
-			new object[] { "DAMAGE_COEFF_DATA", "atk_coeff", 0, 2 },
-			new object[] { "DAMAGE_COEFF_DATA", "add_atk_coeff", 0, 0 },
-			new object[] { "DAMAGE_COEFF_DATA", "damage_coeff", 0, 3 }));
+		BattleScene.Tables();
 	}
 
 	static BattleCharaData Fighter(byte _charaId, ushort _atk, ushort _def, ushort _agi, int _hp, params BattleCharaDataBase.CMD[] _cmds)
@@ -98,32 +74,57 @@ public class BattleJobTests
 		battle.gameObject.SetActive(false);                  // awake, but its own setup (Start) is not run
 	}
 
-	[Fact]
-	public void PlayersCommandsDefeatTheEnemyAndTheBattleIsWon()
+	/// <summary>A medal of the kind flicked up at the enemy, as the command table hands a flick to the battle menu.</summary>
+	static bool Throw(MenuBattleMedalTable _table, MenuBattleMain.CmndMedal _kind)
 	{
-		if (GameDataManager.Instance == null) { new GameDataManager(); }
-		BattleCharaData player = Fighter(1, 75, 20, 50, 400, new BattleCharaDataBase.CMD(PLAYER_ATTACK, 100));
-		BattleCharaData enemy = Fighter(0x11, 100, 0, 50, 500, new BattleCharaDataBase.CMD(ENEMY_BITE, 100));
-		Scene(player, enemy);
-		Assert.Equal(1u, BattleManager.GetActiveCharaNum(true));
+		for (int i = 0; i < _table.MedalNum; i++) {
+			MenuBattleMedalTable.BattleMedalInfo medal = _table.GetBattleMedalInfo(i);
+			if (medal.info.medal_no == (int)_kind) {
+				return _table.EventDecideCommand(medal.medal, (int)_kind, Vector2.zero, Vector2.up);
+			}
+		}
+		return false;
+	}
 
-		// The player's command: 75 atk through the party formula at the command's 150%.
-		Assert.Equal(PLAYER_ATTACK, player.GetRunCommand());
-		Assert.Equal(450, Hit(PLAYER_ATTACK, player, enemy).hpDamage);
-		Assert.Equal(50, enemy.Hp);
+	// From BattleManager's own start: its setup builds the fighters from the tables, the start
+	// tasks run, and attack medals thrown through the battle menu hit the enemy for the damage its
+	// status gives until it falls and the battle is won.
+	[Fact]
+	public void BattleFromItsOwnStartIsWonByTheMenusCommands()
+	{
+		using (ServerFixture server = new ServerFixture()) {
+			EngineLoop.Reset();
+			NetScene.Login(server.Url);
+			var errors = new List<string>();
+			Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(text); };
+			Application.logMessageReceived += log;
+			try {
+				BattleManager battle = BattleScene.Open();
+				Assert.True(EngineLoop.RunUntil(() => BattleManager.IsEndLoadEnemy && BattleTask.taskTop == null, 300));
+				BattleCharaData[] fighters = Wiring.Get<BattleCharaData[]>(battle, "m_btlData");     // made by its setup
+				Assert.Equal(400, fighters[0].Hp);                  // the job table's HP
+				Assert.Equal(500, fighters[3].MaxHp);               // the enemy table's HP
 
-		// The enemy answers with the command its table picks: 100 * 2 - 20.
-		uint reply = enemy.GetRunCommand();
-		Assert.Equal(ENEMY_BITE, reply);
-		Assert.Equal(180, Hit(reply, enemy, player).hpDamage);
-		Assert.Equal(220, player.Hp);
-
-		// The next command is lethal: the enemy dies and none is left standing.
-		BattleStatusEffect.Result last = Hit(player.GetRunCommand(), player, enemy);
-		Assert.True(last.isDeath);
-		Assert.True(enemy.isDeath);
-		Assert.Equal(0u, BattleManager.GetActiveCharaNum(true));
-		Assert.Equal(1u, BattleManager.GetActiveCharaNum(false));
+				MenuBattleMedalTable table = Object.FindObjectOfType<MenuBattleMedalTable>();
+				var hits = new List<int>();
+				int last = fighters[3].Hp, frames = 0;
+				Assert.True(EngineLoop.RunUntil(() => {
+					if (fighters[3].Hp != last) {
+						hits.Add(last - fighters[3].Hp);
+						last = fighters[3].Hp;
+					}
+					if (BattleManager.GetActiveCharaNum(true) > 0 && ++frames % 10 == 0) {
+						Assert.True(Throw(table, MenuBattleMain.CmndMedal.Attack));
+					}
+					return PlayDataManager.PlayerData.BattleResult == BattleManager.BattleResult.WIN;
+				}, 3000));
+				Assert.Equal(200, hits[0]);                          // the hit the job's strength gives against defence 0
+				Assert.True(fighters[3].isDeath);
+				Assert.Empty(errors);
+			} finally {
+				Application.logMessageReceived -= log;
+			}
+		}
 	}
 
 	// An ailment's chance falls by a third for each stack the target already has: a sure poison

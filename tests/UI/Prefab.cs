@@ -4,25 +4,59 @@ using UnityEngine;
 
 // Fills a component's inspector fields (public or [SerializeField]) as its prefab would hold them:
 // each unset field of a GameObject or component type gets a child object of its own (with that
-// component) under the component's object, named after the field.
+// component) under the component's object, named after the field. With a depth, the children's
+// fields are filled in turn, and component arrays get their empty slots filled (an unset one is empty).
 static class Prefab
 {
-	public static T Fill<T>(T _component) where T : Component
+	public static T Fill<T>(T _component, int _depth = 0) where T : Component
+	{
+		Fill(_component, _component.gameObject, _depth);
+		return _component;
+	}
+
+	static void Fill(object _component, GameObject _owner, int _depth)
 	{
 		for (Type t = _component.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType) {
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
 				object value = f.GetValue(_component);
-				if ((!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) || (value != null && !value.Equals(null))) {
+				Type element = f.FieldType.GetElementType();
+				bool serialized = f.IsPublic || f.IsDefined(typeof(SerializeField), false);
+				if (_depth > 0 && serialized && element != null && (element == typeof(GameObject) || typeof(Component).IsAssignableFrom(element) && !element.IsAbstract)) {
+					Array array = (Array)value ?? Array.CreateInstance(element, 0);
+					for (int i = 0; i < array.Length; i++) {
+						if (array.GetValue(i) == null || array.GetValue(i).Equals(null)) {
+							array.SetValue(Make(_owner, f.Name + i, element, _depth), i);
+						}
+					}
+					f.SetValue(_component, array);
 					continue;
 				}
-				if (f.FieldType == typeof(GameObject)) {
-					f.SetValue(_component, Wiring.Child(_component.gameObject, f.Name));
-				} else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract) {
-					f.SetValue(_component, Wiring.Child(_component.gameObject, f.Name).AddComponent(f.FieldType));
+				if (!serialized || (value != null && !value.Equals(null))) {
+					continue;
+				}
+				if (f.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract) {
+					f.SetValue(_component, Make(_owner, f.Name, f.FieldType, _depth));
 				}
 			}
 		}
-		return _component;
+	}
+
+	static object Make(GameObject _parent, string _name, Type _type, int _depth)
+	{
+		// Only the game's own components are filled in turn (a library's optional references stay
+		// unset); a field of a game type an enclosing object holds refers back to that one.
+		bool game = _type.Assembly == typeof(GameManager).Assembly;
+		for (Transform t = _parent.transform; _depth > 0 && game && t != null; t = t.parent) {
+			if (t.gameObject.GetComponent(_type) != null) {
+				return t.gameObject.GetComponent(_type);
+			}
+		}
+		GameObject go = Wiring.Child(_parent, _name);
+		if (_type == typeof(GameObject) || _type == typeof(Transform)) {
+			return _type == typeof(GameObject) ? (object)go : go.transform;
+		}
+		Component c = go.AddComponent(_type);
+		return _depth > 0 && game ? Fill(c, _depth - 1) : c;
 	}
 
 	/// <summary>A new object holding a filled T, woken (Awake) only once its fields are set, as a prefab's instance is.</summary>
