@@ -1,33 +1,53 @@
+using System;
+using System.IO;
 using System.Text;
 using Crypt;
+using UnityEngine;
 using Xunit;
 
 public class GameDataTests
 {
-	// The text table is built the way GameDataManager builds every table: the file's bytes are
-	// Rijndael-encrypted, the interpreter decrypts them through the registered callback, and the
-	// table's tags fill it.
+	const uint HERB = 20100001;		// a consumable
+
+	// The game-data job as the first scene runs it: the item tables lie under the data root's
+	// Resources encrypted as the game's tables are (Crypt.Cryptor.SelfEncrypt_High under the key
+	// and IV placeholders); GameManager's wake starts GameDataManager, which decrypts and builds
+	// them, and the item lookups give the tables' values.
 	[Fact]
-	public void TextTableBuiltFromEncryptedBytesIsFoundById()
+	public void EncryptedItemTablesLoadThroughTheStartAndAreLookedUp()
 	{
 		var cryptor = new Cryptor();
-		cryptor.SelfSetup(Encoding.UTF8.GetBytes("0123456789abcdef0123456789abcdef"), Encoding.UTF8.GetBytes("fedcba9876543210fedcba9876543210"));
-		byte[] plain = ParamBin.Make(
-			new object[] { "TEXT_INFO_BEGIN", 2 },
-			new object[] { "TEXT_INFO", "sys_hello", 0, "Hello\\nworld" },
-			new object[] { "TEXT_INFO", "sys_hello", 1, "Bye" },
-			new object[] { "TEXT_INFO_END" });
-		byte[] file = cryptor.SelfEncrypt_High(plain);
-		Assert.NotEqual(plain, file);
+		cryptor.SelfSetup(Encoding.UTF8.GetBytes("CRYPT_KEY_PLACEHOLDER__32_BYTES_"), Encoding.UTF8.GetBytes("CRYPT_SALT_PLACEHOLDER_32_BYTES_"));
+		string root = EngineLoop.DataRoot;
+		EngineLoop.DataRoot = Path.Combine(Path.GetTempPath(), "game-data-" + Guid.NewGuid().ToString("N"));
+		try {
+			Write(cryptor, "Data/Item/item_config.cfg.bytes", ParamBin.Make(
+				new object[] { "ITEM_CONSUME_LIST_BEG", 1 },
+				new object[] { "ITEM_CONSUME", (int)HERB, "name_herb", "desc_herb", 0, 99, 10, 1, 0, 30, 15, 1, 0 }));
+			Write(cryptor, "Text/Item/item_text_ja.cfg.bytes", ParamBin.Make(
+				new object[] { "NOUN_INFO", "name_herb", 0, "", "", "", "Herb", "", "", "", "", 0, 0, 0, 0 },
+				new object[] { "TEXT_INFO", "desc_herb", 0, "Heals\\na little" }));
+			EngineLoop.Reset();
+			GameDataManager.DeleteInstance();
+			PlayDataManager.DeleteInstance();
+			new GameObject("GameManager").AddComponent<GameManager>();
 
-		var text = new GDSText();
-		ScriptInterpreter.RegisterCallbackOnDecrypt(cryptor.SelfDecrypt_High);
-		try { text.Build(file); }
-		finally { ScriptInterpreter.ClearCallbackOnDecrypt(); }
+			GDSItemConfig.BaseInfo herb = GameDataManager.ItemConfig.SearchAll(HERB);
+			Assert.Equal("Herb", herb.GetName());
+			Assert.Equal("Heals\na little", herb.GetDescText());
+			Assert.Equal(new uint[] { 99, 10, 30, 15 }, new[] { herb.stack_max, herb.stack_group, herb.price_buy, herb.price_sell });
+		} finally {
+			EngineLoop.Reset();
+			Directory.Delete(EngineLoop.DataRoot, true);
+			EngineLoop.DataRoot = root;
+		}
+	}
 
-		Assert.Equal("Hello\nworld", text.SearchTextString("sys_hello"));
-		Assert.Equal("Bye", text.SearchTextString("sys_hello", 1));
-		Assert.Equal(string.Empty, text.SearchTextString("sys_missing"));
+	static void Write(Cryptor _cryptor, string _path, byte[] _table)
+	{
+		string file = Path.Combine(EngineLoop.DataRoot, "Resources", _path);
+		Directory.CreateDirectory(Path.GetDirectoryName(file));
+		File.WriteAllBytes(file, _cryptor.SelfEncrypt_High(_table));
 	}
 
 	[Fact]
