@@ -19,6 +19,7 @@ namespace GameServer
 		const string PlayerNotFound = "プレイヤーが見つかりませんでした";
 		const string FairyCoinShortage = "妖精のコインが足りません";
 		const string ChargeInvalidParam = "パラメーターが不正です";
+		const string ShopNotEnoughMoney = "所持金が不足しています";
 
 		/// <summary>
 		/// Stored-script writes whose arguments land in GameData where the reads look for them:
@@ -29,13 +30,29 @@ namespace GameServer
 			{ "AvatarRubyStoredScript/set_age_cd", new Dictionary<string, string> { { "age_cd", "age_cd" } } },
 			{ "AvatarRubyStoredScript/update_avatar", new Dictionary<string, string> {
 				{ "char_name", "avatar_information.char_name" }, { "voice", "avatar_information.voice" },
-				{ "avatar_cds", "avatar_information.avatar_cds" }, { "gender", "gender" }, { "age_cd", "age_cd" }, { "gold", "gold" } } },
+				{ "avatar_cds", "avatar_information.avatar_cds" }, { "gender", "gender" }, { "age_cd", "age_cd" }, { "gold", "gold" },
+				{ "job", "content.job" } } },
 			{ "BarRubyStoredScript/update_message", new Dictionary<string, string> { { "message", "bar_message" } } },
 		};
 
 		/// <summary>Stored-script reads answered with one GameData field.</summary>
 		static readonly Dictionary<string, string> Reads = new Dictionary<string, string> {
 			{ "StaminaRubyStoredScript/refer_to_current_stamina", "behavior_status" },
+		};
+
+		/// <summary>
+		/// Stored-script reads answered with one of the player's documents, a list held in the
+		/// shape the client reads (written through the store file); a list not held answers [].
+		/// </summary>
+		static readonly Dictionary<string, string> Lists = new Dictionary<string, string> {
+			{ "FriendRubyStoredScript/get_friends", "Friends" },
+			{ "FriendRubyStoredScript/get_friend_requests", "FriendRequests" },
+			{ "FriendRubyStoredScript/get_my_friend_requests", "MyFriendRequests" },
+			{ "FriendRubyStoredScript/get_blocking", "Blocking" },
+			{ "FriendRubyStoredScript/encounter_list", "Encounters" },
+			{ "GiftRubyStoredScript/message_list", "Messages" },
+			{ "BarRubyStoredScript/pickup_npc", "BarNpcs" },
+			{ "BarRubyStoredScript/hired_history", "HiredHistory" },
 		};
 
 		/// <summary>
@@ -322,6 +339,18 @@ namespace GameServer
 				JsonData field = GetPath(gameData, Reads[call]);
 				return field != null ? Clone(field) : Obj();
 			}
+			// The first avatar made makes the character: the player gets its invitation (friend)
+			// code, a number, which the client's save-data fetch takes as the sign that a character
+			// exists, and the job taken stands at level 1 where that fetch reads the job levels.
+			if (call == "AvatarRubyStoredScript/update_avatar" && GetPath(gameData, "invitation_code") == null && Str(args, "job") != null) {
+				int made = 0;
+				foreach (string other in m_store["players"].Keys) {
+					made += GetPath(m_store["players"][other], "data.GameData.invitation_code") != null ? 1 : 0;
+				}
+				gameData["invitation_code"] = (100000001 + made).ToString();
+				SetPath(gameData, "battle_job.status." + Str(args, "job") + ".level", new JsonData(1));
+				SetPath(gameData, "content.level", new JsonData(1));
+			}
 			if (Writes.ContainsKey(call)) {
 				if (args == null || !args.IsObject) {
 					return Error(InvalidArgs, "args");
@@ -371,7 +400,58 @@ namespace GameServer
 					return new JsonData("OK");
 				}
 			}
+			if (Lists.ContainsKey(call)) {
+				JsonData data = Resource(_player, null);
+				return Has(data, Lists[call]) ? Clone(data[Lists[call]]) : Arr();
+			}
+			if (call == "ShopRubyStoredScript/shop_menu" || call == "ShopRubyStoredScript/buy_item") {
+				return Shop(key, args, gameData);
+			}
 			// A stored script whose rules this stand-in doesn't run: it succeeds and changes nothing.
+			return new JsonData("OK");
+		}
+
+		/// <summary>
+		/// ShopRubyStoredScript. Each shop's lineup is held in the store under "shops", by shop_cd:
+		/// [{"item_cd":20100010,"price":30}]. shop_menu answers it as held;
+		/// buy_item ({"shop_cd":"..","items":[{"type":..,"id":"020100010","num":2}]}) takes price
+		/// times count of each item off the player's gold, refusing a shortage.
+		/// </summary>
+		JsonData Shop(string _key, JsonData _args, JsonData _gameData)
+		{
+			if (_args == null || !Has(_args, "shop_cd") || _args["shop_cd"] == null) {
+				return Error(InvalidArgs, "shop_cd");
+			}
+			JsonData shops = Has(m_store, "shops") ? m_store["shops"] : null;
+			JsonData lineup = Has(shops, _args["shop_cd"].ToString()) ? shops[_args["shop_cd"].ToString()] : Arr();
+			if (_key == "shop_menu") {
+				return Clone(lineup);
+			}
+			if (!Has(_args, "items") || !_args["items"].IsArray) {
+				return Error(InvalidArgs, "items");
+			}
+			long total = 0;
+			foreach (JsonData item in _args["items"]) {
+				int id;
+				JsonData sold = null;
+				if (int.TryParse(Str(item, "id"), out id)) {
+					foreach (JsonData entry in lineup) {
+						if (Has(entry, "item_cd") && entry["item_cd"].IsInt && (int)entry["item_cd"] == id) {
+							sold = entry;
+						}
+					}
+				}
+				if (sold == null || !Has(sold, "price") || !sold["price"].IsInt) {
+					return Error(InvalidArgs, "item " + Str(item, "id"));
+				}
+				total += (long)(int)sold["price"] * (Has(item, "num") && item["num"].IsInt ? (int)item["num"] : 1);
+			}
+			JsonData gold = GetPath(_gameData, "gold");
+			int held = gold != null && gold.IsInt ? (int)gold : 0;
+			if (held < total) {
+				return new JsonData(ShopNotEnoughMoney);
+			}
+			_gameData["gold"] = (int)(held - total);
 			return new JsonData("OK");
 		}
 

@@ -1,7 +1,8 @@
 using System.Reflection;
 using UnityEngine;
 
-// Fills the inspector fields of a component, as a prefab's saved values do, and reads them back.
+// Fills the inspector fields of a component, as a prefab's saved values do, reads them back, and
+// calls the component's own methods.
 static class Wiring
 {
 	public static void Set(object _obj, string _field, object _value)
@@ -20,6 +21,12 @@ static class Wiring
 			if (f != null) { return (T)f.GetValue(_obj); }
 		}
 		throw new System.MissingFieldException(_obj.GetType().Name, _field);
+	}
+
+	/// <summary>Calls a component's own (private) method, as its buttons and messages do.</summary>
+	public static object Call(object _obj, string _method, params object[] _args)
+	{
+		return _obj.GetType().GetMethod(_method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(_obj, _args);
 	}
 
 	public static GameObject Child(GameObject _parent, string _name)

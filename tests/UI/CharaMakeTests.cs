@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
@@ -307,5 +308,33 @@ public class CharaMakeTests
 		Assert.Equal("Make this character?", logic.FinalCheckLabel.text);
 		Assert.Equal("Mage", logic.MainChara.JobName);
 		Assert.Equal(13, logic.GetComponent<CharaMakeScript>().m_MakeCheckIconNull.transform.childCount);
+	}
+
+	// The made character, sent as the check page sends it, comes back through the save-data fetch
+	// (its stages up to the job levels; the stand-in holds no crafting, gathering or progress data
+	// for a new character, which the later stages read).
+	[Fact]
+	public void MadeCharacterComesBackThroughTheSaveDataFetch()
+	{
+		using (ServerFixture server = new ServerFixture()) {
+			TitleScreenTests.OpenScene(server);
+			Net.AvatarStoredAction.RequestParam_update_avatar avatar = new Net.AvatarStoredAction.RequestParam_update_avatar();
+			avatar.char_name = "Aoi";
+			avatar.job = Net.ApiCommonData.JobType.Witch;
+			int task = NetTask.Regist(Net.ActionApi.AvatarStored_update_avatar(avatar));
+			Assert.True(NetScene.RunUntil(() => NetTask.IsDone(task)));
+			Assert.True(Net.ActionApi.AvatarStored_update_avatarResponse(NetTask.GetResult(task)).is_ok);
+
+			GnGetSaveData fetch = new GnGetSaveData();
+			fetch.InitGetAllSaveData();
+			PlayDataManager.NetworkSystemData.svGamedataSync = 0;     // a full fetch, as on a new device
+			IEnumerator run = fetch.GetAllSaveData();
+			// its first stages read the avatar, the content and the job levels
+			Assert.True(NetScene.RunUntil(() => run.MoveNext() && Wiring.Get<object>(fetch, "m_get_all_save_data_state").ToString() == "RequestGameData02"));
+			Assert.False(fetch.HasError);
+			Assert.Equal("Aoi", PlayDataManager.PlayerData.PlayerStatus.Name);
+			Assert.Equal(GameDataCommon.JOB.MAGE, PlayDataManager.PlayerData.PlayerStatus.CurJobID);
+			Assert.Equal(1, PlayDataManager.PlayerData.PlayerStatus.JobLv[GDDCharaStatus.GetJobIndex(GameDataCommon.JOB.MAGE)]);
+		}
 	}
 }

@@ -9,7 +9,7 @@ using Xunit;
 public class TitleScreenTests
 {
 	/// <summary>The scene the title runs in: the network and task objects, the save, the master data it reads.</summary>
-	static void OpenScene(ServerFixture _server)
+	internal static void OpenScene(ServerFixture _server)
 	{
 		EngineLoop.Reset();
 		NetScene.Open();

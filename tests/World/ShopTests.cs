@@ -1,12 +1,14 @@
 using System.Collections;
+using Net;
 using Xunit;
 
-// The shops: a shop's configuration read from its data, its lineup, its currency rules, and the paid
-// purchase that the billing stand-in refuses.
+// The shops: a shop's configuration read from its data, its lineup, its currency rules, a purchase
+// for gold against the stand-in server, and the paid purchase that the billing stand-in refuses.
 [Collection("EngineLoop")]
 public class ShopTests
 {
 	const int PIECE = 60300051;     // the memory piece the piece shop takes as currency
+	const int HERB = 20100010;      // a consumable
 
 	static GDSShopConfig LoadShop(int _currency_type, int _currency_param)
 	{
@@ -19,7 +21,7 @@ public class ShopTests
 			new object[] { "SHOP_INFO_CURRENCY", _currency_type, _currency_param },
 			new object[] { "SHOP_INFO_ITEM_LIST_BEG", 2 },
 			new object[] { "SHOP_INFO_ITEM", 1001, 0, 0, 0, 30 },
-			new object[] { "SHOP_INFO_ITEM", 1002, 5, 2001, 1, 120 }));
+			new object[] { "SHOP_INFO_ITEM", HERB, 5, 2001, 1, 120 }));
 		return shop;
 	}
 
@@ -36,13 +38,47 @@ public class ShopTests
 		var lineup = new ShopLineup();
 		Run(lineup.Build((uint)MenuDefs.eSHOP_ID.SHOP_PIECE));
 		Assert.Equal(2, lineup.GetItemListCount());
-		Assert.Equal(new uint[] { 1001, 1002 }, System.Array.ConvertAll(lineup.ItemList, i => i.item_id));
+		Assert.Equal(new uint[] { 1001, HERB }, System.Array.ConvertAll(lineup.ItemList, i => i.item_id));
 		Assert.Equal(new uint[] { 30, 120 }, System.Array.ConvertAll(lineup.ItemList, i => i.price));
 		Assert.Same(shop.Currency, lineup.Currency);
 
 		// paying in an item makes it an exchange for that item
 		Assert.True(ShopUtil.IsExchangeItem());
 		Assert.Equal((uint)PIECE, ShopUtil.GetExhangeItem());
+	}
+
+	[Fact]
+	public void ShopShowsTheServersLineupAndSellsForGold()
+	{
+		using (ServerFixture server = new ServerFixture()) {
+			TitleScreenTests.OpenScene(server);
+			uint shop_id = GDSShopConfig.GetShopId(10302010, 2);
+			server.Keep("shops." + shop_id, "[{\"item_cd\":" + HERB + ",\"price\":120}]");
+			GDSShopConfig shop = LoadShop(0, 0);
+			shop.ShopID = shop_id;
+			GameDataManager.ItemConfig.Build(ParamBin.Make(
+				new object[] { "ITEM_CONSUME_LIST_BEG", 1 },
+				new object[] { "ITEM_CONSUME", HERB, "name_herb", "desc_herb", 1, 99, 99, 0, 0, 10, 5, 1, 0 }));
+			CommonAction.RequestParam_common_update_field gold = new CommonAction.RequestParam_common_update_field();
+			gold.update_field = "gold";
+			gold.value = 300;
+			Assert.True(NetScene.Run(ActionApi.CommonAction_common_update_field(gold)).success);
+
+			var lineup = new ShopLineup();
+			IEnumerator build = lineup.Build(shop_id);
+			Assert.True(NetScene.RunUntil(() => !build.MoveNext()));
+			Assert.Equal(new uint[] { HERB }, System.Array.ConvertAll(lineup.ItemList, i => i.item_id));
+
+			IEnumerator buy = MenuGameDataUtil.ShopBuyCoroutine(HERB, 2, 240, lineup.Currency, 0);
+			Assert.True(NetScene.RunUntil(() => !buy.MoveNext()));
+			Assert.Equal(60, PlayDataManager.PlayerData.Money);
+			Assert.Equal(2u, PlayDataManager.InventoryStatus.GetItemNum(HERB));
+
+			ShopStoredAction.RequestParam_buy_item more = new ShopStoredAction.RequestParam_buy_item(shop_id, HERB, 1);
+			ShopStoredAction.ResponseParam_buy_item refused = ActionApi.ShopStored_buy_itemResponse(NetScene.Run(ActionApi.ShopStored_buy_item(more)));
+			Assert.False(refused.is_ok);
+			Assert.Equal(NetErrorCode.ErrorCode.shop_not_enough_money, refused.error_code);
+		}
 	}
 
 	[Fact]
