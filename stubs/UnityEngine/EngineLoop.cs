@@ -80,8 +80,10 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
-			foreach (GameObject go in s_Objects.ToArray())
-				if (go.transform.parent == null) Object.DestroyImmediate(go);
+			// Again for objects made while others were destroyed (a manager reached from an OnDestroy).
+			for (int pass = 0; pass < 8 && s_Objects.Count > 0; pass++)
+				foreach (GameObject go in s_Objects.ToArray())
+					if (go.transform.parent == null) Object.DestroyImmediate(go);
 			s_Objects.Clear();
 			s_Coroutines.Clear();
 			s_PendingDestroy.Clear();
