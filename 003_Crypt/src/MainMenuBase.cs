@@ -5,7 +5,8 @@ using UnityEngine;
 /// バッグから開くメニューの基底.
 /// MenuBug builds the menu and sets BugMenu, SceneRoot and MenuType; the menu shows itself with
 /// FadeIn and closes itself with EndSubMenu (back to the previous menu or the field) or
-/// EndMainMenu (the whole chain), which run MenuBug's closing coroutines on MainMenuRoot. A menu
+/// EndMainMenu (the whole chain), which run MenuBug's closing coroutines on MainMenuRoot. They
+/// run on GameManager, since MenuBug's root is hidden while the menu is shown. A menu
 /// opened without MenuBug destroys its root when it ends, unless AutoDestroy is cleared.
 /// </summary>
 public class MainMenuBase : MenuManagerBase
@@ -77,7 +78,7 @@ public class MainMenuBase : MenuManagerBase
 	{
 		if( BugMenu != null )
 		{
-			BugMenu.StartCoroutine( BugMenu.EndSubMenu( MainMenuRoot, is_fade, fade_depth ) );
+			GameManager.Instance.StartCoroutine( BugMenu.EndSubMenu( MainMenuRoot, is_fade, fade_depth ) );
 		}
 		else if( m_auto_destroy )
 		{
@@ -92,7 +93,7 @@ public class MainMenuBase : MenuManagerBase
 	{
 		if( BugMenu != null )
 		{
-			BugMenu.StartCoroutine( BugMenu.EndMainMenu( MainMenuRoot ) );
+			GameManager.Instance.StartCoroutine( BugMenu.EndMainMenu( MainMenuRoot ) );
 		}
 		else if( m_auto_destroy )
 		{
