@@ -371,8 +371,131 @@ namespace GameServer
 					return new JsonData("OK");
 				}
 			}
+			JsonData answer = Gather(_player, gameData, call, args) ?? Production(gameData, call, args);
+			if (answer != null) {
+				return answer;
+			}
 			// A stored script whose rules this stand-in doesn't run: it succeeds and changes nothing.
 			return new JsonData("OK");
+		}
+
+		// ---- Gathering: GatherRubyStoredScript ----
+
+		/// <summary>
+		/// The dice calls reserve the items of the spot their codes name: the store's "gather_spots"
+		/// holds each spot, {"gather_cd":"50000100","items":[{"id":..,"num":..},..]}, under the
+		/// codes sent joined by "/" (a field spot "M01/A02/5": map, area, object id; a route
+		/// "M01/A02/D03/R05"). gather_result hands the reserved items out, the next one a call and
+		/// none when the last user action is Failed (4), with the GameData gather_skill as held
+		/// (a skill it holds no entry for is level 1 with no exp).
+		/// </summary>
+		JsonData Gather(JsonData _player, JsonData _gameData, string _call, JsonData _args)
+		{
+			switch (_call) {
+			case "GatherRubyStoredScript/dice_field_gather":
+			case "GatherRubyStoredScript/dice_monsters_den_gather":
+			case "GatherRubyStoredScript/dice_dungeon_route_gather":
+			case "GatherRubyStoredScript/dice_route_clear_gather": {
+					var codes = new List<string>();
+					var key = Obj();
+					foreach (string code in new[] { "map_cd", "area_cd", "dungeon_cd", "dungeon_rank_cd", "gather_cd", "object_id" }) {
+						if (Has(_args, code) && _args[code] != null) {
+							codes.Add(_args[code].ToString());
+							key[code] = _args[code].ToString();
+						}
+					}
+					string name = string.Join("/", codes.ToArray());
+					JsonData spot = Has(m_store, "gather_spots") && Has(m_store["gather_spots"], name) ? m_store["gather_spots"][name] : null;
+					if (spot == null || !Has(spot, "items") || !spot["items"].IsArray) {
+						return Error(InvalidArgs, "gather spot " + name);
+					}
+					key["gather_cd"] = Str(spot, "gather_cd") ?? Str(key, "gather_cd") ?? string.Empty;
+					if (Has(_args, "daimaseki_cd")) {
+						key["daimaseki_cd"] = Clone(_args["daimaseki_cd"]);
+					}
+					var encounter = Obj();
+					encounter["drop_master"] = Obj();
+					encounter["drop_master"]["master_name"] = "gather_spots";
+					encounter["drop_master"]["key"] = key;
+					encounter["items"] = Clone(spot["items"]);
+					var reserved = Obj();
+					reserved["encounter"] = encounter;
+					reserved["handed"] = 0;
+					Resource(_player, null)["GatherEncounter"] = reserved;
+					return Clone(encounter);
+				}
+			case "GatherRubyStoredScript/gather_result": {
+					JsonData reserved = Resource(_player, null);
+					reserved = Has(reserved, "GatherEncounter") ? reserved["GatherEncounter"] : null;
+					if (reserved == null || !Has(reserved, "encounter")) {
+						return Error(InvalidArgs, "no gathering begun");
+					}
+					JsonData actions = Has(_args, "user_actions") && _args["user_actions"].IsArray ? _args["user_actions"] : null;
+					bool failed = actions != null && actions.Count > 0 && actions[actions.Count - 1].IsInt && (int)actions[actions.Count - 1] == 4;
+					JsonData items = reserved["encounter"]["items"];
+					int handed = (int)reserved["handed"];
+					var result = Obj();
+					result["gather_encounter"] = Clone(reserved["encounter"]);
+					if (!failed && handed < items.Count) {
+						result["item"] = Clone(items[handed]);
+						reserved["handed"] = handed + 1;
+					}
+					JsonData held = GetPath(_gameData, "gather_skill");
+					var skill = Obj();
+					for (int i = 1; i <= 4; i++) {
+						string k = i.ToString();
+						if (Has(held, k)) {
+							skill[k] = Clone(held[k]);
+						} else {
+							skill[k] = Obj();
+							skill[k]["exp"] = 0;
+							skill[k]["level"] = 1;
+						}
+					}
+					result["gather_skill"] = skill;
+					return result;
+				}
+			}
+			return null;
+		}
+
+		// ---- Crafting: ProductionRubyStoredScript ----
+
+		/// <summary>
+		/// The store's "recipes" holds each recipe under its code, in the shape product answers it:
+		/// {"7001":{"result_item":[{"equip_cd":..,"id":..}] or {"id":..},"remain_materials":{..}}}.
+		/// recipe_list gives every stored recipe's code; product gives the recipe's document and
+		/// product_fail nothing of it, each with the GameData production_job as held.
+		/// </summary>
+		JsonData Production(JsonData _gameData, string _call, JsonData _args)
+		{
+			JsonData recipes = Has(m_store, "recipes") ? m_store["recipes"] : Obj();
+			switch (_call) {
+			case "ProductionRubyStoredScript/recipe_list": {
+					var list = Arr();
+					foreach (string code in recipes.Keys) {
+						int cd;
+						if (int.TryParse(code, out cd)) {
+							list.Add(cd);
+						}
+					}
+					return list;
+				}
+			case "ProductionRubyStoredScript/product":
+			case "ProductionRubyStoredScript/product_fail": {
+					// product sends the code as it is, product_fail nine digits with leading zeros.
+					string code = Str(_args, "recipe_cd");
+					int cd;
+					if (code == null || !int.TryParse(code, out cd) || !Has(recipes, cd.ToString())) {
+						return Error(InvalidArgs, "recipe_cd " + code);
+					}
+					JsonData result = _call.EndsWith("/product") ? Clone(recipes[cd.ToString()]) : Obj();
+					JsonData job = GetPath(_gameData, "production_job");
+					result["production_job"] = job != null ? Clone(job) : Obj();
+					return result;
+				}
+			}
+			return null;
 		}
 
 		/// <summary>

@@ -1,3 +1,5 @@
+using System.Reflection;
+using Net;
 using UnityEngine;
 using Xunit;
 
@@ -171,6 +173,8 @@ public class GatherCraftTests
 		MenuMake.UseItemInfo[] use = new MenuMake.UseItemInfo[3];
 		use[0].m_item_id = ORE;
 		use[1].m_item_id = WOOD;
+		use[0].m_material_use_num = new[] { 2, 0, 0 };
+		use[1].m_material_use_num = new[] { 1, 0, 0 };
 		PuzzleManager pzl = Puzzle(use, 2, TARGET);
 		PuzzlePanel[] panel = Wiring.Get<PuzzlePanel[]>(pzl, "m_panel");
 		for (int i = 0; i < PuzzleManager.PANEL_NUM; i++) {
@@ -197,6 +201,42 @@ public class GatherCraftTests
 		EngineLoop.Step();
 		Assert.Equal("END_SUCCESS", State(pzl));
 		Assert.Equal(1, Wiring.Get<int>(pzl, "m_success_rank"));
+	}
+
+	// Crafting against the stand-in server: the make menu's recipe list names the recipe, and the
+	// run that succeeds sends its product; the puzzle's end then puts the made item in the bag
+	// (its own two steps, which the end's result windows wrap, are called here).
+	[Fact]
+	public void RecipeFromTheServersListIsMadeIntoTheBag()
+	{
+		using (ServerFixture server = new ServerFixture(false, "{\"recipes\":{\"7001\":{\"result_item\":{\"id\":20000101,\"effect_num\":1}}}}")) {
+			PuzzleManager pzl = IdleRun(true, 60000);
+			NetScene.Login(server.Url);
+			NetScene.Tasks();
+			new GameObject("SaveData").AddComponent<SaveData>();
+			SaveData.SetSaveImpl(new SaveValuePlayerPrefsPreview(), true);
+			GameDataManager.ItemConfig.Build(ParamBin.Make(
+				new object[] { "ITEM_CONSUME_LIST_BEG", 1 },
+				new object[] { "ITEM_CONSUME", (int)TARGET, "name_potion", "desc_potion", 1, 99, 99, 0, 0, 100, 50, 1, 0 }));
+			ProductionStoredAction.ResponseParam_recipe_list list = ActionApi.ProductionStored_recipe_listResponse(
+				NetScene.Run(ActionApi.ProductionStored_recipe_list(new ProductionStoredAction.RequestParam_recipe_list())));
+			Assert.Equal(new[] { RECIPE }, list.recipe_cd_list);
+			Assert.Equal(TARGET, ChooseRecipe().target_id);
+
+			pzl.m_time_cur = 0f;
+			EngineLoop.Step();
+			Assert.Equal("END_SUCCESS", State(pzl));
+			uint before = PlayDataManager.InventoryStatus.GetItemNum(TARGET);
+			bool? sent = null;
+			object product = null;
+			System.Action<bool, object> on_end = (ok, res) => { sent = ok; product = res; };
+			pzl.StartCoroutine((System.Collections.IEnumerator)typeof(PuzzleManager).GetMethod("SendSuccess", BindingFlags.Instance | BindingFlags.NonPublic)
+				.Invoke(pzl, new object[] { ProductionStoredAction.Roulette.None, on_end }));
+			Assert.True(NetScene.RunUntil(() => sent != null));
+			Assert.True(sent.Value);
+			typeof(PuzzleManager).GetMethod("UpdateInventoryOnSuccess", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(pzl, new[] { product });
+			Assert.Equal(before + 1, PlayDataManager.InventoryStatus.GetItemNum(TARGET));
+		}
 	}
 
 	[Fact]

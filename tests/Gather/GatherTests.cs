@@ -1,4 +1,5 @@
 using Crypt;
+using Net;
 using UnityEngine;
 using Xunit;
 
@@ -99,5 +100,47 @@ public class GatherTests
 		Assert.Equal(70, Wiring.Get<int>(manager, "m_picking_hp"));
 		Assert.False(Wiring.Get<bool>(manager, "m_is_perfect"));
 		Assert.Equal(300f * 0.7f, Wiring.Get<GameObject>(gauge, "m_hp_guage").transform.localScale.x, 3);
+	}
+
+	const uint ORE = 30000101, WOOD = 30000201;
+	// The stand-in server's field spot 5 of area 102 (map M01, area A02): a tree holding 2 ore and 1 wood.
+	const string SPOT = "{\"gather_spots\":{\"M01/A02/5\":{\"gather_cd\":\"50000100\",\"items\":[{\"id\":\"30000101\",\"num\":\"2\"},{\"id\":\"30000201\",\"num\":\"1\"}]}}}";
+
+	// Gathering as the field starts it: the dice call reserves the spot's items, and the stroke
+	// that exhausts the spot sends the result, whose item the manager puts in the bag.
+	[Fact]
+	public void SpotWorkedToItsEndPutsTheServersItemInTheBag()
+	{
+		using (ServerFixture server = new ServerFixture(false, SPOT)) {
+			PickingTimingGuage gauge;
+			PickingManager manager = Spot(out gauge);
+			NetScene.Login(server.Url);
+			NetTask tasks = NetScene.Tasks();
+			new GameObject("SaveData").AddComponent<SaveData>();
+			SaveData.SetSaveImpl(new SaveValuePlayerPrefsPreview(), true);
+			new GameObject("SceneManager").AddComponent<SceneManager>().enabled = false;
+			GameDataManager.ItemConfig.Build(ParamBin.Make(
+				new object[] { "ITEM_CONSUME_LIST_BEG", 2 },
+				new object[] { "ITEM_CONSUME", (int)ORE, "name_ore", "desc_ore", 1, 99, 99, 0, 0, 100, 50, 1, 0 },
+				new object[] { "ITEM_CONSUME", (int)WOOD, "name_wood", "desc_wood", 1, 99, 99, 0, 0, 100, 50, 2, 0 }));
+
+			GatherStoredAction.ResponseParam_dice_field_gather dice = null;
+			tasks.StartCoroutine(PickingManager.RequestDicePickFieldOnNetwork(102, 5, 1, r => dice = r));
+			Assert.True(NetScene.RunUntil(() => dice != null));
+			Assert.True(dice.is_ok);
+			Assert.Equal(PickingManager.PickingType.Cut, (PickingManager.PickingType)dice.encount_info.picking_type);
+			Assert.Equal((int)WOOD, dice.encount_info.item_list.list[1].item_cd);
+
+			// The spot chosen, as the manager's drag does, with one stroke of it left.
+			Wiring.Get<System.Collections.Generic.List<GatherStoredAction.UserAction>>(manager, "m_user_action_array").Add(GatherStoredAction.UserAction.Play);
+			gauge.Setup(Vector3.zero, 12.0f, (int)PickingManager.PickingType.Cut, 3, 0);
+			Wiring.Set(manager, "m_is_picked_circle", new PickingManager.PikingItemResult.RESULT[6]);
+			Wiring.Set(manager, "m_picking_hp", 10);
+			Assert.True(EngineLoop.RunUntil(() => Mathf.Abs(GatherScene.ArrowX(gauge)) > 60f, 100));
+			uint before = PlayDataManager.InventoryStatus.GetItemNum(ORE);
+			manager.gameObject.SendMessage("OnButtonPressPicking", new MenuCommonButton.PressInfo { m_is_pressed = true });
+			Assert.True(NetScene.RunUntil(() => PlayDataManager.InventoryStatus.GetItemNum(ORE) != before));
+			Assert.Equal(before + 2, PlayDataManager.InventoryStatus.GetItemNum(ORE));
+		}
 	}
 }

@@ -86,6 +86,19 @@ public static class NetScene
 		Assert.True(login.success);
 	}
 
+	/// <summary>
+	/// The game's network task manager: NetTask keeps its first instance, so one the engine's reset
+	/// destroyed is let go before a new one is made.
+	/// </summary>
+	public static NetTask Tasks()
+	{
+		System.Reflection.FieldInfo first = typeof(NetTask).GetField("Instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+		if ((NetTask)first.GetValue(null) == null) {
+			first.SetValue(null, null);
+		}
+		return new GameObject("NetTask").AddComponent<NetTask>();
+	}
+
 	public static ActionResult Run(NetAction _action)
 	{
 		ActionTask task = new ActionTask();

@@ -17,11 +17,15 @@ public sealed class ServerFixture : IDisposable
 	{
 	}
 
-	public ServerFixture(bool _maintenance)
+	/// <summary>_store, when given, is the store file's first text (JSON), beside the assets folder.</summary>
+	public ServerFixture(bool _maintenance, string _store = null)
 	{
 		AssetsDir = Path.Combine(Path.GetTempPath(), "gameserver-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(Path.Combine(AssetsDir, "masters"));
-		Server = new GameServer.Server(new GameServer.Options { AssetsDir = AssetsDir, Maintenance = _maintenance });
+		if (_store != null) {
+			File.WriteAllText(AssetsDir + ".json", _store);
+		}
+		Server = new GameServer.Server(new GameServer.Options { AssetsDir = AssetsDir, Maintenance = _maintenance, StoreFile = AssetsDir + ".json" });
 		Server.Start();
 	}
 
@@ -29,5 +33,6 @@ public sealed class ServerFixture : IDisposable
 	{
 		Server.Stop();
 		Directory.Delete(AssetsDir, true);
+		File.Delete(AssetsDir + ".json");
 	}
 }

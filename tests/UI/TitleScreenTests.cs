@@ -21,7 +21,7 @@ public class TitleScreenTests
 		if (GameDataManager.Instance == null) {
 			new GameDataManager();
 		}
-		new GameObject("NetTask").AddComponent<NetTask>();
+		NetScene.Tasks();
 		new UICtrlManager().Initialize();                  // as GameManager does
 		CharaMakeTests.JobParams();
 
