@@ -465,7 +465,9 @@ namespace GameServer
 		/// The store's "recipes" holds each recipe under its code, in the shape product answers it:
 		/// {"7001":{"result_item":[{"equip_cd":..,"id":..}] or {"id":..},"remain_materials":{..}}}.
 		/// recipe_list gives every stored recipe's code; product gives the recipe's document and
-		/// product_fail nothing of it, each with the GameData production_job as held.
+		/// product_fail and composit_fail nothing of it, each with the GameData production_job as
+		/// held. product_roulette answers the store's "roulettes" entry of the item to be made,
+		/// {"effect_type":[..],"effect_num":[..],"percentage":[..]}.
 		/// </summary>
 		JsonData Production(JsonData _gameData, string _call, JsonData _args)
 		{
@@ -493,6 +495,21 @@ namespace GameServer
 					JsonData job = GetPath(_gameData, "production_job");
 					result["production_job"] = job != null ? Clone(job) : Obj();
 					return result;
+				}
+			case "ProductionRubyStoredScript/composit_fail": {
+					JsonData job = GetPath(_gameData, "production_job");
+					var result = Obj();
+					result["production_job"] = job != null ? Clone(job) : Obj();
+					return result;
+				}
+			case "ProductionRubyStoredScript/product_roulette": {
+					// The item's code comes nine digits with leading zeros.
+					string code = Str(_args, "equip_cd");
+					int cd;
+					if (code == null || !int.TryParse(code, out cd) || !Has(m_store, "roulettes") || !Has(m_store["roulettes"], cd.ToString())) {
+						return Error(InvalidArgs, "equip_cd " + code);
+					}
+					return Clone(m_store["roulettes"][cd.ToString()]);
 				}
 			}
 			return null;
