@@ -37,6 +37,7 @@ public class FieldTests
 		if (PlayDataManager.Instance == null) {
 			new PlayDataManager();
 		}
+		PlayDataManager.PlayerData.StaminaPoint = GDDPlayerData.STAMINA_MAX;	// rested: no stamina hint
 		uint gate = CRC.CRC32("fld_gate");
 		GameDataManager.FlagConfig.Build(ParamBin.Make(
 			new object[] { "LOCAL_BIT_FLAG_LIST_BEG", 1 },
