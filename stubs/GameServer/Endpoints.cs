@@ -1,7 +1,9 @@
 // Stand-in for the game's server, for local runs and tests; it listens on loopback only. These are
 // the endpoints, in the shapes the client's parsing code reads (001_Net/src/libgss, 001_Net/src/Net,
 // 003_Crypt/src/GnLogin.cs). It keeps per player one document per resource ("GameData" is the one
-// the client writes and reads); it runs no game rules, and it grants nothing that is paid for.
+// the client writes and reads) and the documents a run's store file holds (shops, gathering spots,
+// recipes); it runs no game rules beyond handing those out and pricing a purchase, and it grants
+// nothing that is paid for.
 using System;
 using System.Collections;
 using System.Collections.Generic;
