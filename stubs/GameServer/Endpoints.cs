@@ -352,6 +352,7 @@ namespace GameServer
 				gameData["invitation_code"] = (100000001 + made).ToString();
 				SetPath(gameData, "battle_job.status." + Str(args, "job") + ".level", new JsonData(1));
 				SetPath(gameData, "content.level", new JsonData(1));
+				NewCharacter(gameData);
 			}
 			if (Writes.ContainsKey(call)) {
 				if (args == null || !args.IsObject) {
@@ -415,6 +416,29 @@ namespace GameServer
 			}
 			// A stored script whose rules this stand-in doesn't run: it succeeds and changes nothing.
 			return new JsonData("OK");
+		}
+
+		// ---- A made character: what the save-data fetch reads ----
+
+		/// <summary>
+		/// A character just made holds what GnGetSaveData's later stages read, with the values the
+		/// client starts a new player on (GDDCharaStatus, PlayDataManager.SetupOnlineStart): each
+		/// crafting job and gathering skill at level 1 with no exp, fame at level 1, and its progress
+		/// in the first town, 1010100, at reputation level 1; other progress it has none of.
+		/// </summary>
+		static void NewCharacter(JsonData _gameData)
+		{
+			for (int i = 1; i <= 4; i++) {
+				foreach (string skill in new[] { "production_job.", "gather_skill." }) {
+					SetPath(_gameData, skill + i + ".exp", new JsonData(0));
+					SetPath(_gameData, skill + i + ".level", new JsonData(1));
+				}
+			}
+			SetPath(_gameData, "progress_status.recent_location", new JsonData("1010100"));
+			SetPath(_gameData, "progress_status.town_status.1010100.reputation_exp", new JsonData(0));
+			SetPath(_gameData, "progress_status.town_status.1010100.reputation_level", new JsonData(1));
+			SetPath(_gameData, "progress_status.fame_status.exp", new JsonData(0));
+			SetPath(_gameData, "progress_status.fame_status.level", new JsonData(1));
 		}
 
 		// ---- Gathering: GatherRubyStoredScript ----

@@ -310,9 +310,9 @@ public class CharaMakeTests
 		Assert.Equal(13, logic.GetComponent<CharaMakeScript>().m_MakeCheckIconNull.transform.childCount);
 	}
 
-	// The made character, sent as the check page sends it, comes back through the save-data fetch
-	// (its stages up to the job levels; the stand-in holds no crafting, gathering or progress data
-	// for a new character, which the later stages read).
+	// The made character, sent as the check page sends it, comes back through the save-data fetch,
+	// which runs to its end (its later stages read the new character's crafting, gathering and
+	// progress data).
 	[Fact]
 	public void MadeCharacterComesBackThroughTheSaveDataFetch()
 	{
@@ -329,12 +329,18 @@ public class CharaMakeTests
 			fetch.InitGetAllSaveData();
 			PlayDataManager.NetworkSystemData.svGamedataSync = 0;     // a full fetch, as on a new device
 			IEnumerator run = fetch.GetAllSaveData();
-			// its first stages read the avatar, the content and the job levels
-			Assert.True(NetScene.RunUntil(() => run.MoveNext() && Wiring.Get<object>(fetch, "m_get_all_save_data_state").ToString() == "RequestGameData02"));
+			var errors = new List<string>();
+			Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(text); };
+			Application.logMessageReceived += log;
+			bool ended = NetScene.RunUntil(() => !run.MoveNext());
+			Application.logMessageReceived -= log;
+			Assert.True(errors.Count == 0, string.Join("\n----\n", new HashSet<string>(errors)));
+			Assert.True(ended);
 			Assert.False(fetch.HasError);
 			Assert.Equal("Aoi", PlayDataManager.PlayerData.PlayerStatus.Name);
 			Assert.Equal(GameDataCommon.JOB.MAGE, PlayDataManager.PlayerData.PlayerStatus.CurJobID);
 			Assert.Equal(1, PlayDataManager.PlayerData.PlayerStatus.JobLv[GDDCharaStatus.GetJobIndex(GameDataCommon.JOB.MAGE)]);
+			Assert.Equal(PlayDataManager.NetworkSystemData.gdkey, PlayDataManager.PlayerData.PlayerStatus.PlayerID);     // set at its last stage
 		}
 	}
 }
