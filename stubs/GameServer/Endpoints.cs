@@ -1,7 +1,9 @@
 // Stand-in for the game's server, for local runs and tests; it listens on loopback only. These are
 // the endpoints, in the shapes the client's parsing code reads (001_Net/src/libgss, 001_Net/src/Net,
 // 003_Crypt/src/GnLogin.cs). It keeps per player one document per resource ("GameData" is the one
-// the client writes and reads); it runs no game rules, and it grants nothing that is paid for.
+// the client writes and reads) and the documents a run's store file holds (shops, gathering spots,
+// recipes); it runs no game rules beyond handing those out and pricing a purchase, and it grants
+// nothing that is paid for.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -19,6 +21,7 @@ namespace GameServer
 		const string PlayerNotFound = "プレイヤーが見つかりませんでした";
 		const string FairyCoinShortage = "妖精のコインが足りません";
 		const string ChargeInvalidParam = "パラメーターが不正です";
+		const string ShopNotEnoughMoney = "所持金が不足しています";
 
 		/// <summary>
 		/// Stored-script writes whose arguments land in GameData where the reads look for them:
@@ -29,13 +32,29 @@ namespace GameServer
 			{ "AvatarRubyStoredScript/set_age_cd", new Dictionary<string, string> { { "age_cd", "age_cd" } } },
 			{ "AvatarRubyStoredScript/update_avatar", new Dictionary<string, string> {
 				{ "char_name", "avatar_information.char_name" }, { "voice", "avatar_information.voice" },
-				{ "avatar_cds", "avatar_information.avatar_cds" }, { "gender", "gender" }, { "age_cd", "age_cd" }, { "gold", "gold" } } },
+				{ "avatar_cds", "avatar_information.avatar_cds" }, { "gender", "gender" }, { "age_cd", "age_cd" }, { "gold", "gold" },
+				{ "job", "content.job" } } },
 			{ "BarRubyStoredScript/update_message", new Dictionary<string, string> { { "message", "bar_message" } } },
 		};
 
 		/// <summary>Stored-script reads answered with one GameData field.</summary>
 		static readonly Dictionary<string, string> Reads = new Dictionary<string, string> {
 			{ "StaminaRubyStoredScript/refer_to_current_stamina", "behavior_status" },
+		};
+
+		/// <summary>
+		/// Stored-script reads answered with one of the player's documents, a list held in the
+		/// shape the client reads (written through the store file); a list not held answers [].
+		/// </summary>
+		static readonly Dictionary<string, string> Lists = new Dictionary<string, string> {
+			{ "FriendRubyStoredScript/get_friends", "Friends" },
+			{ "FriendRubyStoredScript/get_friend_requests", "FriendRequests" },
+			{ "FriendRubyStoredScript/get_my_friend_requests", "MyFriendRequests" },
+			{ "FriendRubyStoredScript/get_blocking", "Blocking" },
+			{ "FriendRubyStoredScript/encounter_list", "Encounters" },
+			{ "GiftRubyStoredScript/message_list", "Messages" },
+			{ "BarRubyStoredScript/pickup_npc", "BarNpcs" },
+			{ "BarRubyStoredScript/hired_history", "HiredHistory" },
 		};
 
 		/// <summary>
@@ -325,6 +344,19 @@ namespace GameServer
 				JsonData field = GetPath(gameData, Reads[call]);
 				return field != null ? Clone(field) : Obj();
 			}
+			// The first avatar made makes the character: the player gets its invitation (friend)
+			// code, a number, which the client's save-data fetch takes as the sign that a character
+			// exists, and the job taken stands at level 1 where that fetch reads the job levels.
+			if (call == "AvatarRubyStoredScript/update_avatar" && GetPath(gameData, "invitation_code") == null && Str(args, "job") != null) {
+				int made = 0;
+				foreach (string other in m_store["players"].Keys) {
+					made += GetPath(m_store["players"][other], "data.GameData.invitation_code") != null ? 1 : 0;
+				}
+				gameData["invitation_code"] = (100000001 + made).ToString();
+				SetPath(gameData, "battle_job.status." + Str(args, "job") + ".level", new JsonData(1));
+				SetPath(gameData, "content.level", new JsonData(1));
+				NewCharacter(gameData);
+			}
 			if (Writes.ContainsKey(call)) {
 				if (args == null || !args.IsObject) {
 					return Error(InvalidArgs, "args");
@@ -374,7 +406,221 @@ namespace GameServer
 					return new JsonData("OK");
 				}
 			}
+			if (Lists.ContainsKey(call)) {
+				JsonData data = Resource(_player, null);
+				return Has(data, Lists[call]) ? Clone(data[Lists[call]]) : Arr();
+			}
+			if (call == "ShopRubyStoredScript/shop_menu" || call == "ShopRubyStoredScript/buy_item") {
+				return Shop(key, args, gameData);
+			}
+			JsonData answer = Gather(_player, gameData, call, args) ?? Production(gameData, call, args);
+			if (answer != null) {
+				return answer;
+			}
 			// A stored script whose rules this stand-in doesn't run: it succeeds and changes nothing.
+			return new JsonData("OK");
+		}
+
+		// ---- A made character: what the save-data fetch reads ----
+
+		/// <summary>
+		/// A character just made holds what GnGetSaveData's later stages read, with the values the
+		/// client starts a new player on (GDDCharaStatus, PlayDataManager.SetupOnlineStart): each
+		/// crafting job and gathering skill at level 1 with no exp, fame at level 1, and its progress
+		/// in the first town, 1010100, at reputation level 1; other progress it has none of.
+		/// </summary>
+		static void NewCharacter(JsonData _gameData)
+		{
+			for (int i = 1; i <= 4; i++) {
+				foreach (string skill in new[] { "production_job.", "gather_skill." }) {
+					SetPath(_gameData, skill + i + ".exp", new JsonData(0));
+					SetPath(_gameData, skill + i + ".level", new JsonData(1));
+				}
+			}
+			SetPath(_gameData, "progress_status.recent_location", new JsonData("1010100"));
+			SetPath(_gameData, "progress_status.town_status.1010100.reputation_exp", new JsonData(0));
+			SetPath(_gameData, "progress_status.town_status.1010100.reputation_level", new JsonData(1));
+			SetPath(_gameData, "progress_status.fame_status.exp", new JsonData(0));
+			SetPath(_gameData, "progress_status.fame_status.level", new JsonData(1));
+		}
+
+		// ---- Gathering: GatherRubyStoredScript ----
+
+		/// <summary>
+		/// The dice calls reserve the items of the spot their codes name: the store's "gather_spots"
+		/// holds each spot, {"gather_cd":"50000100","items":[{"id":..,"num":..},..]}, under the
+		/// codes sent joined by "/" (a field spot "M01/A02/5": map, area, object id; a route
+		/// "M01/A02/D03/R05"). gather_result hands the reserved items out, the next one a call and
+		/// none when the last user action is Failed (4), with the GameData gather_skill as held
+		/// (a skill it holds no entry for is level 1 with no exp).
+		/// </summary>
+		JsonData Gather(JsonData _player, JsonData _gameData, string _call, JsonData _args)
+		{
+			switch (_call) {
+			case "GatherRubyStoredScript/dice_field_gather":
+			case "GatherRubyStoredScript/dice_monsters_den_gather":
+			case "GatherRubyStoredScript/dice_dungeon_route_gather":
+			case "GatherRubyStoredScript/dice_route_clear_gather": {
+					var codes = new List<string>();
+					var key = Obj();
+					foreach (string code in new[] { "map_cd", "area_cd", "dungeon_cd", "dungeon_rank_cd", "gather_cd", "object_id" }) {
+						if (Has(_args, code) && _args[code] != null) {
+							codes.Add(_args[code].ToString());
+							key[code] = _args[code].ToString();
+						}
+					}
+					string name = string.Join("/", codes.ToArray());
+					JsonData spot = Has(m_store, "gather_spots") && Has(m_store["gather_spots"], name) ? m_store["gather_spots"][name] : null;
+					if (spot == null || !Has(spot, "items") || !spot["items"].IsArray) {
+						return Error(InvalidArgs, "gather spot " + name);
+					}
+					key["gather_cd"] = Str(spot, "gather_cd") ?? Str(key, "gather_cd") ?? string.Empty;
+					if (Has(_args, "daimaseki_cd")) {
+						key["daimaseki_cd"] = Clone(_args["daimaseki_cd"]);
+					}
+					var encounter = Obj();
+					encounter["drop_master"] = Obj();
+					encounter["drop_master"]["master_name"] = "gather_spots";
+					encounter["drop_master"]["key"] = key;
+					encounter["items"] = Clone(spot["items"]);
+					var reserved = Obj();
+					reserved["encounter"] = encounter;
+					reserved["handed"] = 0;
+					Resource(_player, null)["GatherEncounter"] = reserved;
+					return Clone(encounter);
+				}
+			case "GatherRubyStoredScript/gather_result": {
+					JsonData reserved = Resource(_player, null);
+					reserved = Has(reserved, "GatherEncounter") ? reserved["GatherEncounter"] : null;
+					if (reserved == null || !Has(reserved, "encounter")) {
+						return Error(InvalidArgs, "no gathering begun");
+					}
+					JsonData actions = Has(_args, "user_actions") && _args["user_actions"].IsArray ? _args["user_actions"] : null;
+					bool failed = actions != null && actions.Count > 0 && actions[actions.Count - 1].IsInt && (int)actions[actions.Count - 1] == 4;
+					JsonData items = reserved["encounter"]["items"];
+					int handed = (int)reserved["handed"];
+					var result = Obj();
+					result["gather_encounter"] = Clone(reserved["encounter"]);
+					if (!failed && handed < items.Count) {
+						result["item"] = Clone(items[handed]);
+						reserved["handed"] = handed + 1;
+					}
+					JsonData held = GetPath(_gameData, "gather_skill");
+					var skill = Obj();
+					for (int i = 1; i <= 4; i++) {
+						string k = i.ToString();
+						if (Has(held, k)) {
+							skill[k] = Clone(held[k]);
+						} else {
+							skill[k] = Obj();
+							skill[k]["exp"] = 0;
+							skill[k]["level"] = 1;
+						}
+					}
+					result["gather_skill"] = skill;
+					return result;
+				}
+			}
+			return null;
+		}
+
+		// ---- Crafting: ProductionRubyStoredScript ----
+
+		/// <summary>
+		/// The store's "recipes" holds each recipe under its code, in the shape product answers it:
+		/// {"7001":{"result_item":[{"equip_cd":..,"id":..}] or {"id":..},"remain_materials":{..}}}.
+		/// recipe_list gives every stored recipe's code; product gives the recipe's document and
+		/// product_fail and composit_fail nothing of it, each with the GameData production_job as
+		/// held. product_roulette answers the store's "roulettes" entry of the item to be made,
+		/// {"effect_type":[..],"effect_num":[..],"percentage":[..]}.
+		/// </summary>
+		JsonData Production(JsonData _gameData, string _call, JsonData _args)
+		{
+			JsonData recipes = Has(m_store, "recipes") ? m_store["recipes"] : Obj();
+			switch (_call) {
+			case "ProductionRubyStoredScript/recipe_list": {
+					var list = Arr();
+					foreach (string code in recipes.Keys) {
+						int cd;
+						if (int.TryParse(code, out cd)) {
+							list.Add(cd);
+						}
+					}
+					return list;
+				}
+			case "ProductionRubyStoredScript/product":
+			case "ProductionRubyStoredScript/product_fail": {
+					// product sends the code as it is, product_fail nine digits with leading zeros.
+					string code = Str(_args, "recipe_cd");
+					int cd;
+					if (code == null || !int.TryParse(code, out cd) || !Has(recipes, cd.ToString())) {
+						return Error(InvalidArgs, "recipe_cd " + code);
+					}
+					JsonData result = _call.EndsWith("/product") ? Clone(recipes[cd.ToString()]) : Obj();
+					JsonData job = GetPath(_gameData, "production_job");
+					result["production_job"] = job != null ? Clone(job) : Obj();
+					return result;
+				}
+			case "ProductionRubyStoredScript/composit_fail": {
+					JsonData job = GetPath(_gameData, "production_job");
+					var result = Obj();
+					result["production_job"] = job != null ? Clone(job) : Obj();
+					return result;
+				}
+			case "ProductionRubyStoredScript/product_roulette": {
+					// The item's code comes nine digits with leading zeros.
+					string code = Str(_args, "equip_cd");
+					int cd;
+					if (code == null || !int.TryParse(code, out cd) || !Has(m_store, "roulettes") || !Has(m_store["roulettes"], cd.ToString())) {
+						return Error(InvalidArgs, "equip_cd " + code);
+					}
+					return Clone(m_store["roulettes"][cd.ToString()]);
+				}
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// ShopRubyStoredScript. Each shop's lineup is held in the store under "shops", by shop_cd:
+		/// [{"item_cd":20100010,"price":30}]. shop_menu answers it as held;
+		/// buy_item ({"shop_cd":"..","items":[{"type":..,"id":"020100010","num":2}]}) takes price
+		/// times count of each item off the player's gold, refusing a shortage.
+		/// </summary>
+		JsonData Shop(string _key, JsonData _args, JsonData _gameData)
+		{
+			if (_args == null || !Has(_args, "shop_cd") || _args["shop_cd"] == null) {
+				return Error(InvalidArgs, "shop_cd");
+			}
+			JsonData shops = Has(m_store, "shops") ? m_store["shops"] : null;
+			JsonData lineup = Has(shops, _args["shop_cd"].ToString()) ? shops[_args["shop_cd"].ToString()] : Arr();
+			if (_key == "shop_menu") {
+				return Clone(lineup);
+			}
+			if (!Has(_args, "items") || !_args["items"].IsArray) {
+				return Error(InvalidArgs, "items");
+			}
+			long total = 0;
+			foreach (JsonData item in _args["items"]) {
+				int id;
+				JsonData sold = null;
+				if (int.TryParse(Str(item, "id"), out id)) {
+					foreach (JsonData entry in lineup) {
+						if (Has(entry, "item_cd") && entry["item_cd"].IsInt && (int)entry["item_cd"] == id) {
+							sold = entry;
+						}
+					}
+				}
+				if (sold == null || !Has(sold, "price") || !sold["price"].IsInt) {
+					return Error(InvalidArgs, "item " + Str(item, "id"));
+				}
+				total += (long)(int)sold["price"] * (Has(item, "num") && item["num"].IsInt ? (int)item["num"] : 1);
+			}
+			JsonData gold = GetPath(_gameData, "gold");
+			int held = gold != null && gold.IsInt ? (int)gold : 0;
+			if (held < total) {
+				return new JsonData(ShopNotEnoughMoney);
+			}
+			_gameData["gold"] = (int)(held - total);
 			return new JsonData("OK");
 		}
 

@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
@@ -307,5 +308,39 @@ public class CharaMakeTests
 		Assert.Equal("Make this character?", logic.FinalCheckLabel.text);
 		Assert.Equal("Mage", logic.MainChara.JobName);
 		Assert.Equal(13, logic.GetComponent<CharaMakeScript>().m_MakeCheckIconNull.transform.childCount);
+	}
+
+	// The made character, sent as the check page sends it, comes back through the save-data fetch,
+	// which runs to its end (its later stages read the new character's crafting, gathering and
+	// progress data).
+	[Fact]
+	public void MadeCharacterComesBackThroughTheSaveDataFetch()
+	{
+		using (ServerFixture server = new ServerFixture()) {
+			TitleScreenTests.OpenScene(server);
+			Net.AvatarStoredAction.RequestParam_update_avatar avatar = new Net.AvatarStoredAction.RequestParam_update_avatar();
+			avatar.char_name = "Aoi";
+			avatar.job = Net.ApiCommonData.JobType.Witch;
+			int task = NetTask.Regist(Net.ActionApi.AvatarStored_update_avatar(avatar));
+			Assert.True(NetScene.RunUntil(() => NetTask.IsDone(task)));
+			Assert.True(Net.ActionApi.AvatarStored_update_avatarResponse(NetTask.GetResult(task)).is_ok);
+
+			GnGetSaveData fetch = new GnGetSaveData();
+			fetch.InitGetAllSaveData();
+			PlayDataManager.NetworkSystemData.svGamedataSync = 0;     // a full fetch, as on a new device
+			IEnumerator run = fetch.GetAllSaveData();
+			var errors = new List<string>();
+			Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(text); };
+			Application.logMessageReceived += log;
+			bool ended = NetScene.RunUntil(() => !run.MoveNext());
+			Application.logMessageReceived -= log;
+			Assert.True(errors.Count == 0, string.Join("\n----\n", new HashSet<string>(errors)));
+			Assert.True(ended);
+			Assert.False(fetch.HasError);
+			Assert.Equal("Aoi", PlayDataManager.PlayerData.PlayerStatus.Name);
+			Assert.Equal(GameDataCommon.JOB.MAGE, PlayDataManager.PlayerData.PlayerStatus.CurJobID);
+			Assert.Equal(1, PlayDataManager.PlayerData.PlayerStatus.JobLv[GDDCharaStatus.GetJobIndex(GameDataCommon.JOB.MAGE)]);
+			Assert.Equal(PlayDataManager.NetworkSystemData.gdkey, PlayDataManager.PlayerData.PlayerStatus.PlayerID);     // set at its last stage
+		}
 	}
 }
