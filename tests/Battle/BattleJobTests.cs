@@ -87,8 +87,8 @@ public class BattleJobTests
 	}
 
 	// From BattleManager's own start: its setup builds the fighters from the tables, the start
-	// tasks run, and attack medals thrown through the battle menu hit the enemy for the damage its
-	// status gives until it falls and the battle is won.
+	// tasks run, attack medals thrown through the battle menu hit the enemy for the damage its
+	// status gives until it falls and the battle is won, and the result menu goes on to the drop dice.
 	[Fact]
 	public void BattleFromItsOwnStartIsWonByTheMenusCommands()
 	{
@@ -120,6 +120,17 @@ public class BattleJobTests
 				}, 3000));
 				Assert.Equal(200, hits[0]);                          // the hit the job's strength gives against defence 0
 				Assert.True(fighters[3].isDeath);
+
+				// The result: the result menu counts the experience, a tap on its next icon goes on,
+				// and the drop dice are offered.
+				MenuBattleResult result = null;
+				Assert.True(EngineLoop.RunUntil(() => {
+					foreach (MenuNextIcon icon in Object.FindObjectsOfType<MenuNextIcon>()) {
+						icon.SendMessage("OnButtonClick", icon.gameObject);
+					}
+					result = Object.FindObjectOfType<MenuBattleResult>();
+					return result != null && Wiring.Get<GameObject>(result, "m_BtnDiceNull").activeSelf;
+				}, 600));
 				Assert.Empty(errors);
 			} finally {
 				Application.logMessageReceived -= log;

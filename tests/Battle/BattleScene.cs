@@ -195,6 +195,11 @@ static class BattleScene
 			foreach (string button in new[] { "ButtonAvoid", "ButtonShuffle" }) {
 				Wiring.Get<GameObject>(main, button).AddComponent<MenuCommonAnimation>();
 			}
+			foreach (string tab in new[] { "m_tab01", "m_tab02" }) {          // each bonus tab slides in and sparkles
+				GameObject go = Wiring.Get<UISprite>(Wiring.Get<MenuBonusTab>(main, "BonusTab"), tab).gameObject;
+				go.AddComponent<TweenPosition>();
+				go.AddComponent<KirakiraForNGUI>();
+			}
 		});
 		Asset<DropDiceManager>(holder, "DropDice", null, Dice);
 		Asset<DropDiceSimulation>(holder, "DiceSimulation", null, Dice);
@@ -203,6 +208,9 @@ static class BattleScene
 			timing.SecLevelupWait = timing.SecGaugeMove = 1f;             // the prefab's timings
 			timing.SecFadeinWindow = timing.SecFadeoutWindow = 0.3f;
 			Wiring.Set(result, "m_param", timing);
+			Wiring.Get<ResultSkillTipPopup>(result, "m_TemplateSkillTipPop").gameObject.SetActive(false);   // a template, copied when shown
+			Wiring.Get<GameObject>(result, "m_IconLevelType").AddComponent<UISprite>();
+			Wiring.Get<GameObject>(result, "m_LabelLevelType").AddComponent<UILabel>();
 		});
 	}
 

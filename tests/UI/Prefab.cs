@@ -5,7 +5,8 @@ using UnityEngine;
 // Fills a component's inspector fields (public or [SerializeField]) as its prefab would hold them:
 // each unset field of a GameObject or component type gets a child object of its own (with that
 // component) under the component's object, named after the field. With a depth, the children's
-// fields are filled in turn, and component arrays get their empty slots filled (an unset one is empty).
+// fields are filled in turn, component arrays get their empty slots filled (an unset one is empty), and
+// the game's serializable parts held in line are made and filled.
 static class Prefab
 {
 	public static T Fill<T>(T _component, int _depth = 0) where T : Component
@@ -32,6 +33,13 @@ static class Prefab
 					continue;
 				}
 				if (!serialized || (value != null && !value.Equals(null))) {
+					continue;
+				}
+				if (_depth > 0 && f.FieldType.IsSerializable && f.FieldType.Assembly == typeof(GameManager).Assembly && f.FieldType.IsClass && !f.FieldType.IsArray && !typeof(Delegate).IsAssignableFrom(f.FieldType) && !typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType)) {
+					object part = f.FieldType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+						? Activator.CreateInstance(f.FieldType, true) : System.Runtime.Serialization.FormatterServices.GetUninitializedObject(f.FieldType);   // a serializable part the prefab holds in line
+					Fill(part, _owner, _depth - 1);
+					f.SetValue(_component, part);
 					continue;
 				}
 				if (f.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract) {
