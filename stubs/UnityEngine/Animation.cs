@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (not Unity): Animation, AnimationState, AnimationClip, Animator and AnimationCurve keep the state that is set and play nothing.
+// Stand-in for the Unity engine (not Unity): Animation, AnimationState, AnimationClip, Animator and AnimationCurve keep the state that is set; a playing clip's time runs with the frames, sends its events and starts the clip queued after it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -59,6 +59,15 @@ namespace UnityEngine
 	{
 		public float length { get; set; }
 		public WrapMode wrapMode { get; set; }
+		internal readonly List<AnimationEvent> m_Events = new List<AnimationEvent>();
+		public void AddEvent(AnimationEvent evt) { m_Events.Add(evt); }
+	}
+
+	// A clip's event: the message sent to the animated object when the clip's time passes it.
+	public sealed class AnimationEvent
+	{
+		public float time { get; set; }
+		public string functionName { get; set; }
 	}
 
 	[Serializable]
@@ -109,14 +118,22 @@ namespace UnityEngine
 			float now = Clock(), dt = now - m_LastTick;
 			m_LastTick = now;
 			if (dt <= 0f) return;
+			List<string> fired = new List<string>();
 			foreach (AnimationState s in m_States)
 			{
 				if (!s.enabled) continue;
+				float from = s.time;
 				s.time += dt * s.speed;
+				if (s.clip != null)
+					foreach (AnimationEvent e in s.clip.m_Events)
+						if (e.time > from && e.time <= s.time) fired.Add(e.functionName);
 				WrapMode w = s.wrapMode != WrapMode.Default ? s.wrapMode : wrapMode;
 				if (w != WrapMode.Loop && w != WrapMode.PingPong && w != WrapMode.ClampForever && s.time >= s.length) { s.enabled = false; s.time = 0f; }
 			}
+			if (m_Queued != null && !m_States.Exists(s => s.enabled)) Play(m_Queued);
+			foreach (string f in fired) gameObject.SendMessage(f, SendMessageOptions.DontRequireReceiver);
 		}
+		private string m_Queued;
 
 		public bool isPlaying { get { Tick(); return m_States.Exists(s => s.enabled); } }
 		public bool IsPlaying(string name) { Tick(); AnimationState s = this[name]; return s != null && s.enabled; }
@@ -124,6 +141,7 @@ namespace UnityEngine
 		public bool Play(string animation, PlayMode mode)
 		{
 			Tick();
+			m_Queued = null;
 			AnimationState s = this[animation];
 			if (s == null) { if (clip != null && clip.name == animation) { AddClip(clip, animation); s = this[animation]; } else return false; }
 			foreach (AnimationState o in m_States) if (o != s && (mode == PlayMode.StopAll || o.layer == s.layer)) { o.enabled = false; o.time = 0f; }
@@ -133,11 +151,18 @@ namespace UnityEngine
 		public void CrossFade(string animation) { Play(animation); }
 		public void CrossFade(string animation, float fadeLength) { Play(animation); }
 		public void CrossFade(string animation, float fadeLength, PlayMode mode) { Play(animation, mode); }
-		public AnimationState PlayQueued(string animation) { Play(animation); return this[animation]; }
-		public AnimationState PlayQueued(string animation, QueueMode queue, PlayMode mode) { Play(animation, mode); return this[animation]; }
+		public AnimationState PlayQueued(string animation) { return PlayQueued(animation, QueueMode.CompleteOthers, PlayMode.StopSameLayer); }
+		// CompleteOthers starts the clip once the playing ones have ended.
+		public AnimationState PlayQueued(string animation, QueueMode queue, PlayMode mode)
+		{
+			Tick();
+			if (queue == QueueMode.CompleteOthers && m_States.Exists(s => s.enabled)) m_Queued = animation;
+			else Play(animation, mode);
+			return this[animation];
+		}
 		public AnimationState CrossFadeQueued(string animation) { return PlayQueued(animation); }
 		public AnimationState CrossFadeQueued(string animation, float fadeLength) { return PlayQueued(animation); }
-		public void Stop() { foreach (AnimationState s in m_States) { s.enabled = false; s.time = 0f; } }
+		public void Stop() { m_Queued = null; foreach (AnimationState s in m_States) { s.enabled = false; s.time = 0f; } }
 		public void Stop(string name) { AnimationState s = this[name]; if (s != null) { s.enabled = false; s.time = 0f; } }
 		public void Rewind() { foreach (AnimationState s in m_States) s.time = 0f; }
 		public void Rewind(string name) { AnimationState s = this[name]; if (s != null) s.time = 0f; }

@@ -51,6 +51,7 @@ namespace UnityEngine
 			Time.InFixedStep = true;
 			CallAll("FixedUpdate");
 			Time.InFixedStep = false;
+			Physics.Step(Time.deltaTime);
 			ResumeCoroutines(Coroutine.Phase.Fixed);
 			CallAll("Update");
 			ResumeCoroutines(Coroutine.Phase.Update);

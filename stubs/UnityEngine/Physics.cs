@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine (not Unity): colliders, rigidbodies and ray casts against collider bounds; nothing is simulated.
+// Stand-in for the Unity engine (not Unity): colliders, rigidbodies and ray casts against collider bounds; a plain rigid-body step
+// (gravity, motion, resting on the collider below) run by the frame loop.
 using System;
 using System.Collections.Generic;
 
@@ -132,6 +133,74 @@ namespace UnityEngine
 			return hits.Length > 0;
 		}
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { return Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers); }
+
+		// ---- the rigid-body step: the frame loop runs it in fixed steps over each frame's time ----
+		internal static void Step(float frame)
+		{
+			for (float left = frame; left > 1E-06f; left -= Time.fixedDeltaTime) Simulate(Mathf.Min(left, Time.fixedDeltaTime));
+		}
+
+		private const float Bounce = 0.3f, Friction = 4f, AngularDamping = 8f, Tipping = 40f;
+
+		/// <summary>
+		/// Moves each active, non-kinematic body by its velocity and spin after gravity. A body whose collider rests on a
+		/// non-trigger collider below it (found by a ray cast down) is pushed out of it, bounces, is slowed by friction and
+		/// angular damping, and a box tips toward the face nearest the ground. Joints are not simulated: the bodies they
+		/// hold stay where they are put.
+		/// </summary>
+		private static void Simulate(float dt)
+		{
+			HashSet<Rigidbody> held = new HashSet<Rigidbody>();
+			foreach (Joint j in Object.FindObjectsOfType<Joint>()) { held.Add(j.connectedBody); held.Add(j.GetComponent<Rigidbody>()); }
+			foreach (Rigidbody rb in Object.FindObjectsOfType<Rigidbody>())
+			{
+				if (rb.isKinematic || held.Contains(rb)) continue;
+				Transform t = rb.transform;
+				Vector3 v = rb.useGravity ? rb.velocity + gravity * dt : rb.velocity;
+				Vector3 w = rb.angularVelocity;
+				if (w.magnitude > rb.maxAngularVelocity) w = w.normalized * rb.maxAngularVelocity;
+				Collider own = rb.GetComponent<Collider>();
+				RaycastHit ground;
+				if (own != null && own.enabled && !own.isTrigger && Ground(rb, own.bounds, Mathf.Max(0f, -v.y * dt) + 0.001f, out ground))
+				{
+					t.position += Vector3.up * (own.bounds.extents.y - ground.distance);
+					v.y = v.y < -1f ? -v.y * Bounce : Mathf.Max(v.y, 0f);
+					float keep = Mathf.Max(0f, 1f - Friction * dt);
+					v.x *= keep;
+					v.z *= keep;
+					w *= Mathf.Max(0f, 1f - AngularDamping * dt);
+					if (own is BoxCollider)
+					{
+						Vector3 a = t.up;
+						foreach (Vector3 axis in new[] { t.right, t.forward })
+							if (Mathf.Abs(Vector3.Dot(axis, Vector3.up)) > Mathf.Abs(Vector3.Dot(a, Vector3.up))) a = axis;
+						w += Vector3.Cross(Vector3.Dot(a, Vector3.up) < 0f ? -a : a, Vector3.up) * Tipping * dt;
+					}
+				}
+				int c = (int)rb.constraints;
+				for (int i = 0; i < 3; i++)
+				{
+					if ((c & (2 << i)) != 0) v[i] = 0f;
+					if ((c & (16 << i)) != 0) w[i] = 0f;
+				}
+				t.position += v * dt;
+				if (w.sqrMagnitude > 0f) t.rotation = Quaternion.AngleAxis(w.magnitude * dt * Mathf.Rad2Deg, w) * t.rotation;
+				rb.velocity = v;
+				rb.angularVelocity = w;
+			}
+		}
+
+		// The first non-trigger collider of another body below the bounds, within the reach given past their bottom.
+		private static bool Ground(Rigidbody rb, Bounds b, float reach, out RaycastHit hit)
+		{
+			foreach (RaycastHit h in RaycastAll(new Ray(b.center, Vector3.down), b.extents.y + reach, DefaultRaycastLayers))
+			{
+				hit = h;
+				if (!h.collider.isTrigger && h.collider.attachedRigidbody != rb) return true;
+			}
+			hit = new RaycastHit();
+			return false;
+		}
 	}
 
 	public struct LayerMask

@@ -88,7 +88,8 @@ public class BattleJobTests
 
 	// From BattleManager's own start: its setup builds the fighters from the tables, the start
 	// tasks run, attack medals thrown through the battle menu hit the enemy for the damage its
-	// status gives until it falls and the battle is won, and the result menu goes on to the drop dice.
+	// status gives until it falls and the battle is won, the result menu goes on to the drop dice,
+	// and the thrown dice hand the result on to the server.
 	[Fact]
 	public void BattleFromItsOwnStartIsWonByTheMenusCommands()
 	{
@@ -100,9 +101,11 @@ public class BattleJobTests
 			Application.logMessageReceived += log;
 			try {
 				BattleManager battle = BattleScene.Open();
+				PlayDataManager.PlayerData.PartyStatus[0].NowHp = 100;       // the party comes in hurt
 				Assert.True(EngineLoop.RunUntil(() => BattleManager.IsEndLoadEnemy && BattleTask.taskTop == null, 300));
 				BattleCharaData[] fighters = Wiring.Get<BattleCharaData[]>(battle, "m_btlData");     // made by its setup
-				Assert.Equal(400, fighters[0].Hp);                  // the job table's HP
+				Assert.Equal(400, fighters[0].MaxHp);               // the job table's HP
+				Assert.Equal(100, fighters[0].Hp);
 				Assert.Equal(500, fighters[3].MaxHp);               // the enemy table's HP
 
 				MenuBattleMedalTable table = Object.FindObjectOfType<MenuBattleMedalTable>();
@@ -131,6 +134,26 @@ public class BattleJobTests
 					result = Object.FindObjectOfType<MenuBattleResult>();
 					return result != null && Wiring.Get<GameObject>(result, "m_BtnDiceNull").activeSelf;
 				}, 600));
+
+				// The dice: the play button throws the first two, which settle on the dice field; the
+				// button for the last die has the fairy hand the result on: the fighter's HP, with half
+				// its maximum back after a win, goes to the stand-in server, which keeps it, and its
+				// answer lets the fairy throw on.
+				Wiring.Get<MenuCommonButton>(result, "m_CmnBtnPlayDice").SendMessage("OnClick");
+				Assert.True(EngineLoop.RunUntil(() => {
+					foreach (MenuNextIcon icon in Object.FindObjectsOfType<MenuNextIcon>()) {
+						icon.SendMessage("OnButtonClick", icon.gameObject);
+					}
+					foreach (MenuCommonButton button in Object.FindObjectsOfType<MenuCommonButton>()) {
+						if (button.MethodName == "OnThrowButtonClick") {
+							button.SendMessage("OnClick");
+						}
+					}
+					return Wiring.Get<bool>(battle, "m_endResultNetwork");
+				}, 900));
+				Assert.Equal(DropDiceFairy.EndCode.Success, Wiring.Get<DropDiceFairy.EndCode>(Object.FindObjectOfType<DropDiceFairy>(), "m_net_work_end"));
+				LitJson.JsonData kept = LitJson.JsonMapper.ToObject(System.IO.File.ReadAllText(server.AssetsDir + ".store.json"))["players"][0];
+				Assert.Equal(300, (int)kept["data"]["GameData"]["content"]["hp"]);
 				Assert.Empty(errors);
 			} finally {
 				Application.logMessageReceived -= log;

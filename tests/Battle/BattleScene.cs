@@ -110,6 +110,15 @@ static class BattleScene
 		return component;
 	}
 
+	/// <summary>Puts a built effect where the effect loader keeps a loaded one.</summary>
+	static void Effect(GameObject _holder, string _name)
+	{
+		ResourceManager res = Object.FindObjectOfType<EffectManager>().GetComponent<ResourceManager>();
+		var ctx = new ResourceManager.ResourceCtx { resource = Wiring.Child(_holder, _name), loaded_flg = true };
+		ctx.AddGroupNo(0);
+		Wiring.Get<ResourceManager.DictionaryResourceCtx>(res, "m_dictionary_res").Add(_name, ctx);
+	}
+
 	static void Sprites(UIAtlas _atlas, params string[] _names)
 	{
 		foreach (string name in _names) {
@@ -117,12 +126,29 @@ static class BattleScene
 		}
 	}
 
-	/// <summary>Each die is a rigid body.</summary>
-	static void Dice(Component _dice)
+	/// <summary>
+	/// Each die is a rigid box, side by side above the dice field's floor (the field's collider). A
+	/// simulated die records its own throw, first and second stage, for the shown die to replay.
+	/// </summary>
+	static void Dice(Component _dice, bool _simulated)
 	{
-		foreach (RollOfDice die in _dice.GetComponentsInChildren<RollOfDice>(true)) {
-			die.gameObject.AddComponent<Rigidbody>();
+		RollOfDice[] dice = _dice.GetComponentsInChildren<RollOfDice>(true);
+		for (int i = 0; i < dice.Length; i++) {
+			dice[i].gameObject.AddComponent<Rigidbody>();
+			dice[i].gameObject.AddComponent<BoxCollider>();
+			dice[i].transform.localPosition = new Vector3(2f * i - 2f, 2f, _simulated ? 4f : 0f);
+			if (_simulated) {
+				PostureCapture capture = dice[i].m_posture_capture = dice[i].gameObject.AddComponent<PostureCapture>();
+				Wiring.Set(capture, "m_capture_index_num", 2);
+				var list = System.Array.CreateInstance(typeof(PostureCapture).GetNestedType("CapObj", System.Reflection.BindingFlags.NonPublic), 1);
+				list.SetValue(System.Activator.CreateInstance(list.GetType().GetElementType(), true), 0);
+				Wiring.Set(list.GetValue(0), "m_src", dice[i].gameObject);
+				Wiring.Set(capture, "m_init_object_list", list);
+			}
 		}
+		BoxCollider floor = Wiring.Get<GameObject>(_dice, "m_collider").AddComponent<BoxCollider>();
+		floor.size = new Vector3(20f, 1f, 20f);
+		floor.center = new Vector3(0f, -0.5f, 0f);
 	}
 
 	static GameObject Panel(Component _menu, string _name)
@@ -201,8 +227,25 @@ static class BattleScene
 				go.AddComponent<KirakiraForNGUI>();
 			}
 		});
-		Asset<DropDiceManager>(holder, "DropDice", null, Dice);
-		Asset<DropDiceSimulation>(holder, "DiceSimulation", null, Dice);
+		Asset<DropDiceManager>(holder, "DropDice", null, dice => {
+			Dice(dice, false);
+			MenuCommonButton last = Wiring.Get<GameObject>(Wiring.Get<DropDiceUI>(dice, "m_UIRoot"), "m_diceButton").AddComponent<MenuCommonButton>();
+			last.Object = dice.gameObject;                                   // throws the last die
+			last.MethodName = "OnThrowButtonClick";
+			// The fairy's motions: standing and walking loop; the throw lets the dice go halfway through.
+			Animation motion = Wiring.Get<DropDiceFairy>(dice, "m_fairy").gameObject.AddComponent<Animation>();
+			foreach (string name in new[] { "std100", "wlk100", "acc100", "acc120" }) {
+				var clip = new AnimationClip { length = 1f, wrapMode = name[0] == 'a' ? WrapMode.Once : WrapMode.Loop };
+				if (name == "acc100") {
+					clip.AddEvent(new AnimationEvent { time = 0.5f, functionName = "OnMotEventThrowDice" });
+				}
+				motion.AddClip(clip, name);
+			}
+		});
+		Asset<MenuFairyCoin>(holder, "FairyCoin");
+		Asset<Prize>(holder, "Prize");
+		Effect(holder, "eb000100");                                         // a die's face fixed
+		Asset<DropDiceSimulation>(holder, "DiceSimulation", null, dice => Dice(dice, true));
 		Asset<MenuBattleResult>(holder, "MenuBattleResult", null, result => {
 			var timing = (MenuBattleResult.BattleResultParameter)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(MenuBattleResult.BattleResultParameter));
 			timing.SecLevelupWait = timing.SecGaugeMove = 1f;             // the prefab's timings
@@ -211,6 +254,9 @@ static class BattleScene
 			Wiring.Get<ResultSkillTipPopup>(result, "m_TemplateSkillTipPop").gameObject.SetActive(false);   // a template, copied when shown
 			Wiring.Get<GameObject>(result, "m_IconLevelType").AddComponent<UISprite>();
 			Wiring.Get<GameObject>(result, "m_LabelLevelType").AddComponent<UILabel>();
+			MenuCommonButton play = Wiring.Get<MenuCommonButton>(result, "m_CmnBtnPlayDice");   // the dice button calls its menu
+			play.Object = result.gameObject;
+			play.MethodName = "OnBtnPlayDiceClick";
 		});
 	}
 
@@ -248,6 +294,11 @@ static class BattleScene
 		member.CurJobID = GameDataCommon.JOB.SOLDIER;     // the job table's id 1
 		member.InitStatus(GDDCharaStatus.PARTY_CHARA_TYPE.PLAYER);   // stats from the job table, HP and MP full
 		Prefabs();
+		// The player has read the dice choice's tutorial text before.
+		GameDataManager.FlagConfig.Build(ParamBin.Make(
+			new object[] { "GLOBAL_BIT_FLAG_LIST_BEG", 1 },
+			new object[] { "GLOBAL_BIT_FLAG", "tutrial_msg_" + ((int)MenuTutorial.MESSAGE_TYPE.DICE_TBOX_SELECT).ToString("D4"), 1 }));
+		PlayDataManager.FlagStatus.SetGlobalBitFlagByIndex(1, true);
 
 		var enemy = new BattleManager.SetupParam.ENC_ENEMY_INFO { enemy_param_id = (int)MONSTER, lv = 1 };
 		BattleManager.SetupParam setup = new BattleManager.SetupParam();

@@ -5,7 +5,7 @@ using UnityEngine;
 // Fills a component's inspector fields (public or [SerializeField]) as its prefab would hold them:
 // each unset field of a GameObject or component type gets a child object of its own (with that
 // component) under the component's object, named after the field. With a depth, the children's
-// fields are filled in turn, component arrays get their empty slots filled (an unset one is empty), and
+// fields are filled in turn, component and part arrays get their empty slots filled (an unset one is empty), and
 // the game's serializable parts held in line are made and filled.
 static class Prefab
 {
@@ -22,11 +22,11 @@ static class Prefab
 				object value = f.GetValue(_component);
 				Type element = f.FieldType.GetElementType();
 				bool serialized = f.IsPublic || f.IsDefined(typeof(SerializeField), false);
-				if (_depth > 0 && serialized && element != null && (element == typeof(GameObject) || typeof(Component).IsAssignableFrom(element) && !element.IsAbstract)) {
+				if (_depth > 0 && serialized && element != null && (element == typeof(GameObject) || typeof(Component).IsAssignableFrom(element) && !element.IsAbstract || Part(element))) {
 					Array array = (Array)value ?? Array.CreateInstance(element, 0);
 					for (int i = 0; i < array.Length; i++) {
 						if (array.GetValue(i) == null || array.GetValue(i).Equals(null)) {
-							array.SetValue(Make(_owner, f.Name + i, element, _depth), i);
+							array.SetValue(Part(element) ? MakePart(element, _owner, _depth) : Make(_owner, f.Name + i, element, _depth), i);
 						}
 					}
 					f.SetValue(_component, array);
@@ -35,11 +35,8 @@ static class Prefab
 				if (!serialized || (value != null && !value.Equals(null))) {
 					continue;
 				}
-				if (_depth > 0 && f.FieldType.IsSerializable && f.FieldType.Assembly == typeof(GameManager).Assembly && f.FieldType.IsClass && !f.FieldType.IsArray && !typeof(Delegate).IsAssignableFrom(f.FieldType) && !typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType)) {
-					object part = f.FieldType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-						? Activator.CreateInstance(f.FieldType, true) : System.Runtime.Serialization.FormatterServices.GetUninitializedObject(f.FieldType);   // a serializable part the prefab holds in line
-					Fill(part, _owner, _depth - 1);
-					f.SetValue(_component, part);
+				if (_depth > 0 && Part(f.FieldType)) {
+					f.SetValue(_component, MakePart(f.FieldType, _owner, _depth));
 					continue;
 				}
 				if (f.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract) {
@@ -47,6 +44,20 @@ static class Prefab
 				}
 			}
 		}
+	}
+
+	/// <summary>A serializable part of the game's that a prefab holds in line.</summary>
+	static bool Part(Type _type)
+	{
+		return _type.IsSerializable && _type.Assembly == typeof(GameManager).Assembly && _type.IsClass && !_type.IsArray && !typeof(Delegate).IsAssignableFrom(_type) && !typeof(UnityEngine.Object).IsAssignableFrom(_type);
+	}
+
+	static object MakePart(Type _type, GameObject _owner, int _depth)
+	{
+		object part = _type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+			? Activator.CreateInstance(_type, true) : System.Runtime.Serialization.FormatterServices.GetUninitializedObject(_type);
+		Fill(part, _owner, _depth - 1);
+		return part;
 	}
 
 	static object Make(GameObject _parent, string _name, Type _type, int _depth)
