@@ -243,7 +243,6 @@ static class BattleScene
 			}
 		});
 		Asset<MenuFairyCoin>(holder, "FairyCoin");
-		Asset<Prize>(holder, "Prize");
 		Effect(holder, "eb000100");                                         // a die's face fixed
 		Asset<DropDiceSimulation>(holder, "DiceSimulation", null, dice => Dice(dice, true));
 		Asset<MenuBattleResult>(holder, "MenuBattleResult", null, result => {
