@@ -150,9 +150,11 @@ namespace UnityEngine
 		/// </summary>
 		private static void Simulate(float dt)
 		{
+			Rigidbody[] bodies = Object.FindObjectsOfType<Rigidbody>();
+			if (bodies.Length == 0) return;
 			HashSet<Rigidbody> held = new HashSet<Rigidbody>();
 			foreach (Joint j in Object.FindObjectsOfType<Joint>()) { held.Add(j.connectedBody); held.Add(j.GetComponent<Rigidbody>()); }
-			foreach (Rigidbody rb in Object.FindObjectsOfType<Rigidbody>())
+			foreach (Rigidbody rb in bodies)
 			{
 				if (rb.isKinematic || held.Contains(rb)) continue;
 				Transform t = rb.transform;

@@ -273,7 +273,7 @@ static class BattleScene
 		if (PlayDataManager.Instance == null) {
 			new PlayDataManager();
 		}
-		new GameObject("NetTask").AddComponent<NetTask>();
+		NetScene.Tasks();
 		GameObject root = new GameObject("GameManager");
 		root.AddComponent<GameManager>();
 		root.AddComponent<SoundManager>();
