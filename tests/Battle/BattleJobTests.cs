@@ -89,12 +89,13 @@ public class BattleJobTests
 	// From BattleManager's own start: its setup builds the fighters from the tables, the start
 	// tasks run, attack medals thrown through the battle menu hit the enemy for the damage its
 	// status gives until it falls and the battle is won, the result menu goes on to the drop dice,
-	// and the thrown dice hand the result on to the server.
+	// the thrown dice hand the result on to the server, and the money they win ends the battle.
 	[Fact]
 	public void BattleFromItsOwnStartIsWonByTheMenusCommands()
 	{
 		using (ServerFixture server = new ServerFixture()) {
 			EngineLoop.Reset();
+			Random.InitState(7);                             // the dice land the same way each run
 			NetScene.Login(server.Url);
 			var errors = new List<string>();
 			Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(text); };
@@ -154,6 +155,20 @@ public class BattleJobTests
 				Assert.Equal(DropDiceFairy.EndCode.Success, Wiring.Get<DropDiceFairy.EndCode>(Object.FindObjectOfType<DropDiceFairy>(), "m_net_work_end"));
 				LitJson.JsonData kept = LitJson.JsonMapper.ToObject(System.IO.File.ReadAllText(server.AssetsDir + ".store.json"))["players"][0];
 				Assert.Equal(300, (int)kept["data"]["GameData"]["content"]["hp"]);
+
+				// The prize: the dice show money, the bag drops and its window counts the money up
+				// until its next icon is tapped; the battle then ends, storing the fighter's HP back
+				// in the party and adding the money.
+				int money = PlayDataManager.PlayerData.Money;
+				Assert.True(EngineLoop.RunUntil(() => {
+					foreach (MenuNextIcon icon in Object.FindObjectsOfType<MenuNextIcon>()) {
+						icon.SendMessage("OnButtonClick", icon.gameObject);
+					}
+					return PlayDataManager.PlayerData.Money != money;
+				}, 1800));
+				Assert.Equal(300, PlayDataManager.PlayerData.PartyStatus[0].NowHp);
+				Assert.True(BattleManager.GetBtlResultMoney() > 0);
+				Assert.Equal(money + BattleManager.GetBtlResultMoney(), PlayDataManager.PlayerData.Money);
 				Assert.Empty(errors);
 			} finally {
 				Application.logMessageReceived -= log;

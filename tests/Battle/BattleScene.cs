@@ -67,9 +67,10 @@ static class BattleScene
 			new object[] { "MONSTER_BASE", (int)(MONSTER / 100), "slime", "slime_desc", 0, "m001" }));
 
 		GameDataManager.CharaData.Build(ParamBin.Make(
-			new object[] { "CHARA_DATA_DATA_LIST_BEG", 1 },
+			new object[] { "CHARA_DATA_DATA_LIST_BEG", 2 },
 			new object[] { "CHARA_DATA_BASE_PATH", "Chara/" },
-			new object[] { "CHARA_DATA_DATA", "m001", "m001.prefab" }));
+			new object[] { "CHARA_DATA_DATA", "m001", "m001.prefab" },
+			new object[] { "CHARA_DATA_DATA", "i00201", "i00201.prefab" }));      // the money bag
 
 		GameDataManager.CharaParts.Build(ParamBin.Make(
 			new object[] { "CHARA_PARTS_BASE_PATH", "Chara/" },
@@ -176,6 +177,7 @@ static class BattleScene
 		GameObject holder = new GameObject("Assets");
 		holder.SetActive(false);
 		Model(holder, "Chara/m001.prefab", "m001");
+		Model(holder, "Chara/i00201.prefab", "i00201");
 		Asset<MenuPlayerStatus>(holder, "MenuPlayerStatus", status => {
 			Prefab.Fill(Wiring.Child(status.gameObject, "Fade").AddComponent<MenuBattleFade>(), 2);
 			Wiring.Child(status.gameObject, "Camera").AddComponent<Camera>();
@@ -257,6 +259,11 @@ static class BattleScene
 			play.Object = result.gameObject;
 			play.MethodName = "OnBtnPlayDiceClick";
 		});
+		// The prize: the chest or money bag, its got window and the bag it is stored in.
+		Asset<Prize>(holder, "Prize");
+		Asset<MenuGet>(holder, "MenuGet");
+		Asset<PrizeInBag>(holder, "PrizeInBag");
+		Asset<MenuNextIcon>(holder, "NextIcon");
 	}
 
 	/// <summary>
@@ -302,6 +309,8 @@ static class BattleScene
 		var enemy = new BattleManager.SetupParam.ENC_ENEMY_INFO { enemy_param_id = (int)MONSTER, lv = 1 };
 		BattleManager.SetupParam setup = new BattleManager.SetupParam();
 		setup.SetEncountInfo(ENCOUNT, new[] { enemy }, true);
+		setup.SetBoostInfo(new BattleManager.SetupParam.ENC_BOOST_MULTI_INFO { exp = 1, gold = 1, item = 1 });   // no boost
+		setup.tudura_info = new BattleManager.SetupParam.ENC_TUDURA_ITEM_INFO { item_id = 60300031, num = 1 };   // the money bag's item
 		BattleManager.SetupBattleParam(setup);
 
 		GameObject scene = new GameObject("SCENE_Battle");
