@@ -135,9 +135,14 @@ namespace UnityEngine
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { return Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers); }
 
 		// ---- the rigid-body step: the frame loop runs it in fixed steps over each frame's time ----
+		// The bodies and the joints' bodies are found once a frame: no script runs between the steps.
 		internal static void Step(float frame)
 		{
-			for (float left = frame; left > 1E-06f; left -= Time.fixedDeltaTime) Simulate(Mathf.Min(left, Time.fixedDeltaTime));
+			Rigidbody[] bodies = Object.FindObjectsOfType<Rigidbody>();
+			if (bodies.Length == 0) return;
+			HashSet<Rigidbody> held = new HashSet<Rigidbody>();
+			foreach (Joint j in Object.FindObjectsOfType<Joint>()) { held.Add(j.connectedBody); held.Add(j.GetComponent<Rigidbody>()); }
+			for (float left = frame; left > 1E-06f; left -= Time.fixedDeltaTime) Simulate(bodies, held, Mathf.Min(left, Time.fixedDeltaTime));
 		}
 
 		private const float Bounce = 0.3f, Friction = 4f, AngularDamping = 8f, Tipping = 40f;
@@ -148,12 +153,8 @@ namespace UnityEngine
 		/// angular damping, and a box tips toward the face nearest the ground. Joints are not simulated: the bodies they
 		/// hold stay where they are put.
 		/// </summary>
-		private static void Simulate(float dt)
+		private static void Simulate(Rigidbody[] bodies, HashSet<Rigidbody> held, float dt)
 		{
-			Rigidbody[] bodies = Object.FindObjectsOfType<Rigidbody>();
-			if (bodies.Length == 0) return;
-			HashSet<Rigidbody> held = new HashSet<Rigidbody>();
-			foreach (Joint j in Object.FindObjectsOfType<Joint>()) { held.Add(j.connectedBody); held.Add(j.GetComponent<Rigidbody>()); }
 			foreach (Rigidbody rb in bodies)
 			{
 				if (rb.isKinematic || held.Contains(rb)) continue;
