@@ -89,7 +89,7 @@ static class BattleScene
 	/// <summary>Puts a built prefab where the menu loader keeps a loaded one, under an inactive holder as an asset is.</summary>
 	static T Asset<T>(GameObject _holder, string _name, System.Action<T> _parts = null, System.Action<T> _after = null) where T : Component
 	{
-		GameObject go = Wiring.Child(_holder, _name);
+		GameObject go = Prefab.Loaded(_holder, _name);
 		T component = go.AddComponent<T>();
 		if (_parts != null) {
 			_parts(component);
@@ -102,12 +102,6 @@ static class BattleScene
 		foreach (UILabel label in go.GetComponentsInChildren<UILabel>(true)) {
 			label.font = label.font ?? font;                  // every label of a prefab has its font
 		}
-		MenuResourceManager.IsLoadedResource(_name);         // makes the loader
-		object loader = typeof(MenuResourceManager).GetField("m_this", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
-		ResourceManager res = Wiring.Get<ResourceManager>(loader, "m_resMngr");
-		var ctx = new ResourceManager.ResourceCtx { resource = go, loaded_flg = true };
-		ctx.AddGroupNo(0);
-		Wiring.Get<ResourceManager.DictionaryResourceCtx>(res, "m_dictionary_res").Add(_name, ctx);
 		return component;
 	}
 

@@ -1,4 +1,3 @@
-using System.Reflection;
 using Net;
 using UnityEngine;
 using Xunit;
@@ -231,11 +230,10 @@ public class GatherCraftTests
 			bool? sent = null;
 			object product = null;
 			System.Action<bool, object> on_end = (ok, res) => { sent = ok; product = res; };
-			pzl.StartCoroutine((System.Collections.IEnumerator)typeof(PuzzleManager).GetMethod("SendSuccess", BindingFlags.Instance | BindingFlags.NonPublic)
-				.Invoke(pzl, new object[] { ProductionStoredAction.Roulette.None, on_end }));
+			pzl.StartCoroutine((System.Collections.IEnumerator)Wiring.Call(pzl, "SendSuccess", ProductionStoredAction.Roulette.None, on_end));
 			Assert.True(NetScene.RunUntil(() => sent != null));
 			Assert.True(sent.Value);
-			typeof(PuzzleManager).GetMethod("UpdateInventoryOnSuccess", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(pzl, new[] { product });
+			Wiring.Call(pzl, "UpdateInventoryOnSuccess", product);
 			Assert.Equal(before + 1, PlayDataManager.InventoryStatus.GetItemNum(TARGET));
 		}
 	}

@@ -10,12 +10,7 @@ public class SettingsTests
 	// A loaded prefab, held by the menu loader apart from the scene (under the hidden _holder).
 	static T Loaded<T>(GameObject _holder, string _name) where T : Component
 	{
-		MenuResourceManager.IsLoadedResource(_name);     // makes the loader on first use
-		GameObject go = Wiring.Child(_holder, _name);
-		var ctx = new ResourceManager.ResourceCtx { resource = go, loaded_flg = true };
-		ctx.AddGroupNo(0);
-		Wiring.Get<ResourceManager.DictionaryResourceCtx>(Object.FindObjectOfType<ResourceManager>(), "m_dictionary_res").Add(_name, ctx);
-		return Prefab.Fill(go.AddComponent<T>());
+		return Prefab.Fill(Prefab.Loaded(_holder, _name).AddComponent<T>());
 	}
 
 	// The settings screen with its five tabs, a back button and one row, the BGM slider.

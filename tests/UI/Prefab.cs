@@ -78,6 +78,21 @@ static class Prefab
 		return _depth > 0 && game ? Fill(c, _depth - 1) : c;
 	}
 
+	/// <summary>
+	/// A new object under _holder (an inactive shelf, as a bundle holds its prefabs) that the menu
+	/// loader holds as a prefab loaded under _name.
+	/// </summary>
+	public static GameObject Loaded(GameObject _holder, string _name)
+	{
+		MenuResourceManager.IsLoadedResource(_name);         // makes the loader on first use
+		object loader = typeof(MenuResourceManager).GetField("m_this", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+		GameObject go = Wiring.Child(_holder, _name);
+		var ctx = new ResourceManager.ResourceCtx { resource = go, loaded_flg = true };
+		ctx.AddGroupNo(0);
+		Wiring.Get<ResourceManager.DictionaryResourceCtx>(Wiring.Get<ResourceManager>(loader, "m_resMngr"), "m_dictionary_res").Add(_name, ctx);
+		return go;
+	}
+
 	/// <summary>A new object holding a filled T, woken (Awake) only once its fields are set, as a prefab's instance is.</summary>
 	public static T Make<T>(string _name) where T : Component
 	{

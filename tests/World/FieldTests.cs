@@ -12,14 +12,10 @@ public class FieldTests
 	/// <summary>A menu prefab as the menu bundle holds it, on an inactive shelf, loaded in the menu resources.</summary>
 	static GameObject MenuPrefab(string _name, System.Type _type)
 	{
-		GameObject go = Wiring.Child(s_shelf, _name);
+		GameObject go = Prefab.Loaded(s_shelf, _name);
 		if (_type != null) {
 			Prefab.Fill((Component)go.AddComponent(_type));
 		}
-		MenuResourceManager.IsLoadedResource(_name);		// makes the manager if none is there
-		object menu = typeof(MenuResourceManager).GetField("m_this", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
-		ResourceManager res = Wiring.Get<ResourceManager>(menu, "m_resMngr");
-		Wiring.Get<ResourceManager.DictionaryResourceCtx>(res, "m_dictionary_res")[_name] = new ResourceManager.ResourceCtx { resource = go, loaded_flg = true };
 		return go;
 	}
 
