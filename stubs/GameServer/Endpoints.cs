@@ -2,7 +2,7 @@
 // the endpoints, in the shapes the client's parsing code reads (001_Net/src/libgss, 001_Net/src/Net,
 // 003_Crypt/src/GnLogin.cs). It keeps per player one document per resource ("GameData" is the one
 // the client writes and reads) and the documents a run's store file holds (shops, gathering spots,
-// recipes); it runs no game rules beyond handing those out and pricing a purchase, and it grants
+// recipes); it runs no game rules beyond handing those out and pricing a purchase or sale, and it grants
 // nothing that is paid for.
 using System;
 using System.Collections;
@@ -410,7 +410,7 @@ namespace GameServer
 				JsonData data = Resource(_player, null);
 				return Has(data, Lists[call]) ? Clone(data[Lists[call]]) : Arr();
 			}
-			if (call == "ShopRubyStoredScript/shop_menu" || call == "ShopRubyStoredScript/buy_item") {
+			if (call == "ShopRubyStoredScript/shop_menu" || call == "ShopRubyStoredScript/buy_item" || call == "ShopRubyStoredScript/sell_item") {
 				return Shop(key, args, gameData);
 			}
 			JsonData answer = Gather(_player, gameData, call, args) ?? Production(gameData, call, args);
@@ -584,10 +584,30 @@ namespace GameServer
 		/// ShopRubyStoredScript. Each shop's lineup is held in the store under "shops", by shop_cd:
 		/// [{"item_cd":20100010,"price":30}]. shop_menu answers it as held;
 		/// buy_item ({"shop_cd":"..","items":[{"type":..,"id":"020100010","num":2}]}) takes price
-		/// times count of each item off the player's gold, refusing a shortage.
+		/// times count of each item off the player's gold, refusing a shortage. Sell prices are held
+		/// under "sell_prices", by item_cd: sell_item ({"items":{"consumption":{"020100010":1}}})
+		/// adds price times count of each item to the player's gold, refusing an item with no price.
 		/// </summary>
 		JsonData Shop(string _key, JsonData _args, JsonData _gameData)
 		{
+			if (_key == "sell_item") {
+				JsonData sold = Has(_args, "items") ? _args["items"] : null;
+				if (!Has(sold, "consumption") || !sold["consumption"].IsObject || Has(sold, "equipment")) {
+					return Error(InvalidArgs, "items");
+				}
+				long paid = 0;
+				foreach (string code in sold["consumption"].Keys) {
+					int id;
+					JsonData price = int.TryParse(code, out id) ? GetPath(m_store, "sell_prices." + id) : null;
+					if (price == null || !price.IsInt || !sold["consumption"][code].IsInt) {
+						return Error(InvalidArgs, "item " + code);
+					}
+					paid += (long)(int)price * (int)sold["consumption"][code];
+				}
+				JsonData had = GetPath(_gameData, "gold");
+				_gameData["gold"] = (int)((had != null && had.IsInt ? (int)had : 0) + paid);
+				return new JsonData("OK");
+			}
 			if (_args == null || !Has(_args, "shop_cd") || _args["shop_cd"] == null) {
 				return Error(InvalidArgs, "shop_cd");
 			}

@@ -3,7 +3,8 @@ using Net;
 using Xunit;
 
 // The shops: a shop's configuration read from its data, its lineup, its currency rules, a purchase
-// for gold against the stand-in server, and the paid purchase that the billing stand-in refuses.
+// and a sale for gold against the stand-in server, and the paid purchase that the billing stand-in
+// refuses.
 [Collection("EngineLoop")]
 public class ShopTests
 {
@@ -54,6 +55,7 @@ public class ShopTests
 			TitleScreenTests.OpenScene(server);
 			uint shop_id = GDSShopConfig.GetShopId(10302010, 2);
 			server.Keep("shops." + shop_id, "[{\"item_cd\":" + HERB + ",\"price\":120}]");
+			server.Keep("sell_prices", "{\"" + HERB + "\":45}");
 			GDSShopConfig shop = LoadShop(0, 0);
 			shop.ShopID = shop_id;
 			GameDataManager.ItemConfig.Build(ParamBin.Make(
@@ -78,6 +80,12 @@ public class ShopTests
 			ShopStoredAction.ResponseParam_buy_item refused = ActionApi.ShopStored_buy_itemResponse(NetScene.Run(ActionApi.ShopStored_buy_item(more)));
 			Assert.False(refused.is_ok);
 			Assert.Equal(NetErrorCode.ErrorCode.shop_not_enough_money, refused.error_code);
+
+			// selling one back pays the server's sell price into the gold read back
+			IEnumerator sell = MenuGameDataUtil.ShopSellCoroutine(PlayDataManager.InventoryStatus.SearchHandle(HERB)[0], 1, 45);
+			Assert.True(NetScene.RunUntil(() => !sell.MoveNext()));
+			Assert.Equal(105, PlayDataManager.PlayerData.Money);
+			Assert.Equal(1u, PlayDataManager.InventoryStatus.GetItemNum(HERB));
 		}
 	}
 
