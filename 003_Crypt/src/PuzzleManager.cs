@@ -2072,7 +2072,7 @@ public class PuzzleManager : MainMenuBase
                 }
 
                 //制作レベル到達
-                PlayDataManager.AchieveStatus.UpdateAchieve(GDSAchieveConfig.ACHIEVE_PURPOSE.LEVEL_UP_CREATE, new object[] { this.RecipeID });
+                PlayDataManager.AchieveStatus.UpdateAchieve(GDSAchieveConfig.ACHIEVE_PURPOSE.LEVEL_UP_CREATE, new object[] { this.PuzzleMakeType });
             }
             else {
                 yield return StartCoroutine(SendClientContextCompositNum());

@@ -71,6 +71,8 @@ public class GatherCraftTests
 		Wiring.Set(pzl, "OBJ_PANELS_F", Wiring.Child(root, "Panels_F"));
 		Wiring.Set(pzl, "OBJ_MAKING", Wiring.Child(root, "Making"));
 		Wiring.Set(pzl, "ATLAS_NORMAL", Widget<UIAtlas>(root, "Atlas"));
+		Wiring.Set(pzl, "ATLAS_NORMAL_COMP", Widget<UIAtlas>(root, "AtlasComp"));
+		Wiring.Set(pzl, "ICON_MANAGER", Widget<TextureMergeSystem>(root, "Icons"));
 		root.SetActive(true);
 
 		// As the material menu hands the run over: the make type, then the used items and target.
@@ -202,9 +204,31 @@ public class GatherCraftTests
 		Assert.Equal(1, Wiring.Get<int>(pzl, "m_success_rank"));
 	}
 
+	/// <summary>The make menu with its submenus and status panel (four make types), started and then hidden as the puzzle's start leaves it.</summary>
+	static MenuMake Menu()
+	{
+		Prefab.Make<NoticeBanner>("NoticeBanner");
+		GameObject go = new GameObject("MainMenuMake");
+		go.SetActive(false);
+		MenuMake menu = go.AddComponent<MenuMake>();
+		Wiring.Set(menu, "m_root", new MenuMake_SubBase[(int)MenuMake.MakeSubMenu.Num]);
+		MenuMake_Common common = Wiring.Child(go, "Common").AddComponent<MenuMake_Common>();
+		Wiring.Set(common, "m_icon_bg", new GameObject[4]);
+		Wiring.Set(common, "m_icon", new UISprite[4]);
+		Wiring.Set(common, "m_level_label", new UILabel[4]);
+		Wiring.Set(common, "m_level_num", new UILabel[4]);
+		Wiring.Set(menu, "m_common", Prefab.Fill(common, 2));
+		Prefab.Fill(menu, 2);
+		go.SetActive(true);
+		EngineLoop.Step();
+		go.SetActive(false);
+		return menu;
+	}
+
 	// Crafting against the stand-in server: the make menu's recipe list names the recipe, and the
 	// run that succeeds sends its product; the puzzle's end then puts the made item in the bag
-	// (its own two steps, which the end's result windows wrap, are called here).
+	// (its own two steps, which the end's result windows wrap, are called here), and its end step
+	// saves, hands back to the make menu and closes the puzzle.
 	[Fact]
 	public void RecipeFromTheServersListIsMadeIntoTheBag()
 	{
@@ -235,6 +259,19 @@ public class GatherCraftTests
 			Assert.True(sent.Value);
 			Wiring.Call(pzl, "UpdateInventoryOnSuccess", product);
 			Assert.Equal(before + 1, PlayDataManager.InventoryStatus.GetItemNum(TARGET));
+
+			MenuMake menu = Menu();
+			pzl.MenuMake = menu;
+			GameObject root = pzl.transform.root.gameObject;
+			SaveData.EnableSave();
+			SaveData.Clear(SaveData.SaveType.Common);
+			pzl.EndMakePuzzle(PuzzleManager.Result.Success);
+			Assert.True(NetScene.RunUntil(() => root == null));
+			Assert.True(menu.gameObject.activeSelf);
+			Assert.Equal(PlayDataManager.SAVE_VERSION, SaveData.LoadValueString("[SaveVersion]"));
+			SaveData.Clear(SaveData.SaveType.Common, true);  // later tests start with no game saved
+			UILabel cp = Wiring.Get<UILabel>(Wiring.Get<MenuMake_Common>(menu, "m_common"), "m_cp_cur");
+			Assert.True(NetScene.RunUntil(() => cp.text == PlayDataManager.PlayerData.PlayerStatus.MaxCp.ToString()));
 		}
 	}
 
