@@ -433,11 +433,11 @@ public partial class BattleManager : MonoBehaviour
 
 		public BonusDropItem encount_bonus_drop;
 
-		private Crypt.cbyte c_btl_type = new Crypt.cbyte();
+		private Crypt.cbyte c_btl_type = new Crypt.cbyte(0);
 
-		private Crypt.cbyte c_enemy_type = new Crypt.cbyte();
+		private Crypt.cbyte c_enemy_type = new Crypt.cbyte(0);
 
-		private Crypt.cuint c_btl_attr = new Crypt.cuint();
+		private Crypt.cuint c_btl_attr = new Crypt.cuint(0);
 
 		private Crypt.culong c_encount_id = new Crypt.culong();
 

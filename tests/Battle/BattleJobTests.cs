@@ -108,6 +108,8 @@ public class BattleJobTests
 				Assert.Equal(400, fighters[0].MaxHp);               // the job table's HP
 				Assert.Equal(100, fighters[0].Hp);
 				Assert.Equal(500, fighters[3].MaxHp);               // the enemy table's HP
+				Assert.Equal(BattleManager.BTL_TYPE.NORMAL, BattleManager.GetBattleType());   // an ordinary battle, no attributes
+				Assert.Equal(0u, BattleManager.GetBattleAttr());
 
 				MenuBattleMedalTable table = Object.FindObjectOfType<MenuBattleMedalTable>();
 				var hits = new List<int>();
@@ -146,7 +148,8 @@ public class BattleJobTests
 						icon.SendMessage("OnButtonClick", icon.gameObject);
 					}
 					foreach (MenuCommonButton button in Object.FindObjectsOfType<MenuCommonButton>()) {
-						if (button.MethodName == "OnThrowButtonClick") {
+						// tapped once the dice wait for the last one, as the button shows only then
+						if (button.MethodName == "OnThrowButtonClick" && button.Object.GetComponent<DropDiceManager>().State == DropDiceManager.DropDiceState.ThrowLastDice) {
 							button.SendMessage("OnClick");
 						}
 					}
@@ -167,7 +170,9 @@ public class BattleJobTests
 					return PlayDataManager.PlayerData.Money != money;
 				}, 1800));
 				Assert.Equal(300, PlayDataManager.PlayerData.PartyStatus[0].NowHp);
-				Assert.True(BattleManager.GetBtlResultMoney() > 0);
+				uint[] thrown = Object.FindObjectOfType<DropDiceManager>().SpotArray;
+				Assert.Equal(thrown, Wiring.Get<uint[]>(battle, "m_dropDiceSpots"));   // the dice sent to the server
+				Assert.Equal((int)(thrown[0] + thrown[1] + thrown[2]) * 1, BattleManager.GetBtlResultMoney());   // times the gold boost, 1
 				Assert.Equal(money + BattleManager.GetBtlResultMoney(), PlayDataManager.PlayerData.Money);
 				Assert.Empty(errors);
 			} finally {
