@@ -590,6 +590,8 @@ namespace GameServer
 		/// </summary>
 		JsonData Shop(string _key, JsonData _args, JsonData _gameData)
 		{
+			JsonData gold = GetPath(_gameData, "gold");
+			int held = gold != null && gold.IsInt ? (int)gold : 0;
 			if (_key == "sell_item") {
 				JsonData sold = Has(_args, "items") ? _args["items"] : null;
 				if (!Has(sold, "consumption") || !sold["consumption"].IsObject || Has(sold, "equipment")) {
@@ -604,8 +606,7 @@ namespace GameServer
 					}
 					paid += (long)(int)price * (int)sold["consumption"][code];
 				}
-				JsonData had = GetPath(_gameData, "gold");
-				_gameData["gold"] = (int)((had != null && had.IsInt ? (int)had : 0) + paid);
+				_gameData["gold"] = (int)(held + paid);
 				return new JsonData("OK");
 			}
 			if (_args == null || !Has(_args, "shop_cd") || _args["shop_cd"] == null) {
@@ -635,8 +636,6 @@ namespace GameServer
 				}
 				total += (long)(int)sold["price"] * (Has(item, "num") && item["num"].IsInt ? (int)item["num"] : 1);
 			}
-			JsonData gold = GetPath(_gameData, "gold");
-			int held = gold != null && gold.IsInt ? (int)gold : 0;
 			if (held < total) {
 				return new JsonData(ShopNotEnoughMoney);
 			}
