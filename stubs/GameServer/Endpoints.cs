@@ -14,7 +14,7 @@ using LitJson;
 
 namespace GameServer
 {
-	public class Endpoints
+	public partial class Endpoints
 	{
 		// Texts of the client's NetErrorCode table: the client matches a string result against it.
 		const string InvalidArgs = "引数の形式が不正です";
@@ -529,7 +529,8 @@ namespace GameServer
 		/// <summary>
 		/// The store's "recipes" holds each recipe under its code, in the shape product answers it:
 		/// {"7001":{"result_item":[{"equip_cd":..,"id":..}] or {"id":..},"remain_materials":{..}}}.
-		/// recipe_list gives every stored recipe's code; product gives the recipe's document and
+		/// recipe_list gives every stored recipe's code; product gives the recipe's document (made
+		/// equipment held, its "id" the new own id) and
 		/// product_fail and composit_fail nothing of it, each with the GameData production_job as
 		/// held. product_roulette answers the store's "roulettes" entry of the item to be made,
 		/// {"effect_type":[..],"effect_num":[..],"percentage":[..]}.
@@ -557,6 +558,14 @@ namespace GameServer
 						return Error(InvalidArgs, "recipe_cd " + code);
 					}
 					JsonData result = _call.EndsWith("/product") ? Clone(recipes[cd.ToString()]) : Obj();
+					// Made equipment is held under a new own id, the id the answer hands the client.
+					JsonData made = Has(result, "result_item") && result["result_item"].IsArray ? result["result_item"] : Arr();
+					foreach (JsonData item in made) {
+						long equip_cd;
+						if (Has(item, "equip_cd") && long.TryParse(item["equip_cd"].ToString(), out equip_cd) && IsEquipment(equip_cd)) {
+							item["id"] = HoldEquipment(_gameData, (int)equip_cd)["id"];
+						}
+					}
 					JsonData job = GetPath(_gameData, "production_job");
 					result["production_job"] = job != null ? Clone(job) : Obj();
 					return result;
@@ -585,8 +594,10 @@ namespace GameServer
 		/// [{"item_cd":20100010,"price":30}]. shop_menu answers it as held;
 		/// buy_item ({"shop_cd":"..","items":[{"type":..,"id":"020100010","num":2}]}) takes price
 		/// times count of each item off the player's gold, refusing a shortage. Sell prices are held
-		/// under "sell_prices", by item_cd: sell_item ({"items":{"consumption":{"020100010":1}}})
-		/// adds price times count of each item to the player's gold, refusing an item with no price.
+		/// under "sell_prices", by item_cd: sell_item ({"items":{"consumption":{"020100010":1},
+		/// "equipment":["<own id>"]}}) adds price times count of each item to the player's gold,
+		/// refusing an item with no price or equipment the player doesn't hold. Bought equipment is
+		/// held, one piece a count, and sold equipment no longer (see Equipment.cs).
 		/// </summary>
 		JsonData Shop(string _key, JsonData _args, JsonData _gameData)
 		{
@@ -594,17 +605,32 @@ namespace GameServer
 			int held = gold != null && gold.IsInt ? (int)gold : 0;
 			if (_key == "sell_item") {
 				JsonData sold = Has(_args, "items") ? _args["items"] : null;
-				if (!Has(sold, "consumption") || !sold["consumption"].IsObject || Has(sold, "equipment")) {
+				JsonData consumption = Has(sold, "consumption") ? sold["consumption"] : Obj();
+				JsonData equipment = Has(sold, "equipment") ? sold["equipment"] : Arr();
+				if (sold == null || !consumption.IsObject || !equipment.IsArray || consumption.Count + equipment.Count == 0) {
 					return Error(InvalidArgs, "items");
 				}
 				long paid = 0;
-				foreach (string code in sold["consumption"].Keys) {
+				foreach (string code in consumption.Keys) {
 					int id;
 					JsonData price = int.TryParse(code, out id) ? GetPath(m_store, "sell_prices." + id) : null;
-					if (price == null || !price.IsInt || !sold["consumption"][code].IsInt) {
+					if (price == null || !price.IsInt || !consumption[code].IsInt) {
 						return Error(InvalidArgs, "item " + code);
 					}
-					paid += (long)(int)price * (int)sold["consumption"][code];
+					paid += (long)(int)price * (int)consumption[code];
+				}
+				var taken = new List<string>();
+				foreach (JsonData own in equipment) {
+					JsonData piece = own.IsString && !taken.Contains((string)own) ? HeldEquipment(_gameData, (string)own) : null;
+					JsonData price = piece != null ? GetPath(m_store, "sell_prices." + piece["equip_cd"]) : null;
+					if (price == null || !price.IsInt) {
+						return Error(InvalidArgs, "equipment " + own);
+					}
+					taken.Add((string)own);
+					paid += (int)price;
+				}
+				foreach (string own in taken) {
+					TakeEquipment(_gameData, own);
 				}
 				_gameData["gold"] = (int)(held + paid);
 				return new JsonData("OK");
@@ -640,6 +666,12 @@ namespace GameServer
 				return new JsonData(ShopNotEnoughMoney);
 			}
 			_gameData["gold"] = (int)(held - total);
+			foreach (JsonData item in _args["items"]) {
+				int id = int.Parse(Str(item, "id"));
+				for (int i = IsEquipment(id) ? (Has(item, "num") && item["num"].IsInt ? (int)item["num"] : 1) : 0; i > 0; i--) {
+					HoldEquipment(_gameData, id);
+				}
+			}
 			return new JsonData("OK");
 		}
 

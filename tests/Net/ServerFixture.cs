@@ -54,6 +54,19 @@ public sealed class ServerFixture : IDisposable
 		Server.Start();
 	}
 
+	/// <summary>What the server's store holds at the dotted _path, as it saved it after the last call; null if nothing.</summary>
+	public JsonData Held(string _path)
+	{
+		JsonData at = JsonMapper.ToObject(File.ReadAllText(m_store));
+		foreach (string part in _path.Split('.')) {
+			if (at == null || !at.IsObject || !at.Keys.Contains(part)) {
+				return null;
+			}
+			at = at[part];
+		}
+		return at;
+	}
+
 	public void Dispose()
 	{
 		Server.Stop();

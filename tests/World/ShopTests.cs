@@ -10,6 +10,7 @@ public class ShopTests
 {
 	const int PIECE = 60300051;     // the memory piece the piece shop takes as currency
 	const int HERB = 20100010;      // a consumable
+	const int HELM = 50100001;      // armour: the server's to hand out
 
 	static GDSShopConfig LoadShop(int _currency_type, int _currency_param)
 	{
@@ -20,9 +21,10 @@ public class ShopTests
 			new object[] { "SHOP_INFO_CURRENCY_LIST_BEG" },
 			new object[] { "SHOP_INFO_CURRENCY", 0, 0 },
 			new object[] { "SHOP_INFO_CURRENCY", _currency_type, _currency_param },
-			new object[] { "SHOP_INFO_ITEM_LIST_BEG", 2 },
+			new object[] { "SHOP_INFO_ITEM_LIST_BEG", 3 },
 			new object[] { "SHOP_INFO_ITEM", 1001, 0, 0, 0, 30 },
-			new object[] { "SHOP_INFO_ITEM", HERB, 5, 2001, 1, 120 }));
+			new object[] { "SHOP_INFO_ITEM", HERB, 5, 2001, 1, 120 },
+			new object[] { "SHOP_INFO_ITEM", HELM, 1, 0, 0, 50 }));
 		return shop;
 	}
 
@@ -38,9 +40,9 @@ public class ShopTests
 
 		var lineup = new ShopLineup();
 		Run(lineup.Build((uint)MenuDefs.eSHOP_ID.SHOP_PIECE));
-		Assert.Equal(2, lineup.GetItemListCount());
-		Assert.Equal(new uint[] { 1001, HERB }, System.Array.ConvertAll(lineup.ItemList, i => i.item_id));
-		Assert.Equal(new uint[] { 30, 120 }, System.Array.ConvertAll(lineup.ItemList, i => i.price));
+		Assert.Equal(3, lineup.GetItemListCount());
+		Assert.Equal(new uint[] { 1001, HERB, HELM }, System.Array.ConvertAll(lineup.ItemList, i => i.item_id));
+		Assert.Equal(new uint[] { 30, 120, 50 }, System.Array.ConvertAll(lineup.ItemList, i => i.price));
 		Assert.Same(shop.Currency, lineup.Currency);
 
 		// paying in an item makes it an exchange for that item
@@ -54,13 +56,16 @@ public class ShopTests
 		using (ServerFixture server = new ServerFixture()) {
 			TitleScreenTests.OpenScene(server);
 			uint shop_id = GDSShopConfig.GetShopId(10302010, 2);
-			server.Keep("shops." + shop_id, "[{\"item_cd\":" + HERB + ",\"price\":120}]");
-			server.Keep("sell_prices", "{\"" + HERB + "\":45}");
+			server.Keep("shops." + shop_id, "[{\"item_cd\":" + HERB + ",\"price\":120},{\"item_cd\":" + HELM + ",\"price\":50}]");
+			server.Keep("sell_prices", "{\"" + HERB + "\":45,\"" + HELM + "\":20}");
 			GDSShopConfig shop = LoadShop(0, 0);
 			shop.ShopID = shop_id;
 			GameDataManager.ItemConfig.Build(ParamBin.Make(
 				new object[] { "ITEM_CONSUME_LIST_BEG", 1 },
-				new object[] { "ITEM_CONSUME", HERB, "name_herb", "desc_herb", 1, 99, 99, 0, 0, 10, 5, 1, 0 }));
+				new object[] { "ITEM_CONSUME", HERB, "name_herb", "desc_herb", 1, 99, 99, 0, 0, 10, 5, 1, 0 },
+				new object[] { "ITEM_EQUIP_LIST_BEG", 1 },
+				new object[] { "ITEM_EQUIP", HELM, "name_helm", "desc_helm", 1, 1, 1, 0, 0, 50, 20, 1,
+					"helm", 0, 0, 0, 0, 0, 7, 0, 0, 10, 0, 0, 0, 0, 0, 0 }));
 			CommonAction.RequestParam_common_update_field gold = new CommonAction.RequestParam_common_update_field();
 			gold.update_field = "gold";
 			gold.value = 300;
@@ -69,7 +74,7 @@ public class ShopTests
 			var lineup = new ShopLineup();
 			IEnumerator build = lineup.Build(shop_id);
 			Assert.True(NetScene.RunUntil(() => !build.MoveNext()));
-			Assert.Equal(new uint[] { HERB }, System.Array.ConvertAll(lineup.ItemList, i => i.item_id));
+			Assert.Equal(new uint[] { HERB, HELM }, System.Array.ConvertAll(lineup.ItemList, i => i.item_id));
 
 			IEnumerator buy = MenuGameDataUtil.ShopBuyCoroutine(HERB, 2, 240, lineup.Currency, 0);
 			Assert.True(NetScene.RunUntil(() => !buy.MoveNext()));
@@ -86,6 +91,22 @@ public class ShopTests
 			Assert.True(NetScene.RunUntil(() => !sell.MoveNext()));
 			Assert.Equal(105, PlayDataManager.PlayerData.Money);
 			Assert.Equal(1u, PlayDataManager.InventoryStatus.GetItemNum(HERB));
+
+			// bought armour comes from the server, in the bag under the own id the server holds it by
+			buy = MenuGameDataUtil.ShopBuyCoroutine(HELM, 1, 50, lineup.Currency, 0);
+			Assert.True(NetScene.RunUntil(() => !buy.MoveNext()));
+			Assert.Equal(55, PlayDataManager.PlayerData.Money);
+			INVENTORY_HANDLE[] helm = PlayDataManager.InventoryStatus.SearchHandle(HELM);
+			Assert.Single(helm);
+			LitJson.JsonData held = server.Held("players." + libgss.Network.instance.playerId + ".data.GameData.common_item.pouch.equipment");
+			Assert.Equal(1, held.Count);
+			Assert.Equal((string)held[0]["id"], PlayDataManager.InventoryStatus.GetEquipData(helm[0]).srv_id);
+
+			sell = MenuGameDataUtil.ShopSellCoroutine(helm[0], 1, 20);
+			Assert.True(NetScene.RunUntil(() => !sell.MoveNext()));
+			Assert.Equal(75, PlayDataManager.PlayerData.Money);
+			Assert.Equal(0u, PlayDataManager.InventoryStatus.GetItemNum(HELM));
+			Assert.Equal(0, server.Held("players." + libgss.Network.instance.playerId + ".data.GameData.common_item.pouch.equipment").Count);
 		}
 	}
 
