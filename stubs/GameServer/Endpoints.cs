@@ -532,7 +532,11 @@ namespace GameServer
 		/// recipe_list gives every stored recipe's code; product gives the recipe's document (made
 		/// equipment held, its "id" the new own id) and
 		/// product_fail and composit_fail nothing of it, each with the GameData production_job as
-		/// held. product_roulette answers the store's "roulettes" entry of the item to be made,
+		/// held. composit ({"base_equip_id":..,"add_equip_id":..}, own ids of two held pieces)
+		/// drops the added piece and answers the base one as held ("base_equip": equip_cd, id,
+		/// plus, bp, effects; plus and bp 0 and no effects where it holds none) with the
+		/// production_job. product_roulette answers the store's "roulettes" entry of the item to
+		/// be made, composit_roulette ({"equip_id":..}) that of the held piece's equip_cd:
 		/// {"effect_type":[..],"effect_num":[..],"percentage":[..]}.
 		/// </summary>
 		JsonData Production(JsonData _gameData, string _call, JsonData _args)
@@ -576,9 +580,29 @@ namespace GameServer
 					result["production_job"] = job != null ? Clone(job) : Obj();
 					return result;
 				}
-			case "ProductionRubyStoredScript/product_roulette": {
-					// The item's code comes nine digits with leading zeros.
-					string code = Str(_args, "equip_cd");
+			case "ProductionRubyStoredScript/composit": {
+					JsonData held = HeldEquipment(_gameData, Str(_args, "base_equip_id"));
+					string add = Str(_args, "add_equip_id");
+					if (held == null || add == Str(held, "id") || HeldEquipment(_gameData, add) == null) {
+						return Error(InvalidArgs, "base_equip_id and add_equip_id");
+					}
+					TakeEquipment(_gameData, add);
+					var result = Obj();
+					result["base_equip"] = Clone(held);
+					foreach (string key in new[] { "plus", "bp", "effects" }) {
+						if (!Has(held, key)) {
+							result["base_equip"][key] = key == "effects" ? Arr() : new JsonData(0);
+						}
+					}
+					JsonData job = GetPath(_gameData, "production_job");
+					result["production_job"] = job != null ? Clone(job) : Obj();
+					return result;
+				}
+			case "ProductionRubyStoredScript/product_roulette":
+			case "ProductionRubyStoredScript/composit_roulette": {
+					// The item's code comes nine digits with leading zeros; a held piece's is its equip_cd.
+					JsonData piece = _call.EndsWith("/composit_roulette") ? HeldEquipment(_gameData, Str(_args, "equip_id")) : null;
+					string code = piece != null ? piece["equip_cd"].ToString() : Str(_args, "equip_cd");
 					int cd;
 					if (code == null || !int.TryParse(code, out cd) || !Has(m_store, "roulettes") || !Has(m_store["roulettes"], cd.ToString())) {
 						return Error(InvalidArgs, "equip_cd " + code);

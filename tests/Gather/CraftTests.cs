@@ -28,11 +28,10 @@ public class GatherCraftTests
 	}
 
 	/// <summary>
-	/// The puzzle screen with its gauges, combo counter and panel layers, and the board's 49 panels
-	/// made from the panel prefab as the screen's start does. Its loading start waits on effect
-	/// resources that are not there, so the board is driven directly.
+	/// The puzzle screen on _root with its gauges, combo counter and panel layers. Its loading
+	/// start waits on effect resources that are not there, so the board is driven directly.
 	/// </summary>
-	static PuzzleManager Puzzle(MenuMake.UseItemInfo[] _use, int _use_num, uint _target)
+	static PuzzleManager Screen(GameObject _root)
 	{
 		if (GameDataManager.Instance == null) {
 			new GameDataManager();
@@ -42,25 +41,24 @@ public class GatherCraftTests
 		}
 		// The player has 500 CP for the run.
 		PlayDataManager.PlayerData.PlayerStatus.BaseCreateStatus[(int)GDSCharaParam.CREATE_STATUS.CP] = 500;
-		GameObject root = new GameObject("Puzzle");
-		root.SetActive(false);
+		_root.SetActive(false);
 		new GameObject("Effects").AddComponent<EffectManager>();
-		PuzzleManager pzl = root.AddComponent<PuzzleManager>();
-		GameObject panels_m = Wiring.Child(root, "Panels_M");
-		PuzzleCombo combo = Widget<PuzzleCombo>(root, "Combo");
+		PuzzleManager pzl = _root.AddComponent<PuzzleManager>();
+		GameObject panels_m = Wiring.Child(_root, "Panels_M");
+		PuzzleCombo combo = Widget<PuzzleCombo>(_root, "Combo");
 		Wiring.Set(combo, "m_puzzle_manager", pzl);
 		foreach (string name in new[] { "QUALITY_GAUGE", "QUALITY_GAUGE2" }) {
-			Wiring.Set(pzl, name, Widget<UISprite>(root, name));
+			Wiring.Set(pzl, name, Widget<UISprite>(_root, name));
 		}
 		foreach (string name in new[] { "CLR_TWEEN_CP_NUM", "CLR_TWEEN_CP_BAR", "CLR_TWEEN_TIME", "CLR_TWEEN_PUZZLE_WIN", "CLR_TWEEN_QUALITY_GAUGE", "CLR_TWEEN_QUALITY_GAUGE2" }) {
-			GameObject tinted = Wiring.Child(root, name);
+			GameObject tinted = Wiring.Child(_root, name);
 			tinted.AddComponent<UISprite>();
 			Wiring.Set(pzl, name, tinted.AddComponent<TweenColor>());
 		}
-		Wiring.Set(pzl, "CP_GAUGE", Widget<UISlider>(root, "CP_GAUGE"));
-		Wiring.Set(pzl, "CP_NUM", Widget<UILabelGradation>(root, "CP_NUM"));
-		Wiring.Set(pzl, "LIMIT_COUNT", Widget<UILabelGradation>(root, "LIMIT_COUNT"));
-		UITextureMultiScroll making_gauge = Widget<UITextureMultiScroll>(root, "MAKING_ICON_GAUGE");
+		Wiring.Set(pzl, "CP_GAUGE", Widget<UISlider>(_root, "CP_GAUGE"));
+		Wiring.Set(pzl, "CP_NUM", Widget<UILabelGradation>(_root, "CP_NUM"));
+		Wiring.Set(pzl, "LIMIT_COUNT", Widget<UILabelGradation>(_root, "LIMIT_COUNT"));
+		UITextureMultiScroll making_gauge = Widget<UITextureMultiScroll>(_root, "MAKING_ICON_GAUGE");
 		making_gauge.mainTexture = new Texture2D(64, 64);
 		Wiring.Set(making_gauge, "m_TextureAdd", new Texture2D(64, 64));
 		Wiring.Set(pzl, "MAKING_ICON_GAUGE", making_gauge);
@@ -68,20 +66,32 @@ public class GatherCraftTests
 		Wiring.Set(pzl, "MATERIAL_REST_NUM", new UILabelGradation[3]);
 		Wiring.Set(pzl, "OBJ_COMBO", combo);
 		Wiring.Set(pzl, "OBJ_PANELS_M", panels_m);
-		Wiring.Set(pzl, "OBJ_PANELS_F", Wiring.Child(root, "Panels_F"));
-		Wiring.Set(pzl, "OBJ_MAKING", Wiring.Child(root, "Making"));
-		Wiring.Set(pzl, "ATLAS_NORMAL", Widget<UIAtlas>(root, "Atlas"));
-		Wiring.Set(pzl, "ATLAS_NORMAL_COMP", Widget<UIAtlas>(root, "AtlasComp"));
-		Wiring.Set(pzl, "ICON_MANAGER", Widget<TextureMergeSystem>(root, "Icons"));
-		root.SetActive(true);
+		Wiring.Set(pzl, "OBJ_PANELS_F", Wiring.Child(_root, "Panels_F"));
+		Wiring.Set(pzl, "OBJ_MAKING", Wiring.Child(_root, "Making"));
+		Wiring.Set(pzl, "ATLAS_NORMAL", Widget<UIAtlas>(_root, "Atlas"));
+		Wiring.Set(pzl, "ATLAS_NORMAL_COMP", Widget<UIAtlas>(_root, "AtlasComp"));
+		Wiring.Set(pzl, "ICON_MANAGER", Widget<TextureMergeSystem>(_root, "Icons"));
+		_root.SetActive(true);
+		return pzl;
+	}
 
-		// As the material menu hands the run over: the make type, then the used items and target.
+	/// <summary>The screen with the run set up as the material menu hands it over: the make type, then the used items and target; and its board.</summary>
+	static PuzzleManager Puzzle(MenuMake.UseItemInfo[] _use, int _use_num, uint _target)
+	{
+		PuzzleManager pzl = Screen(new GameObject("Puzzle"));
 		pzl.PuzzleMakeType = PuzzleManager.MakeType.Smithy;
 		pzl.CreateMode = MenuMake.MakeSubMenu.Make;
 		pzl.RecipeID = RECIPE;
 		pzl.CpConsume = 10;
 		pzl.Setup(_use, _use_num, _target, 0, 0);
+		Board(pzl);
+		return pzl;
+	}
 
+	/// <summary>The board's 49 panels made from the panel prefab as the screen's start does.</summary>
+	static void Board(PuzzleManager _pzl)
+	{
+		GameObject root = _pzl.gameObject, panels_m = Wiring.Get<GameObject>(_pzl, "OBJ_PANELS_M");
 		GameObject prefab = new GameObject("Panel");
 		prefab.SetActive(false);
 		prefab.AddComponent<UISprite>();
@@ -95,8 +105,8 @@ public class GatherCraftTests
 			star[i] = Wiring.Child(stars, "Star" + i);
 			star[i].SetActive(false);
 		}
-		Wiring.Set(pzl, "m_eff_material", star);
-		Wiring.Set(pzl, "m_atlas_item_mtr", new UIAtlas[3]);
+		Wiring.Set(_pzl, "m_eff_material", star);
+		Wiring.Set(_pzl, "m_atlas_item_mtr", new UIAtlas[3]);
 		PuzzlePanel[] panel = new PuzzlePanel[PuzzleManager.PANEL_NUM];
 		PuzzleEffectDisappear[] disappear = new PuzzleEffectDisappear[PuzzleManager.PANEL_NUM];
 		for (int i = 0; i < PuzzleManager.PANEL_NUM; i++) {
@@ -105,15 +115,14 @@ public class GatherCraftTests
 			disappear[i] = eff.AddComponent<PuzzleEffectDisappear>();
 			Wiring.Set(disappear[i], "m_sprite_panel", Widget<UISprite>(eff, "sprite"));
 			Wiring.Set(disappear[i], "m_obj_panel", Wiring.Child(eff, "panel"));
-			disappear[i].Setup(i, root, Wiring.Get<UIAtlas>(pzl, "ATLAS_NORMAL"));
+			disappear[i].Setup(i, root, Wiring.Get<UIAtlas>(_pzl, "ATLAS_NORMAL"));
 			GameObject obj = Object.Instantiate(prefab) as GameObject;
 			obj.SetActive(true);
 			panel[i] = obj.GetComponent<PuzzlePanel>();
-			panel[i].Setup(i, pzl, panels_m, disappear[i], Wiring.Get<UIAtlas>(pzl, "ATLAS_NORMAL"));
+			panel[i].Setup(i, _pzl, panels_m, disappear[i], Wiring.Get<UIAtlas>(_pzl, "ATLAS_NORMAL"));
 		}
-		Wiring.Set(pzl, "m_panel", panel);
-		Wiring.Set(pzl, "m_disappear_effect", disappear);
-		return pzl;
+		Wiring.Set(_pzl, "m_panel", panel);
+		Wiring.Set(_pzl, "m_disappear_effect", disappear);
 	}
 
 	static string State(PuzzleManager _pzl)
@@ -176,19 +185,23 @@ public class GatherCraftTests
 		use[1].m_item_id = WOOD;
 		use[0].m_material_use_num = new[] { 2, 0, 0 };
 		use[1].m_material_use_num = new[] { 1, 0, 0 };
-		PuzzleManager pzl = Puzzle(use, 2, TARGET);
-		PuzzlePanel[] panel = Wiring.Get<PuzzlePanel[]>(pzl, "m_panel");
+		return Idle(Puzzle(use, 2, TARGET), _materials_collected, _quality);
+	}
+
+	/// <summary>The run left idle, with every material's panels collected or not.</summary>
+	static PuzzleManager Idle(PuzzleManager _pzl, bool _materials_collected, int _quality)
+	{
+		PuzzlePanel[] panel = Wiring.Get<PuzzlePanel[]>(_pzl, "m_panel");
 		for (int i = 0; i < PuzzleManager.PANEL_NUM; i++) {
 			panel[i].m_clr_type = (sbyte)((i % 7 + 2 * (i / 7)) % 5);
 		}
-		if (_materials_collected) {
-			PuzzleManager.MATERIAL_INFO[] info = Wiring.Get<PuzzleManager.MATERIAL_INFO[]>(pzl, "m_material_info");
-			info[0].m_rest = info[0].m_stock = 0;
-			info[1].m_rest = info[1].m_stock = 0;
+		PuzzleManager.MATERIAL_INFO[] info = Wiring.Get<PuzzleManager.MATERIAL_INFO[]>(_pzl, "m_material_info");
+		for (int i = 0; _materials_collected && i < info.Length; i++) {
+			info[i].m_rest = info[i].m_stock = 0;
 		}
-		pzl.AddScore(_quality);
-		Wiring.Set(pzl, "m_state", PuzzleManager.PZL_STATE.FREE);
-		return pzl;
+		_pzl.AddScore(_quality);
+		Wiring.Set(_pzl, "m_state", PuzzleManager.PZL_STATE.FREE);
+		return _pzl;
 	}
 
 	[Fact]
@@ -213,6 +226,7 @@ public class GatherCraftTests
 		MenuMake menu = go.AddComponent<MenuMake>();
 		Wiring.Set(menu, "m_root", new MenuMake_SubBase[(int)MenuMake.MakeSubMenu.Num]);
 		MenuMake_Common common = Wiring.Child(go, "Common").AddComponent<MenuMake_Common>();
+		Wiring.Set(common, "m_title", new GameObject[(int)MenuMake.MakeSubMenu.Num]);
 		Wiring.Set(common, "m_icon_bg", new GameObject[4]);
 		Wiring.Set(common, "m_icon", new UISprite[4]);
 		Wiring.Set(common, "m_level_label", new UILabel[4]);
@@ -272,6 +286,92 @@ public class GatherCraftTests
 			SaveData.Clear(SaveData.SaveType.Common, true);  // later tests start with no game saved
 			UILabel cp = Wiring.Get<UILabel>(Wiring.Get<MenuMake_Common>(menu, "m_common"), "m_cp_cur");
 			Assert.True(NetScene.RunUntil(() => cp.text == PlayDataManager.PlayerData.PlayerStatus.MaxCp.ToString()));
+		}
+	}
+
+	// Composition (and inheritance) against the stand-in server: the make menu's composition page
+	// starts the puzzle on two swords the server holds and a powder, and the run that succeeds
+	// (great, so the sword's bonus roulette is asked for first) sends the composition; its end
+	// steps are called as for a recipe above. The added sword and the powder leave the bag and
+	// the added sword the server's list; the base sword stays under its own id.
+	[Theory]
+	[InlineData(MenuMake.MakeSubMenu.Compo)]
+	[InlineData(MenuMake.MakeSubMenu.Marge)]
+	public void ComposingHeldWeaponsTakesTheAddedOneAndThePowder(MenuMake.MakeSubMenu _sub)
+	{
+		const uint SWORD = 40300123, POWDER = 30600011;
+		using (ServerFixture server = new ServerFixture()) {
+			EngineLoop.Reset();
+			NetScene.Login(server.Url);
+			NetScene.Tasks();
+			string held = "players." + libgss.Network.instance.playerId + ".data.GameData.common_item.pouch.equipment";
+			string[] ids = { System.Guid.NewGuid().ToString(), System.Guid.NewGuid().ToString() };    // the base and the added sword
+			server.Keep(held, "[{\"equip_cd\":" + SWORD + ",\"id\":\"" + ids[0] + "\"},{\"equip_cd\":" + SWORD + ",\"id\":\"" + ids[1] + "\"}]");
+			server.Keep("roulettes." + SWORD, "{\"effect_type\":[3],\"effect_num\":[5],\"percentage\":[100]}");
+			new GameObject("SaveData").AddComponent<SaveData>();
+			SaveData.SetSaveImpl(new SaveValuePlayerPrefsPreview(), true);
+			PlayDataManager.DeleteInstance();     // a fresh bag
+			GameObject shelf = new GameObject("Shelf");
+			shelf.SetActive(false);
+			Screen(Prefab.Loaded(shelf, "MainMenuMakePuzzle"));    // the puzzle screen the make menu loads
+			GameDataManager.ItemConfig.Build(ParamBin.Make(
+				new object[] { "ITEM_CONSUME_LIST_BEG", 1 },
+				new object[] { "ITEM_CONSUME", (int)POWDER, "name_powder", "desc_powder", 1, 99, 99, 0, 0, 100, 50, 1, 0 },
+				new object[] { "ITEM_EQUIP_LIST_BEG", 1 },
+				new object[] { "ITEM_EQUIP", (int)SWORD, "name_sword", "desc_sword", 1, 99, 1, 1, 0, 100, 50, 1,
+					"sword", 0, 7, 0, 0, 0, 0, 0, 0, 100, 0, 0, 0, 0, 0, 0 },
+				new object[] { "ITEM_EQUIP_EFFECT", 2, (int)PuzzleManager.MakeType.Smithy, 0, 0, 0, 0 }));
+
+			// The page holds the chosen swords by their own ids, and the powder as it sets it up.
+			MenuMake.UseItemInfo[] use = new MenuMake.UseItemInfo[3];
+			for (int i = 0; i < 2; i++) {
+				use[i].m_equip_data = PlayDataManager.InventoryStatus.GetEquipData(PlayDataManager.InventoryStatus.AddItem(SWORD)[0]);
+				use[i].m_item_id = SWORD;
+				use[i].m_srv_id = use[i].m_equip_data.srv_id = ids[i];
+			}
+			PlayDataManager.InventoryStatus.AddItem(POWDER);
+			use[2].m_item_id = POWDER;
+			use[2].m_material_use_num = new[] { 1, 0, 0 };
+			MenuMake menu = Menu();
+			menu.gameObject.SetActive(true);
+			menu.ChangeCommon((int)_sub);
+			MenuMake_Compo page = Prefab.Make<MenuMake_Compo>("MakeCompo");
+			Wiring.Set(page, "m_cur_menu", _sub);
+			Wiring.Set(page, "m_use_item_info", use);
+
+			// The puzzle start dialog's yes.
+			Wiring.Call(page, "ResumeMenu", null, null, null, new object[] { "PuzzleStart", true });
+			PuzzleManager pzl = null;
+			Assert.True(NetScene.RunUntil(() => (pzl = Object.FindObjectOfType<PuzzleManager>()) != null));
+			Assert.Equal(_sub, pzl.CreateMode);
+			Board(pzl);
+			Idle(pzl, true, 120000).m_time_cur = 0f;
+			EngineLoop.Step();
+			Assert.Equal("END_SUCCESS", State(pzl));
+
+			ProductionStoredAction.RouletteInfo? roulette = null;
+			System.Action<bool, ProductionStoredAction.RouletteInfo> on_roulette = (ok, info) => roulette = info;
+			pzl.StartCoroutine((System.Collections.IEnumerator)Wiring.Call(pzl, "ReceiveRoulette", on_roulette));
+			Assert.True(NetScene.RunUntil(() => roulette != null));
+			Assert.Equal(new[] { 3 }, roulette.Value.effect_type);
+			bool? sent = null;
+			object answer = null;
+			System.Action<bool, object> on_end = (ok, res) => { sent = ok; answer = res; };
+			pzl.StartCoroutine((System.Collections.IEnumerator)Wiring.Call(pzl, "SendSuccess", ProductionStoredAction.Roulette.None, on_end));
+			Assert.True(NetScene.RunUntil(() => sent != null));
+			Assert.True(sent.Value);
+			Wiring.Call(pzl, "UpdateInventoryOnSuccess", answer);
+			GameObject root = pzl.transform.root.gameObject;
+			pzl.EndMakePuzzle(PuzzleManager.Result.Success);
+			Assert.True(NetScene.RunUntil(() => root == null));
+
+			Assert.Equal(0u, PlayDataManager.InventoryStatus.GetItemNum(POWDER));
+			INVENTORY_HANDLE[] swords = PlayDataManager.InventoryStatus.SearchHandle(SWORD);
+			Assert.Single(swords);
+			Assert.Equal(ids[0], PlayDataManager.InventoryStatus.GetEquipData(swords[0]).srv_id);
+			LitJson.JsonData kept = server.Held(held);
+			Assert.Equal(1, kept.Count);
+			Assert.Equal(ids[0], (string)kept[0]["id"]);
 		}
 	}
 
