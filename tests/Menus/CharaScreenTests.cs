@@ -1,3 +1,5 @@
+using System.Collections;
+using UnityEngine;
 using Xunit;
 
 // The character screens (runes, equipment, status and the two companions) page with the arrows:
@@ -161,5 +163,65 @@ public class CharaScreenTests
 		Assert.False(player.RemovePartyMember(0));
 		Assert.Equal(3, player.PartyNum);
 		player.PartyNum = 1;
+	}
+
+	// Hiring: a bar NPC hired for its wage joins the party the Fellows sync rebuilds from the
+	// server, the wage taken off the gold read back; once hired, the hire window finds it there.
+	[Fact]
+	public void BarNpcHiredJoinsThePartyForItsWage()
+	{
+		using (ServerFixture server = new ServerFixture()) {
+			TitleScreenTests.OpenScene(server);
+			ItemUseTests.MakeCharacter();            // the player heads the party
+			string data = "players." + libgss.Network.instance.playerId + ".data.";
+			server.Keep(data + "BarNpcs", "[{\"player_id\":\"p2\",\"content\":{\"char_name\":\"Rin\",\"job\":\"warrior\",\"level\":5},\"equipment\":{}}]");
+			Net.CommonAction.RequestParam_common_update_field gold = new Net.CommonAction.RequestParam_common_update_field();
+			gold.update_field = "gold";
+			gold.value = 1000;
+			Assert.True(NetScene.Run(Net.ActionApi.CommonAction_common_update_field(gold)).success);
+			GameObject go = new GameObject("TownBar");
+			go.SetActive(false);                 // the bar's scene is not built here
+			int task = NetTask.Regist(Net.ActionApi.BarStored_pickup_npc(new Net.BarStoredAction.RequestParam_pickup_npc()));
+			Assert.True(NetScene.RunUntil(() => NetTask.IsDone(task)));
+			GDDCharaStatus rin = ((TownBar.NetReceiveCharaData[])Wiring.Call(go.AddComponent<TownBar>(), "BuildReceiveData", task))[0].m_status;
+			NetTask.Unregist(task);
+			int wage = rin.CalcHireMoney(false);
+			Assert.Equal(250, wage);             // 50 a level
+
+			bool hired = false;
+			IEnumerator hire = MenuGameDataUtil.AddPartyMember(rin, wage, x => hired = x);
+			Assert.True(NetScene.RunUntil(() => !hire.MoveNext()));
+			Assert.True(hired);
+			Assert.Equal(2, PlayDataManager.PlayerData.PartyNum);
+			Assert.Equal("p2", PlayDataManager.PlayerData.PartyStatus[1].PlayerID);
+			Assert.Equal(750, PlayDataManager.PlayerData.Money);
+			Assert.Equal(MenuCharaApproach.AddEnableType.AlreadyExist, MenuCharaApproach.GetEnableTypeS(wage, rin.CurJobLv, rin.PlayerID));
+		}
+	}
+
+	// Runes: learning one spends its skill chips on the server, from which the count is read back;
+	// one that costs more than is left is refused and spends nothing.
+	[Fact]
+	public void LearningARuneSpendsItsSkillChips()
+	{
+		using (ServerFixture server = new ServerFixture()) {
+			TitleScreenTests.OpenScene(server);
+			string job = "players." + libgss.Network.instance.playerId + ".data.GameData.battle_job";
+			server.Keep(job, "{\"skilltip\":10}");
+			server.Keep("rune_skilltips", "{\"80000901\":4,\"80000902\":7}");
+			bool learned = false;
+
+			IEnumerator learn = MenuGameDataUtil.SendRunLearnRune(80000901, x => learned = x);
+			Assert.True(NetScene.RunUntil(() => !learn.MoveNext()));
+			Assert.True(learned);
+			Assert.Equal(6, PlayDataManager.PlayerData.SkillChip);
+			Assert.Equal(6, (int)server.Held(job + ".skilltip"));
+
+			learn = MenuGameDataUtil.SendRunLearnRune(80000902, x => learned = x);
+			Assert.True(NetScene.RunUntil(() => !learn.MoveNext()));
+			Assert.False(learned);
+			Assert.Equal(6, PlayDataManager.PlayerData.SkillChip);
+			Assert.Equal(6, (int)server.Held(job + ".skilltip"));
+		}
 	}
 }

@@ -59,4 +59,42 @@ public class FriendTests
 		friend.HasNotReceive = true;
 		Assert.True(friend.HasNewCheck);
 	}
+
+	// Searching by invitation code finds the character holding it; the player's own code finds the
+	// player, and the menu says so.
+	[Fact]
+	public void SearchFindsTheCharacterOfACodeAndTheOwnCodeIsTheSelf()
+	{
+		using (ServerFixture server = new ServerFixture()) {
+			TitleScreenTests.OpenScene(server);
+			ItemUseTests.MakeCharacter();
+			server.Keep("players.p2", "{\"auth_token\":\"t2\",\"data\":{\"GameData\":{\"invitation_code\":\"100000009\","
+				+ "\"avatar_information\":{\"char_name\":\"Rin\"},\"content\":{\"level\":12,\"job\":\"warrior\"},\"bar_message\":\"Hi\"}}}");
+			GameDataManager.SystemText.Build(ParamBin.Make(new object[] { "TEXT_INFO", "friend_search_self", 0, "That is you" }));
+			GameObject shelf = new GameObject("Loaded");
+			shelf.SetActive(false);
+			Prefab.Fill(Prefab.Loaded(shelf, "MessageWindow").AddComponent<MenuMessageWindow>());
+			Prefab.Loaded(shelf, MenuMessageWindow.MENU_NAME_NEXT_ICON);
+			GameObject go = new GameObject("MenuFriend");
+			go.SetActive(false);                 // the menu's screen is not built here
+			MenuFriend menu = Prefab.Fill(go.AddComponent<MenuFriend>());
+			Wiring.Set(menu, "m_friend_max", 10);    // the status card's count, read as the menu opens
+
+			IEnumerator search = (IEnumerator)Wiring.Call(menu, "SearchPlayer", "100000009");
+			Assert.True(NetScene.RunUntil(() => !search.MoveNext()));
+			MenuFriend.FriendInfoSet found = Assert.Single(Wiring.Get<MenuFriend.FriendInfoSet[]>(menu, "m_friend_data_list"));
+			Assert.Equal("p2", found.m_info.player_id);
+			Assert.Equal("Rin", found.m_info.name);
+			Assert.Equal(12, found.m_info.level);
+			Assert.Equal(Net.ApiCommonData.JobType.Warrior, found.m_info.job);
+			Assert.Equal("Hi", found.m_info.bar_message);
+
+			Wiring.Get<UILabel>(menu, "m_label_input_code").text = PlayDataManager.PlayerData.InvitationCode;
+			Wiring.Call(menu, "OnClick_Search");
+			Coroutiner steps = Wiring.Get<Coroutiner>(menu, "m_coroutiner");
+			MenuMessageWindow shown = null;
+			Assert.True(NetScene.RunUntil(() => { steps.MoveNext(); return (shown = Object.FindObjectOfType<MenuMessageWindow>()) != null && shown.IsShow; }));
+			Assert.Equal("That is you", shown.WinText.text);
+		}
+	}
 }
