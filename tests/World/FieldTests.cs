@@ -24,7 +24,7 @@ public class FieldTests
 	/// by a local flag that is not set. The scene's managers, the menu prefabs Start makes, the main
 	/// character as the earlier scenes left it, and the field screen with its map panel.
 	/// </summary>
-	static FieldScript OpenField()
+	internal static FieldScript OpenField()
 	{
 		EngineLoop.Reset();
 		if (GameDataManager.Instance == null) {
