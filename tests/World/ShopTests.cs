@@ -10,7 +10,7 @@ public class ShopTests
 {
 	const int PIECE = 60300051;     // the memory piece the piece shop takes as currency
 	const int HERB = 20100010;      // a consumable
-	const int HELM = 50100001;      // armour: the server's to hand out
+	const int HELM = 50100003;      // armour, the server's to hand out; no other test holds it
 
 	static GDSShopConfig LoadShop(int _currency_type, int _currency_param)
 	{
