@@ -318,6 +318,8 @@ namespace GameServer
 				return MasterDiffs(Has(_in, "downloaded_versions") ? _in["downloaded_versions"] : null);
 			case "execute":
 				break;
+			case "update": // libgss' update, {"name":"GameData","attrs":{"a.b":1}}: written as update_data writes its args
+				return Run(_id, _player, JsonMapper.ToObject("{\"action\":\"execute\",\"name\":\"CommonRubyStoredScript\",\"key\":\"update_data\",\"args\":" + _in.ToJson() + "}"));
 			default:
 				return Error(InvalidArgs, "unknown action " + action);
 			}
@@ -413,7 +415,7 @@ namespace GameServer
 			if (call == "ShopRubyStoredScript/shop_menu" || call == "ShopRubyStoredScript/buy_item" || call == "ShopRubyStoredScript/sell_item") {
 				return Shop(key, args, gameData);
 			}
-			JsonData answer = Gather(_player, gameData, call, args) ?? Production(gameData, call, args) ?? Items(gameData, call, args) ?? Characters(_player, gameData, call, args) ?? Field(_player, gameData, call, args);
+			JsonData answer = Gather(_player, gameData, call, args) ?? Production(gameData, call, args) ?? Items(gameData, call, args) ?? Characters(_player, gameData, call, args) ?? Field(_player, gameData, call, args) ?? Rewards(_player, gameData, call, args);
 			if (answer != null) {
 				return answer;
 			}

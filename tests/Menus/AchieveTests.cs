@@ -1,8 +1,9 @@
+using System.Collections;
 using Xunit;
 
 // Achievements as the battle and the friend screen feed them: the table comes from the achieve
 // config script, GDDAchieveStatus counts the events under the names their callers use, and the
-// achievement screen claims the reward of a reached stage.
+// achievement screen claims the reward of a reached stage from the stand-in server.
 [Collection("Menus")]
 public class AchieveTests
 {
@@ -64,5 +65,45 @@ public class AchieveTests
 
 		status.UpdateAchieve(GDSAchieveConfig.ACHIEVE_PURPOSE.FRIEND_POINT, 3);
 		Assert.True(status.IsAchievement(ACHIEVE_ID, 1));
+	}
+
+	[Fact]
+	public void StageRewardComesFromTheServerAndAStageWithNoneHeldIsRefused()
+	{
+		const int HERB = 20100020;      // a herb no other test keeps
+		using (ServerFixture server = new ServerFixture()) {
+			TitleScreenTests.OpenScene(server);
+			server.Keep("achievement_rewards", "{\"100000701\":[{\"id\":\"020100020\",\"num\":2}]}");
+			GameDataManager.ItemConfig.Build(ParamBin.Make(
+				new object[] { "ITEM_CONSUME_LIST_BEG", 1 },
+				new object[] { "ITEM_CONSUME", HERB, "name_herb", "desc_herb", 1, 99, 99, 0, 0, 10, 5, 1, 0 }));
+			GameDataManager.AchieveConfig.Build(ParamBin.Make(
+				new object[] { "ACHIVE_DATA_LIST_BEG", 1 },
+				new object[] { "ACHIVE_DATA", (int)ACHIEVE_ID, 1, 0x1f, 0, 0, 0, 0, 0 },
+				new object[] { "ACHIVE_DATA_DETAIL_LIST_BEG", 2 },
+				new object[] { "ACHIVE_DATA_DETAIL", 1, 1, 2, "ico", 0, 0 },
+				new object[] { "ACHIVE_DATA_DETAIL_REWARD_ITEM_ARRAY", HERB, 2, 0, 0, 0, 0, 0, 0, 0, 0 },
+				new object[] { "ACHIVE_DATA_DETAIL", 2, 2, 4, "ico", 0, 0 },
+				new object[] { "ACHIVE_DATA_DETAIL_REWARD_ITEM_ARRAY", HERB, 3, 0, 0, 0, 0, 0, 0, 0, 0 }));
+			UnityEngine.GameObject go = new UnityEngine.GameObject("Achieve");
+			go.SetActive(false);                 // the screen itself is not built here
+			MenuAchieve menu = go.AddComponent<MenuAchieve>();
+			uint herbs = PlayDataManager.InventoryStatus.GetItemNum(HERB);
+			bool ok = false;
+
+			IEnumerator claim = (IEnumerator)Wiring.Call(menu, "RequestAchieveClear", ACHIEVE_ID, 1u, (System.Action<bool>)(x => ok = x));
+			Assert.True(NetScene.RunUntil(() => !claim.MoveNext()));
+			Assert.True(ok);
+			Assert.Equal(herbs + 2, PlayDataManager.InventoryStatus.GetItemNum(HERB));
+			Assert.True(PlayDataManager.AchieveStatus.IsReciveRewardItem(ACHIEVE_ID, 1));
+
+			claim = (IEnumerator)Wiring.Call(menu, "RequestAchieveClear", ACHIEVE_ID, 2u, (System.Action<bool>)(x => ok = x));
+			bool shown = false;
+			Assert.True(NetScene.RunUntil(() => { shown |= NetScene.TapError(); return !claim.MoveNext(); }));
+			Assert.True(shown);
+			Assert.False(ok);
+			Assert.Equal(herbs + 2, PlayDataManager.InventoryStatus.GetItemNum(HERB));
+			Assert.False(PlayDataManager.AchieveStatus.IsReciveRewardItem(ACHIEVE_ID, 2));
+		}
 	}
 }

@@ -1,8 +1,10 @@
+using System.Collections;
 using System.Linq;
 using Xunit;
 
 // The title a player wears is three parts: word, particle, word. The title change lists offer
-// the words and the particles from the achieve title table, each with the "no title" entry.
+// the words and the particles from the achieve title table, each with the "no title" entry. The
+// title screen asks the server for the items quest conditions left to hand over.
 [Collection("Menus")]
 public class TitleTests
 {
@@ -32,5 +34,29 @@ public class TitleTests
 		GDSAchieveTitleConfig config = Build();
 		Assert.Equal(new[] { 101001, 203001, 103020 }, config.GetData(new uint[] { 101001, 203001, 103020 }).Select(x => x.ID));
 		Assert.Equal(new[] { 103020, GDSAchieveTitleConfig.NONE_ID, GDSAchieveTitleConfig.NONE_ID }, config.GetData(new uint[] { 0, 203001, 101001 }).Select(x => x.ID));
+	}
+
+	[Fact]
+	public void ConditionHelmRequestedAtTheTitleComesFromTheServer()
+	{
+		const uint HELM = 50100002;      // a helm no other test keeps
+		using (ServerFixture server = new ServerFixture()) {
+			TitleScreenTests.OpenScene(server);
+			GameDataManager.ItemConfig.Build(ParamBin.Make(
+				new object[] { "ITEM_EQUIP_LIST_BEG", 1 },
+				new object[] { "ITEM_EQUIP", (int)HELM, "name_helm", "desc_helm", 1, 99, 1, 0, 0, 50, 20, 1,
+					"helm", 0, 0, 0, 0, 0, 7, 0, 0, 10, 0, 0, 0, 0, 0, 0 }));
+			PlayDataManager.QuestStatus.ClearCondItemList();
+			PlayDataManager.QuestStatus.AddCondItem(HELM);
+			UnityEngine.GameObject go = new UnityEngine.GameObject("TitleMenu");
+			go.SetActive(false);                 // the title itself is not built here
+			IEnumerator run = go.AddComponent<TitleScript>().RequestGetItem(null);
+			Assert.True(NetScene.RunUntil(() => !run.MoveNext()));
+
+			INVENTORY_HANDLE[] helm = PlayDataManager.InventoryStatus.SearchHandle(HELM);
+			Assert.Single(helm);
+			Assert.Equal((string)server.Held("players." + libgss.Network.instance.playerId + ".data.GameData.common_item.pouch.equipment")[0]["id"],
+				PlayDataManager.InventoryStatus.GetEquipData(helm[0]).srv_id);
+		}
 	}
 }

@@ -96,7 +96,22 @@ public static class NetScene
 		if ((NetTask)first.GetValue(null) == null) {
 			first.SetValue(null, null);
 		}
-		return new GameObject("NetTask").AddComponent<NetTask>();
+		NetTask tasks = new GameObject("NetTask").AddComponent<NetTask>();
+		s_error = Prefab.Fill(Wiring.Child(tasks.gameObject, "NetErrorMsg").AddComponent<MenuNetErrorMsg>());
+		Wiring.Set(tasks, "m_ErrMsgWin", s_error);     // the window a refused request opens, as the first scene holds it
+		return tasks;
+	}
+
+	static MenuNetErrorMsg s_error;
+
+	/// <summary>Taps NetTask's error window away if it shows, as the player does; true if it showed.</summary>
+	public static bool TapError()
+	{
+		bool shown = s_error != null && s_error.gameObject.activeSelf && !s_error.IsClicked;
+		if (shown) {
+			Wiring.Call(s_error, "OnButtonClick");
+		}
+		return shown;
 	}
 
 	public static ActionResult Run(NetAction _action)
