@@ -415,7 +415,8 @@ namespace GameServer
 			if (call == "ShopRubyStoredScript/shop_menu" || call == "ShopRubyStoredScript/buy_item" || call == "ShopRubyStoredScript/sell_item") {
 				return Shop(key, args, gameData);
 			}
-			JsonData answer = Gather(_player, gameData, call, args) ?? Production(gameData, call, args) ?? Items(gameData, call, args) ?? Characters(_player, gameData, call, args) ?? Field(_player, gameData, call, args) ?? Rewards(_player, gameData, call, args);
+			JsonData answer = Gather(_player, gameData, call, args) ?? Production(gameData, call, args) ?? Items(gameData, call, args) ?? Characters(_player, gameData, call, args) ?? Field(_player, gameData, call, args) ?? Rewards(_player, gameData, call, args)
+				?? TownGames(gameData, call, args);
 			if (answer != null) {
 				return answer;
 			}
