@@ -2,8 +2,8 @@
 // the endpoints, in the shapes the client's parsing code reads (001_Net/src/libgss, 001_Net/src/Net,
 // 003_Crypt/src/GnLogin.cs). It keeps per player one document per resource ("GameData" is the one
 // the client writes and reads) and the documents a run's store file holds (shops, gathering spots,
-// recipes); it runs no game rules beyond handing those out and pricing a purchase or sale, and it grants
-// nothing that is paid for.
+// recipes, prizes, rewards); it hands those out, keeps what it hands (gold, equipment, key items,
+// progress: the partial files beside this one) and grants nothing that is paid for.
 using System;
 using System.Collections;
 using System.Collections.Generic;

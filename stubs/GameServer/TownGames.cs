@@ -13,7 +13,6 @@ namespace GameServer
 	public partial class Endpoints
 	{
 		// Texts of the client's NetErrorCode table.
-		const string GoldShortage = "所持金が足りません";
 		const string TurtleAlreadyBetted = "すでにベットされています";
 		const string TurtleBetNotFound = "ベットされたレースがありません";
 
