@@ -415,8 +415,9 @@ namespace GameServer
 			if (call == "ShopRubyStoredScript/shop_menu" || call == "ShopRubyStoredScript/buy_item" || call == "ShopRubyStoredScript/sell_item") {
 				return Shop(key, args, gameData);
 			}
-			JsonData answer = Gather(_player, gameData, call, args) ?? Production(gameData, call, args) ?? Items(gameData, call, args) ?? Characters(_player, gameData, call, args) ?? Field(_player, gameData, call, args) ?? Rewards(_player, gameData, call, args)
-				?? TownGames(gameData, call, args);
+			JsonData answer = Gather(_player, gameData, call, args) ?? Production(gameData, call, args) ?? Items(gameData, call, args)
+				?? Characters(_player, gameData, call, args) ?? Field(_player, gameData, call, args) ?? Rewards(_player, gameData, call, args)
+				?? TownGames(gameData, call, args) ?? Dungeon(call, args);
 			if (answer != null) {
 				return answer;
 			}
@@ -430,7 +431,9 @@ namespace GameServer
 		/// A character just made holds what GnGetSaveData's later stages read, with the values the
 		/// client starts a new player on (GDDCharaStatus, PlayDataManager.SetupOnlineStart): each
 		/// crafting job and gathering skill at level 1 with no exp, fame at level 1, and its progress
-		/// in the first town, 1010100, at reputation level 1; other progress it has none of.
+		/// in the first town, 1010100, at reputation level 1; other progress it has none of. Its stamina
+		/// (behavior_status, which both stamina reads answer) starts full, GDDPlayerData.STAMINA_MAX;
+		/// none is spent here.
 		/// </summary>
 		static void NewCharacter(JsonData _gameData)
 		{
@@ -445,6 +448,7 @@ namespace GameServer
 			SetPath(_gameData, "progress_status.town_status.1010100.reputation_level", new JsonData(1));
 			SetPath(_gameData, "progress_status.fame_status.exp", new JsonData(0));
 			SetPath(_gameData, "progress_status.fame_status.level", new JsonData(1));
+			SetPath(_gameData, "behavior_status.stamina", new JsonData(10000));
 		}
 
 		// ---- Gathering: GatherRubyStoredScript ----

@@ -341,6 +341,7 @@ public class CharaMakeTests
 			Assert.Equal(GameDataCommon.JOB.MAGE, PlayDataManager.PlayerData.PlayerStatus.CurJobID);
 			Assert.Equal(1, PlayDataManager.PlayerData.PlayerStatus.JobLv[GDDCharaStatus.GetJobIndex(GameDataCommon.JOB.MAGE)]);
 			Assert.Equal(PlayDataManager.NetworkSystemData.gdkey, PlayDataManager.PlayerData.PlayerStatus.PlayerID);     // set at its last stage
+			Assert.Equal(GDDPlayerData.STAMINA_MAX, PlayDataManager.PlayerData.StaminaPoint);     // full, as the server starts it
 		}
 	}
 }

@@ -1,8 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
-// The dungeon: a floor laid out by RandomDungeonGenerator and a course walked through DungeonState.
+// The dungeon: a floor laid out by RandomDungeonGenerator and a course walked through DungeonState;
+// the dungeon screen's rank and course choices read from the stand-in server.
 [Collection("EngineLoop")]
 public class DungeonTests
 {
@@ -131,5 +133,157 @@ public class DungeonTests
 		// a boss point keeps one boss per battle slot
 		point.SetBossEncount();
 		Assert.Equal(new sbyte[] { (sbyte)DungeonEncountType.BossEncount, (sbyte)DungeonEncountType.BossEncount }, Encounts(point));
+	}
+
+	const uint DUNGEON = 1021300;       // M01/A02/D03
+	static MenuNetErrorMsg s_error;     // the network's error window, which going back to the title opens
+
+	/// <summary>
+	/// The dungeon screen as the field leaves it: the player logged in to _server, rank 1 of the
+	/// dungeon's data held, the menu prefabs its start makes, the screen on the rank choice.
+	/// </summary>
+	static DungeonScript OpenDungeon(ServerFixture _server)
+	{
+		EngineLoop.Reset();
+		if (GameDataManager.Instance == null) {
+			new GameDataManager();
+		}
+		if (PlayDataManager.Instance == null) {
+			new PlayDataManager();
+		}
+		NetScene.Login(_server.Url);
+		s_error = Prefab.Make<MenuNetErrorMsg>("NetErrorMsg");
+		Wiring.Set(NetScene.Tasks(), "m_ErrMsgWin", s_error);
+		GameObject gm = new GameObject("GameManager");
+		Wiring.Set(gm.AddComponent<GameManager>(), "m_NetLoading", Wiring.Child(gm, "NetLoading"));
+		gm.AddComponent<SaveData>();
+		GameObject trophy = new GameObject("MenuTrophy");       // where stamina spent is told
+		trophy.SetActive(false);
+		trophy.AddComponent<UIPanel>();
+		Wiring.Set(gm.GetComponent<GameManager>(), "m_MenuTrophy", Prefab.Fill(trophy.AddComponent<MenuTrophy>()));
+		trophy.SetActive(true);
+		GameDataManager.SystemText.Build(ParamBin.Make(new object[] { "TEXT_INFO", "sys_dec_stamina", 0, "-<STAMINA>" }));
+		new GameObject("Effects").AddComponent<EffectManager>();
+		new GameObject("CharaManager").AddComponent<CharaManager>();
+		GameObject body = new GameObject("MainChara00");
+		body.AddComponent<Animation>();
+		Wiring.Child(body, "skeleton");
+		CharaManager.SetMainChara(0, body.AddComponent<EditChara>());
+		body.GetComponent<EditChara>().ResetDrawWaitLoading();
+		new GameObject("SceneState_MainScene").AddComponent<SceneState_MainScene>().enabled = false;     // started from the game, not on its own
+		GameDataManager.DungeonConfig.Build(ParamBin.Make(
+			new object[] { "DUNGEON_INFO", "dm", "db", "da", 0 },
+			new object[] { "RANK_INFO_LIST_BEG", 1 },
+			new object[] { "RANK_INFO", 1, 0, 0, "", "", 0 }));
+		GameDataManager.MapConfig.Build(ParamBin.Make(          // the dungeon's pictures: its courses "course1"
+			new object[] { "MAP_FILE_LIST_BEG", 1 },
+			new object[] { "MAP_FILE", 1, "dug001", "", "", "", "course" },
+			new object[] { "MAP_BASE_LIST_BEG", 1 },
+			new object[] { "MAP_BASE", (int)DUNGEON, "", "", "" },
+			new object[] { "MAP_BASE_REF_FILE", 0 }));
+		GameDataManager.DungeonCommon.Build(ParamBin.Make(       // where a rank's two courses stand
+			new object[] { "DUNGEON_ROUTE_ENTRANCE_LIST_BEG", 1 },
+			new object[] { "DUNGEON_ROUTE_ENTRANCE", 2 },
+			new object[] { "DUNGEON_ROUTE_ENTRANCE_POS_LIST_BEG", 2 },
+			new object[] { "DUNGEON_ROUTE_ENTRANCE_POS", 200f, 500f },
+			new object[] { "DUNGEON_ROUTE_ENTRANCE_POS", 440f, 500f }));
+		PlayDataManager.PlayerData.StaminaPoint = GDDPlayerData.STAMINA_MAX;
+		PlayDataManager.PlayerData.CurDugType = DungeonType.Default;     // an ordinary dungeon, as the field asked for it
+
+		GameObject shelf = new GameObject("Prefabs");
+		shelf.SetActive(false);
+		foreach (var p in new Dictionary<string, System.Type> {
+			{ "TouchWaitWindow", typeof(MenuTouchWaitWindow) }, { "YesNoWindow", typeof(MenuYesNoWindow) }, { "MenuBug", typeof(MenuBugProperty) },
+			{ "ItemTableWindow", typeof(MenuCommonItemTable) }, { "ClearPopup", null }, { "AppearPopup", null }, { "TweenPopup", typeof(TweenScale) },
+			{ "IdleTween", typeof(TweenPosition) }, { "HealStaminaWindow", typeof(MenuStaminaWindow) }, { "FieldMenuSub", typeof(FieldMenuSub) },
+			{ "MainStatus", null }, { "MapPlayer", typeof(MenuCommonObject) } }) {
+			GameObject go = Prefab.Loaded(shelf, p.Key);
+			if (p.Value != null) {
+				Prefab.Fill((Component)go.AddComponent(p.Value));
+			}
+		}
+		shelf.transform.Find("ItemTableWindow").gameObject.AddComponent<UIPanel>();
+		MenuBugProperty bug = shelf.transform.Find("MenuBug").GetComponent<MenuBugProperty>();
+		foreach (GameObject b in new[] { bug.m_Back, bug.m_Return }) {
+			Prefab.Fill(b.AddComponent<MenuCommonButton>());
+			b.AddComponent<MenuCommonButtonSound>();
+		}
+		MenuMovePlayer player = Prefab.Fill(shelf.transform.Find("MapPlayer").gameObject.AddComponent<MenuMovePlayer>());
+		Wiring.Child(Wiring.Get<Component>(player, "m_ModelObject").gameObject, "Model");
+
+		GameObject root = new GameObject("Dungeon");
+		root.SetActive(false);
+		DungeonScript dungeon = root.AddComponent<DungeonScript>();
+		Wiring.Set(dungeon, "m_MovePointArrowsCollider", new Collider[] { Wiring.Child(root, "ArrowL").AddComponent<BoxCollider>(), Wiring.Child(root, "ArrowR").AddComponent<BoxCollider>() });
+		Prefab.Fill(dungeon, 1);
+		Object.DestroyImmediate(Wiring.Get<MenuMovePlayer>(dungeon, "m_Player").gameObject);     // the start makes the player
+		UIAtlas atlas = Wiring.Child(root, "Atlas").AddComponent<UIAtlas>();     // as its data load leaves it
+		atlas.spriteList.Add(new UIAtlas.Sprite { name = "course1", outer = new Rect(0f, 0f, 100f, 100f) });
+		Wiring.Set(dungeon, "m_dungeon_atlas", atlas);
+		dungeon.SetDungeon(DUNGEON);
+		var state = new DungeonState();
+		state.RankList = new[] { new DungeonState.Rank { Id = 1 } };
+		dungeon.State = state;
+		root.SetActive(true);
+		Assert.True(EngineLoop.RunUntil(() => dungeon.IsStarted, 100));
+		return dungeon;
+	}
+
+	/// <summary>Rank 1 of the dungeon held, and its two routes: a normal course and the boss course.</summary>
+	static void Keep(ServerFixture _server)
+	{
+		_server.Keep("dungeon_ranks", "{\"M01/A02/D03\":{\"ranks\":[{\"dungeon_rank_cd\":\"R01\"}]}}");
+		_server.Keep("dungeon_routes", "{\"M01/A02/D03/R01\":{\"route_array\":[1,3],\"route_status_array\":[1,1],\"route_progress\":[1,1]}}");
+	}
+
+	[Fact]
+	public void ARanksCoursesAndACoursesFloorAreTheServers()
+	{
+		using (ServerFixture server = new ServerFixture()) {
+			DungeonScript dungeon = OpenDungeon(server);
+			GameObject rank = Wiring.Child(new GameObject("1"), "Button");
+
+			// no routes held: the rank is not taken
+			dungeon.StartCoroutine(dungeon.OnLankButtonClick(rank));
+			Assert.True(NetScene.RunUntil(() => GameManager.IsEnableUIControl()));
+			Assert.Null(dungeon.State.CurrentRank.CourseList);
+			Assert.Equal(DungeonState.Screen.Rank, dungeon.State.CurrentScreen);
+
+			// its routes held: the courses to choose from
+			Keep(server);
+			dungeon.StartCoroutine(dungeon.OnLankButtonClick(rank));
+			Assert.True(NetScene.RunUntil(() => GameManager.IsEnableUIControl()));
+			Assert.Equal(DungeonState.Screen.Select, dungeon.State.CurrentScreen);
+			Assert.Equal(new[] { DungeonCourseType.Normal, DungeonCourseType.Boss }, new[] { 0, 1 }.Select(i => dungeon.State.CurrentRank.SearchCourse((byte)i).CourseType).ToArray());
+
+			// the normal course tapped: laid on its floor
+			server.Keep("dungeon_floors", "{\"M01/A02/D03/R01/0\":{\"floor_array\":[[0,0,0,0],[1,1,0,0],[1,0,0,0]],\"floor_progress\":[[0,0,0],[0,0,0],[0,0,0]],\"route_status_array\":[1,1]}}");
+			MenuCommonButton.s_prevent_send_message_span_click = 0f;
+			dungeon.OnCourseButtonClick(Wiring.Get<UIPanel>(dungeon, "m_SelectPartsRoot").transform.Find("00/Button").gameObject);
+			DungeonState.Course course = dungeon.State.CurrentRank.SearchCourse(0);
+			Assert.True(NetScene.RunUntil(() => course.PointList != null));
+			Assert.Equal(3, course.PointList.Length);
+			Assert.Equal((sbyte)DungeonEncountType.TrapEncount, course.PointList[2].EncountList[1]);     // the chest the floor before holds
+		}
+	}
+
+	[Fact]
+	public void AFinishedCourseGoesBackToTheCourseSelectNotTheTitle()
+	{
+		using (ServerFixture server = new ServerFixture()) {
+			Keep(server);
+			DungeonScript dungeon = OpenDungeon(server);
+			// the normal course of rank 1 walked to its end
+			DungeonState.Rank rank = dungeon.State.CurrentRank;
+			rank.CreateCourse(2);
+			dungeon.State.CurrentCourseId = 0;
+			dungeon.State.CurrentCourse.IsCleared = true;
+
+			var check = typeof(DungeonScript).GetMethod("ShowReturnCheck", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, new[] { typeof(bool) }, null);
+			dungeon.StartCoroutine((System.Collections.IEnumerator)check.Invoke(dungeon, new object[] { false }));     // as the course's end asks
+			Assert.True(NetScene.RunUntil(() => dungeon.State.CurrentScreen == DungeonState.Screen.Select));
+			EngineLoop.Run(30);
+			Assert.False(s_error.gameObject.activeSelf);
+		}
 	}
 }

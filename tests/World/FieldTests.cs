@@ -21,10 +21,11 @@ public class FieldTests
 
 	/// <summary>
 	/// Points 0010-0020-0030 joined by lines that bend through a route point each; 0030 stays locked
-	/// by a local flag that is not set. The scene's managers, the menu prefabs Start makes, the main
-	/// character as the earlier scenes left it, and the field screen with its map panel.
+	/// by a local flag that is not set; 0020 holds the map _place, when one is given. The scene's
+	/// managers, the menu prefabs Start makes, the main character as the earlier scenes left it, and
+	/// the field screen with its map panel.
 	/// </summary>
-	internal static FieldScript OpenField()
+	internal static FieldScript OpenField(uint _place = 0)
 	{
 		EngineLoop.Reset();
 		if (GameDataManager.Instance == null) {
@@ -35,10 +36,15 @@ public class FieldTests
 		}
 		PlayDataManager.PlayerData.StaminaPoint = GDDPlayerData.STAMINA_MAX;	// rested: no stamina hint
 		uint gate = CRC.CRC32("fld_gate");
+		string visit = "map_unlock_visit_d" + _place.ToString("00000000");     // the place may be visited
 		GameDataManager.FlagConfig.Build(ParamBin.Make(
-			new object[] { "LOCAL_BIT_FLAG_LIST_BEG", 1 },
+			new object[] { "LOCAL_BIT_FLAG_LIST_BEG", 3 },
 			new object[] { "LOCAL_BIT_FLAG", "fld_gate", 7, (int)gate, 0, "" },
-			new object[] { "LOCAL_BIT_FLAG_SPECIAL_COND", 1, 0, 0 }));
+			new object[] { "LOCAL_BIT_FLAG_SPECIAL_COND", 1, 0, 0 },
+			new object[] { "LOCAL_BIT_FLAG", visit, 8 },
+			new object[] { "LOCAL_BIT_FLAG", "world_shuffle", 9, unchecked((int)SHUFFLE) }));
+		PlayDataManager.FlagStatus.SetLocalBitFlag(visit, true);
+		PlayDataManager.FlagStatus.SetLocalBitFlagByCRC(SHUFFLE, false);
 		GameDataManager.MapPoint.Build(ParamBin.Make(
 			new object[] { "POINT_NUM", 3 },
 			new object[] { "POINT_DATA", "pf01_0010", 0f, 0f },
@@ -50,11 +56,21 @@ public class FieldTests
 			new object[] { "ROUTE_NUM", 2 },
 			new object[] { "ROUTE_DATA", "r1", 50f, 40f },
 			new object[] { "ROUTE_DATA", "r2", 150f, 40f }));
-		GameDataManager.FieldConfig.Build(ParamBin.Make(
+		var points = new List<object[]> {
 			new object[] { "FIELD_POINT_LIST_BEG", 3 },
-			new object[] { "FIELD_POINT", "pf01_0010", 1, "mf00010", 0, 0, 0, 0, 0, 0 },
-			new object[] { "FIELD_POINT", "pf01_0020", 1, "mf00010", 0, 0, 0, 0, 0, 0 },
-			new object[] { "FIELD_POINT", "pf01_0030", 1, "mf00010", 0, (int)gate, 0, 0, 0, 0 }));
+			new object[] { "FIELD_POINT", "pf01_0010", 1, "mf00010", 0, 0, 0, 0, 1, 0 },
+			new object[] { "FIELD_POINT", "pf01_0020", 102, "mf00010", 0, 0, 0, 0, 0, 0 },
+			new object[] { "FIELD_POINT", "pf01_0030", 1, "mf00010", 0, (int)gate, 0, 0, 0, 0 } };
+		if (_place != 0) {
+			points.Insert(0, new object[] { "FIELD_PLACE_LIST_BEG", 1 });
+			points.Insert(1, new object[] { "FIELD_PLACE", (int)_place, 0, 0, "", 0f, 0f, 0f, 0f, 0f, 0f, 0f, "" });
+			points.Insert(5, new object[] { "FIELD_POINT_REF_PLACE", 0, 1 });
+			GameDataManager.MapConfig.Build(ParamBin.Make(new object[] { "MAP_BASE_LIST_BEG", 1 }, new object[] { "MAP_BASE", (int)_place, "", "", "" }));
+		}
+		GameDataManager.FieldConfig.Build(ParamBin.Make(points.ToArray()));
+		GameDataManager.SystemText.Build(ParamBin.Make(
+			new object[] { "TEXT_INFO", "map_d" + _place.ToString("00000000"), 0, "Cave" },
+			new object[] { "TEXT_INFO", "sys_dec_stamina", 0, "-<STAMINA>" }));
 		var effects = new List<object[]> { new object[] { "EFFECT_DATA_DATA_LIST_BEG", 5 } };
 		foreach (string e in new[] { "eo000800", "eb000200", "eo000300", "eo003000", "eo003010" }) {
 			effects.Add(new object[] { "EFFECT_DATA_DATA", e, "Effect/" + e + ".prefab" });
@@ -68,6 +84,11 @@ public class FieldTests
 		GameObject gm = new GameObject("GameManager");
 		gm.AddComponent<GameManager>();
 		gm.AddComponent<SaveData>();
+		GameObject trophy = new GameObject("MenuTrophy");       // where stamina spent is told
+		trophy.SetActive(false);
+		trophy.AddComponent<UIPanel>();
+		Wiring.Set(gm.GetComponent<GameManager>(), "m_MenuTrophy", Prefab.Fill(trophy.AddComponent<MenuTrophy>()));
+		trophy.SetActive(true);
 		new GameObject("Effects").AddComponent<EffectManager>();
 		new GameObject("MenuTutorial").AddComponent<MenuTutorial>();
 		new GameObject("MapManager").AddComponent<MapManager>();
@@ -91,6 +112,10 @@ public class FieldTests
 			Prefab.Fill(b.AddComponent<MenuCommonButton>());
 			b.AddComponent<MenuCommonButtonSound>();
 		}
+		MenuYesNoWindow yes_no = s_shelf.transform.Find("YesNoWindow").GetComponent<MenuYesNoWindow>();
+		foreach (GameObject b in new[] { yes_no.Yes, yes_no.No }) {
+			b.AddComponent<MenuCommonButton>().Object = yes_no.gameObject;
+		}
 		Prefab.Fill(Wiring.Get<MenuCommonButton>(s_shelf.transform.Find("FieldMenuSub").GetComponent<FieldMenuSub>(), "m_ButtonHeal"));
 		MenuMovePlayer player = Prefab.Fill(s_shelf.transform.Find("MapPlayer").gameObject.AddComponent<MenuMovePlayer>());
 		Wiring.Child(Wiring.Get<Component>(player, "m_ModelObject").gameObject, "Model");
@@ -109,10 +134,15 @@ public class FieldTests
 		foreach (string t in new[] { "m_RoadTexture", "m_ArrowBodyTextureAdd", "m_ArrowHeadTextureAdd", "m_ArrowBodyTextureAlpha", "m_ArrowHeadTextureAlpha" }) {
 			Wiring.Set(field, t, new Texture2D(32, 32));
 		}
+		foreach (string sprite in new[] { "namebg", "namebg_new", "namebg_direct", "dungeon" }) {     // a place's name plate
+			Wiring.Get<UIAtlas>(field, "m_FieldAtlas").spriteList.Add(new UIAtlas.Sprite { name = sprite, outer = new Rect(0f, 0f, 40f, 40f) });
+		}
 		Wiring.Set(field, "m_RoadShader", Shader.Find("Road"));
 		Wiring.Set(field, "m_ArrowShaderAlpha", Shader.Find("Arrow"));
 		Wiring.Set(field, "m_ArrowShaderAdd", new Material(Shader.Find("ArrowAdd")));
-		Wiring.Set(Prefab.Fill(Wiring.Get<FieldMenuScript>(field, "m_FieldMenu")), "m_ws_flush_material", new Material(Shader.Find("Flush")));
+		FieldMenuScript menu = Prefab.Fill(Wiring.Get<FieldMenuScript>(field, "m_FieldMenu"));
+		Wiring.Set(menu, "m_ws_flush_material", new Material(Shader.Find("Flush")));
+		Wiring.Set(menu, "m_world_shuffle_count", new[] { Wiring.Child(menu.gameObject, "Tens").AddComponent<UISprite>(), Wiring.Child(menu.gameObject, "Ones").AddComponent<UISprite>() });   // the minutes to the next shuffle
 		root.SetActive(true);
 		return field;
 	}
@@ -122,6 +152,137 @@ public class FieldTests
 	{
 		MenuCommonButton.s_prevent_send_message_span_click = 0f;
 		GameObject.Find(_point).transform.Find("ButtonS").SendMessage("OnClick");
+	}
+
+	/// <summary>
+	/// The player logged in to _server, the network tasks with their error window (given back), the
+	/// scene manager running the field's scene, which takes the next scene asked for, and _field
+	/// started and zoomed to the middle scale.
+	/// </summary>
+	static MenuNetErrorMsg Online(ServerFixture _server, FieldScript _field)
+	{
+		NetScene.Login(_server.Url);
+		MenuNetErrorMsg error = Prefab.Make<MenuNetErrorMsg>("NetErrorMsg");
+		Wiring.Set(NetScene.Tasks(), "m_ErrMsgWin", error);
+		new GameObject("SceneManager").AddComponent<SceneManager>().enabled = false;
+		Wiring.Set(SceneManager.Instance, "m_now_scene_state", new MsSceneState_Field());
+		Assert.True(EngineLoop.RunUntil(() => _field.IsStarted, 300));
+		Wiring.Get<FieldMapScaller>(_field, "m_MapScaller").SetScale(1.3f);
+		EngineLoop.Run(10);
+		return error;
+	}
+
+	/// <summary>Taps _point and answers Yes to the question of going in.</summary>
+	static void TapAndEnter(FieldScript _field, string _point)
+	{
+		Tap(_field, _point);
+		MenuYesNoWindow yes_no = Wiring.Get<MenuYesNoWindow>(_field, "m_yes_no_win");
+		Assert.True(NetScene.RunUntil(() => yes_no.IsShow));
+		MenuCommonButton.s_prevent_send_message_span_click = 0f;
+		yes_no.Yes.SendMessage("OnClick");
+	}
+
+	/// <summary>Going in through the blur: the field's camera renders the frame it is made of.</summary>
+	static void Blur(FieldScript _field)
+	{
+		Camera camera = Wiring.Get<Camera>(_field, "m_FieldCamera");
+		Assert.True(NetScene.RunUntil(() => camera.GetComponent<CameraCapture>() != null));
+		Wiring.Call(camera.GetComponent<CameraCapture>(), "OnRenderImage", null, null);
+	}
+
+	/// <summary>The scene the field asked for, once it has.</summary>
+	static MsSceneState_Dungeon NextScene()
+	{
+		Assert.True(NetScene.RunUntil(() => Wiring.Get<ISceneState>(SceneManager.Instance, "m_next_scene_state") != null));
+		return Assert.IsType<MsSceneState_Dungeon>(Wiring.Get<ISceneState>(SceneManager.Instance, "m_next_scene_state"));
+	}
+
+	/// <summary>A refusal the field took: its window closed, the player is still on the field.</summary>
+	static void Refused(FieldScript _field, MenuNetErrorMsg _error)
+	{
+		Assert.True(NetScene.RunUntil(() => _error.gameObject.activeSelf));
+		_error.SendMessage("OnClick");
+		Assert.True(NetScene.RunUntil(() => !Wiring.Get<bool>(_field, "m_is_place_event_running") && !_field.IsMoveLock));
+		Assert.Equal("pf01_0020", _field.NowPointID);
+		Assert.Null(Wiring.Get<ISceneState>(SceneManager.Instance, "m_next_scene_state"));
+	}
+
+	const uint DUNGEON = 1021300;       // M01/A02/D03
+
+	[Fact]
+	public void ADungeonPointTakesThePlayerInWithTheServersRanks()
+	{
+		using (ServerFixture server = new ServerFixture()) {
+			FieldScript field = OpenField(DUNGEON);
+			MenuNetErrorMsg error = Online(server, field);
+
+			// no ranks held: refused, the player stays
+			TapAndEnter(field, "pf01_0020");
+			Refused(field, error);
+
+			// the banner shown going in, and the dungeon's banner atlas as the asset loader keeps a loaded file
+			Prefab.Make<Banner>("Banner");
+			GameObject atlas = Wiring.Child(s_shelf, "BannerAtlas");
+			atlas.AddComponent<UIAtlas>();
+			object loader = typeof(AssetLoader).GetField("m_this", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+			Wiring.Get<System.Collections.Hashtable>(loader, "m_dataTable")["Menu/Dungeon/Banner/.atlas.prefab"] = new AssetLoader.LoaderData { path = "Menu/Dungeon/Banner/.atlas.prefab", resource = atlas, is_done = true, ref_count = 1 };
+			server.Keep("dungeon_ranks", "{\"M01/A02/D03\":{\"ranks\":[{\"dungeon_rank_cd\":\"R01\"},{\"dungeon_rank_cd\":\"R02\"}]}}");
+			TapAndEnter(field, "pf01_0020");
+			Assert.Equal(DUNGEON, NextScene().MapID);
+			Assert.Equal(new byte[] { 1, 2 }, System.Array.ConvertAll(PlayDataManager.DungeonStatus.GetDungeonState(DUNGEON).RankList, r => r.Id));
+		}
+	}
+
+	const uint HAUNT = 1022300;         // M01/A02/D13, a story haunt
+
+	[Fact]
+	public void AStoryHauntsBossCourseIsLaidOnTheServersFloor()
+	{
+		using (ServerFixture server = new ServerFixture()) {
+			FieldScript field = OpenField(HAUNT);
+			server.Keep("dungeon_ranks", "{\"M01/A02/D13\":{\"ranks\":[{\"dungeon_rank_cd\":\"R01\"}]}}");
+			server.Keep("dungeon_routes", "{\"M01/A02/D13/R01\":{\"route_array\":[1,3],\"route_status_array\":[1,1],\"route_progress\":[0,0]}}");
+			server.Keep("dungeon_floors", "{\"M01/A02/D13/R01/1\":{\"floor_array\":[[0,0,0,0],[1,0,0,0],[1,0,0,0]],\"floor_progress\":[[0,0,0],[0,0,0],[0,0,0]],\"route_status_array\":[1,1]}}");
+			Online(server, field);
+
+			TapAndEnter(field, "pf01_0020");
+			Blur(field);
+			Assert.Equal(HAUNT, NextScene().MapID);
+			DungeonState.Course boss = PlayDataManager.DungeonStatus.GetDungeonState(HAUNT).RankList[0].CourseList[0];
+			Assert.Equal(DungeonCourseType.Boss, boss.CourseType);
+			Assert.Equal(3, boss.PointList.Length);
+			Assert.Equal((sbyte)DungeonEncountType.BossEncount, boss.PointList[2].EncountList[0]);     // the last point the floor has an enemy on
+		}
+	}
+
+	const uint SHUFFLE = 2912012696u;   // the world shuffle's flag
+
+	[Fact]
+	public void ANestTakesThePlayerIntoTheDenOnTheServersFloor()
+	{
+		using (ServerFixture server = new ServerFixture()) {
+			FieldScript field = OpenField();
+			// one monster nest, object 5, in the world as the server shuffled it this hour
+			PlayDataManager.FlagStatus.SetLocalBitFlagByCRC(SHUFFLE, true);
+			PlayDataManager.PlayerData.PrevWorldShuffleTime = System.DateTime.Now;
+			PlayDataManager.PlayerData.WorldShuffleInfo = new Net.ApiCommonData.WorldShuffleInfo { seed = "1", objects = new[] {
+				new Net.ApiCommonData.WorldShuffleObjectInfo { id = 5, type = Net.ApiCommonData.WorldShuffleObjectType.MonsterNest } } };
+			MenuNetErrorMsg error = Online(server, field);
+			var nests = Wiring.Get<Dictionary<string, FieldItemIcon>>(field, "m_item_hash_list");
+			Assert.True(nests.ContainsKey("pf01_0020"));
+
+			// no floor held: refused, the nest stays
+			TapAndEnter(field, "pf01_0020");
+			Refused(field, error);
+			Assert.True(nests["pf01_0020"] != null);
+
+			server.Keep("den_floors", "{\"M01/A02/5\":{\"floor_array\":[[0,0,0,0],[1,0,0,0]],\"floor_progress\":[[0,0,0],[0,0,0]]}}");
+			TapAndEnter(field, "pf01_0020");
+			Blur(field);
+			NextScene();
+			Assert.Equal(DungeonType.Haunt, PlayDataManager.PlayerData.CurDugType);
+			Assert.Equal(2, PlayDataManager.DungeonStatus.DungeonHaunt.State.CurrentCourse.PointList.Length);
+		}
 	}
 
 	[Fact]
