@@ -810,9 +810,8 @@ public partial class DungeonScript : MenuManagerBase
     /// <summary>シーン状態変化</summary>
     public IEnumerator ChangeScreenState( DungeonState.Screen _state )
     {
-        // The screen's loop takes over (its number is the screen's value), as ChangeScreenRoutine does.
-        if( m_dug_state != null ) { m_dug_state.CurrentScreen = _state; }
-        m_controller.ChangeLoop( (int)_state, false );
+        // The screen's loop takes over (ChangeScreenRoutine sets the state's screen and changes the loop).
+        new ChangeScreenRoutine { owner = this, _state = _state }.MoveNext();
         //選択画面へ諸々入れ替え
         if( _state == DungeonState.Screen.Select )
         {
