@@ -21,8 +21,7 @@ namespace GameServer
 		{
 			JsonData fellows = GetPath(_gameData, "fellows");
 			fellows = fellows != null && fellows.IsArray ? fellows : Arr();
-			JsonData chips = GetPath(_gameData, "battle_job.skilltip");
-			int held = chips != null && chips.IsInt ? (int)chips : 0;
+			int held = Int(GetPath(_gameData, "battle_job"), "skilltip", 0);
 			string id = Str(_args, "player_id");
 			switch (_call) {
 			case "FellowRubyStoredScript/incoming": {
@@ -32,9 +31,8 @@ namespace GameServer
 					foreach (JsonData entry in Has(bar, "BarNpcs") && bar["BarNpcs"].IsArray ? bar["BarNpcs"] : Arr()) {
 						npc = id != null && Str(entry, "player_id") == id ? entry : npc;
 					}
-					JsonData gold = GetPath(_gameData, "gold");
-					int money = gold != null && gold.IsInt ? (int)gold : 0;
-					int wage = Has(_args, "wage") && _args["wage"].IsInt ? (int)_args["wage"] : 0;
+					int money = Int(_gameData, "gold", 0);
+					int wage = Int(_args, "wage", 0);
 					if (npc == null) {
 						return Error(FellowNotFound, id ?? "player_id");
 					}

@@ -71,6 +71,7 @@ namespace GameServer
 
 		readonly Options m_options;
 		readonly object m_lock = new object();
+		readonly Random m_random = new Random();
 		readonly JsonData m_store; // { "udkeys": { udkey: { gdkeys, is_linked } }, "codes": { code: [gdkey] }, "players": { id: {...} } }
 		readonly Dictionary<string, string> m_sessions = new Dictionary<string, string>(); // auth_token -> player id
 
@@ -319,7 +320,7 @@ namespace GameServer
 			case "execute":
 				break;
 			case "update": // libgss' update, {"name":"GameData","attrs":{"a.b":1}}: written as update_data writes its args
-				return Run(_id, _player, JsonMapper.ToObject("{\"action\":\"execute\",\"name\":\"CommonRubyStoredScript\",\"key\":\"update_data\",\"args\":" + _in.ToJson() + "}"));
+				return UpdateData(_player, _in);
 			default:
 				return Error(InvalidArgs, "unknown action " + action);
 			}
@@ -396,17 +397,8 @@ namespace GameServer
 			case "GameDataRubyStoredScript/delete_game_data":
 				Resource(_player, null)["GameData"] = Obj();
 				return new JsonData("OK");
-			case "CommonRubyStoredScript/update_data": {
-					// {"name":"GameData","attrs":{"a.b":1},"signature":...}: each attr key is a path.
-					if (args == null || !args.IsObject || Str(args, "name") == null || !Has(args, "attrs") || !args["attrs"].IsObject) {
-						return Error(InvalidArgs, "name and attrs");
-					}
-					JsonData target = Resource(_player, Str(args, "name"));
-					foreach (string path in args["attrs"].Keys) {
-						SetPath(target, path, Clone(args["attrs"][path]));
-					}
-					return new JsonData("OK");
-				}
+			case "CommonRubyStoredScript/update_data":
+				return UpdateData(_player, args);
 			}
 			if (Lists.ContainsKey(call)) {
 				JsonData data = Resource(_player, null);
@@ -422,6 +414,19 @@ namespace GameServer
 				return answer;
 			}
 			// A stored script whose rules this stand-in doesn't run: it succeeds and changes nothing.
+			return new JsonData("OK");
+		}
+
+		/// <summary>{"name":"GameData","attrs":{"a.b":1},"signature":...}: each attr key is a path in the named document.</summary>
+		static JsonData UpdateData(JsonData _player, JsonData _args)
+		{
+			if (_args == null || !_args.IsObject || Str(_args, "name") == null || !Has(_args, "attrs") || !_args["attrs"].IsObject) {
+				return Error(InvalidArgs, "name and attrs");
+			}
+			JsonData target = Resource(_player, Str(_args, "name"));
+			foreach (string path in _args["attrs"].Keys) {
+				SetPath(target, path, Clone(_args["attrs"][path]));
+			}
 			return new JsonData("OK");
 		}
 
@@ -632,8 +637,7 @@ namespace GameServer
 		/// </summary>
 		JsonData Shop(string _key, JsonData _args, JsonData _gameData)
 		{
-			JsonData gold = GetPath(_gameData, "gold");
-			int held = gold != null && gold.IsInt ? (int)gold : 0;
+			int held = Int(_gameData, "gold", 0);
 			if (_key == "sell_item") {
 				JsonData sold = Has(_args, "items") ? _args["items"] : null;
 				JsonData consumption = Has(sold, "consumption") ? sold["consumption"] : Obj();
@@ -691,17 +695,14 @@ namespace GameServer
 				if (sold == null || !Has(sold, "price") || !sold["price"].IsInt) {
 					return Error(InvalidArgs, "item " + Str(item, "id"));
 				}
-				total += (long)(int)sold["price"] * (Has(item, "num") && item["num"].IsInt ? (int)item["num"] : 1);
+				total += (long)(int)sold["price"] * Int(item, "num", 1);
 			}
 			if (held < total) {
 				return new JsonData(ShopNotEnoughMoney);
 			}
 			_gameData["gold"] = (int)(held - total);
 			foreach (JsonData item in _args["items"]) {
-				int id = int.Parse(Str(item, "id"));
-				for (int i = IsEquipment(id) ? (Has(item, "num") && item["num"].IsInt ? (int)item["num"] : 1) : 0; i > 0; i--) {
-					HoldEquipment(_gameData, id);
-				}
+				HoldEquipment(_gameData, int.Parse(Str(item, "id")), Int(item, "num", 1));
 			}
 			return new JsonData("OK");
 		}
@@ -743,11 +744,10 @@ namespace GameServer
 					return Error(InvalidArgs, "master " + name);
 				}
 			}
-			string file = m_options.AssetsDir == null ? null : Path.Combine(Path.Combine(m_options.AssetsDir, "masters"), name + ".json");
-			if (file == null || !File.Exists(file)) {
+			JsonData master = Master(name);
+			if (master == null) {
 				return Arr();
 			}
-			JsonData master = JsonMapper.ToObject(File.ReadAllText(file, Encoding.UTF8));
 			string version = Str(master, "version") ?? string.Empty;
 			if (version == Str(_versions, name)) {
 				return Arr();
@@ -763,6 +763,13 @@ namespace GameServer
 			var list = Arr();
 			list.Add(entry);
 			return list;
+		}
+
+		/// <summary>The master DIR/masters/_name.json as held, or null.</summary>
+		JsonData Master(string _name)
+		{
+			string file = m_options.AssetsDir == null ? null : Path.Combine(Path.Combine(m_options.AssetsDir, "masters"), _name + ".json");
+			return file != null && File.Exists(file) ? JsonMapper.ToObject(File.ReadAllText(file, Encoding.UTF8)) : null;
 		}
 
 		/// <summary>AssetDownloader: files under --assets, with "Range: bytes=N-" for resuming.</summary>
@@ -886,6 +893,7 @@ namespace GameServer
 		static JsonData Arr() { var j = new JsonData(); j.SetJsonType(JsonType.Array); return j; }
 		static bool Has(JsonData _obj, string _key) { return _obj != null && _obj.IsObject && ((IDictionary)_obj).Contains(_key); }
 		static string Str(JsonData _obj, string _key) { return Has(_obj, _key) && _obj[_key] != null && _obj[_key].IsString ? (string)_obj[_key] : null; }
+		static int Int(JsonData _obj, string _key, int _default) { return Has(_obj, _key) && _obj[_key] != null && _obj[_key].IsInt ? (int)_obj[_key] : _default; }
 		/// <summary>
 		/// A fresh copy. LitJson caches an object's ToJson text and forgets it only when that
 		/// object's own members change, so long-kept documents are written out through a copy.

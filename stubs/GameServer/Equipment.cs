@@ -43,6 +43,14 @@ namespace GameServer
 			return Clone(piece);
 		}
 
+		/// <summary>Holds _count new pieces of that code if it is equipment; other items are not held here.</summary>
+		static void HoldEquipment(JsonData _gameData, long _item_cd, int _count)
+		{
+			for (int i = IsEquipment(_item_cd) ? _count : 0; i > 0; i--) {
+				HoldEquipment(_gameData, (int)_item_cd);
+			}
+		}
+
 		/// <summary>Drops the held piece of that own id; false if none is held.</summary>
 		static bool TakeEquipment(JsonData _gameData, string _id)
 		{

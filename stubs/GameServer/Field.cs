@@ -9,8 +9,6 @@ namespace GameServer
 {
 	public partial class Endpoints
 	{
-		readonly Random m_random = new Random();
-
 		/// <summary>
 		/// shuffle answers the store's "world_shuffle" list ([{"id":5,"type":0,"status":0}]) as held
 		/// with a seed drawn for the player, kept with its hour in the player's "WorldShuffle" and
@@ -127,9 +125,7 @@ namespace GameServer
 				result["drop"] = Clone(drop);
 				int equip_cd;
 				if (Str(drop, "type") == "Equipment" && int.TryParse(Str(drop, "id"), out equip_cd)) {
-					for (int i = Has(drop, "num") && drop["num"].IsInt ? (int)drop["num"] : 1; i > 0; i--) {
-						HoldEquipment(_gameData, equip_cd);
-					}
+					HoldEquipment(_gameData, equip_cd, Int(drop, "num", 1));
 				}
 			}
 			_data["TreasureBox"] = Obj();

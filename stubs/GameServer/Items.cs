@@ -34,21 +34,18 @@ namespace GameServer
 					if (Str(_args, "item_cd") == null || !long.TryParse(Str(_args, "item_cd"), out item_cd)) {
 						return Error(InvalidArgs, "item_cd");
 					}
-					int num = Has(_args, "num") && _args["num"].IsInt ? (int)_args["num"] : 1;
-					for (int i = IsEquipment(item_cd) ? num : 0; i > 0; i--) {
-						HoldEquipment(_gameData, (int)item_cd);
-					}
+					int num = Int(_args, "num", 1);
+					HoldEquipment(_gameData, item_cd, num);
 					if (IsImportant(item_cd)) {
-						string path = "common_item.important." + item_cd.ToString("D9");
-						JsonData held = GetPath(_gameData, path);
-						SetPath(_gameData, path, new JsonData((held != null && held.IsInt ? (int)held : 0) + num));
+						SetPath(_gameData, "common_item.important." + item_cd.ToString("D9"),
+							new JsonData(Int(GetPath(_gameData, "common_item.important"), item_cd.ToString("D9"), 0) + num));
 					}
 					return new JsonData("OK");
 				}
 			case "ImportantItemRubyStoredScript/use_important_item":
 			case "ItemRubyStoredScript/use_consumption_item": {
 					long item_cd;
-					int amount = Has(_args, "amount") && _args["amount"].IsInt ? (int)_args["amount"] : 1;
+					int amount = Int(_args, "amount", 1);
 					if (Str(_args, "item_cd") == null || !long.TryParse(Str(_args, "item_cd"), out item_cd) || amount < 1) {
 						return Error(InvalidArgs, "item_cd and amount");
 					}

@@ -4,8 +4,6 @@
 // from the store's documents (achievement_rewards, story_bonuses, shops) and the Message master.
 // Equipment they hand is held (Equipment.cs), other items the client adds itself; a charge item
 // is never handed.
-using System.IO;
-using System.Text;
 using LitJson;
 
 namespace GameServer
@@ -14,8 +12,6 @@ namespace GameServer
 	{
 		/// <summary>The client's charge items (MenuUtil.IsChargeItem): fairy coin, fairy piece, remake ticket.</summary>
 		static bool IsChargeItem(long _item_cd) { return _item_cd == 10100011 || _item_cd == 60300031 || _item_cd == 61800011; }
-
-		static int Int(JsonData _obj, string _key, int _default) { return Has(_obj, _key) && _obj[_key] != null && _obj[_key].IsInt ? (int)_obj[_key] : _default; }
 
 		/// <summary>
 		/// Hands out an item ({"id":"050100001","num":1}) or a list of them: equipment is held, one
@@ -39,9 +35,7 @@ namespace GameServer
 			}
 			foreach (JsonData item in list) {
 				long item_cd = long.Parse(item["id"].ToString());
-				for (int i = IsEquipment(item_cd) ? Int(item, "num", 1) : 0; i > 0; i--) {
-					HoldEquipment(_gameData, (int)item_cd);
-				}
+				HoldEquipment(_gameData, item_cd, Int(item, "num", 1));
 			}
 			return null;
 		}
@@ -133,8 +127,7 @@ namespace GameServer
 					string id = Int(_args, "message_id", -1).ToString();
 					JsonData letter = index >= 0 && index < messages.Count ? messages[index] : null;
 					bool offered = letter != null && letter.IsArray && letter.Count > 1 && letter[0].ToString() == id && letter[1].ToString() == "1";
-					string file = m_options.AssetsDir == null ? null : Path.Combine(Path.Combine(m_options.AssetsDir, "masters"), "Message.json");
-					JsonData master = offered && File.Exists(file) ? JsonMapper.ToObject(File.ReadAllText(file, Encoding.UTF8)) : Obj();
+					JsonData master = offered ? Master("Message") : null;
 					JsonData gift = null;
 					foreach (JsonData doc in Has(master, "documents") ? master["documents"] : Arr()) {
 						if (Has(doc, "message_id") && doc["message_id"].ToString() == id && Has(doc, "gift_item") && doc["gift_item"].IsArray && doc["gift_item"].Count > 0) {

@@ -19,8 +19,6 @@ namespace GameServer
 		/// <summary>The item code a lot cast with fairy coins sends (TownLot.BeforeLot).</summary>
 		const long FairyCoinItem = 10100011;
 
-		static readonly Random s_random = new Random();
-
 		/// <summary>
 		/// Lottery: the store's "lot_prizes" (and "dungeon_lot_prizes") hold {"<item_cd>":count}.
 		/// prize_list answers them as held ({"prize_list":{..}}); cast_lots picks one entry at random,
@@ -60,13 +58,11 @@ namespace GameServer
 					}
 					var drawn = Arr();
 					for (int i = _call.EndsWith("_10") ? 10 : 1; i > 0; i--) {
-						string code = codes[s_random.Next(codes.Count)];
+						string code = codes[m_random.Next(codes.Count)];
 						var prize = Obj();
 						prize["item_cd"] = int.Parse(code);
 						prize["item_count"] = (int)prizes[code];
-						for (int n = IsEquipment(int.Parse(code)) ? (int)prizes[code] : 0; n > 0; n--) {
-							HoldEquipment(_gameData, int.Parse(code));
-						}
+						HoldEquipment(_gameData, int.Parse(code), (int)prizes[code]);
 						drawn.Add(prize);
 					}
 					return _call.EndsWith("_10") ? drawn : drawn[0];
@@ -86,14 +82,13 @@ namespace GameServer
 			JsonData race = GetPath(_gameData, "progress_status.turtle_race");
 			JsonData result = GetPath(_gameData, "progress_status.turtle_race.result");
 			JsonData bet = GetPath(_gameData, "progress_status.turtle_race.bet");
-			JsonData gold = GetPath(_gameData, "gold");
-			int held = gold != null && gold.IsInt ? (int)gold : 0;
+			int held = Int(_gameData, "gold", 0);
 			switch (_call) {
 			case "TurtleRaceRubyStoredScript/lottery": {
 					JsonData races = GetPath(m_store, "turtle_races");
 					var ids = new List<string>(races != null && races.IsObject ? races.Keys : new string[0]);
 					int order;
-					string id = ids.Count > 0 ? ids[s_random.Next(ids.Count)] : null;
+					string id = ids.Count > 0 ? ids[m_random.Next(ids.Count)] : null;
 					if (!int.TryParse(id, out order) || order == 0) {
 						return Error(InvalidArgs, "turtle race " + id);
 					}
@@ -115,7 +110,7 @@ namespace GameServer
 						lineup.Add(Str(turtle, "id"));
 					}
 					JsonData picks = Has(_args, "bet_turtle") ? _args["bet_turtle"] : null;
-					int mode = Has(_args, "bet_mode") && _args["bet_mode"].IsInt ? (int)_args["bet_mode"] : -1;
+					int mode = Int(_args, "bet_mode", -1);
 					if ((mode != 0 && mode != 1) || picks == null || !picks.IsArray || picks.Count != mode + 1) {
 						return Error(InvalidArgs, "bet_mode and bet_turtle");
 					}
@@ -124,7 +119,7 @@ namespace GameServer
 							return Error(InvalidArgs, "bet_turtle " + pick.ToJson());
 						}
 					}
-					int money = Has(_args, "bet_money") && _args["bet_money"].IsInt ? (int)_args["bet_money"] : 0;
+					int money = Int(_args, "bet_money", 0);
 					if (money < 100 || money > 1000) {
 						return Error(InvalidArgs, "bet_money");
 					}
@@ -153,7 +148,7 @@ namespace GameServer
 					if (pairs == null || !pairs.IsArray || pairs.Count == 0) {
 						return Error(InvalidArgs, "no odds_w held");
 					}
-					JsonData placed = pairs[s_random.Next(pairs.Count)];
+					JsonData placed = pairs[m_random.Next(pairs.Count)];
 					string first = placed[0].ToString(), second = placed[1].ToString();
 					bool win = (int)bet["bet_mode"] == 0;
 					bool hit = bet["bet_turtle"][0].ToString() == first && (win || bet["bet_turtle"][1].ToString() == second);
@@ -163,8 +158,7 @@ namespace GameServer
 						decimal.TryParse(odds.IsString ? (string)odds : odds.ToJson(), NumberStyles.Float, CultureInfo.InvariantCulture, out rate);
 					}
 					int amount = (int)Math.Floor((int)bet["bet_money"] * rate);
-					JsonData won = GetPath(race, "win_count");
-					race["win_count"] = (won != null && won.IsInt ? (int)won : 0) + (hit ? 1 : 0);
+					race["win_count"] = Int(race, "win_count", 0) + (hit ? 1 : 0);
 					_gameData["gold"] = held + amount;
 					var kept = Obj();
 					foreach (string k in race.Keys) {
@@ -206,7 +200,7 @@ namespace GameServer
 				return Error(InvalidArgs, "no fortune_enemy_groups");
 			}
 			var fortune = Obj();
-			fortune["enemy_group"] = Clone(groups[s_random.Next(groups.Count)]);
+			fortune["enemy_group"] = Clone(groups[m_random.Next(groups.Count)]);
 			fortune["start_at"] = DateTime.UtcNow.ToString("s", CultureInfo.InvariantCulture) + "Z";
 			SetPath(_gameData, "progress_status.boost_effect.divination", fortune);
 			return Clone(fortune);
