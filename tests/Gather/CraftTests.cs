@@ -239,6 +239,21 @@ public class GatherCraftTests
 		return menu;
 	}
 
+	/// <summary>
+	/// The puzzle's success step: SendSuccess accepted by the server, then UpdateInventoryOnSuccess
+	/// with its answer.
+	/// </summary>
+	static void SendSuccess(PuzzleManager _pzl)
+	{
+		bool? sent = null;
+		object answer = null;
+		System.Action<bool, object> on_end = (ok, res) => { sent = ok; answer = res; };
+		_pzl.StartCoroutine((System.Collections.IEnumerator)Wiring.Call(_pzl, "SendSuccess", ProductionStoredAction.Roulette.None, on_end));
+		Assert.True(NetScene.RunUntil(() => sent != null));
+		Assert.True(sent.Value);
+		Wiring.Call(_pzl, "UpdateInventoryOnSuccess", answer);
+	}
+
 	// Crafting against the stand-in server: the make menu's recipe list names the recipe, and the
 	// run that succeeds sends its product; the puzzle's end then puts the made item in the bag
 	// (its own two steps, which the end's result windows wrap, are called here), and its end step
@@ -265,13 +280,7 @@ public class GatherCraftTests
 			EngineLoop.Step();
 			Assert.Equal("END_SUCCESS", State(pzl));
 			uint before = PlayDataManager.InventoryStatus.GetItemNum(TARGET);
-			bool? sent = null;
-			object product = null;
-			System.Action<bool, object> on_end = (ok, res) => { sent = ok; product = res; };
-			pzl.StartCoroutine((System.Collections.IEnumerator)Wiring.Call(pzl, "SendSuccess", ProductionStoredAction.Roulette.None, on_end));
-			Assert.True(NetScene.RunUntil(() => sent != null));
-			Assert.True(sent.Value);
-			Wiring.Call(pzl, "UpdateInventoryOnSuccess", product);
+			SendSuccess(pzl);
 			Assert.Equal(before + 1, PlayDataManager.InventoryStatus.GetItemNum(TARGET));
 
 			MenuMake menu = Menu();
@@ -354,13 +363,7 @@ public class GatherCraftTests
 			pzl.StartCoroutine((System.Collections.IEnumerator)Wiring.Call(pzl, "ReceiveRoulette", on_roulette));
 			Assert.True(NetScene.RunUntil(() => roulette != null));
 			Assert.Equal(new[] { 3 }, roulette.Value.effect_type);
-			bool? sent = null;
-			object answer = null;
-			System.Action<bool, object> on_end = (ok, res) => { sent = ok; answer = res; };
-			pzl.StartCoroutine((System.Collections.IEnumerator)Wiring.Call(pzl, "SendSuccess", ProductionStoredAction.Roulette.None, on_end));
-			Assert.True(NetScene.RunUntil(() => sent != null));
-			Assert.True(sent.Value);
-			Wiring.Call(pzl, "UpdateInventoryOnSuccess", answer);
+			SendSuccess(pzl);
 			GameObject root = pzl.transform.root.gameObject;
 			pzl.EndMakePuzzle(PuzzleManager.Result.Success);
 			Assert.True(NetScene.RunUntil(() => root == null));

@@ -152,24 +152,10 @@ public class DungeonTests
 			new PlayDataManager();
 		}
 		NetScene.Login(_server.Url);
-		s_error = Prefab.Make<MenuNetErrorMsg>("NetErrorMsg");
-		Wiring.Set(NetScene.Tasks(), "m_ErrMsgWin", s_error);
-		GameObject gm = new GameObject("GameManager");
-		Wiring.Set(gm.AddComponent<GameManager>(), "m_NetLoading", Wiring.Child(gm, "NetLoading"));
-		gm.AddComponent<SaveData>();
-		GameObject trophy = new GameObject("MenuTrophy");       // where stamina spent is told
-		trophy.SetActive(false);
-		trophy.AddComponent<UIPanel>();
-		Wiring.Set(gm.GetComponent<GameManager>(), "m_MenuTrophy", Prefab.Fill(trophy.AddComponent<MenuTrophy>()));
-		trophy.SetActive(true);
+		s_error = Wiring.Get<MenuNetErrorMsg>(NetScene.Tasks(), "m_ErrMsgWin");
+		GameManager gm = FieldTests.MainScene();
+		Wiring.Set(gm, "m_NetLoading", Wiring.Child(gm.gameObject, "NetLoading"));
 		GameDataManager.SystemText.Build(ParamBin.Make(new object[] { "TEXT_INFO", "sys_dec_stamina", 0, "-<STAMINA>" }));
-		new GameObject("Effects").AddComponent<EffectManager>();
-		new GameObject("CharaManager").AddComponent<CharaManager>();
-		GameObject body = new GameObject("MainChara00");
-		body.AddComponent<Animation>();
-		Wiring.Child(body, "skeleton");
-		CharaManager.SetMainChara(0, body.AddComponent<EditChara>());
-		body.GetComponent<EditChara>().ResetDrawWaitLoading();
 		new GameObject("SceneState_MainScene").AddComponent<SceneState_MainScene>().enabled = false;     // started from the game, not on its own
 		GameDataManager.DungeonConfig.Build(ParamBin.Make(
 			new object[] { "DUNGEON_INFO", "dm", "db", "da", 0 },

@@ -81,23 +81,9 @@ public class FieldTests
 			new object[] { "OUT_SIDE_PARAM_DATA", "fld_pen_move_pix_per_sec", 0, 400 },
 			new object[] { "OUT_SIDE_PARAM_DATA", "fld_player_base_speed", 0, 100 }));
 
-		GameObject gm = new GameObject("GameManager");
-		gm.AddComponent<GameManager>();
-		gm.AddComponent<SaveData>();
-		GameObject trophy = new GameObject("MenuTrophy");       // where stamina spent is told
-		trophy.SetActive(false);
-		trophy.AddComponent<UIPanel>();
-		Wiring.Set(gm.GetComponent<GameManager>(), "m_MenuTrophy", Prefab.Fill(trophy.AddComponent<MenuTrophy>()));
-		trophy.SetActive(true);
-		new GameObject("Effects").AddComponent<EffectManager>();
+		MainScene();
 		new GameObject("MenuTutorial").AddComponent<MenuTutorial>();
 		new GameObject("MapManager").AddComponent<MapManager>();
-		new GameObject("CharaManager").AddComponent<CharaManager>();
-		GameObject body = new GameObject("MainChara00");
-		body.AddComponent<Animation>();
-		Wiring.Child(body, "skeleton");
-		CharaManager.SetMainChara(0, body.AddComponent<EditChara>());
-		body.GetComponent<EditChara>().ResetDrawWaitLoading();
 
 		s_shelf = new GameObject("Prefabs");
 		s_shelf.SetActive(false);
@@ -155,6 +141,30 @@ public class FieldTests
 	}
 
 	/// <summary>
+	/// What the main scene holds for the field and the dungeon: the game manager with its save data
+	/// and the trophy that tells stamina spent, the effects and the main character.
+	/// </summary>
+	internal static GameManager MainScene()
+	{
+		GameObject gm = new GameObject("GameManager");
+		gm.AddComponent<GameManager>();
+		gm.AddComponent<SaveData>();
+		GameObject trophy = new GameObject("MenuTrophy");       // where stamina spent is told
+		trophy.SetActive(false);
+		trophy.AddComponent<UIPanel>();
+		Wiring.Set(gm.GetComponent<GameManager>(), "m_MenuTrophy", Prefab.Fill(trophy.AddComponent<MenuTrophy>()));
+		trophy.SetActive(true);
+		new GameObject("Effects").AddComponent<EffectManager>();
+		new GameObject("CharaManager").AddComponent<CharaManager>();
+		GameObject body = new GameObject("MainChara00");
+		body.AddComponent<Animation>();
+		Wiring.Child(body, "skeleton");
+		CharaManager.SetMainChara(0, body.AddComponent<EditChara>());
+		body.GetComponent<EditChara>().ResetDrawWaitLoading();
+		return gm.GetComponent<GameManager>();
+	}
+
+	/// <summary>
 	/// The player logged in to _server, the network tasks with their error window (given back), the
 	/// scene manager running the field's scene, which takes the next scene asked for, and _field
 	/// started and zoomed to the middle scale.
@@ -162,8 +172,7 @@ public class FieldTests
 	static MenuNetErrorMsg Online(ServerFixture _server, FieldScript _field)
 	{
 		NetScene.Login(_server.Url);
-		MenuNetErrorMsg error = Prefab.Make<MenuNetErrorMsg>("NetErrorMsg");
-		Wiring.Set(NetScene.Tasks(), "m_ErrMsgWin", error);
+		MenuNetErrorMsg error = Wiring.Get<MenuNetErrorMsg>(NetScene.Tasks(), "m_ErrMsgWin");
 		new GameObject("SceneManager").AddComponent<SceneManager>().enabled = false;
 		Wiring.Set(SceneManager.Instance, "m_now_scene_state", new MsSceneState_Field());
 		Assert.True(EngineLoop.RunUntil(() => _field.IsStarted, 300));

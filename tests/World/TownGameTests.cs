@@ -49,8 +49,6 @@ public class TownGameTests
 		GameManager game = new GameObject("GameManager").AddComponent<GameManager>();
 		Wiring.Set(game, "m_NetLoading", Wiring.Child(game.gameObject, "NetLoading"));
 		Prefab.Make<NoticeBanner>("NoticeBanner");
-		NetTask tasks = Object.FindObjectOfType<NetTask>();
-		Wiring.Set(tasks, "m_ErrMsgWin", Prefab.Fill(Wiring.Child(tasks.gameObject, "NetErrorMsg").AddComponent<MenuNetErrorMsg>()));
 		GameDataManager.ItemConfig.Build(ParamBin.Make(
 			new object[] { "ITEM_CONSUME_LIST_BEG", 1 },
 			new object[] { "ITEM_CONSUME", (int)HERB, "name_herb", "desc_herb", 1, 99, 99, 1, 0, 10, 5, 1, 0 },
