@@ -1654,7 +1654,7 @@ public class GnUtil
             quest_info.phase.phase_no = phase_no;
             quest_info.phase.nmq_info = net_nmq;
             quest_info.achieved = achieve_info;
-            quest_info.state = _cancel ? Net.ApiCommonData.QuestState.cancelled : Net.ApiCommonData.QuestState.cleared ;
+            quest_info.state = _cancel ? Net.ApiCommonData.QuestState.cancelled : Net.ApiCommonData.QuestState.started ;
 
             quest_info.town_cd = tMapId.ToString();
 
@@ -1679,7 +1679,7 @@ public class GnUtil
         for( int n=0; n<num; ++n ){
             _params[n] = new Net.QuestStoredAction.RequestParam_quest_phase_update();
             _params[n].quest_cd = (int)_upd_data[n].id ;
-            _params[n].state = _cancel ? Net.ApiCommonData.QuestState.cancelled : Net.ApiCommonData.QuestState.cleared ;
+            _params[n].state = _cancel ? Net.ApiCommonData.QuestState.cancelled : Net.ApiCommonData.QuestState.started ;
             var base_st = PlayDataManager.QuestStatus.GetBaseStatus(_upd_data[n].id);
             if( base_st != null ){
                 _params[n].phase_no = base_st.PhaseNo << 16;

@@ -21,7 +21,8 @@ namespace GameServer
 
 		/// <summary>
 		/// get_condition_item ({"item_cd":"061300011","num":1}, num 1 if absent): equipment is held,
-		/// one piece a count, a key item's count raised; any other item is the client's to add.
+		/// one piece a count, a key item's count raised; any other item is the client's to add. A
+		/// charge item is refused, as Hand (Rewards.cs) refuses it, handing nothing.
 		/// use_important_item ({"item_cd":..,"amount":1}) takes a key item's count down;
 		/// use_consumption_item of an EXP book adds amount × exp to the current job's exp, leaving
 		/// the level to the client.
@@ -33,6 +34,9 @@ namespace GameServer
 					long item_cd;
 					if (Str(_args, "item_cd") == null || !long.TryParse(Str(_args, "item_cd"), out item_cd)) {
 						return Error(InvalidArgs, "item_cd");
+					}
+					if (IsChargeItem(item_cd)) {
+						return new JsonData(ChargeInvalidParam);
 					}
 					int num = Int(_args, "num", 1);
 					HoldEquipment(_gameData, item_cd, num);

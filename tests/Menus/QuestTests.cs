@@ -81,6 +81,13 @@ public class QuestTests
 			Assert.Equal(2 << 16, (int)server.Held(status + QUEST + ".phase.phase_no"));
 			Assert.Null(server.Held(status + OTHER));
 
+			// read back as the login reads it, the quest is still held
+			Net.ActionTask read = new Net.ActionTask();
+			NetTaskData.SetTaskQuestStatus(read);
+			int task = Net.TaskPlayer.RegistTask(read);
+			Assert.True(NetScene.RunUntil(() => Net.TaskPlayer.IsEndTask(task)));
+			Assert.NotNull(PlayDataManager.QuestStatus.SearchActiveStatus(QUEST));
+
 			// reported: the gold and the sword come from the server
 			Assert.True(GameDataManager.QuestConfig.RemoveActiveQuest(QUEST, true));
 			Assert.True(request());

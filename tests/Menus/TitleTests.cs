@@ -39,10 +39,12 @@ public class TitleTests
 	[Fact]
 	public void ConditionHelmRequestedAtTheTitleComesFromTheServer()
 	{
-		const uint HELM = 50100002;      // a helm no other test keeps
+		const uint HELM = 50100002, COIN = 10100011;      // a helm no other test keeps; the fairy coin
 		using (ServerFixture server = new ServerFixture()) {
 			TitleScreenTests.OpenScene(server);
 			GameDataManager.ItemConfig.Build(ParamBin.Make(
+				new object[] { "ITEM_CONSUME_LIST_BEG", 1 },
+				new object[] { "ITEM_CONSUME", (int)COIN, "name_coin", "desc_coin", 1, 99, 99, 0, 0, 10, 5, 1, 0 },
 				new object[] { "ITEM_EQUIP_LIST_BEG", 1 },
 				new object[] { "ITEM_EQUIP", (int)HELM, "name_helm", "desc_helm", 1, 99, 1, 0, 0, 50, 20, 1,
 					"helm", 0, 0, 0, 0, 0, 7, 0, 0, 10, 0, 0, 0, 0, 0, 0 }));
@@ -57,6 +59,15 @@ public class TitleTests
 			Assert.Single(helm);
 			Assert.Equal((string)server.Held("players." + libgss.Network.instance.playerId + ".data.GameData.common_item.pouch.equipment")[0]["id"],
 				PlayDataManager.InventoryStatus.GetEquipData(helm[0]).srv_id);
+
+			// a fairy coin asked for is refused: none in the bag
+			PlayDataManager.QuestStatus.ClearCondItemList();
+			PlayDataManager.QuestStatus.AddCondItem(COIN);
+			run = go.GetComponent<TitleScript>().RequestGetItem(null);
+			bool refused = false;
+			Assert.True(NetScene.RunUntil(() => { refused |= NetScene.TapError(); return !run.MoveNext(); }));
+			Assert.True(refused);
+			Assert.Null(PlayDataManager.InventoryStatus.SearchHandle(COIN));
 		}
 	}
 }

@@ -119,7 +119,8 @@ public class TownGameTests
 			Wiring.Call(list, "OnButtonClick", new GameObject("btn_cansel"));
 			Assert.True(NetScene.RunUntil(() => State(lot) == "Top" && !MenuFade.IsPlaying()));
 
-			// a cast for fairy coins is refused, shown as the server's shortage; the coins are kept
+			// a cast for fairy coins is refused, shown as the server's shortage (system text 32); the coins are kept
+			GameDataManager.SystemText.Build(ParamBin.Make(new object[] { "TEXT_INFO", "error_code_system_txt", 32, "Coins short" }));
 			PlayDataManager.PlayerData.FairyCoinInfo.free = 30;
 			Tap(lot, "ButtonSelect02", "ButtonLot11");
 			MenuYesNoWindow ask = null;
@@ -127,7 +128,7 @@ public class TownGameTests
 			ask.OnButtonClick(ask.Yes);
 			MenuNetErrorMsg error = Wiring.Get<MenuNetErrorMsg>(Object.FindObjectOfType<NetTask>(), "m_ErrMsgWin");
 			Assert.True(NetScene.RunUntil(() => error.gameObject.activeSelf));
-			Assert.EndsWith(NetErrorCode.GetErrorCodeText(NetErrorCode.ErrorCode.fairy_coin_shortage), Wiring.Get<UILabel>(error, "m_win_lbl").text);
+			Assert.Equal("Coins short", Wiring.Get<UILabel>(error, "m_win_lbl").text);
 			Wiring.Call(error, "OnButtonClick");
 			MenuTouchWaitWindow refused = null;
 			Assert.True(NetScene.RunUntil(() => (refused = Object.FindObjectOfType<MenuTouchWaitWindow>()) != null && refused.IsShow));
