@@ -44,7 +44,7 @@ static class Program
 		GameObject root = new GameObject("SceneMain");
 		root.SetActive(false);
 		foreach (string name in new[] { "GameManager", "SoundManager", "SceneLoader", "SceneManager", "PurchaseManager", "SaveData", "Net.AssetDownloader", "Net.TaskPlayer", "SceneMain",
-			"MovieManager", "EasyCapture", "ShaderBank", "IconManager", "TextureUIHelper" })
+			"MovieManager", "EasyCapture", "ShaderBank", "IconManager", "TextureUIHelper", "NetCharaImageManager" })
 			Add(root, name);
 		Set(root.GetComponent("GameManager"), "m_HttpClient", Add(root, "UtHttpClient"));
 		Set(root.GetComponent("MovieManager"), "m_prefab_2d_root", Child(root, "MoviePrefab2DRoot"));

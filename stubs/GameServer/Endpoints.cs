@@ -409,7 +409,7 @@ namespace GameServer
 			}
 			JsonData answer = Gather(_player, gameData, call, args) ?? Production(gameData, call, args) ?? Items(gameData, call, args)
 				?? Characters(_player, gameData, call, args) ?? Field(_player, gameData, call, args) ?? Rewards(_player, gameData, call, args)
-				?? TownGames(gameData, call, args) ?? Dungeon(call, args);
+				?? TownGames(gameData, call, args) ?? Dungeon(call, args) ?? Portraits(_player, call, args);
 			if (answer != null) {
 				return answer;
 			}
