@@ -33,7 +33,7 @@ public class DungeonState
 		private Crypt.cbyte c_id = new Crypt.cbyte();
 		private Crypt.cArray<Crypt.csbyte, sbyte> c_encount_list = new Crypt.cArray<Crypt.csbyte, sbyte>(1);
 		private Crypt.cArray<Crypt.cbool, bool> c_encount_opened_list = new Crypt.cArray<Crypt.cbool,bool>(1);
-		private Crypt.cbyte c_encount_idx = new Crypt.cbyte();
+		private Crypt.cbyte c_encount_idx = new Crypt.cbyte(0);
 		private Crypt.csbyte c_branches = new Crypt.csbyte();
 		private Crypt.cbyte c_place_sub_idx = new Crypt.cbyte();
 		private Crypt.cint c_point_seed = new Crypt.cint();

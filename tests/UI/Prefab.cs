@@ -85,7 +85,13 @@ static class Prefab
 	public static GameObject Loaded(GameObject _holder, string _name)
 	{
 		MenuResourceManager.IsLoadedResource(_name);         // makes the loader on first use
-		object loader = typeof(MenuResourceManager).GetField("m_this", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+		return Loaded(_holder, _name, typeof(MenuResourceManager));
+	}
+
+	/// <summary>The same, held by the loader _manager (the effects' or the menus') as loaded.</summary>
+	public static GameObject Loaded(GameObject _holder, string _name, Type _manager)
+	{
+		object loader = _manager.GetField("m_this", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
 		GameObject go = Wiring.Child(_holder, _name);
 		var ctx = new ResourceManager.ResourceCtx { resource = go, loaded_flg = true };
 		ctx.AddGroupNo(0);

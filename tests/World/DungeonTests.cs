@@ -173,6 +173,8 @@ public class DungeonTests
 			new object[] { "DUNGEON_ROUTE_ENTRANCE_POS_LIST_BEG", 2 },
 			new object[] { "DUNGEON_ROUTE_ENTRANCE_POS", 200f, 500f },
 			new object[] { "DUNGEON_ROUTE_ENTRANCE_POS", 440f, 500f }));
+		GameDataManager.MenuData.Build(ParamBin.Make(new object[] { "MENU_DATA_DATA_LIST_BEG", 1 }, new object[] { "MENU_DATA_DATA", "DoorEvent", "", 1 }));     // kept once loaded
+		GameDataManager.BattleItemPriority.Build(ParamBin.Make(new object[] { "HEAL_ITEM_PRIORITY_DATA_LIST_BEG", 0 }));
 		PlayDataManager.PlayerData.StaminaPoint = GDDPlayerData.STAMINA_MAX;
 		PlayDataManager.PlayerData.CurDugType = DungeonType.Default;     // an ordinary dungeon, as the field asked for it
 
@@ -182,27 +184,44 @@ public class DungeonTests
 			{ "TouchWaitWindow", typeof(MenuTouchWaitWindow) }, { "YesNoWindow", typeof(MenuYesNoWindow) }, { "MenuBug", typeof(MenuBugProperty) },
 			{ "ItemTableWindow", typeof(MenuCommonItemTable) }, { "ClearPopup", null }, { "AppearPopup", null }, { "TweenPopup", typeof(TweenScale) },
 			{ "IdleTween", typeof(TweenPosition) }, { "HealStaminaWindow", typeof(MenuStaminaWindow) }, { "FieldMenuSub", typeof(FieldMenuSub) },
-			{ "MainStatus", null }, { "MapPlayer", typeof(MenuCommonObject) } }) {
+			{ "MainStatus", null }, { "MapPlayer", typeof(MenuCommonObject) }, { "DoorEvent", typeof(DoorEvent) } }) {
 			GameObject go = Prefab.Loaded(shelf, p.Key);
 			if (p.Value != null) {
 				Prefab.Fill((Component)go.AddComponent(p.Value));
 			}
 		}
 		shelf.transform.Find("ItemTableWindow").gameObject.AddComponent<UIPanel>();
+		Prefab.Loaded(shelf, DungeonScript.ARROW_EFFECT, typeof(EffectManager));     // the floor's arrow, as the dungeon's load leaves it
 		MenuBugProperty bug = shelf.transform.Find("MenuBug").GetComponent<MenuBugProperty>();
 		foreach (GameObject b in new[] { bug.m_Back, bug.m_Return }) {
 			Prefab.Fill(b.AddComponent<MenuCommonButton>());
 			b.AddComponent<MenuCommonButtonSound>();
 		}
 		MenuMovePlayer player = Prefab.Fill(shelf.transform.Find("MapPlayer").gameObject.AddComponent<MenuMovePlayer>());
-		Wiring.Child(Wiring.Get<Component>(player, "m_ModelObject").gameObject, "Model");
+		Wiring.Child(Wiring.Get<Component>(player, "m_ModelObject").gameObject, "Model").AddComponent<Animation>();
 
+		Prefab.Make<Banner>("Banner");
+		new GameObject("RunCmdScript").AddComponent<RunCmdScript>();     // of the main scene
 		GameObject root = new GameObject("Dungeon");
 		root.SetActive(false);
 		DungeonScript dungeon = root.AddComponent<DungeonScript>();
 		Wiring.Set(dungeon, "m_MovePointArrowsCollider", new Collider[] { Wiring.Child(root, "ArrowL").AddComponent<BoxCollider>(), Wiring.Child(root, "ArrowR").AddComponent<BoxCollider>() });
+		Wiring.Set(dungeon, "m_MovePointArrows", new UISprite[2]);     // the floor's two arrows and four icon places
+		Wiring.Set(dungeon, "m_MoveTargetList", new GameObject[4]);
 		Prefab.Fill(dungeon, 1);
 		Object.DestroyImmediate(Wiring.Get<MenuMovePlayer>(dungeon, "m_Player").gameObject);     // the start makes the player
+		DungeonFloorIcon icon = Wiring.Get<DungeonFloorIcon>(dungeon, "m_FloorIconTemplate");     // a template, off as its prefab holds it, following its place
+		icon.gameObject.SetActive(false);
+		Wiring.Set(icon, "m_SyncTrans", icon.gameObject.AddComponent<SyncTransform>());
+		DungeonPlace place = Wiring.Get<DungeonPlace>(dungeon, "m_DungeonPlace");     // the floor map's route piece and boss marks
+		GameObject piece = Wiring.Get<GameObject>(place, "m_RouteTemplate");
+		Wiring.Child(piece, "parts").AddComponent<UISprite>();
+		Wiring.Child(piece, "check").AddComponent<SyncTransform>().gameObject.AddComponent<UISprite>();
+		foreach (string panel in new[] { "m_DungeonPlace", "m_DungeonMineSelect", "m_DungeonMineSearch", "m_DungeonMineMessage", "m_PositionParent", "m_SearchPartsRoot" }) {
+			object part = Wiring.Get<object>(dungeon, panel);
+			(part as GameObject ?? ((Component)part).gameObject).AddComponent<UIPanel>();
+		}
+		Wiring.Set(place, "m_SpriteBossIcon", new[] { 0, 1, 2 }.Select(i => Wiring.Child(place.gameObject, "Boss" + i).AddComponent<UISprite>()).ToArray());
 		UIAtlas atlas = Wiring.Child(root, "Atlas").AddComponent<UIAtlas>();     // as its data load leaves it
 		atlas.spriteList.Add(new UIAtlas.Sprite { name = "course1", outer = new Rect(0f, 0f, 100f, 100f) });
 		Wiring.Set(dungeon, "m_dungeon_atlas", atlas);
@@ -212,6 +231,8 @@ public class DungeonTests
 		dungeon.State = state;
 		root.SetActive(true);
 		Assert.True(EngineLoop.RunUntil(() => dungeon.IsStarted, 100));
+		Wiring.Get<GameObject>(dungeon, "m_BackCharaRoot").SetActive(true);     // as the load of its map (none here) leaves it, with its door points
+		Wiring.Set(dungeon, "m_BaseMoveToPosList", new[] { Vector3.zero, Vector3.right, Vector3.left, Vector3.forward });
 		return dungeon;
 	}
 
@@ -250,6 +271,11 @@ public class DungeonTests
 			Assert.True(NetScene.RunUntil(() => course.PointList != null));
 			Assert.Equal(3, course.PointList.Length);
 			Assert.Equal((sbyte)DungeonEncountType.TrapEncount, course.PointList[2].EncountList[1]);     // the chest the floor before holds
+
+			// the floor's first point: its battle info asked and answered, on to the search screen, the locks let go
+			Assert.True(NetScene.RunUntil(() => dungeon.State.CurrentScreen == DungeonState.Screen.Search && GameManager.IsEnableUIControl()));
+			Assert.NotNull(dungeon.BattleInfo);
+			Assert.False(Wiring.Get<bool>(Wiring.Get<DungeonLoopCourse>(dungeon, "m_loop_course"), "m_is_click_lock"));
 		}
 	}
 
