@@ -156,13 +156,10 @@ static class BattleScene
 	/// <summary>Puts a built model where the asset loader keeps a loaded file.</summary>
 	static void Model(GameObject _holder, string _path, string _name)
 	{
-		GameObject model = Wiring.Child(_holder, _name);
+		GameObject model = Prefab.Asset(_holder, _path, _name);
 		model.AddComponent<GameCharaLogic>();
 		model.AddComponent<Animation>();
 		Wiring.Child(Wiring.Child(model, "c_gbl"), "c_c1");      // the skeleton: its root and waist
-		var data = new AssetLoader.LoaderData { path = _path, resource = model, is_done = true, ref_count = 1 };
-		object loader = typeof(AssetLoader).GetField("m_this", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
-		Wiring.Get<System.Collections.Hashtable>(loader, "m_dataTable")[_path] = data;
 	}
 
 	/// <summary>The prefabs the battle's menus are made from, and the enemy's model.</summary>

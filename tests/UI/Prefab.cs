@@ -99,6 +99,15 @@ static class Prefab
 		return go;
 	}
 
+	/// <summary>A new object _name under _holder that the asset loader keeps as the loaded file _path.</summary>
+	public static GameObject Asset(GameObject _holder, string _path, string _name)
+	{
+		GameObject go = Wiring.Child(_holder, _name);
+		object loader = typeof(AssetLoader).GetField("m_this", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+		Wiring.Get<System.Collections.Hashtable>(loader, "m_dataTable")[_path] = new AssetLoader.LoaderData { path = _path, resource = go, is_done = true, ref_count = 1 };
+		return go;
+	}
+
 	/// <summary>A new object holding a filled T, woken (Awake) only once its fields are set, as a prefab's instance is.</summary>
 	public static T Make<T>(string _name) where T : Component
 	{

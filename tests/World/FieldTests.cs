@@ -231,10 +231,7 @@ public class FieldTests
 
 			// the banner shown going in, and the dungeon's banner atlas as the asset loader keeps a loaded file
 			Prefab.Make<Banner>("Banner");
-			GameObject atlas = Wiring.Child(s_shelf, "BannerAtlas");
-			atlas.AddComponent<UIAtlas>();
-			object loader = typeof(AssetLoader).GetField("m_this", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
-			Wiring.Get<System.Collections.Hashtable>(loader, "m_dataTable")["Menu/Dungeon/Banner/.atlas.prefab"] = new AssetLoader.LoaderData { path = "Menu/Dungeon/Banner/.atlas.prefab", resource = atlas, is_done = true, ref_count = 1 };
+			Prefab.Asset(s_shelf, "Menu/Dungeon/Banner/.atlas.prefab", "BannerAtlas").AddComponent<UIAtlas>();
 			server.Keep("dungeon_ranks", "{\"M01/A02/D03\":{\"ranks\":[{\"dungeon_rank_cd\":\"R01\"},{\"dungeon_rank_cd\":\"R02\"}]}}");
 			TapAndEnter(field, "pf01_0020");
 			Assert.Equal(DUNGEON, NextScene().MapID);
