@@ -105,15 +105,6 @@ static class BattleScene
 		return component;
 	}
 
-	/// <summary>Puts a built effect where the effect loader keeps a loaded one.</summary>
-	static void Effect(GameObject _holder, string _name)
-	{
-		ResourceManager res = Object.FindObjectOfType<EffectManager>().GetComponent<ResourceManager>();
-		var ctx = new ResourceManager.ResourceCtx { resource = Wiring.Child(_holder, _name), loaded_flg = true };
-		ctx.AddGroupNo(0);
-		Wiring.Get<ResourceManager.DictionaryResourceCtx>(res, "m_dictionary_res").Add(_name, ctx);
-	}
-
 	static void Sprites(UIAtlas _atlas, params string[] _names)
 	{
 		foreach (string name in _names) {
@@ -236,7 +227,7 @@ static class BattleScene
 			}
 		});
 		Asset<MenuFairyCoin>(holder, "FairyCoin");
-		Effect(holder, "eb000100");                                         // a die's face fixed
+		Prefab.Loaded(holder, "eb000100", typeof(EffectManager));     // a die's face fixed
 		Asset<DropDiceSimulation>(holder, "DiceSimulation", null, dice => Dice(dice, true));
 		Asset<MenuBattleResult>(holder, "MenuBattleResult", null, result => {
 			var timing = (MenuBattleResult.BattleResultParameter)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(MenuBattleResult.BattleResultParameter));
