@@ -35,7 +35,7 @@ public class DungeonState
 		private Crypt.cArray<Crypt.cbool, bool> c_encount_opened_list = new Crypt.cArray<Crypt.cbool,bool>(1);
 		private Crypt.cbyte c_encount_idx = new Crypt.cbyte(0);
 		private Crypt.csbyte c_branches = new Crypt.csbyte();
-		private Crypt.cbyte c_place_sub_idx = new Crypt.cbyte();
+		private Crypt.cbyte c_place_sub_idx = new Crypt.cbyte(0);
 		private Crypt.cint c_point_seed = new Crypt.cint();
 		#endregion
 
@@ -298,7 +298,7 @@ public class DungeonState
 		public class Header
 		{
 			private Crypt.cbyte		c_id				= new Crypt.cbyte();
-			private Crypt.cbool		c_is_route_reset	= new Crypt.cbool();
+			private Crypt.cbool		c_is_route_reset	= new Crypt.cbool(false);
 			private Crypt.cbool		c_is_cleared		= new Crypt.cbool();
 			private Crypt.cbool		c_is_opened			= new Crypt.cbool();
 			private Crypt.cbool		c_is_completed		= new Crypt.cbool();
@@ -340,7 +340,7 @@ public class DungeonState
 		{
 			public Point[]	m_point_state;
 			
-			private Crypt.cint					c_battle_encount_seed		= new Crypt.cint();
+			private Crypt.cint					c_battle_encount_seed		= new Crypt.cint(-1);	// 無効値 (GDSEncountConfig.INVALID_RAND_SEED と同じ)
 			private Crypt.cint					c_dungeon_seed				= new Crypt.cint();
 			private Crypt.cint					c_route_name_seed			= new Crypt.cint();
 			private Crypt.cArray<Crypt.cbyte, byte>		c_pick_list		= new Crypt.cArray<Crypt.cbyte, byte>(0);

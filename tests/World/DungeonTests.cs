@@ -271,12 +271,22 @@ public class DungeonTests
 			Assert.True(NetScene.RunUntil(() => course.PointList != null));
 			Assert.Equal(3, course.PointList.Length);
 			Assert.Equal((sbyte)DungeonEncountType.TrapEncount, course.PointList[2].EncountList[1]);     // the chest the floor before holds
+			string laid = Layout(course);
 
 			// the floor's first point: its battle info asked and answered, on to the search screen, the locks let go
 			Assert.True(NetScene.RunUntil(() => dungeon.State.CurrentScreen == DungeonState.Screen.Search && GameManager.IsEnableUIControl()));
 			Assert.NotNull(dungeon.BattleInfo);
 			Assert.False(Wiring.Get<bool>(Wiring.Get<DungeonLoopCourse>(dungeon, "m_loop_course"), "m_is_click_lock"));
+			Assert.Equal(0f, Wiring.Get<GameObject>(Wiring.Get<DungeonPlace>(dungeon, "m_DungeonPlace"), "m_RouteCurrent").transform.localPosition.y);     // the floor map marks the first lane
+			Assert.Equal(GDSEncountConfig.INVALID_RAND_SEED, course.EncountSeed);     // no stored encounter seed: each battle draws its own
+			Assert.Equal(laid, Layout(course));     // the search screen walks the floor the server laid, its chest still there
 		}
+	}
+
+	/// <summary>Each point's encounters, as "point:[kinds]".</summary>
+	static string Layout(DungeonState.Course _course)
+	{
+		return string.Join(" ", _course.PointList.Select((p, i) => i + ":[" + string.Join(",", Enumerable.Range(0, p.EncountList.Length).Select(k => (DungeonEncountType)p.EncountList[k])) + "]"));
 	}
 
 	[Fact]
