@@ -578,12 +578,13 @@ public partial class DungeonScript : MenuManagerBase
         }
     }
     /// <summary>
-    /// ダンジョン画面のデータ読み込み. 扉のリソースを読み込んでから _dlg を呼ぶ.
+    /// ダンジョン画面のデータ読み込み. 扉のリソースを読み込み, StartDungeonRun でランク/ルートの同期,
+    /// 背景アトラス, プレイヤー, エフェクト, バナー, ベースマップとカメラを組んでから _dlg を呼ぶ.
     /// </summary>
     public IEnumerator LoadData(Action _dlg)
     {
         yield return StartCoroutine(LoadDoorResource(null));
-        if (_dlg != null) _dlg();
+        yield return StartCoroutine(StartDungeonRun(_dlg));
     }
 
     //リソース読み込み

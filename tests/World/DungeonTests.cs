@@ -138,12 +138,16 @@ public class DungeonTests
 	const uint DUNGEON = 1021300;       // M01/A02/D03
 	static MenuNetErrorMsg s_error;     // the network's error window, which going back to the title opens
 
+	static readonly Vector3[] DOORS = { Vector3.zero, Vector3.right, Vector3.left, Vector3.forward };     // the base map's door points
+
 	/// <summary>
-	/// The dungeon screen as the field leaves it: the player logged in to _server, rank 1 of the
-	/// dungeon's data held, the menu prefabs its start makes, the screen on the rank choice.
+	/// The dungeon screen as the field leaves it: the player logged in to _server, which holds rank 1
+	/// of the dungeon as its data does, the menu prefabs its start makes and the assets its load
+	/// reads, the screen on the rank choice, and its load run by the dungeon's scene state.
 	/// </summary>
 	static DungeonScript OpenDungeon(ServerFixture _server)
 	{
+		_server.Keep("dungeon_ranks", "{\"M01/A02/D03\":{\"ranks\":[{\"dungeon_rank_cd\":\"R01\"}]}}");
 		EngineLoop.Reset();
 		if (GameDataManager.Instance == null) {
 			new GameDataManager();
@@ -155,10 +159,10 @@ public class DungeonTests
 		s_error = Wiring.Get<MenuNetErrorMsg>(NetScene.Tasks(), "m_ErrMsgWin");
 		GameManager gm = FieldTests.MainScene();
 		Wiring.Set(gm, "m_NetLoading", Wiring.Child(gm.gameObject, "NetLoading"));
-		GameDataManager.SystemText.Build(ParamBin.Make(new object[] { "TEXT_INFO", "sys_dec_stamina", 0, "-<STAMINA>" }));
+		GameDataManager.SystemText.Build(ParamBin.Make(new object[] { "TEXT_INFO", "sys_dec_stamina", 0, "-<STAMINA>" }, new object[] { "TEXT_INFO", "map_d01021300", 0, "Cave" }));
 		new GameObject("SceneState_MainScene").AddComponent<SceneState_MainScene>().enabled = false;     // started from the game, not on its own
 		GameDataManager.DungeonConfig.Build(ParamBin.Make(
-			new object[] { "DUNGEON_INFO", "dm", "db", "da", 0 },
+			new object[] { "DUNGEON_INFO", "md00010", "db", "da", 0 },
 			new object[] { "RANK_INFO_LIST_BEG", 1 },
 			new object[] { "RANK_INFO", 1, 0, 0, "", "", 0 }));
 		GameDataManager.MapConfig.Build(ParamBin.Make(          // the dungeon's pictures: its courses "course1"
@@ -167,6 +171,10 @@ public class DungeonTests
 			new object[] { "MAP_BASE_LIST_BEG", 1 },
 			new object[] { "MAP_BASE", (int)DUNGEON, "", "", "" },
 			new object[] { "MAP_BASE_REF_FILE", 0 }));
+		GameDataManager.MapData.Build(ParamBin.Make(           // where its base map "md00010" lies
+			new object[] { "MAP_DATA_DATA_LIST_BEG", 1 },
+			new object[] { "MAP_DATA_BASE_PATH", "Map/" },
+			new object[] { "MAP_DATA_DATA", "md00010", "Dungeon/md00010.prefab" }));
 		GameDataManager.DungeonCommon.Build(ParamBin.Make(       // where a rank's two courses stand
 			new object[] { "DUNGEON_ROUTE_ENTRANCE_LIST_BEG", 1 },
 			new object[] { "DUNGEON_ROUTE_ENTRANCE", 2 },
@@ -191,7 +199,18 @@ public class DungeonTests
 			}
 		}
 		shelf.transform.Find("ItemTableWindow").gameObject.AddComponent<UIPanel>();
-		Prefab.Loaded(shelf, DungeonScript.ARROW_EFFECT, typeof(EffectManager));     // the floor's arrow, as the dungeon's load leaves it
+		foreach (string e in new[] { DungeonScript.SMOKE_EFFECT, DungeonScript.MINE_EFFECT, DungeonScript.QUES_VANISH_EFFECT, DungeonScript.ARROW_EFFECT }) {
+			Prefab.Loaded(shelf, e, typeof(EffectManager));     // the effects the load asks for
+		}
+		Prefab.Asset(shelf, "Menu/Dungeon/Atlas_dug001.prefab", "Atlas_dug001").AddComponent<UIAtlas>().spriteList.Add(new UIAtlas.Sprite { name = "course1", outer = new Rect(0f, 0f, 100f, 100f) });
+		Prefab.Asset(shelf, "Menu/Dungeon/Banner/Atlas_DugBanner001.atlas.prefab", "BannerAtlas").AddComponent<UIAtlas>();
+		GameObject map = Prefab.Asset(shelf, "Map/Dungeon/md00010.prefab", "md00010");     // the base map, its range and door points, and its camera
+		Wiring.Child(map, "range");
+		for (int i = 0; i < DOORS.Length; i++) {
+			Wiring.Child(map, "DoorPoint_" + i).transform.localPosition = DOORS[i];
+		}
+		Prefab.Asset(shelf, "Map/Dungeon/md00010_cam.prefab", "md00010_cam");
+		new GameObject("MapManager").AddComponent<MapManager>();
 		MenuBugProperty bug = shelf.transform.Find("MenuBug").GetComponent<MenuBugProperty>();
 		foreach (GameObject b in new[] { bug.m_Back, bug.m_Return }) {
 			Prefab.Fill(b.AddComponent<MenuCommonButton>());
@@ -210,6 +229,10 @@ public class DungeonTests
 		Wiring.Set(dungeon, "m_MoveTargetList", new GameObject[4]);
 		Prefab.Fill(dungeon, 1);
 		Object.DestroyImmediate(Wiring.Get<MenuMovePlayer>(dungeon, "m_Player").gameObject);     // the start makes the player
+		Wiring.Get<GameObject>(dungeon, "m_CharaParent").transform.parent = Wiring.Get<GameObject>(dungeon, "m_CharaRoot").transform;     // its place, under the root the load turns on to build it
+		foreach (string b in new[] { "m_BG", "m_CompleteButton" }) {     // the rank button's tap areas
+			Wiring.Get<Component>(Wiring.Get<DungeonLankButton>(dungeon, "m_PrefabBtnLank"), b).gameObject.AddComponent<BoxCollider>();
+		}
 		DungeonFloorIcon icon = Wiring.Get<DungeonFloorIcon>(dungeon, "m_FloorIconTemplate");     // a template, off as its prefab holds it, following its place
 		icon.gameObject.SetActive(false);
 		Wiring.Set(icon, "m_SyncTrans", icon.gameObject.AddComponent<SyncTransform>());
@@ -222,25 +245,39 @@ public class DungeonTests
 			(part as GameObject ?? ((Component)part).gameObject).AddComponent<UIPanel>();
 		}
 		Wiring.Set(place, "m_SpriteBossIcon", new[] { 0, 1, 2 }.Select(i => Wiring.Child(place.gameObject, "Boss" + i).AddComponent<UISprite>()).ToArray());
-		UIAtlas atlas = Wiring.Child(root, "Atlas").AddComponent<UIAtlas>();     // as its data load leaves it
-		atlas.spriteList.Add(new UIAtlas.Sprite { name = "course1", outer = new Rect(0f, 0f, 100f, 100f) });
-		Wiring.Set(dungeon, "m_dungeon_atlas", atlas);
-		dungeon.SetDungeon(DUNGEON);
 		var state = new DungeonState();
 		state.RankList = new[] { new DungeonState.Rank { Id = 1 } };
-		dungeon.State = state;
+		state.CurrentScreen = DungeonState.Screen.Rank;
+		PlayDataManager.DungeonStatus.SetDungeonState(DUNGEON, state);
+		new GameObject("SceneLoader").AddComponent<SceneLoader>().CurrentSceneGameObject = root;     // the scene loaded
 		root.SetActive(true);
 		Assert.True(EngineLoop.RunUntil(() => dungeon.IsStarted, 100));
-		Wiring.Get<GameObject>(dungeon, "m_BackCharaRoot").SetActive(true);     // as the load of its map (none here) leaves it, with its door points
-		Wiring.Set(dungeon, "m_BaseMoveToPosList", new[] { Vector3.zero, Vector3.right, Vector3.left, Vector3.forward });
+		var scene = new MsSceneState_Dungeon { MapID = DUNGEON };
+		scene.BeginSceneNow();
+		Assert.True(NetScene.RunUntil(() => Wiring.Get<bool>(scene, "is_data_load")));     // the load called back
 		return dungeon;
 	}
 
-	/// <summary>Rank 1 of the dungeon held, and its two routes: a normal course and the boss course.</summary>
+	/// <summary>The two routes of rank 1: a normal course and the boss course.</summary>
 	static void Keep(ServerFixture _server)
 	{
-		_server.Keep("dungeon_ranks", "{\"M01/A02/D03\":{\"ranks\":[{\"dungeon_rank_cd\":\"R01\"}]}}");
 		_server.Keep("dungeon_routes", "{\"M01/A02/D03/R01\":{\"route_array\":[1,3],\"route_status_array\":[1,1],\"route_progress\":[1,1]}}");
+	}
+
+	[Fact]
+	public void TheScenesLoadSyncsTheRanksAndLaysTheBaseMap()
+	{
+		using (ServerFixture server = new ServerFixture()) {
+			DungeonScript dungeon = OpenDungeon(server);
+			Assert.True(Wiring.Get<bool>(dungeon, "m_is_load_finished"));
+			Assert.False(s_error.gameObject.activeSelf);     // the server answered the rank sync
+			Assert.Equal("Atlas_dug001", Wiring.Get<UIAtlas>(dungeon, "m_dungeon_atlas").name);
+			GameObject map = Wiring.Get<GameObject>(dungeon, "m_map");
+			Assert.Same(MapManager.GetMainMap(), map);
+			Assert.NotNull(map.transform.Find("DoorPoint_3"));
+			Assert.Equal(DOORS, Wiring.Get<Vector3[]>(dungeon, "m_BaseMoveToPosList"));
+			Assert.True(Wiring.Get<GameObject>(dungeon, "m_BackCharaRoot").activeSelf);
+		}
 	}
 
 	[Fact]
