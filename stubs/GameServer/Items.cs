@@ -32,7 +32,7 @@ namespace GameServer
 			switch (_call) {
 			case "ItemRubyStoredScript/get_condition_item": {
 					long item_cd;
-					if (Str(_args, "item_cd") == null || !long.TryParse(Str(_args, "item_cd"), out item_cd)) {
+					if (!long.TryParse(Str(_args, "item_cd"), out item_cd)) {
 						return Error(InvalidArgs, "item_cd");
 					}
 					if (IsChargeItem(item_cd)) {
@@ -50,7 +50,7 @@ namespace GameServer
 			case "ItemRubyStoredScript/use_consumption_item": {
 					long item_cd;
 					int amount = Int(_args, "amount", 1);
-					if (Str(_args, "item_cd") == null || !long.TryParse(Str(_args, "item_cd"), out item_cd) || amount < 1) {
+					if (!long.TryParse(Str(_args, "item_cd"), out item_cd) || amount < 1) {
 						return Error(InvalidArgs, "item_cd and amount");
 					}
 					if (_call.StartsWith("Important")) {

@@ -11,7 +11,7 @@ namespace GameServer
 	public partial class Endpoints
 	{
 		/// <summary>The client's charge items (MenuUtil.IsChargeItem): fairy coin, fairy piece, remake ticket.</summary>
-		static bool IsChargeItem(long _item_cd) { return _item_cd == 10100011 || _item_cd == 60300031 || _item_cd == 61800011; }
+		static bool IsChargeItem(long _item_cd) { return _item_cd == FairyCoinItem || _item_cd == 60300031 || _item_cd == 61800011; }
 
 		/// <summary>
 		/// Hands out an item ({"id":"050100001","num":1}) or a list of them: equipment is held, one

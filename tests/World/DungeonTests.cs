@@ -323,7 +323,7 @@ public class DungeonTests
 	/// <summary>Each point's encounters, as "point:[kinds]".</summary>
 	static string Layout(DungeonState.Course _course)
 	{
-		return string.Join(" ", _course.PointList.Select((p, i) => i + ":[" + string.Join(",", Enumerable.Range(0, p.EncountList.Length).Select(k => (DungeonEncountType)p.EncountList[k])) + "]"));
+		return string.Join(" ", _course.PointList.Select((p, i) => i + ":[" + string.Join(",", Encounts(p).Select(e => (DungeonEncountType)e)) + "]"));
 	}
 
 	[Fact]
