@@ -600,7 +600,7 @@ public class BattleCharaDataBase {
             return _cmd_data[0].cmd;
         }
         
-        uint prio_sum = m_totalPriority;
+        uint prio_sum = 0;
         //Create Prio Array
         {
             int idx = 0;
