@@ -88,52 +88,62 @@ public class BitConverterEx
 	// From value type to bytes
 	public static byte[] GetBytes( System.Double _value, Endian _endian )
 	{
-		return BitConverter.GetBytes( _value );
+		return __ToEndian( BitConverter.GetBytes( _value ), _endian );
 	}
 
 	public static byte[] GetBytes( System.Single _value, Endian _endian )
 	{
-		return BitConverter.GetBytes( _value );
+		return __ToEndian( BitConverter.GetBytes( _value ), _endian );
 	}
 
 	public static byte[] GetBytes( System.Boolean _value, Endian _endian )
 	{
-		return BitConverter.GetBytes( _value );
+		return __ToEndian( BitConverter.GetBytes( _value ), _endian );
 	}
 
 	public static byte[] GetBytes( System.Char _value, Endian _endian )
 	{
-		return BitConverter.GetBytes( _value );
+		return __ToEndian( BitConverter.GetBytes( _value ), _endian );
 	}
 
 	public static byte[] GetBytes( Int16 _value, Endian _endian )
 	{
-		return BitConverter.GetBytes( _value );
+		return __ToEndian( BitConverter.GetBytes( _value ), _endian );
 	}
 
 	public static byte[] GetBytes( UInt16 _value, Endian _endian )
 	{
-		return BitConverter.GetBytes( _value );
+		return __ToEndian( BitConverter.GetBytes( _value ), _endian );
 	}
 
 	public static byte[] GetBytes( Int32 _value, Endian _endian )
 	{
-		return BitConverter.GetBytes( _value );
+		return __ToEndian( BitConverter.GetBytes( _value ), _endian );
 	}
 
 	public static byte[] GetBytes( UInt32 _value, Endian _endian )
 	{
-		return BitConverter.GetBytes( _value );
+		return __ToEndian( BitConverter.GetBytes( _value ), _endian );
 	}
 
 	public static byte[] GetBytes( Int64 _value, Endian _endian )
 	{
-		return BitConverter.GetBytes( _value );
+		return __ToEndian( BitConverter.GetBytes( _value ), _endian );
 	}
 
 	public static byte[] GetBytes( UInt64 _value, Endian _endian )
 	{
-		return BitConverter.GetBytes( _value );
+		return __ToEndian( BitConverter.GetBytes( _value ), _endian );
+	}
+
+	// Reverses host-order bytes in place when the requested order differs from the host order.
+	private static byte[] __ToEndian( byte[] _bytes, Endian _endian )
+	{
+		if ( BitConverter.IsLittleEndian ^ ( _endian == Endian.LITTLE ) )
+		{
+			Array.Reverse( _bytes );
+		}
+		return _bytes;
 	}
 
 
