@@ -102,7 +102,7 @@ public class CameraCapture : MonoBehaviour
 		set
 		{
 			m_captureFrame = value;
-			m_captureCount = value;
+			m_captureCount = 0;
 			
 			// A value of 0 stops capturing.
 			if(m_captureFrame == 0)
