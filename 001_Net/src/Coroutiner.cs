@@ -44,7 +44,10 @@ public class Coroutiner
             return 0;
         }
 
-        return Start(_enumrator, _onAvort);
+        EnumratorItem item = StartCoroutine(_enumrator, _onAvort);
+        item.ChildEnumrator = _enumrator.Current as IEnumerator;
+
+        return item.EnumratorID;
     }
 
     public IEnumerator StartChild(IEnumerator _enumrator, Action _onAbort = null)
@@ -61,7 +64,10 @@ public class Coroutiner
             return null;
         }
 
-        return StartChild(_enumrator, _onAbort);
+        EnumratorItem item = StartCoroutine(_enumrator, _onAbort);
+        item.ChildEnumrator = _enumrator.Current as IEnumerator;
+
+        return new CoroutinerEnumrator(this, item.EnumratorID);
     }
 
     private EnumratorItem StartCoroutine(IEnumerator _enumrator, Action _onAbort)
@@ -81,8 +87,10 @@ public class Coroutiner
             m_TempRegistList.Add(item);
             m_addAtEnd += () =>
             {
-                m_TempRegistList.Remove(item);
-                m_EnumItemList.Add(item);
+                if (m_TempRegistList.Remove(item))
+                {
+                    m_EnumItemList.Add(item);
+                }
             };
         }
         else
@@ -240,7 +248,7 @@ public class Coroutiner
         // Item order is start order; items started during this pass first run on the next call.
         foreach (EnumratorItem e in m_EnumItemList)
         {
-            if (e.Pause)
+            if (e.Pause || e.RemoveReserved)
             {
                 continue;
             }
