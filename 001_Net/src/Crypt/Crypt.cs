@@ -303,8 +303,8 @@ public System.Collections.Generic.IEnumerator<VType> GetEnumerator () {
 				
 				case CArrayCopyMode.Resize:
 					{
-						// サイズ変更
-						_ary = new VType[copy_size] ;
+						// 引数の配列はリサイズできないため、どちらか小さい方までコピーする
+						copy_size = (_ary.Length <= m_cary.Length) ? _ary.Length : m_cary.Length;
 						break;
 					}
 				}
@@ -802,7 +802,7 @@ public System.Collections.Generic.IEnumerator<VType> GetEnumerator () {
 			object _b = _pinfo.GetValue (_obj, null);
 			
 			// 比較する
-			MethodInfo _minfo = _a.GetType ().GetMethod ("CompareTo");
+			MethodInfo _minfo = _a.GetType ().GetMethod ("CompareTo", new Type[]{ typeof(object) });
 			if (_minfo == null) {
 				return 0;
 			}
