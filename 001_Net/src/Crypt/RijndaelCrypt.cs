@@ -46,9 +46,12 @@ namespace Crypt
 			MemoryStream ms = new MemoryStream(_src);
 			CryptoStream cs = new CryptoStream(ms, dec, CryptoStreamMode.Read);
 
-			// Only one Read is made, so the result relies on that call returning all the decrypted
-			// bytes at once.
-			int decryptedCount = cs.Read(workBuffer, 0, workBuffer.Length);
+			// Read is repeated until the stream reports no more bytes, since a single call may
+			// return only part of the decrypted bytes.
+			int decryptedCount = 0;
+			int readCount;
+			while ((readCount = cs.Read(workBuffer, decryptedCount, workBuffer.Length - decryptedCount)) > 0)
+				decryptedCount += readCount;
 			byte[] ret = new byte[decryptedCount];
 			Array.Copy(workBuffer, ret, decryptedCount);
 			return ret;
