@@ -368,7 +368,7 @@ public class DrawingMedalType
             }
         }
 
-        return false;
+        return rush_end;
     }
 
     //  ラッシュ時の処理
