@@ -53,10 +53,11 @@ public class DropFeverCircle : MonoBehaviour
 
 			if( dt > 0.0f ){
                 // Eases 5% of the remaining distance per 30 fps frame; it approaches 1
-                // asymptotically, so the >= 1 stop may take very long.
+                // asymptotically, so it also stops once a step no longer changes the value.
+                float prev_lerp = m_lerp_value;
                 m_lerp_value += (1.0f - m_lerp_value) * ( 0.05f * dt );
 
-                if (m_lerp_value >= 1.0f)
+                if (m_lerp_value >= 1.0f || m_lerp_value == prev_lerp)
 				{	
 					m_lerp_value = 1.0f;
 					m_bMoveFlg = false;
