@@ -701,7 +701,7 @@ public class DungeonState
 			CurrentPointId = this.m_data.m_point_state[0].Id;
 			if ( PointList!=null )
 			{
-				this.SetupBranches();
+				this.SetupBranches(true);
 				for ( int i=0; i<roomNum; ++i )
 				{
 					// Only routes of 6 or more points get treasure and gathering candidates.
@@ -761,9 +761,11 @@ public class DungeonState
 			return DungeonUtility.GetRandom("OfflineOnly", 1, _root_num);
 		}
 
-		public void SetupBranches()
+		public void SetupBranches(bool _is_new_route = false)
 		{
 			DungeonBranches prev = DungeonBranches.None;
+			int cur_seed = UnityEngine.Random.seed;
+			UnityEngine.Random.seed = this.RandomSeed;
 
 			for (int i = 0; i < this.PointList.Length; i++)
 			{
@@ -777,7 +779,9 @@ public class DungeonState
 					continue;
 				}
 				
-				bool is_branch = (this.GetRandom(0, 2) != 0);
+				// A route built here draws a new toss for each point; a route laid from the server's data
+				// keeps the one course-seeded toss that its saved lanes (place sub indices) match.
+				bool is_branch = ((_is_new_route ? DungeonUtility.GetRandom("Course", 0, 2) : this.GetRandom(0, 2)) != 0);
 
 				// State machine: None may start a branch, Begin must be followed by End or
 				// Continue, Continue lasts until End, and End may start a new branch or return to
@@ -818,6 +822,8 @@ public class DungeonState
 					break;
 				}
 			}
+
+			UnityEngine.Random.seed = cur_seed;
 
 			if (this.EnterGoldIndex >= 0)
 			{
@@ -1234,7 +1240,7 @@ public class DungeonState
 				if (c.IsCleared)
 				{
 					// クリア済みコースをType候補から除外する
-					if (type_list.BinarySearch(c.CourseType) == 0)
+					if (type_list.Contains(c.CourseType))
 					{
 						type_list.Remove(c.CourseType);
 					}
