@@ -330,7 +330,7 @@ public partial class EasyCapture : MonoBehaviour
 		}
 
 		// オブジェクトを複製して、回転などを初期化する
-		bool is_active = _obj.activeInHierarchy;
+		bool is_active = _obj.activeSelf;
 		// The source is activated only while cloning so the copy starts active; its old state is
 		// put back.
 		_obj.SetActive( true );
@@ -412,7 +412,7 @@ public partial class EasyCapture : MonoBehaviour
 						{
 							// 初回設定
 							all_bounds	= mesh.mesh.bounds;
-							all_bounds.center	= all_bounds.center;
+							all_bounds.center	= all_bounds.center + mesh.gameObject.transform.position;
 							is_first	= false;
 						}
 						else
@@ -436,7 +436,7 @@ public partial class EasyCapture : MonoBehaviour
 						{
 							// 初回設定
 							all_bounds				= skin.sharedMesh.bounds;
-							all_bounds.center		= all_bounds.center;
+							all_bounds.center		= all_bounds.center + skin.gameObject.transform.position;
 							is_first				= false;
 						}
 						else
