@@ -150,6 +150,8 @@ public class EasyScript
 		// Clears any half-built function left over from an earlier parse.
 		TempClear();
 
+		m_func_table.Clear();
+		m_main_func = "main";
 		m_cmd_func_table.Clear();
 		// Script command names are the delegate method names hashed with CRC32. On a duplicate
 		// hash, the first entry wins.
@@ -490,7 +492,10 @@ public class EasyScript
 		/// <returns>戻り値データ</returns>
 		public ScriptArg CallFunc(uint _func_crc, ScriptArg[] _args = null)
 		{
-			// For an unknown name the lookup gives null, and the unboxing cast throws.
+			// An unknown name returns Null without running anything.
+			if(!m_script.m_func_table.ContainsKey(_func_crc)) {
+				return ScriptArg.Null;
+			}
 			FuncBase func_base = (FuncBase)m_script.m_func_table[_func_crc];
 			FuncInfo func_call = new FuncInfo()
 			{
