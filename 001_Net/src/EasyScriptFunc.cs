@@ -114,7 +114,7 @@ public class EasyScriptFunc
 					cur_type = cur_obj.GetType();
 					obj = cur_obj;
 				}
-				MethodInfo method = cur_type.GetMethod(func_name);
+				MethodInfo method = FindMethod(cur_type, func_name, arg_text.Substring(begin_idx+1, end_idx-begin_idx-1).Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries).Length);
 				if(method != null) {
 					ParameterInfo[] args = method.GetParameters();
 					string func_args = arg_text.Substring(begin_idx+1, end_idx-begin_idx-1);
@@ -221,6 +221,21 @@ public class EasyScriptFunc
 			}
 		}
 		return result;
+	}
+
+	private static MethodInfo FindMethod(Type _type, string _name, int _arg_num)
+	{
+		try {
+			return _type.GetMethod(_name);
+		}
+		catch(AmbiguousMatchException) {
+			foreach(MethodInfo method in _type.GetMethods()) {
+				if(method.Name == _name && method.GetParameters().Length == _arg_num) {
+					return method;
+				}
+			}
+			return null;
+		}
 	}
 
 	private static Type FindType(string _name)
