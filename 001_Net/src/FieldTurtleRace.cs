@@ -191,7 +191,7 @@ public class FieldTurtleRace : MonoBehaviour {
 		// 最新状態でソートを行う
 		m_sort_list.Sort((x, y) =>{
 			// Higher MoveRate sorts first; equal rates compare as 0 and may end up in any order.
-			return (int)Mathf.Sign(y.MoveRate - x.MoveRate);
+			return y.MoveRate.CompareTo(x.MoveRate);
 		});
 		
 		// ソート順を現在の順位として設定
