@@ -145,7 +145,7 @@ public class GDSAchieveConfig : GDSBase
             {
                 // With no reward array there is nothing to name, so an empty string is returned
                 // instead of logging through GetRewardItemArray.
-                if (c_reward_item_array == null) { return string.Empty; }
+                if (c_reward_item_array == null || c_reward_item_array.Length == 0) { return string.Empty; }
                 AchieveDetail.RewardItem item = c_reward_item_array[0];
 
                 // Item text keys are "name_" plus the ID padded to nine digits. For example, 1234
