@@ -56,7 +56,7 @@ public class GDSAchieveTitleConfig : GDSBase
 	public AchieveTitleInfo[] GetData(uint[] _title_id_list)
 	{
 		// Exactly TITLE_NUM IDs are required; any other length or null gives null, which GetText
-		// then indexes without a check.
+		// then treats as empty text.
 		if(_title_id_list == null || _title_id_list.Length != TITLE_NUM) { return null; }
 
 		AchieveTitleInfo[] now_info_list = new AchieveTitleInfo[3];
@@ -81,10 +81,12 @@ public class GDSAchieveTitleConfig : GDSBase
 	{
 		AchieveTitleInfo[] title_list = GetData(_title_id_list);
 		string title_text = string.Empty;
+		if(title_list == null) { return title_text; }
 		for(int ii = 0;ii < TITLE_NUM;++ii)
 		{
 			// NONE_ID parts add nothing, so a title with empty slots joins only the parts that are
-			// set. A null lookup result here throws.
+			// set. A null lookup result adds nothing.
+			if(title_list[ii] == null) { continue; }
 			title_text += title_list[ii].ID == NONE_ID ?  string.Empty :  title_list[ii].GetText();
 		}
 		return title_text;
