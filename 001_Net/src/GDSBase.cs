@@ -238,6 +238,8 @@ public class GDSBase
 			else
 			{
 				int lot_num = _lot_num;
+				List<Data> saved_list = new List<Data>(m_data_list);
+				double saved_sum_rate = m_sum_rate;
 				while(true)
 				{
 					// Picks a point in [0, sum] and walks the cumulative rates. For example with
@@ -268,10 +270,11 @@ public class GDSBase
 					}
 
 					// Each pick is removed before the next draw, so a multi-draw never repeats a
-					// value. This alters the pool, so the picked entries stay removed after the
-					// call.
+					// value. The pool is restored once the draws are done.
 					Remove(ret_value);
 				}
+				m_data_list = saved_list;
+				m_sum_rate = saved_sum_rate;
 			}
 
 			return (ret.Count > 0)? ret.ToArray(): null;
