@@ -865,7 +865,7 @@ public class GDSBtlCmd : GDSBase
 		GDSBtlCmd inst = (GDSBtlCmd)_param;
 
 		// USE_CASE0 starts the command's run in the shared use case table. useCaseNum is reset
-		// here but never raised by USE_CASE0 or USE_CASE1, so it stays 0.
+		// here and raised by USE_CASE0 and USE_CASE1 for each entry stored.
 		data.useCaseIdx = inst.m_useCaseNum;
 		data.useCaseNum = 0;
 
@@ -874,6 +874,7 @@ public class GDSBtlCmd : GDSBase
 		{
 			return ScriptInterpreter.Result.Failure;
 		}
+		data.useCaseNum++;
 		return ScriptInterpreter.Result.Success;
 	}
 	private static ScriptInterpreter.Result BTL_CMD_DATA_USE_CASE1(object _param, ScriptArg[] _args)
@@ -882,6 +883,11 @@ public class GDSBtlCmd : GDSBase
 		if( BTL_CMD_USE_CASE(_param, _args) == ScriptInterpreter.Result.Failure )
 		{
 			return ScriptInterpreter.Result.Failure;
+		}
+		GDSBtlCmd.Data data = ((GDSBtlCmd)_param).m_lastData;
+		if( data != null )
+		{
+			data.useCaseNum++;
 		}
 		return ScriptInterpreter.Result.Success;
 	}
