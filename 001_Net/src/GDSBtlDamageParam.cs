@@ -59,14 +59,14 @@ public class GDSBtlDamageParam : GDSBase
 	public RankDamage[] RankDamageList { get{ return m_rank_damage_table.Array;} }
 
 	/// <summary>
-	/// _rank is rounded to pick a row, and the distance to the next row interpolates the value.
+	/// _rank is rounded down to pick a row, and the distance to the next row interpolates the value.
 	/// With base damages 100 at rank 2 and 200 at rank 3, rank 2.3 gives 100 + (uint)(100 × 0.3) =
-	/// 130. _is_party picks the party column over the enemy column. The rounded rank must be a
+	/// 130. _is_party picks the party column over the enemy column. The rounded-down rank must be a
 	/// valid index.
 	/// </summary>
 	public uint GetBaseDamage( float _rank, bool _is_party )
 	{
-		int rank = Mathf.RoundToInt( _rank );
+		int rank = Mathf.FloorToInt( _rank );
 		uint tmp = _is_party ?RankDamageList[ rank ].base_damage :RankDamageList[ rank ].enemy_base_damage;
 		
 		// The last row has no successor, so its own value is returned.
@@ -76,13 +76,13 @@ public class GDSBtlDamageParam : GDSBase
 		}
 		
 		uint next_tmp = _is_party ?RankDamageList[ rank+1 ].base_damage :RankDamageList[ rank+1 ].enemy_base_damage;
-		uint ret = tmp + (uint)( (float)( next_tmp - tmp )*( _rank - (float)rank  ) );
+		uint ret = (uint)( tmp + ( (float)next_tmp - (float)tmp )*( _rank - (float)rank  ) );
 		return ret;
 	}
 	
 	public float GetDmgCoeff( float _rank )
 	{
-		int rank = Mathf.RoundToInt( _rank );
+		int rank = Mathf.FloorToInt( _rank );
 		float tmp = RankDamageList[ rank ].dmg_coeff;
 		
 		if( rank + 1 >= RankDamageList.Length )
@@ -91,13 +91,13 @@ public class GDSBtlDamageParam : GDSBase
 		}
 		
 		float next_tmp = RankDamageList[ rank+1 ].dmg_coeff;
-		float ret = tmp + (float)(uint)( ( next_tmp - tmp )*( _rank - rank  ) );
+		float ret = tmp + ( next_tmp - tmp )*( _rank - rank  );
 		return ret;
 	}
 	
 	public float GetAtkCoeff( float _rank )
 	{
-		int rank = Mathf.RoundToInt( _rank );
+		int rank = Mathf.FloorToInt( _rank );
 		float tmp = RankDamageList[ rank ].atk_coeff;
 		
 		if( rank + 1 >= RankDamageList.Length )
@@ -106,13 +106,13 @@ public class GDSBtlDamageParam : GDSBase
 		}
 		
 		float next_tmp = RankDamageList[ rank+1 ].atk_coeff;
-		float ret = tmp + (float)(uint)( ( next_tmp - tmp )*( _rank - rank  ) );
+		float ret = tmp + ( next_tmp - tmp )*( _rank - rank  );
 		return ret;
 	}
 	
 	public float GetRankCoeff( float _rank )
 	{
-		int rank = Mathf.RoundToInt( _rank );
+		int rank = Mathf.FloorToInt( _rank );
 		float tmp = RankDamageList[ rank ].rank_coeff;
 		
 		if( rank + 1 >= RankDamageList.Length )
@@ -121,7 +121,7 @@ public class GDSBtlDamageParam : GDSBase
 		}
 		
 		float next_tmp = RankDamageList[ rank+1 ].rank_coeff;
-		float ret = tmp + (float)(uint)( ( next_tmp - tmp )*( _rank - rank  ) );
+		float ret = tmp + ( next_tmp - tmp )*( _rank - rank  );
 		return ret;
 	}
 
