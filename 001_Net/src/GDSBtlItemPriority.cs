@@ -75,6 +75,8 @@ public class GDSBtlItemPriority : GDSBase
 	override public void Build( byte[] _asset_bytes )
 	{
 		m_ItemPriorityInfo = null;
+		m_ItemPrioCnt = 0;
+		m_HealPrioCnt = 0;
 		ScriptInterpreter.Parse( _asset_bytes, this, SM_TAG_TABLE );
 	}
 
