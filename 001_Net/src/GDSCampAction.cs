@@ -83,7 +83,7 @@ public class GDSCampAction : GDSBase
 			/// </summary>
 			public bool RandomizeEnotyAndPracticeAnime()
 			{
-				if ( entory_anime == null || practice_anime == null || practice_anime.Length != entory_anime.Length ) return false;
+				if ( entory_anime == null || practice_anime == null || practice_anime.Length == 0 || practice_anime.Length != entory_anime.Length ) return false;
 
 				int index = UnityEngine.Random.Range( 0, practice_anime.Length );
 
@@ -180,6 +180,9 @@ public class GDSCampAction : GDSBase
 				data[i].RandomizeIdleAnime();
 				data[i].RandomizePracticeAnime();
 			}
+
+			data.other_obj.practice_anime	= data.other_obj.temp_data.ptc.ToArray();
+			data.other_obj.RandomizePracticeAnime();
 		}
 	}
 
