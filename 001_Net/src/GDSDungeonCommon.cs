@@ -206,6 +206,7 @@ public class GDSDungeonCommon : GDSBase
 		if( _args.Length < 1 ) return ScriptInterpreter.Result.Failure;
 
 		Entrance info = new Entrance();
+		info.id = (uint)_args[ 0 ].IntValue;
 
 		GDSDungeonCommon tbl = ( GDSDungeonCommon )_param;
 		tbl.AddEntrance( info, ref tbl.m_TmpEntranceCnt );
@@ -227,9 +228,7 @@ public class GDSDungeonCommon : GDSBase
 		{
 			GDSDungeonCommon tbl = ( GDSDungeonCommon )_param;
 			if( tbl.m_TmpLastEntrance != null ){
-				// The position count is also stored as the entrance id, so SearchEntrance finds
-				// entrances by their position count.
-				tbl.m_TmpLastEntrance.id = (uint)num;
+				// The position count sizes the position array; the entrance id is left as read.
 				tbl.m_TmpLastEntrance.SetupPos( num , ref tbl.m_TmpPosCnt );
 			}
 		}
