@@ -196,13 +196,13 @@ public class GDSGrandBossConfig : GDSBase
         {
             return null;
         }
-        // Always eight names. A phase with fewer than eight data rows throws here, and null slots
-        // in data_list also throw.
+        // Always eight names. Slots beyond the data rows, and null slots in data_list, are empty.
         string[] name = new string[8];
         // 名称取得
         for (int i = 0; i < name.Length; i++)
         {
-            name[i] = phase.data_list[i].SkillName;
+            var data = (phase.data_list != null && i < phase.data_list.Length) ? phase.data_list[i] : null;
+            name[i] = (data != null) ? data.SkillName : string.Empty;
         }
         return name;
     }
