@@ -167,9 +167,9 @@ public class GDSTurtleRace : GDSBase
 				// ここのみ0オリジン.
 				Odds odds = SearchOdds( _order.odds_single_no );
 				if( odds != null ) {
-					// Index is _1st × 5, so _1st = 3 reads rates[15]; values of 4 or more pass the
-					// 20-entry table.
-					return odds.rates[ _1st * OddsSingleNum ];
+					// Index is _1st × 4, the start of each row of four (0, 4, 8, 12, 16), the slots
+					// OddsRateBeginIdx gives and the bet screen lists.
+					return odds.rates[ _1st * (TurtleNum - 1) ];
 				}
 			}
 			break;
@@ -178,9 +178,9 @@ public class GDSTurtleRace : GDSBase
 				Odds odds = SearchOdds( _order.odds_chain_no );
 				if( odds != null ) {
 
-					// Row stride is TurtleNum (5), while GetIdxToChain assumes rows of 4 entries.
+					// Row stride is TurtleNum - 1 (4), matching the rows of 4 entries in GetIdxToChain.
 					// _2nd is shifted down by one when above _1st, which skips the diagonal.
-					return odds.rates[ _1st * TurtleNum + ((_2nd > _1st)? (uint)_2nd - 1 : (uint)_2nd ) ];
+					return odds.rates[ _1st * (TurtleNum - 1) + ((_2nd > _1st)? (uint)_2nd - 1 : (uint)_2nd ) ];
 				}
 			}
 			break;
