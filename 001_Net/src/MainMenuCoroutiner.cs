@@ -34,11 +34,9 @@ public class MainMenuCoroutiner
 	/// <summary>コルーチン終了</summary>
 	public void StopCoroutineAll()
 	{
-		foreach( CoroutineParam param in m_coroutine_list ){
+		foreach( CoroutineParam param in m_coroutine_list.ToArray() ){
 			// 処理が残っている場合は終了処理を呼び出す
 			if( param.m_finish != null ){
-				// A finish callback that starts a new coroutine here would change the list during
-				// enumeration and throw.
 				param.m_finish();
 			}
 		}
@@ -74,7 +72,7 @@ public class MainMenuCoroutiner
 				param.m_result = (MainMenuCoroutineerResult)param.m_itr.Current;
 			}
 			// IEnumrator型が返却された場合
-			else if( param.m_itr.Current is IEnumerator ) {
+			else if( param.m_itr.Current is IEnumerator && ( param.m_result == null || (object)param.m_result.m_enumerator != param.m_itr.Current ) ) {
 				MainMenuCoroutineerResult res = new MainMenuCoroutineerResult();
 				res.m_enumerator = (IEnumerator)param.m_itr.Current;
 				res.m_type = MainMenuCoroutineerResult.Type.Enumrator;
