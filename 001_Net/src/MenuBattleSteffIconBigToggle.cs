@@ -157,7 +157,7 @@ public class MenuBattleSteffIconBigToggle : MonoBehaviour
 			}
 
 			// 立っているフラグの中で、現在のフラグより大きいものがない場合は最初からにする
-			if (0 == ( (long)m_now_steff_flg & ~((1L << (flg_pos + 1)) - 1) ) )
+			if (0 == ( (long)m_now_steff_flg & ~((1L << (flg_pos + 1)) - 1) ) && flg_pos >= m_now_flg_pos)
 			{
 				// No set bit lies above flg_pos, so restart from bit 0 after the increment.
 				flg_pos = -1;
