@@ -66,8 +66,9 @@ public class MenuBattleSteffIconToggle : MonoBehaviour
 
 		// 現在のフラグを持つリストから、次に立っているフラグがあるか探す
 		int flg_pos = m_now_flg_pos + 1;	// 今の位置の次から調べる
+		int check_cnt = 0;
 		// The search starts after the current bit and wraps to bit 0 when no higher bit is set. It
-		// stops after returning to the starting bit.
+		// stops after returning to the starting bit or after 64 positions have been checked.
 		for (; ; )
 		{
 			ulong flg = 1UL << flg_pos;
@@ -81,7 +82,7 @@ public class MenuBattleSteffIconToggle : MonoBehaviour
 			}
 			
 			// 一周して見つからなかった
-			if (flg_pos == m_now_flg_pos)
+			if (flg_pos == m_now_flg_pos || ++check_cnt >= 64)
 			{
 				break;
 			}
