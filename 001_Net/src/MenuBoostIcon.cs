@@ -136,8 +136,8 @@ public class MenuBoostIcon : MonoBehaviour
         if (m_target_time > _time)
         {
             System.TimeSpan time = m_target_time - _time;
-            // TimeSpan.Hours drops whole days, so 25 h 5 m displays as 1:05.
-            hour = time.Hours;
+            // Whole days are counted into the hours, so 25 h 5 m displays as 25:05.
+            hour = (int)time.TotalHours;
             minute = time.Minutes;
         }
 
