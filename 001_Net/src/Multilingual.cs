@@ -641,7 +641,7 @@ public partial class Multilingual
 	/// </summary>
 	static readonly float MULTILINGUAL_UNIT_ONE_KG			= 1.0f;
 	static readonly float MULTILINGUAL_UNIT_ONE_FEET		= 0.3937f;
-	static readonly float MULTILINGUAL_UNIT_ONE_POUND		= 0.45359236f;
+	static readonly float MULTILINGUAL_UNIT_ONE_POUND		= 1.0f / 0.45359236f;
 }
 
 #region 情報データ、その他
