@@ -51,15 +51,16 @@ namespace Net
             ActionResult actionResult = new ActionResult();
             bool flag = true;
             NetErrorCode.ErrorCode error_code = NetErrorCode.ErrorCode.is_ok;
-            flag = ActionApi.IsOKCheck(_json, ref error_code);
+            bool ok_check = ActionApi.IsOKCheck(_json, ref error_code);
+            flag = ok_check;
             switch (this.m_actionName)
             {
                 case BattleBonusStoredAction.ActionName.fortune_telling:
                     {
                         BattleBonusStoredAction.ResponseParam_fortune_telling responseParam_fortune_telling = new BattleBonusStoredAction.ResponseParam_fortune_telling();
-                        // The reply's shape decides success: only a JSON object is read as a
-                        // fortune, and the IsOKCheck result is replaced.
-                        flag = _json.IsObject;
+                        // The reply's shape decides success: only a JSON object that passed
+                        // IsOKCheck is read as a fortune.
+                        flag = ok_check && _json.IsObject;
                         // The raw reply text is kept in every case, including the day-limit case.
                         responseParam_fortune_telling.fortune_info.param_string = JSONObject.ToJsonString(_json);
                         if (flag)
@@ -69,9 +70,9 @@ namespace Net
                             responseParam_fortune_telling.fortune_info.fortune_type = ApiCommonData.FortuneType.BoostEnemyGroup;
                             responseParam_fortune_telling.fortune_info.error_type = ApiCommonData.FortuneErrorType.None;
                         }
-                        else
+                        else if (ok_check)
                         {
-                            // A non-object reply is treated as the daily limit, not as a failure,
+                            // A non-object reply that passed IsOKCheck is treated as the daily limit, not as a failure,
                             // so is_ok stays true and error_type carries the reason.
                             flag = true;
                             responseParam_fortune_telling.fortune_info.error_type = ApiCommonData.FortuneErrorType.DayLimit;
