@@ -1152,10 +1152,10 @@ namespace Net
             {
                 JSONObject rank_boss_reward_json = progress_status_json.get("rank_boss_reward");
                 if (rank_boss_reward_json != null) {
-                    // cleared_at is read from the key "rank_boss_reward" inside the
+                    // cleared_at is read from the key "cleared_at" inside the
                     // rank_boss_reward object; a missing or non-numeric value converts from Unix
                     // time 0.
-                    string cleared_at = JSONHelper.GetString(rank_boss_reward_json, "rank_boss_reward");
+                    string cleared_at = JSONHelper.GetString(rank_boss_reward_json, "cleared_at");
                     long unix_time = 0;
                     long.TryParse(cleared_at, out unix_time);
                     _res_inf.progress_status.rank_boss_reward.cleared_at = ApiCommonData.DataUtil.FromUnixTime(unix_time);
