@@ -71,7 +71,7 @@ namespace Net
             {
                 if (_json.IsString == true)
                 {
-                    float.TryParse(_json.toString(), out result);
+                    float.TryParse(_json.toString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out result);
                 }
                 else
                 {
