@@ -123,6 +123,7 @@ public class NoticeBanner : MonoBehaviour {
 										if( m_DeliveredTextIndex < m_DeliveredTextInfo.Count && m_DeliveredTextInfo[ m_DeliveredTextIndex ].is_at_once == true )
 										{
 											m_DeliveredTextInfo.RemoveAt( m_DeliveredTextIndex );
+											m_DeliveredTextIndex--;
 										}
 										
 										m_PlayState = PlayState.Finish;
