@@ -182,9 +182,9 @@ public class PickingCamera : MonoBehaviour {
 	/// </summary>
 	private	float CalcShakeParam( float _cur_time, float _wave_time, float _wave_value )
 	{
-		// Phase within the current wave, from 0 to 1, scaled by 360 before being passed to
-		// Mathf.Sin.
+		// Phase within the current wave, from 0 to 1, scaled by 360 and converted to radians
+		// before being passed to Mathf.Sin.
 		float cur_time_rate = _cur_time/_wave_time;
-		return Mathf.Sin( cur_time_rate*360.0f ) * _wave_value;
+		return Mathf.Sin( cur_time_rate*360.0f*Mathf.Deg2Rad ) * _wave_value;
 	}
 }
