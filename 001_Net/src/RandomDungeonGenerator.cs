@@ -1329,8 +1329,8 @@ public class RandomDungeonGenerator
 
         if( is_success == true )
         {
-            // The returned exit is drawn separately from the exit that the look-ahead checked.
-            next_dir = cand_list[m_rnd.Next( cand_list.Count )].m_dir;
+            // The returned exit is the one that the look-ahead checked.
+            next_dir = cand_list[next_cand].m_dir;
         }
 
         return next_dir;
@@ -1829,7 +1829,13 @@ public class RandomDungeonGenerator
         }
 
         List<CANDIDATE> sorted_list = new List<CANDIDATE>( _candidate_list );
-        sorted_list.Sort( new RandomComparer_Candidate() );
+        for( int i = sorted_list.Count - 1; i > 0; i-- )
+        {
+            int j = m_rnd.Next( i + 1 );
+            CANDIDATE tmp = sorted_list[i];
+            sorted_list[i] = sorted_list[j];
+            sorted_list[j] = tmp;
+        }
 
         CANDIDATE candidate_tmp = sorted_list[0];
 
