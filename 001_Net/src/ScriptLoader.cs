@@ -937,7 +937,7 @@ public class ScriptInterpreter
 				// 文字列やで.
 				output_args[ii]	= new ScriptArg(chop_args.m_string);
 			}
-			else if(float.TryParse(chop_args.m_string, out flt) == true)
+			else if(float.TryParse(chop_args.m_string, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out flt) == true)
 			{
 				if(chop_args.m_string.IndexOf('.') >= 0){
 					// 値的に小数点有りなので.
@@ -947,9 +947,12 @@ public class ScriptInterpreter
 					// unsigned int再生.
 					output_args[ii]	= new ScriptArg((int)uint_val);
 				}
-				else {
+				else if(int.TryParse(chop_args.m_string, out int_val) == true){
 					// int型再生.
-					output_args[ii]	= new ScriptArg(int.Parse(chop_args.m_string));
+					output_args[ii]	= new ScriptArg(int_val);
+				}
+				else {
+					output_args[ii]	= new ScriptArg(flt);
 				}
 			}
 			else if(UInt32.TryParse(chop_args.m_string, out uint_val) == true){
