@@ -253,11 +253,14 @@ public class SoundManager : MonoBehaviour
     {
         SoundData ret = null;
 
-        // Any direct Play cancels a pending reserved BGM, including the calls Update makes to play
+        // Any direct BGM Play cancels a pending reserved BGM, including the calls Update makes to play
         // the reservation itself.
-        m_ReserveBGM_Name = null;
-        m_ReserveBGM_ID = -1;
-        m_ReserveBGM_FadeInTime = 0.0f;
+        if (_typ == SND_TYP.SND_TYP_BGM)
+        {
+            m_ReserveBGM_Name = null;
+            m_ReserveBGM_ID = -1;
+            m_ReserveBGM_FadeInTime = 0.0f;
+        }
 
         SoundSetADX sndset = _sndset as SoundSetADX;
         if (sndset != null)
@@ -275,9 +278,12 @@ public class SoundManager : MonoBehaviour
     {
         SoundData ret = null;
 
-        m_ReserveBGM_Name = null;
-        m_ReserveBGM_ID = -1;
-        m_ReserveBGM_FadeInTime = 0.0f;
+        if (_typ == SND_TYP.SND_TYP_BGM)
+        {
+            m_ReserveBGM_Name = null;
+            m_ReserveBGM_ID = -1;
+            m_ReserveBGM_FadeInTime = 0.0f;
+        }
 
         SoundSetADX sndset = _sndset as SoundSetADX;
         if (sndset != null)
