@@ -229,10 +229,11 @@ public class GDSStEffData : GDSBase {
 
         data.id = _args[0].IntValue;
 
-        // A negative id marks an unused kind. It succeeds without adding an entry and leaves the
-        // previous entry as the target for icon info.
+        // A negative id marks an unused kind. It succeeds without adding an entry and makes the
+        // unlisted data the target for icon info.
         if (data.id < 0)
         {//付けない種別だった
+            ((GDSStEffData)_param).m_tmpLastSteffData = data;
             return ScriptInterpreter.Result.Success;
         }
 
