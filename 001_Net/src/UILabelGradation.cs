@@ -125,14 +125,12 @@ public class UILabelGradation : UILabel {
 
 		int offset = verts.size;
 		var _text = processedText;
-		// This writes the replaced text back into the text property before printing, so that
-		// property shows the replaced string afterwards.
-		text = ReplaceTag(_text);
-		_text = text;
+		// The replaced text is printed without being written back into the text property.
+		_text = ReplaceTag(_text);
 
-		Color _top = m_TopColor * color;
+		Color _top = m_TopColor;
 		_top.a *= mPanel.alpha;
-		Color _bottom = m_BottomColor * color;
+		Color _bottom = m_BottomColor;
 		_bottom.a *= mPanel.alpha;
 
 		if (font.premultipliedAlpha){ _top = NGUITools.ApplyPMA(_top); _bottom = NGUITools.ApplyPMA(_bottom); }
