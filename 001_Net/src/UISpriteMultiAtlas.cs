@@ -91,8 +91,9 @@ public class UISpriteMultiAtlas : UISprite {
 
 	/// <summary> Simple の処理 </summary>
 	private void SimpleFill (BetterList<Vector3> verts, BetterList<Vector2> uvs, BetterList<Color> cols){
-		// Assumes m_atlas_2nd and m_sprite_2nd are non-null; SlicedFill checks them, but a Simple
-		// sprite does not.
+		// Needs m_atlas_2nd and m_sprite_2nd; like SlicedFill, nothing is drawn when either is
+		// missing.
+		if (m_atlas_2nd == null || m_sprite_2nd == null) return;
 		Texture mainTex = material.mainTexture;
 		Texture mainTex_2nd = m_atlas_2nd.texture;
 		
