@@ -116,12 +116,14 @@ public class UITextureMultiScroll : UITexture {
 		// Texture のスクロールオフセット数値の加算
 		m_uv_ofs_base += vel * Time.deltaTime;
 
-		// The add texture must be set, or this line throws every frame.
-		vel.x = m_VelAdd.x / ((float)m_TextureAdd.width);
-		vel.y = m_VelAdd.y / ((float)m_TextureAdd.height);
+		// The add texture scrolls only when one is set.
+		if( m_TextureAdd != null ) {
+			vel.x = m_VelAdd.x / ((float)m_TextureAdd.width);
+			vel.y = m_VelAdd.y / ((float)m_TextureAdd.height);
 
-		// Texture のスクロールオフセット数値の加算
-		m_uv_ofs_add  += vel * Time.deltaTime;
+			// Texture のスクロールオフセット数値の加算
+			m_uv_ofs_add  += vel * Time.deltaTime;
+		}
 
 		// 描画更新
 		MarkAsChangedLite();
