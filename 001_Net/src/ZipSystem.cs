@@ -24,6 +24,8 @@ public class ZipSystem : MonoBehaviour
 	/// </summary>
 	public void UnpackStart(string _filepath, string _output_path){
 		m_is_finish = false;
+		m_aborting = false;
+		m_error_num = 0;
 		
 		m_zip_filepath = _filepath;
 		m_output_filepath = _output_path;
