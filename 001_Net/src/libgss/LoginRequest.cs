@@ -88,7 +88,7 @@ namespace libgss {
 			}
 
 			// cathedralに特化しているので、直コード // 
-			string reqdata = "player[id]="+ _playerID + "&player[nickname]=" + m_nickname;
+			string reqdata = "player[id]="+ _playerID + "&player[nickname]=" + Uri.EscapeDataString(m_nickname);
 			if (!string.IsNullOrEmpty (m_deviceId)) {
 				reqdata += "&player[device_cd]=" + m_deviceId;
 			}
