@@ -79,6 +79,7 @@ public class AspectCamera : MonoBehaviour
     {
         if ( !m_useRenderTexture )
         {
+            UpdateProjectionMatrix();
             return;
         }
 
@@ -94,25 +95,27 @@ public class AspectCamera : MonoBehaviour
         }
         if ( !_go )
         {
+            UpdateProjectionMatrix();
             return;
         }
         m_sceneUIScript = _go.GetComponentInChildren<SceneUIScript>();
         if ( !m_sceneUIScript )
         {
+            UpdateProjectionMatrix();
             return;
         }
 
         m_sceneObject = m_sceneUIScript.sceneRenderer;
         if ( !m_sceneObject )
         {
+            UpdateProjectionMatrix();
             return;
         }
 
         // It is restored here, but it stays true only if the renderer actually hands back a
         // texture.
-        m_useRenderTexture = isUseRenderTexture;
-
         camera.targetTexture = m_sceneObject.GetRenderTexture();
+        m_useRenderTexture = isUseRenderTexture && camera.targetTexture != null;
         if ( camera.targetTexture != null )      // SceneRenderer内で管理
         {
             m_sceneObject.SetUIActive( true );
@@ -280,7 +283,7 @@ public class AspectCamera : MonoBehaviour
             float aspectRT = ( float )camera.targetTexture.height / ( float )camera.targetTexture.width;
             // For a 1024x2048 texture, aspectRT is 2, so height is (1136/640)/2 ≈ 0.8875.
             float height = ( 1f / aspect ) / aspectRT;
-            r.height *= height;
+            r.height = height;
             r.y = ( 1f - height ) * 0.5f;
             r.x = 0;
             r.width = 1;
