@@ -691,6 +691,7 @@ public class AssetLoader
 		// Marks the loader busy before any wait, so Update counts it as loading and does not start
 		// it again on the next frame.
 		info.is_loading = true;
+		info.is_loadingSelf = true;
 		m_now_loading = true;
 
 		// 重要！！！自分よりロード中で優先度が高いのが１つでもあったら待つ
@@ -890,6 +891,7 @@ public class AssetLoader
 		}
 
 		info.is_loading = false;
+		info.is_loadingSelf = false;
 
 		// ローダーからはonLoadを使ってロードの完了を知らせます
 		if (info.onLoad != null && !info.is_delete) {
