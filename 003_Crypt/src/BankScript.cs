@@ -124,6 +124,8 @@ public class BankScript : MonoBehaviour {
                 Destroy(bank_window_obj);
 
             IsBusy = false;
+            if(_root != null)
+                _root.SetActive(true);
             yield break;
         }
 
