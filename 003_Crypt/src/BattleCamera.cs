@@ -206,15 +206,18 @@ public class BattleCamera : MonoBehaviour
 		// seconds, not normalized.
 		state.time = _startTime;
 		
+		bool isAlreadyPlaying = m_isPrevPlayAnime || m_animePlayName != null;
 		m_animePlayName = _animeName;
 		m_isAnimeEndAutoStop = _autoStop;
 		
 		// The projection-update flag is saved here and restored by Update once the animation ends,
 		// so the camera returns to its previous projection mode.
-		m_isPrevUpdateProj = m_aspectCamera.EnableUpdareProjectionMatrix;
+		if(!isAlreadyPlaying)
+		{
+			m_isPrevUpdateProj = m_aspectCamera.EnableUpdareProjectionMatrix;
+			m_prevCameraRect = m_aspectCamera.ViewPortRect;
+		}
 		m_aspectCamera.EnableUpdareProjectionMatrix = true;
-				
-		m_prevCameraRect = m_aspectCamera.ViewPortRect;
 		
 		m_playAnimeFullRect = _full_rect;
 		
