@@ -1149,11 +1149,11 @@ public class BattleChara : MonoBehaviour
 					uint reactFlag = cr.Value.reactFlag;
 
 					// 選択肢を絞る事ができるか
-					bool extracted = deathImmediate == false;
+					bool extracted = deathImmediate;
 
 					// 実行できるアクションがあるならば、反応行動が来ても無視する。
-					if( extracted && battleCharaExistAction && !IsExistReactAttr( reactFlag ) ) {
-						extracted = false;
+					if( !extracted && battleCharaExistAction && !IsExistReactAttr( reactFlag ) ) {
+						extracted = true;
 					}
 
 					// 絞る事ができない、もしくは回復なら登録する。
