@@ -363,7 +363,7 @@ public partial class BattleManager : MonoBehaviour
 								_bHit,
 								addEff,
 								_btlChara,
-								_trgBtlCharaAry );
+								new BattleChara[]{ trgBtlChara } );
 						
 							PlayBattleEffect( resAddEffect, scale, rot, pos, _btlChara, trgBtlChara, _cmdData, _bHit, addEff );
 						}
