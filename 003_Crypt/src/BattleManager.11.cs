@@ -413,9 +413,8 @@ public partial class BattleManager : MonoBehaviour
 								btlDeathData.ApplyNowFrameSteffFlg = 0;
 								m_timeEventManager.RemoveCharaEvent(ev.charaId);
 
-								// This branch tests ev.targetId, which CHARA_DEATH events always
-								// set to 0, while the later branches test the dying character.
-								if (IsEnemy(ev.targetId) == false)
+								// This branch tests the dying character, as the later branches do.
+								if (IsEnemy(ev.charaId) == false)
 								{
 									m_menuPlayerStatus.SetSteffFlg(GetCharaIndex(ev.charaId), 0);
 								}
