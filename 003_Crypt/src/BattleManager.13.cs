@@ -110,7 +110,7 @@ public partial class BattleManager : MonoBehaviour
 
             var resultInfo = GetResultInfoForNetwork();            
 
-            if (pd.BattleResult == BattleResult.WIN && _dice_manager != null)
+            if (pd.BattleResult == BattleResult.WIN)
             {
                 m_this.m_menuBattleIcon.ToGameData();
 
@@ -172,9 +172,9 @@ public partial class BattleManager : MonoBehaviour
                     resultInfo.fellows[i].max_mp = resultInfo.max_mp[i];
                 }
 
-                var chance_force = _dice_manager.IsDropDiceChanceForce;
-                var change_force = _dice_manager.IsDropDiceChangeFaceForce;
-                if (_play_type == DropDiceManager.PlayType.Normal)
+                var chance_force = _dice_manager != null ? _dice_manager.IsDropDiceChanceForce : default(DropDiceManager.ChanceForce);
+                var change_force = _dice_manager != null ? _dice_manager.IsDropDiceChangeFaceForce : default(DropDiceManager.ChangeFaceForce);
+                if (_play_type == DropDiceManager.PlayType.Normal && _dice_manager != null)
                 {
                     resultInfo.dices = new int[_dice_manager.SpotArray.Length];
 
