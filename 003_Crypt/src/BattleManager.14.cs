@@ -78,7 +78,7 @@ public partial class BattleManager : MonoBehaviour
                 BattleManager.m_this.UpdateQuestPhase(false, ref isUpdated, 0u);
                 // If no phase changed, m_endQuestNetwork is set so EndPhaseUpdate skips the update
                 // request and finishes directly.
-                if (!this.m_isPhaseUpdated)
+                if (!isUpdated)
                 {
                     BattleManager.m_this.m_endQuestNetwork = true;
                 }
