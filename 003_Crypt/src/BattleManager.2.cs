@@ -300,8 +300,8 @@ public partial class BattleManager : MonoBehaviour
 				SaveData.SaveValueUInt("[Handle]",item.Handle);
 				SaveData.SaveValueInt("[CharaID]",item.CharaID);
 				SaveData.SaveValueInt("[Type]",(int)item.TimeEventType);
-				SaveData.SaveValueUInt("[Steff][L]",(uint)(int)item.Steff);
-				SaveData.SaveValueUInt("[Steff][H]",((uint)(int)item.Steff)>>0);
+				SaveData.SaveValueUInt("[Steff][L]",(uint)(ulong)item.Steff);
+				SaveData.SaveValueUInt("[Steff][H]",(uint)((ulong)item.Steff>>32));
 				// This saves the time already spent, not the remaining time. The limit is saved
 				// next to it so the two can be compared on load.
 				SaveData.SaveValueFloat("[TimeCount]",item.SpendTime());
@@ -370,7 +370,7 @@ public partial class BattleManager : MonoBehaviour
 	{
 		// A missing parameter or base entry yields null instead of a half-built enemy. Callers
 		// skip null results.
-		if (data.paramInfo == null || data.baseInfo == null) {
+		if (data == null || data.paramInfo == null || data.baseInfo == null) {
 			return null;
 		}
 
