@@ -721,10 +721,9 @@ public partial class BattleManager : MonoBehaviour
 		if( m_btlData != null && m_this.m_bgm != null ){
 			foreach (BattleCharaData t in m_btlData) {
                 if (t != null && t.isBoss == true && IsGrandBossBattle () == false ) {
-					// _state is always HEALTH, so any boss HP state other than HEALTH re-issues
-					// its fades every frame. The stored state is then reset to HEALTH on the next
-					// line.
-					BOSS_HP_STATE _state = BOSS_HP_STATE.HEALTH;
+					// _state holds the boss HP state from the previous frame, so fades are issued
+					// only when the state changes.
+					BOSS_HP_STATE _state = m_boss_hp_state;
 					float current_rate = (float)t.Hp / (float)t.MaxHp;
 					// Thresholds are 33 percent for the pinch state and 66 percent for the injury
 					// state. For example, 50 out of 100 HP gives INJURY.
@@ -751,7 +750,6 @@ public partial class BattleManager : MonoBehaviour
 							m_this.m_bgm.FadeAISAC ((uint)AISAC.BTL_BGM_HP_PINCH, 1f, 3f);
 						}
 					}
-					m_boss_hp_state = _state;
 				}
 			}
 		}
