@@ -226,13 +226,12 @@ public partial class BattleManager : MonoBehaviour
 
 	public static bool DeleteTopCharaChange()
 	{
-		// The tail node is the one tested, but the head node is the one removed. The two are the
-		// same only when the list has a single event.
+		// The tail node is the one tested, and the same tail node is the one removed.
 		LinkedListNode<EVENT> node = m_this.m_reserveEventList.Last;
 		if ( node != null ) {
 			EVENT ev = node.Value;
 			if (ev.type == (byte)EVENT_TYPE.CHARA_CHANGE) {
-				m_this.m_reserveEventList.RemoveFirst();
+				m_this.m_reserveEventList.RemoveLast();
 				return true;
 			}
 		}
