@@ -932,8 +932,9 @@ public partial class BattleManager : MonoBehaviour
                 // 戦闘している敵のステータスの座標をセットし直し
                 UpdateEnemyStatusPos(true);
 
-                // currentEnemyData may be null when the slot was empty. This line expects the data
-                // to have been put in place by CreateEnemyStatus or SetupBattleChara.
+                // currentEnemyData may be null when the slot was empty, so it is read again here
+                // after CreateEnemyStatus and SetupBattleChara have put the data in place.
+                currentEnemyData = m_btlData[i + 3];
                 currentEnemyData.joinMidWay = true;
 
                 isCreateEnemy = true;
