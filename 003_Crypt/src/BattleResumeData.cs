@@ -310,6 +310,7 @@ public class BattleResumeData
 		// do not keep targeting the Battle slot.
 		if( !SaveData.LoadValueBool( "[Enable]" ) ){
 			SaveData.ResetSaveType();
+			SaveData.PopBaseTag();
 			return false;
 		}
 		
@@ -445,9 +446,10 @@ public class BattleResumeData
 				m_setupParam.encount_bonus_drop.CourceClearBonus = new BattleManager.ItemInfo[subLength];
 				for(int i = 0; i < subLength; ++i)
 				{
-					BattleManager.ItemInfo itemInfo = m_setupParam.encount_bonus_drop.CourceClearBonus[i];
+					BattleManager.ItemInfo itemInfo = new BattleManager.ItemInfo();
 					itemInfo.item_id = (uint)SaveData.LoadValueInt("[CourseBonus][" + i + "][ItemID]");
 					itemInfo.item_num = (uint)SaveData.LoadValueInt("[CourseBonus][" + i + "][ItemNum]");
+					m_setupParam.encount_bonus_drop.CourceClearBonus[i] = itemInfo;
 				}
 			}
 			// ランクボーナス
@@ -457,9 +459,10 @@ public class BattleResumeData
 				m_setupParam.encount_bonus_drop.RankClearBonus = new BattleManager.ItemInfo[subLength];
 				for(int i = 0; i < subLength; ++i)
 				{
-					BattleManager.ItemInfo itemInfo = m_setupParam.encount_bonus_drop.RankClearBonus[i];
+					BattleManager.ItemInfo itemInfo = new BattleManager.ItemInfo();
 					itemInfo.item_id = (uint)SaveData.LoadValueInt("[RankBonus][" + i + "][ItemID]");
 					itemInfo.item_num = (uint)SaveData.LoadValueInt("[RankBonus][" + i + "][ItemNum]");
+					m_setupParam.encount_bonus_drop.RankClearBonus[i] = itemInfo;
 				}
 			}
 		}
@@ -519,8 +522,10 @@ public class BattleResumeData
 				tmp[i].m_Enable = SaveData.LoadValueBool( "[Enable]" );
 				// A disabled slot keeps only m_Enable = false. Every other field of that slot
 				// stays at its default value.
-				if(!tmp[i].Enable)
+				if(!tmp[i].Enable){
+					SaveData.PopBaseTag();
 					continue;
+				}
 				tmp[i].m_CharaId = SaveData.LoadValueInt( "[CharaId]" );
 				tmp[i].m_Hp.Value = SaveData.LoadValueInt( "[Hp]" );
 				tmp[i].m_Mp.Value = SaveData.LoadValueInt( "[Mp]" );
@@ -528,7 +533,7 @@ public class BattleResumeData
 				tmp[i].m_JoinMidWay.Value = SaveData.LoadValueBool( "[JoinMidWay]" );
 				tmp[i].m_IsDelete.Value = SaveData.LoadValueBool( "[IsDelete]" );
 				tmp[i].m_ApplyLongTimeSteffFlg.Value = (UInt64)SaveData.LoadValueUInt( "[ApplyLongTimeSteffFlg][L]" );
-				tmp[i].m_ApplyLongTimeSteffFlg.Value |= SaveData.LoadValueUInt( "[ApplyLongTimeSteffFlg][H]" );
+				tmp[i].m_ApplyLongTimeSteffFlg.Value |= (UInt64)SaveData.LoadValueUInt( "[ApplyLongTimeSteffFlg][H]" ) << 32;
 				UInt64 flagL = SaveData.LoadValueUInt( "[SteffFlag][L]" );
 				UInt64 flagH = SaveData.LoadValueUInt( "[SteffFlag][H]" );
 				// The status flag mask is rebuilt as high << 32 | low. For example, H = 1 and L =
@@ -551,8 +556,10 @@ public class BattleResumeData
 				tmp[i].m_CharaEnable = SaveData.LoadValueBool( "[CharaEnable]" );
 				// Position, flag status and down state exist only for slots with CharaEnable set.
 				// Other slots skip them.
-				if(!tmp[i].CharaEnable)
+				if(!tmp[i].CharaEnable){
+					SaveData.PopBaseTag();
 					continue;
+				}
 				tmp[i].m_PosX.Value = SaveData.LoadValueFloat( "[PosX]" );
 				tmp[i].m_PosZ.Value = SaveData.LoadValueFloat( "[PosZ]" );
 				tmp[i].m_FlagStatus.Value = SaveData.LoadValueInt( "[FlagStatus]" );
@@ -626,7 +633,7 @@ public class BattleResumeData
 				m_timeEventData[i].hdl.Value = (uint)SaveData.LoadValueInt( "[Handle]" );
 				m_timeEventData[i].charaId.Value = SaveData.LoadValueInt( "[CharaID]" );
 				m_timeEventData[i].type.Value = SaveData.LoadValueInt( "[Type]" );
-				UInt64 steffL = (UInt64)SaveData.LoadValueInt( "[Steff][L]" );
+				UInt64 steffL = (UInt64)(UInt32)SaveData.LoadValueInt( "[Steff][L]" );
 				UInt64 steffH = (UInt64)SaveData.LoadValueInt( "[Steff][H]" );
 				// The time event status flags are recombined from high and low halves in the same
 				// way as the character flags.
@@ -658,6 +665,7 @@ public class BattleResumeData
 			MenuBattleMain.MedalThrowInfo[] strList = new MenuBattleMain.MedalThrowInfo[subLength];
 			for(int i = 0; i < subLength; ++i)
 			{
+				SaveData.PushBaseTag("[Battle][Menu][MedalThrowInfo][" + i + "]");
 				strList[i] = new MenuBattleMain.MedalThrowInfo();
 				strList[i].hdl = (uint)SaveData.LoadValueInt("[Handle]");
 				strList[i].chara_id = SaveData.LoadValueInt("[CharaID]");
@@ -665,6 +673,7 @@ public class BattleResumeData
 				strList[i].target_type = (MenuBattleMedalTarget.TargetTypes)SaveData.LoadValueInt("[TargetType]");
 				strList[i].cmnd_no = SaveData.LoadValueInt("[CmndNo]");
 				strList[i].sub_cmnd_no = SaveData.LoadValueInt("[SubCmndNo]");
+				SaveData.PopBaseTag();
 			}
 			m_MenuData.medalThrowInfoArray = strList;
 		}
