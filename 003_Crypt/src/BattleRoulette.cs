@@ -543,8 +543,12 @@ public class BattleRoulette : MonoBehaviour
 			{
 				var text = label.GetComponent<MenuTextSetup>();
 				// The text is built once from MenuTextSetup, then that component is destroyed so
-				// it cannot overwrite the formatted text; later calls reformat the already
+				// it cannot overwrite the formatted text; later calls keep the already
 				// formatted text.
+				if(text == null)
+				{
+					break;
+				}
 				text.UpdateText();
 				GameObject.Destroy(text);
 
