@@ -78,8 +78,8 @@ public class BattleTaskDice : BattleTask
 			}
 			else
 			{
-				// m_menu is used here without a null check, although the branch above checks it.
-				if (m_menu.IsBuiltResultItemListObject())
+				// m_menu is checked for null here, as in the branch above.
+				if (m_menu != null && m_menu.IsBuiltResultItemListObject())
 				{
 					m_secShowResultItem += Time.deltaTime;
 					// A tap skips the wait after 0.75 seconds; otherwise the task ends at 1.5
