@@ -371,8 +371,8 @@ public class BattleTaskResult : BattleTaskWaitAction
 			ld.DOFParam.aperture = 16f;
 			ld.SetUpdateFlagPostEff();
 
-			// m_camera is used here without a null check, unlike the camera block above.
-			WFPostEffect wfDof = m_camera.GetComponent<WFPostEffect>();
+			// m_camera may be null here, as in the camera block above.
+			WFPostEffect wfDof = (m_camera != null) ? m_camera.GetComponent<WFPostEffect>() : null;
 			if (wfDof != null)
 			{
 				wfDof.DoFParam.focalTransform = m_cameraRefObj.transform;
