@@ -26,7 +26,10 @@ public class CameraAnime : MonoBehaviour {
 		}
 
 		// Fov is stored in the animated object's x scale.
-		camera.fieldOfView = m_CameraPos.localScale.x;
+		if(m_CameraPos != transform)
+		{
+			camera.fieldOfView = m_CameraPos.localScale.x;
+		}
 		
 		transform.position = m_CameraPos.transform.position;
 		transform.localScale = Vector3.one;
