@@ -226,7 +226,7 @@ public class CharaMakeLogic : MonoBehaviour {
 		SetLoopObj( _loop, _val );
 	}
 	public void SetLoopValS( Loop _loop, int _val ) {
-		SetLoopObj( _loop, _val );
+		SetLoopObj( _loop, (uint)_val );
 	}
 	public void SetLoopStr( Loop _loop, string _val ) {
 		SetLoopObj( _loop, _val );
@@ -283,11 +283,11 @@ public class CharaMakeLogic : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Every loop that returns a number boxes it as uint, so unboxing it as int throws
-	/// InvalidCastException. This only avoids throwing for loops that return null, which read as 0.
+	/// Every loop that returns a number boxes it as uint, so it is unboxed as uint and then cast
+	/// to int. Loops that return null read as 0.
 	/// </summary>
 	public int GetLoopValS( Loop _loop ) {
-		return ( GetLoopObj( _loop ) != null) ? (int)GetLoopObj( _loop ) : 0;
+		return ( GetLoopObj( _loop ) != null) ? (int)(uint)GetLoopObj( _loop ) : 0;
 	}
 
 	public string GetLoopStr( Loop _loop ) {
@@ -1532,8 +1532,7 @@ public class CharaMakeLogic : MonoBehaviour {
 		// サウンドロード.
 		edit_chara.LoadSoundSet();
 		
-		// char_ctrl can be null, but ResetRotation inside the loop is called on it without a null
-		// check.
+		// char_ctrl can be null, so every use of it is guarded.
 		EquipCharaControl char_ctrl = _menu_chara.transform.parent.GetComponentInChildren<EquipCharaControl>();
 		if ( char_ctrl != null ) {
 			// 回転時は、照明なし.
@@ -1559,7 +1558,9 @@ public class CharaMakeLogic : MonoBehaviour {
 				break;
 			}
 			edit_chara.transform.localRotation = quat;
-			char_ctrl.ResetRotation();
+			if ( char_ctrl != null ) {
+				char_ctrl.ResetRotation();
+			}
 			yield return null;
 		}
 		// 杖の場合は光の玉のエフェクトを読み込む
