@@ -118,9 +118,9 @@ public class CharaMakeLoopColor : CharaMakeLoopTop {
 	public override void OnItemButtonClick( GameObject _obj ){
 		base.OnItemButtonClick( _obj );
 
-		// The category index is added to ColorSelectHair, so the sub-step loop ids must follow the
-		// same order as create_list; the name "001" gives ColorSelectHair + 1.
-		int id = int.Parse( m_cursor.ActiveElement.Name ) + (int)CharaMakeLogic.Loop.ColorSelectHair;
+		// The category index is added to ColorSelectSkin, so the sub-step loop ids must follow the
+		// same order as create_list; the name "001" gives ColorSelectSkin + 1.
+		int id = int.Parse( m_cursor.ActiveElement.Name ) + (int)CharaMakeLogic.Loop.ColorSelectSkin;
 		System.Action finishAction = delegate() {
 			m_main.LoopController.ChangeLoop( id, false );
 		};
