@@ -83,7 +83,7 @@ public class CharaMakeUtility {
             // the index, e.g. chara_idx 3 gives "MainChara03".
             string name = (_edit_chara != null)?_edit_chara.name:"MainChara"+Mathf.Max(_param.chara_idx, 0).ToString("d2");
             _edit_chara = CreateChara(name, _param, _callback, _load_mode);
-            CharaManager.SetMainChara(0, _edit_chara);
+            CharaManager.SetMainChara((uint)Mathf.Max(_param.chara_idx, 0), _edit_chara);
         }
         else if (_edit_chara != null)
         {
