@@ -134,8 +134,16 @@ using UnityEngine;
             }
 
             var num = 0;
-            // Requires m_trans_info to be set; the default single-point case leaves it null or
-            // empty.
+            // The default single-point case leaves m_trans_info null or empty, so the target builds
+            // its own default point.
+            if (m_trans_info == null || m_trans_info.Length <= 0)
+            {
+                _null_pos.m_trans_info = new TargetPosInfo[0];
+                _null_pos.m_camera_angleY = m_camera_angleY;
+                _null_pos.Start();
+                return;
+            }
+
             _null_pos.m_trans_info = new TargetPosInfo[m_trans_info.Length];
             _null_pos.m_trans_target = new TargetPos[m_trans_target.Length];
             _null_pos.m_camera_angleY = m_camera_angleY;
