@@ -146,10 +146,10 @@ public class ClearPopupText : MonoBehaviour
             m_SEPopup = _se;
         }
 
-        // Stopping by name only stops coroutines started by name, while this one is started from
-        // an IEnumerator, so a previous run can keep going alongside the new one.
+        // Stopping by name only stops coroutines started by name, so this one is started by name
+        // and a previous run is halted before the new one begins.
         StopCoroutine( "RunAnime" );
-        StartCoroutine( RunAnime() );
+        StartCoroutine( "RunAnime" );
 
         m_IsPlaying = true;
     }
@@ -227,7 +227,7 @@ public class ClearPopupText : MonoBehaviour
                 if ( m_Label )
                 {
                     yield return new WaitForSeconds( 0.25f );
-                    // Fades the label from 0 to 1 over m_AppearDulationAfterTween seconds, started
+                    // Fades the label from 1 to 0 over m_AppearDulationAfterTween seconds, started
                     // without waiting, so IsPlaying turns false before the fade ends.
                     StartCoroutine( Common.Enumerator.TimeAnimation
                     (
