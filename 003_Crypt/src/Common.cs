@@ -47,7 +47,7 @@ namespace Common
 				if(c == '\n')
 				{
 					// 高さ調整
-					size.y += _label.font.size + font.verticalSpacing;
+					line_h += _label.font.size + font.verticalSpacing;
 					// 幅初期化
 					line_w = 0f;
 				}
