@@ -135,6 +135,8 @@ public class ControlMessage : MonoBehaviour
 	private Mode	m_mode		= Mode.Text;
 	// ロードしているアセットのリスト
 	private List<int> m_load_hdl_list = new List<int>();
+	// 最後にリクエストしたハンドル
+	private int m_newest_load_hdl;
 	private CoroutineTask m_task;
 	private bool m_enable_show = true;
 
@@ -177,7 +179,7 @@ public class ControlMessage : MonoBehaviour
 			if ( AssetLoader.IsDone( id ) )
 			{
 				// 最後にロードしていしたものの時だけテクスチャの変更を行う
-				if ( id == m_load_hdl_list[m_load_hdl_list.Count - 1] && m_mode == Mode.Texture )
+				if ( id == m_newest_load_hdl && m_mode == Mode.Texture )
 				{
 					m_telop_texture.enabled = true;
 					m_telop_texture.mainTexture = AssetLoader.GetAsset<Texture2D>( id );
@@ -303,6 +305,7 @@ public class ControlMessage : MonoBehaviour
 							AssetLoader.COMMON_PRIORITY
 							);
 		sm_instance.m_load_hdl_list.Add( load_hdl );
+		sm_instance.m_newest_load_hdl = load_hdl;
 	}
 	private static Vector3 GetApparPos( ApperPos _pos )
 	{
