@@ -68,7 +68,9 @@ public class Coroutiner
         {
             return 0;
         }
-        return Start(_enumrator, _onAvort);
+        var item = StartCoroutine(_enumrator, _onAvort);
+        item.ChildEnumrator = _enumrator.Current as IEnumerator;
+        return item.EnumratorID;
     }
 
     // 子Enumerator で Coroutine を実行する(Abortを外部から行える);
@@ -89,7 +91,9 @@ public class Coroutiner
             // as nothing to wait on.
             return null;
         }
-        return StartChild(_enumrator, _onAbort);
+        var item = StartCoroutine(_enumrator, _onAbort);
+        item.ChildEnumrator = _enumrator.Current as IEnumerator;
+        return new CoroutinerEnumrator(this, item.EnumratorID);
     }
 
     EnumratorItem StartCoroutine(IEnumerator _enumrator, System.Action _onAbort)
@@ -150,7 +154,10 @@ public class Coroutiner
                 var child = _e.ChildEnumrator as CoroutinerEnumrator;
                 // Nested abort runs while the outer list is still being iterated; the deferral
                 // keeps the removal from breaking that loop.
-                Abort(child.EnumratorID);
+                if (child != null)
+                {
+                    Abort(child.EnumratorID);
+                }
             }
             Remove(_e);
         }
@@ -306,7 +313,7 @@ public class Coroutiner
         {
             foreach (var item in m_EnumItemList)
             {
-                if (item.Pause)
+                if (item.Pause || item.RemoveReserved)
                 {
                     continue;
                 }
