@@ -43,8 +43,9 @@ namespace Crypt {
 			byte[] src_tmp = new byte[_src.Length];
 			MemoryStream iMs = new MemoryStream( _src );
 			CryptoStream iCs = new CryptoStream ( iMs, decryptor, CryptoStreamMode.Read );
-			// Only the byte count of this single Read is kept, and the result is trimmed to it.
-			int out_size = iCs.Read( src_tmp, 0, src_tmp.Length );
+			// Read until the stream is exhausted, and the result is trimmed to the total byte count.
+			int out_size = 0, n;
+			while( ( n = iCs.Read( src_tmp, out_size, src_tmp.Length - out_size ) ) > 0 ) out_size += n;
 			byte[] out_buffer = new byte[out_size];
 			Array.Copy( src_tmp, out_buffer, out_size);
 			return out_buffer;
