@@ -289,8 +289,8 @@ namespace Crypt {
 						copy_index_num = (_ary.Length <= m_cary.Length) ? _ary.Length : m_cary.Length;	// どちらか小さい方
 						break;
 					case CArrayCopyMode.Resize:
-						// リサイズして処理する
-						_ary = new VType[copy_index_num];
+						// 引数の配列はリサイズできないため、どちらか小さい方までコピーする
+						copy_index_num = (_ary.Length <= m_cary.Length) ? _ary.Length : m_cary.Length;
 						break;
 				}
 			}
