@@ -74,9 +74,8 @@ public class CryptTest : MonoBehaviour
 		int[] dst_int = new int[ARY_NUM];					// コピー先
 		cint.m_ary.CopyFrom( src_int, Crypt.CArrayCopyMode.CheckSize );
 		dst_int = cint.Ary;
-		// This assignment replaces the combined result of the type tests above, so only the last
-		// comparison decides the return value.
-		ans = Compare( cint.m_ary, src_int, dst_int, "[OverloadTest]" );
+		// This comparison is combined with the results of the type tests above.
+		ans &= Compare( cint.m_ary, src_int, dst_int, "[OverloadTest]" );
 		
 		return ans;
 	}
@@ -105,8 +104,8 @@ public class CryptTest : MonoBehaviour
 		// コピーで一括設定
 		cat.cary.CopyFrom( _src_ary, Crypt.CArrayCopyMode.CheckSize );
 		cat.cary.CopyTo( checker, Crypt.CArrayCopyMode.CheckSize );
-		// Overwrites the access-test result, so only the copy test decides the return value.
-		ans = Compare( cat.cary, _src_ary, checker, "[CopyTest]" );
+		// Combined with the access-test result, so both tests decide the return value.
+		ans &= Compare( cat.cary, _src_ary, checker, "[CopyTest]" );
 		ResetArray( cat.cary, checker );
 
 		Debug.Log( string.Format("***********************************************",_src_ary[0].GetType() ) );
