@@ -535,7 +535,7 @@ public class DropDiceFairy : MonoBehaviour {
         Vector3 rot_direction = direction;
         rot_direction.y = 0;
         // The y part is dropped so the helper turns only around the vertical axis.
-        Quaternion trg_rotation = Quaternion.FromToRotation(transform.forward, rot_direction);
+        Quaternion trg_rotation = Quaternion.FromToRotation(transform.forward, rot_direction) * transform.rotation;
 
         TweenPosition tween_pos = TweenPosition.Begin(gameObject, move_duration, trg_pos);
         tween_pos.method = UITweener.Method.Linear;
