@@ -213,7 +213,7 @@ public class DropDiceSimulation : MonoBehaviour
 		float time = Time.time - m_Start_Time_From_Throw;
         // The limit is 7 seconds per phase, because the start time is reset when the third die is
         // thrown.
-        if (time >= 7.0F)
+        if (time >= 7.0F && m_Dice_CaptureDataCtx[0] != null)
         {
             Debug.Log("ERROR Time OUT ! -> Use Old Simulation Data.");
             m_Use_Old_Throw_Data = true;
