@@ -116,9 +116,12 @@ public class DungeonLoopCourse : DungeonLoopBase
 
 		const int TmpAction = 100;
 
-		// Sends 100 times the rank's stamina cost; the same cost is checked above with
-		// IsEnableStaminaPoint.
-		PlayDataManager.PlayerData.DeltaStaminaRequest(TmpAction * rank.GetUseStamina(PlayDataManager.PlayerData.StatusCard));
+		// Sends the rank's stamina cost in internal units (100 a point), the cost that
+		// IsEnableStaminaPoint checks above.
+		if (rank != null)
+		{
+			PlayDataManager.PlayerData.DeltaStaminaRequest(TmpAction * rank.GetUseStamina(PlayDataManager.PlayerData.StatusCard));
+		}
 
 		System.Action<bool, Net.DungeonOpenStoredAction.ResponseParam_get_floor> on_response = (b, x) =>
 		{
