@@ -33,6 +33,11 @@ public class DungeonPerfectComp : MonoBehaviour
 
 	bool m_prev_lot_enable = false;					// 宝箱開放の表示がオンかオフか.
 
+	bool m_item_decided = false;					// アイテム抽選済みかどうか.
+	bool m_item_result = false;						// 抽選結果が有効かどうか.
+	uint m_item_id = 0;								// 抽選済みアイテムID.
+	uint m_item_num = 0;							// 抽選済みアイテム数.
+
 	#endregion //  コードでアタッチする参照.
 
 
@@ -377,10 +382,20 @@ public class DungeonPerfectComp : MonoBehaviour
 		_item_id = 0;
 		_item_num = 0;
 
-		// This is called both for display and in AddCompItem, and each call runs LotItem again.
-		// The item added may differ from the one shown if LotItem is random.
+		// This is called both in AddCompItem, which runs first and draws anew, and for display,
+		// which returns the same result.
+		if(m_item_decided)
+		{
+			_item_id = m_item_id;
+			_item_num = m_item_num;
+			return m_item_result;
+		}
 		ulong encount_id = m_main.GetCompEncountId();
 		GDSEncountConfig.ItemData item = GameDataManager.EncountConfig.LotItem(encount_id);
+		m_item_decided = true;
+		m_item_result = false;
+		m_item_id = 0;
+		m_item_num = 0;
 		// On no result both outputs stay 0 and false is returned; the chest still plays with item
 		// 0.
 		if(item.IsNull)
@@ -390,6 +405,9 @@ public class DungeonPerfectComp : MonoBehaviour
 
 		_item_id = item.item_id;
 		_item_num = item.item_num;
+		m_item_id = _item_id;
+		m_item_num = _item_num;
+		m_item_result = true;
 		return true;
     }
 
@@ -408,6 +426,7 @@ public class DungeonPerfectComp : MonoBehaviour
 	{
 		uint item_id;
 		uint item_num;
+		m_item_decided = false;
 		if(DecideItemID(out item_id, out item_num))
 		{
 			PlayDataManager.InventoryStatus.AddItem(item_id, item_num, ADD_ITEM_ATTR_BIT.NONE);
