@@ -563,6 +563,9 @@ public class DungeonPlace : MonoBehaviour {
 				if(m_RouteCurrent.transform.localPosition.x < (PlaceNum - 1) * m_RoutePartsWidth) {
 					route_deg = m_RouteLength - m_RoutePartsWidth - m_RouteCurrent.transform.localPosition.x;
 				}
+				else {
+					route_deg = m_RouteLength - m_RoutePartsWidth - (PlaceNum - 1) * m_RoutePartsWidth;
+				}
 			}
 			transform.localPosition = new Vector3(route_deg, 0);
 		}
