@@ -507,6 +507,10 @@ public partial class DungeonScript : MenuManagerBase
 				yield return null;
 			}
 		}
+		if (_dlg != null)
+		{
+			_dlg();
+		}
 	}
 
 	public void BuildSelect (bool _is_scene_change)
