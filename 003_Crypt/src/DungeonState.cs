@@ -1195,7 +1195,7 @@ public class DungeonState
 			{
 				// Branches are set before ResetPoint because ResetEncount reads each point's
 				// branch state to decide on two battle lanes.
-				this.SetupBranches();
+				this.SetupBranches(true);
 
 				for (int i = 0; i < this.PointList.Length; ++i)
 				{
@@ -1268,9 +1268,11 @@ public class DungeonState
 		/// <summary>
 		/// 分岐の作成
 		/// </summary>
-		public void SetupBranches()
+		public void SetupBranches(bool _is_new_route = false)
 		{
 			DungeonBranches preBranches = DungeonBranches.None;
+			int org = UnityEngine.Random.seed;
+			UnityEngine.Random.seed = this.RandomSeed;
 			for (int i = 0; i < this.PointList.Length; ++i)
 			{
 				// Each point takes the state decided at the previous step, so point 0 is always
@@ -1284,8 +1286,10 @@ public class DungeonState
 				}
 
 				// One course-seeded coin flip per point drives the state machine None -> Begin ->
-				// (Continue) -> End -> None/Begin, so every Begin is later closed by an End.
-				bool isBranches = !(this.GetRandom(0, 2) == 0);
+				// (Continue) -> End -> None/Begin, so every Begin is later closed by an End. A route built
+				// here draws a new flip for each point; a route laid from the server's data keeps the one
+				// course-seeded flip that its saved lanes (place sub indices) match.
+				bool isBranches = !((_is_new_route ? DungeonUtility.GetRandom("Course", 0, 2) : this.GetRandom(0, 2)) == 0);
 
 				switch (preBranches)
 				{
@@ -1312,6 +1316,8 @@ public class DungeonState
 						break;
 				}
 			}
+
+			UnityEngine.Random.seed = org;
 
 			// 金の道に入る場合の整合性を保障する
 			if (this.EnterGoldIndex >= 0 && this.PointList[this.EnterGoldIndex].Branches != DungeonBranches.Begin)
