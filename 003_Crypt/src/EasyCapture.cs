@@ -245,7 +245,7 @@ public partial class EasyCapture : MonoBehaviour
         }
 
         // リソースを複製して使う.
-        bool is_temporary_a = _obj.activeInHierarchy;
+        bool is_temporary_a = _obj.activeSelf;
         // Instantiating an active copy lets the clone render even when the source was inactive;
         // the source state is then restored.
         _obj.SetActive(true);
@@ -321,14 +321,11 @@ public partial class EasyCapture : MonoBehaviour
                             if (is_first)
                             {
                                 result        = mesh_object.mesh.bounds;
-                                // 軸線対象の方が良いかもしれないのでワールド座標を適用しない...需要が出てきた際に判断
-                                result.center = result.center;
+                                result.center = result.center + mesh_object.gameObject.transform.position;
                                 is_first = false;
                             }
                             else
                             {
-                                // Later meshes are offset by their world position, while the first
-                                // mesh's bounds stay in local space.
                                 __BoundsCombine(mesh_object.mesh.bounds, mesh_object.gameObject.transform.position, result, new Vector3(0.0f, 0.0f, 0.0f), out result);
                             }
                         }
@@ -347,8 +344,7 @@ public partial class EasyCapture : MonoBehaviour
                             if (is_first)
                             {
                                 result        = skinned_mesh.sharedMesh.bounds;
-                                // 軸線対象の方が良いかもしれないのでワールド座標を適用しない...需要が出てきた際に判断
-                                result.center = result.center;
+                                result.center = result.center + skinned_mesh.gameObject.transform.position;
                                 is_first = false;
                             }
                             else
