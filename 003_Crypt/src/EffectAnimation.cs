@@ -237,9 +237,9 @@ public class EffectAnimation : MonoBehaviour
                 gameObject.transform.parent = root;
 
                 //長いだけでやっていることは、位置設定。回転情報と拡大縮小大行列を考慮した位置を自分の配下の座標系で実現する。
-                gameObject.transform.localPosition = position;
-                gameObject.transform.localRotation = rotation;
-                gameObject.transform.localScale = scale;
+                gameObject.transform.position = position;
+                gameObject.transform.rotation = rotation;
+                gameObject.transform.localScale = new Vector3(scale.x / root.lossyScale.x, scale.y / root.lossyScale.y, scale.z / root.lossyScale.z);
 
                 m_detachTime = -1;
             }
@@ -804,9 +804,9 @@ public class EffectAnimation : MonoBehaviour
     {
         // With no attach name the effect is attached straight under _root. If a name is set but no
         // child transform has that name, nothing is attached.
-        if (attachName != null)
+        if (!string.IsNullOrEmpty(attachName))
         {
-            Transform[] bone_array = GetComponentsInChildren<Transform>();
+            Transform[] bone_array = _root.GetComponentsInChildren<Transform>();
             //子供の中からボーンのゲームオブジェクトを探す
             foreach (Transform bone in bone_array)
             {
