@@ -106,12 +106,17 @@ public class EffectManager : MonoBehaviour
 	/// <param name="_group_id">グループID.<group>-1の場合すべて対象</group></param>
 	public static void RemoveResource(string _name, int _group_id = -1)
 	{
-		m_this.m_resMngr.RemoveResource(_name, _group_id);
+		__RemoveResource(_name, _name, _group_id);
+	}
+
+	private static void __RemoveResource(string _manage_name, string _name, int _group_id)
+	{
+		m_this.m_resMngr.RemoveResource(_manage_name, _group_id);
 		GDSEffectData.EffectSubInfo sub_info = GameDataManager.EffectData.SearchSub(_name);
 		if (sub_info != null) {
 			// Sub keys are built the same way as in loading, so removal reaches the nested sub
 			// effects.
-			RemoveResource(__GetManageName(_name, sub_info.sub1), _group_id);
+			__RemoveResource(__GetManageName(_manage_name, sub_info.sub1), sub_info.sub1, _group_id);
 		}
 	}
 
@@ -131,12 +136,17 @@ public class EffectManager : MonoBehaviour
 	/// <param name='_name'>_name.</param>
 	public static bool IsLoadedResource(string _name)
 	{
-		bool ret = m_this.m_resMngr.IsResourceLoad(_name);
+		return __IsLoadedResource(_name, _name);
+	}
+
+	private static bool __IsLoadedResource(string _manage_name, string _name)
+	{
+		bool ret = m_this.m_resMngr.IsResourceLoad(_manage_name);
 		if (ret) {
 			GDSEffectData.EffectSubInfo sub_info = GameDataManager.EffectData.SearchSub(_name);
 			if (sub_info != null) {
 				// Counts as loaded only if every nested sub effect is loaded too.
-				ret = IsLoadedResource(__GetManageName(_name, sub_info.sub1));
+				ret = __IsLoadedResource(__GetManageName(_manage_name, sub_info.sub1), sub_info.sub1);
 			}
 		}
 		return ret;
@@ -216,6 +226,21 @@ public class EffectManager : MonoBehaviour
 		}
 	}
 
+	private static GameObject __CreateSubGameObject(string _manage_name, string _name, Vector3 _pos, Quaternion _rot, Vector3 _sound_pos)
+	{
+		GameObject res = GetResource(_manage_name);
+		if (res == null) return null;
+		GameObject obj = Instantiate(res, _pos, _rot) as GameObject;
+		if (obj == null) return null;
+		obj.AddComponent<PlayEffectSE>().SetupPlay(_name, _sound_pos);
+		GDSEffectData.EffectSubInfo sub_info = GameDataManager.EffectData.SearchSub(_name);
+		if (sub_info != null) {
+			GameObject sub_obj = __CreateSubGameObject(__GetManageName(_manage_name, sub_info.sub1), sub_info.sub1, _pos, _rot, _sound_pos);
+			if (sub_obj != null) sub_obj.transform.parent = obj.transform;
+		}
+		return obj;
+	}
+
 	private static string __GetManageName(string _parent, string _sub)
 	{
 		if (string.IsNullOrEmpty(_parent)) return _sub;
@@ -235,7 +260,7 @@ public class EffectManager : MonoBehaviour
 
 			GDSEffectData.EffectSubInfo sub_info = GameDataManager.EffectData.SearchSub(_name);
 			if (sub_info != null) {
-				GameObject sub_obj = CreateGameObject(__GetManageName(_name, sub_info.sub1), _pos, _rot, _sound_pos);
+				GameObject sub_obj = __CreateSubGameObject(__GetManageName(_name, sub_info.sub1), sub_info.sub1, _pos, _rot, _sound_pos);
 				if (sub_obj != null) {
 					// The sub effect becomes a child so that it moves and is destroyed along with
 					// the main effect.
