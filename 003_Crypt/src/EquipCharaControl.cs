@@ -51,10 +51,9 @@ public class EquipCharaControl : MonoBehaviour
 	private void Awake()
 	{
 		// UIパネル取得
-		for(Transform t = transform; t.parent != null; t = t.parent)
+		for(Transform t = transform; t != null; t = t.parent)
 		{
-			// Walks up from this object but never checks the topmost transform itself, so a UIRoot
-			// on the scene root is not found and m_root stays null.
+			// Walks up from this object through the topmost transform, taking the first UIRoot found.
 			UIRoot u = t.gameObject.GetComponent<UIRoot>();
 			if(u != null)
 			{
