@@ -537,6 +537,14 @@ public class EventObjectLogic : MonoBehaviour
 
 							funcLoaded(gobj, true);
 						}
+						else
+						{
+							m_loadedCount++;
+						}
+					}
+					else
+					{
+						m_loadedCount++;
 					}
 				});
 				m_object[objIndex].evDataObj = ob.gameObject;
@@ -596,10 +604,9 @@ public class EventObjectLogic : MonoBehaviour
 			for(int i = 0; i < m_loadEffect.Length; ++i)
 			{
 				string eff = m_loadEffect[i];
-				// A null entry stops Build here, so no effects after it load, and neither does the
-				// config file.
+				// A null entry is skipped.
 				if(eff == null)
-					return;
+					continue;
 
 				EffectManager.LoadResourceRequest(eff, EffectManager.GROUP_ID.EVENT_EFF);
 			}
@@ -1532,9 +1539,9 @@ public class EventObjectLogic : MonoBehaviour
 					data = obj_data;
 				}
 
-				// The cut name is a null CutName after the last cut, which FindChild is given as
-				// is.
-				Transform cutTransform = obj.transform.FindChild(_cutName);
+				// The cut name is a null CutName after the last cut, in which case no child is
+				// looked up.
+				Transform cutTransform = (_cutName != null) ? obj.transform.FindChild(_cutName) : null;
 				if(cutTransform != null)
 				{
 					_retCutObj = cutTransform.gameObject;
@@ -2141,9 +2148,8 @@ public class EventObjectLogic : MonoBehaviour
 			m_textId = _args[index++].IntValue;
 			if(_args.Length > index)
 			{
-				// The pre-increment skips one argument, so the voice id is read from the argument
-				// after the next one.
-				m_voiceId = _args[++index].IntValue;
+				// The optional voice id follows the text id.
+				m_voiceId = _args[index++].IntValue;
 			}
 
 			return true;
