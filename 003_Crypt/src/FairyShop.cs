@@ -248,7 +248,7 @@ public class FairyShop : MainMenuBase
 
         MenuFade.PlayFadeIn(true, MenuFade.FadeDepth.Top);
 
-        while (!MenuFade.IsFadeOut())
+        while (!MenuFade.IsFadeIn())
         {
             yield return null;
         }
