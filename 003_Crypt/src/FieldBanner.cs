@@ -73,6 +73,7 @@ public class FieldBanner : MonoBehaviour
 		}
 
 		// バナー生成待ち
+		MenuResourceManager.LoadResource("ScrollBanner", 0);
 		while (!MenuResourceManager.IsLoadedResource("ScrollBanner"))
 		{
 			// CreateGameObject needs the prefab already loaded, so this waits for it frame by
