@@ -174,7 +174,7 @@ public class FieldCampActionPanel : MonoBehaviour
         }
 
         ///< ボタンの有効
-        MenuCommonButton[] common_buttons = base.gameObject.GetComponentsInChildren<MenuCommonButton>();
+        MenuCommonButton[] common_buttons = base.gameObject.GetComponentsInChildren<MenuCommonButton>( true );
         if( common_buttons != null )
         {
             foreach( MenuCommonButton common_button in common_buttons )
@@ -205,7 +205,7 @@ public class FieldCampActionPanel : MonoBehaviour
         }
 
         ///< ボタンの無効
-        MenuCommonButton[] common_buttons = base.gameObject.GetComponentsInChildren<MenuCommonButton>();
+        MenuCommonButton[] common_buttons = base.gameObject.GetComponentsInChildren<MenuCommonButton>( true );
         if( common_buttons != null )
         {
             foreach( MenuCommonButton common_button in common_buttons )
