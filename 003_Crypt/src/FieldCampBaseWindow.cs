@@ -180,10 +180,12 @@ public class FieldCampBaseWindow : MonoBehaviour
 			GDSRecollection.RecollectionData data = d_arry[_index];
 			// Rows are matched to records by skipping entries whose CanDisplay is false, because
 			// the conveyor count only includes displayable records.
-			while( ( _index < d_arry.Length) && ( data.CanDisplay == false))
+			int shown = 0;
+			for( int i = 0; i < d_arry.Length; ++ i )
 			{
-				data = d_arry[_index];
-				++ _index;
+				if( d_arry[i].CanDisplay == false ) continue;
+				if( shown == _index ) { data = d_arry[i]; break; }
+				++ shown;
 			}
 
 			GameObject object_event = Instantiate(m_EventButtonRes) as GameObject;
@@ -390,6 +392,11 @@ public class FieldCampBaseWindow : MonoBehaviour
 		bool is_ctrl = GameManager.IsEnableUIControl();
 		GameManager.EnableUIControl();
 		
+		foreach( var panel in m_Panels)
+		{
+			panel.alpha = 1.0f;
+		}
+		m_Conveyor.PanelAlpha = 1.0f;
 		m_ButtonParent.SetActive(true);
 		// Waits until IsCloseMenu is set from outside.
 		while( !m_close_clicked ) { yield return null; }
