@@ -67,9 +67,8 @@ public class FieldCampCameraPanel : MonoBehaviour
 	/// <param name="_is_pressed">_is_pressed trueならば押された瞬間, falseならば離された瞬間.</param>
 	public bool EventTouchSlider(GameObject _obj, bool _is_pressed)
 	{
-		// Each press and each release flips the flag, so one extra or missed event inverts the
-		// slider state.
-		m_is_slider_press = !m_is_slider_press;
+		// The flag follows the reported press or release state.
+		m_is_slider_press = _is_pressed;
 		return true;
 	}
 	
@@ -213,5 +212,6 @@ public class FieldCampCameraPanel : MonoBehaviour
 	{
 		gameObject.SetActive(false);
 		m_is_show = false;
+		m_is_slider_press = false;
 	}
 }
