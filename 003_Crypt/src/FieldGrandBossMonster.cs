@@ -28,6 +28,7 @@ public class FieldGrandBossMonster : MonoBehaviour
     private float m_between_rate;
     private bool m_is_moving;
     private bool m_is_setup;
+    private bool m_is_shadow_scaled;
     private Coroutiner m_coroutiner = new Coroutiner();
 
     private float RotationCenterTime = 1.0f;
@@ -217,7 +218,11 @@ public class FieldGrandBossMonster : MonoBehaviour
 
         //---------------------------------------------
         //影を大きくする
-        m_ShadowObject.Scale *= 2.0f;
+        if (!m_is_shadow_scaled)
+        {
+            m_ShadowObject.Scale *= 2.0f;
+            m_is_shadow_scaled = true;
+        }
 
         //----------------------------------------------
         //スケール０．２
