@@ -2687,6 +2687,7 @@ public class FieldGroundBoss : MonoBehaviour {
 		// set m_is_press_start.
 		if(m_is_press_start)
 		{
+			m_is_press_start = false;
 			// ネットの問い合わせして遷移
 			int task = m_coroutiner.Start(RunBattleCoroutine());
 			while(m_coroutiner.IsExist(task))
