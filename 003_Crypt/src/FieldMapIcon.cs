@@ -71,8 +71,8 @@ public class FieldMapIcon : MonoBehaviour
     {
         if (m_sprite != null)
         {
-            // The sprite shows AlphaOfs, not Alpha. Alpha only drives the collider.
-            m_sprite.alpha = m_alpaOfs;
+            // The sprite shows Alpha scaled by AlphaOfs.
+            m_sprite.alpha = m_alpha * m_alpaOfs;
         }
     }
 }
