@@ -67,6 +67,7 @@ public class FieldMeetPlayer : MonoBehaviour
 		ReleaseResource();
 
 		OnPlayEnd = null;
+		m_result = false;
 		
 		MenuResourceManager.LoadResource( TOUCH_WAIT_WINDOW, 0 );
 		MenuResourceManager.LoadResource( CHARA_APPROACH, 0 );
