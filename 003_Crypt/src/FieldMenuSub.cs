@@ -236,7 +236,7 @@ public partial class FieldMenuSub : MonoBehaviour
             var sprite = m_ButtonHealCovor;
             // The heal cover picks up the heal button's shadow colour and visibility each frame
             // after Update has run.
-            sprite.color = sprite.color * m_ButtonHeal.ShadowBase.color;
+            sprite.color = m_ButtonHeal.ShadowBase.color;
             if (m_ButtonHealCovor.enabled != m_ButtonHeal.ShadowBase.enabled)
             {
                 m_ButtonHealCovor.enabled = m_ButtonHeal.ShadowBase.enabled;
