@@ -111,6 +111,12 @@ public partial class FieldResumeMenu : MonoBehaviour {
 			}
 			m_ResumeMove.ShadowBase.alpha = alpha;
 
+			widget_all = m_ResumeHeal.GetComponentsInChildren<UIWidget>();
+			foreach( UIWidget widget in widget_all ){
+				widget.alpha = heal_disable_color.a;
+			}
+			m_ResumeHeal.ShadowBase.alpha = heal_disable_color.a;
+
 			widget_all = m_ResumeCansel.GetComponentsInChildren<UIWidget>();
 			foreach( UIWidget widget in widget_all ){
 				widget.alpha = alpha;
@@ -177,6 +183,12 @@ public partial class FieldResumeMenu : MonoBehaviour {
 				widget.alpha = alpha;
 			}
 			m_ResumeCansel.ShadowBase.alpha = alpha;
+
+			widget_all = m_ResumeHeal.GetComponentsInChildren<UIWidget>();
+			foreach( UIWidget widget in widget_all ){
+				widget.alpha = heal_disable_color.a;
+			}
+			m_ResumeHeal.ShadowBase.alpha = heal_disable_color.a;
 
 
 			// 目的地の移動
