@@ -261,7 +261,7 @@ public partial class FieldScript : MenuManagerBase
                 && info.type <= Net.ApiCommonData.WorldShuffleObjectType.MagicShine && itemGatheringNum < 3)))
             {
                 //アイテムとしての配置
-                while (point == null)
+                while (point == null && Array.Exists(_item_point, x => !used_point_list.Contains(x)))
                 {
                     // Random.Range with int bounds excludes the upper bound, so idx always lies in
                     // 0..Length-1. Redraws continue until an unused point comes up.
@@ -276,7 +276,7 @@ public partial class FieldScript : MenuManagerBase
             else
             {
                 //モンスターの巣としての配置を試みる
-                while (point == null)
+                while (point == null && Array.Exists(_monster_nest_point, x => !used_point_list.Contains(x)))
                 {
                     int idx = UnityEngine.Random.Range(0, _monster_nest_point.Length);
                     if (used_point_list.Contains(_monster_nest_point[idx]) == false)
@@ -853,7 +853,7 @@ public partial class FieldScript : MenuManagerBase
             if (info.type == Net.ApiCommonData.WorldShuffleObjectType.Hero)
             {
                 GDSMapPoint.Point point = null;
-                while (point == null)
+                while (point == null && Array.Exists(_point_array, x => !used_point_list.Contains(x)))
                 {
                     int idx = UnityEngine.Random.Range(0, _point_array.Length);
                     if (used_point_list.Contains(_point_array[idx]))
@@ -863,6 +863,10 @@ public partial class FieldScript : MenuManagerBase
                     {
                         point = _point_array[idx];
                     }
+                }
+                if (point == null)
+                {
+                    break;
                 }
                 Debug.Log("[PlayerPoint ID:]" + point.m_name);
                 //..............................................
@@ -1026,6 +1030,10 @@ public partial class FieldScript : MenuManagerBase
         foreach (GDSMapPoint.Point p in m_map_point.PointList)
         {
             GDSFieldConfig.Point config_point = GameDataManager.FieldConfig.SearchPoint(p.m_name);
+            if (config_point == null)
+            {
+                continue;
+            }
 
             // Points with a placement condition are used only when IsGrandBossOK holds. Points
             // without one are always used.
@@ -1052,6 +1060,11 @@ public partial class FieldScript : MenuManagerBase
         // picks the same spot. The global Random state is restored right after.
         UnityEngine.Random.seed = seed;
         int nI = point_list.Count;
+        if (nI <= 0)
+        {
+            UnityEngine.Random.seed = nSeed;
+            return;
+        }
         GDSMapPoint.Point grand_boss_point = point_list[UnityEngine.Random.Range(0, nI)];
 
         UnityEngine.Random.seed = nSeed;
@@ -1155,13 +1168,21 @@ public partial class FieldScript : MenuManagerBase
         GDSCharaParam.MonsterParam mon_param = GameDataManager.CharaParam.SearchMonsterParam(_mon_para_id);
         if (mon_param == null)
         {
-            // When the param or the base is missing, null is returned and the end callback never
-            // fires.
+            // When the param or the base is missing, null is returned and the end callback fires
+            // at once.
+            if (_end_call_back != null)
+            {
+                _end_call_back();
+            }
             return null;
         }
         GDSCharaConfig.MonsterBase monster_base = GameDataManager.CharaConfig.SearchMonsterBase(mon_param.base_id);
         if (monster_base == null)
         {
+            if (_end_call_back != null)
+            {
+                _end_call_back();
+            }
             return null;
         }
 
