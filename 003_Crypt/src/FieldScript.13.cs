@@ -190,7 +190,7 @@ public partial class FieldScript : MenuManagerBase
 		}
 		m_is_camera_lerp_pen_cansel = false;
 		MenuStateCtrl.SetMenuStateDisable(MenuStateCtrl.MenuMask.SubMenuMain | MenuStateCtrl.MenuMask.SubMenuMyChara | MenuStateCtrl.MenuMask.SubMenuProp | MenuStateCtrl.MenuMask.SubMenuMake | MenuStateCtrl.MenuMask.SubMenuMyHome | MenuStateCtrl.MenuMask.SubMenuBack | MenuStateCtrl.MenuMask.SubMenuReturn | MenuStateCtrl.MenuMask.SubMenuMakePuzzle | MenuStateCtrl.MenuMask.FieldCamp | MenuStateCtrl.MenuMask.FieldMenuSubSearch | MenuStateCtrl.MenuMask.FieldMenuSubHeal | MenuStateCtrl.MenuMask.FieldMenuSubShop | MenuStateCtrl.MenuMask.FieldMenuSubTicket | MenuStateCtrl.MenuMask.FieldMenuSubBanner);
-		bool is_stamina_show = m_stamina_window.IsShow;
+		bool is_stamina_show = m_stamina_window != null && m_stamina_window.IsShow;
 		if (m_stamina_window != null)
 		{
 			m_stamina_window.Hide();
@@ -343,7 +343,7 @@ public partial class FieldScript : MenuManagerBase
 			{
 				MenuTutorial.ShowTutorialText(MenuTutorial.MESSAGE_TYPE.STAMINA);
 			}
-			if (m_stamina_window.IsShow && m_is_move_end)
+			if (m_stamina_window != null && m_stamina_window.IsShow && m_is_move_end)
 			{
 				uint placeMapID = m_field_config.GetPlaceMapID(field_button.gameObject.name);
 				GDSMapConfig.MapBase mapBase = m_map_config.SearchMapBase(placeMapID);
@@ -444,8 +444,8 @@ public partial class FieldScript : MenuManagerBase
 	}
 
 	/// <summary>
-	/// Waits until every icon with m_get_flg set has reported a successful load. A failed load
-	/// never decrements load_cnt, so this wait does not end.
+	/// Waits until every icon with m_get_flg set has reported its load, whether it succeeded or
+	/// failed.
 	/// </summary>
 	public IEnumerator SetupPlayer(Action _callBackEnd)
 	{
@@ -457,10 +457,7 @@ public partial class FieldScript : MenuManagerBase
 				int idx = pair.Value.m_player_idx;
 				m_field_player_icons[idx].SetPlayerData(idx, pair.Value.m_player_id, pair.Value.m_status, pair.Value.m_player_message, pair.Value.m_pos, m_light_data, base.transform, pair.Value.m_ride_obj_id, delegate(bool f_is_success)
 				{
-					if (f_is_success)
-					{
-						load_cnt--;
-					}
+					load_cnt--;
 				});
 				m_field_player_icons[idx].transform.localPosition = pair.Value.m_pos;
 				m_field_player_icons[idx].name = pair.Value.m_name;

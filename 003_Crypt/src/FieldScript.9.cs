@@ -502,7 +502,7 @@ public partial class FieldScript : MenuManagerBase
 
 		// The window's shown state is read before hiding it, so it can be shown again if the
 		// player does not enter.
-		bool is_stamina_window = m_stamina_window.IsShow;
+		bool is_stamina_window = m_stamina_window != null && m_stamina_window.IsShow;
 		// スタミナ残量ウィンドウを消す
 		if (m_stamina_window != null && is_stamina_window)
 			m_stamina_window.Hide();
@@ -737,7 +737,7 @@ public partial class FieldScript : MenuManagerBase
 		bool result = true;
 		bool is_sel_no = false;
 
-		bool is_stamina_window = m_stamina_window.IsShow;
+		bool is_stamina_window = m_stamina_window != null && m_stamina_window.IsShow;
 		// スタミナ残量ウィンドウを消す
 		if (m_stamina_window != null && is_stamina_window)
 			m_stamina_window.Hide();
