@@ -520,8 +520,8 @@ public partial class FieldScript : MenuManagerBase {
 
     // Debug sprites show the character and plate boxes only while m_IsDebugShowLMAndNPCollision is
     // set.
-    m_TestSprite1.gameObject.SetActive( m_IsDebugShowLMAndNPCollision );
-    m_TestSprite2.gameObject.SetActive( m_IsDebugShowLMAndNPCollision );
+    if( m_TestSprite1 != null ) { m_TestSprite1.gameObject.SetActive( m_IsDebugShowLMAndNPCollision ); }
+    if( m_TestSprite2 != null ) { m_TestSprite2.gameObject.SetActive( m_IsDebugShowLMAndNPCollision ); }
     
     if( m_TestSprite1 != null && m_IsDebugShowLMAndNPCollision == true ) {
       Vector2 middle = ( Vector2.Lerp( ltChara, rbChara, 0.5f ) );
