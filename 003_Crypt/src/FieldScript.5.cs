@@ -338,11 +338,14 @@ public partial class FieldScript : MenuManagerBase
 				}
 			}
 		}
-		// camera_cap is used below without a null check, so a failed Begin fails at the blur call.
+		// When Begin returns no capture, the blur is skipped but the hidden object is still shown again.
 		SoundUtil.PlaySE( "se_fld_encount_blur" );
 
 		// ブラーフェードイン < なぜか逆
-		MenuFade.PlayBlurFadeOut( camera_cap.CaptureTexture, _duration, _blur_type, MenuFade.FadeDepth.Top );
+		if( camera_cap )
+		{
+			MenuFade.PlayBlurFadeOut( camera_cap.CaptureTexture, _duration, _blur_type, MenuFade.FadeDepth.Top );
+		}
 		if( _active_obj )
 		{
 			_active_obj.SetActive( true );
