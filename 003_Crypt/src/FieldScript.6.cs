@@ -378,8 +378,8 @@ public partial class FieldScript : MenuManagerBase
 
 		//アイコンスクリプトを取得
 		FieldNpcIcon npc_icon = Common.Utility.AddComponentNoDuplication<FieldNpcIcon>( fmco.gameObject );
-		// Depends on point not being null, although the block above allows for it.
-		npc_icon.SetupIcon( point.m_name, FieldNpcIcon.NPC_TYPE.EVENT_CHARA, fmco );
+		// Falls back to the given point name when no point was found.
+		npc_icon.SetupIcon( ( point != null ) ? point.m_name : _point_name, FieldNpcIcon.NPC_TYPE.EVENT_CHARA, fmco );
 
 		//キャラクターモデルを作成
 		GameObject obj = LoadNPCCharaModel(
