@@ -78,7 +78,7 @@ public partial class FieldScript : MenuManagerBase {
 				}
 
 				parent_obj.transform.parent	= m_ArrowObjectNull.transform;
-				gameObject.layer			= m_ArrowObjectNull.layer;
+				parent_obj.layer			= m_ArrowObjectNull.layer;
 
 				Vector2 next_pnt_plus			= line.GetPointIndex( pnt_now, line.PointNum-1 );	//!< それっぽい位置座標（どう向いてるかポイント）
 
