@@ -372,6 +372,7 @@ public partial class FieldScript : MenuManagerBase
 			}
 			// When the level is too low, the message window is awaited and the event ends with no
 			// stamina spent.
+			CanselMoveInEvent( _param );
 			yield break;
 		}
 
