@@ -121,7 +121,7 @@ public class FieldToolLine : MonoBehaviour {
             int line_idx = GetRouteIndex(_select_object);
             if(line_idx >= 0)
             {
-                m_Routes.Insert(line_idx, _route);
+                m_Routes.Insert(Mathf.Min(line_idx, m_Routes.Count), _route);
             }
         }
     }
