@@ -56,7 +56,7 @@ public class FpsCounter : MonoBehaviour
 	{
 		this.oldTime = Time.realtimeSinceStartup;	
 
-		if(m_LoadingLabel!=null) m_LoadingLabel.enabled = false;
+		if(m_LoadingLabel!=null) m_LoadingLabel.enabled = isActiveAndEnabled;
 	}
 
 	void Update() 
