@@ -2125,6 +2125,7 @@ public class GDDCharaStatus
 		}
 		// EquipBtlStsRank holds floats, so this division keeps fractions.
 		for( int i  = 0 ; i < 4 ; i++ ){
+			if( count[i] == 0 ){ continue; }
 			EquipBtlStsRank[i] /= count[i];
 			EquipBtlStsRank[i] -= 1;
 		}
