@@ -673,9 +673,9 @@ public partial class GDDInventoryCollection<TValue> where TValue : GDDInventoryD
                     );
 
         // 空き数調整完了
-        if (is_ret == true) {
-            // The source loses only what AddItem actually placed, which is the requested amount
-            // minus the leftover.
+        if (divide_num < _divide_num) {
+            // The source loses only what AddItem actually took (placed here or pushed to the
+            // overflow list), which is the requested amount minus the leftover.
             src_val.stack_num -= (_divide_num - divide_num);
         }
 
@@ -785,14 +785,17 @@ public partial class GDDInventoryCollection<TValue> where TValue : GDDInventoryD
                         );
 
                     // オーバーから削除
-                    _sub_category_info.m_OverList.DeleteItem(
-                                ref handle,
-                                top_val.stack_num,
-                                null,
-                                null
-                            );
+                    uint moved_num = top_val.stack_num - add_num;
+                    if (moved_num > 0) {
+                        _sub_category_info.m_OverList.DeleteItem(
+                                    ref handle,
+                                    moved_num,
+                                    null,
+                                    null
+                                );
+                    }
 
-                    return true;
+                    return (moved_num > 0);
                 }
             }
         }
