@@ -354,7 +354,7 @@ public class GDDLetterStatus
                 work.send_end_at = info.send_end_at;
                 work.receive_start_at = info.receive_start_at;
                 work.receive_end_at = info.receive_end_at;
-                if(info.gift_item != null){
+                if(info.gift_item != null && info.gift_item.Length > 0){
                     // Only the first gift entry is kept.
                     work.gift_item_id 		= info.gift_item[0].item_cd;
                     work.gift_item_num 		= info.gift_item[0].num;
@@ -396,7 +396,7 @@ public class GDDLetterStatus
                 data.send_end_at = info.send_end_at;
                 data.receive_start_at = info.receive_start_at;
                 data.receive_end_at = info.receive_end_at;
-                if(info.gift_item != null){
+                if(info.gift_item != null && info.gift_item.Length > 0){
                     data.gift_item_id 		= info.gift_item[0].item_cd;
                     data.gift_item_num 		= info.gift_item[0].num;
                     data.gift_item_platform = (int)info.gift_item[0].platform_type;
