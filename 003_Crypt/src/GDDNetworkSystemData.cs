@@ -607,9 +607,9 @@ public class GDDNetworkSystemData
 			{
 				return false;
 			}
-			// The stored time is compared with a boundary taken from one day before it. The result
-			// depends on Common.Utility.ToNextLoginTime with argument 4.
-			DateTime t = Common.Utility.ToNextLoginTime(dateTime.AddDays(-1.0), 4);
+			// The stored time is compared with a boundary taken from one day before the current
+			// time. The result depends on Common.Utility.ToNextLoginTime with argument 4.
+			DateTime t = Common.Utility.ToNextLoginTime(DateTime.Now.AddDays(-1.0), 4);
 			return dateTime >= t;
 		}
 		set
