@@ -3218,9 +3218,9 @@ public class GDDPlayerData {
 			//--------
 			// 以前プレイした時間
 			//--------
-			long u_prev_play_date = DateTime.Now.ToBinary();
-			// Both keys store the same truncated low 32 bits, not high and low halves.
-			SaveData.SaveValueUInt( "[PrevPlayDate][H]", (uint)u_prev_play_date );
+			long u_prev_play_date = DateTime.Now.Ticks;
+			// The tick count is split into high and low 32-bit halves.
+			SaveData.SaveValueUInt( "[PrevPlayDate][H]", (uint)(u_prev_play_date >> 32) );
 			SaveData.SaveValueUInt( "[PrevPlayDate][L]", (uint)u_prev_play_date );
 
 			//--------
@@ -3588,7 +3588,7 @@ public class GDDPlayerData {
 			//--------
 			long lw			= this.PrevWorldShuffleTime.ToBinary();
 			long lw_h		= (long) SaveData.LoadValueInt( "[PrevWorldShuffleTime][H]");
-			long lw_l		= (long) SaveData.LoadValueInt( "[PrevWorldShuffleTime][L]");
+			long lw_l		= (long) SaveData.LoadValueInt( "[PrevWorldShuffleTime][L]") & 0xFFFFFFFF;
 			long lwt		= (lw_h << 32) | (lw_l);
 			if (		lwt >= DateTime.MinValue.Ticks
 					&&	lwt <= DateTime.MaxValue.Ticks )
@@ -3601,7 +3601,7 @@ public class GDDPlayerData {
 			//--------
 			long u_prev_play_date = PrevPlayDate.ToBinary();
 			long u_prev_play_date_1 = (long) SaveData.LoadValueInt( "[PrevPlayDate][H]" );
-			long u_prev_play_date_2 = (long) SaveData.LoadValueInt( "[PrevPlayDate][L]" );
+			long u_prev_play_date_2 = (long) SaveData.LoadValueInt( "[PrevPlayDate][L]" ) & 0xFFFFFFFF;
 			long u_prev_play_date_3 = (u_prev_play_date_1 << 32) | ( u_prev_play_date_2);
 			if ( u_prev_play_date_3 >= DateTime.MinValue.Ticks && u_prev_play_date_3 <= DateTime.MaxValue.Ticks )
 			{
