@@ -418,6 +418,7 @@ public class GDSBtlCmd : GDSBase
 		uint use_case_num = gdsBtlCmd.m_useCaseNum;
 		gdsBtlCmd.m_useCase[use_case_num] = useCase;
 		gdsBtlCmd.m_useCaseNum++;
+		if( gdsBtlCmd.m_lastData != null ){ gdsBtlCmd.m_lastData.useCaseNum++; }
 
 		return ScriptInterpreter.Result.Success;
 	}
