@@ -294,6 +294,7 @@ public class GDSDungeonCommon : GDSBase
 		}
 
 		Entrance info = new Entrance();
+		info.id = (uint)_args[0].IntValue;
 
 		GDSDungeonCommon common = (GDSDungeonCommon)_param;
 		// The entrance is remembered as the last one even when the add is refused, so its position
@@ -318,9 +319,6 @@ public class GDSDungeonCommon : GDSBase
 			GDSDungeonCommon common = (GDSDungeonCommon)_param;
 			if (common.m_TmpLastEntrance != null)
 			{
-				// The entrance ID is set from the same argument as the position count, so an
-				// entrance with three positions gets ID 3.
-				common.m_TmpLastEntrance.id = (uint)num;
 				// Positions belong to whichever entrance tag came last; a position list that comes
 				// before any entrance tag is ignored.
 				common.m_TmpLastEntrance.SetupPos(num, ref common.m_TmpPosCnt);
