@@ -181,8 +181,8 @@ public class GDSEffectBtlCmd : GDSBase{
 	// バトルエフェクト演出データ命令
 	private static ScriptInterpreter.Result EFFECT_BTL_CMD_DATA( object _param, ScriptArg[] _args )
 	{
-		// Three arguments are required, but index 3 is read as well, so a three-argument line
-		// throws.
+		// Three arguments are required; the fourth is optional and defaults to false when left
+		// out.
 		if( _args.Length < 3 ){			// 引数が足りない
 			return ScriptInterpreter.Result.Failure;
 		}
@@ -192,7 +192,7 @@ public class GDSEffectBtlCmd : GDSBase{
 		data.id 			= (uint)_args[0].IntValue;			// バトルエフェクト演出ID
 		data.steffId 		= (uint)_args[1].IntValue;			// バトルステート演出ID
 		data.hasHit 		= _args[2].IntValue != 0 ? true : false;					// 移動終わった後にアタックダメージを起こす場合はtrue
-		data.withNormalHitEffect	= _args[3].IntValue != 0 ? true : false;					// 攻撃演出を強化するための演出かどうかtrueなら攻撃演出を強化する
+		data.withNormalHitEffect	= ( _args.Length > 3 && _args[3].IntValue != 0 ) ? true : false;					// 攻撃演出を強化するための演出かどうかtrueなら攻撃演出を強化する
 
 		// データリストに設定
 		GDSEffectBtlCmd self = (GDSEffectBtlCmd)_param;
