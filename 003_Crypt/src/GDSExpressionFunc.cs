@@ -161,9 +161,10 @@ public class GDSExpressionFunc
 		byte	lv = 0;
 		if(_argc > 0) {
 			uint	idx = _argv[0].GetValueU32();
-			// idx comes straight from the script and is used as an array index with no range check
-			// here.
-			lv = PlayDataManager.PlayerData.PlayerStatus.JobLv[idx];
+			// idx comes straight from the script; one outside JobLv gives 0.
+			if(idx < PlayDataManager.PlayerData.PlayerStatus.JobLv.Length) {
+				lv = PlayDataManager.PlayerData.PlayerStatus.JobLv[idx];
+			}
 		}
 		else {
 			// With no argument the highest job level is returned rather than one job's level.
@@ -182,9 +183,9 @@ public class GDSExpressionFunc
 
 		int lv = 0;
 		int arg = _argv[0].GetValueS32();
-		// arg is compared with the argument count, not with the JobLv length.
-		if(arg < _argv.Length) {
-			lv = PlayDataManager.PlayerData.PlayerStatus.JobLv[_argv[0].GetValueU32()];
+		// arg is compared with the JobLv bounds.
+		if(arg >= 0 && arg < PlayDataManager.PlayerData.PlayerStatus.JobLv.Length) {
+			lv = PlayDataManager.PlayerData.PlayerStatus.JobLv[arg];
 		}
 		_return.SetValue(lv);
 	}
