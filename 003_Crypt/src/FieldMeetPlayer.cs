@@ -430,6 +430,10 @@ public class FieldMeetPlayer : MonoBehaviour
 	private IEnumerator SendItem()
 	{
 		uint item_id = GameDataManager.FieldConfig.LotItemID();
+		if( item_id == 0 )
+		{
+			yield break;
+		}
 		
 		Net.ItemStoredAction.RequestParam_get_condition_item param = new Net.ItemStoredAction.RequestParam_get_condition_item();
 		param.item_inf.item_cd = item_id.ToString();

@@ -91,7 +91,8 @@ public class GDSFieldConfig:GDSBase {
     {
         // Random.Range with int bounds excludes the upper bound, so each loaded entry has an equal
         // chance.
-        int lotNum = Random.Range(0, (int)m_FieldFriendItem.Length);
+        if(m_FieldFriendItem == null || m_FieldFriendItemCnt <= 0) { return 0; }
+        int lotNum = Random.Range(0, m_FieldFriendItemCnt);
         return (uint)m_FieldFriendItem[lotNum].item_id;
     }
 
