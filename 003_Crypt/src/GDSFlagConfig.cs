@@ -935,10 +935,9 @@ public class GDSFlagConfig : GDSBase
 			case SPECIAL_COND_TYPE.JOB_LEVEL:
 				// ジョブレベル.
 				result = false;
-				// The guard accepts a length of 1, but param[1] is read and compared with a strict
-				// greater-than.
+				// param[0] is the job level, as the lock message shows it.
 				if ( special_cond.param_array == null || special_cond.param_array.Length < 1 ) break;
-				result = PlayDataManager.PlayerData.PlayerStatus.HighestJobLv > special_cond.param_array[1];
+				result = PlayDataManager.PlayerData.PlayerStatus.HighestJobLv > special_cond.param_array[0];
 				break;
 
 			case SPECIAL_COND_TYPE.CAN_JOIN_HERO:
