@@ -148,7 +148,7 @@ public class GDSLetterConfig : GDSBase
 	/// A linear scan that returns the first letter with a matching id, or null when none matches.
 	/// </summary>
 	public Item SearchMessage( int _message_id ){
-		for( int i = 0; i < ItemList.Length; i++ ){
+		for( int i = 0; i < GetItemListCount(); i++ ){
 			if( ItemList[i].letter_id == _message_id ){
 				return ItemList[i];
 			}
