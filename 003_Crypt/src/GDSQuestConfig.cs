@@ -3405,7 +3405,7 @@ public class GDSQuestConfig : GDSBase
 
             var qstat = PlayDataManager.QuestStatus.GetBaseStatus(cond.quest_id);
             
-            if (qstat.PhaseNo != cond.phase)
+            if (qstat == null || qstat.PhaseNo != cond.phase)
             {
                 is_restart = false;
                 break;
