@@ -829,7 +829,7 @@ public class GDSRunCmdFunc
 
     public IEnumerator GlobalTimeFlagSet( int _argc, ScriptArg[] _argv, object _publisher )
     {
-        if( _argc < 1 ){ yield break; }
+        if( _argc < 3 ){ yield break; }
         // The flag time is now plus argument 1 in hours and argument 2 in minutes. For example, 1
         // and 30 set it 1 hour 30 minutes ahead.
         DateTime time = DateTime.Now + new TimeSpan( _argv[1].IntValue, _argv[2].IntValue, 0 );
@@ -1155,7 +1155,7 @@ public class GDSRunCmdFunc
 
     public IEnumerator TalkPlayMotion( int _argc, ScriptArg[] _argv, object _publisher )
     {
-        if( _argc < 2 ){ yield return null; }
+        if( _argc < 2 ){ yield break; }
 
         GameObject go = GameObject.Find( _argv[ 0 ].StringValue );
         if( go != null )
@@ -1177,7 +1177,7 @@ public class GDSRunCmdFunc
 
     public IEnumerator TalkPlayMotionNoIntp( int _argc, ScriptArg[] _argv, object _publisher )
     {
-        if( _argc < 2 ){ yield return null; }
+        if( _argc < 2 ){ yield break; }
 
         GameObject go = GameObject.Find( _argv[ 0 ].StringValue );
         if( go != null )
@@ -1199,12 +1199,12 @@ public class GDSRunCmdFunc
 
     public IEnumerator ChangeAnimationWrapMode( int _argc, ScriptArg[] _argv, object _publisher )
     {
-        if( _argc < 1 ){ yield return null; }
+        if( _argc < 2 ){ yield break; }
 
         GameObject go = GameObject.Find( _argv[ 0 ].StringValue );
         if( go != null && go.animation != null )
         {
-                go.animation.wrapMode = (WrapMode)_argv[0].IntValue;
+                go.animation.wrapMode = (WrapMode)_argv[1].IntValue;
         }
     }
 
@@ -1213,7 +1213,7 @@ public class GDSRunCmdFunc
     /// </summary>
     public IEnumerator WaitPlayMotion( int _argc, ScriptArg[] _argv, object _publisher )
     {
-        if( _argc < 2 ){ yield return null; }
+        if( _argc < 2 ){ yield break; }
 
         GameObject go = GameObject.Find( _argv[ 0 ].StringValue );
         if( go != null )
@@ -1652,7 +1652,7 @@ public class GDSRunCmdFunc
 
 	public IEnumerator DrawOn_FieldMapIcon( int _argc, ScriptArg[] _argv, object _publisher )
 	{
-		if( _argc < 1 ){ yield break; }
+		if( _argc < 2 ){ yield break; }
 
 		FieldScript field = UnityEngine.Object.FindObjectOfType(typeof(FieldScript)) as FieldScript;
 		if( field != null )
@@ -1675,7 +1675,7 @@ public class GDSRunCmdFunc
 
 	public IEnumerator DrawOff_FieldMapIcon( int _argc, ScriptArg[] _argv, object _publisher )
 	{
-		if( _argc < 1 ){ yield break; }
+		if( _argc < 2 ){ yield break; }
 
 		FieldScript field = UnityEngine.Object.FindObjectOfType(typeof(FieldScript)) as FieldScript;
 		if( field != null )
