@@ -293,10 +293,13 @@ public class GDSTalkText : GDSBase
 
 		// Only the first block for a talk ID records its start index, so a repeated ID adds lines
 		// to the earlier entry's count instead of making a new one.
+		if(tmp_text.m_TmpEnableBuild)
+		{
+			tmp_text.m_TmpLastTalkID = tmp_talk_id;
+		}
 		if(tmp_text.m_TmpEnableBuild && !tmp_text.m_IndexTable.ContainsKey(tmp_talk_id))
 		{
 			// テーブルに持っていない場合はインデックス設定
-			tmp_text.m_TmpLastTalkID = tmp_talk_id;
 			tmp_text.m_IndexTable.Add(
 				tmp_talk_id,
 				new IndexInfo{
