@@ -101,7 +101,10 @@ public class GDSTownConfig : GDSBase
 
 		public Spot SearchSpot( SPOT_TYPE _type )
 		{
-			// This throws when spot_array is null, which happens for a town with no spot list.
+			// A town with no spot list has a null spot_array and finds nothing.
+			if( this.spot_array == null ){
+				return null;
+			}
 			foreach( var t in this.spot_array ){
 				if( t.type == _type ){
 					return t;
@@ -112,6 +115,9 @@ public class GDSTownConfig : GDSBase
 
 		public Spot SearchSpot( uint _spot_id )
 		{
+			if( this.spot_array == null ){
+				return null;
+			}
 			foreach( var t in this.spot_array ){
 				if( t.map_id == _spot_id ){
 					return t;
