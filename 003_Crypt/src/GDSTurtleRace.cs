@@ -410,16 +410,16 @@ public class GDSTurtleRace : GDSBase
 		if( _type == OddsType.Single ){
 			Odds odds = SearchOdds( _order.odds_single_no );
 			if( odds != null ){
-				// Reads every fifth rate, so single odds are stored at the diagonal slots 0, 5,
-				// 10, 15.
-				return odds.rates[ _1st * 5 ];
+				// Reads the start of each row of four, so single odds are stored at the slots 0, 4,
+				// 8, 12, 16.
+				return odds.rates[ _1st * ( TurtleNum - 1 ) ];
 			}
 		}else{
 			Odds odds = SearchOdds( _order.odds_chain_no );
 			if( odds != null ){
-				// Row of five per first turtle; the second index drops by one when above the first
-				// because a turtle cannot follow itself, e.g. _1st=1,_2nd=3 reads rates[7].
-				return odds.rates[ _1st * 5 + ( _2nd > _1st ? _2nd-1 : _2nd ) ];
+				// Row of four per first turtle; the second index drops by one when above the first
+				// because a turtle cannot follow itself, e.g. _1st=1,_2nd=3 reads rates[6].
+				return odds.rates[ _1st * ( TurtleNum - 1 ) + ( _2nd > _1st ? _2nd-1 : _2nd ) ];
 			}
 		}
 		// A missing odds table yields 0 rather than failing.
