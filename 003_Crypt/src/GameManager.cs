@@ -516,7 +516,7 @@ public class GameManager : MonoBehaviour
             }
 
             // とにかくパネルは探す
-            UIPanel panel = new UIPanel();
+            UIPanel panel = null;
             Transform parent_tr = _hit.collider.transform.parent;
             while (parent_tr != null)
             {
@@ -532,13 +532,13 @@ public class GameManager : MonoBehaviour
 
             // 一番手前のパネルアルファが１以下か
             // または見えているものではないか検討
-            if (panel.alpha < 1f)
+            if (panel != null && panel.alpha < 1f)
             {
                 resetRay = true;
             }
 
             // 見えているか
-            if (panel.clipping != UIDrawCall.Clipping.None && !panel.IsVisible(_col_center))
+            if (panel != null && panel.clipping != UIDrawCall.Clipping.None && !panel.IsVisible(_col_center))
             {
                 resetRay = true;
             }
@@ -909,9 +909,8 @@ public class GameManager : MonoBehaviour
             yield return null;
         }
 
-        MenuResourceManager.RemoveResource("TouchWaitWindow");
-
         MenuTouchWaitWindow win = MenuResourceManager.CreateGameObject<MenuTouchWaitWindow>("TouchWaitWindow");
+        MenuResourceManager.RemoveResource("TouchWaitWindow");
         if (win == null)
         {
             yield break;
