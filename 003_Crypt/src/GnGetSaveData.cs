@@ -577,7 +577,11 @@ public class GnGetSaveData
 					m_get_all_save_data_state = GetAllSaveDataState.WaitGameData02;
 				} else {
 					// リクエスト対象ゲームデータがないので次のステップに進む.
-					m_get_all_save_data_state = GetAllSaveDataState.Finalize;
+					m_encount_box.locationId = PlayDataManager.PlayerData.TrBoxInfo.m_cbox_cd;
+					m_encount_box.rank = PlayDataManager.PlayerData.TrBoxInfo.m_rank_cd;
+					m_encount_box.objectId = PlayDataManager.PlayerData.TrBoxInfo.m_object_id;
+					PlayDataManager.PlayerData.TrBoxInfo.m_cbox_cd = 0;
+					m_get_all_save_data_state = GetAllSaveDataState.RequestGameData03;
 				}
 			}
 			break;
