@@ -1457,7 +1457,7 @@ public class GnLogin
 				// nothing is attached twice.
 				if ( Download == null ) {
 					prefab_download			= obj as GameObject;
-					Download				= prefab_download.GetComponentInChildren<DownLoad>();
+					Download				= ( prefab_download != null ) ? prefab_download.GetComponentInChildren<DownLoad>() : null;
 					if ( Download != null ) {
 						gn_login.IsReadyDownloadMenu			+= Download.IsReady;
 						gn_login.OnStartAssetDownload			+= Download.StartDownload;
