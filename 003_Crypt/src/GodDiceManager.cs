@@ -181,7 +181,10 @@ public class GodDiceManager : MonoBehaviour {
 		// The fade starts only once. The state advances when alpha reaches the same 0.75 target.
 		// Fade assigns exactly 0.75 at its end, so the check is always met eventually.
 		if(m_isFirstUpdate)
+		{
 			StartCoroutine( Fade(0.75f) );
+			m_isFirstUpdate = false;
+		}
 		if(m_black.guiTexture.color.a >= 0.75f)
 			ChangeState(DropDiceState.ThrowDice);
 	}
