@@ -176,6 +176,9 @@ public class LabelAtlas : MonoBehaviour {
 			
 			// The bounds start from the first vertex, so Print must have produced at least one
 			// vertex.
+			if (m_list_end <= m_list_str) {
+				return false;
+			}
 			m_xy = (Vector2)_list_verts[m_list_str];
 			m_wh = (Vector2)_list_verts[m_list_str];
 			
@@ -512,15 +515,15 @@ public class LabelAtlas : MonoBehaviour {
 				int py = 0;
 				
 				// Greedy row packing. Each step places the widest remaining sprite that still fits
-				// the rest of the current row; when none fits, a new row starts below the tallest
-				// sprite of this row.
+				// the rest of the current row (an empty row takes the widest sprite even if it is
+				// wider); when none fits, a new row starts below the tallest sprite of this row.
 				while (0 < spr_list.Count) {
 					int sprite_index = -1;
 					float sprite_vol = 0;
 					float adjust_vol = this.m_max_width - px;
 					
 					for (int i = 0; i < spr_list.Count; ++i) {
-						if (sprite_vol < spr_list[i].WH.x && spr_list[i].WH.x <= adjust_vol) {
+						if (sprite_vol < spr_list[i].WH.x && (spr_list[i].WH.x <= adjust_vol || px == 0)) {
 							sprite_index = i;
 							sprite_vol = spr_list[i].WH.x;
 						}
