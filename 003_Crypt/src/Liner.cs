@@ -357,32 +357,35 @@ public class Liner : MonoBehaviour
         MeshRenderer meshRender = _lineObj.AddComponent<MeshRenderer>();
 
         // There is one material per texture, which matches the submesh count: 1 for a line and 3
-        // for an arrow. Each access to renderer.materials returns a fresh copy, so the edits below
-        // may not land on the renderer's own materials.
-        meshRender.materials = new Material[_textureArray.Length];
+        // for an arrow. Each access to renderer.materials returns a fresh copy, so the materials
+        // are built in a local array and handed to the renderer once they are complete.
+        Material[] mats = new Material[_textureArray.Length];
 
         for (int i = 0; i < _textureArray.Length; ++i)
         {
             if (_material)
             {
-                ShaderBank.MaterialShaderCopy(ref meshRender.materials[i], _material);
+                mats[i] = new Material(_material.shader);
+                ShaderBank.MaterialShaderCopy(ref mats[i], _material);
             }
             else if (_shader)
             {
                 // シェーダーつけるだけ
-                meshRender.materials[i].shader = _shader;
+                mats[i] = new Material(_shader);
             }
             else
             {
                 // デフォルトは Diffuseで
-                meshRender.materials[i].shader = ShaderBank.Find("Diffuse", false);
+                mats[i] = new Material(ShaderBank.Find("Diffuse", false));
             }
 
-            meshRender.materials[i].name = meshRender.materials[i].shader.name;
+            mats[i].name = mats[i].shader.name;
 
-            meshRender.materials[i].mainTexture = _textureArray[i];
-            meshRender.materials[i].color = Color.white;
+            mats[i].mainTexture = _textureArray[i];
+            mats[i].color = Color.white;
         }
+
+        meshRender.materials = mats;
 
         MeshFilter meshFilter = _lineObj.AddComponent<MeshFilter>();
 
@@ -420,10 +423,9 @@ public class Liner : MonoBehaviour
         // 各座標ごとに平均線を計算して，π/2で回転させて四角形を構築させる
         Vector3[] vertices = new Vector3[2 * pointNum];
         // Each segment between neighbouring points is one quad of 6 indices. A one-point array
-        // gives zero triangles, but the direction read below needs at least 2 points. Indices run
-        // on across sub-arrays, so the end of one list is joined to the start of the next by a
-        // quad.
-        int[] triangleIndices = new int[6 * (pointNum - 1)];
+        // gives zero triangles, but the direction read below needs at least 2 points. Each
+        // sub-array is built on its own, so no quad joins the end of one list to the next.
+        int[] triangleIndices = new int[6 * (pointNum - _pointArray.Length)];
 
         // 偏りを抑制させるためにFor文のループ順序に気を付けよう
         {
@@ -624,7 +626,7 @@ public class Liner : MonoBehaviour
         float wide = 0.5f * _width;
 
         Vector3[] vertices = new Vector3[2 * pointNum * crossBoardNum];
-        int[] triangleIndices = new int[6 * (pointNum - 1) * crossBoardNum];
+        int[] triangleIndices = new int[6 * (pointNum - _pointArray.Length) * crossBoardNum];
 
         // 偏りを抑制させるためにFor文のループ順序に気を付けよう
         {
@@ -745,15 +747,14 @@ public class Liner : MonoBehaviour
                 {
                     for (int i = 0; i < crossBoardNum; ++i)
                     {
-                        int offset = 4 * i;
+                        int offset = 2 * i;
                         uvList[outVertexIdx + 0 + offset].x = 0.0f;
                         uvList[outVertexIdx + 1 + offset].x = 0.0f;
                         // Arrow ends get U 0 to -1 here, while the 2D path uses 0 to 1. Each
-                        // board's first two points are set with a stride of 4. That stride assumes
-                        // two boards per point, so on a single board it touches the second segment
-                        // instead.
-                        uvList[outVertexIdx + 2 + offset].x = -1.0f;
-                        uvList[outVertexIdx + 3 + offset].x = -1.0f;
+                        // board's pair at the first two points is set; each point holds
+                        // 2 * crossBoardNum vertices.
+                        uvList[outVertexIdx + 2 * crossBoardNum + offset].x = -1.0f;
+                        uvList[outVertexIdx + 2 * crossBoardNum + 1 + offset].x = -1.0f;
                     }
                 }
             }
@@ -864,6 +865,7 @@ public class Liner : MonoBehaviour
 
     public bool CreateLine<T>(T[][] _pointArray, Texture _texture, float _width = 1.0f, Shader _shader = null, bool _isCross = false, float _height = 1.0f)
     {
+        m_type = (_isCross) ? Type.CrossLine : Type.Line;
         return Setup<T>(gameObject, _pointArray, _width, _height, false, _isCross, null, _shader, new Texture[] { _texture });
     }
 
@@ -908,6 +910,7 @@ public class Liner : MonoBehaviour
 
     public bool CreateLine<T>(T[][] _pointArray, Texture _tailTex, Texture _bodyTex, Texture _headTex, float _width = 1.0f, Shader _shader = null, bool _isCross = false, float _height = 1.0f)
     {
+        m_type = (_isCross) ? Type.CrossLine : Type.Line;
         return Setup<T>(gameObject, _pointArray, _width, _height, true, _isCross, null, _shader, new Texture[] { _tailTex, _bodyTex, _headTex });
     }
 
@@ -1547,8 +1550,8 @@ public class Liner : MonoBehaviour
     }
 
     /// <summary>
-    /// This is set only by the static factory. Components set up through CreateLine keep the
-    /// default Line, so index scaling for a crossed mesh made that way uses 2 instead of 4.
+    /// This is set by the static factory and by CreateLine, so index scaling uses 2 for a plain
+    /// line and 4 for a crossed one.
     /// </summary>
     Type m_type;
 
