@@ -122,7 +122,11 @@ public class LocusLine : MonoBehaviour {
 
             //タイムカウントが処理遅延を超えてなかったら上の消す処理に入らないので、消える前に座標リストに
             //入れられるので、処理中にも生存できる
-            if (m_time_cnt < m_delay_time) return;
+            if (m_time_cnt < m_delay_time)
+            {
+                m_time_cnt += Time.deltaTime;
+                return;
+            }
 
 			SetPoint ();
 			// The sampled edge positions from this frame and the previous frame give the slash
