@@ -33,7 +33,7 @@ public class MainMenuCoroutiner
 	/// </summary>
 	public void StopCoroutineAll()
 	{
-		foreach( var c in m_coroutine_list ) {
+		foreach( var c in m_coroutine_list.ToArray () ) {
 			if ( c.m_finish != null ) {
 				c.m_finish();
 			}
@@ -67,7 +67,7 @@ public class MainMenuCoroutiner
 			// IsEnableMove.
 			if (c.m_itr.Current is MainMenuCoroutineerResult) {
 				c.m_result = c.m_itr.Current as MainMenuCoroutineerResult;
-			} else if ( c.m_itr.Current is IEnumerator ){
+			} else if ( c.m_itr.Current is IEnumerator && ( c.m_result == null || c.m_result.m_enumerator != c.m_itr.Current ) ){
 				MainMenuCoroutineerResult result = new MainMenuCoroutineerResult();
 				result.m_enumerator = (IEnumerator)c.m_itr.Current;
 				result.m_type = MainMenuCoroutineerResult.Type.Enumrator;
