@@ -19,6 +19,7 @@ public class MapManager : MonoBehaviour
     /// </summary>
     private string m_resumeMapName = null;
     private string m_resumeMapAnime = null;
+    private string m_mainMapKey = null;
     /// <summary>
     /// Not read or written by any shown code.
     /// </summary>
@@ -102,7 +103,7 @@ public class MapManager : MonoBehaviour
             }
             Destroy(anim);
         }
-        m_this.m_resumeMapName = handle.name;
+        m_this.m_resumeMapName = m_this.m_mainMapKey;
     }
 
     public static void ResumeObject() {
@@ -199,6 +200,7 @@ public class MapManager : MonoBehaviour
         }
 
         m_this.m_mainMap = obj;
+        m_this.m_mainMapKey = _name;
         if (m_this.m_mainMap == null) {
             return null;
         }
@@ -476,7 +478,7 @@ public class MapManager : MonoBehaviour
         // The 10 is passed to AssetLoader as given.
         int hdl = AssetLoader.LoadRequest(_path, null, 10);
         while (!AssetLoader.IsDone(hdl)) yield return null;
-        if (obj_name != _obj.name) {
+        if (_obj == null || obj_name != _obj.name) {
             AssetLoader.Delete(hdl);
             yield break;
         }
