@@ -43,7 +43,7 @@ public class MaterialAnimePlayerPreset : MonoBehaviour
         {
             m_playing_preset = _preset_name;
             
-            for(int i=0, max=preset_info.motion_infos.Length;i<max;i++)
+            for(int i=0, max=(preset_info.motion_infos != null ? preset_info.motion_infos.Length : 0);i<max;i++)
             {
                 PlayMaterialAnime(preset_info.motion_infos[i].motion_name, preset_info.motion_infos[i].player_type, _on_awake_mtn_save);
             }
