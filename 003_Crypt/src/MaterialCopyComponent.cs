@@ -20,7 +20,7 @@ internal class MaterialCopyUtility
             {
                 // Materials are shared by name, so different materials with the same name all map
                 // to the first one copied.
-                if(m_mtr_table.Contains(mates[idx_b].name) == false)
+                if(mates[idx_b] != null && m_mtr_table.Contains(mates[idx_b].name) == false)
                 {
                     // 複製して.
                     Material mat = Object.Instantiate(mates[idx_b]) as Material;
@@ -40,7 +40,7 @@ internal class MaterialCopyUtility
             Material[] mates = new Material[renderers[idx].sharedMaterials.Length];
             for (int idx_b = 0, max_b = renderers[idx].sharedMaterials.Length; idx_b < max_b; idx_b++)
             {
-                mates[idx_b] = m_mtr_table[renderers[idx].sharedMaterials[idx_b].name] as Material;
+                mates[idx_b] = renderers[idx].sharedMaterials[idx_b] == null ? null : m_mtr_table[renderers[idx].sharedMaterials[idx_b].name] as Material;
             }
             // Assigns the copies so edits to these materials no longer touch the shared assets.
             renderers[idx].sharedMaterials = mates;
