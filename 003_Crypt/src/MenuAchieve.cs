@@ -814,9 +814,8 @@ public class MenuAchieve : MainMenuBase
                         foreach (GDSAchieveConfig.AchieveDetail detail_data in author.detail_list)
                         {
                             uint compl_num = status.GetDetailCompleteNum(author.id, detail_data.id);
-                            // The need count is read with the panel's own detail, not with
-                            // detail_data from the loop.
-                            uint need_num = status.GetDetailNeedNum(author.id, detail.id);
+                            // The need count is read with detail_data from the loop.
+                            uint need_num = status.GetDetailNeedNum(author.id, detail_data.id);
                             if (compl_num >= need_num)
                             {
                                 ++now_param;
