@@ -539,7 +539,7 @@ public class MenuBattleDropFever : MonoBehaviour
 		item.gameObject.layer = m_item_icon_panel.gameObject.layer;
 		item.gameObject.SetActive( true );
 		
-		int item_count = m_get_item_object_list.Count;
+		int item_count = m_get_item_cnt - 1;
 		yield return StartCoroutine(item.Setup(_get_pos, m_reserve_item_list[item_count].item_id));
 		
 		yield return StartCoroutine(m_prize_bag.PlayStoreItem(item.gameObject.GetComponentInChildren<UISprite>()));
