@@ -349,6 +349,12 @@ public partial class MenuBattleMain
 				}
 			}
 
+			// 生存しているターゲットが存在しない場合
+			if(target_list_sorted.Count < 1)
+			{
+				return false;
+			}
+
 			// 回避対象番号を求めるルーチン.
 			int target_idx = 0;
 			if(target_list_sorted.Count >= 2)
