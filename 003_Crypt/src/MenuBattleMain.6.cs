@@ -719,7 +719,7 @@ public partial class MenuBattleMain : MonoBehaviour
 					continue;
 				}
 				//一つでも条件にそぐわないものがあったら、そいつはお呼びでない
-				for(int j = 0; j < info.conds.Length; j++)
+				for(int j = 0; info.conds != null && j < info.conds.Length; j++)
 				{
 					ret_chk = CheckCondition(info.conds[j].type,i,info.conds[j].value);
 					if(ret_chk == false)
