@@ -78,7 +78,7 @@ public partial class MenuBattleMain : MonoBehaviour
 					if (dot > 0f && dot_pow > last)
 					{
 						// ただし射線の延長 & 遠い場合も移動中に当たる可能性があるのでやめる
-						last = dot;
+						last = dot_pow;
 						trg = item;
 					} 
 				}
@@ -1013,7 +1013,9 @@ public partial class MenuBattleMain : MonoBehaviour
 
 		
         MenuStateCtrl.SetMenuStateHide(MenuStateCtrl.MenuMask.BattleMenuAll);			
-		ChildPanel.SetActive( false );
+		if( is_no_anime ){
+			ChildPanel.SetActive( false );
+		}
 		
 		if(is_hide_all){
 			m_coroutine.AbortAll();
@@ -1041,6 +1043,7 @@ public partial class MenuBattleMain : MonoBehaviour
 		tp.onFinished = (x)=>
 		{
             m_open_state = OpenState.Closed;
+            ChildPanel.SetActive( false );
             // Coroutines are aborted again once the slide finishes. Work started during the close
             // animation does not outlive it.
             m_coroutine.AbortAll();
