@@ -1045,6 +1045,9 @@ public partial class MenuBattleMain : MonoBehaviour
 		anim.RunTween();
 		anim.OnCompeteFunc = () => {
 			UnityEngine.Object.Destroy(telop);
+			if(_end_action != null){
+				_end_action();
+			}
 		};
 	}
 
