@@ -643,6 +643,10 @@ public partial class MenuBattleMain : MonoBehaviour
             UnityEngine.Object.Destroy((UnityEngine.Object)this.MovieTexUseSkill.gameObject);
             this.MovieTexUseSkill = (UITexture)null;
         }
+        if ((UnityEngine.Object)this.FontCommon != (UnityEngine.Object)null)
+            this.FontCommon.gameObject.GetComponent<FontSetup>().RebuildFontEvent -= new System.Action<FontSetup>(this.RebuildFontCommon);
+        if ((UnityEngine.Object)this.FontSkill != (UnityEngine.Object)null)
+            this.FontSkill.gameObject.GetComponent<FontSetup>().RebuildFontEvent -= new System.Action<FontSetup>(this.RebuildFontSkill);
         // This is cleared last, so code reached through Instance still sees this object while its
         // visuals are being torn down.
         MenuBattleMain.Instance = (MenuBattleMain)null;
