@@ -540,6 +540,8 @@ public class MenuBattleMedal : MonoBehaviour
 		
 		if( m_AnimeCoolTime == null )
 		{
+			m_RemainCoolTime = 0;
+			m_IsCoolingTime = false;
 			return;
 		}
 
