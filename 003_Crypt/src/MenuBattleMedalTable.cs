@@ -129,7 +129,7 @@ public class MenuBattleMedalTable : MonoBehaviour
             for (int i = 0; i < MedalNum; i++) {
                 if (m_BattleMedalInfoList[i].medal != null)
                 {
-                    GameObject.Destroy(m_BattleMedalInfoList[i].medal);
+                    GameObject.Destroy(m_BattleMedalInfoList[i].medal.gameObject);
                 }
             }
             m_BattleMedalInfoList.Clear();
