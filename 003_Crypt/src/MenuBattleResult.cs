@@ -210,11 +210,12 @@ public class MenuBattleResult : MonoBehaviour
     //----------------------------------------------
     public  uint    BonusType { get; set; }
 
+    private int m_exp;
     public int EXP
     {
         set
         {
-            EXP = value;
+            m_exp = value;
         }
     }
 
