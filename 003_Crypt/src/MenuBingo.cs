@@ -267,6 +267,7 @@ public class MenuBingo : MonoBehaviour {
 		// エモを薄く表示
 		_emo_spr.alpha = 0.4f;
 		// エモ画像を縮小
+		_emo_spr.MakePixelPerfect();
 		_emo_spr.transform.localScale *= 0.8f;
 	}
 
@@ -345,7 +346,7 @@ public class MenuBingo : MonoBehaviour {
 
 		UITweener[] tweeners = m_BingoPanel.GetComponents<UITweener>();
 		// The wait and the fade-in run only if the panel has tweeners.
-		if (tweeners == null) { yield break; }
+		if (tweeners == null || tweeners.Length == 0) { yield break; }
 
 		yield return new WaitForSeconds(m_Params.SecStartWait);
 
@@ -634,6 +635,7 @@ public class MenuBingo : MonoBehaviour {
 			m_Objects.m_Button.SetActive(true);
 		}
 
+		StartCoroutine(Finish());
 		// Resetting the task drops the remaining steps after JudgeBingo.
 		m_task.Reset();
 	}
