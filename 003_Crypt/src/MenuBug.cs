@@ -1414,14 +1414,19 @@ public class MenuBug : MonoBehaviour
 		{
 			yield return null;
 		}
-		MenuBoost.PopPreset(-1);
-		MenuCommonBG.PopState(-1);
+		int level = Math.Max(1, m_loop_stack.Count);
+		while (level > 0)
+		{
+			level--;
+			MenuBoost.PopPreset(-1);
+			MenuCommonBG.PopState(-1);
+		}
 		if ((bool)_now_menu_root)
 		{
 			UnityEngine.Object.Destroy(_now_menu_root);
 			yield return null;
 		}
-		if (m_loop_stack.Count > 0)
+		while (m_loop_stack.Count > 0)
 		{
 			m_loop_stack.Pop().PopState();
 		}
