@@ -462,6 +462,15 @@ public class MenuCommonAnimation : MonoBehaviour
 			// アニメ停止.
 			iTween.Stop(this.gameObject);
 
+			StopAllCoroutines();
+
+			TweenColorChild tColor	= GetComponent<TweenColorChild>();
+
+			if( tColor != null )
+			{
+				tColor.enabled	= false;
+			}
+
 			// Flag OFF.
 			m_RunningAnime = false;
 		}
