@@ -2050,7 +2050,7 @@ namespace Net
 					ApiCommonData.TurtleWinOddsInfo win_odds_info;
 					win_odds_info.turtle_id = _turtle_info[ i ].turtle_id;
 					string str = JSONHelper.GetString( jsonOdds, _turtle_info[ i ].turtle_id );
-					float.TryParse( str, out win_odds_info.win_odds );
+					float.TryParse( str, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out win_odds_info.win_odds );
 					_win_odds_info[ i ]     = win_odds_info;
 				}
 			}
@@ -2071,7 +2071,7 @@ namespace Net
 					exacta_info.turtle_id_2rd = JSONHelper.GetString( item, (int)ApiCommonData.ExactaDataIndex.second_turtle_id );
 					string t                  = JSONHelper.GetString( item, (int)ApiCommonData.ExactaDataIndex.exacta_odds );
 					// float.Parse throws on a value that is empty or not numeric.
-					exacta_info.exacta_odds   = float.Parse( t );
+					exacta_info.exacta_odds   = float.Parse( t, System.Globalization.CultureInfo.InvariantCulture );
 					_turtle_exacta_info[ i ]  = exacta_info;
 				}
 			}
