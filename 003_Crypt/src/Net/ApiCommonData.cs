@@ -2496,7 +2496,7 @@ namespace Net
 					struct_in.turtle_id = _turtle_info[i].turtle_id;
 					string str = JSONHelper.GetString( json_array, _turtle_info[i].turtle_id );
 					// If the odds for a turtle id are missing or not a number, win_odds is 0.
-					float.TryParse(str, out struct_in.win_odds);
+					float.TryParse(str, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out struct_in.win_odds);
 					_win_odds_info[i] = struct_in;
 				}
 			}
@@ -2524,7 +2524,7 @@ namespace Net
 					string w_odds_str = JSONHelper.GetString( json_array_in, (int)ExactaDataIndex.exacta_odds );
 					// float.Parse throws on a malformed or missing odds string, unlike the
 					// TryParse used for win odds.
-					t_info.exacta_odds = float.Parse( w_odds_str );
+					t_info.exacta_odds = float.Parse( w_odds_str, System.Globalization.CultureInfo.InvariantCulture );
 					_turtle_exacta_info[i] = t_info;
 				}
 			}
