@@ -786,7 +786,7 @@ public class ScriptInterpreter
 				StringData sd	= new StringData( s8, 0, s8.Length );
 				at_args[ i ]	= new ScriptArg( (string)sd );
 			}
-			else if( Single.TryParse( str.m_string, out f ) )
+			else if( Single.TryParse( str.m_string, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out f ) )
 			{
 				//	浮動小数点
 				//	'.'が入っているかどうか	-> 入っていたら少数と判定。入ってないなら整数
@@ -796,7 +796,10 @@ public class ScriptInterpreter
 				if( uint.TryParse( str.m_string, out un ) )
 					at_args[ i ]	= new ScriptArg( (int)un );
 				else
-					at_args[ i ]	= new ScriptArg( int.Parse( str.m_string ) );
+				if( int.TryParse( str.m_string, out n ) )
+					at_args[ i ]	= new ScriptArg( n );
+				else
+					at_args[ i ]	= new ScriptArg( f );
 			}
 			else if( UInt32.TryParse( str.m_string, out un ) )
 			{
