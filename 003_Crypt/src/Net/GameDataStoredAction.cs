@@ -545,9 +545,9 @@ namespace Net
 				JSONObject rank_boss_reward = _json.get("rank_boss_reward");
 				if(rank_boss_reward != null)
 				{
-					// cleared_at is read from the key "rank_boss_reward" inside the object of the
-					// same name, while receipt_at stays a raw string.
-					string tmp = JSONHelper.GetString(rank_boss_reward, "rank_boss_reward");
+					// cleared_at is read from the key "cleared_at" inside the object, while
+					// receipt_at stays a raw string.
+					string tmp = JSONHelper.GetString(rank_boss_reward, "cleared_at");
 					long utc_time = 0;
 					long.TryParse(tmp, out utc_time);
 					res.progress_status.rank_boss_reward.cleared_at = ApiCommonData.DataUtil.FromUnixTime(utc_time);
