@@ -833,7 +833,7 @@ public class TitleScript : MonoBehaviour
 				if(Download == null)
 				{
 					m_Prefab_Download = (obj as GameObject);
-					Download = m_Prefab_Download.GetComponentInChildren<DownLoad>();
+					Download = (m_Prefab_Download != null) ? m_Prefab_Download.GetComponentInChildren<DownLoad>() : null;
 					// ダウンロード画面Prefabの登録可能
 					if(Download != null)
 					{
