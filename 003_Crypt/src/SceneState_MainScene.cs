@@ -95,7 +95,7 @@ public class SceneState_MainScene : MonoBehaviour {
             if (Download == null)
             {
                 m_Prefab_Download = obj as UnityEngine.GameObject;
-                this.Download = m_Prefab_Download.GetComponentInChildren<DownLoad>();
+                this.Download = (m_Prefab_Download != null) ? m_Prefab_Download.GetComponentInChildren<DownLoad>() : null;
                 if (this.Download != null)
                 {
                     gn_login.IsReadyDownloadMenu += Download.IsReady;
