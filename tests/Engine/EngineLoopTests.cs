@@ -73,4 +73,52 @@ public class EngineLoopTests
 		Assert.Null(GameObject.Find("GlobalCoroutine[owner]"));
 		Assert.DoesNotContain("end", log);
 	}
+
+	static IEnumerator Late(System.Collections.Generic.List<string> log)
+	{
+		yield return null;
+		log.Add("child");
+	}
+
+	static IEnumerator WaitsForChild(Coroutiner _c, System.Collections.Generic.List<string> log)
+	{
+		yield return _c.StartChild(Late(log), null);
+		log.Add("after child");
+	}
+
+	[Fact]
+	public void CoroutinerStartedAtOnceWaitsForTheChildItFirstYields()
+	{
+		var c = new Coroutiner();
+		var log = new System.Collections.Generic.List<string>();
+		c.StartImmediate(WaitsForChild(c, log));
+		for (int i = 0; i < 10 && c.Count > 0; i++) {
+			c.MoveNext();
+		}
+		Assert.Equal(new[] { "child", "after child" }, log);
+	}
+
+	static IEnumerator Nested(System.Collections.Generic.List<string> log)
+	{
+		yield return Inner(log);
+		log.Add("nested");
+	}
+
+	static IEnumerator Outer(System.Collections.Generic.List<string> log)
+	{
+		yield return Nested(log);
+		log.Add("outer");
+	}
+
+	[Fact]
+	public void MainMenuCoroutinerRunsAnEnumeratorNestedInAYieldedOne()
+	{
+		var c = new MainMenuCoroutiner();
+		var log = new System.Collections.Generic.List<string>();
+		c.StartCoroutine(Outer(log));
+		for (int i = 0; i < 10; i++) {
+			c.MoveNext();
+		}
+		Assert.Equal(new[] { "inner", "nested", "outer" }, log);
+	}
 }
