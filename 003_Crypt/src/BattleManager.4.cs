@@ -380,7 +380,7 @@ public partial class BattleManager : MonoBehaviour
 	//-------------------------------------------------------------------------
 	private static bool CreateEnemyStatus(uint _index, CreateCharaData data)
 	{
-		if (data.paramInfo == null || data.baseInfo == null)
+		if (data == null || data.paramInfo == null || data.baseInfo == null)
 		{
 			return false;
 		}
@@ -615,7 +615,7 @@ public partial class BattleManager : MonoBehaviour
 			dropIndex = s_setupParam.item_idx - 1;
 		}
 
-		GDSEncountConfig.ItemData[] itemList = m_createEnemyData[dropIndex].dropItemList;
+		GDSEncountConfig.ItemData[] itemList = (m_createEnemyData[dropIndex] != null) ? m_createEnemyData[dropIndex].dropItemList : null;
 		if (itemList == null || itemList.Length <= 0)
 		{
 			return;
