@@ -68,6 +68,7 @@ public partial class BattleManager : MonoBehaviour
                 for(int i = 0; i < monsters.Length; i++)
                 {
                     var monster = monsters[i];
+                    if(monster == null) continue;
                     var monsterid = monster.baseInfo.id;
 
                     pd.AddEnemyHuntNum(monsterid, 1);
@@ -305,6 +306,7 @@ public partial class BattleManager : MonoBehaviour
                     PlayDataManager.AchieveStatus.UpdateAchieve(GDSAchieveConfig.ACHIEVE_PURPOSE.BATTLE_WIN);
                     if(m_this.m_createEnemyData != null) {
                         foreach(var cd in m_this.m_createEnemyData) {
+                            if(cd == null) continue;
                             PlayDataManager.AchieveStatus.UpdateAchieve(GDSAchieveConfig.ACHIEVE_PURPOSE.ENEMY_FAMILY_WIN, cd.baseInfo.monster_type);
                         }
                     }
