@@ -79,6 +79,21 @@ public class BattleTests
 		Assert.False(Run("BtlStEffHpDamage", FORCE_HIT, enemy, player, 0, 100, -1000).isGuard);
 	}
 
+	// An attack rank between two rows of the damage table goes that share of the way to the next
+	// row: rank 1.6 is 60% from the rank 1 row to the rank 2 row.
+	[Fact]
+	public void AFractionalRankInterpolatesTheDamageTable()
+	{
+		GDSBtlDamageParam table = new GDSBtlDamageParam();
+		table.Build(ParamBin.Make(
+			new object[] { "RANK_DAMAGE_DATA_LIST_BEG", 3 },
+			new object[] { "RANK_DAMAGE_DATA", 0, 100, 100, 1f, 2f, 1f },
+			new object[] { "RANK_DAMAGE_DATA", 1, 200, 200, 2f, 3f, 2f },
+			new object[] { "RANK_DAMAGE_DATA", 2, 300, 300, 3f, 4f, 3f }));
+		Assert.Equal(260u, table.GetBaseDamage(1.6f, true));
+		Assert.Equal(2.6, table.GetDmgCoeff(1.6f), 3);
+	}
+
 	[Fact]
 	public void PerfectGuardTakesNoPhysicalDamage()
 	{
