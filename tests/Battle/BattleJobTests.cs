@@ -181,6 +181,31 @@ public class BattleJobTests
 		}
 	}
 
+	// A battle saved for resuming keeps each status timer under its own flag: a poison timer comes
+	// back from the saved battle as a poison timer.
+	[Fact]
+	public void AResumedBattlesStatusTimerKeepsItsFlag()
+	{
+		EngineLoop.Reset();
+		BattleManager battle = BattleScene.Open();
+		Assert.True(EngineLoop.RunUntil(() => BattleManager.IsEndLoadEnemy && BattleTask.taskTop == null, 300));
+		const BattleCharaDataBase.STEFF POISON = BattleCharaDataBase.STEFF.POISON;
+		Wiring.Get<BattleTimeEventManager>(battle, "m_timeEventManager").AddEvent(new BattleTimeEvent(10f, 1, BattleTimeEvent.EVENT_TYPE.STEFF, id => { }, null, 0f, POISON));
+		SaveData.EnableSave();                              // as in play, after the login
+		SaveData.BeginSave();                               // a save pass, as the game's save runs it
+		BattleManager.SaveBattle(false);
+		SaveData.EndSave(false);
+		var resume = typeof(BattleManager).GetField("m_resumeData", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+		try {
+			Assert.True(BattleManager.LoadBattle(""));
+			BattleResumeData.BattleTimeEventData timer = BattleManager.GetResumeData().TimeEventData.Single(e => e.Type == BattleTimeEvent.EVENT_TYPE.STEFF);
+			Assert.Equal((ulong)POISON, timer.Steff);
+		} finally {
+			resume.SetValue(null, null);                     // no later battle resumes this one
+			SaveData.DisableSave();
+		}
+	}
+
 	// An ailment's chance falls by a third for each stack the target already has: a sure poison
 	// takes at first and fails on a target holding three, though the command still marks it.
 	[Fact]
