@@ -427,7 +427,10 @@ public class DropDiceManager : MonoBehaviour
 	void FadeOutHalf()
 	{
 		if (m_isFirstUpdate)
-		{ StartCoroutine(Fade(0.75f)); }
+		{
+			StartCoroutine(Fade(0.75f));
+			m_isFirstUpdate = false;
+		}
 		// This waits for the coroutine to bring the black panel's alpha up to 0.75 before the
 		// fairy appears.
 		if (m_black.guiTexture.color.a >= 0.75f)
