@@ -174,4 +174,43 @@ public class BattleTests
 		Assert.Equal(DropDiceManager.PrizeType.NormalItem, dice.JudgeSpotResult(new[] { 3, 4, 3 }));
 		Assert.Equal(DropDiceManager.PrizeType.Money, dice.JudgeSpotResult(new[] { 1, 2, 3 }));
 	}
+
+	// Sets the flags on a status icon in a thread of its own: true when its search for the next
+	// effect to show has ended within five seconds.
+	static bool SearchEnds(System.Action _set)
+	{
+		System.Exception error = null;
+		var search = new System.Threading.Thread(() => { try { _set(); } catch (System.Exception e) { error = e; } });
+		search.IsBackground = true;                         // a search that never ends is left behind
+		search.Start();
+		bool ended = search.Join(5000);
+		Assert.Null(error);
+		return ended;
+	}
+
+	// The small icon shows a lowered attack beside a guard it never shows; the lowered attack
+	// ends, and the search for the next icon ends with only the guard left.
+	[Fact]
+	public void StatusIconStopsSearchingWhenOnlyAHiddenEffectIsLeft()
+	{
+		if (GameDataManager.Instance == null) { new GameDataManager(); }
+		GameObject go = new GameObject("SteffIcon");
+		Prefab.Fill(go.AddComponent<MenuBattleSteffIcon>(), 2);
+		MenuBattleSteffIconToggle icon = go.AddComponent<MenuBattleSteffIconToggle>();
+		icon.SetSteffFlg((ulong)(BattleCharaDataBase.STEFF.ST_ATK_DOWN | BattleCharaDataBase.STEFF.GUARD));
+		Assert.True(SearchEnds(() => icon.SetSteffFlg((ulong)BattleCharaDataBase.STEFF.GUARD)));
+	}
+
+	// The big icon shows a reflected attack beside poison, which it never shows; the reflection
+	// ends, and the search for the next icon ends with only the poison left.
+	[Fact]
+	public void BigStatusIconStopsSearchingWhenOnlyAHiddenEffectIsLeft()
+	{
+		if (GameDataManager.Instance == null) { new GameDataManager(); }
+		GameObject go = new GameObject("SteffIconBig");
+		Prefab.Fill(go.AddComponent<MenuBattleSteffIconBig>(), 2);
+		MenuBattleSteffIconBigToggle icon = go.AddComponent<MenuBattleSteffIconBigToggle>();
+		icon.SetSteffFlg((ulong)(BattleCharaDataBase.STEFF.POISON | BattleCharaDataBase.STEFF.REFLECT_ATTACK));
+		Assert.True(SearchEnds(() => icon.SetSteffFlg((ulong)BattleCharaDataBase.STEFF.POISON)));
+	}
 }
