@@ -281,7 +281,7 @@ public class FairyShopMain : MonoBehaviour
 
 		//	暗転解除
 		MenuFade.PlayFadeIn( true, MenuFade.FadeDepth.Top );
-		while( MenuFade.IsFadeOut() == false ){ yield return null; }
+		while( MenuFade.IsFadeIn() == false ){ yield return null; }
 
 		m_BuyState = BUY_STATE.NONE;
 	}
