@@ -107,6 +107,23 @@ public class DungeonTests
 		Assert.Equal(course.PointList[course.PointList.Length - 2].Id, course.CurrentPointId);
 	}
 
+	[Fact]
+	public void ARanksClearedBossCourseIsNotDealtToAnotherCourse()
+	{
+		var rank = new DungeonState.Rank { Id = 1 };
+		rank.CourseList = new[] { new DungeonState.Course(), new DungeonState.Course(), new DungeonState.Course() };
+		foreach (DungeonState.Course c in rank.CourseList) {
+			c.CourseType = DungeonCourseType.Normal;
+			c.IsCleared = false;
+		}
+		rank.CourseList[0].CourseType = DungeonCourseType.Boss;     // the boss course walked to its end
+		rank.CourseList[0].IsCleared = true;
+		rank.RankSeed = 5;
+		rank.ShuffleCourseType();
+		Assert.Equal(DungeonCourseType.Boss, rank.CourseList[0].CourseType);
+		Assert.Equal(new[] { DungeonCourseType.Gold, DungeonCourseType.Normal }, rank.CourseList.Skip(1).Select(c => c.CourseType).OrderByDescending(t => t).ToArray());
+	}
+
 	static sbyte[] Encounts(DungeonState.Point _point)
 	{
 		var list = new sbyte[_point.EncountList.Length];
