@@ -783,8 +783,7 @@ public partial class FieldScript : MenuManagerBase
 					MenuStateCtrl.MenuMask.FieldMenuSubBanner );
 		
 		//移動開始時にウィンドウが出ていたら隠す
-		bool stamina_window_is_show = m_stamina_window.IsShow;
-		// IsShow is read on the line above, before this null check runs.
+		bool stamina_window_is_show = m_stamina_window != null && m_stamina_window.IsShow;
 		if(m_stamina_window != null){ m_stamina_window.Hide(); }
 		
 		//ボタンのエフェクトを呼び出す
