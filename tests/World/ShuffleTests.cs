@@ -20,10 +20,10 @@ public class ShuffleTests
 
 	/// <summary>
 	/// FieldTests' field with the shuffle flag set and the grand-boss flag not, its points 0010 and
-	/// 0020 item points and 0030 a den, started in the logged-in session with no seed held; each icon as
-	/// "point:kind:entry id".
+	/// 0020 item points and 0030 a den (an item point too without _den), started in the logged-in
+	/// session with no seed held; each icon as "point:kind:entry id".
 	/// </summary>
-	static string[] StartField()
+	static string[] StartField(bool _den = true)
 	{
 		libgss.Network net = libgss.Network.instance;
 		string[] session = { net.authToken, net.signatureKey, net.playerId };
@@ -52,7 +52,7 @@ public class ShuffleTests
 			new object[] { "FIELD_POINT_LIST_BEG", 3 },
 			new object[] { "FIELD_POINT", "pf01_0010", 102, "mf00010", 0, 0, 0, 0, 1, 0 },
 			new object[] { "FIELD_POINT", "pf01_0020", 102, "mf00010", 0, 0, 0, 0, 1, 0 },
-			new object[] { "FIELD_POINT", "pf01_0030", 102, "mf00010", 0, 0, 0, 0, 0, 0 }));
+			new object[] { "FIELD_POINT", "pf01_0030", 102, "mf00010", 0, 0, 0, 0, _den ? 0 : 1, 0 }));
 		var errors = new List<string>();
 		Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(text); };
 		Application.logMessageReceived += log;
@@ -87,6 +87,21 @@ public class ShuffleTests
 
 			server.Keep("world_shuffle", "[]");
 			Assert.Empty(StartField());
+		}
+	}
+
+	[Fact]
+	public void ADenWithNoDenPointOnTheFieldIsLeftOutAndTheRestPlaced()
+	{
+		using (ServerFixture server = new ServerFixture()) {
+			server.Keep("world_shuffle", "[{\"id\":11,\"type\":0,\"status\":0},{\"id\":13,\"type\":5,\"status\":0}]");
+			EngineLoop.Reset();
+			NetScene.Login(server.Url);
+			string[] icons = StartField(false);
+			Assert.Single(icons);
+			Assert.EndsWith(":Treasure:11", icons[0]);
+			((Dictionary<int, FieldScript.ItemIconPointInfo>)typeof(FieldScript)
+				.GetField("m_item_icon_info", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Clear();     // no placing held over to the next field
 		}
 	}
 
