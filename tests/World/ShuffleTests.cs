@@ -20,10 +20,11 @@ public class ShuffleTests
 
 	/// <summary>
 	/// FieldTests' field with the shuffle flag set and the grand-boss flag not, its points 0010 and
-	/// 0020 item points and 0030 a den (an item point too without _den), started in the logged-in
+	/// 0020 item points and 0030 a den (an item point too without _den; with _boss the grand boss's
+	/// spot, the grand-boss flag set and the boss's map monster loaded), started in the logged-in
 	/// session with no seed held; each icon as "point:kind:entry id".
 	/// </summary>
-	static string[] StartField(bool _den = true)
+	static string[] StartField(bool _den = true, bool _boss = false)
 	{
 		libgss.Network net = libgss.Network.instance;
 		string[] session = { net.authToken, net.signatureKey, net.playerId };
@@ -47,12 +48,18 @@ public class ShuffleTests
 			new object[] { "LOCAL_BIT_FLAG", "shuffle", 8, unchecked((int)SHUFFLE) },
 			new object[] { "LOCAL_BIT_FLAG", "grand_boss", 9, (int)GRAND_BOSS }));
 		PlayDataManager.FlagStatus.SetLocalBitFlagByCRC(SHUFFLE, true);
-		PlayDataManager.FlagStatus.SetLocalBitFlagByCRC(GRAND_BOSS, false);
+		PlayDataManager.FlagStatus.SetLocalBitFlagByCRC(GRAND_BOSS, _boss);
+		if (_boss) {
+			GameObject shelf = new GameObject("Prefabs");
+			shelf.SetActive(false);
+			Prefab.Fill(Prefab.Loaded(shelf, "MapMonster").AddComponent<FieldGrandBossMonster>());
+			PlayDataManager.PlayerData.AppearGrandBossFlg = true;
+		}
 		GameDataManager.FieldConfig.Build(ParamBin.Make(
 			new object[] { "FIELD_POINT_LIST_BEG", 3 },
 			new object[] { "FIELD_POINT", "pf01_0010", 102, "mf00010", 0, 0, 0, 0, 1, 0 },
 			new object[] { "FIELD_POINT", "pf01_0020", 102, "mf00010", 0, 0, 0, 0, 1, 0 },
-			new object[] { "FIELD_POINT", "pf01_0030", 102, "mf00010", 0, 0, 0, 0, _den ? 0 : 1, 0 }));
+			new object[] { "FIELD_POINT", "pf01_0030", 102, "mf00010", 0, 0, 0, 0, _den ? 0 : 1, _boss ? 1 : 0 }));
 		var errors = new List<string>();
 		Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(text); };
 		Application.logMessageReceived += log;
@@ -102,6 +109,21 @@ public class ShuffleTests
 			Assert.EndsWith(":Treasure:11", icons[0]);
 			((Dictionary<int, FieldScript.ItemIconPointInfo>)typeof(FieldScript)
 				.GetField("m_item_icon_info", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Clear();     // no placing held over to the next field
+		}
+	}
+
+	[Fact]
+	public void AGrandBossTheTablesDoNotHoldIsLeftOffTheFieldAndItsMakingEnds()
+	{
+		using (ServerFixture server = new ServerFixture()) {
+			server.Keep("world_shuffle", "[{\"id\":21,\"type\":8,\"status\":0,\"boss\":{\"boss_cd\":7001,\"level\":30,\"seed\":\"9001\"}}]");
+			EngineLoop.Reset();
+			NetScene.Login(server.Url);
+			StartField(true, true);
+			FieldScript field = UnityEngine.Object.FindObjectOfType<FieldScript>();
+			// what a shuffle's or a ticket's return to the field waits on
+			Assert.True(NetScene.RunUntil(() => Wiring.Get<bool>(field, "m_is_create_grand_boss")));
+			Assert.Null(Wiring.Get<FieldGrandBossMonster>(field, "m_map_monster"));
 		}
 	}
 
