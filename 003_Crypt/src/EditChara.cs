@@ -381,7 +381,7 @@ public class EditChara : GameCharaLogic {
 		}
 		// The character is forced active so GetComponentsInChildren also finds inactive bones. The
 		// previous state is restored on every return path after this point.
-		bool isActive = _obj.gameObject.activeInHierarchy;
+		bool isActive = _obj.gameObject.activeSelf;
 		_obj.gameObject.SetActive(true);
 
 		Transform[] bones = _obj.GetComponentsInChildren<Transform>();
@@ -723,7 +723,7 @@ public class EditChara : GameCharaLogic {
 	}
 
 	public override void RebuildMaterialAnimePreset() {
-		bool isActive = this.gameObject.activeInHierarchy;
+		bool isActive = this.gameObject.activeSelf;
 		this.gameObject.SetActive(true);
 		MaterialAnimePlayerPreset preset = this.gameObject.GetComponent<MaterialAnimePlayerPreset>();
 		if(preset != null) {
