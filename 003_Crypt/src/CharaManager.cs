@@ -870,9 +870,9 @@ public class CharaManager : MonoBehaviour {
 			}
 			GameObject		res = CharaLoader.GetAsset<GameObject>(_info.hdl);
 			if (res != null) {
-				bool	initActive = _obj.gameObject.activeInHierarchy;
+				bool	initActive = _obj.gameObject.activeSelf;
 
-				// The object is made active for ChangeParts and its earlier hierarchy state is
+				// The object is made active for ChangeParts and its own earlier active state is
 				// restored afterwards on both outcomes.
 				_obj.gameObject.SetActive(true);
 
