@@ -193,8 +193,7 @@ public class PickingCamera : MonoBehaviour
 		//0～360度
 		float deg = (_cur_time / _wave_time);
 
-		// Mathf.Sin takes radians, so this argument is not a single 0 to 360 degree cycle.
-		return Mathf.Sin( deg * 360.0f) * _wave_value;
+		return Mathf.Sin( deg * 360.0f * Mathf.Deg2Rad ) * _wave_value;
 
 	}
 
