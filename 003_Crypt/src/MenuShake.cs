@@ -95,7 +95,7 @@ public class MenuShake : MonoBehaviour
     float CalcShakeParam( float _cur_time, float _wave_time, float _wave_value )
     {
         float radian = _cur_time / _wave_time;
-        return Mathf.Sin(radian * 360.0f ) * _wave_value;
+        return Mathf.Sin(radian * 360.0f * Mathf.Deg2Rad ) * _wave_value;
     }
 
     /// <summary>
