@@ -310,6 +310,23 @@ public class CharaMakeTests
 		Assert.Equal(13, logic.GetComponent<CharaMakeScript>().m_MakeCheckIconNull.transform.childCount);
 	}
 
+	[Fact]
+	public void EachColourOfTheColourPageOpensItsOwnPage()
+	{
+		CharaMakeLogic logic = OpenPages();
+		logic.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.Sex, false);
+		logic.UpdateChara();
+		EngineLoop.Run(30);
+		ClickItem(logic, (uint)GDSCharaMake.SexType.Woman);     // the woman-big set, whose colours are listed
+		for (uint i = 0; i < 4; ++i) {
+			logic.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.Color, false);
+			EngineLoop.Run(30);
+			ClickItem(logic, i);      // skin, hair, eye, lip
+			EngineLoop.Run(30);
+			Assert.Equal((int)CharaMakeLogic.Loop.ColorSelectSkin + (int)i, logic.LoopController.CurrentLoopId);
+		}
+	}
+
 	// The made character, sent as the check page sends it, comes back through the save-data fetch,
 	// which runs to its end (its later stages read the new character's crafting, gathering and
 	// progress data).
