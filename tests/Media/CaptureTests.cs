@@ -33,4 +33,21 @@ public class CaptureTests
 		Assert.True(face.enabled);
 		Assert.True(model.activeSelf);
 	}
+
+	[Fact]
+	public void ModelUnderAHiddenParentIsShownAgainWithItsParentAfterACapture()
+	{
+		EngineLoop.Reset();
+		new GameObject("EasyCapture").AddComponent<EasyCapture>();
+		Camera cam = new GameObject("CaptureCamera").AddComponent<Camera>();
+		GameObject parent = new GameObject("menu");
+		GameObject model = new GameObject("model");
+		model.transform.parent = parent.transform;
+		parent.SetActive(false);
+
+		EasyCapCtx ctx = EasyCapture.CaptureRequest(false, 64, 32, false, model, cam);
+		Assert.True(EngineLoop.RunUntil(() => ctx.status == EasyCapture.Status.Usable, 10));
+		parent.SetActive(true);
+		Assert.True(model.activeInHierarchy);
+	}
 }
