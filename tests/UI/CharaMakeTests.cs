@@ -327,6 +327,24 @@ public class CharaMakeTests
 		}
 	}
 
+	[Fact]
+	public void PartyMemberRemadeOnAnotherSkeletonTakesItsOwnSlotAndLeavesThePlayer()
+	{
+		CharaMakeLogic logic = OpenPages();
+		EditChara player = CharaManager.GetMainChara(0);
+		GDDCharaStatus member = PlayDataManager.PlayerData.PartyStatus[1];
+		member.CharaMake = new CharaMakeData { m_sex_type = (byte)GDSCharaMake.SexType.MALE, m_body_type = (byte)GDSCharaMake.BodyType.FAT };
+		EditChara old_member = CharaMakeUtility.GetMainChara(1);
+		member.CharaMake = new CharaMakeData { m_sex_type = (byte)GDSCharaMake.SexType.FEMALE, m_body_type = (byte)GDSCharaMake.BodyType.FAT };
+
+		CharaMakeUtility.CreateMainChara(1);
+		EngineLoop.Run(5);
+		Assert.True(CharaManager.GetMainChara(1) != null);
+		Assert.NotSame(old_member, CharaManager.GetMainChara(1));
+		Assert.Same(player, CharaManager.GetMainChara(0));
+		Assert.True(player != null);      // not destroyed
+	}
+
 	// The made character, sent as the check page sends it, comes back through the save-data fetch,
 	// which runs to its end (its later stages read the new character's crafting, gathering and
 	// progress data).
