@@ -123,8 +123,11 @@ public class GDSTownConfig : GDSBase
 
 		public Spot SearchSpot( SPOT_TYPE _type )
 		{
-			// Throws if SetupSpot was never called, since spot_array is then null; returns the
-			// first match only.
+			// Finds nothing if SetupSpot was never called, since spot_array is then null; returns
+			// the first match only.
+			if( spot_array == null ) {
+				return null;
+			}
 			foreach( Spot tmp_spot in spot_array ) {
 				if( tmp_spot.type == _type ) {
 					return tmp_spot;
@@ -135,6 +138,9 @@ public class GDSTownConfig : GDSBase
 
 		public Spot SearchSpot( uint _spot_id )
 		{
+			if( spot_array == null ) {
+				return null;
+			}
 			foreach( Spot tmp_spot in spot_array ) {
 				if( tmp_spot.map_id == _spot_id ) {
 					return tmp_spot;
