@@ -155,11 +155,11 @@ public class GDSLetterConfig : GDSBase
     }
 
     /// <summary>
-    /// Linear search on letter_id. It throws if no list was built, and the first match wins.
+    /// Linear search on letter_id. It returns null if no list was built, and the first match wins.
     /// </summary>
     public Item SearchMessage( int _message_id )
     {
-        for ( int idx = 0; idx < ItemList.Length; idx++ )
+        for ( int idx = 0; idx < GetItemListCount(); idx++ )
         {
             if ( ItemList[ idx ].letter_id == _message_id )
             {
