@@ -316,7 +316,7 @@ public class MenuMyCharaMainStatus : MonoBehaviour
 					// Reads exactly three title entries, so GetData must return at least three.
 					for( int i = 0; i < 3; i ++ )
 					{
-						if( titleArray[i].IsSpecial == true )
+						if( titleArray[i] != null && titleArray[i].IsSpecial == true )
 						{
 							is_special_title = true;
 						}
