@@ -629,12 +629,12 @@ public sealed class TitleChangeScript : MonoBehaviour
 
 		// 保持している称号取得
         GDSAchieveTitleConfig.AchieveTitleInfo[] title_array = GameDataManager.AchieveTitleConfig.GetData( _status.GetTitleID() );
-        // When the config lookup returns null, the raw IDs from the status are used instead. Any
-        // non-null result is read at indexes 0 to 2, so it must have three entries.
+        // When the config lookup returns null or a null entry, the raw IDs from the status are
+        // used instead. Any non-null result is read at indexes 0 to 2, so it must have three entries.
         m_origin_title = new int[]{ 
-            ( title_array != null )? title_array[ 0 ].ID: (int)_status.GetTitleID()[ 0 ],
-            ( title_array != null )? title_array[ 1 ].ID: (int)_status.GetTitleID()[ 1 ],
-            ( title_array != null )? title_array[ 2 ].ID: (int)_status.GetTitleID()[ 2 ] };
+            ( title_array != null && title_array[ 0 ] != null )? title_array[ 0 ].ID: (int)_status.GetTitleID()[ 0 ],
+            ( title_array != null && title_array[ 1 ] != null )? title_array[ 1 ].ID: (int)_status.GetTitleID()[ 1 ],
+            ( title_array != null && title_array[ 2 ] != null )? title_array[ 2 ].ID: (int)_status.GetTitleID()[ 2 ] };
         m_select_title = new int[3];
         m_improvise_title = new int[3];
         m_origin_title.CopyTo( m_improvise_title, 0 );
