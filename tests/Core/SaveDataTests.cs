@@ -46,4 +46,28 @@ public class SaveDataTests
 		SaveData.SaveValueInt("[Outside]", 7);
 		Assert.Equal(0, SaveData.LoadValueInt("[Outside]"));
 	}
+
+	// The player data keeps the time of the last play as two 32-bit halves; a save loaded back
+	// gives the same time.
+	[Fact]
+	public void PlayerDataLoadsThePlayTimeItSaved()
+	{
+		EngineLoop.Reset();
+		new GameObject("SaveData").AddComponent<SaveData>();
+		SaveData.SetSaveImpl(new SaveValuePlayerPrefsPreview(), true);
+		SaveData.EnableSave();
+		if (GameDataManager.Instance == null) { new GameDataManager(); }
+		PlayDataManager.DeleteInstance();
+		new PlayDataManager();
+		CharaMakeTests.JobParams();
+		System.Threading.Thread.Sleep(50);			// the play time a new player data starts with is older
+
+		System.DateTime before = System.DateTime.Now;
+		SaveData.BeginSave(true);
+		PlayDataManager.PlayerData.Save();
+		SaveData.EndSave(true);
+
+		PlayDataManager.PlayerData.Load(string.Empty);
+		Assert.InRange(PlayDataManager.PlayerData.PrevPlayDate, before, System.DateTime.Now);
+	}
 }
