@@ -23,4 +23,25 @@ public class ItemListTests
 			MenuItemScript.SearchInvAggType(DefMenuItemScript.ITEM_INVAGG_TYPE.QUEST | DefMenuItemScript.ITEM_INVAGG_TYPE.OVER));
 		Assert.Equal(GDDInventoryAggregate.INVAGG_TYPE.NONE, MenuItemScript.SearchInvAggType(DefMenuItemScript.ITEM_INVAGG_TYPE.NONE));
 	}
+
+	// A stack split in a full bag: the split part goes to the over-capacity list and leaves the
+	// stack, so the herbs held stay as many as before.
+	[Fact]
+	public void StackSplitInAFullBagMovesItsPartToTheOverList()
+	{
+		const int HERB = 20100021;      // a herb no other test keeps
+		if (GameDataManager.Instance == null) { new GameDataManager(); }
+		PlayDataManager.DeleteInstance();
+		new PlayDataManager();
+		GameDataManager.ItemConfig.Build(ParamBin.Make(
+			new object[] { "ITEM_CONSUME_LIST_BEG", 1 },
+			new object[] { "ITEM_CONSUME", HERB, "name_herb", "desc_herb", 1, 99, 99, 0, 0, 10, 5, 1, 0 }));
+		GDDInventoryStatus inv = PlayDataManager.InventoryStatus;
+		INVENTORY_HANDLE stack = inv.AddItem(HERB, 10)[0];
+		inv.SetInvCategoryLimitNum(GDDInventoryStatus.INV_CATEGORY.NORMAL, 1);     // the bag is full
+
+		inv.DivideItem(stack, 3);
+		Assert.Equal(7u, inv.GetNormalData(stack).stack_num);
+		Assert.Equal(3u, inv.GetOverItemNum(HERB));
+	}
 }
