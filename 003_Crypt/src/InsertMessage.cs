@@ -63,9 +63,8 @@ public class InsertMessage
 		while (!MenuResourceManager.IsLoadedResource("TouchWaitWindow")) {
 			yield return null;
 		}
-		MenuResourceManager.RemoveResource("TouchWaitWindow");
-
 		MenuTouchWaitWindow win = MenuResourceManager.CreateGameObject<MenuTouchWaitWindow>("TouchWaitWindow");
+		MenuResourceManager.RemoveResource("TouchWaitWindow");
 		if (win != null) {
 			s_window = win;
 			win.ResetParam();
