@@ -25,7 +25,7 @@ public class MaterialCopyUtility
             var shrd_mtr = chara_mtr_rens[i].sharedMaterials;
             for (int j = 0, max = shrd_mtr.Length; j < max; ++j)
             {
-                if (!m_mtr_table.Contains(shrd_mtr[j].name))
+                if (shrd_mtr[j] != null && !m_mtr_table.Contains(shrd_mtr[j].name))
                 { 
                     var clone = (Object.Instantiate(shrd_mtr[j]) as Material);
                     var del = "(Clone)";
@@ -44,7 +44,7 @@ public class MaterialCopyUtility
             {
 				// Materials are looked up by name, so same-named materials map to the first copy
 				// made.
-				tmp_materials[k] = m_mtr_table[chara_mtr_rens[i].sharedMaterials[k].name] as Material;
+				tmp_materials[k] = chara_mtr_rens[i].sharedMaterials[k] == null ? null : m_mtr_table[chara_mtr_rens[i].sharedMaterials[k].name] as Material;
             }
             chara_mtr_rens[i].sharedMaterials = tmp_materials;
         }
