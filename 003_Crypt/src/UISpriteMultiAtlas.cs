@@ -128,6 +128,8 @@ public class UISpriteMultiAtlas : UISprite {
 	// 単純UIの位置情報生成 (基本クラスから New UV を追加)
 	void SimpleFill (BetterList<Vector3> verts, BetterList<Vector2> uvs, BetterList<Color> cols)
 	{
+		if (m_atlas_2nd == null || m_sprite_2nd == null) return;
+
 		Texture main_tex = material.mainTexture;		// メインテクスチャ
 		Texture atlas_tex = m_atlas_2nd.texture;	// アトラス テクスチャ
 
