@@ -124,10 +124,13 @@ public class UITextureMultiScroll : UITexture
 
 		m_uv_ofs_base += v * Time.deltaTime;
 
-		v.x = m_VelAdd.x / m_TextureAdd.width;
-		v.y = m_VelAdd.y / m_TextureAdd.height;
+		if( m_TextureAdd != null )
+		{
+			v.x = m_VelAdd.x / m_TextureAdd.width;
+			v.y = m_VelAdd.y / m_TextureAdd.height;
 
-		m_uv_ofs_add += v * Time.deltaTime;
+			m_uv_ofs_add += v * Time.deltaTime;
+		}
 
 		// Requests a rebuild every frame so OnFill picks up the new scroll offsets.
 		MarkAsChangedLite();
