@@ -260,9 +260,12 @@ public class SoundManager : MonoBehaviour
 	{
 		SoundData ret = null;
 
-		// Any direct play cancels a pending reserved BGM, including plays of sound effects.
-		m_ReserveBGM_Name = null;
-		m_ReserveBGM_ID   = -1;
+		// Any direct BGM play cancels a pending reserved BGM.
+		if( _typ == SND_TYP.SND_TYP_BGM )
+		{
+			m_ReserveBGM_Name = null;
+			m_ReserveBGM_ID   = -1;
+		}
 		SoundSetADX ss = _sndset as SoundSetADX;
 		if( ss != null )
 		{
@@ -274,8 +277,11 @@ public class SoundManager : MonoBehaviour
 	{
 		SoundData ret = null;
 
-		m_ReserveBGM_Name = null;
-		m_ReserveBGM_ID   = -1;
+		if( _typ == SND_TYP.SND_TYP_BGM )
+		{
+			m_ReserveBGM_Name = null;
+			m_ReserveBGM_ID   = -1;
+		}
 		SoundSetADX ss = _sndset as SoundSetADX;
 		if( ss != null )
 		{
