@@ -97,6 +97,28 @@ public class CommonWindowTests
 	}
 
 	[Fact]
+	public void ErrorMessageShowsTheTouchWaitWindowAndGivesTouchBackWhenItCloses()
+	{
+		EngineLoop.Reset();
+		new GameObject("GameManager").AddComponent<GameManager>();
+		GameObject holder = new GameObject("Loaded");
+		holder.SetActive(false);
+		MenuCommonAnimation fade = Prefab.Fill(Prefab.Loaded(holder, "TouchWaitWindow").AddComponent<MenuTouchWaitWindow>()).Win.AddComponent<MenuCommonAnimation>();
+		Wiring.Set(fade, "m_AutoStartOnEnable", false);
+		Wiring.Set(fade, "m_PlayList", new[] { MenuCommonAnimation.AnimationType.ExpandFadeIn01, MenuCommonAnimation.AnimationType.ReductionFadeOut01 });
+		GameManager.EnableUIControl();
+
+		GameManager.ShowErrorMessage("Bag is full");
+		MenuTouchWaitWindow win = null;
+		Assert.True(EngineLoop.RunUntil(() => (win = Object.FindObjectOfType<MenuTouchWaitWindow>()) != null && win.IsShow, 120));
+		Assert.Equal("Bag is full", win.WinText.text);
+		Assert.False(GameManager.IsEnableUIControl());
+
+		win.Hide();
+		Assert.True(EngineLoop.RunUntil(() => GameManager.IsEnableUIControl(), 120));
+	}
+
+	[Fact]
 	public void ButtonRefusesClicksWhileLockedOrInsideTheRepeatGuard()
 	{
 		EngineLoop.Reset();
