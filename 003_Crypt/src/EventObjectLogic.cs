@@ -273,7 +273,7 @@ public class EventObjectLogic : MonoBehaviour
 		for(uint i = 0; i < 3; ++i)
 		{
 			EditChara ec = CharaManager.GetMainChara(i);
-			charaActiveFlag[i] = (ec != null) ? (ec.gameObject.activeInHierarchy) : false;
+			charaActiveFlag[i] = (ec != null) ? (ec.gameObject.activeSelf) : false;
 		}
 
 		Transform[] tr = this.GetComponentsInChildren<Transform>();
@@ -296,7 +296,7 @@ public class EventObjectLogic : MonoBehaviour
 			System.Action<GameObject, bool> funcLoaded = delegate(GameObject _obj, bool _success)
 			{
 				print("CallBackLoaded(" + _obj.name + ")");
-				bool actv = _obj.activeInHierarchy;
+				bool actv = _obj.activeSelf;
 				// The object is switched on while its animation and components are set up; actv
 				// puts it back afterwards.
 				_obj.gameObject.SetActive(true);
@@ -415,7 +415,7 @@ public class EventObjectLogic : MonoBehaviour
 					otherChara = true;
 					m_object[m_objectNum].preParent = other.transform.parent;
 					m_object[m_objectNum].preScale = other.transform.localScale;
-					m_object[m_objectNum].preActive = other.activeInHierarchy;
+					m_object[m_objectNum].preActive = other.activeSelf;
 				}
 			}
 
