@@ -98,7 +98,7 @@ public class MaterialAnimePlayerPreset : MonoBehaviour
     public void Rebuild()
     {
         // 自身と子を有効化
-        bool ret = gameObject.activeInHierarchy;
+        bool ret = gameObject.activeSelf;
         // GetComponentsInChildren skips inactive objects, so the object is switched on while
         // players are gathered and switched back afterwards.
         gameObject.SetActive(true);
