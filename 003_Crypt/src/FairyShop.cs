@@ -185,7 +185,7 @@ public class FairyShop : MainMenuBase
         bool prev_active = false;
         if (_root)
         {
-            prev_active = _root.gameObject.activeInHierarchy;
+            prev_active = _root.gameObject.activeSelf;
             Common.Utility.SetActive(_root, false);
         }
 
