@@ -307,7 +307,7 @@ public class GameCharaLogic : MonoBehaviour
 	public void Copy(GameCharaLogic _chara)
 	{
 		// State goes from this object into _chara, the reverse of what the parameter name
-		// suggests. m_param.Copy reads from _chara.m_param into this one.
+		// suggests; m_param.Copy goes the same way, from this m_param into _chara.m_param.
 		if(_chara.m_param == null) return ;
 		m_param.Copy(_chara.m_param);
 		_chara.m_charaHeight = this.m_charaHeight;
