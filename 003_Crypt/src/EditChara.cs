@@ -6,7 +6,6 @@ public class EditChara : GameCharaLogic {
 	private GameObject m_GameObj_Body;
 	private GameObject m_GameObj_Face;
 	private GameObject m_GameObj_Hair;
-	private bool m_hairTexMerged;
 	private Texture2D m_EditTex;
 	private int m_voiceIndex;
 	private SoundSet m_voiceSoundSet;
@@ -216,19 +215,8 @@ public class EditChara : GameCharaLogic {
 		if(m_GameObj_Hair != null){
 			SkinnedMeshRenderer smr = m_GameObj_Hair.GetComponent<SkinnedMeshRenderer>();
 			if(smr != null){
+				// The hair merge packs no textures, so its textures are the parts' own and stay.
 				DestroyImmediate(smr.sharedMesh);
-				if(m_hairTexMerged){
-					DestroyImmediate(smr.sharedMaterial.mainTexture);
-					Texture tex;
-					tex = smr.sharedMaterial.GetTexture("_NrmTex");
-					if(tex != null){
-						DestroyImmediate(tex);
-					}
-					tex = smr.sharedMaterial.GetTexture("_MaskTex");
-					if(tex != null){
-						DestroyImmediate(tex);
-					}
-				}
 				DestroyImmediate(smr.sharedMaterial);
 			}
 			DestroyImmediate(m_GameObj_Hair);
@@ -1104,7 +1092,6 @@ public class EditChara : GameCharaLogic {
 		m_GameObj_Hair.AddComponent<Animation>();
 		// Only hair is merged here, without texture merging. IsMerged checks the body object, so
 		// it stays false after this call.
-		m_hairTexMerged = false;
 		__SkinnedMeshMerge(m_GameObj_Hair, new IsContainable(IsContainable_Hair), "lv5Chara/Hair_Merge", false);
 		// 元のパーツを消去
 		CharaParts[] charaParts = GetComponentsInChildren<CharaParts>();
