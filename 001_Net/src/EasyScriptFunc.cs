@@ -114,11 +114,11 @@ public class EasyScriptFunc
 					cur_type = cur_obj.GetType();
 					obj = cur_obj;
 				}
-				MethodInfo method = FindMethod(cur_type, func_name, arg_text.Substring(begin_idx+1, end_idx-begin_idx-1).Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries).Length);
+				string func_args = arg_text.Substring(begin_idx+1, end_idx-begin_idx-1);
+				string[] func_arg_list = func_args.Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries);
+				MethodInfo method = FindMethod(cur_type, func_name, func_arg_list.Length);
 				if(method != null) {
 					ParameterInfo[] args = method.GetParameters();
-					string func_args = arg_text.Substring(begin_idx+1, end_idx-begin_idx-1);
-					string[] func_arg_list = func_args.Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries);
 					object[] args_param = (func_arg_list.Length > 0) ? new object[func_arg_list.Length] : null;
 					if(args_param != null) {
 						for(int idx = 0; idx < args_param.Length; ++idx) {
