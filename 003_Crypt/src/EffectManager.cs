@@ -226,29 +226,17 @@ public class EffectManager : MonoBehaviour
 		}
 	}
 
-	private static GameObject __CreateSubGameObject(string _manage_name, string _name, Vector3 _pos, Quaternion _rot, Vector3 _sound_pos)
-	{
-		GameObject res = GetResource(_manage_name);
-		if (res == null) return null;
-		GameObject obj = Instantiate(res, _pos, _rot) as GameObject;
-		if (obj == null) return null;
-		obj.AddComponent<PlayEffectSE>().SetupPlay(_name, _sound_pos);
-		GDSEffectData.EffectSubInfo sub_info = GameDataManager.EffectData.SearchSub(_name);
-		if (sub_info != null) {
-			GameObject sub_obj = __CreateSubGameObject(__GetManageName(_manage_name, sub_info.sub1), sub_info.sub1, _pos, _rot, _sound_pos);
-			if (sub_obj != null) sub_obj.transform.parent = obj.transform;
-		}
-		return obj;
-	}
-
 	private static string __GetManageName(string _parent, string _sub)
 	{
 		if (string.IsNullOrEmpty(_parent)) return _sub;
 		return _parent + "_" + _sub;
 	}
 
-	private static GameObject __CreateGameObject(GameObject _res, bool _auto_del, string _name, Vector3 _pos = new Vector3(), Quaternion _rot = new Quaternion(), Vector3 _sound_pos = new Vector3())
+	private static GameObject __CreateGameObject(GameObject _res, bool _auto_del, string _name, Vector3 _pos = new Vector3(), Quaternion _rot = new Quaternion(), Vector3 _sound_pos = new Vector3(), string _manage_name = null)
 	{
+		// A nested sub effect is kept under its parents' joined name (_manage_name), but its sound and
+		// its own sub effect are looked up by its own name.
+		if (_manage_name == null)		_manage_name = _name;
 		if (_res == null)				return null;
 
 		GameObject obj = Instantiate(_res, _pos, _rot) as GameObject;
@@ -260,7 +248,8 @@ public class EffectManager : MonoBehaviour
 
 			GDSEffectData.EffectSubInfo sub_info = GameDataManager.EffectData.SearchSub(_name);
 			if (sub_info != null) {
-				GameObject sub_obj = __CreateSubGameObject(__GetManageName(_name, sub_info.sub1), sub_info.sub1, _pos, _rot, _sound_pos);
+				string sub_manage_name = __GetManageName(_manage_name, sub_info.sub1);
+				GameObject sub_obj = __CreateGameObject(GetResource(sub_manage_name), false, sub_info.sub1, _pos, _rot, _sound_pos, sub_manage_name);
 				if (sub_obj != null) {
 					// The sub effect becomes a child so that it moves and is destroyed along with
 					// the main effect.
