@@ -23,7 +23,7 @@ public class MenuCommonBlur : MonoBehaviour
 		{
 			foreach( var widget in m_blur_widget )
 			{
-				if( widget == null ) continue;
+				if( widget == null || widget == m_blur_widget[ 0 ] ) continue;
 				
 				Destroy( widget.gameObject );
 			}
@@ -101,7 +101,7 @@ public class MenuCommonBlur : MonoBehaviour
 			
 			var alpha = m_blur_widget[ 0 ].alpha;
 
-			m_blur_widget[ i ].color *= m_blur_widget[ 0 ].color;
+			m_blur_widget[ i ].color = m_blur_widget[ 0 ].color;
 			// Here the divisor is _blur_num + 1, so 3 copies give 0.325 times the source alpha for
 			// the first.
 			m_blur_widget[ i ].alpha = Mathf.Lerp( m_alpha_max, m_alpha_min, i / (float)length ) * alpha;
