@@ -246,7 +246,7 @@ public class MenuCommonItemTable : MonoBehaviour
 		int array_length = _item_info_array.Length;
 		List<Element> elem_list = new List<Element>();
 		// No more than 4 rows. An item without master data is skipped, but its index is still used
-		// for the name, icon and effect delay.
+		// for the icon and effect delay. The name uses the row's place in the list.
 		for(int i = 0; i < Mathf.Min(array_length, 4); ++i)
 		{
 			// アイテム情報.
@@ -269,7 +269,7 @@ public class MenuCommonItemTable : MonoBehaviour
 			}
 
 			// オブジェクト名に番号を割り当てる.
-			elem_obj.name = i.ToString("d2");
+			elem_obj.name = elem_list.Count.ToString("d2");
 			Element elem = new Element(elem_obj);
 			elem.m_item_id  = item_data.item_id;
 			elem.m_item_num = item_info.item_num;
