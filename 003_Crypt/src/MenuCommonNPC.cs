@@ -53,8 +53,9 @@ public class MenuCommonNPC : MonoBehaviour {
 		{
 			this.m_chara_scale = value;
 			
-			// Reapplies the scale, shadow and layout to the current entry straight away.
-			this.PostCreateCharaIcon(this.EnableCharaShadow, false);
+			// Reapplies the scale, shadow and layout to the current entry once the icon exists.
+			if(this.IsCreatedCharaIcon)
+				this.PostCreateCharaIcon(this.EnableCharaShadow, false);
 		}
 		get { return this.m_chara_scale; }
 	}
