@@ -53,7 +53,7 @@ public class MenuCommonNumberCountAnime : MonoBehaviour
 		MenuCommonNumber owner = _prm.owner;
 		GameObject anime_event_listener = _prm.listener;
 
-		if( !owner ){ yield break; }
+		if( !owner ){ m_is_playing = false; yield break; }
 
 		int nowNum = owner.Number;
 		int preNum = owner.Number - 1;
