@@ -5,6 +5,7 @@ public class MenuCommonTalkMessage : MonoBehaviour
 {
 	// テキストを取得
 	public string CurText{ get{
+		if( string.IsNullOrEmpty(text_) ){ return string.Empty; }
 		return text_.Substring( 0, Mathf.Min(length_, text_.Length) );
 	}}
 
