@@ -260,6 +260,8 @@ public class MenuCommonTalkWindow : MonoBehaviour
 	{
 		string win_spr_name = null;
 		UISprite.Type win_spr_type = UISprite.Type.Sliced;
+		m_Window.gameObject.SetActive(true);
+		m_WindowDirect.gameObject.SetActive(true);
 		
 		switch(_type)
 		{
