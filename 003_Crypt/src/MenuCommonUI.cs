@@ -81,8 +81,9 @@ public class MenuCommonUI :  MonoBehaviour
 
 	public static bool IsShowing {
 		get {
-			// Throws a NullReferenceException when no instance has started yet, unlike the other
-			// static members which return early on a null instance.
+			// Returns false when no instance has started yet, like the other static members which
+			// return early on a null instance.
+			if(m_this == null){ return false; }
 			return m_this.m_is_showing_window || m_this.m_rsv_list.Count > 0;
 		}
 	}
