@@ -53,6 +53,7 @@ public class MenuDropFeverTelop : MonoBehaviour
         yield return new WaitForSeconds(_apper_time);
         
         // イナズママークの背景
+        m_telop_bg.SetActive(true);
         m_telop_bg.GetComponent<TweenAlpha>().duration = _move_time * 0.3f;
         m_telop_bg.GetComponent<TweenAlpha>().enabled = true;
         m_telop_bg.GetComponent<TweenAlpha>().Reset();
