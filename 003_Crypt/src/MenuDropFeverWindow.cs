@@ -129,9 +129,9 @@ public class MenuDropFeverWindow : MonoBehaviour
 			else
 			{
 				float char_half_width = m_item_name.transform.localScale.x * 0.5f;
-				// Measured on the label text, which includes the appended color tag and suffix,
-				// not just the item name.
-				float width_half = m_item_name.text.Length * char_half_width;
+				// Measured on the item name plus the one visible suffix character; the color tag
+				// is not counted.
+				float width_half = (_item_name.Length + 1) * char_half_width;
 
 				m_window_sprite.transform.localScale = new Vector3 (m_window_scale.x, m_window_scale.y);
 				m_item_name.transform.localPosition = new Vector3 (0.0f, m_item_name_pos.y, m_item_name_pos.z);
