@@ -409,12 +409,12 @@ public class MenuEventManager : MonoBehaviour
 		MenuManagerBase next_manager = null;
 		if( _sys_param != null && _sys_param.Length > 0 )
 		{
-			// Only a MenuManagerBase in slot 0 counts as the next menu; any other value gives the
-			// resume path.
+			// Only a MenuManagerBase in slot 0 counts as the next menu here; without it, or one set
+			// through SetNextManager, the resume path is taken.
 			next_manager = _sys_param[0] as MenuManagerBase;
 		}
 
-		if( next_manager )
+		if( next_manager || m_next_manager )
 		{
 			// The closing entry is popped, then the new manager is pushed and built. Without a
 			// next manager, the popped-to menu gets RESUME_MENU.
