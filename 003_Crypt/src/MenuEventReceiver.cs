@@ -94,7 +94,7 @@ public class MenuEventReceiver : MonoBehaviour
 					buf[ old_size ] = _obj;
 					info.m_action_object = buf;
 				}
-				break;
+				return true;
 			}
 		}
 		return false;
