@@ -589,7 +589,7 @@ public class MenuFriend : MainMenuBase
         {
 			if (panel == null) { continue; }
 
-            FriendInfoSet info = m_friend_data_list[panel.PanelIdx];
+            FriendInfoSet info = m_friend_data_list[m_friend_data_idx_list[panel.PanelIdx]];
             uint item_id = 0;
             // Only consumable and equipment gifts with a nonzero id get an icon reload. Panels
             // already released from the list are skipped.
@@ -1783,6 +1783,8 @@ public class MenuFriend : MainMenuBase
 		bool is_bar_status = false;
         yield return m_coroutiner.StartChild(
             ReceiveCharaStatus(player_id, (GDDCharaStatus x, bool y) => { chara_status = x; is_bar_status = y; }));
+
+        if (chara_status == null) { yield break; }
 
         m_root.gameObject.SetActive(false);
 
