@@ -436,7 +436,7 @@ public class MenuFriend_Chat : MenuManagerBase
 		int	num = 0;
 
 		// 成功したら文字列チェック.
-		if( res.is_ok )
+		if( res != null && res.is_ok )
 		{
 			if( res.comment_list != null )
 			{
@@ -558,7 +558,7 @@ public class MenuFriend_Chat : MenuManagerBase
 		int	num = 0;
 
 		// 成功したら文字列チェック.
-		if( res_chat.is_ok && time_ok )
+		if( res_chat != null && res_chat.is_ok && time_ok )
 		{
 			if( res_chat.comment_list != null )
 			{
