@@ -104,12 +104,13 @@ public class MenuHealWindow : MonoBehaviour
         // fired.
         if( m_play_time >= PLAY_TIME )
         {
-            if( m_end_dlg != null )
-            {
-                m_end_dlg();
-                m_end_dlg = null;
-            }
+            Action end_dlg = m_end_dlg;
+            m_end_dlg = null;
             m_is_playing = false;
+            if( end_dlg != null )
+            {
+                end_dlg();
+            }
         }
     }
 
