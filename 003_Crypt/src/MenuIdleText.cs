@@ -169,7 +169,7 @@ public class MenuIdleText : MonoBehaviour
 		{
 			foreach(var obj in m_child_list)
 			{
-				Destroy(obj);
+				DestroyImmediate(obj);
 			}
 		}
 		
@@ -343,6 +343,10 @@ public class MenuIdleText : MonoBehaviour
 			if(m_LoopWaitTime > 0)
 			{
 				yield return new WaitForSeconds(m_LoopWaitTime);
+			}
+			else if(m_child_list.Length == 0)
+			{
+				yield return null;
 			}
 			
 			// OnAnimeEnd is raised only when looping is off. A looping run ends only through Stop.
