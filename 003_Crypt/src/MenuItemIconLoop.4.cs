@@ -83,9 +83,10 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 			this.FadePanelOut();
 			yield break;
 		}
-		if (saleable_max > (long)((ulong)addable_num))
+		long addable_buy_num = (_info.item_num > 0) ? ((long)((ulong)addable_num) / (long)_info.item_num) : (long)((ulong)addable_num);
+		if (saleable_max > addable_buy_num)
 		{
-			saleable_max = (int)addable_num;
+			saleable_max = (int)addable_buy_num;
 		}
 		if (saleable_max > 99)
 		{
