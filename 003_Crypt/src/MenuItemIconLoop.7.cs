@@ -351,6 +351,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 		if( base_info == null )
 		{
 			PopItemStatus( true, true );
+			TakeState	= TAKE_STATE.NONE;
 			yield break;
 		}
 		
@@ -358,6 +359,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 		if( m_main.NumSelect == null )
 		{
 			PopItemStatus( true, true );
+			TakeState	= TAKE_STATE.NONE;
 			yield break;
 		}
 
@@ -366,6 +368,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 		if( _info.m_inventory_data.stack_num < 1 )
 		{
 			PopItemStatus( true, true );
+			TakeState	= TAKE_STATE.NONE;
 			yield break;
 		}
 		uint	addable_num = MenuUtil.GetPlayerAddableItemNum( _info.item_id );
@@ -375,6 +378,12 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 		if( max > addable_num )
 		{
 			max	= ( int )addable_num;
+		}
+		if( max < 1 )
+		{
+			PopItemStatus( true, true );
+			TakeState	= TAKE_STATE.NONE;
+			yield break;
 		}
 
 		MenuNumSelect.NUM_SELECT_PARAM	num_select_param = new MenuNumSelect.NUM_SELECT_PARAM();
@@ -452,7 +461,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 			yield return m_main.StartCoroutine( m_main.NumSelect.Hide() );
 			PopItemStatus( true, true );
 		}
-		// Cleared on every path except the early exits, which leave TakeState as it was.
+		// Cleared here on the main paths; the early exits clear it themselves.
 		TakeState	= TAKE_STATE.NONE;
 	}
 
@@ -574,7 +583,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 							GDSItemConfig.EquipInfo	eq_info = GameDataManager.ItemConfig.SearchEquip( eq_data.item_id, GameDataCommon.JOB.NONE );
 							if( eq_info != null )
 							{
-								init_skill	= eq_info.init_eskill;
+								init_skill	= ( eq_info.init_eskill != null )? ( GDSItemConfig.EquipSkill[] )eq_info.init_eskill.Clone() : null;
 							}
 						}
 
