@@ -1126,13 +1126,13 @@ public class MenuItemScript : MainMenuBase
     MainMenuItemIcon.FinalizeItemIcon();
 
     if( m_ItemStatus != null ) {
-      Destroy( m_ItemStatus );
+      Destroy( m_ItemStatus.gameObject );
       m_ItemStatus = null;
     }
 
     if( m_PlayerStatusInstance != null )
     {
-      Destroy( m_PlayerStatusInstance );
+      Destroy( m_PlayerStatusInstance.gameObject );
       m_PlayerStatusInstance = null;
     }
     if( UseTitleTexture ){
