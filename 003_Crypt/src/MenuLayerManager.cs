@@ -182,9 +182,9 @@ public class MenuLayerManager : MonoBehaviour {
 	{
 		m_scene_stack.Push(m_cur_scene);
 		m_cur_scene = _scene;
-		// Entering a scene restarts its layer at 0 but leaves its untagged-disable value
-		// unchanged.
+		// Entering a scene restarts its layer at 0 and re-enables its untagged objects.
 		m_cur_layer[(int)m_cur_scene] = 0;
+		m_untagged_disable_layer[(int)m_cur_scene] = -1;
 	}
 
 	//------------------------------------------------------
