@@ -92,6 +92,8 @@ public class MenuMake_MaterialInfo : MenuManagerBase
 		// and shows an "unknown" name with the no-set marker and cursor.
 		if(_need_item_id == 0)
 		{
+			m_need_item_id = 0;
+			m_need_item_num = 0;
 			if(_mode == SETUP_MODE.NEED)
 			{
 				if(m_item_icon_parent)	m_item_icon_parent.SetActive(false);
@@ -131,7 +133,7 @@ public class MenuMake_MaterialInfo : MenuManagerBase
 			return true;
 		}
 
-		// Stored only after the empty check, so an empty slot keeps the previous id and num;
+		// An empty slot clears the id and num above, and a real item stores them here;
 		// Update and UpdateInfo read these fields.
 		m_need_item_id = _need_item_id;
 		m_need_item_num = _need_item_num;
