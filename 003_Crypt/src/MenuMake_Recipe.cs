@@ -36,7 +36,7 @@ public class MenuMake_Recipe : MonoBehaviour
 	public void Setup(ref MenuMake_SubMake.RecipeData _recipe, TexMergeCtx _ctx)
 	{
 		// Zero-padded to nine digits, for example 12345 becomes "000012345".
-		string icon_name = _recipe.m_recipe_item.item_id.ToString("D9");
+		string icon_name = _recipe.m_recipe_item != null ? _recipe.m_recipe_item.item_id.ToString("D9") : string.Empty;
 		// recipe name
 		MenuUtil.SetupMenuItemLabel(m_recipe_name, _recipe.m_target_item, 0, true, 1);
 
