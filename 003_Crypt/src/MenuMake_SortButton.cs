@@ -260,8 +260,8 @@ public class MenuMake_SortButton : MenuManagerBase {
 	/// ボタンのラベルになるテキストテーブルのインデックス取得
 	/// </summary>
 	private int GetButtonLabelIndex(int _base, int _ofs) {
-		// Offsets above 5 skip four text indices, e.g. base 200 with offset 6 gives 210, not 206;
-		// GetButtonNum subtracts the same four for group 200.
-		return _base + _ofs + ((_ofs > 5) ? 4 : 0);
+		// For group 200, offsets above 5 skip four text indices, e.g. base 200 with offset 6 gives
+		// 210, not 206; GetButtonNum subtracts the same four for group 200.
+		return _base + _ofs + ((_base == 200 && _ofs > 5) ? 4 : 0);
 	}
 }
