@@ -386,6 +386,9 @@ public class MenuMake_SubMake : MenuMake_SubBase
 
 		int num = m_recipe_id_list.Length;
 
+		// The conveyor is reset before ObjectNum changes so existing slots go back through
+		// RemoveRecipe with the old index list.
+		m_recipe_conveyer.Reset(false, false);
 		int[] data_idx_list = new int[num];
 		m_inv_view_list_num = 0;
 
@@ -422,9 +425,6 @@ public class MenuMake_SubMake : MenuMake_SubBase
 			System.Array.Sort(m_recipe_data_idx_list, CompareByLevel);
 			break;
 		}
-		// The conveyor is reset before ObjectNum changes so existing slots go back through
-		// RemoveRecipe with the old index list.
-		m_recipe_conveyer.Reset(false, false);
 		m_recipe_conveyer.ObjectNum = m_inv_view_list_num;
 		m_recipe_conveyer.ForceUpdate();
 		if (m_label_nodata) {
@@ -773,7 +773,7 @@ public class MenuMake_SubMake : MenuMake_SubBase
 					m_recipe_data_list[i] = data;
 
 					//	入手済み
-					if (GDSItemConfig.GetCategory((uint)m_recipe_id_list[i]) == GDSItemConfig.CATEGORY.RECIPE_IMPORTANT) {
+					if (data.m_recipe_info != null && GDSItemConfig.GetCategory((uint)m_recipe_id_list[i]) == GDSItemConfig.CATEGORY.RECIPE_IMPORTANT) {
 						if ((PlayDataManager.InventoryStatus.GetItemNum(data.m_recipe_info.target_id) > 0)
 							|| hide_list.ContainsKey( data.m_recipe_info.target_id ) ) {	//	隠された入手済み
 							m_recipe_data_list[i].Invalid();
