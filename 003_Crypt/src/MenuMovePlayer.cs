@@ -1145,7 +1145,7 @@ public class MenuMovePlayer : MonoBehaviour
 				string modelMotionName = rideData.GetModelMotionName();
 				CharaManager.LoadRideCharaMotion(x.GetComponent<GameCharaLogic>(), modelMotionName, false, delegate(GameObject _obj, bool _create)
 				{
-					if (y)
+					if (_create)
 					{
 						_obj.transform.parent = this.m_ModelObject.transform;
 						_obj.transform.localPosition = default(Vector3);
@@ -1174,7 +1174,15 @@ public class MenuMovePlayer : MonoBehaviour
 						this.m_ride_object_type = GDSRideConfig.GetRideType(_item_id);
 						this.m_IsLoadAttachRideChara = false;
 					}
+					else
+					{
+						this.m_IsLoadAttachRideChara = false;
+					}
 				});
+			}
+			else
+			{
+				this.m_IsLoadAttachRideChara = false;
 			}
 		});
 		// LoadChara may return nothing, in which case no parenting is done.
