@@ -557,6 +557,12 @@ public class MenuMyChara : MainMenuBase
 				check_list.Add(info);
 				delete_list.Remove(info);
 			}
+			else
+			{
+				info = new CharaInfo();
+				info.m_chara_status = pdata.PartyStatus[ii];
+				check_list.Add(info);
+			}
 		}
 
 		for (int ii = 0; ii < m_chara_list.Length; ++ii)
