@@ -146,8 +146,7 @@ public class MenuMyCharaStatusPartyCheckWindow : MonoBehaviour
 			// front of the confirmation.
 			Common.Utility.ResetTransform( this.m_PartyOut.transform, this.transform.parent );
 			this.m_PartyOut.transform.localPosition = new Vector3(0,0,-25);
-			// このクラスでリソース管理.
-			this.m_need_remove_res_partyout = true;
+			// No reference is taken here, so the removal flag is left as it is.
 			yield break;
 		}
 		// リソースを読み込んでおく.
