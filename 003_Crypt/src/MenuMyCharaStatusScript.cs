@@ -184,15 +184,14 @@ public class MenuMyCharaStatusScript : MonoBehaviour
 
 		if( CharaStatus != null && MyChara != null ){
 			float move = m_ScrollDrag.NowMove.y;
-			int ceil_move = Mathf.CeilToInt( move );
-			// Equip panels are built lazily as scrolling reaches them; move 0.3 rounds up to page
-			// 1 and builds panel index 0 under page list entry 1.
+			// Equip panels are built lazily as scrolling reaches them; move 0.3 builds panel index
+			// 0 under page list entry 1.
 			if( move >= 0.1f && m_Equip1Status == null ){
-				SetupStatusPanel( m_PageParentList[ceil_move], ceil_move - 1, ref m_Equip1Status );
+				SetupStatusPanel( m_PageParentList[1], 0, ref m_Equip1Status );
 			}else if( move >= 1.1f && m_Equip2Status == null ){
-				SetupStatusPanel( m_PageParentList[ceil_move], ceil_move - 1, ref m_Equip2Status );
+				SetupStatusPanel( m_PageParentList[2], 1, ref m_Equip2Status );
 			}else if( move >= 2.1f && m_Equip3Status == null ){
-				SetupStatusPanel( m_PageParentList[ceil_move], ceil_move - 1, ref m_Equip3Status );
+				SetupStatusPanel( m_PageParentList[3], 2, ref m_Equip3Status );
 			}
 		}
 
