@@ -127,11 +127,11 @@ public class MenuMyCharaUtility
 		// ポイントステータス用ステータスセット処理
 		public void SetStatus(uint _now_val, uint _next_val)
 		{
-			// The current value goes to the text label and the next value to the digit sprites.
+			// The next value goes to the text label and the current value to the digit sprites.
 			MenuMyCharaUtility.SetGageRate(m_SpriteGage, _now_val, _next_val, m_def_gage_size);
 
-			m_LabelMaxVal.text = _now_val.ToString();
-			SetSpriteNum(_next_val);
+			m_LabelMaxVal.text = _next_val.ToString();
+			SetSpriteNum(_now_val);
 		}
 	
 		// 値を個別の数値のスプライトにセットする
