@@ -16,7 +16,7 @@ public class MenuNetErrorButton : MonoBehaviour {
         // The camera is looked up by walking from this object toward the root and is cached once
         // found.
         if( m_Camera == null ) {
-            for(GameObject chk = this.gameObject; chk != null; chk = chk.transform.parent.gameObject) {
+            for(GameObject chk = this.gameObject; chk != null; chk = (chk.transform.parent != null) ? chk.transform.parent.gameObject : null) {
                 UICamera camera = chk.GetComponent<UICamera>();
                 if( camera != null ) {
                     m_Camera = camera;
@@ -27,7 +27,7 @@ public class MenuNetErrorButton : MonoBehaviour {
 
         // Any code that disables the UI camera is undone every frame while this button exists, so
         // the dialog stays clickable.
-        if( !m_Camera.enabled ) {
+        if( m_Camera != null && !m_Camera.enabled ) {
             m_Camera.enabled = true;
         }
     }
