@@ -360,7 +360,7 @@ public class MenuQuickMenu : MainMenuBase {
 		m_menu_title.MakePixelPerfect();
 
 		// 次の報酬が出るのに必要なクリア数を初期化
-		m_quest_list_next_reward_num.text = m_complete_quest_num.ToString();
+		m_quest_list_next_reward_num.text = (3 - (m_complete_quest_num % 3)).ToString();
 	}
 
 	private void UpdateList(Mode _mode)
