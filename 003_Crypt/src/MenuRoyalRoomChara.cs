@@ -392,9 +392,8 @@ public class MenuRoyalRoomChara : MonoBehaviour
         }
 
         Vector3 zoom_to_pos = m_camera_zoom_to_pos;
-        // The look target starts from the zoom-to position too, not the zoom-to target; both get
-        // the same vertical slide.
-        Vector3 zoom_ref_pos = m_camera_zoom_to_pos;
+        // The look target starts from the zoom-to target; both get the same vertical slide.
+        Vector3 zoom_ref_pos = m_camera_zoom_to_ref;
         zoom_to_pos.y += Mathf.Lerp(0, m_camera_slide_offset, m_camera_slide_rate);
         zoom_ref_pos.y += Mathf.Lerp(0, m_camera_slide_offset, m_camera_slide_rate);
 
@@ -422,11 +421,14 @@ public class MenuRoyalRoomChara : MonoBehaviour
         // Each frame the character turns part of the way toward the drag rotation, by
         // m_chara_lerp_rate.
         m_ret_chr_rot = Quaternion.Slerp(m_ret_chr_rot, m_chara_rot, m_chara_lerp_rate);
-        m_chara.transform.localRotation = m_ret_chr_rot;
+        if (m_chara != null)
+        {
+            m_chara.transform.localRotation = m_ret_chr_rot;
 
-        // The character watches the camera, so its gaze follows the view.
-        m_chara.LookAtPos = m_camera.transform;
-        m_chara.SightPos = m_camera.transform;
+            // The character watches the camera, so its gaze follows the view.
+            m_chara.LookAtPos = m_camera.transform;
+            m_chara.SightPos = m_camera.transform;
+        }
     }
 
     //========================================================================
@@ -487,7 +489,7 @@ public class MenuRoyalRoomChara : MonoBehaviour
         bool is_enable = false;
         foreach(string mot in ENABLE_LOOK_AT_MOT)
         {
-            is_enable = m_chara.animation.IsPlaying(mot);
+            is_enable = m_chara.animation != null && m_chara.animation.IsPlaying(mot);
             if(is_enable == true)
             {
                 break;
