@@ -243,9 +243,13 @@ public class MenuRoyalRoomLoop : MainMenuLoopBase
 
 	protected static System.Collections.IEnumerator ActionTalk(uint _talk_id, System.Action _dlg = null, System.Action<MenuTalk> _on_crete = null, MenuTalk.Type _talk_type = MenuTalk.Type.Front3D, MenuTalk.BackGroundType _bg_type = MenuTalk.BackGroundType.Default)
 	{
-		// Talks without index info end immediately. No window is created and _dlg is not called.
+		// Talks without index info end immediately. No window is created, but _dlg still runs.
 		if (GameDataManager.PrincessTalkText.SearchIndexInfo(_talk_id) == null)
 		{
+			if (_dlg != null)
+			{
+				_dlg();
+			}
 			yield break;
 		}
 		MenuRoyalRoomChara chara = main.MainChara.GetComponent<MenuRoyalRoomChara>();
