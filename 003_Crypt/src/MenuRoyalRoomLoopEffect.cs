@@ -30,7 +30,7 @@ public class MenuRoyalRoomLoopEffect : MenuRoyalRoomLoop
     this.m_chara.IsCameraFourceUpdate = true;
     if (enableBgmFadeOut)
       SoundManager.PauseBGM(true, 0.5f);
-    // UserParam is dereferenced here without a null check, unlike the checks above. Both effects
+    // Revival mode comes only with a UserParam (EffectMode is Divide without one). Both effects
     // must be loaded before EffectRevival creates them.
     if (MenuRoyalRoomLoop.main.EffectMode == MenuRoyalRoomLoopEffect.Mode.Revival && !MenuRoyalRoomLoop.main.UserParam.is_skip_revive_eff)
     {
@@ -165,6 +165,8 @@ public class MenuRoyalRoomLoopEffect : MenuRoyalRoomLoop
     MenuFade.PlayFadeOut();
     while (MenuFade.IsPlaying())
       yield return (object) null;
+    if ((UnityEngine.Object) dummyCamera != (UnityEngine.Object) null)
+      UnityEngine.Object.Destroy((UnityEngine.Object) dummyCamera.gameObject);
     // EndMenu runs before End here, while in EffectDivide End runs first.
     MenuMainStatus.EnableMenu();
     MenuRoyalRoomLoop.main.EndMenu();
