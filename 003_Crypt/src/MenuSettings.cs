@@ -635,8 +635,8 @@ public partial class MenuSettings : MainMenuBase
 
 	/// <summary>
 	/// UI stays disabled through the prompt. On Yes it stays disabled and the tab handler
-	/// re-enables it; on No it is re-enabled here. If window creation fails, the routine exits with
-	/// UI still disabled.
+	/// re-enables it; on No it is re-enabled here. If window creation fails, UI is re-enabled
+	/// before the routine exits.
 	/// </summary>
 	private IEnumerator __OnConnectButtonClick( string _connect_sns_name, string _callback_func_name, GameObject _obj, bool _is_connected = false )
 	{
@@ -652,11 +652,13 @@ public partial class MenuSettings : MainMenuBase
 			GameObject obj = MenuResourceManager.CreateGameObject(YN_WIN_NAME);
 			if( !obj )
 			{
+				GameManager.EnableUIControl();
 				yield break;
 			}
 			m_yn_win = obj.GetComponent<MenuYesNoWindow>();
 			if( !m_yn_win )
 			{
+				GameManager.EnableUIControl();
 				yield break;
 			}
 			obj.transform.parent = transform;
