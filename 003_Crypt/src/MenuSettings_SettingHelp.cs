@@ -119,12 +119,17 @@ public partial class MenuSettings
 			m_main.m_text_view_conveyer.ForceUpdate();
 
 			m_main.SetItemList();
+			MenuSettings_Item[]	_old_item_list	= this.m_item_list;
 			this.m_item_list	= null;
 			if( m_main.m_item_data_list == null )
 			{
 				return;
 			}
 			this.m_item_list	= new MenuSettings_Item[m_main.m_item_data_list.Length];
+			if( _old_item_list != null )
+			{
+				System.Array.Copy( _old_item_list, this.m_item_list, Mathf.Min( _old_item_list.Length, this.m_item_list.Length ) );
+			}
 		}
 		/// <summary>
 		/// Only index 0 is built. The conveyor row height comes from the label's scaled height plus
