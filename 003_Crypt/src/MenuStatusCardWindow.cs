@@ -65,6 +65,9 @@ public class MenuStatusCardWindow : MonoBehaviour {
 		// be pressed before the text starts.
 		GameManager.DisableUIControl ();
 		gameObject.SetActive(true);
+		m_is_skip = false;
+		m_is_message_end = false;
+		m_is_next_end = false;
 
 		// フェードインのアニメーション.
 		if ( IsUseFadeIn ) {
