@@ -1308,6 +1308,7 @@ public class MenuTalk : MenuManagerBase
 			if (talk_info.talk_pos == TalkPosition.Telop)
 			{
 				yield return m_coroutiner.StartChildImmediate(FlowTelop(talk_info));
+				talkTxtIdx++;
 			}
 			else
 			{
@@ -1979,7 +1980,7 @@ public class MenuTalk : MenuManagerBase
 		}
 		else
 		{
-			_talk_npc.transform.parent = m_objects.objTalkWindowNull3D.transform.parent;
+			_talk_npc.transform.parent = m_objects.objTalkWindowNull3D.transform;
 		}
 
 		_talk_npc.transform.localScale = Vector3.one;
@@ -2505,11 +2506,11 @@ public class MenuTalk : MenuManagerBase
 	
 	private IEnumerator __Quest_LoadTalkText(uint _quest_id, uint _talk_id)
 	{
-		// Switching quests records the previous quest's phase first. It uses the new talk id, not
-		// the old one.
+		// Switching quests records the previous quest's phase first. It uses that quest's own
+		// talk id.
 		if (m_cur_quest != null && m_cur_quest.id != 0)
 		{
-			Quest_UpdatePhase(m_cur_quest.id, _talk_id);
+			Quest_UpdatePhase(m_cur_quest.id, m_talk_id);
 		}
 		
 		m_state = State.Empty;
