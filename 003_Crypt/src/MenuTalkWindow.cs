@@ -67,7 +67,7 @@ public class MenuTalkWindow : MonoBehaviour {
 			// リサイズはマージクラスで行う.
 			_tex_merge_sys.CreateRequestNGUIObject( _ctx, m_FaceIcon.gameObject, null );
 		} else {
-			IconManager.CreateRequestNGUIObject( _ctx, gameObject, false );
+			IconManager.CreateRequestNGUIObject( _ctx, m_FaceIcon.gameObject, false );
 		}
 	}
 	// テクスチャ作成リクエストクラスから
@@ -267,8 +267,8 @@ public class MenuTalkWindow : MonoBehaviour {
 		// An empty or null name hides the label, the plate and the shadow together.
 		if ( string.IsNullOrEmpty( _name )) {
 			m_NameLabel.gameObject.SetActive( false );
-			m_NamePlate.gameObject.SetActive( false );
-			m_NamePlateShadow.gameObject.SetActive( false );
+			if ( m_NamePlate ) m_NamePlate.gameObject.SetActive( false );
+			if ( m_NamePlateShadow ) m_NamePlateShadow.gameObject.SetActive( false );
 			return;
 		}
 		m_NameLabel.text = _name;
