@@ -570,5 +570,6 @@ public class MenuThrowContents : MonoBehaviour
 		// Requires DraggingTarget to be set. Call it after moving the target so releases return it
 		// to the new spot.
 		m_from_pos = m_DraggingTarget.localPosition;
+		m_target_pos = m_from_pos;
 	}
 }
