@@ -210,8 +210,8 @@ public class MenuTouchWaitWindow : MonoBehaviour {
 		{
 			//	強制終了
 			if( m_force_close ){
-				// m_force_close is never cleared here, so a later Show on the same object ends its
-				// wait at once unless the flag is reset elsewhere.
+				// m_force_close is cleared here, so a later Show on the same object waits again.
+				m_force_close = false;
 				if( IsUseNextIconCol )
 				{
 					m_next_icon.ForceEnd();
