@@ -304,6 +304,11 @@ public class MenuTutorial : MonoBehaviour
 				now_phase = 2;
 			}
 
+			if (now_phase == 2 && FindObjectOfType(typeof(MenuQuestList)) as MenuQuestList != null)
+			{
+				break;
+			}
+
 			// The arrow is redrawn only when the phase changes, not every frame.
 			if (now_phase != pre_phase)
 			{
@@ -821,6 +826,7 @@ public class MenuTutorial : MonoBehaviour
 		// mid-way.
 		sm_this.m_coroutiner.StartImmediate(ShowTutorialText_Coroutine(_type, _delay), () => {
 			GameManager.EnableUIControl();
+			sm_this.m_is_show_tutorial_fast = false;
 			if( m_added_layer )
 			{
 				MenuLayerManager.DecLayer();
