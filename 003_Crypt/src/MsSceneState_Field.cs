@@ -258,6 +258,7 @@ public class MsSceneState_Field : MsSceneState_GameScene
 				// プレイヤー初期位置指定
 				if( ObjID > 0 ) {
 					scr.SetPlayerPos( ObjID );
+					ObjID = 0;
 				}
 				else
 				{
