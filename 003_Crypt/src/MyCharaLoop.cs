@@ -78,7 +78,10 @@ public class MyCharaLoop : MainMenuLoopBase
                 () =>
                 {
                     // Undoes the off-screen (200, 200) placement made in RunSubMenu.
-                    m_menu_instance.transform.localPosition = Vector3.zero;
+                    if (m_menu_instance != null)
+                    {
+                        m_menu_instance.transform.localPosition = Vector3.zero;
+                    }
                     // Turning animation off only lasts for one entry; the next entry animates
                     // again.
                     IsAnimeInOff = false;
@@ -336,6 +339,10 @@ public class MyCharaLoop : MainMenuLoopBase
     {
         // The main object gets Begin and End for each transition, and End is sent on the
         // no-animation path as well.
+        if (m_menu_instance == null || m_main_object == null)
+        {
+            yield break;
+        }
         m_main_object.SendMessage("OnMyCharaLoopChange", MenuMyChara.ChangeType.MenuInBegin, SendMessageOptions.DontRequireReceiver);
         if (IsAnimeInOff)
         {
