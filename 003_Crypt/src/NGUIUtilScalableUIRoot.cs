@@ -94,7 +94,12 @@ public class NGUIUtilScalableUIRoot : MonoBehaviour {
 				// Side anchors are pulled in to the edges of a centred manualWidth-wide band.
 				// Centre, top and bottom anchors keep their offsets.
 				float pixelAdjustment = uiRoot_.GetPixelSizeAdjustment (Screen.height);
-				ui.relativeOffset = new Vector2(0.5f - ((manualWidth * 0.5f) / (pixelAdjustment * Screen.width)), 0.0f);
+				float offsetX = 0.5f - ((manualWidth * 0.5f) / (pixelAdjustment * Screen.width));
+				if(ui.side == UIAnchor.Side.Right ||
+				   ui.side == UIAnchor.Side.TopRight ||
+				   ui.side == UIAnchor.Side.BottomRight)
+					offsetX = -offsetX;
+				ui.relativeOffset = new Vector2(offsetX, 0.0f);
 				int RelativeIntOffsetX = (int)ui.relativeOffset.x;
 				float FloatWork = Mathf.Abs (ui.relativeOffset.x - RelativeIntOffsetX);
 				// Snaps offsets within 0.001 of an integer to that integer.
@@ -143,9 +148,9 @@ public class NGUIUtilScalableUIRoot : MonoBehaviour {
 		
 		
 		float pixelAdjustment = uiRoot_.GetPixelSizeAdjustment (Screen.height);
-		float screenX = _screenX - ((uiAnchor[anchorIndex] != null)?(Screen.width * uiAnchor[anchorIndex].relativeOffset.x):0.0f);
+		float screenX = _screenX - ((uiAnchor.Length > 0 && uiAnchor[anchorIndex] != null)?(Screen.width * uiAnchor[anchorIndex].relativeOffset.x):0.0f);
 		// Subtracting the full screen height moves the Y origin to the top edge.
-		float screenY = _screenY - (int)Screen.height - ((uiAnchor[anchorIndex] != null)?(Screen.height * uiAnchor[anchorIndex].relativeOffset.y):0.0f);
+		float screenY = _screenY - (int)Screen.height - ((uiAnchor.Length > 0 && uiAnchor[anchorIndex] != null)?(Screen.height * uiAnchor[anchorIndex].relativeOffset.y):0.0f);
 		return new Vector2(screenX, screenY) * pixelAdjustment;
 	}
 	
