@@ -381,6 +381,7 @@ public class NetTask : MonoBehaviour {
 			ActionResult result = null;
 
 			bool is_asset_update = false;
+			bool is_login_error = false;
 
 			// アセットマネージメントを超えてデータ通信を行う時はこっちが優先的にみる
 			if( m_task_list[ i ].task_id_data > 0 ) {
@@ -389,8 +390,11 @@ public class NetTask : MonoBehaviour {
 					if( result == null ) {
 						if( m_task_list[ i ].task_data.LoginHttpCode != libgss.libGSSCode.HTTP_OK ) {
 							responseCode = m_task_list[ i ].task_data.LoginHttpCode;
+							is_login_error = true;
 						}else{
 							SetErrorMessage( ErrMsg.FetalFailure );
+							m_task_list[i].is_error_end = true;
+							m_mess_state = MessState.ReqMessage;
 							continue ;
 						}
 					}else{
@@ -407,8 +411,11 @@ public class NetTask : MonoBehaviour {
 				if( result == null ) {
 					if( m_task_list[ i ].task.LoginHttpCode != libgss.libGSSCode.HTTP_OK ) {
 						responseCode = m_task_list[ i ].task.LoginHttpCode;
+						is_login_error = true;
 					}else{
 						SetErrorMessage( ErrMsg.FetalFailure );
+						m_task_list[i].is_error_end = true;
+						m_mess_state = MessState.ReqMessage;
 						continue ;
 					}
 				}else if( result.success ) {
@@ -494,15 +501,15 @@ public class NetTask : MonoBehaviour {
 					responseCode = result.responseCode;
 				}
 			}
-			// Reached either by a failed result or by a pending master data update; result can be
-			// null only when LoginHttpCode was not HTTP_OK, and then no message is set here.
-			if( ( result != null && !result.success ) || is_asset_update ) {
+			// Reached by a failed result, a failed login or a pending master data update; result
+			// can be null only when LoginHttpCode was not HTTP_OK.
+			if( ( result != null && !result.success ) || is_asset_update || is_login_error ) {
 
 				if( is_asset_update )
 				{
 					SetErrorMessage( ErrMsg.NewDataArriveal );
 				}
-				else if( result.hasNewClient )
+				else if( result != null && result.hasNewClient )
 				{
 					SetErrorMessage( ErrMsg.NewVersionArrival );
 					m_store_url = result.newClientUrl;
