@@ -130,6 +130,9 @@ public class NoticeCheck : MonoBehaviour
 			}
 
 			m_checking = true;
+			if (m_req_cnt == 0) {
+				EndNetwork();
+			}
 
 			// The mask applies to one run only; later runs check everything unless set again.
 			m_check_mask = CHECK_MASK.NONE;
