@@ -12,8 +12,8 @@ public class ParticleUpdateForLate : MonoBehaviour {
 		ParticleSystem ps = GetComponent<ParticleSystem>();
 		if (ps != null && ps.isPlaying && ps.simulationSpace == ParticleSystemSimulationSpace.World)
 		{
-			// At most 256 particles are read; any past that are not tracked.
-			ParticleSystem.Particle[] particles = new ParticleSystem.Particle[256];
+			// All live particles are read and tracked.
+			ParticleSystem.Particle[] particles = new ParticleSystem.Particle[ps.particleCount];
 			int numParticlesAlive = ps.GetParticles(particles);
 			for(int i = 0; i < numParticlesAlive; ++i)
 			{
@@ -31,7 +31,7 @@ public class ParticleUpdateForLate : MonoBehaviour {
 			BattleChara bttl_ccmn = GetParentBattleChara();
 			if (bttl_ccmn != null)
 			{
-				ParticleSystem.Particle[] particles = new ParticleSystem.Particle[256];
+				ParticleSystem.Particle[] particles = new ParticleSystem.Particle[ps.particleCount];
 				int numParticlesAlive = ps.GetParticles(particles);
 				for(int i = 0; i < numParticlesAlive; ++i)
 				{
@@ -43,8 +43,8 @@ public class ParticleUpdateForLate : MonoBehaviour {
 						particles[i].position += bttl_ccmn.GetLateUpdatePosElapse();
 					}
 				}
-				// Capped at 256, so SetParticles on more than that writes back only the particles
-				// that were read.
+				// The array is sized to the live count, so SetParticles writes back every particle
+				// that was read.
 				ps.SetParticles(particles, numParticlesAlive);
 			}
 		}
