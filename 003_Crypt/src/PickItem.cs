@@ -38,6 +38,7 @@ public class PickItem : MonoBehaviour {
 	private UISprite	m_icon_sprite	= null;
 
 	private GameObject	m_fly_object	= null;
+	private string		m_faild_text_id	= null;
 
 	private Vector2[] m_CurvePos = null;
 
@@ -118,6 +119,7 @@ public class PickItem : MonoBehaviour {
 			m_texture.gameObject.transform.localScale = _s_size;
 		} else {
 			gameObject.SetActive(false);
+			yield break;
 		}
 
 		m_CurvePos = CreateCurvePoint(_s_pos, m_PosN, new Vector2(0,200), new Vector2(0, -200), m_nLimitFrame);
@@ -211,15 +213,19 @@ public class PickItem : MonoBehaviour {
 			telop = m_success_telop;
 		} else {
 			telop = m_faild_telop;
-			if(_point_break) {
-				telop.gameObject.SetActive(true);
-				var menu = telop.GetComponent<MenuTextSetup>();
-				// A point break on failure swaps the failure caption's text id.
-				menu.TextId = "pick_point_break";
+			var faild_menu = telop.GetComponent<MenuTextSetup>();
+			if(m_faild_text_id == null) {
+				m_faild_text_id = faild_menu.TextId;
+				// Kept after its first fill, so the caption can be filled again below.
+				faild_menu.IsAutoDelete = false;
 			}
+			// A point break on failure swaps the failure caption's text id.
+			faild_menu.TextId = _point_break ? "pick_point_break" : m_faild_text_id;
+			faild_menu.UpdateText();
 		}
 
 		telop.gameObject.SetActive(true);
+		telop.alpha = 1.0f;
 
 		var posAnime = telop.GetComponent<TweenPosition>();
 		posAnime.from = m_pos_anime.from;
