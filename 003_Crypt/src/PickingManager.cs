@@ -1387,6 +1387,7 @@ public class PickingManager : MonoBehaviour {
 		AssetLoader.LoadRequest(filePath , (int _load_hdl , bool _is_error)=>{
 			if(_is_error == true){
 				AssetLoader.Delete(_load_hdl);
+				load_num--;
 				return;
 			}
 			m_now_res_pick_obj = AssetLoader.GetAsset<GameObject>(_load_hdl);
@@ -1404,6 +1405,7 @@ public class PickingManager : MonoBehaviour {
 			AssetLoader.LoadRequest(filePath , (int _load_hdl , bool _is_error)=>{
 				if(_is_error == true){
 					AssetLoader.Delete(_load_hdl);
+					load_num--;
 					return;
 				}
 				m_tree_animation = AssetLoader.GetAsset<GameObject>(_load_hdl);
@@ -1421,6 +1423,7 @@ public class PickingManager : MonoBehaviour {
 		AssetLoader.LoadRequest(basePath + tool_path[(int)_pick_type] , (int _load_hdl , bool _is_error)=>{
 			if(_is_error == true){
 				AssetLoader.Delete(_load_hdl);
+				load_num--;
 				return;
 			}
 			m_now_res_pick_tool_obj = AssetLoader.GetAsset<GameObject>(_load_hdl);
