@@ -322,6 +322,18 @@ public class PickingMenu : MonoBehaviour
 		// Both opens do nothing useful until the item table exists, and OpenBottomMenu
 		// dereferences the table whenever the bottom menu is set, so the table must be ready
 		// first.
+		StartCoroutine(OpenMenuWhenReady());
+	}
+
+	/// <summary>
+	/// アイテムテーブルの生成を待ってからメニューを開く.
+	/// </summary>
+	/// <returns>コルーチン.</returns>
+	private IEnumerator OpenMenuWhenReady()
+	{
+		while (m_item_table_window_object == null) {
+			yield return null;
+		}
 		OpenTopMenu();
 		OpenBottomMenu();
 	}
