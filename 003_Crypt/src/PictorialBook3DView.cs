@@ -116,7 +116,7 @@ public class PictorialBook3DView
 		}
 		// The offset is negated before it is stored in m_chara_offset, so a positive
 		// CenterOffset.z moves the centre toward -Z.
-		_param.CenterOffset = -_param.CenterOffset;	// オフセットは回転しないので正の値は-Zだと思ってください
+		Vector3 center_offset = -_param.CenterOffset;	// オフセットは回転しないので正の値は-Zだと思ってください
 		// This restores the rotation that CharaRotation kept in m_chara_euler_angles while no
 		// model was loaded.
 		m_hold_chara.transform.localEulerAngles = m_chara_euler_angles;
@@ -141,7 +141,7 @@ public class PictorialBook3DView
 			// The orbit centre sits at half the scaled height. For example, height 2 at scale 1.5
 			// gives a centre at y = 1.5.
 			m_chara_center = new Vector3( 0.0f, chara.charaHeight * m_chara_scale * 0.5f, 0.0f );
-			m_chara_offset = _param.CenterOffset;
+			m_chara_offset = center_offset;
 
 			// 大型(にしたい場合は手動で数値を変更してください).
 			float min_height = chara.charaHeight * m_chara_scale * 0.2f;
@@ -291,7 +291,7 @@ public class PictorialBook3DView
 	{
 		float height = Mathf.Clamp( _next.y, m_min_height, m_max_height );
 		m_next.RefPosition = new Vector3( _next.x, height, _next.z );
-		m_delta.RefPosition = m_next.RefPosition - RefPosition;
+		m_delta.RefPosition = RefPosition - m_next.RefPosition;
 	}
 
 	public void MoveRefPosition( int _vector_index, float _next )
@@ -335,7 +335,7 @@ public class PictorialBook3DView
 	public void UpdateCameraMoving( float _influence = 1.0f )
 	{
 		// 移動
-		float moving_rate = Mathf.Clamp( Time.deltaTime * 30.0f * _influence, 0.01f, 0.99f );
+		float moving_rate = 1.0f - Mathf.Clamp( Time.deltaTime * 30.0f * _influence, 0.01f, 0.99f );
 		m_delta.Zoom		*= moving_rate;
 		m_delta.RefPosition	*= moving_rate;
 		m_delta.CharaRotation *= moving_rate;
