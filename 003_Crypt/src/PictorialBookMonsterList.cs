@@ -257,7 +257,7 @@ public class PictorialBookMonsterList : MonoBehaviour
 				// The row object is named after its conveyor index in AddActionConveyor. A view
 				// button outside that two-level layout, or a name that does not parse, yields
 				// index 0.
-				int.TryParse( list_obj.name, out index );
+				int.TryParse( index_obj.name, out index );
 			}
 		}
 		return index;
