@@ -294,6 +294,12 @@ public class Prize : MonoBehaviour {
 			yield return null;
 		}
 
+		if (m_prize == null)
+		{
+			m_end_flag          = true;
+			yield break;
+		}
+
 		// With a trap, waits for any BGM fade to finish before starting the event BGM, so the fade
 		// does not act on the new track.
 		if (m_trap_flag)
@@ -327,6 +333,12 @@ public class Prize : MonoBehaviour {
 		while (wait)
 		{
 			yield return null;
+		}
+
+		if (m_prize == null)
+		{
+			m_end_flag = true;
+			yield break;
 		}
 
 		if (m_trap_flag)
@@ -372,6 +384,11 @@ public class Prize : MonoBehaviour {
 		// それでも読み込まれていない場合は抜ける
 		if (m_loadPrize1 == null)
 		{
+			m_prize             = null;
+			if (_OnFinish != null)
+			{
+				_OnFinish();
+			}
 			yield break;
 		}
 
@@ -435,7 +452,7 @@ public class Prize : MonoBehaviour {
 			m_trap_flag = true;
 		}
 
-		// Not called when loading fails, so callers waiting on this callback keep waiting.
+		// Also called when loading fails, with m_prize left null so callers can end the event.
 		if (_OnFinish != null)
 		{
 			_OnFinish();
