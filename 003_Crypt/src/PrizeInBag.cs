@@ -466,7 +466,7 @@ public class PrizeInBag : MonoBehaviour
 			{
 				yield return null;
 			}
-			this.m_Item = IconManager.CreateRequestNGUIObject(ctx, "StoreItem", this.m_Item.transform.parent.gameObject, new Vector3(_pos.x, _pos.y), true);
+			this.m_Item = IconManager.CreateRequestNGUIObject(ctx, "StoreItem", this.m_ItemNull.parent.gameObject, new Vector3(_pos.x, _pos.y), true);
 			this.m_Item.gameObject.layer = this.m_Item.gameObject.layer;
 		}
 		yield return base.StartCoroutine(this.PlayStoringItemSprite(_bag_parent, this.m_Item, false));
@@ -588,16 +588,11 @@ public class PrizeInBag : MonoBehaviour
 			Debug.Log("Prize Effect End");
 			base.StartCoroutine(effect.PlayEnd());
 		}
-		bool is_anim = true;
-		// Steps both sequences by hand each frame so money and item animate together; it ends only
-		// when both report finished. Nested StartCoroutine yields inside them are not waited on by
-		// this loop.
-		while (is_anim)
-		{
-			is_anim = itr_money.MoveNext();
-			is_anim |= itr_item.MoveNext();
-			yield return null;
-		}
+		// Runs both sequences as coroutines so money and item animate together, including their
+		// timed and nested waits; it ends only when both have finished.
+		Coroutine money_co = base.StartCoroutine(itr_money);
+		yield return base.StartCoroutine(itr_item);
+		yield return money_co;
 		yield break;
 	}
 
