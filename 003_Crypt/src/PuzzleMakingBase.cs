@@ -158,7 +158,7 @@ public class PuzzleMakingBase : MonoBehaviour {
 
     public void OnReset() {
         // Reset skips the idle check in Update by applying the change at once.
-        Reserve_Action(MAKING_STATE.IDLE);
+        m_rsv_state = MAKING_STATE.IDLE;
         Update_State();
     }
     #endregion
