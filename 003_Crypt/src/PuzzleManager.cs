@@ -914,7 +914,7 @@ public class PuzzleManager : MainMenuBase
                 }
             }
         }
-        else if(m_material_comp_msg_time == 0 && f_mtr_comp  && m_mtr_eff_num == 0) {
+        else if(m_material_comp_msg_time == 0 && f_mtr_ok  && m_mtr_eff_num == 0) {
             m_state_prev_mtr_cmp = m_state;
             m_state = PZL_STATE.MATERIAL_COMP;
             ControlMessage.Setup("make_pzl_material_comp", ControlMessage.DepthLevel.System, ControlMessage.ApperPos.MakePuzzle);
