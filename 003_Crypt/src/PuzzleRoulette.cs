@@ -17,7 +17,7 @@ public class PuzzleRoulette : MonoBehaviour
     /// Server percentages use a 10000 scale; integer division drops anything under a full unit, so
     /// 2599 becomes 25.
     /// </summary>
-    private readonly int RATE = 10000;
+    private readonly int RATE = 100;
 
     private int m_fairy_button_idx = 0;
     private SendSuccessFunc m_send_success_func = null;
