@@ -1626,11 +1626,12 @@ public class QuestCard : MonoBehaviour
 			}
 
 			// Only the first and last visible requests switch to silhouette icons. The is_first
-			// flag is never cleared, so every visible request passes the check.
+			// flag is cleared after the first visible request.
 			if (is_first || (i == req_num - 1) || !m_QuestInfo.Requests[i + 1].gameObject.activeSelf)
 			{
 				ccr.ChangeSilhoetteIcon();
 			}
+			is_first = false;
 		}
 	}
 
