@@ -105,11 +105,15 @@ public class QuestCardReward : MonoBehaviour
 						ma.PlayListIndex = 0;
 						ma.RefreshTween();
 						// The reward stops counting as secret only when the icon pop-in finishes;
-						// if no icon exists yet, taps keep showing the hint.
+						// if no icon exists yet, the flag clears at once so Update shows the icon when it loads.
 						ma.OnCompeteFunc = (System.Action)(()=>{
 							m_is_secret = false;
 						});
 					}
+				}
+				else
+				{
+					m_is_secret = false;
 				}
 			} );
 			ta1.Reset();
