@@ -285,7 +285,7 @@ public class QuestIcon : MonoBehaviour
 			itr_fade01 = Common.Enumerator.Fade((object x, float y) => { m_alpha_ofs_story = y; }, null, 0.0f, 1.0f, 0.5f);
 			// The fade-out of the regular balloon started at the end of the previous pass runs
 			// alongside this story fade-in.
-			while (itr_fade01.MoveNext() || (itr_fade02 != null && itr_fade02.MoveNext()))
+			while (itr_fade01.MoveNext() | (itr_fade02 != null && itr_fade02.MoveNext()))
 			{
 				yield return null;
 			}
