@@ -128,7 +128,7 @@ public class QuestUtil
 		//-------- 受諾条件チェック
 		if (_quest.accept_cond != null) foreach (GDSQuestConfig.AcceptCond ac in _quest.accept_cond) {
 			int out_lv_diff = 0;
-			if (!CheckAcceptCond(ac, out out_lv_diff)) return false;
+			if (!CheckAcceptCond(ac, out out_lv_diff) && out_lv_diff < CAN_OPEN_LV_DIFF) return false;
 		}
 
 		return true;
@@ -437,9 +437,8 @@ public class QuestUtil
 				if (GDSItemConfig.GetCategory(pps.item_id) != GDSItemConfig.CATEGORY.IMPORTANT) continue;
 				if (GDSItemConfig.GetType(pps.item_id) != GDSItemConfig.TYPE.STORY_ITEM) continue;
 				
-				// Add throws on a duplicate item ID, so two matching purposes with the same item
-				// would fail here.
-				q_items.Add(pps.item_id, pps.param_val);
+				// Two matching purposes with the same item add their counts together.
+				q_items[pps.item_id] = (q_items.ContainsKey(pps.item_id) ? q_items[pps.item_id] : 0) + pps.param_val;
 				Debug.Log("item_id : " + pps.item_id + " / item_cnt : " + pps.param_val);
 			}
 		}
@@ -1022,10 +1021,12 @@ public class QuestUtil
 			req_que_list.Add(q);
 		}
 		
-		// If every quest was filtered out, this returns success without removing the reserved
-		// requests and without enabling flush.
+		// If every quest was filtered out, this removes the reserved requests, enables flush and
+		// returns success.
 		if (req_que_list.Count <= 0) {
+			PlayDataManager.QuestStatus.RemoveRequest(req_type);
 			_on_response(true);
+			SaveData.EnableFlush();
 			yield break;
 		}
 
