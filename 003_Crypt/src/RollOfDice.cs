@@ -182,15 +182,14 @@ public class RollOfDice : MonoBehaviour
 
         m_is_threw = false;
 
-        // Returns early when there is no TweenScale, which skips disabling gravity and resetting
-        // the sprite.
+        // When there is no TweenScale, only the tween reset is skipped; gravity and the sprite
+        // are still reset.
         if (m_model_parent) {
             var ts = m_model_parent.GetComponent<TweenScale>();
-            if (ts == null) {
-                return;
+            if (ts != null) {
+                ts.enabled = true;
+                ts.Reset();
             }
-            ts.enabled = true;
-            ts.Reset();
         }
 
         rigidbody.useGravity = false;
@@ -640,7 +639,7 @@ public class RollOfDice : MonoBehaviour
         // m_sec_stop, which IsStop uses. A die that is fully still with no readable face
         // (m_now_spot == 0, such as one leaning on an edge) counts toward m_sec_unfix_stop, which
         // eventually triggers a random nudge. Any other motion resets both timers.
-        if ((rigidbody.velocity.sqrMagnitude < LookOnFixVelocity) && (rigidbody.angularVelocity.sqrMagnitude < LookOnFixVelocity)) {
+        if ((rigidbody.velocity.sqrMagnitude < LookOnFixVelocity) && (rigidbody.angularVelocity.sqrMagnitude < LookOnFixVelocity) && (m_now_spot != 0)) {
             if (m_now_spot != 0) {
                 m_sec_stop += Time.deltaTime;
                 m_sec_unfix_stop = 0f;
