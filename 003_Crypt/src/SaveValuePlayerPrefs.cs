@@ -29,7 +29,7 @@ public class SaveValuePlayerPrefs : ISaveValue
     /// <param name="_base_tag"></param>
     public void PushBaseTag(string _base_tag)
     {
-        m_base_tag_stack.Push(_base_tag);
+        m_base_tag_stack.Push(m_base_tag);
         // The tag replaces the previous one rather than appending to it, so nested pushes do not
         // combine.
         m_base_tag = _base_tag;
