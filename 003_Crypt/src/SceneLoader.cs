@@ -323,6 +323,11 @@ public class SceneLoader : MonoBehaviour
 					load_object = Resources.Load(sr.prefab_name);
 					Debug.Log( "Load from resource. " + sr.prefab_name );
 				}
+				if(prm.is_delay_delete){
+					// 削除処理
+					DeleteOrSleepCurrentScene(prm, is_current_sleep);
+					AssetLoader.UnloadUnUsedAssets(1f);
+				}
 				now = (GameObject)GameObject.Instantiate( load_object );
 				load_object = null;
 				
