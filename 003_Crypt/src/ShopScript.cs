@@ -432,6 +432,13 @@ public class ShopScript : MonoBehaviour
 			// here.
 			MenuResourceManager.RemoveResource( PRIZE_IN_BAG_PREFAB );
 			
+			MenuBoost.PopPreset();
+			
+			if ( _root != null )
+			{
+				_root.SetActive( true );
+			}
+			
 			yield break;
 		}
 
