@@ -291,15 +291,14 @@ public class SimpleQuestList : MonoBehaviour
 			}
 			else
 			{
-				// Takes a slot before checking the count, so an index equal to CARD_NUM would be
-				// read before the range check is reached.
-				target = m_item_array[pos_ofs];
-				++pos_ofs;
-				if (pos_ofs > CARD_NUM)
+				// Checks the count before taking a slot.
+				if (pos_ofs >= CARD_NUM)
 				{
 					Debug.LogError("!!!Too many ID");
 					return;
 				}
+				target = m_item_array[pos_ofs];
+				++pos_ofs;
 			}
 			
 			// A second story quest goes into the same story card, where SetQuest may store it as
