@@ -555,7 +555,12 @@ public class SoundManager : MonoBehaviour
 		{
 			if( m_BeInterruptedBGM != null )
 			{
-				m_BeInterruptedBGM.Pause( false, m_InterruptResumeFadeIn );
+				if( m_SoundDataList.Contains( m_BeInterruptedBGM as SoundDataForManager ) )
+				{
+					m_BeInterruptedBGM.Pause( false, m_InterruptResumeFadeIn );
+					m_BGM = m_BeInterruptedBGM;
+				}
+				m_BeInterruptedBGM = null;
 			}
 			if( m_ReserveBGM_Name != null )
 			{
