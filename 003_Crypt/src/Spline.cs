@@ -9,19 +9,19 @@ public class Spline {
 	 * <summary>Vector3形の点配列から、補完して間を埋めたPointリストを作成する</summary>
 	 */
 	public static Vector3[] Interpolate( Vector3[] _points, int _div_num ) {
-		if( _points == null || _div_num <= 0 ) {
+		if( _points == null || _points.Length < 2 || _div_num <= 0 ) {
 			return _points;
 		}
 
-		// Example: 4 points with _div_num 3 give (4-1)*3+1 = 10 samples. A single point gives 1
-		// sample, and an empty array gives 0*_div_num+1 = 1, which then indexes an empty array.
+		// Example: 4 points with _div_num 3 give (4-1)*3+1 = 10 samples. Arrays with fewer than
+		// 2 points are returned as they are above.
 		int calc_num = (_points.Length - 1) * _div_num + 1;
 		Vector3[] ans = new Vector3[calc_num];
 		int idx_max = _points.Length-1;
 		// Samples are spread evenly over the whole path in rat 0..1, so the last sample (i ==
 		// i_max) lands exactly on the last point.
 		for( int i=0, i_max=calc_num-1; i<=i_max; i++ ) {
-			// With one input point i_max is 0, so 0/0 gives NaN here.
+			// At least two input points, so i_max is never 0 here.
 			float rat = (float)i/(float)i_max;
 			ans[i] = CalcInterpolatedPoint( _points, rat, idx_max );
 		}
@@ -72,9 +72,9 @@ public class Spline {
 	 * <summary>Vector2形の点配列から、補完して間を埋めたPointリストを作成する</summary>
 	 */
 	public static Vector2[] Interpolate( Vector2[] _points, int _div_num ) {
-		// Same as the Vector3 overload; null or non-positive _div_num returns the input array
-		// itself, not a copy.
-		if( _points == null || _div_num <= 0 ) {
+		// Same as the Vector3 overload; null, fewer than 2 points or non-positive _div_num returns
+		// the input array itself, not a copy.
+		if( _points == null || _points.Length < 2 || _div_num <= 0 ) {
 			return _points;
 		}
 
