@@ -375,6 +375,9 @@ using UnityEngine;
                 mesh.normals = newNormals;
                 mesh.tangents = newTangents;
                 mesh.uv = newUv0;
+                mesh.uv1 = newUv1;
+                mesh.uv2 = newUv2;
+                mesh.colors = newColors;
                 mesh.triangles = newTris;
                 // Bind poses and weights are written back only for skinned meshes.
                 if (_is_skin == true)
@@ -387,25 +390,25 @@ using UnityEngine;
                 if (_is_skin == true)
                 {
                     // The stored bounds are centred on the mirror plane and their extent on that
-                    // axis is doubled, so culling covers both halves.
+                    // axis is widened to reach both halves, so culling covers both halves.
                     SkinnedMeshRenderer skin = (_obj as SkinnedMeshRenderer);
                     Bounds clone_bounds = skin.localBounds;
                     Vector3 center = clone_bounds.center;
                     Vector3 size = clone_bounds.size;
                     if (symx == true)
                     {
+                        size[0] = size[0] + 2 * Mathf.Abs(center[0]);
                         center[0] = 0.0f;
-                        size[0] *= 2;
                     }
                     else if (symy == true)
                     {
+                        size[1] = size[1] + 2 * Mathf.Abs(center[1]);
                         center[1] = 0.0f;
-                        size[1] *= 2;
                     }
                     else if (symz == true)
                     {
+                        size[2] = size[2] + 2 * Mathf.Abs(center[2]);
                         center[2] = 0.0f;
-                        size[2] *= 2;
                     }
                     clone_bounds.center = center;
                     clone_bounds.size = size;
