@@ -106,6 +106,7 @@ public class TextureMergeSystem : MonoBehaviour
     private sealed class NGUICreateRequest
     {
         public TexMergeCtx              ctx                   = null;
+        public uint                     crc                   = 0;
         public UISprite                 sprite                = null;
         public GameObject               loading_obj           = null;
         public TexMergeLoadingCallback  loading_callback      = null;
@@ -451,6 +452,7 @@ public class TextureMergeSystem : MonoBehaviour
         NGUICreateRequest req = new NGUICreateRequest();
 
         req.ctx = _ctx;
+        req.crc = _ctx.crc;
         GameObject target_obj = _extern_out_obj;
         Vector3    pos        = _pos;
         if(null == target_obj)
@@ -579,6 +581,14 @@ public class TextureMergeSystem : MonoBehaviour
 									}
 								}
 							}
+							// Slots kept as Delete lost their pixels and cells, so they are freed.
+							for(int j=0 , jmax = m_merge_list.Count ; j<jmax ; j++)
+							{
+								if (Status.Delete == m_merge_list[j].status)
+								{
+									m_merge_list[j].Reset();
+								}
+							}
 						}
 
 						m_texture_one_width  = loadtex.width;
@@ -698,7 +708,13 @@ public class TextureMergeSystem : MonoBehaviour
 		for(int i = m_req_create_ngui.Count - 1; 0 <= i; i--)
 		{
 			NGUICreateRequest req = m_req_create_ngui[i];
-            if (Status.Usable == req.ctx.status)
+            if (req.crc != req.ctx.crc || Status.Empty == req.ctx.status)
+            {
+                // The slot was reset or reused for another image, so the request is dropped.
+                Object.Destroy(req.loading_obj);
+                m_req_create_ngui.RemoveAt(i);
+            }
+            else if (Status.Usable == req.ctx.status)
             {
                 __UpdateCreateRequest(i);
             }
