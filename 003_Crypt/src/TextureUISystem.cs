@@ -134,10 +134,15 @@ public class TextureUISystem : MonoBehaviour
 	//テクスチャを強制アンロード
 	public void UnloadRequestTextureAll()
 	{
+		List<uint> crc_list = new List<uint>();
 		for(int i=0; i<m_texture_list.Count; i++)
 		{
+			crc_list.Add(m_texture_list[i].crc);
+		}
+		for(int i=0; i<crc_list.Count; i++)
+		{
 			// The force flag drops the count straight to 0, whatever it was.
-			__UnloadRequestTexture(m_texture_list[i].crc, true);
+			__UnloadRequestTexture(crc_list[i], true);
 		}
 	}
 	
