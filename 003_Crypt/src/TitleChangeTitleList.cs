@@ -64,6 +64,7 @@ public class TitleChangeTitleList : MonoBehaviour {
 	private float				m_scroll_fore_height = 0;
 
 	private Coroutiner			m_coroutiner = new Coroutiner();
+	private bool				m_collider_shifted = false;
 
 
 //Member Function
@@ -212,14 +213,17 @@ public class TitleChangeTitleList : MonoBehaviour {
 			// Passing true rebuilds the conveyor from the start; otherwise the existing scroll
 			// position is kept.
 			m_conveyor.Reset( false , false );
+			// The reset conveyor lays its collider out afresh, so it is moved again below.
+			m_collider_shifted = false;
 		}
 		m_conveyor.ObjectNum = m_item_max;
 		m_conveyor.ForceUpdate();
 
 		BoxCollider collider = m_conveyor.GetComponent<BoxCollider>();
-		if( null != collider ){
-			// Each call moves the collider 40 units further left; two calls give an offset of -80.
+		if( null != collider && !m_collider_shifted ){
+			// The collider is moved 40 units left once per layout; later calls keep that offset.
 			collider.center -= new Vector3( 40 , 0 , 0 );
+			m_collider_shifted = true;
 		}
 	}
 
