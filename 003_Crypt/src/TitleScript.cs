@@ -959,10 +959,9 @@ public class TitleScript : MonoBehaviour
 				}
 			}
 
-			// UpdateMainChara's first MoveNext returns false only when the load callback has
-			// already fired. Otherwise this loop spins until a freshly created enumerator
-			// completes on its first step.
-			while(!UpdateMainChara().MoveNext())
+			// UpdateMainChara is stepped each frame until the load callback has fired.
+			IEnumerator chara_update = UpdateMainChara();
+			while(chara_update.MoveNext())
 			{
 				yield return null;
 			}
@@ -1414,7 +1413,8 @@ public class TitleScript : MonoBehaviour
 			case GAME_START_MODE.CONTINUE:
 				PlayDataManager.Load(PlayDataManager.SAVE_MODE.NORMAL);
 				//キャラクターデータの更新
-				while(!UpdateMainChara().MoveNext())
+				IEnumerator chara_update = UpdateMainChara();
+				while(chara_update.MoveNext())
 				{
 					yield return null;
 				}
@@ -1649,9 +1649,9 @@ public class TitleScript : MonoBehaviour
 							}
 							Net.GameDataStoredAction.ResponseParam_get_gamedata_by_field fres = Net.ActionApi.GameDataStored_get_gamedata_by_fieldResponse(NetTask.GetResult(dungeon_task_id));
 							// Escape is needed when the next floor is past the array or has
-							// progress 0. The Length check comes first so the index stays in
-							// range.
-							if(fres != null && (check_floor >= fres.dungeon_inf.ranks[0].rank_progress.route_info.floor_info.floor_progress.Length || fres.dungeon_inf.ranks[0].rank_progress.route_info.floor_info.floor_progress[check_floor, 0] == 0))
+							// progress 0. The bound check on the first dimension comes first so
+							// the index stays in range.
+							if(fres != null && (check_floor >= fres.dungeon_inf.ranks[0].rank_progress.route_info.floor_info.floor_progress.GetLength(0) || fres.dungeon_inf.ranks[0].rank_progress.route_info.floor_info.floor_progress[check_floor, 0] == 0))
 							{
 								// 今回進行中のフロアが初踏破であれば中断失敗を通知
 								enable_escape = true;
@@ -2762,7 +2762,8 @@ public class TitleScript : MonoBehaviour
 		yield return StartCoroutine(m_gn_login.TaltetiaAuth());
 
 		// 認証確認
-		while(!UpdateMainChara().MoveNext())
+		IEnumerator chara_update = UpdateMainChara();
+		while(chara_update.MoveNext())
 		{
 			yield return null;
 		}
