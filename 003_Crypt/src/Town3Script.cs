@@ -589,7 +589,7 @@ public class Town3Script : MenuManagerBase {
         {
             // Menuのシーンから抜けたらスプライトのアトラスを切っておく
             // ※AssetLoader.UnloadUnUsedAssetsNoLoadingが解放判定に使う
-            UISprite s = m_bg_obj.AddComponent<UISprite>();
+            UISprite s = m_bg_obj != null ? m_bg_obj.GetComponent<UISprite>() : null;
             if (s != null) {
                 s.atlas = null;
                 s.material = null;
@@ -1504,7 +1504,7 @@ public class Town3Script : MenuManagerBase {
 
 
             // btn_obj stays null when the spot index is out of range.
-            MenuCommonButton btn = btn_obj.GetComponent<MenuCommonButton>();
+            MenuCommonButton btn = btn_obj != null ? btn_obj.GetComponent<MenuCommonButton>() : null;
             if(btn != null) {
                 btn.Shadow.enabled = false;
             }
