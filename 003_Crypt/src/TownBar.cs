@@ -1097,7 +1097,7 @@ public class TownBar : MonoBehaviour
 		for(int i = 0; i < max; i++)
 		{
 			string id = m_receive_data.m_chara_list[i].m_status.PlayerID;
-			if(IsInParty(id)) { continue; }
+			if(IsInParty(id)) { m_Charas.Add(null); continue; }
 
 			// Four slots per page; page n is shifted right by n screen widths. Example: i = 6
 			// gives page 1, slot 2, x = 515 + ScreenSize.x.
