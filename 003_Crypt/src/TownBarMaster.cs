@@ -2629,6 +2629,11 @@ public class TownBarMaster : MonoBehaviour
 						break;
 					}
 
+					if (res_list[i] == null)
+					{
+						continue;
+					}
+
 					if (res_list[i].is_ok)
 					{
 						success_count++;
@@ -2935,7 +2940,7 @@ public class TownBarMaster : MonoBehaviour
 				// Any reply that is not ok is reported as DayLimit. No other failure reason is
 				// told apart here.
 				Net.BarStoredAction.ResponseParam_introduce res = Net.ActionApi.BarStored_introduceResponse(NetTask.GetResult(_task_id));
-				if (res.is_ok)
+				if (res != null && res.is_ok)
 				{
 					// 弟子紹介が成功した旨を女将データに保存する
 					m_receive.m_introduce_info.job = PlayDataManager.PlayerData.PlayerStatus.CurJobID;
