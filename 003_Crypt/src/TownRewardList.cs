@@ -329,7 +329,7 @@ public class TownRewardList : UnityEngine.MonoBehaviour
 		// メインメニューステイタスのデプスを下げる
 		MenuMainStatus.SetDepth(TOWN_REWARD_LIST_MAIN_STATUS_DEPTH);
 
-		// end_dlg runs here and again at the end of Play, so a caller using Play gets it twice.
+		// end_dlg runs here only when Show is used directly; Play holds it back and runs it once after closing.
 		if (_param.end_dlg != null)
 		{
 			_param.end_dlg();
@@ -456,7 +456,10 @@ public class TownRewardList : UnityEngine.MonoBehaviour
 			// removed.
 			if (com != null)
 			{
+				System.Action end_dlg = _param.end_dlg;
+				_param.end_dlg = null;
 				yield return com.StartCoroutine(com.Show(_param));
+				_param.end_dlg = end_dlg;
 
 				//----.ショップが使用できるまで待つ
 				while (com.CheckBusy() == true)
