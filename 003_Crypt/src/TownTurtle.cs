@@ -521,6 +521,10 @@ public class TownTurtle : MonoBehaviour
 			{
 				yield return null;
 			}
+			if(m_mode == MenuMode.Result)
+			{
+				bug_mask |= MenuStateCtrl.MenuMask.SubMenuBack;
+			}
 			MenuStateCtrl.ResetMenuStateHide(bug_mask);
 			if(bug != null)
 			{
