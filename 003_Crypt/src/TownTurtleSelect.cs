@@ -355,12 +355,18 @@ public class TownTurtleSelect : MonoBehaviour {
 				info.bet_money = m_BetWinInfo.BetNum;
 				
 				GameManager.DisableUIControl();
+				int money_left = 0;
 				// Runs when the send finishes. UI control was disabled before the send and is
 				// re-enabled here on success and on failure alike.
 				System.Action<bool> unit_dlg = delegate(bool _is_flg) {
 					GameManager.EnableUIControl();
 					
 					if( _is_flg == false ) {
+						// A server that answered has sent its gold back, which replaced the
+						// balance; only a balance still as the deduction left it is given back.
+						if( PlayDataManager.PlayerData.Money == money_left ) {
+							PlayDataManager.PlayerData.Money += m_BetWinInfo.BetNum;
+						}
 						NetTask.ShowMessageEx(false, NetTask.MessType.Retry);
 						return;
 					}
@@ -395,9 +401,10 @@ public class TownTurtleSelect : MonoBehaviour {
 					AnimeOut( m_BetPanel.gameObject, () => BetFinish() );
 				};
 				
-				// Money is deducted before the server reply arrives; if the send fails the
-				// callback only shows a retry message, so the local balance stays reduced.
+				// Money is deducted before the server reply arrives; if the send fails with no
+				// gold read back, the callback gives the amount back and shows a retry message.
 				PlayDataManager.PlayerData.Money -= m_BetWinInfo.BetNum;
+				money_left = PlayDataManager.PlayerData.Money;
 				
 				m_coroutiner.Start( MenuGameDataUtil.SendTurtleBetCoroutine(info, m_BetWinInfo.BetNum, unit_dlg) );
 			} else {
