@@ -393,9 +393,10 @@ public class TrapRoulette : MonoBehaviour
 			pos.enabled	= false;
 		}
 		var alpha = GetComponent<TweenAlpha> ();
-		// This line assumes a TweenAlpha is present, unlike the panel and TweenPosition, which are
-		// checked first.
-		alpha.enabled	= false;
+		// The TweenAlpha is checked the same way as the panel and TweenPosition.
+		if (alpha) {
+			alpha.enabled	= false;
+		}
 
 		this.HideRoulette (null);
 		this.Finalize ();
@@ -659,7 +660,6 @@ public class TrapRoulette : MonoBehaviour
 			m_drop_item_sub = res.drop_sub;
 			m_item_id = (uint)m_drop_item.id;
 			m_item_num = (uint)m_drop_item.num;
-			_on_end (true);
 		} else {
 			NetTask.ShowMessageEx(false, NetTask.MessType.Retry );
 			_on_end (false);
@@ -688,6 +688,7 @@ public class TrapRoulette : MonoBehaviour
 
 		// ルーレットセットアップ.
 		m_CommonRoulette.Setup (rult_component, -1, m_fiary_msg_id);
+		_on_end (true);
 	}
 
 	/// <summary>
