@@ -94,7 +94,7 @@ public class UISpriteMultiAtlas : UISprite {
 			m_sprite_2nd = m_atlas_2nd.GetSprite(m_sprite_name_2nd);
 		}
 
-		Texture		main_tex = m_atlas_2nd.texture;
+		Texture		main_tex = m_atlas_2nd ? m_atlas_2nd.texture : null;
 
 		// 以下、共通部分。
 		if(m_sprite_2nd != null){
@@ -102,7 +102,7 @@ public class UISpriteMultiAtlas : UISprite {
 
 		// The tiled texture is bound as "_LapTex" on the shared sprite material, so every widget
 		// using that material sees the same tile texture.
-		Material	sprite_mat = atlas.spriteMaterial;
+		Material	sprite_mat = atlas ? atlas.spriteMaterial : null;
 
 		if(sprite_mat){
 			sprite_mat.SetTexture("_LapTex", main_tex);
