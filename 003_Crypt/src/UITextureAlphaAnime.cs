@@ -40,7 +40,9 @@ public class UITextureAlphaAnime : UITexture {
 		}
 		set {
 			m_TextureAlphaAnime = value;
-			mMat.SetTexture("_MaskTex", m_TextureAlphaAnime);
+			if(mMat != null){
+				mMat.SetTexture("_MaskTex", m_TextureAlphaAnime);
+			}
 		}
 	}
 
