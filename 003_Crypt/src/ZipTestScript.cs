@@ -19,7 +19,7 @@ public class ZipTestScript : MonoBehaviour {
 	
 	/// <summary>
 	/// Runs the action on a new thread and lets a coroutine wait for it. If the action throws,
-	/// _isDone is never set and WaitForComplete never ends.
+	/// the exception is logged and _isDone is still set so WaitForComplete ends.
 	/// </summary>
 	public class ThreadedAction {
 		private bool _isDone;
@@ -28,9 +28,14 @@ public class ZipTestScript : MonoBehaviour {
 		{
 			Thread t = new Thread(() =>
 			                      {
-				if (action != null)
-					action();
-				_isDone = true;
+				try {
+					if (action != null)
+						action();
+				} catch (Exception e) {
+					Debug.LogException(e);
+				} finally {
+					_isDone = true;
+				}
 			});
 			t.Start();
 		}
