@@ -118,6 +118,28 @@ public class CommonWindowTests
 		Assert.True(EngineLoop.RunUntil(() => GameManager.IsEnableUIControl(), 120));
 	}
 
+	// A talk line without a frame or arrow (type Nothing) and then an NPC's line on the same talk
+	// window, as MenuCommonTalkNPC reuses it: the NPC's line has its frame and arrow.
+	[Fact]
+	public void TalkWindowShowsItsFrameAndArrowAgainAfterALineWithout()
+	{
+		EngineLoop.Reset();
+		var go = new GameObject("CommonTalkWin");
+		go.SetActive(false);
+		MenuCommonTalkWindow win = Prefab.Fill(go.AddComponent<MenuCommonTalkWindow>(), 1);
+		go.SetActive(true);
+		UISprite frame = Wiring.Get<UISprite>(win, "m_Window");
+		UISprite arrow = Wiring.Get<UISprite>(win, "m_WindowDirect");
+
+		win.Setup(MenuCommonTalkWindow.WindowType.Nothing, MenuCommonTalkWindow.Direct.Unknown, "The wind blows.", null);
+		Assert.False(frame.gameObject.activeSelf);
+		Assert.False(arrow.gameObject.activeSelf);
+
+		win.Setup(MenuCommonTalkWindow.WindowType.Normal, MenuCommonTalkWindow.Direct.Left, "Hello there.", null);
+		Assert.True(frame.gameObject.activeSelf);
+		Assert.True(arrow.gameObject.activeSelf);
+	}
+
 	[Fact]
 	public void ButtonRefusesClicksWhileLockedOrInsideTheRepeatGuard()
 	{
