@@ -34,6 +34,27 @@ public class FriendTests
 		}
 	}
 
+	// A friend's status asked for when the friend's data can't be had (the server finds no such
+	// player): nothing opens and the friend screen stays up.
+	[Fact]
+	public void StatusOfAFriendWhoseDataCannotBeHadLeavesTheScreenUp()
+	{
+		using (ServerFixture server = new ServerFixture()) {
+			TitleScreenTests.OpenScene(server);
+			server.Keep("players." + libgss.Network.instance.playerId + ".data.Friends", "[{\"player_id\":\"p2\",\"name\":\"Rin\",\"level\":12}]");
+			GameObject go = new GameObject("MenuFriend");
+			go.SetActive(false);                 // the menu's screen is not built here
+			MenuFriend menu = Prefab.Fill(go.AddComponent<MenuFriend>());
+			IEnumerator list = (IEnumerator)Wiring.Call(menu, "ReceiveFriendDataList", MenuFriend.Mode.Friend);
+			Assert.True(NetScene.RunUntil(() => !list.MoveNext()));
+
+			IEnumerator status = (IEnumerator)Wiring.Call(menu, "ViewStatus", 0);
+			Coroutiner steps = Wiring.Get<Coroutiner>(menu, "m_coroutiner");
+			Assert.True(NetScene.RunUntil(() => { steps.MoveNext(); return !status.MoveNext(); }));
+			Assert.True(Wiring.Get<UIRoot>(menu, "m_root").gameObject.activeSelf);
+		}
+	}
+
 	[Fact]
 	public void NewMarkNeedsSomethingPendingAndTheFriendButtonEnabled()
 	{
