@@ -2,7 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// The tab set and the cursor that the character making loops switch their pages and items with.
+// The tab set and the cursor that the character making loops switch their pages and items with,
+// and the blur trail a sprite is given.
 public class MenuCommonPartsTests
 {
 	enum Page { Sex, Body }
@@ -55,5 +56,23 @@ public class MenuCommonPartsTests
 
 		tabs.IsActive = false;
 		Assert.False(tabs.m_Tabs[0].m_Parent.activeSelf);
+	}
+
+	// A blur trail behind a tinted sprite, as the quest card's telop gets one: frame after frame
+	// the copies keep the sprite's tint.
+	[Fact]
+	public void BlurCopiesKeepTheTintOfTheirSprite()
+	{
+		EngineLoop.Reset();
+		var sprite = new GameObject("telop").AddComponent<UISprite>();
+		sprite.color = new Color(0.5f, 0.5f, 0.5f, 1f);
+		MenuCommonBlur.Create(sprite, 3);
+		EngineLoop.Run(10);
+
+		UISprite[] all = Object.FindObjectsOfType<UISprite>();
+		Assert.Equal(4, all.Length);
+		foreach (UISprite copy in all) {
+			Assert.Equal(0.5f, copy.color.r, 3);
+		}
 	}
 }
