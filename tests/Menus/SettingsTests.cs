@@ -70,4 +70,35 @@ public class SettingsTests
 		Assert.Equal(0.3f, PlayDataManager.SoundBGM_Vol);
 		SaveData.Clear(SaveData.SaveType.Common, true);  // later tests start with no game saved
 	}
+
+	[Fact]
+	public void SnsConnectWhoseConfirmWindowIsNotLoadedLeavesTheScreenUsable()
+	{
+		EngineLoop.Reset();
+		MenuCommonButton.s_prevent_send_message_span_click = 0f;
+		new GameObject("GameManager").AddComponent<GameManager>();
+		new GameObject("SaveData").AddComponent<SaveData>();
+		SaveData.SetSaveImpl(new SaveValuePlayerPrefsPreview(), true);
+		SaveData.EnableSave();
+		GameObject holder = new GameObject("Loaded");
+		holder.SetActive(false);
+		SettingsPrefab(holder);                         // no YesNoWindow among the loaded prefabs
+		GameObject scene = new GameObject("Field");
+		Prefab.Make<NoticeBanner>("NoticeBanner").transform.parent = scene.transform;
+		Prefab.Make<MenuTutorial>("MenuTutorial").transform.parent = scene.transform;
+		Prefab.Make<MenuCommonUI>("MenuCommonUI").transform.parent = scene.transform;
+
+		Assert.True(MenuBug.RunMainMenu(scene.transform, MenuBug.Menu.Settings));
+		MenuSettings menu = null;
+		Assert.True(EngineLoop.RunUntil(() => (menu = Object.FindObjectOfType<MenuSettings>()) != null && MenuFade.IsFadeIn(), 300));
+		Assert.True(GameManager.IsEnableUIControl());
+
+		menu.SendMessage("OnTwitterConnectBtnClick", menu.gameObject);   // the Twitter connect button
+		EngineLoop.Run(30);
+		Assert.True(GameManager.IsEnableUIControl());   // no prompt came up, and the screen takes taps again
+
+		Wiring.Get<MenuSettings.Obj>(menu, "m_Obj").ButtonBack.SendMessage("OnClick");
+		Assert.True(EngineLoop.RunUntil(() => scene.activeSelf && MenuFade.IsFadeIn(), 300));
+		SaveData.Clear(SaveData.SaveType.Common, true);
+	}
 }
