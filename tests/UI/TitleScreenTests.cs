@@ -74,6 +74,25 @@ public class TitleScreenTests
 		}
 	}
 
+	[Fact]
+	public void NoticeCheckAskedWithEveryCheckMaskedOffEnds()
+	{
+		using (ServerFixture server = new ServerFixture()) {
+			OpenScene(server);
+			GameObject notices = new GameObject("NoticeCheck");
+			notices.AddComponent<NoticeCheck>();
+			try {
+				MenuFade.PlayFadeIn(false, 0f, MenuFade.FadeDepth.Bottom, true);
+				// a new or quick game start asks with every check masked off, then waits on IsChecking
+				NoticeCheck.RequestImmidiate((NoticeCheck.CHECK_MASK)(NoticeCheck.CHECK_MASK.NEWS | NoticeCheck.CHECK_MASK.LETTER | NoticeCheck.CHECK_MASK.FRIEND_PRESENT | NoticeCheck.CHECK_MASK.FRIEND_APPLY));
+				EngineLoop.Run(3);
+				Assert.False(NoticeCheck.IsChecking());
+			} finally {
+				Object.Destroy(notices);
+			}
+		}
+	}
+
 	static ISceneState LeaveTitle(MsSceneState_Title.NEXT_SCENE _next)
 	{
 		Wiring.Set(SceneManager.Instance, "m_next_scene_state", null);
