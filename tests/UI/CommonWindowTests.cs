@@ -141,6 +141,29 @@ public class CommonWindowTests
 	}
 
 	[Fact]
+	public void TouchWaitWindowClosedByHideWaitsForTheTouchWhenShownAgain()
+	{
+		EngineLoop.Reset();
+		new GameObject("GameManager").AddComponent<GameManager>();
+		GameObject holder = new GameObject("Loaded");
+		holder.SetActive(false);
+		MenuTouchWaitWindow win = Prefab.Make<MenuTouchWaitWindow>("TouchWaitWindow");   // one window a screen keeps
+		MenuCommonAnimation fade = win.Win.AddComponent<MenuCommonAnimation>();
+		Wiring.Set(fade, "m_AutoStartOnEnable", false);
+		Wiring.Set(fade, "m_PlayList", new[] { MenuCommonAnimation.AnimationType.ExpandFadeIn01, MenuCommonAnimation.AnimationType.ReductionFadeOut01 });
+
+		for (int shown = 0; shown < 2; shown++) {
+			Prefab.Fill(Prefab.Loaded(holder, "NextIcon").AddComponent<MenuNextIcon>());   // each Show loads its marker anew
+			win.ResetParam();
+			win.ShowByMyself();
+			EngineLoop.Run(60);
+			Assert.True(win.IsShow);                // the message waits for its touch, the second one too
+			win.Hide();
+			Assert.True(EngineLoop.RunUntil(() => !win.IsShow, 120));
+		}
+	}
+
+	[Fact]
 	public void ButtonRefusesClicksWhileLockedOrInsideTheRepeatGuard()
 	{
 		EngineLoop.Reset();
