@@ -178,7 +178,7 @@ public class MenuCommonNPC : MonoBehaviour {
         }
         else
         {
-            IconManager.CreateRequestNGUIObject(_ctx, base.gameObject, false);
+            IconManager.CreateRequestNGUIObject(_ctx, this.m_Objects[this.m_cur_idx].m_SprChara.gameObject, false);
         }
 
         this.PostCreateCharaIcon(_enable_shadow, flag);
