@@ -210,7 +210,10 @@ public class GatherCraftTests
 		// Without a rare rank the gauges are 50000 each: 60000 fills the first, a great success.
 		PuzzleManager pzl = IdleRun(true, 60000);
 		EngineLoop.Step();
-		Assert.Equal("FREE", State(pzl));
+		// Every material is collected with time left: the materials-complete notice shows, then
+		// play returns to the board.
+		Assert.Equal("MATERIAL_COMP", State(pzl));
+		Assert.True(EngineLoop.RunUntil(() => State(pzl) == "FREE", 60));
 		pzl.m_time_cur = 0f;
 		EngineLoop.Step();
 		Assert.Equal("END_SUCCESS", State(pzl));
@@ -276,6 +279,8 @@ public class GatherCraftTests
 			Assert.Equal(new[] { RECIPE }, list.recipe_cd_list);
 			Assert.Equal(TARGET, ChooseRecipe().target_id);
 
+			// The materials-complete notice the frames above brought up has closed.
+			Assert.True(EngineLoop.RunUntil(() => State(pzl) == "FREE", 60));
 			pzl.m_time_cur = 0f;
 			EngineLoop.Step();
 			Assert.Equal("END_SUCCESS", State(pzl));
