@@ -168,6 +168,21 @@ public class TownGameTests
 		});
 	}
 
+	// The lottery's prize chest when the chest model the draw names is not in the client's table:
+	// no chest shows, and the prize still ends, which the lottery waits on.
+	[Fact]
+	public void PrizeWhoseChestFailsToLoadStillEnds()
+	{
+		EngineLoop.Reset();
+		if (GameDataManager.Instance == null) {
+			new GameDataManager();
+		}
+		new GameObject("Effects").AddComponent<EffectManager>();
+		Prize prize = Prefab.Make<Prize>("Prize");
+		prize.PlayTreasure(Prize.TBOX_TYPE.RED, HERB, 1, 0f, 0.5f, 0.1f, false, true);
+		Assert.True(EngineLoop.RunUntil(() => prize.IsEnd, 30));
+	}
+
 	/// <summary>The client's turtle table: five turtles, the order, its win odds (1) and exacta odds (101).</summary>
 	static void Turtles()
 	{
