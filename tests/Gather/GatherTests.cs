@@ -102,6 +102,35 @@ public class GatherTests
 		Assert.Equal(300f * 0.7f, Wiring.Get<GameObject>(gauge, "m_hp_guage").transform.localScale.x, 3);
 	}
 
+	// The spot's menu as the manager opens it once the scene has loaded: shown, then handed its
+	// start values. Its item table window finishes loading after the menu's first frame; the
+	// bottom menu (GP, search, cancel) then opens.
+	[Fact]
+	public void MenuOpensItsBottomOnceTheItemTableHasLoaded()
+	{
+		PickingTimingGuage gauge;
+		Spot(out gauge);     // the managers and text table of the screen
+		GameDataManager.SystemText.Build(ParamBin.Make(
+			new object[] { "TEXT_INFO", "picking_skill_name", 0, "Felling" },
+			new object[] { "TEXT_INFO", "pick_failed_percent", 0, "{0}%" }));
+		GameObject go = new GameObject("PickingMenu");
+		go.SetActive(false);
+		go.AddComponent<TweenAlpha>();
+		PickingMenu menu = Prefab.Fill(go.AddComponent<PickingMenu>());
+		GameObject bottom = Wiring.Get<GameObject>(menu, "m_menu_bottom");
+		bottom.SetActive(false);
+		go.SetActive(true);
+		menu.SetMenuStartParam(PickingManager.PickingType.Cut, 50, 100, 4, 10, 20, 30, 120, 3, new uint[0], 5);
+		EngineLoop.Step();
+
+		GameObject shelf = new GameObject("Prefabs");
+		shelf.SetActive(false);
+		GameObject table = Prefab.Loaded(shelf, "ItemTableWindow");
+		Prefab.Fill(table.AddComponent<MenuCommonItemTable>());
+		table.AddComponent<UIPanel>();
+		Assert.True(EngineLoop.RunUntil(() => bottom.activeSelf, 30));
+	}
+
 	const uint ORE = 30000101, WOOD = 30000201;
 	// The stand-in server's field spot 5 of area 102 (map M01, area A02): a tree holding 2 ore and 1 wood.
 	const string SPOT = "{\"M01/A02/5\":{\"gather_cd\":\"50000100\",\"items\":[{\"id\":\"30000101\",\"num\":\"2\"},{\"id\":\"30000201\",\"num\":\"1\"}]}}";
