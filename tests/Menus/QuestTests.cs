@@ -21,6 +21,62 @@ public class QuestTests
 		Assert.Equal(-2, diff);
 	}
 
+	// A quest asking one fame level more than the player has is still found in town (its card
+	// then refuses it), while one asking three levels more stays hidden.
+	[Fact]
+	public void QuestSlightlyAboveThePlayersFameIsFoundButOneFarAboveIsNot()
+	{
+		const uint NEAR = 10100011, FAR = 10100012;
+		if (PlayDataManager.Instance == null) { new PlayDataManager(); }
+		if (GameDataManager.Instance == null) { new GameDataManager(); }
+		byte fame = PlayDataManager.PlayerData.PlayerStatus.FameLv;
+		var quests = new System.Collections.Generic.List<object[]> { new object[] { "QUEST_INFO_LIST_BEG", 2 } };
+		foreach (uint id in new[] { NEAR, FAR }) {
+			quests.Add(new object[] { "QUEST_INFO", (int)id, "title", 1010100 });
+			quests.Add(new object[] { "QUEST_INFO_ACCEPT_COND", (int)GDSQuestConfig.ACCEPT_COND_TYPE.FAME, fame + (id == NEAR ? 1 : 3), 0, 0 });
+			quests.Add(new object[] { "QUEST_INFO_PHASE_LIST_BEG", 1 });
+			quests.Add(new object[] { "QUEST_INFO_PHASE", 1 });
+			quests.Add(new object[] { "QUEST_INFO_PHASE_LIST_END" });
+		}
+		GameDataManager.QuestConfig.Build(ParamBin.Make(quests.ToArray()));
+		PlayDataManager.QuestStatus.CreateStatusList();
+
+		GameDataManager.QuestConfig.UpdateOpenCondition();
+		Assert.Equal(GDDQuestStatus.PHASE.OPEN, PlayDataManager.QuestStatus.GetBaseStatus(NEAR).PhaseType);
+		Assert.False(QuestUtil.CheckAcceptCond(GameDataManager.QuestConfig.SearchQuestConfig(NEAR) as GDSQuestConfig.Quest));
+		Assert.Equal(GDDQuestStatus.PHASE.NONE, PlayDataManager.QuestStatus.GetBaseStatus(FAR).PhaseType);
+	}
+
+	// An update reserved for a quest that is no longer under way has nothing to send: it is
+	// dropped, and saving, held back while it waited, goes on again.
+	[Fact]
+	public void UpdateForAQuestNoLongerUnderWayIsDroppedAndSavingGoesOn()
+	{
+		const uint QUEST = 10100013;
+		UnityEngine.EngineLoop.Reset();
+		new UnityEngine.GameObject("SaveData").AddComponent<SaveData>();
+		if (PlayDataManager.Instance == null) { new PlayDataManager(); }
+		if (GameDataManager.Instance == null) { new GameDataManager(); }
+		GameDataManager.QuestConfig.Build(ParamBin.Make(
+			new object[] { "QUEST_INFO_LIST_BEG", 1 },
+			new object[] { "QUEST_INFO", (int)QUEST, "title", 1010100 },
+			new object[] { "QUEST_INFO_PHASE_LIST_BEG", 1 },
+			new object[] { "QUEST_INFO_PHASE", 1 },
+			new object[] { "QUEST_INFO_PHASE_LIST_END" }));
+		PlayDataManager.QuestStatus.ClearRequest();
+		PlayDataManager.QuestStatus.CreateStatusList();
+		PlayDataManager.IsEnableQuestUpdateRequest = true;     // as after the login
+		QuestUtil.ReserveRequest(GDDQuestStatus.RequestInfo.Type.Update, QUEST);
+		Assert.False(SaveData.IsEnableFlush());
+
+		bool? ok = null;
+		IEnumerator run = QuestUtil.RequestUpdate(x => ok = x);
+		while (run.MoveNext()) { }
+		Assert.True(ok);
+		Assert.Equal(0, QuestUtil.GetReserveRequestNum());
+		Assert.True(SaveData.IsEnableFlush());
+	}
+
 	[Fact]
 	public void ConditionTypeSplitsIntoItsKindAndIndex()
 	{
