@@ -132,6 +132,27 @@ public class ShopTests
 		Assert.Null(shop.ItemList[0].valid_cond);
 	}
 
+	// The shop's menu parts come loaded without their menu components: the shop gives up, and
+	// the screen that opened it shows again.
+	[Fact]
+	public void ShopWhosePartsLackTheirMenusGivesBackTheScreenThatOpenedIt()
+	{
+		UnityEngine.EngineLoop.Reset();
+		new UnityEngine.GameObject("GameManager").AddComponent<GameManager>();     // runs the game-data loads
+		UnityEngine.GameObject holder = new UnityEngine.GameObject("Loaded");
+		holder.SetActive(false);
+		foreach (string name in new[] { ShopScript.ITEM_MENU_PREFAB, ShopScript.SHOP_SALE_ICON_PREFAB,
+			ShopScript.SHOP_MENU_NUM_SELECT_PREFAB, ShopScript.PRIZE_IN_BAG_PREFAB }) {
+			Prefab.Loaded(holder, name);
+		}
+		UnityEngine.GameObject town = new UnityEngine.GameObject("Town");
+		ShopScript shop = new UnityEngine.GameObject("Shop").AddComponent<ShopScript>();
+
+		shop.Run(ShopScript.SHOP_MODE.SELL, 1, town);
+		Assert.True(UnityEngine.EngineLoop.RunUntil(() => !shop.IsBusy, 300));
+		Assert.True(town.activeSelf);
+	}
+
 	[Fact]
 	public void PaidItemIsRefusedByTheStore()
 	{
