@@ -502,6 +502,13 @@ public class TextureUISystem : MonoBehaviour
 		for(int i=m_req_create_ngui.Count-1; 0<=i; i--)
 		{
 			NGUICreateRequest req = m_req_create_ngui[i];
+			if(req.ctx.status == Status.Empty)
+			{
+				// The texture was unloaded or failed to load, so the request is dropped.
+				Destroy(req.loading_obj);
+				m_req_create_ngui.RemoveAt(i);
+				continue;
+			}
 			if(req.ctx.status != Status.Usable) {continue;}
 			
 			__UpdateCreateRequest(i);
