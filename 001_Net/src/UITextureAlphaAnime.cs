@@ -44,7 +44,9 @@ public class UITextureAlphaAnime : UITexture {
 		get { return (m_TextureAlphaAnime != null) ? m_TextureAlphaAnime : null; }
 		set {
 			m_TextureAlphaAnime = value;
-			mMat.SetTexture( "_MaskTex", m_TextureAlphaAnime );
+			if( mMat != null ) {
+				mMat.SetTexture( "_MaskTex", m_TextureAlphaAnime );
+			}
 		}
 	}
 
