@@ -39,7 +39,9 @@ public class UITextureMultiScroll : UITexture {
 		get { return (m_TextureMask != null) ? m_TextureMask : null; }
 		set {
 			m_TextureMask = value;
-			mMat.SetTexture( "_MaskTex", m_TextureMask );
+			if( mMat != null ) {
+				mMat.SetTexture( "_MaskTex", m_TextureMask );
+			}
 		}
 	}
 	[SerializeField]
