@@ -178,6 +178,40 @@ public class ShuffleTests
 	}
 
 	[Fact]
+	public void TrapChallengeStartsTheSpinOnTheTrapsWinChance()
+	{
+		using (ServerFixture server = new ServerFixture()) {
+			TitleScreenTests.OpenScene(server);
+			server.Keep("treasure_boxes", "{\"M01/A02/7\":{\"box_cd\":101,\"box_level\":2,\"trap_pattern\":2,\"drops\":["
+				+ "{\"type\":\"Item\",\"id\":\"" + HERB + "\",\"num\":1}]}}");
+			GameDataManager.ItemConfig.Build(ParamBin.Make(
+				new object[] { "ITEM_CONSUME_LIST_BEG", 1 },
+				new object[] { "ITEM_CONSUME", (int)HERB, "name_herb", "desc_herb", 1, 99, 99, 0, 0, 10, 5, 1, 0 }));
+			GameObject go = new GameObject("TrapRoulette");
+			go.SetActive(false);
+			CommonRoulette roulette = Prefab.Fill(go.AddComponent<CommonRoulette>());
+			Wiring.Get<GameObject>(roulette, "RouletteBase").AddComponent<UIFilledSprite>();
+			TrapRoulette trap = Prefab.Fill(go.AddComponent<TrapRoulette>());
+			Wiring.Get<UILabel>(trap, "m_SuccesLabel").gameObject.AddComponent<UILabelReplaceTag>();
+			go.SetActive(true);
+
+			var at = new TrapRoulette.RequestParam { location_id = 102, object_id = 7 };
+			bool found = false;
+			Run(FieldScript.RequestEncountTresureBox(new FieldTreasureBox.SetupParam(), at, b => found = b));
+			Assert.True(found);
+
+			// the spin starts in the challenge's callback: by then the wheel holds the trap's 30% win segment
+			trap.RequestParameter = at;
+			int[] win_at_spin = null;
+			Run((IEnumerator)Wiring.Call(trap, "RequestTrapRelease", (Action<bool>)(b => {
+				Assert.True(b);
+				win_at_spin = roulette.Components.Where(c => c.type == 1).Select(c => c.hit_rate).ToArray();
+			})));
+			Assert.Equal(new[] { 30 }, win_at_spin);
+		}
+	}
+
+	[Fact]
 	public void HeldTicketIsListedAndUsedOnceAndAnUnknownOneRefused()
 	{
 		using (ServerFixture server = new ServerFixture()) {
