@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 // The tab set and the cursor that the character making loops switch their pages and items with,
-// and the blur trail a sprite is given.
+// the blur trail a sprite is given and the wave text the menus play their labels with.
 public class MenuCommonPartsTests
 {
 	enum Page { Sex, Body }
@@ -74,5 +74,32 @@ public class MenuCommonPartsTests
 		foreach (UISprite copy in all) {
 			Assert.Equal(0.5f, copy.color.r, 3);
 		}
+	}
+
+	// A wave text whose label is empty, with the prefab's loop and no wait between waves: playing it
+	// goes on frame by frame instead of freezing the game.
+	[Fact]
+	public void EmptyWaveTextPlaysWithoutFreezingTheGame()
+	{
+		EngineLoop.Reset();
+		var go = new GameObject("IdleText");
+		go.SetActive(false);
+		MenuIdleText idle = go.AddComponent<MenuIdleText>();
+		idle.IsAutoPlay = false;
+		idle.Label = Wiring.Child(go, "Label").AddComponent<UILabelGradation>();
+		idle.Label.font = Wiring.Child(go, "Font").AddComponent<UIFont>();
+		idle.Label.text = string.Empty;
+		go.SetActive(true);
+		idle.CreateText();
+
+		// Should a wave never yield, the loop is switched off from aside after a while, so the
+		// run ends and the case fails instead of hanging.
+		bool stopped = false;
+		using (new System.Threading.Timer(_ => { stopped = true; idle.IsLoop = false; }, null, 3000, System.Threading.Timeout.Infinite)) {
+			idle.Play();
+			EngineLoop.Run(3);
+		}
+		Assert.False(stopped, "playing the empty wave text froze the game");
+		Assert.True(idle.IsPlaying);
 	}
 }
