@@ -383,6 +383,40 @@ public class GatherCraftTests
 		}
 	}
 
+	// The make menu's recipe list from the server: a key-item recipe the client's make table does
+	// not hold is left out of the list, which is built (here empty) instead of breaking off.
+	[Fact]
+	public void RecipeListLeavesOutAKeyItemRecipeTheMakeTableLacks()
+	{
+		const int KEY_RECIPE = 260000001;    // a key-item recipe, in no make table
+		using (ServerFixture server = new ServerFixture()) {
+			EngineLoop.Reset();
+			server.Keep("recipes", "{\"" + KEY_RECIPE + "\":{\"result_item\":{\"id\":20000101,\"effect_num\":1}}}");
+			NetScene.Login(server.Url);
+			NetScene.Tasks();
+			new GameObject("SaveData").AddComponent<SaveData>();
+			SaveData.SetSaveImpl(new SaveValuePlayerPrefsPreview(), true);
+			ChooseRecipe();
+			if (PlayDataManager.Instance == null) {
+				new PlayDataManager();
+			}
+			MenuMake menu = Menu();
+			menu.gameObject.SetActive(true);
+			GameObject go = new GameObject("MakeRecipe");
+			go.SetActive(false);
+			MenuMake_SubMake page = Prefab.Fill(go.AddComponent<MenuMake_SubMake>(), 1);
+			Wiring.Set(page, "m_manager", menu);
+			go.SetActive(true);
+			EngineLoop.Step();                   // its start hides it until the menu opens it
+
+			Wiring.Call(page, "BuildMenu", go, null, null, new object[] { (int)MenuMake.MakeSubMenu.Make });
+			GameObject nodata = Wiring.Get<GameObject>(page, "m_label_nodata");
+			nodata.SetActive(false);
+			Assert.True(NetScene.RunUntil(() => nodata.activeSelf));
+			Assert.Equal(new[] { KEY_RECIPE }, Wiring.Get<int[]>(page, "m_recipe_id_list"));
+		}
+	}
+
 	[Fact]
 	public void RunningOutOfCpWithMaterialsMissingFails()
 	{
