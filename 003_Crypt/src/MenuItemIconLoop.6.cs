@@ -179,6 +179,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop {
 		GDSItemConfig.BaseInfo base_info = GameDataManager.ItemConfig.SearchAll( _info.item_id );
 		if ( base_info == null || m_main.NumSelect == null || _info.m_inventory_data == null ) {
 			PopItemStatus(true);
+			DiscardState = DISCARD_STATE.NONE;
 			yield break;
 		}
 
@@ -186,6 +187,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop {
 		// sent.
 		if ( _info.m_inventory_data.stack_num == 0 ) {
 			PopItemStatus(true);
+			DiscardState = DISCARD_STATE.NONE;
 			yield break;	// 所持してない
 		}
 
@@ -480,17 +482,20 @@ public partial class MenuItemIconLoop : MenuItemTabLoop {
 		GDSItemConfig.BaseInfo base_info = GameDataManager.ItemConfig.SearchAll( _info.item_id );
 		if ( base_info == null ) {
 			PopItemStatus(true);
+			DivState = DIV_STATE.NONE;
 			yield break;
 		}
 
 		if ( m_main.NumSelect == null ) {
 			PopItemStatus(true);
+			DivState = DIV_STATE.NONE;
 			yield break;
 		}
 
 		// A stack needs at least 2 items to be split.
 		if ( _info.m_inventory_data.stack_num < 2 ) {
 			PopItemStatus(true);
+			DivState = DIV_STATE.NONE;
 			yield break;	// 1個なら分けられない
 		}
 
@@ -624,16 +629,19 @@ public partial class MenuItemIconLoop : MenuItemTabLoop {
 		GDSItemConfig.BaseInfo base_info = GameDataManager.ItemConfig.SearchAll( _info.item_id );
 		if ( base_info == null || _info.m_inventory_data == null ) {
 			PopItemStatus(true);
+			PutState = PUT_STATE.NONE;
 			yield break;
 		}
 
 		if ( m_main.NumSelect == null ) {
 			PopItemStatus(true);
+			PutState = PUT_STATE.NONE;
 			yield break;
 		}
 
 		if ( _info.m_inventory_data.stack_num < 1 ) {
 			PopItemStatus(true);
+			PutState = PUT_STATE.NONE;
 			yield break;	// 1個以上ないと預けられない
 		}
 
