@@ -18,6 +18,19 @@ public class ShuffleTests
 		Assert.True(NetScene.RunUntil(() => !_co.MoveNext()));
 	}
 
+	// The trap's roulette screen, as its prefab lays it out.
+	static TrapRoulette MakeTrapRoulette(out CommonRoulette _roulette)
+	{
+		GameObject go = new GameObject("TrapRoulette");
+		go.SetActive(false);
+		_roulette = Prefab.Fill(go.AddComponent<CommonRoulette>());
+		Wiring.Get<GameObject>(_roulette, "RouletteBase").AddComponent<UIFilledSprite>();
+		TrapRoulette trap = Prefab.Fill(go.AddComponent<TrapRoulette>());
+		Wiring.Get<UILabel>(trap, "m_SuccesLabel").gameObject.AddComponent<UILabelReplaceTag>();
+		go.SetActive(true);
+		return trap;
+	}
+
 	/// <summary>
 	/// FieldTests' field with the shuffle flag set and the grand-boss flag not, its points 0010 and
 	/// 0020 item points and 0030 a den (an item point too without _den; with _boss the grand boss's
@@ -140,13 +153,8 @@ public class ShuffleTests
 				new object[] { "ITEM_EQUIP_LIST_BEG", 1 },
 				new object[] { "ITEM_EQUIP", (int)HELM, "name_helm", "desc_helm", 1, 99, 1, 0, 0, 50, 20, 1,
 					"helm", 0, 0, 0, 0, 0, 7, 0, 0, 10, 0, 0, 0, 0, 0, 0 }));
-			GameObject go = new GameObject("TrapRoulette");
-			go.SetActive(false);
-			CommonRoulette roulette = Prefab.Fill(go.AddComponent<CommonRoulette>());
-			Wiring.Get<GameObject>(roulette, "RouletteBase").AddComponent<UIFilledSprite>();
-			TrapRoulette trap = Prefab.Fill(go.AddComponent<TrapRoulette>());
-			Wiring.Get<UILabel>(trap, "m_SuccesLabel").gameObject.AddComponent<UILabelReplaceTag>();
-			go.SetActive(true);
+			CommonRoulette roulette;
+			TrapRoulette trap = MakeTrapRoulette(out roulette);
 
 			var outcomes = new HashSet<int>();
 			for (int i = 0; i < 40 && outcomes.Count < 2; i++) {
@@ -187,13 +195,8 @@ public class ShuffleTests
 			GameDataManager.ItemConfig.Build(ParamBin.Make(
 				new object[] { "ITEM_CONSUME_LIST_BEG", 1 },
 				new object[] { "ITEM_CONSUME", (int)HERB, "name_herb", "desc_herb", 1, 99, 99, 0, 0, 10, 5, 1, 0 }));
-			GameObject go = new GameObject("TrapRoulette");
-			go.SetActive(false);
-			CommonRoulette roulette = Prefab.Fill(go.AddComponent<CommonRoulette>());
-			Wiring.Get<GameObject>(roulette, "RouletteBase").AddComponent<UIFilledSprite>();
-			TrapRoulette trap = Prefab.Fill(go.AddComponent<TrapRoulette>());
-			Wiring.Get<UILabel>(trap, "m_SuccesLabel").gameObject.AddComponent<UILabelReplaceTag>();
-			go.SetActive(true);
+			CommonRoulette roulette;
+			TrapRoulette trap = MakeTrapRoulette(out roulette);
 
 			var at = new TrapRoulette.RequestParam { location_id = 102, object_id = 7 };
 			bool found = false;
