@@ -640,10 +640,8 @@ public class RollOfDice : MonoBehaviour
         // (m_now_spot == 0, such as one leaning on an edge) counts toward m_sec_unfix_stop, which
         // eventually triggers a random nudge. Any other motion resets both timers.
         if ((rigidbody.velocity.sqrMagnitude < LookOnFixVelocity) && (rigidbody.angularVelocity.sqrMagnitude < LookOnFixVelocity) && (m_now_spot != 0)) {
-            if (m_now_spot != 0) {
-                m_sec_stop += Time.deltaTime;
-                m_sec_unfix_stop = 0f;
-            }
+            m_sec_stop += Time.deltaTime;
+            m_sec_unfix_stop = 0f;
         }
         else if ((rigidbody.velocity.sqrMagnitude < 0.0001f) && (rigidbody.angularVelocity.sqrMagnitude < (1e-05f)) && (m_now_spot == 0)) {
             m_sec_unfix_stop += Time.deltaTime;
