@@ -631,11 +631,11 @@ public partial class DungeonScript : MenuManagerBase
     }
 
     /// <summary>
-    /// ルートクリア後の採掘 (進行は aip.MoveNext).
+    /// ルートクリア後の採掘 (進行は RouteClearMineSearchRoutine.MoveNext).
     /// </summary>
     private IEnumerator RouteClearMineSearch()
     {
-        return new aip { ojx = this };
+        return new RouteClearMineSearchRoutine { owner = this };
     }
 
     public IEnumerator PlayClearTelop(

@@ -7,7 +7,7 @@ public partial class DungeonScript : MenuManagerBase
 {
 	public IEnumerator SelectSetup(bool _is_scene_change)
 	{
-		return new aia { ody = this, _is_scene_change = _is_scene_change };
+		return new SelectInitRoutine { owner = this, _is_scene_change = _is_scene_change };
 	}
 
 	public IEnumerator SearchSetup(bool _is_scene_change = false)
@@ -20,81 +20,81 @@ public partial class DungeonScript : MenuManagerBase
 		return new RankInitRoutine { owner = this };
 	}
 
-	private sealed partial class aia : System.Collections.IEnumerator, System.IDisposable, System.Collections.Generic.IEnumerator<object>
+	private sealed partial class SelectInitRoutine : System.Collections.IEnumerator, System.IDisposable, System.Collections.Generic.IEnumerator<object>
 	{
 		internal bool _is_scene_change;
-		internal DungeonState.Course odl;
-		internal DungeonScript.CourseInfo[] odm;
-		internal int odn;
-		internal DungeonScript.CourseInfo odo;
-		internal TweenPosition odp;
-		internal SyncTransform odq;
-		internal DungeonState.Course odr;
-		internal DungeonScript.CourseInfo[] ods;
-		internal int odt;
-		internal DungeonScript.CourseInfo odu;
-		internal int odv;
-		internal object odw;
-		internal DungeonScript ody;
+		internal DungeonState.Course currentCourse;
+		internal DungeonScript.CourseInfo[] courseList;
+		internal int courseIndex;
+		internal DungeonScript.CourseInfo courseInfo;
+		internal TweenPosition tweenPosition;
+		internal SyncTransform syncTransform;
+		internal DungeonState.Course course;
+		internal DungeonScript.CourseInfo[] fadeCourseList;
+		internal int fadeIndex;
+		internal DungeonScript.CourseInfo fadeCourseInfo;
+		internal int step;
+		internal object current;
+		internal DungeonScript owner;
 		object System.Collections.Generic.IEnumerator<object>.Current
 		{
 			get
 			{
-				return odw;
+				return current;
 			}
 		}
 		object System.Collections.IEnumerator.Current
 		{
 			get
 			{
-				return odw;
+				return current;
 			}
 		}
 		public bool MoveNext()
 		{
-			int num = odv;
-			odv = -1;
+			int num = step;
+			step = -1;
 			if (num != 0)
 			{
 				return false;
 			}
 			// A missing course still saves; only a boss course that is already cleared skips the
 			// save.
-			odl = ody.m_dug_state.CurrentCourse;
-			if (odl == null || odl.CourseType != DungeonCourseType.Boss || !odl.IsCleared)
+			currentCourse = owner.m_dug_state.CurrentCourse;
+			if (currentCourse == null || currentCourse.CourseType != DungeonCourseType.Boss || !currentCourse.IsCleared)
 			{
 				PlayDataManager.Save(PlayDataManager.SAVE_MODE.NORMAL, true);
 			}
-			ody.BuildSelect(_is_scene_change);
-			odm = ody.m_course_list;
-			odn = 0;
-			for (; odn < odm.Length; odn++)
+			owner.BuildSelect(_is_scene_change);
+			courseList = owner.m_course_list;
+			courseIndex = 0;
+			for (; courseIndex < courseList.Length; courseIndex++)
 			{
-				odo = odm[odn];
-				odp = odo.m_game_object.GetComponentInChildren<TweenPosition>();
-				odq = odo.m_game_object.GetComponent<SyncTransform>();
+				courseInfo = courseList[courseIndex];
+				tweenPosition = courseInfo.m_game_object.GetComponentInChildren<TweenPosition>();
+				syncTransform = courseInfo.m_game_object.GetComponent<SyncTransform>();
 				// The SyncTransform follows the tween's transform only when both components exist.
 				// A course with either one missing keeps its own position.
-				if (odq != null && odp != null)
+				if (syncTransform != null && tweenPosition != null)
 				{
-					odq.SyncPosition = odp.transform;
+					syncTransform.SyncPosition = tweenPosition.transform;
 				}
-				odr = ody.m_dug_state.CurrentRank.SearchCourse(odo.m_id);
+				course = owner.m_dug_state.CurrentRank.SearchCourse(courseInfo.m_id);
 				// Courses not found in the current rank keep their existing look.
-				if (odr == null)
+				if (course == null)
 				{
 					continue;
 				}
-				if (!odr.IsCleared)
+				if (!course.IsCleared)
 				{
-					odo.m_button_sprite.color = Color.white;
-					if (odr.IsOpened)
+					courseInfo.m_button_sprite.color = Color.white;
+					if (course.IsOpened)
 					{
-						odo.m_text_label.alpha = 1f;
+						courseInfo.m_text_label.alpha = 1f;
 					}
 					else
 					{
-						odo.m_text_label.alpha = 0f;
+						courseInfo.m_text_label.alpha = 0f;
 					}
 				}
 				else
@@ -102,49 +102,49 @@ public partial class DungeonScript : MenuManagerBase
 					// The one course reserved to show its clear is drawn white with no check mark
 					// and its TweenPosition stopped. The reserve is reset to -1 so the reveal is
 					// flagged only once.
-					if (ody.m_reserve_show_cleared_course != odr.Id)
+					if (owner.m_reserve_show_cleared_course != course.Id)
 					{
-						odo.m_check.alpha = 1f;
-						odo.m_button_sprite.color = new Color(0.4f, 0.4f, 0.4f, 1f);
-						odo.m_text_label.alpha = 0f;
+						courseInfo.m_check.alpha = 1f;
+						courseInfo.m_button_sprite.color = new Color(0.4f, 0.4f, 0.4f, 1f);
+						courseInfo.m_text_label.alpha = 0f;
 					}
 					else
 					{
-						odo.m_check.alpha = 0f;
-						odo.m_reserve_show_clear = true;
-						ody.m_reserve_show_cleared_course = -1;
-						odp.enabled = false;
-						odo.m_button_sprite.color = Color.white;
+						courseInfo.m_check.alpha = 0f;
+						courseInfo.m_reserve_show_clear = true;
+						owner.m_reserve_show_cleared_course = -1;
+						tweenPosition.enabled = false;
+						courseInfo.m_button_sprite.color = Color.white;
 					}
 					// Cleared courses always lose their collider, whether or not their clear is
 					// being revealed, so they cannot be picked again.
-					odo.m_collider.enabled = false;
+					courseInfo.m_collider.enabled = false;
 				}
 				// Opened courses release their icon whether cleared or not.
-				if (odr.IsOpened)
+				if (course.IsOpened)
 				{
-					ody.ReleaseCourseIcon(odo);
+					owner.ReleaseCourseIcon(courseInfo);
 				}
 			}
 			// On a scene change every course's sprites and labels get a WidgetFade with all-zero
 			// arguments, after the per-course setup above.
 			if (_is_scene_change)
 			{
-				ods = ody.m_course_list;
-				odt = 0;
-				while (odt < ods.Length)
+				fadeCourseList = owner.m_course_list;
+				fadeIndex = 0;
+				while (fadeIndex < fadeCourseList.Length)
 				{
-					odu = ods[odt];
-					Common.Enumerator.RunEnumerator(Common.Enumerator.WidgetFade<UISprite>(odu.m_game_object, 0f, 0f, 0f, null));
-					Common.Enumerator.RunEnumerator(Common.Enumerator.WidgetFade<UILabel>(odu.m_game_object, 0f, 0f, 0f, null));
-					odt++;
+					fadeCourseInfo = fadeCourseList[fadeIndex];
+					Common.Enumerator.RunEnumerator(Common.Enumerator.WidgetFade<UISprite>(fadeCourseInfo.m_game_object, 0f, 0f, 0f, null));
+					Common.Enumerator.RunEnumerator(Common.Enumerator.WidgetFade<UILabel>(fadeCourseInfo.m_game_object, 0f, 0f, 0f, null));
+					fadeIndex++;
 				}
 			}
 			return false;
 		}
 		public void Dispose()
 		{
-			odv = -1;
+			step = -1;
 		}
 		public void Reset()
 		{
@@ -309,123 +309,123 @@ public partial class DungeonScript : MenuManagerBase
 		}
 	}
 
-	private sealed partial class aip : System.Collections.IEnumerator, System.IDisposable, System.Collections.Generic.IEnumerator<object>
+	private sealed partial class RouteClearMineSearchRoutine : System.Collections.IEnumerator, System.IDisposable, System.Collections.Generic.IEnumerator<object>
 	{
-		internal Func<bool> oid;
-		internal bool oie;
-		internal string oif;
-		internal int oig;
-		internal MenuBug oih;
-		internal bool oii;
-		internal bool oij;
-		internal uint oik;
-		internal PickingManager.PickingType oil;
-		internal ulong[] oim;
-		internal int oin;
-		internal uint[] oio;
-		internal int oip;
-		internal QuestIcon.IconType[] oiq;
-		internal uint[] oir;
-		internal uint[] ois;
-		internal uint[] oit;
-		internal PickingManager.PickingType oiu;
-		internal ulong oiv;
-		internal uint[] oiw;
-		internal int oix;
-		internal GDSEncountConfig.EncountTable oiy;
-		internal GDSEncountConfig.ItemData[] oiz;
-		internal int oja;
-		internal GDSEncountConfig.ItemData ojb;
-		internal int ojc;
-		internal MenuCommonItemTable ojd;
-		internal ulong oje;
-		internal uint[] ojf;
-		internal int ojg;
-		internal GDSEncountConfig.EncountTable ojh;
-		internal GDSEncountConfig.ItemData[] oji;
-		internal int ojj;
-		internal GDSEncountConfig.ItemData ojk;
-		internal bool ojl;
-		internal SoundData ojm;
-		internal bool ojn;
-		internal bool ojo;
-		internal Net.GatherStoredAction.DungeonGatherInfo ojp;
-		internal string ojq;
-		internal DungeonFloorIcon[] ojr;
-		internal DungeonFloorIcon[] ojs;
-		internal int ojt;
-		internal DungeonFloorIcon oju;
-		internal int ojv;
-		internal object ojw;
-		internal DungeonScript ojx;
-		private static Func<bool> ojy;
-		private static MenuYesNoWindow.OnClickEvent ojz;
+		internal Func<bool> waitFunc;
+		internal bool isWaiting;
+		internal string text;
+		internal int choice;
+		internal MenuBug bag;
+		internal bool flag;
+		internal bool isGpEnough;
+		internal uint targetLevel;
+		internal PickingManager.PickingType selectedType;
+		internal ulong[] encountIds;
+		internal int typeIndex;
+		internal uint[] pickLevels;
+		internal int index;
+		internal QuestIcon.IconType[] questTypes;
+		internal uint[] ids;
+		internal uint[] levels;
+		internal uint[] values;
+		internal PickingManager.PickingType gatherType;
+		internal ulong encountId;
+		internal uint[] itemIds;
+		internal int itemCount;
+		internal GDSEncountConfig.EncountTable encountTable;
+		internal GDSEncountConfig.ItemData[] encountItems;
+		internal int itemIndex;
+		internal GDSEncountConfig.ItemData encountItem;
+		internal int count;
+		internal MenuCommonItemTable itemTable;
+		internal ulong subEncountId;
+		internal uint[] subItemIds;
+		internal int subItemCount;
+		internal GDSEncountConfig.EncountTable subEncountTable;
+		internal GDSEncountConfig.ItemData[] subEncountItems;
+		internal int subItemIndex;
+		internal GDSEncountConfig.ItemData subEncountItem;
+		internal bool soundFlag;
+		internal SoundData soundData;
+		internal bool isRequesting;
+		internal bool isGatherOk;
+		internal Net.GatherStoredAction.DungeonGatherInfo gatherInfo;
+		internal string message;
+		internal DungeonFloorIcon[] floorIcons;
+		internal DungeonFloorIcon[] floorIconArray;
+		internal int floorIconIndex;
+		internal DungeonFloorIcon floorIcon;
+		internal int step;
+		internal object current;
+		internal DungeonScript owner;
+		private static Func<bool> skippingCheck;
+		private static MenuYesNoWindow.OnClickEvent yesNoClickCallback;
 		object System.Collections.Generic.IEnumerator<object>.Current
 		{
 			get
 			{
-				return ojw;
+				return current;
 			}
 		}
 		object System.Collections.IEnumerator.Current
 		{
 			get
 			{
-				return ojw;
+				return current;
 			}
 		}
 		public void Dispose()
 		{
-			ojv = -1;
+			step = -1;
 		}
 		public void Reset()
 		{
 			throw new NotSupportedException();
 		}
-		private static bool oka()
+		private static bool IsSkippingControl()
 		{
 			return GameManager.IsSkippingControl();
 		}
-		internal void okb(GameObject x)
+		internal void OnButtonClick(GameObject x)
 		{
-			oig = 99;
+			choice = 99;
 		}
-		internal void okc(PickingManager.PickingType x, bool b, uint lv)
+		internal void OnMineSelected(PickingManager.PickingType x, bool b, uint lv)
 		{
-			// Input is accepted only while oig is -1. The first selection records type, flag and
-			// level and moves oig to 1; later ones are dropped.
-			if (oig == -1)
+			// Input is accepted only while choice is -1. The first selection records type, flag and
+			// level and moves choice to 1; later ones are dropped.
+			if (choice == -1)
 			{
-				ojx.m_DungeonMineSelect.Hide(0.25f);
-				oil = x;
-				oij = b;
-				oik = lv;
-				oig = 1;
+				owner.m_DungeonMineSelect.Hide(0.25f);
+				selectedType = x;
+				isGpEnough = b;
+				targetLevel = lv;
+				choice = 1;
 			}
 		}
-		internal void okd()
+		internal void OnSearchPoint()
 		{
-			if (oig == -1)
+			if (choice == -1)
 			{
-				ojx.m_DungeonMineSearch.Hide(0.25f);
-				ojx.m_DungeonMineSelect.Show(0.25f);
+				owner.m_DungeonMineSearch.Hide(0.25f);
+				owner.m_DungeonMineSelect.Show(0.25f);
 			}
 		}
-		internal void oke()
+		internal void OnBack()
 		{
-			if (oig == -1)
+			if (choice == -1)
 			{
-				oig = 2;
+				choice = 2;
 			}
 		}
-		internal void okf(Net.GatherStoredAction.ResponseParam_prepare_route_clear_gather x)
+		internal void OnPrepareResponse(Net.GatherStoredAction.ResponseParam_prepare_route_clear_gather x)
 		{
-			// Stores the server's is_ok and clears ojn, which acts as the wait flag for this
+			// Stores the server's is_ok and clears isRequesting, which acts as the wait flag for this
 			// request.
-			ojo = x.is_ok;
-			ojn = false;
+			isGatherOk = x.is_ok;
+			isRequesting = false;
 		}
-		private static void okg(bool b)
+		private static void DisableUIControlIfTrue(bool b)
 		{
 			// UI control is disabled only on true; false leaves it as is.
 			if (b)
@@ -433,9 +433,9 @@ public partial class DungeonScript : MenuManagerBase
 				GameManager.DisableUIControl();
 			}
 		}
-		internal void okh(bool b)
+		internal void OnWaitEnd(bool b)
 		{
-			oie = false;
+			isWaiting = false;
 		}
 	}
 
