@@ -705,18 +705,18 @@ public class DungeonLoopFloor : DungeonLoopBase
 			break;
 		case State.Move:
 			Vector3 pos = m_update_param.pos_dummy;
-			float hoge = chara_player.transform.localRotation.eulerAngles.y;
-			float hoge2 = 0;
+			float cur_ang = chara_player.transform.localRotation.eulerAngles.y;
+			float move_ang = 0;
 			
 			if (Vector3.Distance(pos, target_pos) > 0)
 			{
 				Vector3 vec = target_pos - pos;
 				// Converts the movement direction into a yaw in Unity's left-handed frame. The
 				// character then eases toward it at 20 percent per frame-rate unit.
-				hoge2 = Mathf.Atan2(vec.z, - vec.x) * Mathf.Rad2Deg - 90;
+				move_ang = Mathf.Atan2(vec.z, - vec.x) * Mathf.Rad2Deg - 90;
 			}
 
-			target_ang = Mathf.LerpAngle(hoge, hoge2, 0.2f * frame_rate);
+			target_ang = Mathf.LerpAngle(cur_ang, move_ang, 0.2f * frame_rate);
 			break;
 		default:
 			break;
