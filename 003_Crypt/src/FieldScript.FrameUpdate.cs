@@ -396,12 +396,11 @@ public partial class FieldScript : MenuManagerBase {
 
     if( m_arrow_sprites != null ) {
       foreach( UISprite arrow in m_arrow_sprites ) {
-        UISprite obj = arrow;
         // This is Unity's destroyed-object check, so sprites destroyed while still listed are
         // skipped.
-        if( obj == false ) { continue; }
-        UpdateWidgetAlpha( (float a) => obj.alpha = a
-                         , () => obj.alpha
+        if( arrow == false ) { continue; }
+        UpdateWidgetAlpha( (float a) => arrow.alpha = a
+                         , () => arrow.alpha
                          , ratio, scale_mode );
       }
     }
