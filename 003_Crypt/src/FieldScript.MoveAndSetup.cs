@@ -425,8 +425,7 @@ public partial class FieldScript : MenuManagerBase
 	{
 		List<string> list = new List<string>();
 		GDSFieldConfig.FieldObject[] objects = m_field_config.ObjectList;
-		GDSFieldConfig.FieldObject[] array = objects;
-		foreach (GDSFieldConfig.FieldObject fieldObject in array)
+		foreach (GDSFieldConfig.FieldObject fieldObject in objects)
 		{
 			if (!string.IsNullOrEmpty(fieldObject.map_model_name))
 			{
