@@ -423,16 +423,16 @@ public partial class FieldScript : MenuManagerBase
 
 	private IEnumerator SetupEventObject(Action _on_end)
 	{
-		List<string> list = new List<string>();
+		List<string> model_names = new List<string>();
 		GDSFieldConfig.FieldObject[] objects = m_field_config.ObjectList;
-		foreach (GDSFieldConfig.FieldObject fieldObject in objects)
+		foreach (GDSFieldConfig.FieldObject field_object in objects)
 		{
-			if (!string.IsNullOrEmpty(fieldObject.map_model_name))
+			if (!string.IsNullOrEmpty(field_object.map_model_name))
 			{
-				list.Add(fieldObject.map_model_name);
+				model_names.Add(field_object.map_model_name);
 			}
 		}
-		foreach (string item in list)
+		foreach (string model_name in model_names)
 		{
 			yield return null;
 		}
