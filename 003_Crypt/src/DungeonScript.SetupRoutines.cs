@@ -52,9 +52,9 @@ public partial class DungeonScript : MenuManagerBase
 		}
 		public bool MoveNext()
 		{
-			int num = step;
+			int runStep = step;
 			step = -1;
-			if (num != 0)
+			if (runStep != 0)
 			{
 				return false;
 			}
@@ -178,9 +178,9 @@ public partial class DungeonScript : MenuManagerBase
 		public bool MoveNext()
 		{
 			// Runs once: step is set to -1 before the work, so any further MoveNext returns false.
-			int num = step;
+			int runStep = step;
 			step = -1;
-			if (num != 0)
+			if (runStep != 0)
 			{
 				return false;
 			}
@@ -263,9 +263,9 @@ public partial class DungeonScript : MenuManagerBase
 		}
 		public bool MoveNext()
 		{
-			int num = step;
+			int runStep = step;
 			step = -1;
-			if (num != 0)
+			if (runStep != 0)
 			{
 				return false;
 			}
@@ -462,9 +462,9 @@ public partial class DungeonScript : MenuManagerBase
 		}
 		public bool MoveNext()
 		{
-			int num = step;
+			int runStep = step;
 			step = -1;
-			if (num != 0)
+			if (runStep != 0)
 			{
 				return false;
 			}
@@ -512,9 +512,9 @@ public partial class DungeonScript : MenuManagerBase
 		}
 		public bool MoveNext()
 		{
-			int num = step;
+			int runStep = step;
 			step = -1;
-			if (num != 0)
+			if (runStep != 0)
 			{
 				return false;
 			}
@@ -598,16 +598,16 @@ public partial class DungeonScript : MenuManagerBase
 		}
 		public bool MoveNext()
 		{
-			int num = step;
+			int runStep = step;
 			step = -1;
-			if (num == 0)
+			if (runStep == 0)
 			{
 				// UI control stays disabled from here until the error path re-enables it at step
 				// 4.
 				GameManager.DisableUIControl();
-				num = 1;
+				runStep = 1;
 			}
-			if (num == 1)
+			if (runStep == 1)
 			{
 				// Waits for any running MenuFade before checking the encounter result.
 				if (MenuFade.IsPlaying())
@@ -616,9 +616,9 @@ public partial class DungeonScript : MenuManagerBase
 					step = 1;
 					return true;
 				}
-				num = 2;
+				runStep = 2;
 			}
-			if (num == 2)
+			if (runStep == 2)
 			{
 				if (!owner.IsNetReciveEncountEnd)
 				{
@@ -642,13 +642,13 @@ public partial class DungeonScript : MenuManagerBase
 				step = 5;
 				return true;
 			}
-			if (num == 3)
+			if (runStep == 3)
 			{
 				owner.SceneEventEnd();
 				MenuFade.PlayFadeIn(false, MenuFade.FadeDepth.Bottom);
-				num = 4;
+				runStep = 4;
 			}
-			if (num == 4)
+			if (runStep == 4)
 			{
 				if (MenuFade.IsPlaying())
 				{
@@ -700,17 +700,17 @@ public partial class DungeonScript : MenuManagerBase
 		}
 		public bool MoveNext()
 		{
-			int num = step;
+			int runStep = step;
 			step = -1;
-			if (num == 0)
+			if (runStep == 0)
 			{
 				GameManager.DisableUIControl();
 				isRunnable = false;
 				isWaiting = true;
 				owner.StartCoroutine(owner.CheckAndWaitRun(OnCheckRun, false));
-				num = 1;
+				runStep = 1;
 			}
-			if (num == 1)
+			if (runStep == 1)
 			{
 				if (isWaiting)
 				{
@@ -745,9 +745,9 @@ public partial class DungeonScript : MenuManagerBase
 					exitGatherCallback = OnExitGather;
 				}
 				loop_floor.LoopCoroutine(PickingManager.RequestPickingExitOnNetwork(exitGatherCallback), OnExitLoopEnd);
-				num = 2;
+				runStep = 2;
 			}
-			if (num == 2)
+			if (runStep == 2)
 			{
 				if (!isExitDone)
 				{
@@ -768,9 +768,9 @@ public partial class DungeonScript : MenuManagerBase
 				{
 					owner.m_loop_floor.LoopCoroutine(owner.m_loop_floor.FailureMineEvent(floorIcon, pickingType, (int)owner.GetPickPointLv(pickingType)), OnFailureEnd);
 				}
-				num = 3;
+				runStep = 3;
 			}
-			if (num == 3)
+			if (runStep == 3)
 			{
 				if (isWaiting)
 				{
@@ -781,7 +781,7 @@ public partial class DungeonScript : MenuManagerBase
 				GameManager.EnableUIControl();
 				return false;
 			}
-			if (num == 4)
+			if (runStep == 4)
 			{
 				GameManager.EnableUIControl();
 			}
