@@ -386,20 +386,20 @@ public partial class DungeonScript : MenuManagerBase
 		{
 			return GameManager.IsSkippingControl();
 		}
-		internal void OnButtonClick(GameObject x)
+		internal void OnButtonClick(GameObject button)
 		{
 			choice = 99;
 		}
-		internal void OnMineSelected(PickingManager.PickingType x, bool b, uint lv)
+		internal void OnMineSelected(PickingManager.PickingType type, bool is_gp_enough, uint target_lv)
 		{
 			// Input is accepted only while choice is -1. The first selection records type, flag and
 			// level and moves choice to 1; later ones are dropped.
 			if (choice == -1)
 			{
 				owner.m_DungeonMineSelect.Hide(0.25f);
-				selectedType = x;
-				isGpEnough = b;
-				targetLevel = lv;
+				selectedType = type;
+				isGpEnough = is_gp_enough;
+				targetLevel = target_lv;
 				choice = 1;
 			}
 		}
@@ -418,17 +418,17 @@ public partial class DungeonScript : MenuManagerBase
 				choice = 2;
 			}
 		}
-		internal void OnPrepareResponse(Net.GatherStoredAction.ResponseParam_prepare_route_clear_gather x)
+		internal void OnPrepareResponse(Net.GatherStoredAction.ResponseParam_prepare_route_clear_gather response)
 		{
 			// Stores the server's is_ok and clears isRequesting, which acts as the wait flag for this
 			// request.
-			isGatherOk = x.is_ok;
+			isGatherOk = response.is_ok;
 			isRequesting = false;
 		}
-		private static void DisableUIControlIfTrue(bool b)
+		private static void DisableUIControlIfTrue(bool disable)
 		{
 			// UI control is disabled only on true; false leaves it as is.
-			if (b)
+			if (disable)
 			{
 				GameManager.DisableUIControl();
 			}
@@ -795,12 +795,12 @@ public partial class DungeonScript : MenuManagerBase
 		{
 			throw new NotSupportedException();
 		}
-		internal void OnCheckRun(bool b)
+		internal void OnCheckRun(bool is_runnable)
 		{
-			isRunnable = b;
+			isRunnable = is_runnable;
 			isWaiting = false;
 		}
-		private static void OnExitGather(Net.GatherStoredAction.ResponseParam_exit_gather x)
+		private static void OnExitGather(Net.GatherStoredAction.ResponseParam_exit_gather response)
 		{
 		}
 		internal void OnExitLoopEnd()

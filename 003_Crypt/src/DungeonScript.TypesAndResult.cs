@@ -583,8 +583,8 @@ public partial class DungeonScript : MenuManagerBase
 		public Vector3 m_pos = Vector3.zero;
 	}
 
-	private void OnGetGamedataByName(Net.ActionResult x, object y) { m_sync_res_prog = Net.ActionApi.GameDataStored_get_gamedata_by_nameResponse(x); }
-	private void OnGetGamedataByField(Net.ActionResult x, object y) { m_sync_res_dug = Net.ActionApi.GameDataStored_get_gamedata_by_fieldResponse(x); }
+	private void OnGetGamedataByName(Net.ActionResult res, object prm) { m_sync_res_prog = Net.ActionApi.GameDataStored_get_gamedata_by_nameResponse(res); }
+	private void OnGetGamedataByField(Net.ActionResult res, object prm) { m_sync_res_dug = Net.ActionApi.GameDataStored_get_gamedata_by_fieldResponse(res); }
 
 	public static void ResetDungeonCourcePoint( uint _map_id ) {
 		DungeonState dugs = PlayDataManager.DungeonStatus.CurrentDungeonState;
@@ -609,8 +609,8 @@ public partial class DungeonScript : MenuManagerBase
 		_gdd.BattleEncountSeed	= GDSEncountConfig.INVALID_RAND_SEED;	//  クリア時に遭遇情報を取りなおすようにする
 	}
 
-	private void OnGetBattleInfo(Net.BattleEncounterStoredAction.ResponseParam_battle_info x) { BattleInfo = x; }
-	private void OnGetBattleInfoSub(Net.BattleEncounterStoredAction.ResponseParam_battle_info x) { BattleInfo = x; }
+	private void OnGetBattleInfo(Net.BattleEncounterStoredAction.ResponseParam_battle_info info) { BattleInfo = info; }
+	private void OnGetBattleInfoSub(Net.BattleEncounterStoredAction.ResponseParam_battle_info info) { BattleInfo = info; }
 	// 遭遇情報取得要求(メニュー用)
 	public IEnumerator SendRequestBattleInfo( Action<bool, NetErrorCode.ErrorCode> _onResponse ) {
 
