@@ -107,18 +107,18 @@ public partial class DungeonScript : MenuManagerBase
 		MenuFade.PlayFadeOut(false, MenuFade.FadeDepth.Top);
 		if (_return_type == DungeonScript.ReturnType.Escape && !this.IsHauntDungeon)
 		{
-			bool ret2 = false;
-			bool is_wait2 = true;
+			bool exit_ret = false;
+			bool is_exit_wait = true;
 			this.m_coroutiner.Start(MenuGameDataUtil.SendDungeonExitCoroutine(delegate(bool b)
 			{
-				ret2 = b;
-				is_wait2 = false;
+				exit_ret = b;
+				is_exit_wait = false;
 			}), null);
-			while (is_wait2)
+			while (is_exit_wait)
 			{
 				yield return null;
 			}
-			if (!ret2)
+			if (!exit_ret)
 			{
 				// This loop never ends. The coroutine parks here so that none of the scene-end
 				// steps below run while ReturnToTitle takes over.
