@@ -572,7 +572,7 @@ public partial class FieldScript : MenuManagerBase
 		obj.layer = m_RouteBody.layer;
 
 		// Sized for one segment per pair of neighbouring buttons, so fewer than two buttons leaves
-		// nothing to build; with exactly one the array is empty and the later index of points2
+		// nothing to build; with exactly one the array is empty and the later index of last_points
 		// goes below zero.
 		Vector2 [][] points_array = new Vector2 [_buttons.Length - 1][];
 		Converter<Vector3, Vector2> vector3_converter = ( Vector3 x ) => { return x; };
@@ -596,11 +596,11 @@ public partial class FieldScript : MenuManagerBase
 			
 			//上部の座標配列生成
 			Vector2[] idx_points = new Vector2[ arrow_idx_cnt ];
-			int tmp_cnt = 0;
+			int copied_cnt = 0;
 			for(int i = 0; i < buttons_length; ++i)
 			{
-				Array.Copy( points_array[i], 0, idx_points, tmp_cnt, points_array[i].Length );
-				tmp_cnt += points_array[i].Length;
+				Array.Copy( points_array[i], 0, idx_points, copied_cnt, points_array[i].Length );
+				copied_cnt += points_array[i].Length;
 			}
 
 			//長さ計算
@@ -610,11 +610,11 @@ public partial class FieldScript : MenuManagerBase
 			}
 
 			//矢印部分の座標配列生成
-			Vector3[] points2 = GetPointList( _buttons [ buttons_length - 1 ], _buttons [ buttons_length ] );
-			Vector2 end_point = (Vector2)points2 [ points2.Length - 1 ];
+			Vector3[] last_points = GetPointList( _buttons [ buttons_length - 1 ], _buttons [ buttons_length ] );
+			Vector2 end_point = (Vector2)last_points [ last_points.Length - 1 ];
 			// Points from the final point back toward the one before it, so start_point lies back
 			// along the route.
-			Vector2 start_point_vec = ( (Vector2)points2 [points2.Length - 2]- end_point ).normalized;
+			Vector2 start_point_vec = ( (Vector2)last_points [last_points.Length - 2]- end_point ).normalized;
 			Vector2 start_point = end_point + start_point_vec * m_ArrowHeadLength;
 
 			// The last point of the body is pulled back half an arrow-head length from the route
