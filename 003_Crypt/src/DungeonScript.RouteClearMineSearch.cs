@@ -34,9 +34,9 @@ public partial class DungeonScript : MenuManagerBase
 					return false;
 				}
 				// 採掘の選択肢: 種類ごとのエンカウントと目標レベル (PickingType の値で引く)
-				encountIds = new ulong[4];
-				pickLevels = new uint[4];
-				questTypes = new QuestIcon.IconType[4];
+				encountIds = new ulong[(int)PickingManager.PickingType.MAX_NUM];
+				pickLevels = new uint[(int)PickingManager.PickingType.MAX_NUM];
+				questTypes = new QuestIcon.IconType[(int)PickingManager.PickingType.MAX_NUM];
 				for (typeIndex = 0; typeIndex < encountIds.Length; ++typeIndex)
 				{
 					encountIds[typeIndex] = owner.GetPickEncountId((PickingManager.PickingType)typeIndex);
