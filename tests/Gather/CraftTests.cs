@@ -116,7 +116,7 @@ public class GatherCraftTests
 			Wiring.Set(disappear[i], "m_sprite_panel", Widget<UISprite>(eff, "sprite"));
 			Wiring.Set(disappear[i], "m_obj_panel", Wiring.Child(eff, "panel"));
 			disappear[i].Setup(i, root, Wiring.Get<UIAtlas>(_pzl, "ATLAS_NORMAL"));
-			GameObject obj = Object.Instantiate(prefab) as GameObject;
+			GameObject obj = Object.Instantiate(prefab);
 			obj.SetActive(true);
 			panel[i] = obj.GetComponent<PuzzlePanel>();
 			panel[i].Setup(i, _pzl, panels_m, disappear[i], Wiring.Get<UIAtlas>(_pzl, "ATLAS_NORMAL"));

@@ -84,7 +84,7 @@ public class TitleScreenTests
 			try {
 				MenuFade.PlayFadeIn(false, 0f, MenuFade.FadeDepth.Bottom, true);
 				// a new or quick game start asks with every check masked off, then waits on IsChecking
-				NoticeCheck.RequestImmidiate((NoticeCheck.CHECK_MASK)(NoticeCheck.CHECK_MASK.NEWS | NoticeCheck.CHECK_MASK.LETTER | NoticeCheck.CHECK_MASK.FRIEND_PRESENT | NoticeCheck.CHECK_MASK.FRIEND_APPLY));
+				NoticeCheck.RequestImmidiate(NoticeCheck.CHECK_MASK.NEWS | NoticeCheck.CHECK_MASK.LETTER | NoticeCheck.CHECK_MASK.FRIEND_PRESENT | NoticeCheck.CHECK_MASK.FRIEND_APPLY);
 				EngineLoop.Run(3);
 				Assert.False(NoticeCheck.IsChecking());
 			} finally {

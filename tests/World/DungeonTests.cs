@@ -212,7 +212,7 @@ public class DungeonTests
 			{ "MainStatus", null }, { "MapPlayer", typeof(MenuCommonObject) }, { "DoorEvent", typeof(DoorEvent) } }) {
 			GameObject go = Prefab.Loaded(shelf, p.Key);
 			if (p.Value != null) {
-				Prefab.Fill((Component)go.AddComponent(p.Value));
+				Prefab.Fill(go.AddComponent(p.Value));
 			}
 		}
 		shelf.transform.Find("ItemTableWindow").gameObject.AddComponent<UIPanel>();

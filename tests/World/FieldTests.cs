@@ -14,7 +14,7 @@ public class FieldTests
 	{
 		GameObject go = Prefab.Loaded(s_shelf, _name);
 		if (_type != null) {
-			Prefab.Fill((Component)go.AddComponent(_type));
+			Prefab.Fill(go.AddComponent(_type));
 		}
 		return go;
 	}

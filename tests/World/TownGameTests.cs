@@ -276,7 +276,7 @@ public class TownGameTests
 
 			// a second bet on the race is refused
 			var again = new Net.TurtleRaceStoredAction.RequestParam_bet();
-			GnUtil.TurtleRaceOrderToBet((uint)ORDER, GDSTurtleRace.OddsType.Single, 1, 0, 100, ref again);
+			GnUtil.TurtleRaceOrderToBet(ORDER, GDSTurtleRace.OddsType.Single, 1, 0, 100, ref again);
 			var refused = Net.ActionApi.TurtleRaceStored_betResponse(NetScene.Run(Net.ActionApi.TurtleRaceStored_bet(again)));
 			Assert.False(refused.is_ok);
 			Assert.Equal(NetErrorCode.ErrorCode.turtle_race_already_betted, refused.error_code);
