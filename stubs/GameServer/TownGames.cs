@@ -48,8 +48,7 @@ namespace GameServer
 					}
 					var codes = new List<string>(prizes.IsObject ? prizes.Keys : new string[0]);
 					foreach (string code in codes) {
-						int cd;
-						if (!int.TryParse(code, out cd) || !prizes[code].IsInt || (int)prizes[code] <= 0) {
+						if (!int.TryParse(code, out _) || !prizes[code].IsInt || (int)prizes[code] <= 0) {
 							return Error(InvalidArgs, "prize " + code);
 						}
 					}
