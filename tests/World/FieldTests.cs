@@ -298,8 +298,7 @@ public class FieldTests
 		Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(text); };
 		Application.logMessageReceived += log;
 		FieldScript field = OpenField();
-		bool started = EngineLoop.RunUntil(() => field.IsStarted, 300);
-		Assert.True(started);
+		Assert.True(EngineLoop.RunUntil(() => field.IsStarted, 300));
 		Assert.Equal("pf01_0010", field.NowPointID);
 		// the map's lines are drawn as one road, its material given the road texture
 		Liner road = Wiring.Get<GameObject>(field, "m_RoadObject").GetComponent<Liner>();
