@@ -36,7 +36,7 @@ if only_errors:
     subprocess.run(allerrors('/tmp/pending-files.%d.txt' % os.getpid()))
     sys.exit(0)
 
-def errors(lst, cmd):
+def errors(cmd):
     out = subprocess.run(cmd, capture_output=True, text=True).stdout
     found = {}
     for line in out.splitlines():
@@ -49,7 +49,7 @@ def errors(lst, cmd):
 
 while True:
     open('/tmp/pending-files.txt', 'w').write('\n'.join(os.path.join(top, f) for f in files) + '\n')
-    found = errors(files, allerrors('/tmp/pending-files.txt'))
+    found = errors(allerrors('/tmp/pending-files.txt'))
     if not found:
         break
     for f, e in found.items():
