@@ -26,11 +26,11 @@ files = sorted(f for d in ('001_Net/src', '002_part/src', '003_Crypt/src')
 pending = {}
 tool = '/tmp/allerrors-tool/out/allerrors.dll'
 refdir = glob.glob(home + '/microsoft.netframework.referenceassemblies.net48/*/build/.NETFramework/v4.8')[0]
-def allerrors(lst):
+def allerrors(list_file):
     # the tool, once built by ../shared/tools/allerrors.sh, is called directly so that calls side by side don't rebuild it
     if os.path.exists(tool):
-        return ['dotnet', tool, lst, refdir] + dlls
-    return ['bash', '../shared/tools/allerrors.sh', lst] + dlls
+        return ['dotnet', tool, list_file, refdir] + dlls
+    return ['bash', '../shared/tools/allerrors.sh', list_file] + dlls
 if only_errors:
     open('/tmp/pending-files.%d.txt' % os.getpid(), 'w').write('\n'.join(os.path.join(top, f) for f in (sys.argv[2:] or files)) + '\n')
     subprocess.run(allerrors('/tmp/pending-files.%d.txt' % os.getpid()))
