@@ -431,40 +431,40 @@ public partial class MenuBattleMain : MonoBehaviour
         this.TelopCounter.SetActive(false);
         // From here on the telops and windows are null-checked because they are optional in the
         // prefab. The targets and gauges above are used without checks and must be assigned.
-        if ((UnityEngine.Object)this.TargetTelop != (UnityEngine.Object)null)
+        if (this.TargetTelop != null)
             this.TargetTelop.SetActive(false);
-        if ((UnityEngine.Object)this.TargetAttackTelop != (UnityEngine.Object)null)
+        if (this.TargetAttackTelop != null)
             this.TargetAttackTelop.SetActive(false);
-        if ((UnityEngine.Object)this.TelopSoundEffect != (UnityEngine.Object)null)
+        if (this.TelopSoundEffect != null)
             this.TelopSoundEffect.SetActive(false);
-        if ((UnityEngine.Object)this.TelopShieldGuard != (UnityEngine.Object)null)
+        if (this.TelopShieldGuard != null)
             this.TelopShieldGuard.SetActive(false);
-        if ((UnityEngine.Object)this.TelopMPShorage != (UnityEngine.Object)null)
+        if (this.TelopMPShorage != null)
             this.TelopMPShorage.SetActive(false);
-        if ((UnityEngine.Object)this.TelopHuntTarget != (UnityEngine.Object)null)
+        if (this.TelopHuntTarget != null)
             this.TelopHuntTarget.SetActive(false);
-        if ((UnityEngine.Object)this.TelopHuntTargetClear != (UnityEngine.Object)null)
+        if (this.TelopHuntTargetClear != null)
             this.TelopHuntTargetClear.SetActive(false);
-        if ((UnityEngine.Object)this.TelopHuntTargetClearBoss != (UnityEngine.Object)null)
+        if (this.TelopHuntTargetClearBoss != null)
             this.TelopHuntTargetClearBoss.SetActive(false);
         // These are GameObjects already, so .gameObject simply returns the same object.
-        if ((UnityEngine.Object)this.TelopMiss != (UnityEngine.Object)null)
+        if (this.TelopMiss != null)
             this.TelopMiss.gameObject.SetActive(false);
-        if ((UnityEngine.Object)this.TelopComboSkill != (UnityEngine.Object)null)
+        if (this.TelopComboSkill != null)
             this.TelopComboSkill.gameObject.SetActive(false);
-        if ((UnityEngine.Object)this.TelopComboSkillOutLine != (UnityEngine.Object)null)
+        if (this.TelopComboSkillOutLine != null)
             this.TelopComboSkillOutLine.gameObject.SetActive(false);
-        if ((UnityEngine.Object)this.TelopPhase != (UnityEngine.Object)null)
+        if (this.TelopPhase != null)
             this.TelopPhase.gameObject.SetActive(false);
-        if ((UnityEngine.Object)this.TelopGrandBossPartyName != (UnityEngine.Object)null)
+        if (this.TelopGrandBossPartyName != null)
             this.TelopGrandBossPartyName.gameObject.SetActive(false);
-        if ((UnityEngine.Object)this.TelopGrandBoss != (UnityEngine.Object)null)
+        if (this.TelopGrandBoss != null)
             this.TelopGrandBoss.gameObject.SetActive(false);
-        if ((UnityEngine.Object)this.TelopPhaseTotalDamage != (UnityEngine.Object)null)
+        if (this.TelopPhaseTotalDamage != null)
             this.TelopPhaseTotalDamage.gameObject.SetActive(false);
-        if ((UnityEngine.Object)this.StealWindow != (UnityEngine.Object)null)
+        if (this.StealWindow != null)
             this.StealWindow.gameObject.SetActive(false);
-        if ((UnityEngine.Object)this.DebugFont != (UnityEngine.Object)null)
+        if (this.DebugFont != null)
             this.DebugFont.gameObject.SetActive(false);
         // The fairy roulette, remaining-medal display and throw background start hidden and are
         // shown later by battle events.
@@ -475,11 +475,11 @@ public partial class MenuBattleMain : MonoBehaviour
         this.SpriteRemainMedalEffect.gameObject.SetActive(false);
         this.SpriteRemainMedalNum.SetActive(false);
         this.ChildRouletteFairy.SetActive(false);
-        if ((UnityEngine.Object)this.RemineTimeCount != (UnityEngine.Object)null)
+        if (this.RemineTimeCount != null)
             this.RemineTimeCount.gameObject.SetActive(false);
         // LoadAssets runs as a Unity coroutine on this behaviour with an empty completion handler.
         // Assets may still be loading when Start and the first Update run.
-        this.StartCoroutine((IEnumerator)new CoroutineTask(this.LoadAssets()).OnComplete((System.Action<CoroutineTask>)(x => {})));
+        this.StartCoroutine(new CoroutineTask(this.LoadAssets()).OnComplete(x => {}));
         FontSetup component1 = this.FontCommon.gameObject.GetComponent<FontSetup>();
         // Subscribing keeps the fonts in sync when FontSetup rebuilds later.
         component1.RebuildFontEvent += new System.Action<FontSetup>(this.RebuildFontCommon);
@@ -544,7 +544,7 @@ public partial class MenuBattleMain : MonoBehaviour
             MenuBattleMain.CmndMedal[] _select = new MenuBattleMain.CmndMedal[3];
             for (int index = 0; index < 3; ++index)
                 _select[index] = (MenuBattleMain.CmndMedal)UnityEngine.Random.Range(0, 4);
-            this.SetThreeTarget(0, _select, 10f, false, (System.Action)null);
+            this.SetThreeTarget(0, _select, 10f, false, null);
             this.SetMultiTarget = false;
         }
         // The menu state is re-evaluated every frame, so any lock set elsewhere is undone here
@@ -584,71 +584,71 @@ public partial class MenuBattleMain : MonoBehaviour
     {
         // Unity's Destroy is deferred to the end of the frame, so the fields are set to null at
         // once to stop later code in this frame from using them.
-        if ((UnityEngine.Object)this.AnimeThrowMedal != (UnityEngine.Object)null)
+        if (this.AnimeThrowMedal != null)
         {
-            UnityEngine.Object.Destroy((UnityEngine.Object)this.AnimeThrowMedal.gameObject);
-            this.AnimeThrowMedal = (MenuCommonPatapataAnime)null;
+            UnityEngine.Object.Destroy(this.AnimeThrowMedal.gameObject);
+            this.AnimeThrowMedal = null;
         }
-        if ((UnityEngine.Object)this.AnimeUseItem != (UnityEngine.Object)null)
+        if (this.AnimeUseItem != null)
         {
-            UnityEngine.Object.Destroy((UnityEngine.Object)this.AnimeUseItem.gameObject);
-            this.AnimeUseItem = (MenuCommonPatapataAnime)null;
+            UnityEngine.Object.Destroy(this.AnimeUseItem.gameObject);
+            this.AnimeUseItem = null;
         }
-        if ((UnityEngine.Object)this.AnimeUseSkill != (UnityEngine.Object)null)
+        if (this.AnimeUseSkill != null)
         {
-            UnityEngine.Object.Destroy((UnityEngine.Object)this.AnimeUseSkill.gameObject);
-            this.AnimeUseSkill = (MenuCommonPatapataAnime)null;
+            UnityEngine.Object.Destroy(this.AnimeUseSkill.gameObject);
+            this.AnimeUseSkill = null;
         }
-        if ((UnityEngine.Object)this.PopThrowMedal != (UnityEngine.Object)null)
+        if (this.PopThrowMedal != null)
         {
             // The texture reference is dropped before the object is destroyed, so the UITexture no
             // longer holds on to the texture.
-            if ((UnityEngine.Object)this.PopThrowMedal.mainTexture != (UnityEngine.Object)null)
-                this.PopThrowMedal.mainTexture = (Texture)null;
-            UnityEngine.Object.Destroy((UnityEngine.Object)this.PopThrowMedal.gameObject);
-            this.PopThrowMedal = (UITexture)null;
+            if (this.PopThrowMedal.mainTexture != null)
+                this.PopThrowMedal.mainTexture = null;
+            UnityEngine.Object.Destroy(this.PopThrowMedal.gameObject);
+            this.PopThrowMedal = null;
         }
-        if ((UnityEngine.Object)this.NextIcon != (UnityEngine.Object)null)
+        if (this.NextIcon != null)
         {
-            UnityEngine.Object.Destroy((UnityEngine.Object)this.NextIcon);
-            this.NextIcon = (GameObject)null;
+            UnityEngine.Object.Destroy(this.NextIcon);
+            this.NextIcon = null;
         }
-        if ((UnityEngine.Object)this.MovieThrowMedal != (UnityEngine.Object)null)
+        if (this.MovieThrowMedal != null)
         {
-            UnityEngine.Object.Destroy((UnityEngine.Object)this.MovieThrowMedal.gameObject);
-            this.MovieThrowMedal = (MoviePlayer)null;
+            UnityEngine.Object.Destroy(this.MovieThrowMedal.gameObject);
+            this.MovieThrowMedal = null;
         }
-        if ((UnityEngine.Object)this.MovieTexThrowMedal != (UnityEngine.Object)null)
+        if (this.MovieTexThrowMedal != null)
         {
-            UnityEngine.Object.Destroy((UnityEngine.Object)this.MovieTexThrowMedal.gameObject);
-            this.MovieTexThrowMedal = (UITexture)null;
+            UnityEngine.Object.Destroy(this.MovieTexThrowMedal.gameObject);
+            this.MovieTexThrowMedal = null;
         }
-        if ((UnityEngine.Object)this.MovieUseItem != (UnityEngine.Object)null)
+        if (this.MovieUseItem != null)
         {
-            UnityEngine.Object.Destroy((UnityEngine.Object)this.MovieUseItem.gameObject);
-            this.MovieUseItem = (MoviePlayer)null;
+            UnityEngine.Object.Destroy(this.MovieUseItem.gameObject);
+            this.MovieUseItem = null;
         }
-        if ((UnityEngine.Object)this.MovieTexUseItem != (UnityEngine.Object)null)
+        if (this.MovieTexUseItem != null)
         {
-            UnityEngine.Object.Destroy((UnityEngine.Object)this.MovieTexUseItem.gameObject);
-            this.MovieTexUseItem = (UITexture)null;
+            UnityEngine.Object.Destroy(this.MovieTexUseItem.gameObject);
+            this.MovieTexUseItem = null;
         }
-        if ((UnityEngine.Object)this.MovieUseSkill != (UnityEngine.Object)null)
+        if (this.MovieUseSkill != null)
         {
-            UnityEngine.Object.Destroy((UnityEngine.Object)this.MovieUseSkill.gameObject);
-            this.MovieUseSkill = (MoviePlayer)null;
+            UnityEngine.Object.Destroy(this.MovieUseSkill.gameObject);
+            this.MovieUseSkill = null;
         }
-        if ((UnityEngine.Object)this.MovieTexUseSkill != (UnityEngine.Object)null)
+        if (this.MovieTexUseSkill != null)
         {
-            UnityEngine.Object.Destroy((UnityEngine.Object)this.MovieTexUseSkill.gameObject);
-            this.MovieTexUseSkill = (UITexture)null;
+            UnityEngine.Object.Destroy(this.MovieTexUseSkill.gameObject);
+            this.MovieTexUseSkill = null;
         }
-        if ((UnityEngine.Object)this.FontCommon != (UnityEngine.Object)null)
+        if (this.FontCommon != null)
             this.FontCommon.gameObject.GetComponent<FontSetup>().RebuildFontEvent -= new System.Action<FontSetup>(this.RebuildFontCommon);
-        if ((UnityEngine.Object)this.FontSkill != (UnityEngine.Object)null)
+        if (this.FontSkill != null)
             this.FontSkill.gameObject.GetComponent<FontSetup>().RebuildFontEvent -= new System.Action<FontSetup>(this.RebuildFontSkill);
         // This is cleared last, so code reached through Instance still sees this object while its
         // visuals are being torn down.
-        MenuBattleMain.Instance = (MenuBattleMain)null;
+        MenuBattleMain.Instance = null;
     }
 }
