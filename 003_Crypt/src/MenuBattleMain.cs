@@ -340,14 +340,14 @@ public partial class MenuBattleMain : MonoBehaviour
         MenuStateCtrl.ClearState(MenuStateCtrl.MenuMask.BattleMenu);
         this.m_coroutine = new Coroutiner();
         this.m_menu_timeline = this.transform.GetComponentInChildren<MenuBattleTimeline>();
-        GameObject gameObject = UnityEngine.GameObject.Find("Menu_PlayerStatus");
+        GameObject status_object = UnityEngine.GameObject.Find("Menu_PlayerStatus");
         // Falls back to the HD variant of the status object. Line 351 and Start use
         // m_menu_playerstatus without a null check, so one of these two objects must exist in the
         // scene.
-        if (gameObject == null)
-            gameObject = UnityEngine.GameObject.Find("Menu_PlayerStatusHD");
-        if (gameObject != null)
-            this.m_menu_playerstatus = gameObject.GetComponent<MenuPlayerStatus>();
+        if (status_object == null)
+            status_object = UnityEngine.GameObject.Find("Menu_PlayerStatusHD");
+        if (status_object != null)
+            this.m_menu_playerstatus = status_object.GetComponent<MenuPlayerStatus>();
         this.m_menuBattleVictory = this.transform.GetComponentInChildren<MenuBattleVictoryAnime>();
         IconManager.SetUIAtlasShader("lv5Common/Texture Color Alpha For NGUI");
         // These overwrite the field initializers: FeverAdd goes from 334 to 200 and FeverTime
@@ -480,14 +480,14 @@ public partial class MenuBattleMain : MonoBehaviour
         // LoadAssets runs as a Unity coroutine on this behaviour with an empty completion handler.
         // Assets may still be loading when Start and the first Update run.
         this.StartCoroutine(new CoroutineTask(this.LoadAssets()).OnComplete(x => {}));
-        FontSetup component1 = this.FontCommon.gameObject.GetComponent<FontSetup>();
+        FontSetup font_common_setup = this.FontCommon.gameObject.GetComponent<FontSetup>();
         // Subscribing keeps the fonts in sync when FontSetup rebuilds later.
-        component1.RebuildFontEvent += new System.Action<FontSetup>(this.RebuildFontCommon);
-        FontSetup component2 = this.FontSkill.gameObject.GetComponent<FontSetup>();
-        component2.RebuildFontEvent += new System.Action<FontSetup>(this.RebuildFontSkill);
+        font_common_setup.RebuildFontEvent += new System.Action<FontSetup>(this.RebuildFontCommon);
+        FontSetup font_skill_setup = this.FontSkill.gameObject.GetComponent<FontSetup>();
+        font_skill_setup.RebuildFontEvent += new System.Action<FontSetup>(this.RebuildFontSkill);
         // Called once here because the event only fires on later rebuilds.
-        this.RebuildFontCommon(component1);
-        this.RebuildFontSkill(component2);
+        this.RebuildFontCommon(font_common_setup);
+        this.RebuildFontSkill(font_skill_setup);
     }
 
     private void Start()
