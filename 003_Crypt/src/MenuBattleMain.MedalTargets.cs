@@ -734,23 +734,23 @@ public partial class MenuBattleMain : MonoBehaviour
                 m_MedalPurposeDelegate[_enemy_id]();
                 m_MedalPurposeDelegate[_enemy_id] = null;
 
-                List<MenuBattleMedalTarget> list2 = GetMedalTargetList(MenuBattleMedalTarget.TargetTypes.Enemy);
-                if (null == list2 || list2.Count <= _enemy_id)
+                List<MenuBattleMedalTarget> enemy_targets = GetMedalTargetList(MenuBattleMedalTarget.TargetTypes.Enemy);
+                if (null == enemy_targets || enemy_targets.Count <= _enemy_id)
                 {
                     return;
                 }
 
-                MenuBattleMedalTarget target2 = list2[_enemy_id];
-                if (target2 == null)
+                MenuBattleMedalTarget enemy_target = enemy_targets[_enemy_id];
+                if (enemy_target == null)
                 {
                     return;
                 }
-                target2.SetTargetStateNormal();
+                enemy_target.SetTargetStateNormal();
 
-                int node_num = target2.GetTargetNodeNum();
+                int node_num = enemy_target.GetTargetNodeNum();
                 for (int i = 0; i < node_num; i++)
                 {
-                    ChangeTargetNodeFrameCircle(target2, i);
+                    ChangeTargetNodeFrameCircle(enemy_target, i);
                 }
             };
 
@@ -906,23 +906,23 @@ public partial class MenuBattleMain : MonoBehaviour
                 m_MedalPurposeDelegate[_enemy_id]();
                 m_MedalPurposeDelegate[_enemy_id] = null;
 
-                List<MenuBattleMedalTarget> list2 = GetMedalTargetList(MenuBattleMedalTarget.TargetTypes.Enemy);
-                if (null == list2 || list2.Count <= _enemy_id)
+                List<MenuBattleMedalTarget> enemy_targets = GetMedalTargetList(MenuBattleMedalTarget.TargetTypes.Enemy);
+                if (null == enemy_targets || enemy_targets.Count <= _enemy_id)
                 {
                     return;
                 }
 
-                MenuBattleMedalTarget target2 = list2[_enemy_id];
-                if (target2 == null)
+                MenuBattleMedalTarget enemy_target = enemy_targets[_enemy_id];
+                if (enemy_target == null)
                 {
                     return;
                 }
-                target2.SetTargetStateNormal();
+                enemy_target.SetTargetStateNormal();
 
-                int node_num = target2.GetTargetNodeNum();
+                int node_num = enemy_target.GetTargetNodeNum();
                 for (int i = 0; i < node_num; i++)
                 {
-                    ChangeTargetNodeFrameCircle(target2, i);
+                    ChangeTargetNodeFrameCircle(enemy_target, i);
                 }
             };
 
@@ -956,23 +956,23 @@ public partial class MenuBattleMain : MonoBehaviour
 			m_MedalPurposeDelegate[_enemy_id] = null;
 			
 			// ターゲットリスト
-			List<MenuBattleMedalTarget> list2 = GetMedalTargetList(MenuBattleMedalTarget.TargetTypes.Enemy);
-			if (null == list2 || list2.Count <= _enemy_id)
+			List<MenuBattleMedalTarget> enemy_targets = GetMedalTargetList(MenuBattleMedalTarget.TargetTypes.Enemy);
+			if (null == enemy_targets || enemy_targets.Count <= _enemy_id)
 			{
 				return true;
 			}
 
-			MenuBattleMedalTarget target2 = list2[_enemy_id];
-			if (target2 == null)
+			MenuBattleMedalTarget enemy_target = enemy_targets[_enemy_id];
+			if (enemy_target == null)
 			{
 				return true;
 			}
-			target2.SetTargetStateNormal();
+			enemy_target.SetTargetStateNormal();
 
-			int node_num = target2.GetTargetNodeNum();
+			int node_num = enemy_target.GetTargetNodeNum();
 			for (int i = 0; i < node_num; i++)
 			{
-				ChangeTargetNodeFrameCircle(target2, i);
+				ChangeTargetNodeFrameCircle(enemy_target, i);
 			}
         }
 
@@ -1036,23 +1036,23 @@ public partial class MenuBattleMain : MonoBehaviour
                 m_MedalProhibitAttackDelegate[_enemy_id]();
                 m_MedalProhibitAttackDelegate[_enemy_id] = null;
 
-                List<MenuBattleMedalTarget> list2 = GetMedalTargetList(MenuBattleMedalTarget.TargetTypes.Enemy);
-                if (null == list2 || list2.Count <= _enemy_id)
+                List<MenuBattleMedalTarget> enemy_targets = GetMedalTargetList(MenuBattleMedalTarget.TargetTypes.Enemy);
+                if (null == enemy_targets || enemy_targets.Count <= _enemy_id)
                 {
                     return;
                 }
 
-                MenuBattleMedalTarget target2 = list2[_enemy_id];
-                if (target2 == null)
+                MenuBattleMedalTarget enemy_target = enemy_targets[_enemy_id];
+                if (enemy_target == null)
                 {
                     return;
                 }
-                target2.SetTargetStateNormal();
+                enemy_target.SetTargetStateNormal();
 
-                int node_num = target2.GetTargetNodeNum();
+                int node_num = enemy_target.GetTargetNodeNum();
                 for (int i = 0; i < node_num; i++)
                 {
-                    ChangeTargetNodeFrameCircle(target2, i);
+                    ChangeTargetNodeFrameCircle(enemy_target, i);
                 }
             };
 
