@@ -372,9 +372,9 @@ public partial class MenuBattleMain : MonoBehaviour
         this.m_MedalTableCmnd.AddMedalInfo(6, "cmd_fev", true);
         // The callbacks are wired before CreateMedal, so medals created on the next line can
         // report decisions straight away.
-        this.m_MedalTableCmnd.EventDecideCommand = new System.Func<MenuBattleMedal, int, UnityEngine.Vector2, UnityEngine.Vector2, bool>(this.EventCallbackDecideCommand);
-        this.m_MedalTableCmnd.EventSetCommand = new System.Func<MenuBattleMedalTable.CmndSetParam>(this.EventCallbackSetCommand);
-        this.m_MedalTableCmnd.EventSetSkillCommand = new System.Func<MenuBattleMedal, int, bool>(this.EventCallbackDecideSkillCommand);
+        this.m_MedalTableCmnd.EventDecideCommand = this.EventCallbackDecideCommand;
+        this.m_MedalTableCmnd.EventSetCommand = this.EventCallbackSetCommand;
+        this.m_MedalTableCmnd.EventSetSkillCommand = this.EventCallbackDecideSkillCommand;
         // While BattleManuMainPanel is disabled in MenuStateCtrl, the command table ignores input.
         this.m_MedalTableCmnd.DisableCtrlMask = MenuStateCtrl.MenuMask.BattleManuMainPanel;
         this.m_MedalTableCmnd.CreateMedal();
@@ -384,18 +384,18 @@ public partial class MenuBattleMain : MonoBehaviour
         this.m_PanelCmnd.clipping = UIDrawCall.Clipping.None;
         // All three skill tables share one decide handler and one cancel handler, so the handlers
         // cannot tell from the delegate which table fired.
-        this.m_MedalTableSkill.EventFlick = new MenuBattleSkillSelect.DelegateEventFlick(this.EventCallbackDecideSkill);
-        this.m_MedalTableSkill.EventCancel = new System.Action<uint>(this.EventCallbackCancelSkill);
-        this.m_MedalTableSkill2.EventFlick = new MenuBattleSkillSelect.DelegateEventFlick(this.EventCallbackDecideSkill);
-        this.m_MedalTableSkill2.EventCancel = new System.Action<uint>(this.EventCallbackCancelSkill);
-        this.m_MedalTableSkill3.EventFlick = new MenuBattleSkillSelect.DelegateEventFlick(this.EventCallbackDecideSkill);
-        this.m_MedalTableSkill3.EventCancel = new System.Action<uint>(this.EventCallbackCancelSkill);
+        this.m_MedalTableSkill.EventFlick = this.EventCallbackDecideSkill;
+        this.m_MedalTableSkill.EventCancel = this.EventCallbackCancelSkill;
+        this.m_MedalTableSkill2.EventFlick = this.EventCallbackDecideSkill;
+        this.m_MedalTableSkill2.EventCancel = this.EventCallbackCancelSkill;
+        this.m_MedalTableSkill3.EventFlick = this.EventCallbackDecideSkill;
+        this.m_MedalTableSkill3.EventCancel = this.EventCallbackCancelSkill;
         // Only the first skill table's parent panel is stored and hidden. The other two tables are
         // expected to live under the same panel.
         this.m_PanelSkill = this.m_MedalTableSkill.transform.parent.GetComponent<UIPanel>();
         this.m_PanelSkill.gameObject.SetActive(false);
-        this.m_MedalTableItem.EventFlick = new MenuBattleItemSelect.DelegateEventFlick(this.EventCallbackDecideItem);
-        this.m_MedalTableItem.EventCancel = new System.Action<uint>(this.EventCallbackCancelItem);
+        this.m_MedalTableItem.EventFlick = this.EventCallbackDecideItem;
+        this.m_MedalTableItem.EventCancel = this.EventCallbackCancelItem;
         this.m_PanelItem = this.m_MedalTableItem.transform.parent.GetComponent<UIPanel>();
         this.m_PanelItem.gameObject.SetActive(false);
         this.m_MedalTargetList = new List<MenuBattleMedalTarget>();
@@ -482,9 +482,9 @@ public partial class MenuBattleMain : MonoBehaviour
         this.StartCoroutine(new CoroutineTask(this.LoadAssets()).OnComplete(x => {}));
         FontSetup font_common_setup = this.FontCommon.gameObject.GetComponent<FontSetup>();
         // Subscribing keeps the fonts in sync when FontSetup rebuilds later.
-        font_common_setup.RebuildFontEvent += new System.Action<FontSetup>(this.RebuildFontCommon);
+        font_common_setup.RebuildFontEvent += this.RebuildFontCommon;
         FontSetup font_skill_setup = this.FontSkill.gameObject.GetComponent<FontSetup>();
-        font_skill_setup.RebuildFontEvent += new System.Action<FontSetup>(this.RebuildFontSkill);
+        font_skill_setup.RebuildFontEvent += this.RebuildFontSkill;
         // Called once here because the event only fires on later rebuilds.
         this.RebuildFontCommon(font_common_setup);
         this.RebuildFontSkill(font_skill_setup);
@@ -644,9 +644,9 @@ public partial class MenuBattleMain : MonoBehaviour
             this.MovieTexUseSkill = null;
         }
         if (this.FontCommon != null)
-            this.FontCommon.gameObject.GetComponent<FontSetup>().RebuildFontEvent -= new System.Action<FontSetup>(this.RebuildFontCommon);
+            this.FontCommon.gameObject.GetComponent<FontSetup>().RebuildFontEvent -= this.RebuildFontCommon;
         if (this.FontSkill != null)
-            this.FontSkill.gameObject.GetComponent<FontSetup>().RebuildFontEvent -= new System.Action<FontSetup>(this.RebuildFontSkill);
+            this.FontSkill.gameObject.GetComponent<FontSetup>().RebuildFontEvent -= this.RebuildFontSkill;
         // This is cleared last, so code reached through Instance still sees this object while its
         // visuals are being torn down.
         MenuBattleMain.Instance = null;
