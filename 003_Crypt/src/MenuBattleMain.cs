@@ -541,10 +541,10 @@ public partial class MenuBattleMain : MonoBehaviour
         // SetThreeTarget with 10 seconds and no callback, then resets itself.
         if (this.SetMultiTarget)
         {
-            MenuBattleMain.CmndMedal[] _select = new MenuBattleMain.CmndMedal[3];
+            MenuBattleMain.CmndMedal[] purpose = new MenuBattleMain.CmndMedal[3];
             for (int index = 0; index < 3; ++index)
-                _select[index] = (MenuBattleMain.CmndMedal)UnityEngine.Random.Range(0, 4);
-            this.SetThreeTarget(0, _select, 10f, false, null);
+                purpose[index] = (MenuBattleMain.CmndMedal)UnityEngine.Random.Range(0, 4);
+            this.SetThreeTarget(0, purpose, 10f, false, null);
             this.SetMultiTarget = false;
         }
         // The menu state is re-evaluated every frame, so any lock set elsewhere is undone here
