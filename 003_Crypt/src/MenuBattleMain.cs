@@ -341,7 +341,7 @@ public partial class MenuBattleMain : MonoBehaviour
         this.m_coroutine = new Coroutiner();
         this.m_menu_timeline = this.transform.GetComponentInChildren<MenuBattleTimeline>();
         GameObject status_object = UnityEngine.GameObject.Find("Menu_PlayerStatus");
-        // Falls back to the HD variant of the status object. Line 351 and Start use
+        // Falls back to the HD variant of the status object. SetDeadEffectObject below and Start use
         // m_menu_playerstatus without a null check, so one of these two objects must exist in the
         // scene.
         if (status_object == null)
