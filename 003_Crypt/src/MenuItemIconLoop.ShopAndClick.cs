@@ -44,7 +44,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 		// 1000 money at price 300 gives price_max 3, so the cap becomes min(stack_group, 3).
 		if (_info.m_shop_item_info.m_price > 0u)
 		{
-			int price_max = (int)(currencyMoney / (long)((ulong)_info.m_shop_item_info.m_price));
+			int price_max = (int)(currencyMoney / (long)_info.m_shop_item_info.m_price);
 			if (saleable_max > price_max)
 			{
 				saleable_max = price_max;
@@ -83,7 +83,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 			this.FadePanelOut();
 			yield break;
 		}
-		long addable_buy_num = (_info.item_num > 0) ? ((long)((ulong)addable_num) / (long)_info.item_num) : (long)((ulong)addable_num);
+		long addable_buy_num = (_info.item_num > 0) ? ((long)addable_num / (long)_info.item_num) : (long)addable_num;
 		if (saleable_max > addable_buy_num)
 		{
 			saleable_max = (int)addable_buy_num;
@@ -274,7 +274,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 				MenuNetBehaviour op = new MenuNetBehaviour(this.m_main.gameObject);
 				// The total price is multiplied as a long before the cast to uint. For example,
 				// price 300 and 4 items give 1200.
-				op.Run(MenuGameDataUtil.ShopBuyCoroutine(base_info.item_id, (uint)buyNum, (uint)((long)((ulong)_info.m_shop_item_info.m_price) * (long)buyNum), this.m_main.m_ShopLineup.Currency, _info.m_shop_item_info.item_exchange_id));
+				op.Run(MenuGameDataUtil.ShopBuyCoroutine(base_info.item_id, (uint)buyNum, (uint)((long)_info.m_shop_item_info.m_price * (long)buyNum), this.m_main.m_ShopLineup.Currency, _info.m_shop_item_info.item_exchange_id));
 				while (op.CheckBusy())
 				{
 					yield return null;
