@@ -126,17 +126,17 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 		param.m_ItemNum = _info.item_num;
 		param.m_Price = (int)_info.m_shop_item_info.m_price;
 		param.m_Money = this.GetCurrencyMoneyNum();
-		MainMenuItemStatus.ItemParam param2 = new MainMenuItemStatus.ItemParam();
-		param2.m_item_info = base_info;
+		MainMenuItemStatus.ItemParam item_param = new MainMenuItemStatus.ItemParam();
+		item_param.m_item_info = base_info;
 		int stockNum = 0;
 		if (base_info != null)
 		{
 			stockNum = (int)PlayDataManager.InventoryStatus.GetItemNum(base_info.item_id);
 		}
-		param2.m_stock_num = stockNum;
-		param2.SetupGDSEquipItemInfo(base_info, true);
-		param2.m_not_merge = true;
-		this.m_main.ItemStatus.SetupShop(param2);
+		item_param.m_stock_num = stockNum;
+		item_param.SetupGDSEquipItemInfo(base_info, true);
+		item_param.m_not_merge = true;
+		this.m_main.ItemStatus.SetupShop(item_param);
 		this.m_main.ItemStatus.Alpha = 0f;
 		this.m_main.OnShowItemStatus();
 		this.SetShopItemStatusPosition(base_info);
@@ -427,11 +427,11 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 			}
 			param.m_Price = price_sell;
 			param.m_Money = PlayDataManager.PlayerData.MoneyNum;
-			MainMenuItemStatus.ItemParam param2 = new MainMenuItemStatus.ItemParam();
-			param2.m_not_merge = true;
-			param2.m_item_info = base_info;
-			param2.SetupInventoryInfo(_info.m_inventory_data.handle);
-			this.m_main.ItemStatus.SetupShop(param2);
+			MainMenuItemStatus.ItemParam item_param = new MainMenuItemStatus.ItemParam();
+			item_param.m_not_merge = true;
+			item_param.m_item_info = base_info;
+			item_param.SetupInventoryInfo(_info.m_inventory_data.handle);
+			this.m_main.ItemStatus.SetupShop(item_param);
 			this.m_main.ItemStatus.Alpha = 0f;
 			this.m_main.OnShowItemStatus();
 			this.SetShopItemStatusPosition(base_info);
