@@ -686,14 +686,14 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 		this.m_CurrentItemIndex = idx;
 		// Callbacks are rebound on every click because ItemStatus is shared, and each handler acts
 		// on m_CurrentItemInfo set just above.
-		this.m_main.ItemStatus.OnUseFunc = new Action(this.OnUseFunc);
-		this.m_main.ItemStatus.OnDivFunc = new Action(this.OnDivFunc);
-		this.m_main.ItemStatus.OnRecipeFunc = new Action(this.OnRecipeFunc);
-		this.m_main.ItemStatus.OnErrorRecipeFunc = new Action(this.OnErrorRecipeFunc);
-		this.m_main.ItemStatus.OnErrorDivFunc = new Action(this.OnErrorDivFunc);
-		this.m_main.ItemStatus.OnErrorDiscardFunc = new Action(this.OnErrorDiscardFunc);
-		this.m_main.ItemStatus.OnErrorUseFunc = new Action(this.OnErrorUseFunc);
-		this.m_main.ItemStatus.OnShowFunc = new Action<bool>(this.OnShowFunc);
+		this.m_main.ItemStatus.OnUseFunc = this.OnUseFunc;
+		this.m_main.ItemStatus.OnDivFunc = this.OnDivFunc;
+		this.m_main.ItemStatus.OnRecipeFunc = this.OnRecipeFunc;
+		this.m_main.ItemStatus.OnErrorRecipeFunc = this.OnErrorRecipeFunc;
+		this.m_main.ItemStatus.OnErrorDivFunc = this.OnErrorDivFunc;
+		this.m_main.ItemStatus.OnErrorDiscardFunc = this.OnErrorDiscardFunc;
+		this.m_main.ItemStatus.OnErrorUseFunc = this.OnErrorUseFunc;
+		this.m_main.ItemStatus.OnShowFunc = this.OnShowFunc;
 		if (this.m_main.MenuMode == DefMenuItemScript.Mode.ShopBuy)
 		{
 			// Buying disables UI control before the coroutine starts, and PlayShopBuy turns it
@@ -766,7 +766,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 			}
 			else if (this.m_main.MenuMode == DefMenuItemScript.Mode.Trash)
 			{
-				this.m_main.ItemStatus.OnDiscardFunc = new Action(this.OnDiscardFunc);
+				this.m_main.ItemStatus.OnDiscardFunc = this.OnDiscardFunc;
 				this.m_main.ItemStatus.SetupDiscard(param);
 				this.m_main.SetDetailCancelButtonEnable(true, false);
 			}
@@ -778,7 +778,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 				{
 					return true;
 				}
-				this.m_main.ItemStatus.OnPutFunc = new Action(this.OnPutFunc);
+				this.m_main.ItemStatus.OnPutFunc = this.OnPutFunc;
 				this.m_main.ItemStatus.SetupPut(param);
 				this.m_main.SetDetailCancelButtonEnable(true, false);
 			}
@@ -788,7 +788,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 				{
 					return true;
 				}
-				this.m_main.ItemStatus.OnTakeFunc = new Action(this.OnTakeFunc);
+				this.m_main.ItemStatus.OnTakeFunc = this.OnTakeFunc;
 				this.m_main.ItemStatus.SetupTake(param);
 				this.m_main.SetDetailCancelButtonEnable(true, false);
 			}
@@ -798,7 +798,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 				{
 					return true;
 				}
-				this.m_main.ItemStatus.OnSelectFunc = new Action(this.OnSelectFunc);
+				this.m_main.ItemStatus.OnSelectFunc = this.OnSelectFunc;
 				this.m_main.ItemStatus.SetupSelect(param);
 				this.m_main.ItemStatus.SetSelectButtonText(GameDataManager.SearchSystemTextString("itm_sta_info_select"));
 				this.m_main.SetDetailCancelButtonEnable(true, false);
