@@ -405,10 +405,10 @@ public partial class MenuBattleMain
 			// コンボターゲット.
 			List<MenuBattleMedalTarget> target_list = GetMedalTargetList(MenuBattleMedalTarget.TargetTypes.Combo);
 			MenuBattleMedalTarget target_md			= null;
-			// d starts at 0, so only a combo target less than 90 degrees from the flick direction
+			// best_dot starts at 0, so only a combo target less than 90 degrees from the flick direction
 			// (positive dot product) can be chosen. The one most aligned with the flick wins, and
 			// a flick away from all of them returns false.
-			float	d							= 0.0f;
+			float	best_dot							= 0.0f;
 			foreach(MenuBattleMedalTarget trg in target_list)
 			{
 				if(!trg.IsAlive)
@@ -416,11 +416,11 @@ public partial class MenuBattleMain
 					continue;
 				}
 				// ダイアログ対象が 投げる方向 に存在していない場合非処理.
-				Vector2	v2 = (new Vector2(trg.transform.localPosition.x, trg.transform.localPosition.y) - _pos).normalized;
-				float	d2 = Vector2.Dot(v2, _delta.normalized);
-				if(d2 > d)
+				Vector2	dir = (new Vector2(trg.transform.localPosition.x, trg.transform.localPosition.y) - _pos).normalized;
+				float	dot = Vector2.Dot(dir, _delta.normalized);
+				if(dot > best_dot)
 				{
-					d			= d2;
+					best_dot			= dot;
 					target_md	= trg;
 				}
 			}
