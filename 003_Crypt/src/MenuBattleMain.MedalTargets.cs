@@ -501,10 +501,10 @@ public partial class MenuBattleMain : MonoBehaviour
     private void ClearMedalTarget()
     {
 		// ターゲットリスト
-		List<MenuBattleMedalTarget> list_targer1 = GetMedalTargetList(MenuBattleMedalTarget.TargetTypes.Enemy);
-		if (null != list_targer1)
+		List<MenuBattleMedalTarget> list_enemy = GetMedalTargetList(MenuBattleMedalTarget.TargetTypes.Enemy);
+		if (null != list_enemy)
 		{
-			foreach (MenuBattleMedalTarget target in list_targer1)
+			foreach (MenuBattleMedalTarget target in list_enemy)
 			{
 				if (target == null)
 				{
@@ -515,10 +515,10 @@ public partial class MenuBattleMain : MonoBehaviour
 		}
 
 		// ターゲットリスト
-		List<MenuBattleMedalTarget> list_targer2 = GetMedalTargetList(MenuBattleMedalTarget.TargetTypes.Player);
-		if (null != list_targer2)
+		List<MenuBattleMedalTarget> list_player = GetMedalTargetList(MenuBattleMedalTarget.TargetTypes.Player);
+		if (null != list_player)
 		{
-			foreach (MenuBattleMedalTarget target in list_targer2)
+			foreach (MenuBattleMedalTarget target in list_player)
 			{
 				if (target == null)
 				{
