@@ -228,8 +228,8 @@ public partial class MenuBattleMain : MonoBehaviour
                     // Normalises to 0..1 viewport coordinates, which ConvScreenPos takes as input.
                     vPos.x /= Screen.width;
                     vPos.y /= Screen.height;
-                    Vector2 pos2 = ui.ConvScreenPos(vPos.x, vPos.y);
-                    PlayEffectAttachMedal( m_menu_timeline.ParentPanel, pos2 );
+                    Vector2 ui_pos = ui.ConvScreenPos(vPos.x, vPos.y);
+                    PlayEffectAttachMedal( m_menu_timeline.ParentPanel, ui_pos );
                 }
                 else
                 {
