@@ -850,7 +850,7 @@ public partial class MenuBattleMain : MonoBehaviour
 					}
 				}
 			}
-			MenuCommonAnimation ac2 = ButtonShuffle.GetComponent<MenuCommonAnimation>();
+			MenuCommonAnimation shuffle_anime = ButtonShuffle.GetComponent<MenuCommonAnimation>();
 			if(IsExistMaskMedal)
 			{
 				//ペンタゴンに見えないメダルの特性がない場合はペンタゴン使えないように処理
@@ -871,17 +871,17 @@ public partial class MenuBattleMain : MonoBehaviour
 				{
 					// Play list 2 is restarted only when it is not already running, so the hint
 					// loop is not reset every frame.
-					if(!ac2.IsRunning || ac2.PlayListIndex != 2)
+					if(!shuffle_anime.IsRunning || shuffle_anime.PlayListIndex != 2)
 					{
-						ac2.PlayListIndex = 2;
+						shuffle_anime.PlayListIndex = 2;
 
-						if(ac2.IsRunning)
+						if(shuffle_anime.IsRunning)
 						{
-							ac2.RefreshTween();
+							shuffle_anime.RefreshTween();
 						}
 						else
 						{
-							ac2.RunTween();
+							shuffle_anime.RunTween();
 						}
 						UIWidget[] TmpWidgetList = ButtonShuffle.GetComponentsInChildren<UIWidget>();
 						foreach(UIWidget Widget in TmpWidgetList)
@@ -891,16 +891,16 @@ public partial class MenuBattleMain : MonoBehaviour
 					}	
 				}
 				//待機状態に戻す
-				else if(ac2.PlayListIndex == 2 && ac2.IsRunning)
+				else if(shuffle_anime.PlayListIndex == 2 && shuffle_anime.IsRunning)
 				{
-					ac2.StopTween();
+					shuffle_anime.StopTween();
 					ButtonShuffle.transform.localScale = Vector3.one;
 				}
 			}
 			//待機状態に戻す
-			else if(ac2.PlayListIndex == 2 && ac2.IsRunning)
+			else if(shuffle_anime.PlayListIndex == 2 && shuffle_anime.IsRunning)
 			{
-				ac2.StopTween();
+				shuffle_anime.StopTween();
 				ButtonShuffle.transform.localScale = Vector3.one;
 			}
 		}
