@@ -100,7 +100,7 @@ public class GnUtil
                 skill_pins[pin_idx] = new GDSItemConfig.EquipSkill();
                 skill_pins[pin_idx].type = 0;
             }
-            int pin_idx2 = 0;
+            int next_pin = 0;
             // Initial skills from config are only added when no player name is set on the item.
             if (string.IsNullOrEmpty(eqi.player))
             {
@@ -111,7 +111,7 @@ public class GnUtil
                     {
                         foreach (var init_skill in eq_cfg.init_eskill)
                         {
-                            skill_pins[pin_idx2++] = new GDSItemConfig.EquipSkill(init_skill);
+                            skill_pins[next_pin++] = new GDSItemConfig.EquipSkill(init_skill);
                         }
                     }
                 }
@@ -120,14 +120,14 @@ public class GnUtil
             {
                 // Clamps server effects to the free pins; with 2 initial skills and 5 effects only
                 // 2 effects are copied.
-                int max = System.Math.Min(eqi.effects.Length, skill_pins.Length - pin_idx2);
+                int max = System.Math.Min(eqi.effects.Length, skill_pins.Length - next_pin);
                 for (int idx = 0; idx < max; idx++)
                 {
                     GDSItemConfig.EquipSkill skill_pin = new GDSItemConfig.EquipSkill();
                     skill_pin.is_base = eqi.effects[idx].is_base;
                     skill_pin.type = eqi.effects[idx].effect_type;
                     skill_pin.param_val = eqi.effects[idx].effect_num;
-                    skill_pins[pin_idx2++] = skill_pin;
+                    skill_pins[next_pin++] = skill_pin;
                 }
             }
             _chr.SetEquip(_chr_part, (uint)eqi.equip_cd, (byte)eqi.plus, skill_pins, true);
