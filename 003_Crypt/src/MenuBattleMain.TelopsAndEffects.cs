@@ -1031,10 +1031,10 @@ public partial class MenuBattleMain : MonoBehaviour
 		}
 		UILabelGradation label = telop.GetComponentInChildren<UILabelGradation>();
 		if(label != null){
-			string t = string.Empty;
-			t += GameDataManager.SystemText.SearchTextString ("battle_telop_hunt_target_hunt");
-			t += "\n" + string.Format(GameDataManager.SystemText.SearchTextString ("battle_telop_hunt_target_num"), _progress_num, _target_num);
-			label.text = t;
+			string text = string.Empty;
+			text += GameDataManager.SystemText.SearchTextString ("battle_telop_hunt_target_hunt");
+			text += "\n" + string.Format(GameDataManager.SystemText.SearchTextString ("battle_telop_hunt_target_num"), _progress_num, _target_num);
+			label.text = text;
 		}
 
 		//アニメ開始
