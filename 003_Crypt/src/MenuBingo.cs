@@ -27,15 +27,15 @@ public class MenuBingo : MonoBehaviour {
 	
 	// 盤面パネルの種類
 	public enum EmoPlateType {
-		Test0,
-		Test1,
-		Test2,
-		Test3,
-		Test4,
-		Test5,
-		Test6,
-		Test7,
-		Test8,
+		Emo0,
+		Emo1,
+		Emo2,
+		Emo3,
+		Emo4,
+		Emo5,
+		Emo6,
+		Emo7,
+		Emo8,
 		
 		Num
 	}
