@@ -250,7 +250,7 @@ public class CryptTest : MonoBehaviour
 		float e_time = 0;
 		float[] time_sum = new float[ARY_NUM];
 		
-		for( int i2=0 ; i2 < COUNT_MAX2 ; i2 ++ ) {
+		for( int round=0 ; round < COUNT_MAX2 ; round ++ ) {
 		{
 			// 素代入
 			s_time = Time.realtimeSinceStartup;
