@@ -120,8 +120,8 @@ public class CryptTest : MonoBehaviour
 		for( int i=0 ; i < ARY_NUM ; i ++ ) {
 			// Writes default values through the encrypting setter, so the stored data is the
 			// encrypted form of default, not raw zero.
-			_cary[ i ] = (VType)default(VType);
-			_dst[ i ] = (VType)default(VType);
+			_cary[ i ] = default(VType);
+			_dst[ i ] = default(VType);
 		}
 	}
 
@@ -183,7 +183,7 @@ public class CryptTest : MonoBehaviour
 		ans &= Test_Type( (byte)1, new Crypt.cbyte() );
 		ans &= Test_Type( (short)-2, new Crypt.cshort() );
 		ans &= Test_Type( (ushort)2, new Crypt.cushort() );
-		ans &= Test_Type( (int)-3, new Crypt.cint() );
+		ans &= Test_Type( -3, new Crypt.cint() );
 		ans &= Test_Type( (uint)3, new Crypt.cuint() );
 		ans &= Test_Type( (long)-4, new Crypt.clong() );
 		ans &= Test_Type( (ulong)4, new Crypt.culong() );
