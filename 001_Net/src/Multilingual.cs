@@ -1210,7 +1210,6 @@ public partial class Multilingual
 		if (lang == Multilingual.LANG_COUNTRY.UNKNOWN) {
 			lang = s_currentLanguageCountryCode;
 		}
-		uint enter = _enter_button;
 		// Every purpose other than GROUP fills the standard keyword from the STANDARD column.
 		// Every purpose other than VOICE_ALL fills the voice keyword from the VOICE column. For
 		// example, "<LG>/<LGV>" with EN_GB and STANDARD gives "engb/en".
@@ -1227,7 +1226,7 @@ public partial class Multilingual
 			ret_str = ret_str.Replace(STANDARD_KEYWORD, GetFileCode(std_purpose, lang));
 			ret_str = ret_str.Replace(VOICE_KEYWORD, GetFileCode(voice_purpose, lang));
 			ret_str = ret_str.Replace(JAEN_KEYWORD, GetFileCode(Multilingual.LANG_PURPOSE.JAEN, lang));
-			ret_str = ret_str.Replace(ENTERB_KEYWORD, GetEnterButtonCode(enter));
+			ret_str = ret_str.Replace(ENTERB_KEYWORD, GetEnterButtonCode(_enter_button));
 			
 			ret_str = ret_str.Replace("<VER>", Version.SystemVersion);
 
