@@ -260,8 +260,8 @@ public class ShopSaleIcon : MonoBehaviour
 		string create_icon_file_name =( "Menu/Icon/" ) + "itm" + _param.m_item_info.GetIconID().ToString("d9") + ".png";
 		
 		m_TexUiCtx = TextureUIHelper.LoadRequestTexture( create_icon_file_name );
-		GameObject obj2 = MenuLayoutParts.CreateChild(  "Background"  , parentobj , parentobj.layer );
-		m_IconSprite = TextureUIHelper.CreateRequestNGUIObject( m_TexUiCtx, obj2, ShaderBank.Find("Unlit/Transparent Colored") );
+		GameObject icon_bg = MenuLayoutParts.CreateChild(  "Background"  , parentobj , parentobj.layer );
+		m_IconSprite = TextureUIHelper.CreateRequestNGUIObject( m_TexUiCtx, icon_bg, ShaderBank.Find("Unlit/Transparent Colored") );
 
 		// Create内ですると座標がおかしくなる
 		m_IconSprite.transform.localScale = ICON_SIZE;
@@ -384,8 +384,8 @@ public class ShopSaleIcon : MonoBehaviour
 		string create_icon_file_name =( "Menu/Icon/" ) + "itm" + item_info.GetIconID().ToString("d9") + ".png";
 		
 		m_ExchangeTexUiCtx = TextureUIHelper.LoadRequestTexture( create_icon_file_name );
-		GameObject obj2 = MenuLayoutParts.CreateChild(  "Background"  , parentobj , parentobj.layer );
-		m_ExchangeIconSprite = TextureUIHelper.CreateRequestNGUIObject( m_ExchangeTexUiCtx, obj2, ShaderBank.Find("Unlit/Transparent Colored") );
+		GameObject icon_bg = MenuLayoutParts.CreateChild(  "Background"  , parentobj , parentobj.layer );
+		m_ExchangeIconSprite = TextureUIHelper.CreateRequestNGUIObject( m_ExchangeTexUiCtx, icon_bg, ShaderBank.Find("Unlit/Transparent Colored") );
 		
 		// Create内ですると座標がおかしくなる
 		m_ExchangeIconSprite.transform.localScale = EXCHANGE_ICON_SIZE;
