@@ -361,17 +361,17 @@ public class TopScript : MainMenuBase
 		{
 			yield return null;
 		}
-		GameObject obj = MenuResourceManager.CreateGameObject("YesNoWindow");
-		if (!obj)
+		GameObject yn_obj = MenuResourceManager.CreateGameObject("YesNoWindow");
+		if (!yn_obj)
 		{
 			yield break;
 		}
-		MenuYesNoWindow yn_win = obj.GetComponent<MenuYesNoWindow>();
+		MenuYesNoWindow yn_win = yn_obj.GetComponent<MenuYesNoWindow>();
 		if (!yn_win)
 		{
 			yield break;
 		}
-		obj.transform.parent = base.transform;
+		yn_obj.transform.parent = base.transform;
 		yn_win.ResetParam();
 		yn_win.IsAutoDelete = true;
 		yn_win.Window.transform.localPosition = new Vector3(320f, -530f);
@@ -383,10 +383,10 @@ public class TopScript : MainMenuBase
 		yn_win.WinText.text = msg_base;
 		// The callback records both that a choice was made and which one. The loop below polls the
 		// first, and the branch after it reads the second.
-		yn_win.ClickEvent = delegate(bool x)
+		yn_win.ClickEvent = delegate(bool is_yes)
 		{
 			click = true;
-			result = x;
+			result = is_yes;
 		};
 		yn_win.IsUseBackDark = true;
 		base.StartCoroutine(yn_win.ShowWindow());
