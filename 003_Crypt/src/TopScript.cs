@@ -168,7 +168,7 @@ public class TopScript : MainMenuBase
 		{
 			collab_ui_tex.mainTexture = MenuUtil.SyncLoadImageFromUpdate("collabo.png");
 		}
-		uint pri_boll_num = inv.GetItemNum(60400011u);
+		uint pri_boll_num = inv.GetItemNum(ITEM_PRI_BOLL_ID);
 		int i;
 		// Shows one ball sprite per held item of this id, capped at the number of sprites. For
 		// example, 5 items and 3 sprites show 3, and 0 items show none. Sprites are never hidden
