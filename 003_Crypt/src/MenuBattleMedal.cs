@@ -286,10 +286,10 @@ public class MenuBattleMedal : MonoBehaviour
 	/// 起動時にキャッシュを作る
 	/// </summary>
 	void Awake() {
-		GameObject obj = NGUIUtilPos.GetUIRootGameObject(gameObject);
-		if( obj != null )
+		GameObject ui_root_obj = NGUIUtilPos.GetUIRootGameObject(gameObject);
+		if( ui_root_obj != null )
 		{
-			m_ui_root = obj.GetComponent( typeof(UIRoot)) as UIRoot;
+			m_ui_root = ui_root_obj.GetComponent( typeof(UIRoot)) as UIRoot;
 		}
 	}
 
@@ -302,17 +302,17 @@ public class MenuBattleMedal : MonoBehaviour
 		// pressed. Index 1 is the top one at depth 1.
 		for( int i = 0; i < 2; ++i )
 		{
-			GameObject obj;
+			GameObject medal_obj;
 			Transform root;
 
-			obj = new GameObject();
-			obj.layer = BATTLE_GUI_LAYER;
-			root = obj.transform;
+			medal_obj = new GameObject();
+			medal_obj.layer = BATTLE_GUI_LAYER;
+			root = medal_obj.transform;
 			root.parent = this.transform;
 			root.localPosition = Vector3.zero;
 			root.localScale = Vector3.one;
 
-			UISprite sprite = GameManager.AddComponentNoDuplication<UISprite>(obj);
+			UISprite sprite = GameManager.AddComponentNoDuplication<UISprite>(medal_obj);
 			sprite.atlas = this.m_ResAtlas;
 			sprite.spriteName = this.m_ResPartName;
 			sprite.depth = i;
@@ -333,44 +333,44 @@ public class MenuBattleMedal : MonoBehaviour
 
 			if( i == 0 )
 			{
-				obj.name = this.name + "_b";
+				medal_obj.name = this.name + "_b";
 				this.m_SpriteBottom = sprite;
 				this.m_SpriteBottom.alpha = 0.3f;
 				this.m_SpriteBottom.enabled = false;
 			}
 			else
 			{
-				obj.name = this.name + "_t";
+				medal_obj.name = this.name + "_t";
 				this.m_SpriteTop = sprite;
 			}
 		}
 
-		GameObject obj2;
-		obj2 = new GameObject();
-		GameObject obj3 = Instantiate(m_ResSpriteMine.gameObject) as GameObject;
+		GameObject label_obj;
+		label_obj = new GameObject();
+		GameObject mine_obj = Instantiate(m_ResSpriteMine.gameObject) as GameObject;
 
 
-		obj2.layer = BATTLE_GUI_LAYER;
-		obj3.layer = BATTLE_GUI_LAYER;
-		Transform root2 = obj2.transform;
-		root2.parent = this.transform;
+		label_obj.layer = BATTLE_GUI_LAYER;
+		mine_obj.layer = BATTLE_GUI_LAYER;
+		Transform label_root = label_obj.transform;
+		label_root.parent = this.transform;
 		// The seventh character of this object's name must be a digit, or float.Parse throws. It
 		// spreads the badges apart in z: a digit of 3 gives z = -10 - 0.15 = -10.15.
-		root2.localPosition = new Vector3(-0.7f, -2.3f, -10f - 0.05f * (float.Parse(this.name.Substring(6,1))));
-		root2.localScale	= Vector3.one;
-		obj3.transform.parent = root2;
-		obj3.transform.localPosition = Vector3.zero;
-		obj3.transform.localScale = Vector3.one;
-		obj3.SetActive(true);
+		label_root.localPosition = new Vector3(-0.7f, -2.3f, -10f - 0.05f * (float.Parse(this.name.Substring(6,1))));
+		label_root.localScale	= Vector3.one;
+		mine_obj.transform.parent = label_root;
+		mine_obj.transform.localPosition = Vector3.zero;
+		mine_obj.transform.localScale = Vector3.one;
+		mine_obj.SetActive(true);
 
-		m_SpriteMine = obj3.GetComponent<UISprite>();
+		m_SpriteMine = mine_obj.GetComponent<UISprite>();
 		// The same digit plus 10 sets the badge depth, so digit 3 gives depth 13. That is above
 		// the medal sprites at depth 0 and 1 and below the held depth of 50.
 		m_SpriteMine.depth = int.Parse(this.name.Substring(6,1)) + 10;
 		m_SpriteMine.MakePixelPerfect();
 		m_SpriteMine.transform.localScale = new Vector3(116f,116f);
 
-		m_MineMarkAnimation = GameManager.AddComponentNoDuplication<TweenAlphaChild>(obj2);
+		m_MineMarkAnimation = GameManager.AddComponentNoDuplication<TweenAlphaChild>(label_obj);
 		m_MineMarkAnimation.method = UITweener.Method.EaseIn;
 		m_MineMarkAnimation.style = UITweener.Style.Loop;
 		m_MineMarkAnimation.from = 1;
@@ -385,7 +385,7 @@ public class MenuBattleMedal : MonoBehaviour
 		m_MineMarkAnimation.duration = 1f;
 		m_SpriteMine.gameObject.SetActive(false);
 
-		obj2.name = this.name + "_label";
+		label_obj.name = this.name + "_label";
 	}
 
 	/// <summary>
