@@ -63,7 +63,7 @@ public class MenuRoyalRoomLoopSecretSelect : MenuRoyalRoomLoop
     if (secretStoryDataArray == null || secretStoryDataArray.Length <= 0)
       return;
     int length = secretStoryDataArray.Length;
-    List<MenuRoyalRoomLoopSecretSelect.NodeData> menuRoyalRoomLoopSecretSelectNodeDataList = new List<MenuRoyalRoomLoopSecretSelect.NodeData>();
+    List<MenuRoyalRoomLoopSecretSelect.NodeData> nodeDataList = new List<MenuRoyalRoomLoopSecretSelect.NodeData>();
     for (int index = 0; index < length; ++index)
     {
       string titleText = secretStoryDataArray[index].GetTitleText(MenuRoyalRoomLoop.main.PrincessData.id);
@@ -72,10 +72,10 @@ public class MenuRoyalRoomLoopSecretSelect : MenuRoyalRoomLoop
         MenuRoyalRoomLoopSecretSelect.NodeData nodeData = new MenuRoyalRoomLoopSecretSelect.NodeData();
         nodeData.m_secret_story_data = secretStoryDataArray[index];
         nodeData.title_text = titleText;
-        menuRoyalRoomLoopSecretSelectNodeDataList.Add(nodeData);
+        nodeDataList.Add(nodeData);
       }
     }
-    this.m_node_array = menuRoyalRoomLoopSecretSelectNodeDataList.ToArray();
+    this.m_node_array = nodeDataList.ToArray();
     MenuRoyalRoomLoop.main.SecretStoryConveyor.ObjectNum = this.m_node_array.Length;
     MenuRoyalRoomLoop.main.SecretStoryConveyor.CallbackFuncAddObject = new System.Action<int, UnityEngine.Transform>(this.AddItem);
     MenuRoyalRoomLoop.main.SecretStoryConveyor.CallbackFuncRemoveObject = new System.Action<int, UnityEngine.Transform>(this.RemoveItem);
@@ -88,22 +88,22 @@ public class MenuRoyalRoomLoopSecretSelect : MenuRoyalRoomLoop
   /// </summary>
   private GDSPrincessConfig.SecretStoryData[] CreateDataTable()
   {
-    GDSPrincessConfig.SecretStoryTbl secretStoryTbl1 = GameDataManager.PrincessConfig.SearchSecretStoryTbl(GDSPrincessConfig.SECRET_STORY_COMMON_DATA_ID);
-    GDSPrincessConfig.SecretStoryTbl secretStoryTbl2 = GameDataManager.PrincessConfig.SearchSecretStoryTbl(MenuRoyalRoomLoop.main.PrincessData.id);
+    GDSPrincessConfig.SecretStoryTbl commonTbl = GameDataManager.PrincessConfig.SearchSecretStoryTbl(GDSPrincessConfig.SECRET_STORY_COMMON_DATA_ID);
+    GDSPrincessConfig.SecretStoryTbl princessTbl = GameDataManager.PrincessConfig.SearchSecretStoryTbl(MenuRoyalRoomLoop.main.PrincessData.id);
     int length = 0;
-    if (secretStoryTbl1 != null)
-      length += secretStoryTbl1.GetDataNum();
-    if (secretStoryTbl2 != null)
-      length += secretStoryTbl2.GetDataNum();
+    if (commonTbl != null)
+      length += commonTbl.GetDataNum();
+    if (princessTbl != null)
+      length += princessTbl.GetDataNum();
     GDSPrincessConfig.SecretStoryData[] destinationArray = new GDSPrincessConfig.SecretStoryData[length];
     int sourceArrayTopIndex = 0;
-    if (secretStoryTbl1 != null)
+    if (commonTbl != null)
     {
-      sourceArrayTopIndex = secretStoryTbl1.GetDataNum();
-      System.Array.Copy((System.Array) secretStoryTbl1.secret_story_list, (System.Array) destinationArray, sourceArrayTopIndex);
+      sourceArrayTopIndex = commonTbl.GetDataNum();
+      System.Array.Copy((System.Array) commonTbl.secret_story_list, (System.Array) destinationArray, sourceArrayTopIndex);
     }
-    if (secretStoryTbl2 != null)
-      System.Array.Copy((System.Array) secretStoryTbl2.secret_story_list, 0, (System.Array) destinationArray, sourceArrayTopIndex, secretStoryTbl2.GetDataNum());
+    if (princessTbl != null)
+      System.Array.Copy((System.Array) princessTbl.secret_story_list, 0, (System.Array) destinationArray, sourceArrayTopIndex, princessTbl.GetDataNum());
     return destinationArray;
   }
 
@@ -115,10 +115,10 @@ public class MenuRoyalRoomLoopSecretSelect : MenuRoyalRoomLoop
   {
     if (this.m_node_array == null || _idx >= this.m_node_array.Length)
       return;
-    MenuRoyalRoomScript.SecretStoryNode obj = MenuRoyalRoomScript.SecretStoryNode.Copy(_idx.ToString("d3"), MenuRoyalRoomLoop.main.SecretStoryNodeTemplate);
-    Common.Utility.ResetTransform(obj.Parent.transform, _parent);
-    obj.Parent.transform.localPosition = MenuRoyalRoomLoop.main.SecretStoryNodeTemplate.Parent.transform.localPosition;
-    this.m_node_array[_idx].m_node = obj;
+    MenuRoyalRoomScript.SecretStoryNode node = MenuRoyalRoomScript.SecretStoryNode.Copy(_idx.ToString("d3"), MenuRoyalRoomLoop.main.SecretStoryNodeTemplate);
+    Common.Utility.ResetTransform(node.Parent.transform, _parent);
+    node.Parent.transform.localPosition = MenuRoyalRoomLoop.main.SecretStoryNodeTemplate.Parent.transform.localPosition;
+    this.m_node_array[_idx].m_node = node;
     GDSPrincessConfig.SecretStoryData secretStoryData = this.m_node_array[_idx].m_secret_story_data;
     if (secretStoryData == null)
       return;
@@ -126,33 +126,33 @@ public class MenuRoyalRoomLoopSecretSelect : MenuRoyalRoomLoop
     // sound. Its title is replaced by the lock text with the required level filled in for <FL>.
     if (!secretStoryData.IsOpen(MenuRoyalRoomLoop.main.PrincessStatus.flv))
     {
-      obj.SprBack.color = (UnityEngine.Color) new UnityEngine.Color32((byte) 127, (byte) 127, (byte) 127, byte.MaxValue);
-      obj.SprLock.gameObject.SetActive(true);
-      obj.LabelNumber.TopColor = MenuRoyalRoomLoopSecretSelect.LABEL_NUM_GLAY_COLOR;
-      obj.LabelNumber.BottomColor = MenuRoyalRoomLoopSecretSelect.LABEL_NUM_GLAY_COLOR;
-      obj.LabelTitle.TopColor = MenuRoyalRoomLoopSecretSelect.LABEL_TITLE_GLAY_COLOR;
-      obj.LabelTitle.BottomColor = MenuRoyalRoomLoopSecretSelect.LABEL_TITLE_GLAY_COLOR;
-      ((UILabel) obj.LabelTitle).text = GameDataManager.SystemText.SearchTextString("royal_secret_lock_title");
+      node.SprBack.color = (UnityEngine.Color) new UnityEngine.Color32((byte) 127, (byte) 127, (byte) 127, byte.MaxValue);
+      node.SprLock.gameObject.SetActive(true);
+      node.LabelNumber.TopColor = MenuRoyalRoomLoopSecretSelect.LABEL_NUM_GLAY_COLOR;
+      node.LabelNumber.BottomColor = MenuRoyalRoomLoopSecretSelect.LABEL_NUM_GLAY_COLOR;
+      node.LabelTitle.TopColor = MenuRoyalRoomLoopSecretSelect.LABEL_TITLE_GLAY_COLOR;
+      node.LabelTitle.BottomColor = MenuRoyalRoomLoopSecretSelect.LABEL_TITLE_GLAY_COLOR;
+      ((UILabel) node.LabelTitle).text = GameDataManager.SystemText.SearchTextString("royal_secret_lock_title");
       // AddComponent runs each time a locked node is built, but each node is a fresh copy, so at
       // most one replace tag ends up on it.
-      UILabelReplaceTag uilabelReplaceTag = obj.LabelTitle.gameObject.AddComponent<UILabelReplaceTag>();
+      UILabelReplaceTag uilabelReplaceTag = node.LabelTitle.gameObject.AddComponent<UILabelReplaceTag>();
       if ((UnityEngine.Object) uilabelReplaceTag != (UnityEngine.Object) null)
         uilabelReplaceTag.AddReplace("<FL>", secretStoryData.need_flv.ToString());
-      MenuCommonButton component1 = obj.Parent.GetComponent<MenuCommonButton>();
-      if ((UnityEngine.Object) component1 != (UnityEngine.Object) null)
+      MenuCommonButton button = node.Parent.GetComponent<MenuCommonButton>();
+      if ((UnityEngine.Object) button != (UnityEngine.Object) null)
       {
-        component1.MethodName = string.Empty;
-        MenuCommonButtonSound component2 = obj.Parent.GetComponent<MenuCommonButtonSound>();
-        if ((UnityEngine.Object) component2 != (UnityEngine.Object) null)
-          component2.SoundIDOnClick = 20070;
+        button.MethodName = string.Empty;
+        MenuCommonButtonSound buttonSound = node.Parent.GetComponent<MenuCommonButtonSound>();
+        if ((UnityEngine.Object) buttonSound != (UnityEngine.Object) null)
+          buttonSound.SoundIDOnClick = 20070;
       }
     }
     else
     {
-      obj.SprLock.gameObject.SetActive(false);
-      ((UILabel) obj.LabelTitle).text = this.m_node_array[_idx].title_text;
+      node.SprLock.gameObject.SetActive(false);
+      ((UILabel) node.LabelTitle).text = this.m_node_array[_idx].title_text;
     }
-    ((UILabel) obj.LabelNumber).text = (_idx + 1).ToString();
+    ((UILabel) node.LabelNumber).text = (_idx + 1).ToString();
   }
 
   /// <summary>
@@ -193,10 +193,10 @@ public class MenuRoyalRoomLoopSecretSelect : MenuRoyalRoomLoop
     }
     else
     {
-      uint result = 0;
-      if (uint.TryParse(_obj.name, out result))
+      uint nodeIdx = 0;
+      if (uint.TryParse(_obj.name, out nodeIdx))
       {
-        this.ShowDialog(result);
+        this.ShowDialog(nodeIdx);
       }
       else
       {
@@ -298,14 +298,14 @@ public class MenuRoyalRoomLoopSecretSelect : MenuRoyalRoomLoop
         mainChara.transform.localPosition = MenuRoyalRoomLoop.main.SecretCharaPos;
       }
       bool is_talk_end = false;
-      this.LoopCoroutine(MenuRoyalRoomLoop.ActionTalk(talk_id, (System.Action) (() => is_talk_end = true), (System.Action<MenuTalk>) (x =>
+      this.LoopCoroutine(MenuRoyalRoomLoop.ActionTalk(talk_id, (System.Action) (() => is_talk_end = true), (System.Action<MenuTalk>) (talk =>
       {
-        this.m_menu_talk = x;
+        this.m_menu_talk = talk;
         // Sets the talk window bounds and soft clip for the secret layout. OnPreEnd shows the next
         // button only when the next episode is unlocked.
-        x.SetBounds(new UnityEngine.Bounds(new UnityEngine.Vector3(320f, -280f), new UnityEngine.Vector3(700f, 620f)));
-        x.SetClippingSoftness(new UnityEngine.Vector2(1f, 50f));
-        x.OnPreEnd = (System.Action) (() =>
+        talk.SetBounds(new UnityEngine.Bounds(new UnityEngine.Vector3(320f, -280f), new UnityEngine.Vector3(700f, 620f)));
+        talk.SetClippingSoftness(new UnityEngine.Vector2(1f, 50f));
+        talk.OnPreEnd = (System.Action) (() =>
         {
           if (!this.IsOpenNextTalk())
             return;
