@@ -14,8 +14,8 @@ public class MenuRoyalRoomLoopSecretSelect : MenuRoyalRoomLoop
   private MenuTalk m_menu_talk;
   private UnityEngine.Vector3 m_prev_camera_zoom_pos = UnityEngine.Vector3.zero;
   private UnityEngine.Vector3 m_prev_camera_zoom_from_ref = UnityEngine.Vector3.zero;
-  private static readonly UnityEngine.Color LABEL_NUM_GLAY_COLOR = (UnityEngine.Color) new UnityEngine.Color32((byte) 115, (byte) 93, (byte) 46, byte.MaxValue);
-  private static readonly UnityEngine.Color LABEL_TITLE_GLAY_COLOR = (UnityEngine.Color) new UnityEngine.Color32(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue);
+  private static readonly UnityEngine.Color LABEL_NUM_GLAY_COLOR = new UnityEngine.Color32(115, 93, 46, byte.MaxValue);
+  private static readonly UnityEngine.Color LABEL_TITLE_GLAY_COLOR = new UnityEngine.Color32(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue);
 
   /// <summary>
   /// The camera state is saved after the first yielded frame, so whatever the previous loop left on
@@ -25,7 +25,7 @@ public class MenuRoyalRoomLoopSecretSelect : MenuRoyalRoomLoop
   {
     MenuRoyalRoomLoop.main.SecretStoryMenuRoot.SetActive(true);
     this.SetupList();
-    yield return (object) null;
+    yield return null;
     this.m_state = MenuRoyalRoomLoopSecretSelect.State.Select;
     this.m_prev_camera_rate = this.m_chara.CameraZoomRate;
     this.m_prev_camera_slide = this.m_chara.CameraSlideRate;
@@ -33,7 +33,7 @@ public class MenuRoyalRoomLoopSecretSelect : MenuRoyalRoomLoop
     this.m_prev_camera_zoom_from_ref = this.m_chara.CameraZoomFromRef;
     MenuFade.PlayFadeIn();
     while (MenuFade.IsPlaying())
-      yield return (object) null;
+      yield return null;
   }
 
   /// <summary>
@@ -45,10 +45,10 @@ public class MenuRoyalRoomLoopSecretSelect : MenuRoyalRoomLoop
     this.m_state = MenuRoyalRoomLoopSecretSelect.State.End;
     MenuFade.PlayFadeOut();
     while (MenuFade.IsPlaying())
-      yield return (object) null;
+      yield return null;
     MenuRoyalRoomLoop.main.SecretStoryConveyor.Reset(false, false);
     MenuRoyalRoomLoop.main.SecretStoryConveyor.ForceUpdate();
-    yield return (object) null;
+    yield return null;
     MenuRoyalRoomLoop.main.SecretStoryMenuRoot.SetActive(false);
   }
 
@@ -100,10 +100,10 @@ public class MenuRoyalRoomLoopSecretSelect : MenuRoyalRoomLoop
     if (commonTbl != null)
     {
       sourceArrayTopIndex = commonTbl.GetDataNum();
-      System.Array.Copy((System.Array) commonTbl.secret_story_list, (System.Array) destinationArray, sourceArrayTopIndex);
+      System.Array.Copy(commonTbl.secret_story_list, destinationArray, sourceArrayTopIndex);
     }
     if (princessTbl != null)
-      System.Array.Copy((System.Array) princessTbl.secret_story_list, 0, (System.Array) destinationArray, sourceArrayTopIndex, princessTbl.GetDataNum());
+      System.Array.Copy(princessTbl.secret_story_list, 0, destinationArray, sourceArrayTopIndex, princessTbl.GetDataNum());
     return destinationArray;
   }
 
@@ -126,33 +126,33 @@ public class MenuRoyalRoomLoopSecretSelect : MenuRoyalRoomLoop
     // sound. Its title is replaced by the lock text with the required level filled in for <FL>.
     if (!secretStoryData.IsOpen(MenuRoyalRoomLoop.main.PrincessStatus.flv))
     {
-      node.SprBack.color = (UnityEngine.Color) new UnityEngine.Color32((byte) 127, (byte) 127, (byte) 127, byte.MaxValue);
+      node.SprBack.color = new UnityEngine.Color32(127, 127, 127, byte.MaxValue);
       node.SprLock.gameObject.SetActive(true);
       node.LabelNumber.TopColor = MenuRoyalRoomLoopSecretSelect.LABEL_NUM_GLAY_COLOR;
       node.LabelNumber.BottomColor = MenuRoyalRoomLoopSecretSelect.LABEL_NUM_GLAY_COLOR;
       node.LabelTitle.TopColor = MenuRoyalRoomLoopSecretSelect.LABEL_TITLE_GLAY_COLOR;
       node.LabelTitle.BottomColor = MenuRoyalRoomLoopSecretSelect.LABEL_TITLE_GLAY_COLOR;
-      ((UILabel) node.LabelTitle).text = GameDataManager.SystemText.SearchTextString("royal_secret_lock_title");
+      node.LabelTitle.text = GameDataManager.SystemText.SearchTextString("royal_secret_lock_title");
       // AddComponent runs each time a locked node is built, but each node is a fresh copy, so at
       // most one replace tag ends up on it.
       UILabelReplaceTag uilabelReplaceTag = node.LabelTitle.gameObject.AddComponent<UILabelReplaceTag>();
-      if ((UnityEngine.Object) uilabelReplaceTag != (UnityEngine.Object) null)
+      if (uilabelReplaceTag != null)
         uilabelReplaceTag.AddReplace("<FL>", secretStoryData.need_flv.ToString());
       MenuCommonButton button = node.Parent.GetComponent<MenuCommonButton>();
-      if ((UnityEngine.Object) button != (UnityEngine.Object) null)
+      if (button != null)
       {
         button.MethodName = string.Empty;
         MenuCommonButtonSound buttonSound = node.Parent.GetComponent<MenuCommonButtonSound>();
-        if ((UnityEngine.Object) buttonSound != (UnityEngine.Object) null)
+        if (buttonSound != null)
           buttonSound.SoundIDOnClick = 20070;
       }
     }
     else
     {
       node.SprLock.gameObject.SetActive(false);
-      ((UILabel) node.LabelTitle).text = this.m_node_array[_idx].title_text;
+      node.LabelTitle.text = this.m_node_array[_idx].title_text;
     }
-    ((UILabel) node.LabelNumber).text = (_idx + 1).ToString();
+    node.LabelNumber.text = (_idx + 1).ToString();
   }
 
   /// <summary>
@@ -163,13 +163,13 @@ public class MenuRoyalRoomLoopSecretSelect : MenuRoyalRoomLoop
   {
     if (this.m_node_array == null || _idx < 0 || _idx >= this.m_node_array.Length || this.m_node_array[_idx].m_node == null)
       return;
-    UnityEngine.Object.Destroy((UnityEngine.Object) this.m_node_array[_idx].m_node.Parent);
-    this.m_node_array[_idx].m_node = (MenuRoyalRoomScript.SecretStoryNode) null;
+    UnityEngine.Object.Destroy(this.m_node_array[_idx].m_node.Parent);
+    this.m_node_array[_idx].m_node = null;
   }
 
   private MenuRoyalRoomLoopSecretSelect.NodeData GetNode(int _idx)
   {
-    return this.m_node_array != null && _idx >= 0 && _idx < this.m_node_array.Length ? this.m_node_array[_idx] : (MenuRoyalRoomLoopSecretSelect.NodeData) null;
+    return this.m_node_array != null && _idx >= 0 && _idx < this.m_node_array.Length ? this.m_node_array[_idx] : null;
   }
 
   /// <summary>
@@ -178,7 +178,7 @@ public class MenuRoyalRoomLoopSecretSelect : MenuRoyalRoomLoop
   /// </summary>
   public override void OnButtonClick(UnityEngine.GameObject _obj)
   {
-    if ((UnityEngine.Object) _obj == (UnityEngine.Object) null)
+    if (_obj == null)
       return;
     if (string.Equals(_obj.name, "btn_sec_next"))
     {
@@ -220,14 +220,14 @@ public class MenuRoyalRoomLoopSecretSelect : MenuRoyalRoomLoop
     MenuRoyalRoomLoop.main.YesNoWin.IsUseBackDark = true;
     MenuRoyalRoomLoop.main.YesNoWin.WinText.text = GameDataManager.SystemText.SearchTextString("royal_secret_talk_dialog");
     UILabelReplaceTag replaceTag = GameManager.AddComponentNoDuplication<UILabelReplaceTag>(MenuRoyalRoomLoop.main.YesNoWin.WinText.gameObject);
-    if ((UnityEngine.Object) replaceTag != (UnityEngine.Object) null && this.m_node_array != null && (long) _idx < (long) this.m_node_array.Length)
+    if (replaceTag != null && this.m_node_array != null && _idx < this.m_node_array.Length)
       replaceTag.AddReplace("<TITLE>", this.m_node_array[_idx].title_text);
-    this.LoopCoroutine(MenuRoyalRoomLoop.main.YesNoWin.ShowWindow(), (System.Action) (() =>
+    this.LoopCoroutine(MenuRoyalRoomLoop.main.YesNoWin.ShowWindow(), () =>
     {
       if (!MenuRoyalRoomLoop.main.YesNoWin.Result)
         return;
       this.LoopCoroutine(this.RunSecretTalk(_idx));
-    }));
+    });
   }
 
   /// <summary>
@@ -246,7 +246,7 @@ public class MenuRoyalRoomLoopSecretSelect : MenuRoyalRoomLoop
   /// </summary>
   private System.Collections.IEnumerator RunSecretTalk(uint _idx)
   {
-    if (this.m_node_array != null && (long) _idx < (long) this.m_node_array.Length && this.m_node_array[_idx].m_secret_story_data != null)
+    if (this.m_node_array != null && _idx < this.m_node_array.Length && this.m_node_array[_idx].m_secret_story_data != null)
     {
       this.m_state = MenuRoyalRoomLoopSecretSelect.State.Talking;
       this.m_cur_secret_talk_idx = (int) _idx;
@@ -256,7 +256,7 @@ public class MenuRoyalRoomLoopSecretSelect : MenuRoyalRoomLoop
       this.m_chara.ForceLookAtType = MenuRoyalRoomChara.LookAt.Both;
       MenuFade.PlayFadeOut();
       while (MenuFade.IsPlaying())
-        yield return (object) null;
+        yield return null;
       MenuRoyalRoomLoop.main.TopMenuRoot.gameObject.SetActive(true);
       MenuRoyalRoomLoop.main.AnimeList.VisibleAll(false, true);
       MenuMainStatus.PlayAnimeOut(0.25f);
@@ -270,12 +270,12 @@ public class MenuRoyalRoomLoopSecretSelect : MenuRoyalRoomLoop
       this.m_chara.CharaRot = UnityEngine.Quaternion.identity;
       this.m_chara.CameraDepth = MenuRoyalRoomChara.Depth.Secret;
       // Replaces the SecretCameraPos set just above when the player's princess has a config entry.
-      GDSPrincessConfig.Param param = GameDataManager.PrincessConfig.SearchParam((uint) PlayDataManager.PlayerData.PrincessID);
+      GDSPrincessConfig.Param param = GameDataManager.PrincessConfig.SearchParam(PlayDataManager.PlayerData.PrincessID);
       if (param != null)
         this.m_chara.CameraZoomToPos = param.cam_near_pos_secret;
       // Shadow casting is turned off for the talk. castSetting keeps each renderer's flag by
       // index, so the restore loop must walk the same renderer array.
-      bool[] castSetting = (bool[]) null;
+      bool[] castSetting = null;
       UnityEngine.Renderer[] charaRenderers = this.m_chara.GetComponentsInChildren<UnityEngine.Renderer>();
       if (charaRenderers != null)
       {
@@ -283,7 +283,7 @@ public class MenuRoyalRoomLoopSecretSelect : MenuRoyalRoomLoop
         castSetting = new bool[length];
         for (int index = 0; index < length; ++index)
         {
-          if (!((UnityEngine.Object) charaRenderers[index] == (UnityEngine.Object) null))
+          if (!(charaRenderers[index] == null))
           {
             castSetting[index] = charaRenderers[index].castShadows;
             charaRenderers[index].castShadows = false;
@@ -292,29 +292,29 @@ public class MenuRoyalRoomLoopSecretSelect : MenuRoyalRoomLoop
       }
       UnityEngine.GameObject mainChara = MenuRoyalRoomLoop.main.MainChara;
       UnityEngine.Vector3 charaPos = UnityEngine.Vector3.zero;
-      if ((UnityEngine.Object) mainChara != (UnityEngine.Object) null)
+      if (mainChara != null)
       {
         charaPos = mainChara.transform.localPosition;
         mainChara.transform.localPosition = MenuRoyalRoomLoop.main.SecretCharaPos;
       }
       bool is_talk_end = false;
-      this.LoopCoroutine(MenuRoyalRoomLoop.ActionTalk(talk_id, (System.Action) (() => is_talk_end = true), (System.Action<MenuTalk>) (talk =>
+      this.LoopCoroutine(MenuRoyalRoomLoop.ActionTalk(talk_id, () => is_talk_end = true, talk =>
       {
         this.m_menu_talk = talk;
         // Sets the talk window bounds and soft clip for the secret layout. OnPreEnd shows the next
         // button only when the next episode is unlocked.
         talk.SetBounds(new UnityEngine.Bounds(new UnityEngine.Vector3(320f, -280f), new UnityEngine.Vector3(700f, 620f)));
         talk.SetClippingSoftness(new UnityEngine.Vector2(1f, 50f));
-        talk.OnPreEnd = (System.Action) (() =>
+        talk.OnPreEnd = () =>
         {
           if (!this.IsOpenNextTalk())
             return;
           MenuRoyalRoomLoop.main.CameraSecretTalking.gameObject.SetActive(true);
           MenuLayerManager.SetTagInHierarchy(MenuRoyalRoomLoop.main.CameraSecretTalking.gameObject);
-        });
-      }), MenuTalk.Type.Secret, MenuTalk.BackGroundType.None));
+        };
+      }, MenuTalk.Type.Secret, MenuTalk.BackGroundType.None));
       while (!is_talk_end)
-        yield return (object) null;
+        yield return null;
       MenuRoyalRoomLoop.main.SecretStoryMenuRoot.gameObject.SetActive(true);
       MenuRoyalRoomLoop.main.TopMenuRoot.gameObject.SetActive(false);
       MenuRoyalRoomLoop.main.CameraSecretTalking.gameObject.SetActive(false);
@@ -335,15 +335,15 @@ public class MenuRoyalRoomLoopSecretSelect : MenuRoyalRoomLoop
         int length = charaRenderers.Length;
         for (int index = 0; index < length; ++index)
         {
-          if (!((UnityEngine.Object) charaRenderers[index] == (UnityEngine.Object) null))
+          if (!(charaRenderers[index] == null))
             charaRenderers[index].castShadows = castSetting[index];
         }
       }
-      if ((UnityEngine.Object) mainChara != (UnityEngine.Object) null)
+      if (mainChara != null)
         mainChara.transform.localPosition = charaPos;
       MenuFade.PlayFadeIn();
       while (MenuFade.IsPlaying())
-        yield return (object) null;
+        yield return null;
       this.m_state = MenuRoyalRoomLoopSecretSelect.State.Select;
     }
   }
@@ -356,7 +356,7 @@ public class MenuRoyalRoomLoopSecretSelect : MenuRoyalRoomLoop
   {
     this.m_menu_talk.Princess_LoadTalkText(MenuRoyalRoomLoop.main.PrincessData.chara_id, _talk_id);
     while (this.m_menu_talk.IsLoading)
-      yield return (object) null;
+      yield return null;
     this.m_menu_talk.Normal_StartTalk();
   }
 
