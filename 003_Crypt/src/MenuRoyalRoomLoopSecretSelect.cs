@@ -144,7 +144,7 @@ public class MenuRoyalRoomLoopSecretSelect : MenuRoyalRoomLoop
         button.MethodName = string.Empty;
         MenuCommonButtonSound buttonSound = node.Parent.GetComponent<MenuCommonButtonSound>();
         if (buttonSound != null)
-          buttonSound.SoundIDOnClick = 20070;
+          buttonSound.SoundIDOnClick = MenuUtil.SOUND_ID_ERROR;
       }
     }
     else
