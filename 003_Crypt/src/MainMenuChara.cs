@@ -1370,8 +1370,8 @@ public class MainMenuChara : MonoBehaviour
 	/// </summary>
 	private IEnumerator CheckChangeHelmSet()
 	{
-		GameObject obj = MenuResourceManager.CreateGameObject( "YesNoWindow" );
-		obj.transform.parent = transform.parent;
+		GameObject yn_obj = MenuResourceManager.CreateGameObject( "YesNoWindow" );
+		yn_obj.transform.parent = transform.parent;
 
 		int sub_id = 0;
 
@@ -1381,7 +1381,7 @@ public class MainMenuChara : MonoBehaviour
 			sub_id = 1;
 		}
 
-		MenuYesNoWindow yes_no_win = obj.GetComponent<MenuYesNoWindow>();
+		MenuYesNoWindow yes_no_win = yn_obj.GetComponent<MenuYesNoWindow>();
 		yes_no_win.IsUseBackDark = true;
 		yes_no_win.Window.transform.localPosition = new Vector3 (320, -465, 0);
 		yes_no_win.WinSpr.transform.localScale = new Vector3 (512, 146, 1);
@@ -1393,7 +1393,7 @@ public class MainMenuChara : MonoBehaviour
 			ChangeHelmSet( !PlayDataManager.PlayerData.PlayerStatus.IsHelmHide );
 		}
 
-		Destroy( obj );
+		Destroy( yn_obj );
 	}
 
 	/// <summary>
@@ -1498,27 +1498,27 @@ public class MainMenuChara : MonoBehaviour
 			}
 			// Each callback returns early if the menu was closed during loading, since
 			// m_edit_chara is then null.
-			m_ride_chara = CharaManager.LoadChara( res_name, (obj1, isLoad1 ) => {
-				if( obj1 == null || m_edit_chara == null ) {
+			m_ride_chara = CharaManager.LoadChara( res_name, (ride_obj, ride_created ) => {
+				if( ride_obj == null || m_edit_chara == null ) {
 					return;
 				}
 
 				string t_mot_res_name = MenuUtil.GetRideModelMotionName(m_ride_slot);
 
-				CharaManager.LoadRideCharaMotion(obj1.GetComponent<GameCharaLogic>(),t_mot_res_name,false,
-				                                 (obj2,isLoad2) => {
-					if( obj2 == null || m_edit_chara == null ) {
+				CharaManager.LoadRideCharaMotion(ride_obj.GetComponent<GameCharaLogic>(),t_mot_res_name,false,
+				                                 (mot_obj,mot_created) => {
+					if( mot_obj == null || m_edit_chara == null ) {
 						return;
 					}
 
-					GameObject offest_obj  = Common.Utility.FindChildren( offest_name, obj1, true );
+					GameObject offest_obj  = Common.Utility.FindChildren( offest_name, ride_obj, true );
 					if ( offest_obj != null ) {
 						m_ride_trans = offest_obj.transform;
 					}
 
 					// The rider's ride motion waits until the ride model is playing "std100", so
 					// both start from their first frame together.
-					m_edit_chara.StartCoroutine( Common.Enumerator.WaitExecute( ()=> { return obj1.animation != null && obj1.animation.IsPlaying( "std100" ); }, ()=> { //animation の再生してから切り替える（毎回初期位置から始まるように）
+					m_edit_chara.StartCoroutine( Common.Enumerator.WaitExecute( ()=> { return ride_obj.animation != null && ride_obj.animation.IsPlaying( "std100" ); }, ()=> { //animation の再生してから切り替える（毎回初期位置から始まるように）
 							m_is_ride_loading = false;
 							CharaMakeUtility.PlayRideMotion( m_edit_chara, 0 );
 							//ライド中は丸影を消す
