@@ -445,30 +445,30 @@ public partial class GDDInventoryCollection<TValue> where TValue : GDDInventoryD
                 if (_sub_category_info != null) {
                     // Only items of the same sub-category are shifted, since each category keeps
                     // its own order sequence.
-                    foreach (TValue val2 in m_Array) {
-                        if (val2 == null) {
+                    foreach (TValue other_val in m_Array) {
+                        if (other_val == null) {
                             continue;
                         }
 
                         // サブカテゴリ違いなら順位を変えない
-                        if (_sub_category_info.m_Category != GDSItemConfig.GetCategory(val2.item_id)) {
+                        if (_sub_category_info.m_Category != GDSItemConfig.GetCategory(other_val.item_id)) {
                             continue;
                         }
 
-                        if (val2.order_index >= _value.order_index) {
-                            val2.order_index = (short)(val2.order_index + 1);
+                        if (other_val.order_index >= _value.order_index) {
+                            other_val.order_index = (short)(other_val.order_index + 1);
                         }
                     }
                 }
                 // サブカテゴリー使われてないならシンプルに
                 else {
-                    foreach (TValue val2 in m_Array) {
-                        if (val2 == null) {
+                    foreach (TValue other_val in m_Array) {
+                        if (other_val == null) {
                             continue;
                         }
 
-                        if (val2.order_index >= _value.order_index) {
-                            val2.order_index = (short)(val2.order_index + 1);
+                        if (other_val.order_index >= _value.order_index) {
+                            other_val.order_index = (short)(other_val.order_index + 1);
                         }
                     }
                 }
@@ -594,15 +594,15 @@ public partial class GDDInventoryCollection<TValue> where TValue : GDDInventoryD
         }
 
         // 後ろの順位を詰める(サブカテゴリーがあれば同じカテゴリー内だけ)
-        foreach (TValue val2 in m_Array) {
-            if (val2 == null) {
+        foreach (TValue other_val in m_Array) {
+            if (other_val == null) {
                 continue;
             }
-            if (_sub_category_info != null && _sub_category_info.m_Category != GDSItemConfig.GetCategory(val2.item_id)) {
+            if (_sub_category_info != null && _sub_category_info.m_Category != GDSItemConfig.GetCategory(other_val.item_id)) {
                 continue;
             }
-            if (val2.order_index > order_index) {
-                val2.order_index = (short)(val2.order_index - 1);
+            if (other_val.order_index > order_index) {
+                other_val.order_index = (short)(other_val.order_index - 1);
             }
         }
 
@@ -827,7 +827,7 @@ public partial class GDDInventoryCollection<TValue> where TValue : GDDInventoryD
             return 0;
         }
         
-        uint num = 0;
+        uint free_num = 0;
         foreach (INVENTORY_HANDLE handle in item_compile.handle_list) {
             // 実態取得
             TValue val = Get(handle, false);
@@ -837,10 +837,10 @@ public partial class GDDInventoryCollection<TValue> where TValue : GDDInventoryD
             
             // This sums the free room left across all existing stacks of the item, not the count
             // held.
-            num += item_info.stack_group - val.stack_num;
+            free_num += item_info.stack_group - val.stack_num;
         }
         
-        return num;
+        return free_num;
     }
 
 
