@@ -353,7 +353,7 @@ public partial class GDDInventoryCollection<TValue> where TValue : GDDInventoryD
             _num -= add_num;
 
             // 既存データに足しこみ
-            val.stack_num = val.stack_num + (uint)_value.stack_num;
+            val.stack_num = val.stack_num + _value.stack_num;
 
             // 合算数に足しこみ
             if (item_compile != null) {
