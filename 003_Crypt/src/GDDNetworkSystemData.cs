@@ -68,17 +68,17 @@ public class GDDNetworkSystemData
 	static GDDNetworkSystemData()
 	{
 		// Exactly one server config entry is defined.
-		GDDNetworkSystemData.HTTP_SERVER_CONFIG[] array = new GDDNetworkSystemData.HTTP_SERVER_CONFIG[1];
+		GDDNetworkSystemData.HTTP_SERVER_CONFIG[] servers = new GDDNetworkSystemData.HTTP_SERVER_CONFIG[1];
 		int num = 0;
-		GDDNetworkSystemData.HTTP_SERVER_CONFIG http_SERVER_CONFIG = new GDDNetworkSystemData.HTTP_SERVER_CONFIG();
-		http_SERVER_CONFIG.name = "本番";
-		http_SERVER_CONFIG.config_server = "http://api.game-server.example/";
-		http_SERVER_CONFIG.version = "1.3.7";
-		http_SERVER_CONFIG.need_ssl_login = true;
-		http_SERVER_CONFIG.use_pub_key = true;
-		http_SERVER_CONFIG.need_version_check = true;
-		array[num] = http_SERVER_CONFIG;
-		GDDNetworkSystemData.httpServers = array;
+		GDDNetworkSystemData.HTTP_SERVER_CONFIG config = new GDDNetworkSystemData.HTTP_SERVER_CONFIG();
+		config.name = "本番";
+		config.config_server = "http://api.game-server.example/";
+		config.version = "1.3.7";
+		config.need_ssl_login = true;
+		config.use_pub_key = true;
+		config.need_version_check = true;
+		servers[num] = config;
+		GDDNetworkSystemData.httpServers = servers;
 		// The server time offset starts at 0.
 		GDDNetworkSystemData.adjust_server_time = 0L;
 	}
@@ -790,13 +790,13 @@ public class GDDNetworkSystemData
 		SaveData.PushBaseTag("[Nsys]");
 		// The current enable state is recorded so that saving can be forced on here and then
 		// turned back off afterwards if it was off on entry.
-		bool flag = SaveData.IsEnableSave();
+		bool wasSaveEnabled = SaveData.IsEnableSave();
 		SaveData.EnableSave();
 		SaveData.BeginSave(false);
 		_save();
 		SaveData.EndSave(_need_flush);
 		SaveData.PopBaseTag();
-		if (!flag)
+		if (!wasSaveEnabled)
 		{
 			SaveData.DisableSave();
 		}
@@ -836,7 +836,7 @@ public class GDDNetworkSystemData
 		SaveData.PushBaseTag("[Nsys]");
 		// This does the same enable-save sequence as SaveBase, written out in full; changes to one
 		// should be made to the other.
-		bool flag = SaveData.IsEnableSave();
+		bool wasSaveEnabled = SaveData.IsEnableSave();
 		SaveData.EnableSave();
 		SaveData.BeginSave(false);
 		SaveData.SaveValueString("[gdkey]", this.gdkey);
@@ -870,7 +870,7 @@ public class GDDNetworkSystemData
 		SaveData.SaveValueUInt("[svGamedataSync]", this.svGamedataSync);
 		SaveData.PopBaseTag();
 		SaveData.EndSave(true);
-		if (!flag)
+		if (!wasSaveEnabled)
 		{
 			SaveData.DisableSave();
 		}
@@ -901,16 +901,16 @@ public class GDDNetworkSystemData
 		this.confAssetHost = SaveData.LoadValueString("[cnfAstHost]");
 		this.confConfigServerURL = SaveData.LoadValueString("[cnfSrv]");
 		this.snsShowOff = SaveData.LoadValueBool("[snsShow]");
-		long num = (long)SaveData.LoadValueInt("[snsDaily][H]");
+		long dailyHigh = (long)SaveData.LoadValueInt("[snsDaily][H]");
 		// The low word is cast through uint so a negative int is zero-extended, not sign-extended.
 		// Without the cast, L=-1 would set every high bit and corrupt the result of the OR.
-		long num2 = (long)(uint)SaveData.LoadValueInt("[snsDaily][L]");
-		long num3 = num << 32 | num2;
+		long dailyLow = (long)(uint)SaveData.LoadValueInt("[snsDaily][L]");
+		long dailyTicks = dailyHigh << 32 | dailyLow;
 		// A combined value outside the DateTime tick range is ignored, so snsDailyOff keeps its
 		// previous value rather than failing later in new DateTime().
-		if (num3 >= DateTime.MinValue.Ticks && num3 <= DateTime.MaxValue.Ticks)
+		if (dailyTicks >= DateTime.MinValue.Ticks && dailyTicks <= DateTime.MaxValue.Ticks)
 		{
-			this.snsDailyOff = num3;
+			this.snsDailyOff = dailyTicks;
 		}
 		this.snsTwitterAccessToken = SaveData.LoadValueString("[snsTwTkn]");
 		this.snsTwitterAccessSecret = SaveData.LoadValueString("[snsTwScrt]");
@@ -1091,8 +1091,8 @@ public class GDDNetworkSystemData
 		}
 		task.Add(Net.ActionApi.RankingStored_rank(), new Action<Net.ActionResult, object>(NetTaskData.UpdateRanking), null);
 		{
-			Net.TownStoredAction.RequestParam_rewards_list req2 = new Net.TownStoredAction.RequestParam_rewards_list();
-			task.Add(Net.ActionApi.TownStored_rewards_list(req2), new Action<Net.ActionResult, object>(NetTaskData.UpdateRewardsList), null);
+			Net.TownStoredAction.RequestParam_rewards_list rewardsReq = new Net.TownStoredAction.RequestParam_rewards_list();
+			task.Add(Net.ActionApi.TownStored_rewards_list(rewardsReq), new Action<Net.ActionResult, object>(NetTaskData.UpdateRewardsList), null);
 		}
 		task.Add(Net.ActionApi.RankingStored_boost_target(), new Action<Net.ActionResult, object>(NetTaskData.UpdateRankingTarget), null);
 		GDSMapConfig.MapBase map = GameDataManager.MapConfig.SearchMapBase(PlayDataManager.PlayerData.CurMapID);
@@ -1136,27 +1136,27 @@ public class GDDNetworkSystemData
 	/// </summary>
 	public static Net.CommonAction.RequestParam_common_update_field.Datas[] CreateJSONDataCharaParamForWeb()
 	{
-		List<Net.CommonAction.RequestParam_common_update_field.Datas> list = new List<Net.CommonAction.RequestParam_common_update_field.Datas>();
+		List<Net.CommonAction.RequestParam_common_update_field.Datas> datas = new List<Net.CommonAction.RequestParam_common_update_field.Datas>();
 		GDDCharaStatus playerStatus = PlayDataManager.PlayerData.PlayerStatus;
-		string text = "battle_job_status.base_status.";
-		string text2 = "battle_job_status.status.";
-		GDDNetworkSystemData.SetClientContextData(ref list, text + "str", playerStatus.GetStr(true, false, false, false));
-		GDDNetworkSystemData.SetClientContextData(ref list, text + "mnd", playerStatus.GetMnd(true, false, false, false));
-		GDDNetworkSystemData.SetClientContextData(ref list, text + "def", playerStatus.GetDef(true, false, false, false));
-		GDDNetworkSystemData.SetClientContextData(ref list, text + "dex", playerStatus.GetDex(true, false, false, false));
-		GDDNetworkSystemData.SetClientContextData(ref list, text + "qui", playerStatus.GetQui(true, false, false, false));
-		GDDNetworkSystemData.SetClientContextData(ref list, text + "agi", playerStatus.GetAgi(true, false, false, false));
-		GDDNetworkSystemData.SetClientContextData(ref list, text2 + "hp", playerStatus.MaxHp);
-		GDDNetworkSystemData.SetClientContextData(ref list, text2 + "mp", playerStatus.MaxMp);
-		GDDNetworkSystemData.SetClientContextData(ref list, text2 + "cp", playerStatus.MaxCp);
-		GDDNetworkSystemData.SetClientContextData(ref list, text2 + "gp", playerStatus.MaxGp);
-		GDDNetworkSystemData.SetClientContextData(ref list, text2 + "attack", playerStatus.CalcBtlRsltAtk(false, false, false));
-		GDDNetworkSystemData.SetClientContextData(ref list, text2 + "defence", playerStatus.CalcBtlRsltDef(false, false, false));
-		GDDNetworkSystemData.SetClientContextData(ref list, text2 + "cwave", playerStatus.CalcBtlRsltMag(false, false, false));
-		GDDNetworkSystemData.SetClientContextData(ref list, text2 + "action", playerStatus.CalcBtlRsltAgi(false, false, false));
-		GDDNetworkSystemData.SetClientContextData(ref list, text2 + "production", playerStatus.GetCre(true, false, false));
-		GDDNetworkSystemData.SetClientContextData(ref list, text2 + "picking", playerStatus.GetGat(true, false, false));
-		return list.ToArray();
+		string basePrefix = "battle_job_status.base_status.";
+		string statusPrefix = "battle_job_status.status.";
+		GDDNetworkSystemData.SetClientContextData(ref datas, basePrefix + "str", playerStatus.GetStr(true, false, false, false));
+		GDDNetworkSystemData.SetClientContextData(ref datas, basePrefix + "mnd", playerStatus.GetMnd(true, false, false, false));
+		GDDNetworkSystemData.SetClientContextData(ref datas, basePrefix + "def", playerStatus.GetDef(true, false, false, false));
+		GDDNetworkSystemData.SetClientContextData(ref datas, basePrefix + "dex", playerStatus.GetDex(true, false, false, false));
+		GDDNetworkSystemData.SetClientContextData(ref datas, basePrefix + "qui", playerStatus.GetQui(true, false, false, false));
+		GDDNetworkSystemData.SetClientContextData(ref datas, basePrefix + "agi", playerStatus.GetAgi(true, false, false, false));
+		GDDNetworkSystemData.SetClientContextData(ref datas, statusPrefix + "hp", playerStatus.MaxHp);
+		GDDNetworkSystemData.SetClientContextData(ref datas, statusPrefix + "mp", playerStatus.MaxMp);
+		GDDNetworkSystemData.SetClientContextData(ref datas, statusPrefix + "cp", playerStatus.MaxCp);
+		GDDNetworkSystemData.SetClientContextData(ref datas, statusPrefix + "gp", playerStatus.MaxGp);
+		GDDNetworkSystemData.SetClientContextData(ref datas, statusPrefix + "attack", playerStatus.CalcBtlRsltAtk(false, false, false));
+		GDDNetworkSystemData.SetClientContextData(ref datas, statusPrefix + "defence", playerStatus.CalcBtlRsltDef(false, false, false));
+		GDDNetworkSystemData.SetClientContextData(ref datas, statusPrefix + "cwave", playerStatus.CalcBtlRsltMag(false, false, false));
+		GDDNetworkSystemData.SetClientContextData(ref datas, statusPrefix + "action", playerStatus.CalcBtlRsltAgi(false, false, false));
+		GDDNetworkSystemData.SetClientContextData(ref datas, statusPrefix + "production", playerStatus.GetCre(true, false, false));
+		GDDNetworkSystemData.SetClientContextData(ref datas, statusPrefix + "picking", playerStatus.GetGat(true, false, false));
+		return datas.ToArray();
 	}
 
 	/// <summary>
@@ -1164,10 +1164,10 @@ public class GDDNetworkSystemData
 	/// </summary>
 	private static void SetClientContextData(ref List<Net.CommonAction.RequestParam_common_update_field.Datas> _datas, string _field_name, int _num)
 	{
-		Net.CommonAction.RequestParam_common_update_field.Datas item = new Net.CommonAction.RequestParam_common_update_field.Datas();
-		item.update_field = _field_name;
-		item.value = _num;
-		_datas.Add(item);
+		Net.CommonAction.RequestParam_common_update_field.Datas data = new Net.CommonAction.RequestParam_common_update_field.Datas();
+		data.update_field = _field_name;
+		data.value = _num;
+		_datas.Add(data);
 	}
 
 	/// <summary>
@@ -1175,29 +1175,29 @@ public class GDDNetworkSystemData
 	/// </summary>
 	public static Net.CommonAction.RequestParam_common_update_field.Datas[] CreateJSONDataSNSToken()
 	{
-		List<Net.CommonAction.RequestParam_common_update_field.Datas> list = new List<Net.CommonAction.RequestParam_common_update_field.Datas>();
+		List<Net.CommonAction.RequestParam_common_update_field.Datas> datas = new List<Net.CommonAction.RequestParam_common_update_field.Datas>();
 		GDDNetworkSystemData networkSystemData = PlayDataManager.NetworkSystemData;
-		list.Add(new Net.CommonAction.RequestParam_common_update_field.Datas
+		datas.Add(new Net.CommonAction.RequestParam_common_update_field.Datas
 		{
 			update_field = "client_context.sns.tw_token",
 			value = networkSystemData.snsTwitterAccessToken
 		});
-		list.Add(new Net.CommonAction.RequestParam_common_update_field.Datas
+		datas.Add(new Net.CommonAction.RequestParam_common_update_field.Datas
 		{
 			update_field = "client_context.sns.tw_secret",
 			value = networkSystemData.snsTwitterAccessSecret
 		});
-		list.Add(new Net.CommonAction.RequestParam_common_update_field.Datas
+		datas.Add(new Net.CommonAction.RequestParam_common_update_field.Datas
 		{
 			update_field = "client_context.sns.fb_token",
 			value = networkSystemData.snsFacebookAccessToken
 		});
-		list.Add(new Net.CommonAction.RequestParam_common_update_field.Datas
+		datas.Add(new Net.CommonAction.RequestParam_common_update_field.Datas
 		{
 			update_field = "client_context.sns.fb_secret",
 			value = networkSystemData.snsFacebookAccessSecret
 		});
-		return list.ToArray();
+		return datas.ToArray();
 	}
 
 	private Crypt.cstring c_gdkey;
