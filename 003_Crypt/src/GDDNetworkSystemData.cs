@@ -69,7 +69,6 @@ public class GDDNetworkSystemData
 	{
 		// Exactly one server config entry is defined.
 		GDDNetworkSystemData.HTTP_SERVER_CONFIG[] servers = new GDDNetworkSystemData.HTTP_SERVER_CONFIG[1];
-		int num = 0;
 		GDDNetworkSystemData.HTTP_SERVER_CONFIG config = new GDDNetworkSystemData.HTTP_SERVER_CONFIG();
 		config.name = "本番";
 		config.config_server = "http://api.game-server.example/";
@@ -77,7 +76,7 @@ public class GDDNetworkSystemData
 		config.need_ssl_login = true;
 		config.use_pub_key = true;
 		config.need_version_check = true;
-		servers[num] = config;
+		servers[0] = config;
 		GDDNetworkSystemData.httpServers = servers;
 		// The server time offset starts at 0.
 		GDDNetworkSystemData.adjust_server_time = 0L;
@@ -901,10 +900,10 @@ public class GDDNetworkSystemData
 		this.confAssetHost = SaveData.LoadValueString("[cnfAstHost]");
 		this.confConfigServerURL = SaveData.LoadValueString("[cnfSrv]");
 		this.snsShowOff = SaveData.LoadValueBool("[snsShow]");
-		long dailyHigh = (long)SaveData.LoadValueInt("[snsDaily][H]");
+		long dailyHigh = SaveData.LoadValueInt("[snsDaily][H]");
 		// The low word is cast through uint so a negative int is zero-extended, not sign-extended.
 		// Without the cast, L=-1 would set every high bit and corrupt the result of the OR.
-		long dailyLow = (long)(uint)SaveData.LoadValueInt("[snsDaily][L]");
+		long dailyLow = (uint)SaveData.LoadValueInt("[snsDaily][L]");
 		long dailyTicks = dailyHigh << 32 | dailyLow;
 		// A combined value outside the DateTime tick range is ignored, so snsDailyOff keeps its
 		// previous value rather than failing later in new DateTime().
