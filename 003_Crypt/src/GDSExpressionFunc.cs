@@ -93,13 +93,12 @@ public class GDSExpressionFunc
 	// クエスト進行中チェック
 	public void IsActiveQuest(GDSExpression.Value _return, int _argc, GDSExpression.Value[] _argv)
 	{
-		bool is_end = false;
+		bool is_active = false;
 		if(_argc > 0) {
-			// True only while the quest has an active status. The local is named is_end but holds
-			// "is active".
-			is_end = (PlayDataManager.QuestStatus.SearchActiveStatus(_argv[0].GetValueU32()) != null);
+			// True only while the quest has an active status.
+			is_active = (PlayDataManager.QuestStatus.SearchActiveStatus(_argv[0].GetValueU32()) != null);
 		}
-		_return.SetValue(is_end);
+		_return.SetValue(is_active);
 	}
 	// アクティブクエストでの内因／外因の達成必要数の取得
 	public void GetPurposeCount(GDSExpression.Value _return, int _argc, GDSExpression.Value[] _argv)
@@ -342,10 +341,10 @@ public class GDSExpressionFunc
 	public void GetItemBankNum(GDSExpression.Value _return, int _argc, GDSExpression.Value[] _argv)
 	{
 		uint num = 0;
-		int num1 = PlayDataManager.InventoryStatus.GetInvCategoryCount(GDDInventoryStatus.INV_CATEGORY.BANK_NORMAL);
-		int num2 = PlayDataManager.InventoryStatus.GetInvCategoryCount(GDDInventoryStatus.INV_CATEGORY.BANK_EQUIP);
+		int normal_num = PlayDataManager.InventoryStatus.GetInvCategoryCount(GDDInventoryStatus.INV_CATEGORY.BANK_NORMAL);
+		int equip_num = PlayDataManager.InventoryStatus.GetInvCategoryCount(GDDInventoryStatus.INV_CATEGORY.BANK_EQUIP);
 		// The normal-bank and equipment-bank counts are summed.
-		num = (uint)(num1 + num2);
+		num = (uint)(normal_num + equip_num);
 		_return.SetValue(num);
 	}
 //-------------------------------------------------------------------------
