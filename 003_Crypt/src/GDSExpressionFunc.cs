@@ -388,7 +388,7 @@ public class GDSExpressionFunc
 	{
 		bool	isEvent = false;
 		if( PlayDataManager.PlayerData.PlayerStatus.JobLv != null ) {
-			byte lv = 0;
+			byte changed_num = 0;
 		   
 		    int   jobCnt = PlayDataManager.PlayerData.PlayerStatus.JobLv.Length;
 		    GameDataCommon.JOB    job = GameDataCommon.JOB.SOLDIER;
@@ -401,8 +401,8 @@ public class GDSExpressionFunc
 		      
 		      bool flg = PlayDataManager.PlayerData.IsJobChanged(job);
 		      if (flg) {
-		        lv++;
-		        if (lv >= 2) {
+		        changed_num++;
+		        if (changed_num >= 2) {
 		          isEvent = true;
 		          break;
 		        }
