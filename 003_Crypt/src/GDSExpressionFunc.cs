@@ -250,12 +250,12 @@ public class GDSExpressionFunc
 		bool ret = false;
 
 		if(_argc >= 1){
-			DungeonState ds = PlayDataManager.DungeonStatus.GetDungeonState((uint)_argv[0].GetValueU32());
+			DungeonState ds = PlayDataManager.DungeonStatus.GetDungeonState(_argv[0].GetValueU32());
 			if(ds != null)
 			{
 				// Only rank 1 is checked, so the script's dungeon counts as cleared once that rank
 				// has been cleared at least once.
-				DungeonState.Rank rank = ds.SearchRank((byte)1);
+				DungeonState.Rank rank = ds.SearchRank(1);
 				if(rank != null) {
 					if( rank.IsClearedOnce ) {
 						ret = true;
