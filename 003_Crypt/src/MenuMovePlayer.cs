@@ -454,14 +454,14 @@ public class MenuMovePlayer : MonoBehaviour
 		GameObject addAnime = null;
 		if (this.m_playerObject != null)
 		{
-			EditChara component = this.m_playerObject.GetComponent<EditChara>();
-			if (component != null)
+			EditChara editChara = this.m_playerObject.GetComponent<EditChara>();
+			if (editChara != null)
 			{
-				string charaMotionName = CharaManager.GetCharaMotionName(component, 0U);
-				int num = component.SearchResAnimeIndex(charaMotionName);
-				if (num >= 0)
+				string charaMotionName = CharaManager.GetCharaMotionName(editChara, 0U);
+				int animeIdx = editChara.SearchResAnimeIndex(charaMotionName);
+				if (animeIdx >= 0)
 				{
-					addAnime = component.ResAnimeAry[num];
+					addAnime = editChara.ResAnimeAry[animeIdx];
 				}
 			}
 			UnityEngine.Object.Destroy(this.m_playerObject);
@@ -723,51 +723,51 @@ public class MenuMovePlayer : MonoBehaviour
 		if (this.m_playerObject != null)
 		{
 			Animation animation = this.m_playerObject.animation;
-			string text = (!this.m_is_moving) ? this.m_playerStandAnime : this.m_playerMoveAnime;
+			string animeName = (!this.m_is_moving) ? this.m_playerStandAnime : this.m_playerMoveAnime;
 			if (!this.m_is_moving && this.m_isUseIdleMotion)
 			{
-				AnimationState animationState = animation[this.m_playerStandAnime];
-				AnimationState animationState2 = animation[this.m_playerIdleAnime];
-				if (animationState != null && animationState2 != null)
+				AnimationState standState = animation[this.m_playerStandAnime];
+				AnimationState idleState = animation[this.m_playerIdleAnime];
+				if (standState != null && idleState != null)
 				{
 					if (!animation.IsPlaying(this.m_playerIdleAnime))
 					{
-						if (animationState.time >= this.m_playerChangeIdleTime)
+						if (standState.time >= this.m_playerChangeIdleTime)
 						{
 							animation.CrossFade(this.m_playerIdleAnime, 0.2f);
 						}
 					}
-					else if (animationState2.time >= animationState2.length)
+					else if (idleState.time >= idleState.length)
 					{
 						animation.CrossFade(this.m_playerStandAnime, 0.2f);
 					}
 				}
 			}
 			// Standing needs no crossfade unless an event, big jump or cut move is in play.
-			if (text == this.m_playerStandAnime)
+			if (animeName == this.m_playerStandAnime)
 			{
 				if (!this.m_is_event && !this.m_is_use_big_jump && !this.m_is_move_cut)
 				{
 					return;
 				}
 			}
-			if (!animation.IsPlaying(text))
+			if (!animation.IsPlaying(animeName))
 			{
 				// While standing, a playing idle clip is left alone instead of being faded back.
 				if (this.m_is_moving || !animation.IsPlaying(this.m_playerIdleAnime))
 				{
 					if (animation != null)
 					{
-						animation.CrossFade(text, 0.2f);
+						animation.CrossFade(animeName, 0.2f);
 					}
 				}
 			}
-			if (text == this.m_playerMoveAnime)
+			if (animeName == this.m_playerMoveAnime)
 			{
-				AnimationState animationState3 = this.m_playerObject.animation[this.m_playerMoveAnime];
-				if (animationState3 != null)
+				AnimationState moveState = this.m_playerObject.animation[this.m_playerMoveAnime];
+				if (moveState != null)
 				{
-					animationState3.speed = this.m_playerMoveSpeed;
+					moveState.speed = this.m_playerMoveSpeed;
 				}
 			}
 			// A ride loads asynchronously; until it finishes, the player keeps its normal
@@ -776,18 +776,18 @@ public class MenuMovePlayer : MonoBehaviour
 			{
 				animation.Stop();
 				animation.Play("rid100");
-				Animation animation2 = this.m_rideObject.animation;
-				if (animation2 != null)
+				Animation rideAnimation = this.m_rideObject.animation;
+				if (rideAnimation != null)
 				{
 					if (!this.m_is_moving)
 					{
-						animation2.CrossFade("std100", 0.2f);
+						rideAnimation.CrossFade("std100", 0.2f);
 					}
-					if (!animation2.IsPlaying("run100"))
+					if (!rideAnimation.IsPlaying("run100"))
 					{
-						if (this.m_is_moving || !animation2.IsPlaying("std100"))
+						if (this.m_is_moving || !rideAnimation.IsPlaying("std100"))
 						{
-							animation2.CrossFade("run100", 0.2f);
+							rideAnimation.CrossFade("run100", 0.2f);
 						}
 					}
 				}
@@ -859,12 +859,12 @@ public class MenuMovePlayer : MonoBehaviour
 		}
 		else
 		{
-			float num = Time.deltaTime * 1f;
+			float frameTime = Time.deltaTime * 1f;
 			if (!this.m_is_show_player)
 			{
 				if (this.m_step_wait > 0f)
 				{
-					this.m_step_wait = Mathf.Max(this.m_step_wait - num, 0f);
+					this.m_step_wait = Mathf.Max(this.m_step_wait - frameTime, 0f);
 					return;
 				}
 				// The step sound starts m_SEFastPlayTime seconds before the step ends, once per
@@ -893,21 +893,21 @@ public class MenuMovePlayer : MonoBehaviour
 			}
 			if (this.m_playerMoveType == MenuMovePlayer.MoveType.Walk)
 			{
-				this.m_jump_time += num;
+				this.m_jump_time += frameTime;
 			}
 			else
 			{
-				AnimationState animationState = this.m_playerObject.animation[this.m_playerMoveAnime];
-				if (animationState != null)
+				AnimationState moveState = this.m_playerObject.animation[this.m_playerMoveAnime];
+				if (moveState != null)
 				{
-					float num2 = 0f;
+					float prevStepsTime = 0f;
 					for (int i = 0; i < this.m_move_step_num; i++)
 					{
-						num2 += this.m_move_times[i];
+						prevStepsTime += this.m_move_times[i];
 					}
 					// For jumps, time comes from the animation clock minus the summed earlier step
 					// times, so progress follows the playing clip rather than Time.deltaTime.
-					this.m_jump_time = animationState.time - num2;
+					this.m_jump_time = moveState.time - prevStepsTime;
 					if (this.m_jump_time < 0f)
 					{
 						print(this.m_jump_time);
@@ -945,44 +945,44 @@ public class MenuMovePlayer : MonoBehaviour
 					print("DoubleStep");
 				}
 			}
-			float f = Common.Math.LerpParPow(0f, this.JumpHeight, this.JumpRate, this.JumpPow);
-			float z = Common.Math.LerpParPow(0f, this.JumpRotation, this.JumpRate, this.JumpPow);
+			float hopHeight = Common.Math.LerpParPow(0f, this.JumpHeight, this.JumpRate, this.JumpPow);
+			float tilt = Common.Math.LerpParPow(0f, this.JumpRotation, this.JumpRate, this.JumpPow);
 			// With the player model shown, the hop height and tilt are dropped and only the
 			// position along the path moves.
 			if (DebugParam.MapShowPlayer)
 			{
-				f = 0f;
-				z = 0f;
+				hopHeight = 0f;
+				tilt = 0f;
 			}
 			// A path of N points has N-1 steps, so m_move_step_num stays in 0..N-2 and
 			// m_move_step_num + 1 is always a valid index; the loop above clamps it back to max-1
 			// when the path ends.
-			Vector3 b = Vector3.Lerp(this.m_points[this.m_move_step_num], this.m_points[this.m_move_step_num + 1], this.JumpRate);
-			Vector2 vector = b - this.m_commmon_object.Position;
+			Vector3 pos = Vector3.Lerp(this.m_points[this.m_move_step_num], this.m_points[this.m_move_step_num + 1], this.JumpRate);
+			Vector2 dir = pos - this.m_commmon_object.Position;
 			// When the target equals the current position the direction is undefined, so a fixed
 			// downward direction keeps the facing angle finite.
-			if (Vector2.Distance(vector, Vector2.zero) < 1.4E-45f)
+			if (Vector2.Distance(dir, Vector2.zero) < 1.4E-45f)
 			{
-				vector = -Vector2.up;
+				dir = -Vector2.up;
 			}
-			Vector2 normalized = vector.normalized;
-			float y = this.m_ModelObject.OffsetRotation.eulerAngles.y;
+			Vector2 normalized = dir.normalized;
+			float curRotY = this.m_ModelObject.OffsetRotation.eulerAngles.y;
 			// Converts the 2D movement direction into a Y rotation in degrees; 57.29578 is degrees
 			// per radian.
-			float y2 = Mathf.Atan2(normalized.y, -normalized.x) * 57.29578f + 90f;
+			float targetRotY = Mathf.Atan2(normalized.y, -normalized.x) * 57.29578f + 90f;
 			// Turns only part of the way each frame, so the model eases toward the new facing.
-			float y3 = Mathf.LerpAngle(y, y2, this.m_MoveRotationLerp);
-			Quaternion offsetRotation = Quaternion.Euler(0f, y3, 0f);
-			this.m_commmon_object.Position = b;
-			this.m_commmon_object.OffsetPosition = new Vector3(0f, f, 0f);
-			this.m_commmon_object.OffsetRotation = Quaternion.Euler(new Vector3(0f, 0f, z));
+			float newRotY = Mathf.LerpAngle(curRotY, targetRotY, this.m_MoveRotationLerp);
+			Quaternion offsetRotation = Quaternion.Euler(0f, newRotY, 0f);
+			this.m_commmon_object.Position = pos;
+			this.m_commmon_object.OffsetPosition = new Vector3(0f, hopHeight, 0f);
+			this.m_commmon_object.OffsetRotation = Quaternion.Euler(new Vector3(0f, 0f, tilt));
 			if (this.m_ShadowObject != null)
 			{
-				Vector3 zero = Vector3.zero;
+				Vector3 shadowOffset = Vector3.zero;
 				// Cancels the jump height on the shadow, divided by this object's Y scale, so the
 				// shadow stays on the ground while the body rises.
-				zero.y = -f / base.gameObject.transform.localScale.y;
-				this.m_ShadowObject.OffsetPosition = zero;
+				shadowOffset.y = -hopHeight / base.gameObject.transform.localScale.y;
+				this.m_ShadowObject.OffsetPosition = shadowOffset;
 			}
 			this.m_ModelObject.OffsetRotation = offsetRotation;
 			this.UpdatePlayerAnime();
@@ -1047,24 +1047,24 @@ public class MenuMovePlayer : MonoBehaviour
 		this.m_move_step_max = _points.Length - 1;
 		this.m_step_wait = 0f;
 		this.m_move_times = null;
-		float num = 0f;
+		float totalLength = 0f;
 		for (int i = 0; i < _points.Length - 1; i++)
 		{
-			num += Vector3.Distance(_points[i], _points[i + 1]);
+			totalLength += Vector3.Distance(_points[i], _points[i + 1]);
 		}
 		// Each step gets a share of the total time in proportion to its length. Example: JumpTime
 		// 0.5, points 0→(3,0)→(3,1), total length 4, total time 1.0, so the steps get 0.75 and
 		// 0.25.
-		float num2 = this.JumpTime * (float)(_points.Length - 1);
-		float[] array = new float[_points.Length - 1];
-		for (int j = 0; j < array.Length; j++)
+		float totalTime = this.JumpTime * (float)(_points.Length - 1);
+		float[] moveTimes = new float[_points.Length - 1];
+		for (int j = 0; j < moveTimes.Length; j++)
 		{
-			float num3 = Vector3.Distance(_points[j], _points[j + 1]);
+			float stepLength = Vector3.Distance(_points[j], _points[j + 1]);
 			// A path whose points all coincide has a total length of 0, so this division gives NaN
 			// step times.
-			array[j] = num2 * (num3 / num);
+			moveTimes[j] = totalTime * (stepLength / totalLength);
 		}
-		this.m_move_times = array;
+		this.m_move_times = moveTimes;
 	}
 
 	public bool IsMoveCut
