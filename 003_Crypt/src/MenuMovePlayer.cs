@@ -961,15 +961,15 @@ public class MenuMovePlayer : MonoBehaviour
 			Vector2 dir = pos - this.m_commmon_object.Position;
 			// When the target equals the current position the direction is undefined, so a fixed
 			// downward direction keeps the facing angle finite.
-			if (Vector2.Distance(dir, Vector2.zero) < 1.4E-45f)
+			if (Vector2.Distance(dir, Vector2.zero) < float.Epsilon)
 			{
 				dir = -Vector2.up;
 			}
 			Vector2 normalized = dir.normalized;
 			float curRotY = this.m_ModelObject.OffsetRotation.eulerAngles.y;
-			// Converts the 2D movement direction into a Y rotation in degrees; 57.29578 is degrees
+			// Converts the 2D movement direction into a Y rotation in degrees; Mathf.Rad2Deg is degrees
 			// per radian.
-			float targetRotY = Mathf.Atan2(normalized.y, -normalized.x) * 57.29578f + 90f;
+			float targetRotY = Mathf.Atan2(normalized.y, -normalized.x) * Mathf.Rad2Deg + 90f;
 			// Turns only part of the way each frame, so the model eases toward the new facing.
 			float newRotY = Mathf.LerpAngle(curRotY, targetRotY, this.m_MoveRotationLerp);
 			Quaternion offsetRotation = Quaternion.Euler(0f, newRotY, 0f);
