@@ -242,7 +242,7 @@ public class MenuMovePlayer : MonoBehaviour
 					AnimationState animationState = this.m_playerObject.animation[this.m_playerMoveAnime];
 					if (animationState != null)
 					{
-						return animationState.length / (float)this.m_move_step_max;
+						return animationState.length / this.m_move_step_max;
 					}
 				}
 				// Falls back to m_playerMoveTime scaled by speed; a speed rate of 0 would make
@@ -1055,7 +1055,7 @@ public class MenuMovePlayer : MonoBehaviour
 		// Each step gets a share of the total time in proportion to its length. Example: JumpTime
 		// 0.5, points 0→(3,0)→(3,1), total length 4, total time 1.0, so the steps get 0.75 and
 		// 0.25.
-		float totalTime = this.JumpTime * (float)(_points.Length - 1);
+		float totalTime = this.JumpTime * (_points.Length - 1);
 		float[] moveTimes = new float[_points.Length - 1];
 		for (int j = 0; j < moveTimes.Length; j++)
 		{
