@@ -81,11 +81,11 @@ public class Town3Heal : MonoBehaviour
 				return;
 			}
 			m_now_time = Mathf.Min(m_now_time + _elp_time, m_move_time);
-			float num = m_now_time / m_move_time;
+			float rate = m_now_time / m_move_time;
 			int now_val = m_now_val;
 			// Eased with exponent 4 from the value at Play time toward the maximum. The rate is
 			// clamped to 1 above, so the last frame lands exactly on the target.
-			m_now_val = Mathf.RoundToInt(Common.Math.LerpDecPow(m_start_val, m_target_val, num, 4f));
+			m_now_val = Mathf.RoundToInt(Common.Math.LerpDecPow(m_start_val, m_target_val, rate, 4f));
 			if (now_val != m_now_val)
 			{
 				m_is_changing = true;
@@ -117,12 +117,12 @@ public class Town3Heal : MonoBehaviour
 			{
 				return;
 			}
-			MenuCommonObject component = m_Line.GetComponent<MenuCommonObject>();
-			if ((bool)component)
+			MenuCommonObject line_obj = m_Line.GetComponent<MenuCommonObject>();
+			if ((bool)line_obj)
 			{
 				// Scale is never driven to zero; the floor keeps the sprite scale non-degenerate,
 				// and alpha hides it instead.
-				component.OffsetScale = new Vector3(Mathf.Max(_rate, 0.0001f), 1f, 1f);
+				line_obj.OffsetScale = new Vector3(Mathf.Max(_rate, 0.0001f), 1f, 1f);
 			}
 			// Rates at or below the floor hide the bar entirely, so an empty gauge shows no
 			// sliver.
@@ -362,11 +362,11 @@ public class Town3Heal : MonoBehaviour
 		{
 			_bug.gameObject.SetActive(false);
 		}
-		GameObject obj = _create_script();
+		GameObject script_obj = _create_script();
 		GameManager.EnableUIControl();
 		// The created shop or bank object owns input until it reports not busy; the menu bar is
 		// hidden meanwhile.
-		while (_is_busy(obj))
+		while (_is_busy(script_obj))
 		{
 			yield return null;
 		}
@@ -375,7 +375,7 @@ public class Town3Heal : MonoBehaviour
 			_bug.gameObject.SetActive(true);
 		}
 		GameManager.DisableUIControl();
-		UnityEngine.Object.Destroy(obj);
+		UnityEngine.Object.Destroy(script_obj);
 		// The reference is cleared after Destroy so OnDestroy does not destroy the object a second
 		// time.
 		_destroy_script();
@@ -481,23 +481,23 @@ public class Town3Heal : MonoBehaviour
 			return;
 		}
 		GameManager.DisableUIControl();
-		Action<bool> _get_flag = delegate(bool b)
+		Action<bool> _get_flag = delegate(bool is_success)
 		{
 			GameManager.EnableUIControl();
-			if (!b)
+			if (!is_success)
 			{
 				NetTask.ShowMessageEx(false, NetTask.MessType.Retry);
 				return;
 			}
-			bool flag = true;
-			bool flag2 = true;
+			bool all_hp_full = true;
+			bool all_mp_full = true;
 			GDDPlayerData playerData = PlayDataManager.PlayerData;
 			// Fullness is sampled before RecoverHpMp on each member; reversing the two calls would
 			// always report full and play no sound.
 			for (int i = 0; i < playerData.PartyNum; i++)
 			{
-				flag &= playerData.PartyStatus[i].IsFullHp();
-				flag2 &= playerData.PartyStatus[i].IsFullMp();
+				all_hp_full &= playerData.PartyStatus[i].IsFullHp();
+				all_mp_full &= playerData.PartyStatus[i].IsFullMp();
 				playerData.PartyStatus[i].RecoverHpMp();
 			}
 			// Money is reduced locally only after the server callback reports success; on failure
@@ -506,11 +506,11 @@ public class Town3Heal : MonoBehaviour
 			MenuMainStatus.UpdateMainStatusMenu(false);
 			m_HPGage.Play();
 			m_MPGage.Play();
-			if (!flag)
+			if (!all_hp_full)
 			{
 				SoundUtil.PlaySE("se_town_inn_hp");
 			}
-			else if (!flag2)
+			else if (!all_mp_full)
 			{
 				SoundUtil.PlaySE("se_town_inn_mp");
 			}
@@ -577,23 +577,23 @@ public class Town3Heal : MonoBehaviour
 		m_HPMPBuyMoneyLabel.text = m_money.ToString();
 		m_HPMPHasMoney.text = playerData.Money.ToString();
 		m_prev_money = playerData.Money;
-		GDDCharaStatus gDDCharaStatus = null;
+		GDDCharaStatus shown_status = null;
 		// Shows the first member who is not fully healed, or the first member if all are full; the
 		// party list must hold at least one entry.
-		foreach (GDDCharaStatus item in playerData.PartyStatus)
+		foreach (GDDCharaStatus member in playerData.PartyStatus)
 		{
-			if (!item.IsFullHp() || !item.IsFullMp())
+			if (!member.IsFullHp() || !member.IsFullMp())
 			{
-				gDDCharaStatus = item;
+				shown_status = member;
 				break;
 			}
 		}
-		if (gDDCharaStatus == null)
+		if (shown_status == null)
 		{
-			gDDCharaStatus = playerData.PartyStatus[0];
+			shown_status = playerData.PartyStatus[0];
 		}
-		m_HPGage.SetNum(gDDCharaStatus.NowHp, gDDCharaStatus.MaxHp);
-		m_MPGage.SetNum(gDDCharaStatus.NowMp, gDDCharaStatus.MaxMp);
+		m_HPGage.SetNum(shown_status.NowHp, shown_status.MaxHp);
+		m_MPGage.SetNum(shown_status.NowMp, shown_status.MaxMp);
 	}
 
 	private void Reset()
@@ -713,9 +713,9 @@ public class Town3Heal : MonoBehaviour
 		bool is_end3 = false;
 		m_coroutiner.Start(Common.Enumerator.TimeAnimation(delegate(object p, float r)
 		{
-			float num = Mathf.Lerp(1f, 0f, r);
-			m_BGPanel.alpha = num;
-			m_FrontPanel.alpha = num;
+			float alpha = Mathf.Lerp(1f, 0f, r);
+			m_BGPanel.alpha = alpha;
+			m_FrontPanel.alpha = alpha;
 		}, null, m_FadeTime, 0f, delegate
 		{
 			is_end3 = true;
@@ -777,17 +777,17 @@ public class Town3Heal : MonoBehaviour
 	{
 		m_SelectButtons[_idx].collider.enabled = _enable;
 		UIWidget[] componentsInChildren = m_SelectButtons[_idx].GetComponentsInChildren<UIWidget>(true);
-		foreach (UIWidget uIWidget in componentsInChildren)
+		foreach (UIWidget widget in componentsInChildren)
 		{
 			if (!_enable)
 			{
 				// Disabled buttons are greyed by tinting every child widget, inactive ones
 				// included.
-				uIWidget.color = new Color(0.5f, 0.5f, 0.5f, 1f);
+				widget.color = new Color(0.5f, 0.5f, 0.5f, 1f);
 			}
 			else
 			{
-				uIWidget.color = Color.white;
+				widget.color = Color.white;
 			}
 		}
 		if (_lock_icon)
@@ -856,19 +856,19 @@ public class Town3Heal : MonoBehaviour
 		// Run a frame after activation so the button states are set before the fade-in starts.
 		CheckEnableHeal();
 		UIWidget[] componentsInChildren = m_SelectPanel.GetComponentsInChildren<UIWidget>();
-		foreach (UIWidget uIWidget in componentsInChildren)
+		foreach (UIWidget widget in componentsInChildren)
 		{
-			uIWidget.alpha = 1f;
+			widget.alpha = 1f;
 		}
 		if (m_clone_base_shadow != null)
 		{
-			UISprite component = m_clone_base_shadow.GetComponent<UISprite>();
-			component.alpha = 0f;
+			UISprite shadow_sprite = m_clone_base_shadow.GetComponent<UISprite>();
+			shadow_sprite.alpha = 0f;
 		}
 		m_coroutiner.Start(Common.Enumerator.TimeAnimation(delegate(object p, float r)
 		{
-			float num = Mathf.Lerp(0f, 1f, r);
-			m_SelectPanel.alpha = num;
+			float alpha = Mathf.Lerp(0f, 1f, r);
+			m_SelectPanel.alpha = alpha;
 			if (_is_first)
 			{
 				Vector3 localPosition = Common.Math.LerpDec(m_InOffset, Vector3.zero, r);
@@ -894,9 +894,9 @@ public class Town3Heal : MonoBehaviour
 		}
 		if (m_clone_base_shadow != null)
 		{
-			UISprite component2 = m_clone_base_shadow.GetComponent<UISprite>();
+			UISprite shadow_sprite = m_clone_base_shadow.GetComponent<UISprite>();
 			// The original shadow is hidden during the fade and restored to half alpha afterwards.
-			component2.alpha = 0.5f;
+			shadow_sprite.alpha = 0.5f;
 		}
 		if (_finish != null)
 		{
@@ -947,10 +947,10 @@ public class Town3Heal : MonoBehaviour
 		yield return null;
 		m_coroutiner.Start(Common.Enumerator.TimeAnimation(delegate(object p, float r)
 		{
-			float num = Mathf.Lerp(0f, 1f, r);
-			m_HPMPBackPanel.alpha = num;
-			m_HPMPFrontPanel.alpha = num;
-			m_BGSprite.alpha = num * 0.5f;
+			float alpha = Mathf.Lerp(0f, 1f, r);
+			m_HPMPBackPanel.alpha = alpha;
+			m_HPMPFrontPanel.alpha = alpha;
+			m_BGSprite.alpha = alpha * 0.5f;
 		}, null, m_FadeTime, 0f, delegate
 		{
 			is_end = true;
@@ -970,10 +970,10 @@ public class Town3Heal : MonoBehaviour
 		bool is_end = false;
 		m_coroutiner.Start(Common.Enumerator.TimeAnimation(delegate(object p, float r)
 		{
-			float num = Mathf.Lerp(1f, 0f, r);
-			m_HPMPBackPanel.alpha = num;
-			m_HPMPFrontPanel.alpha = num;
-			m_BGSprite.alpha = num * 0.5f;
+			float alpha = Mathf.Lerp(1f, 0f, r);
+			m_HPMPBackPanel.alpha = alpha;
+			m_HPMPFrontPanel.alpha = alpha;
+			m_BGSprite.alpha = alpha * 0.5f;
 		}, null, m_FadeTime, 0f, delegate
 		{
 			is_end = true;
@@ -1019,9 +1019,9 @@ public class Town3Heal : MonoBehaviour
 		m_clone_button.transform.localScale = Vector3.one;
 		m_clone_button.transform.localRotation = Quaternion.identity;
 		m_clone_button.collider.enabled = false;
-		MenuCommonButton component = m_clone_button.GetComponent<MenuCommonButton>();
-		component.CreateShadow();
-		m_clone_button_shadow = component.Shadow.gameObject;
+		MenuCommonButton clone_button = m_clone_button.GetComponent<MenuCommonButton>();
+		clone_button.CreateShadow();
+		m_clone_button_shadow = clone_button.Shadow.gameObject;
 		if (m_clone_button.GetComponent<UIPanel>() != null)
 		{
 			UnityEngine.Object.DestroyImmediate(m_clone_button.GetComponent<UIPanel>());
