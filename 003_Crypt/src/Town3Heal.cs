@@ -113,12 +113,12 @@ public class Town3Heal : MonoBehaviour
 
 		private void SetLine(float _rate)
 		{
-			if (!(bool)m_Line)
+			if (!m_Line)
 			{
 				return;
 			}
 			MenuCommonObject line_obj = m_Line.GetComponent<MenuCommonObject>();
-			if ((bool)line_obj)
+			if (line_obj)
 			{
 				// Scale is never driven to zero; the floor keeps the sprite scale non-degenerate,
 				// and alpha hides it instead.
@@ -131,7 +131,7 @@ public class Town3Heal : MonoBehaviour
 
 		private void SetNumB(int _num)
 		{
-			if (!(bool)m_NumB)
+			if (!m_NumB)
 			{
 				return;
 			}
@@ -140,7 +140,7 @@ public class Town3Heal : MonoBehaviour
 
 		private void SetNumS(int _num)
 		{
-			if (!(bool)m_NumS)
+			if (!m_NumS)
 			{
 				return;
 			}
@@ -655,7 +655,7 @@ public class Town3Heal : MonoBehaviour
 		bool is_prev_ctrl = GameManager.IsEnableUIControl();
 		GameManager.DisableUIControl();
 		MenuBug _bug = UnityEngine.Object.FindObjectOfType(typeof(MenuBug)) as MenuBug;
-		if ((bool)_bug)
+		if (_bug)
 		{
 			_bug.PushIconInfo();
 			_bug.EnableSetting = (MenuBug.EnableMenu)65455;
@@ -666,7 +666,7 @@ public class Town3Heal : MonoBehaviour
 		m_FrontPanel.alpha = 1f;
 		m_BGSprite.alpha = 0f;
 		yield return null;
-		if ((bool)_bug)
+		if (_bug)
 		{
 			_bug.FadeIn(0.3f, null);
 		}
@@ -706,7 +706,7 @@ public class Town3Heal : MonoBehaviour
 			MenuCommonButton.s_prevent_send_message_span_click = 0.31f;
 		}
 		m_Banner.Hide();
-		if ((bool)_bug)
+		if (_bug)
 		{
 			_bug.FadeOut(0.3f, null);
 		}
@@ -724,7 +724,7 @@ public class Town3Heal : MonoBehaviour
 		{
 			yield return null;
 		}
-		if ((bool)_bug)
+		if (_bug)
 		{
 			_bug.PopIconInfo();
 		}
@@ -929,7 +929,7 @@ public class Town3Heal : MonoBehaviour
 	{
 		bool is_end = false;
 		MenuBug _bug = UnityEngine.Object.FindObjectOfType(typeof(MenuBug)) as MenuBug;
-		if ((bool)_bug)
+		if (_bug)
 		{
 			_bug.PushIconInfo();
 			_bug.TopSetting = MenuBug.EnableMenu.Return;
@@ -985,7 +985,7 @@ public class Town3Heal : MonoBehaviour
 		// Pops the menu-bar state pushed in HealBegin; the two must stay paired.
 		m_HPMP.SetActive(false);
 		MenuBug menuBug = UnityEngine.Object.FindObjectOfType(typeof(MenuBug)) as MenuBug;
-		if ((bool)menuBug)
+		if (menuBug)
 		{
 			menuBug.PopIconInfo();
 		}
