@@ -1103,15 +1103,15 @@ public class PuzzleManager : MainMenuBase
                 yield return null;
             }
 
-            GameObject obj = MenuResourceManager.CreateGameObject(res_name);
+            GameObject making_obj = MenuResourceManager.CreateGameObject(res_name);
             MenuResourceManager.RemoveResource(res_name);
 
-            if (obj == null) { yield break; }
-            obj.transform.parent = parentwk.transform;
-            obj.transform.localPosition = Vector3.zero;
-            obj.transform.localScale = Vector3.one;
+            if (making_obj == null) { yield break; }
+            making_obj.transform.parent = parentwk.transform;
+            making_obj.transform.localPosition = Vector3.zero;
+            making_obj.transform.localScale = Vector3.one;
 
-            PuzzleMakingBase making = obj.GetComponent<PuzzleMakingBase>();
+            PuzzleMakingBase making = making_obj.GetComponent<PuzzleMakingBase>();
             if (making) {
                 making.SetAtlas(ATLAS_NORMAL.replacement);
             }
@@ -1476,7 +1476,7 @@ public class PuzzleManager : MainMenuBase
 
                 MenuResultWindow result_win = obj_result_win.GetComponent<MenuResultWindow>();
                 if (result_win) {
-                    string text1 = GameDataManager.SearchSystemTextString( "make_pzl_get_item", 0 );
+                    string upper_text = GameDataManager.SearchSystemTextString( "make_pzl_get_item", 0 );
                     GDSItemConfig.BaseInfo base_info = GameDataManager.ItemConfig.SearchAll(m_target_info.m_item_id);
                     int equip_level = 0;
                     if (this.CreateMode != MenuMake.MakeSubMenu.Make && m_target_equip != null) {
@@ -1486,10 +1486,10 @@ public class PuzzleManager : MainMenuBase
                     if (base_info != null) {
                         item_name = MenuUtil.GetMenuItemName(base_info, equip_level);
                     }
-                    text1 = System.String.Format(text1, item_name);
-                    string text2 = GameDataManager.SearchSystemTextString("make_pzl_get_item", 1);
+                    upper_text = System.String.Format(upper_text, item_name);
+                    string lower_text = GameDataManager.SearchSystemTextString("make_pzl_get_item", 1);
 
-                    yield return StartCoroutine(result_win.Play(text1 + "\n" + text2, m_obj_next_icon));
+                    yield return StartCoroutine(result_win.Play(upper_text + "\n" + lower_text, m_obj_next_icon));
                     
                 }
             }
@@ -1574,10 +1574,10 @@ public class PuzzleManager : MainMenuBase
 
                             MenuResultWindow result_win = obj_result_win.GetComponent<MenuResultWindow>();
                             if (result_win) {
-                                string text1 = GameDataManager.SearchSystemTextString("make_pzl_get_effect", 0);
-                                text1 = String.Format(text1, GDSItemConfig.EquipSkill.GetTextS(roulette_info.effect_type[result], roulette_info.effect_num[result]));
-                                string text2 = GameDataManager.SearchSystemTextString("make_pzl_get_effect", 1);
-                                yield return StartCoroutine(result_win.Play(text1 + "\n" + text2, m_obj_next_icon));
+                                string upper_text = GameDataManager.SearchSystemTextString("make_pzl_get_effect", 0);
+                                upper_text = String.Format(upper_text, GDSItemConfig.EquipSkill.GetTextS(roulette_info.effect_type[result], roulette_info.effect_num[result]));
+                                string lower_text = GameDataManager.SearchSystemTextString("make_pzl_get_effect", 1);
+                                yield return StartCoroutine(result_win.Play(upper_text + "\n" + lower_text, m_obj_next_icon));
                             }
                         }
                     }
@@ -1627,7 +1627,7 @@ public class PuzzleManager : MainMenuBase
 
                             MenuResultWindow result_win = obj_result_win.GetComponent<MenuResultWindow>();
                             if (result_win) {
-                                string text1 = GameDataManager.SearchSystemTextString("make_pzl_back_material", 0);
+                                string upper_text = GameDataManager.SearchSystemTextString("make_pzl_back_material", 0);
                                 GDSItemConfig.BaseInfo base_info = GameDataManager.ItemConfig.SearchAll(m_back_item_id[ii] );
                                 string item_name = string.Empty;
                                 if (base_info != null) {
@@ -1636,9 +1636,9 @@ public class PuzzleManager : MainMenuBase
                                 if (back_item_num > 1) {
                                     item_name += GameDataManager.SearchSystemTextString("sys_num") + back_item_num.ToString();
                                 }
-                                text1 = System.String.Format(text1, item_name);
-                                string text2 = GameDataManager.SearchSystemTextString("make_pzl_back_material", 1);
-                                yield return StartCoroutine(result_win.Play(text1 + "\n" + text2, m_obj_next_icon));                                
+                                upper_text = System.String.Format(upper_text, item_name);
+                                string lower_text = GameDataManager.SearchSystemTextString("make_pzl_back_material", 1);
+                                yield return StartCoroutine(result_win.Play(upper_text + "\n" + lower_text, m_obj_next_icon));                                
                             }
                         }
                         back_item_num = 0;
@@ -2597,19 +2597,19 @@ public class PuzzleManager : MainMenuBase
             return false;
         }
 
-        bool flag = false;
+        bool found = false;
         int idx = 0;
         for (int i = 0; i < PANEL_NUM_H; i++) {
             for (int ii = 0; ii < PANEL_NUM_W; ii++) {
                 if (IsDeletable(idx)) {
-                    flag = true;
+                    found = true;
                     break;
                 }
                 idx++;
             }
         }
 
-        return flag;
+        return found;
     }
 
     /// <summary>
@@ -3327,18 +3327,18 @@ public class PuzzleManager : MainMenuBase
             return;
         }
 
-        GameObject obj1 = null;
-        GameObject obj2 = null;
+        GameObject from_parent = null;
+        GameObject to_parent = null;
         if (_to_high) {
-            obj1 = OBJ_PANELS_M;
-            obj2 = OBJ_PANELS_F;
+            from_parent = OBJ_PANELS_M;
+            to_parent = OBJ_PANELS_F;
         }
         else {
-            obj1 = OBJ_PANELS_F;
-            obj2 = OBJ_PANELS_M;
+            from_parent = OBJ_PANELS_F;
+            to_parent = OBJ_PANELS_M;
         }
 
-        _obj.transform.parent = obj2.transform;
+        _obj.transform.parent = to_parent.transform;
         widget.ParentHasChanged();
     }
 
@@ -3486,8 +3486,8 @@ public class PuzzleManager : MainMenuBase
             yield return null;
         }
 
-        GameObject obj = MenuResourceManager.CreateGameObject("YesNoWindow");
-        MenuYesNoWindow yn_window = obj.GetComponent<MenuYesNoWindow>();
+        GameObject yn_obj = MenuResourceManager.CreateGameObject("YesNoWindow");
+        MenuYesNoWindow yn_window = yn_obj.GetComponent<MenuYesNoWindow>();
         if (!yn_window) {
             yield break;
         }
@@ -3507,7 +3507,7 @@ public class PuzzleManager : MainMenuBase
             yield return StartCoroutine(PauseIn(null));
         }
 
-        Destroy(obj);
+        Destroy(yn_obj);
     }
 
     private IEnumerator SendSuccess(
