@@ -2894,28 +2894,28 @@ public class GDSQuestConfig : GDSBase
                 int val = (int)rslt_pps.param_list[i];
                 if(i == 1)
                 {   // 数量の場合
-                    int num1 = 0;
-                    int num2 = 0;
+                    int min_num = 0;
+                    int max_num = 0;
                     switch(val)
                     {
                         case 0:
-                            num1 = 1;
-                            num2 = 3;
+                            min_num = 1;
+                            max_num = 3;
                             break;
                         case 2:
-                            num1 = 2;
-                            num2 = 3;
+                            min_num = 2;
+                            max_num = 3;
                             break;
                         case 3:
-                            num1 = 3;
-                            num2 = 4;
+                            min_num = 3;
+                            max_num = 4;
                             break;
                         default:
                             break;
                     }
-                    if (num1 > 0 && num2 > 0)
+                    if (min_num > 0 && max_num > 0)
                     {
-                        val = UnityEngine.Random.Range(num1, num2 + 1); // 左から、指定整数、最大-1
+                        val = UnityEngine.Random.Range(min_num, max_num + 1); // 左から、指定整数、最大-1
                     }
                 }
                 new_pps.SetParamInt(i, val);
