@@ -84,18 +84,18 @@ public class MenuBonusTab : MonoBehaviour
         if(_obj.activeSelf == false)
             return;
 
-        TweenPosition p1 = _obj.GetComponent<TweenPosition>();
-        p1.enabled = true;
+        TweenPosition tween = _obj.GetComponent<TweenPosition>();
+        tween.enabled = true;
         // A zero-duration play first snaps the tab to its start, then the real 0.3 s play runs
         // with the stagger delay.
-        p1.duration = 0;
-        p1.Play(true);
-        p1.Reset();
-        p1.delay = _delay;
-        p1.duration = 0.3f;
-        p1.Play(true);
+        tween.duration = 0;
+        tween.Play(true);
+        tween.Reset();
+        tween.delay = _delay;
+        tween.duration = 0.3f;
+        tween.Play(true);
         // The sparkle effect turns on when the slide ends and turns itself off when done.
-        p1.onFinished = delegate(UITweener x) {
+        tween.onFinished = delegate(UITweener x) {
             KirakiraForNGUI kirakira = _obj.GetComponent<KirakiraForNGUI>();
             kirakira.enabled = true;
             kirakira.onFinished = delegate () {
@@ -108,16 +108,16 @@ public class MenuBonusTab : MonoBehaviour
         if(_obj.activeSelf == false)
             return;
 
-        TweenPosition p1 = _obj.GetComponent<TweenPosition>();
-        p1.enabled = true;
-        p1.delay = 0;
+        TweenPosition tween = _obj.GetComponent<TweenPosition>();
+        tween.enabled = true;
+        tween.delay = 0;
         // Snaps to the shown end first, then plays back over 0.3 s with no delay.
-        p1.duration = 0;
-        p1.Play(false);
-        p1.Reset();
-        p1.delay = 0;
-        p1.duration = 0.3f;
-        p1.Play(false);
+        tween.duration = 0;
+        tween.Play(false);
+        tween.Reset();
+        tween.delay = 0;
+        tween.duration = 0.3f;
+        tween.Play(false);
 
         m_is_show = false;
     }
