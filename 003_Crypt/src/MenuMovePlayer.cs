@@ -503,15 +503,15 @@ public class MenuMovePlayer : MonoBehaviour
 		chara.skeletonType = copyChara.skeletonType;
 		chara.wepCategory = copyChara.wepCategory;
 		chara.isHaveShield = copyChara.isHaveShield;
-		CharaParts[] componentsInChildren2 = chara.GetComponentsInChildren<CharaParts>();
-		foreach (CharaParts charaParts in componentsInChildren2)
+		CharaParts[] charaPartsList = chara.GetComponentsInChildren<CharaParts>();
+		foreach (CharaParts charaParts in charaPartsList)
 		{
 			charaParts.isUpdateColor = false;
 		}
 		bool bLoadEnd = false;
 		if (addAnime == null)
 		{
-			CharaManager.LoadCharaMotion(chara, 0U, false, delegate(GameObject x, bool ret)
+			CharaManager.LoadCharaMotion(chara, 0U, false, delegate(GameObject motObj, bool ret)
 			{
 				if (!this.m_isResumeFlg)
 				{
@@ -542,8 +542,8 @@ public class MenuMovePlayer : MonoBehaviour
 		this.m_playerObject.layer = targetLayer;
 		// The whole hierarchy goes onto the model layer so the camera that draws the menu model
 		// renders it.
-		Transform[] componentsInChildren3 = this.m_playerObject.GetComponentsInChildren<Transform>();
-		foreach (Transform transform in componentsInChildren3)
+		Transform[] transforms = this.m_playerObject.GetComponentsInChildren<Transform>();
+		foreach (Transform transform in transforms)
 		{
 			transform.gameObject.layer = targetLayer;
 		}
@@ -598,8 +598,8 @@ public class MenuMovePlayer : MonoBehaviour
 		this.m_playerObject.transform.parent = this.m_ModelObject.transform;
 		int layer = this.m_ModelObject.gameObject.layer;
 		this.m_playerObject.layer = layer;
-		Transform[] componentsInChildren = this.m_playerObject.GetComponentsInChildren<Transform>();
-		foreach (Transform transform in componentsInChildren)
+		Transform[] transforms = this.m_playerObject.GetComponentsInChildren<Transform>();
+		foreach (Transform transform in transforms)
 		{
 			transform.gameObject.layer = layer;
 		}
@@ -639,8 +639,8 @@ public class MenuMovePlayer : MonoBehaviour
 				{
 					_obj.SetActive(true);
 					_obj.layer = _layer;
-					Transform[] componentsInChildren = _obj.GetComponentsInChildren<Transform>();
-					foreach (Transform transform in componentsInChildren)
+					Transform[] transforms = _obj.GetComponentsInChildren<Transform>();
+					foreach (Transform transform in transforms)
 					{
 						transform.gameObject.layer = _layer;
 					}
@@ -651,8 +651,8 @@ public class MenuMovePlayer : MonoBehaviour
 		{
 			_wep.SetActive(true);
 			_wep.layer = _layer;
-			Transform[] componentsInChildren = _wep.GetComponentsInChildren<Transform>();
-			foreach (Transform transform in componentsInChildren)
+			Transform[] transforms = _wep.GetComponentsInChildren<Transform>();
+			foreach (Transform transform in transforms)
 			{
 				transform.gameObject.layer = _layer;
 			}
@@ -1138,12 +1138,12 @@ public class MenuMovePlayer : MonoBehaviour
 		this.m_IsLoadAttachRideChara = true;
 		string modelName = rideData.GetModelName();
 		string mainPath = GameDataManager.CharaData.SearchDataPath(modelName);
-		this.m_rideObject = CharaManager.LoadChara(modelName, mainPath, delegate(GameObject x, bool y)
+		this.m_rideObject = CharaManager.LoadChara(modelName, mainPath, delegate(GameObject rideObj, bool created)
 		{
-			if (y)
+			if (created)
 			{
 				string modelMotionName = rideData.GetModelMotionName();
-				CharaManager.LoadRideCharaMotion(x.GetComponent<GameCharaLogic>(), modelMotionName, false, delegate(GameObject _obj, bool _create)
+				CharaManager.LoadRideCharaMotion(rideObj.GetComponent<GameCharaLogic>(), modelMotionName, false, delegate(GameObject _obj, bool _create)
 				{
 					if (_create)
 					{
@@ -1153,8 +1153,8 @@ public class MenuMovePlayer : MonoBehaviour
 						_obj.transform.localScale = new Vector3(0.4f, 0.4f, 0.4f);
 						int layer = this.m_ModelObject.gameObject.layer;
 						_obj.layer = layer;
-						Transform[] componentsInChildren = _obj.GetComponentsInChildren<Transform>();
-						foreach (Transform transform in componentsInChildren)
+						Transform[] transforms = _obj.GetComponentsInChildren<Transform>();
+						foreach (Transform transform in transforms)
 						{
 							transform.gameObject.layer = layer;
 							if (transform.name == "c_ride")
