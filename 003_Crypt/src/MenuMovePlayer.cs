@@ -586,15 +586,13 @@ public class MenuMovePlayer : MonoBehaviour
 			UnityEngine.Object.Destroy(this.m_playerObject);
 			this.m_playerObject = null;
 		}
-		EditChara editChara = _player_char;
-		editChara.gameObject.SetActive(true);
-		editChara.ChangeEnableShadow(false);
-		editChara.UpdateMeshMask();
-		this.m_playerEditCount = editChara.EditCount;
-		EditChara editChara2 = editChara;
-		editChara2.transform.parent = this.m_ModelObject.transform;
-		editChara2.ChangeSilhouetteShader(true, 0.4f, 0.003f);
-		this.m_playerObject = editChara2.gameObject;
+		_player_char.gameObject.SetActive(true);
+		_player_char.ChangeEnableShadow(false);
+		_player_char.UpdateMeshMask();
+		this.m_playerEditCount = _player_char.EditCount;
+		_player_char.transform.parent = this.m_ModelObject.transform;
+		_player_char.ChangeSilhouetteShader(true, 0.4f, 0.003f);
+		this.m_playerObject = _player_char.gameObject;
 		this.m_playerObject.transform.parent = this.m_ModelObject.transform;
 		int layer = this.m_ModelObject.gameObject.layer;
 		this.m_playerObject.layer = layer;
@@ -603,19 +601,19 @@ public class MenuMovePlayer : MonoBehaviour
 		{
 			transform.gameObject.layer = layer;
 		}
-		CharaManager.ChangeWeaponAttach(editChara2, false);
-		if (editChara2.wepObj != null)
+		CharaManager.ChangeWeaponAttach(_player_char, false);
+		if (_player_char.wepObj != null)
 		{
-			this.ChangeWeponLayer(editChara2.wepObj, layer);
+			this.ChangeWeponLayer(_player_char.wepObj, layer);
 		}
-		if (editChara2.wepObj2 != null)
+		if (_player_char.wepObj2 != null)
 		{
-			this.ChangeWeponLayer(editChara2.wepObj2, layer);
+			this.ChangeWeponLayer(_player_char.wepObj2, layer);
 		}
 		this.m_playerObject.transform.localPosition = Vector3.zero;
 		this.m_playerObject.transform.localRotation = Quaternion.identity;
 		this.m_playerObject.transform.localScale = new Vector3(this.m_playerScale, this.m_playerScale, this.m_playerScale);
-		editChara.gameObject.SetActive(false);
+		_player_char.gameObject.SetActive(false);
 		this.m_playerObject.animation.Play(this.m_playerStandAnime);
 		this.m_playerObject.SetActive(this.m_is_show_player);
 	}
