@@ -312,8 +312,8 @@ public class Town3Heal : MonoBehaviour
 		{
 			m_BankScript = null;
 		};
-		Func<GameObject, bool> func = (GameObject x) => x.GetComponent<BankScript>().IsBusy;
-		return PlayItem(_create_script, _destroy_script, func);
+		Func<GameObject, bool> is_busy = (GameObject bank_obj) => bank_obj.GetComponent<BankScript>().IsBusy;
+		return PlayItem(_create_script, _destroy_script, is_busy);
 	}
 
 	public void RunShop(ShopScript.SHOP_MODE _mode)
@@ -335,8 +335,8 @@ public class Town3Heal : MonoBehaviour
 		{
 			m_ShopScript = null;
 		};
-		Func<GameObject, bool> func = (GameObject x) => x.GetComponent<ShopScript>().IsBusy;
-		return PlayItem(_func, _destroy_script, func);
+		Func<GameObject, bool> is_busy = (GameObject shop_obj) => shop_obj.GetComponent<ShopScript>().IsBusy;
+		return PlayItem(_func, _destroy_script, is_busy);
 	}
 
 	private IEnumerator PlayItem(Func<GameObject> _create_script, Action _destroy_script, Func<GameObject, bool> _is_busy)
@@ -671,12 +671,12 @@ public class Town3Heal : MonoBehaviour
 			_bug.FadeIn(0.3f, null);
 		}
 		m_Banner.Show();
-		bool is_end2 = false;
+		bool is_select_shown = false;
 		m_coroutiner.Start(SelectBegin(true, delegate
 		{
-			is_end2 = true;
+			is_select_shown = true;
 		}));
-		while (!is_end2)
+		while (!is_select_shown)
 		{
 			yield return null;
 		}
@@ -710,7 +710,7 @@ public class Town3Heal : MonoBehaviour
 		{
 			_bug.FadeOut(0.3f, null);
 		}
-		bool is_end3 = false;
+		bool is_fade_end = false;
 		m_coroutiner.Start(Common.Enumerator.TimeAnimation(delegate(object p, float r)
 		{
 			float alpha = Mathf.Lerp(1f, 0f, r);
@@ -718,9 +718,9 @@ public class Town3Heal : MonoBehaviour
 			m_FrontPanel.alpha = alpha;
 		}, null, m_FadeTime, 0f, delegate
 		{
-			is_end3 = true;
+			is_fade_end = true;
 		}));
-		while (!is_end3)
+		while (!is_fade_end)
 		{
 			yield return null;
 		}
@@ -776,8 +776,8 @@ public class Town3Heal : MonoBehaviour
 	private void SetButtonEnable(int _idx, bool _enable, bool _lock_icon)
 	{
 		m_SelectButtons[_idx].collider.enabled = _enable;
-		UIWidget[] componentsInChildren = m_SelectButtons[_idx].GetComponentsInChildren<UIWidget>(true);
-		foreach (UIWidget widget in componentsInChildren)
+		UIWidget[] widgets = m_SelectButtons[_idx].GetComponentsInChildren<UIWidget>(true);
+		foreach (UIWidget widget in widgets)
 		{
 			if (!_enable)
 			{
@@ -855,8 +855,8 @@ public class Town3Heal : MonoBehaviour
 		yield return null;
 		// Run a frame after activation so the button states are set before the fade-in starts.
 		CheckEnableHeal();
-		UIWidget[] componentsInChildren = m_SelectPanel.GetComponentsInChildren<UIWidget>();
-		foreach (UIWidget widget in componentsInChildren)
+		UIWidget[] widgets = m_SelectPanel.GetComponentsInChildren<UIWidget>();
+		foreach (UIWidget widget in widgets)
 		{
 			widget.alpha = 1f;
 		}
