@@ -660,7 +660,7 @@ public class Town3Heal : MonoBehaviour
 			_bug.PushIconInfo();
 			_bug.EnableSetting = (MenuBug.EnableMenu)65455;
 			_bug.BackSpriteName = "cansel";
-			_bug.BackSEId = 20020;
+			_bug.BackSEId = MenuBug.SE_BACK_ID;
 		}
 		m_BGPanel.alpha = 1f;
 		m_FrontPanel.alpha = 1f;
