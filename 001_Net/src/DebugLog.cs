@@ -80,8 +80,8 @@ public class DebugLog : MonoBehaviour
         Rect calc_rect = new Rect(_fix_rect);
         calc_rect.x = 0.0f;
         calc_rect.y = 0.0f;
-        calc_rect.width = (float)Screen.width;
-        calc_rect.height = (float)Screen.height;
+        calc_rect.width = Screen.width;
+        calc_rect.height = Screen.height;
         return calc_rect;
     }
 }

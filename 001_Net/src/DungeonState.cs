@@ -611,7 +611,7 @@ public class DungeonState
 		{
 			// A Gold course is wholly on the gold route; otherwise every point at or after the
 			// entry index is.
-			if ((DungeonCourseType)this.CourseType == DungeonCourseType.Gold)
+			if (this.CourseType == DungeonCourseType.Gold)
 			{
 				return true;
 			}
@@ -680,7 +680,7 @@ public class DungeonState
 			CurrentPointId		= 0;
 			EncountSeed			= -1;	// 無効値 (GDSEncountConfig.INVALID_RAND_SEED と同じ)
 
-			int roomNum = (int)_room_num;
+			int roomNum = _room_num;
 			this.RandomSeed = _seed;
 			this.EnterGoldIndex = this.DecideEnterGoldIndex(roomNum);
 			// 1 to 3 gather slots, drawn from the new course seed.
@@ -747,7 +747,7 @@ public class DungeonState
 		{
 			int index = -1;		// 指定無し
 			// Gold traps appear only on Normal courses.
-			if ((DungeonCourseType)this.CourseType != DungeonCourseType.Normal)
+			if (this.CourseType != DungeonCourseType.Normal)
 			{
 				return index;
 			}
@@ -830,7 +830,7 @@ public class DungeonState
 				// Forces the gold entry point to Begin and patches its neighbours so the sequence
 				// stays valid: the point before can no longer open a branch, and the point after
 				// must be inside one.
-				if ((DungeonBranches)this.PointList[this.EnterGoldIndex].Branches != DungeonBranches.Begin)	// すでに開始ポイントの場合は何もしない
+				if (this.PointList[this.EnterGoldIndex].Branches != DungeonBranches.Begin)	// すでに開始ポイントの場合は何もしない
 				{
 					// 前後のポイントの調整をする
 					this.PointList[this.EnterGoldIndex].Branches = DungeonBranches.Begin;
@@ -870,11 +870,11 @@ public class DungeonState
 			if (this.CourseType == DungeonCourseType.Boss)
 			{
 				Point point = this.PointList[this.PointList.Length-1];
-				if ((DungeonBranches)point.Branches == DungeonBranches.Begin)
+				if (point.Branches == DungeonBranches.Begin)
 				{
 					point.Branches = DungeonBranches.None;
 				}
-				if ((DungeonBranches)point.Branches == DungeonBranches.Continue)
+				if (point.Branches == DungeonBranches.Continue)
 				{
 					point.Branches = DungeonBranches.End;
 				}
@@ -996,7 +996,7 @@ public class DungeonState
 
 		public string GetPointLightName(byte _point_id)
 		{
-			if ((DungeonCourseType)this.CourseType == DungeonCourseType.Gold)
+			if (this.CourseType == DungeonCourseType.Gold)
 			{
 				return "Directional light_g";
 			}
@@ -1021,8 +1021,8 @@ public class DungeonState
 	public class Rank
 	{
 		#region 定数
-		public const byte MaxClearCount = (byte)8;
-		public const byte EventRankId = (byte)101;
+		public const byte MaxClearCount = 8;
+		public const byte EventRankId = 101;
 		#endregion
 		
 		#region 変数
@@ -1538,7 +1538,7 @@ public class DungeonState
 			this.RankList[i] = new Rank();
 			
 			// ランク
-			this.RankList[i].Id = (byte)_config.RankList[i].id;
+			this.RankList[i].Id = _config.RankList[i].id;
 			// Courses are not created here, so ResetRank finds a null CourseList and only draws a
 			// seed.
 			this.RankList[i].ResetRank(true);
@@ -1556,7 +1556,7 @@ public class DungeonState
 		Rank[] new_rank = new Rank[_config.RankList.Length];
 		for (int i = 0; i < new_rank.Length; i++)
 		{
-			byte rankid = (byte)_config.RankList[i].id;
+			byte rankid = _config.RankList[i].id;
 			Rank rank = SearchRank(rankid);
 			if (rank != null)
 			{
@@ -1567,7 +1567,7 @@ public class DungeonState
 			else
 			{
 				new_rank[i] = new Rank();
-				new_rank[i].Id = (byte)rankid;
+				new_rank[i].Id = rankid;
 				new_rank[i].ResetRank(true);
 			}
 		}

@@ -231,7 +231,7 @@ public class FieldTurtleRace : MonoBehaviour {
 		long _now_d = _now_time.Ticks - BeginTime.Ticks;
 		
 		// Rate through the day; for example 6 hours after BeginTime gives 0.25.
-		double _r = (double)_now_d / (double)_total;
+		double _r = _now_d / (double)_total;
 		return (float)_r;
 	}
 	

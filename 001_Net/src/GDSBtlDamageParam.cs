@@ -76,7 +76,7 @@ public class GDSBtlDamageParam : GDSBase
 		}
 		
 		uint next_tmp = _is_party ?RankDamageList[ rank+1 ].base_damage :RankDamageList[ rank+1 ].enemy_base_damage;
-		uint ret = (uint)( tmp + ( (float)next_tmp - (float)tmp )*( _rank - (float)rank  ) );
+		uint ret = (uint)( tmp + ( next_tmp - (float)tmp )*( _rank - rank  ) );
 		return ret;
 	}
 	
@@ -257,10 +257,10 @@ public class GDSBtlDamageParam : GDSBase
 		// coefficient before it. Each coefficient given becomes the carried value for later rows.
 		if( _args.Length > 3 )
 		{
-			dmg_coeff =(float)( inst.m_TmpLastDmgCoeff = (float)_args[3].FloatValue );
+			dmg_coeff =(float)( inst.m_TmpLastDmgCoeff = _args[3].FloatValue );
 			if( _args.Length > 4 )
 			{
-				atk_coeff = (float)( inst.m_TmpLastAtkCoeff = (float)_args[4].FloatValue );
+				atk_coeff = (float)( inst.m_TmpLastAtkCoeff = _args[4].FloatValue );
 				if( _args.Length > 5 )
 				{
 					rank_coeff = (float)( inst.m_TmpLastRankCoeff =  _args[5].FloatValue );
@@ -322,7 +322,7 @@ public class GDSBtlDamageParam : GDSBase
 					{
 						Array.Resize<float>( ref array, _args[1].IntValue+1 );
 					}
-					array[_args[1].IntValue] = (float)_args[2].FloatValue;
+					array[_args[1].IntValue] = _args[2].FloatValue;
 					// Written back through the setter because Array.Resize may return a new array,
 					// and the stored value is rebuilt from what is passed in.
 					setter.Invoke( inst.DamageCoeffInfoParam, new object[] { array } );
@@ -334,7 +334,7 @@ public class GDSBtlDamageParam : GDSBase
 					{
 						Array.Resize<int>( ref array, _args[1].IntValue+1 );
 					}
-					array[_args[1].IntValue] = (int)_args[2].IntValue;
+					array[_args[1].IntValue] = _args[2].IntValue;
 					setter.Invoke( inst.DamageCoeffInfoParam, new object[] { array } );
 				}
 				else if ( property.PropertyType == typeof( string[] ) )
@@ -344,7 +344,7 @@ public class GDSBtlDamageParam : GDSBase
 					{
 						Array.Resize<string>( ref array, _args[1].IntValue+1 );
 					}
-					array[_args[1].IntValue] = (string)_args[2].StringValue;
+					array[_args[1].IntValue] = _args[2].StringValue;
 					setter.Invoke( inst.DamageCoeffInfoParam, new object[] { array } );
 				}
 

@@ -111,7 +111,7 @@ public class GDSBtlItemPriority : GDSBase
 		// Skips the item id and the final need_blink argument.
 		for( int i=1; i<_args.Length-1; i++ )
 		{
-			int data = (int)_args[i].IntValue;
+			int data = _args[i].IntValue;
 			// Zero means the condition is unused, so a threshold of 0 cannot be expressed.
 			if( data == 0 )
 			{

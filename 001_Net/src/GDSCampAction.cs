@@ -196,7 +196,7 @@ public class GDSCampAction : GDSBase
 	static private ScriptInterpreter.Result CAMP_ACTION_DATA_LIST_BEG( object _param, ScriptArg[] _args )
 	{
 		if( _args.Length < 1 ) return ScriptInterpreter.Result.Failure;
-		int camp_action_num = (int)_args[0].IntValue;
+		int camp_action_num = _args[0].IntValue;
 		// A count of 0 or less leaves the cleared table unsized.
 		if ( camp_action_num > 0 )
 		{
@@ -243,7 +243,7 @@ public class GDSCampAction : GDSBase
 			tmp_data.lookat_zoom				= _args[ offset++ ].FloatValue;
 			
 			//attribute bit
-			if ( _args[ offset++ ].BoolValue ) tmp_data.attribute_bit |= (short)( 1 << (int)CampActionData.ATTRIBUTE_BIT.RIDE_ENABLE );
+			if ( _args[ offset++ ].BoolValue ) tmp_data.attribute_bit |= 1 << (int)CampActionData.ATTRIBUTE_BIT.RIDE_ENABLE;
 			//Posting
 			for ( int i = 0; i < 3; ++i )
 			{

@@ -51,7 +51,7 @@ public class GDSDataVersion : GDSBase
 	 */
 	public uint GetVersion( TYPE _type ){
 		Data data = m_DataList.Search( (int)_type );
-		return (uint)( (data==null) ? 0 : data.version );
+		return (data==null) ? 0 : data.version;
 	}
 
 	/**

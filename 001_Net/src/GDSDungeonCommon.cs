@@ -251,7 +251,7 @@ public class GDSDungeonCommon : GDSBase
 
 			// Positions without a preceding entrance are ignored, and overflow is dropped by
 			// AddPos.
-			tbl.m_TmpLastEntrance.AddPos( (Vector2)pos , ref tbl.m_TmpPosCnt );
+			tbl.m_TmpLastEntrance.AddPos( pos , ref tbl.m_TmpPosCnt );
 		}
 
 		return ScriptInterpreter.Result.Success;

@@ -137,7 +137,7 @@ public class GDSDungeonConfig : GDSBase
 		{
 			// Status zero, negative or above the array length falls back to the shared default
 			// cost instead of indexing out of range.
-			if ( _card_status <= 0 || (int)_card_status > use_stamina.Length )
+			if ( _card_status <= 0 || _card_status > use_stamina.Length )
 			{
 				return (ushort)GameDataCommon.OutSideParam.delta_stamina_point_dungeon_route_in;
 			}

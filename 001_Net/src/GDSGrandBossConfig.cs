@@ -350,9 +350,9 @@ public class GDSGrandBossConfig : GDSBase
         data.cond_attention = new Phase.CondAttention[_args.Length / 2];
         for (int i = 0; i < _args.Length; i += 2)
         {
-            int attention_index = (int)i / 2;
+            int attention_index = i / 2;
             data.cond_attention[attention_index].cond_type = (Phase.AttentionCondType)_args[i].IntValue;
-            data.cond_attention[attention_index].cond_param = (int)_args[i+1].IntValue;
+            data.cond_attention[attention_index].cond_param = _args[i+1].IntValue;
         }
 
         return ScriptInterpreter.Result.Success;

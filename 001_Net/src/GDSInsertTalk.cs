@@ -16,7 +16,7 @@ public class GDSInsertTalk : GDSBase
         {
             get
             {
-                return ((long)text_id.GetHashCode() << 32) | ((long)text_sub_id);
+                return ((long)text_id.GetHashCode() << 32) | text_sub_id;
             }
         }
         public uint	        text_sub_id;	//文章中のサブＩＤ
@@ -46,7 +46,7 @@ public class GDSInsertTalk : GDSBase
 	/// </summary>
 	public Data SearchData(uint _id, uint _sub_id = 0)
 	{
-		long key = ((long)_id << 32) | ((long)_sub_id); 
+		long key = ((long)_id << 32) | _sub_id; 
 		return m_DataList.Search(key);
 	}
     public override void Build(byte[] _asset_bytes)

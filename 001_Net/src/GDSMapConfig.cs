@@ -85,7 +85,7 @@ public class GDSMapConfig : GDSBase
 		public Vector2 GetPos(){
 			// Y is negated so that data coordinates, which grow downward, map onto Unity's upward
 			// Y axis.
-			return new Vector2((float)pos_x, (float)-pos_y);
+			return new Vector2(pos_x, -pos_y);
 		}
 
 		/// <summary>
@@ -93,7 +93,7 @@ public class GDSMapConfig : GDSBase
 		/// </summary>
 		/// <returns>サイズベクトル.</returns>
 		public Vector2 GetSize(){
-			return new Vector2((float)width, (float)height);
+			return new Vector2(width, height);
 		}
 	};
 
@@ -769,7 +769,7 @@ public class GDSMapConfig : GDSBase
 		int i = 0;
 		// Arguments are read in order. The third argument is optional, and when present only its
 		// string hash is kept.
-		data.id				= (uint)_args[i++].UIntValue;
+		data.id				= _args[i++].UIntValue;
 		data.name_text_id	= _args[i++].StringValue;
 		if(i<_args.Length){
 			// string.GetHashCode is not guaranteed stable across runtimes, so this value is only
@@ -797,8 +797,8 @@ public class GDSMapConfig : GDSBase
 		
 		// top and cnt select a contiguous run of the area destination list read earlier. The
 		// elements are shared by reference, not copied.
-		int top = (int)_args[0].IntValue;
-		int cnt = (int)_args[1].IntValue;
+		int top = _args[0].IntValue;
+		int cnt = _args[1].IntValue;
 		
 		data.elements = new DestinationElement[cnt];
 		for (int i=0;i<cnt;++i) {
@@ -929,7 +929,7 @@ public class GDSMapConfig : GDSBase
 		if(th.m_TmpLastMapBase != null) {
 			// The index is not range-checked here; GetMapFile rejects any value that is out of
 			// range.
-			th.m_TmpLastMapBase.file_index		= (int)_args[0].IntValue;
+			th.m_TmpLastMapBase.file_index		= _args[0].IntValue;
 		}
 		
 		return ScriptInterpreter.Result.Success;
@@ -947,8 +947,8 @@ public class GDSMapConfig : GDSBase
 		GDSMapConfig th = (GDSMapConfig)_param;
 		DestinationInfo data = new DestinationInfo();
 		
-		int top = (int)_args[0].IntValue;
-		int cnt = (int)_args[1].IntValue;
+		int top = _args[0].IntValue;
+		int cnt = _args[1].IntValue;
 		
 		data.elements = new DestinationElement[cnt];
 		for (int i=0;i<cnt;++i) {

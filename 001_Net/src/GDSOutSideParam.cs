@@ -318,7 +318,7 @@ public class GDSOutSideParam : GDSBase
             float[] out_data = new float[data_array.Length];
             for(int i = 0; i < data_array.Length; ++i)
             {
-                out_data[i] = (float)data_array[i];
+                out_data[i] = data_array[i];
             }
             return out_data;
         }

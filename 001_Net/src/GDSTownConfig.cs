@@ -307,17 +307,17 @@ public class GDSTownConfig : GDSBase
 			Spot info   = new Spot();
 			info.map_id = (uint)_args[ 0 ].IntValue;
 			info.type   = (SPOT_TYPE)_args[ 1 ].IntValue;
-			info.type_sub     = (int)_args[ 2 ].IntValue;
-			info.sprite_name  = (string)_args[ 3 ].StringValue;
+			info.type_sub     = _args[ 2 ].IntValue;
+			info.sprite_name  = _args[ 3 ].StringValue;
 
-			int pos_page_no = (int)_args[ 4 ].IntValue;
+			int pos_page_no = _args[ 4 ].IntValue;
 
 			// ページ数が１×画面サイズの場合は、そのまま。
 			// X方向だけページの場合は、座標を補正。
-			info.pos.x = (float)_args[ 5 ].FloatValue + ((Common.UI.ScreenSize.x) * (float)(pos_page_no - 1));
+			info.pos.x = (float)_args[ 5 ].FloatValue + ((Common.UI.ScreenSize.x) * (pos_page_no - 1));
 			// Y is negated, so positive values in the sheet go downward on screen.
 			info.pos.y = -(float)_args[ 6 ].FloatValue;
-			info.sub_spot  = (bool)_args[ 7].BoolValue;
+			info.sub_spot  = _args[ 7].BoolValue;
 
 			// データ追加.
 			gds.m_TmpLastTown.AddSpot( info, ref gds.m_TmpSpotCnt );

@@ -180,7 +180,7 @@ public class GDSTurtleRace : GDSBase
 
 					// Row stride is TurtleNum - 1 (4), matching the rows of 4 entries in GetIdxToChain.
 					// _2nd is shifted down by one when above _1st, which skips the diagonal.
-					return odds.rates[ _1st * (TurtleNum - 1) + ((_2nd > _1st)? (uint)_2nd - 1 : (uint)_2nd ) ];
+					return odds.rates[ _1st * (TurtleNum - 1) + ((_2nd > _1st)? _2nd - 1 : _2nd ) ];
 				}
 			}
 			break;
@@ -283,10 +283,10 @@ public class GDSTurtleRace : GDSBase
 		}
 		Turtle info     = new Turtle();
 		info.id         = (uint)  _args[0].IntValue;
-		info.name_id    = (uint)  _args[1].CRCValue;
-		info.model_id   = (string)_args[2].StringValue;
+		info.name_id    = _args[1].CRCValue;
+		info.model_id   = _args[2].StringValue;
 		info.lv         = (ushort)_args[3].IntValue;
-		info.pers_id    = (uint)  _args[4].CRCValue;
+		info.pers_id    = _args[4].CRCValue;
 		((GDSTurtleRace)_param).m_TurtleList.Add( (int)info.id, info );
 		return ScriptInterpreter.Result.Success;
 	}
@@ -493,7 +493,7 @@ public class GDSTurtleRace : GDSBase
 
 			// Reads digit _idx of id from the left, matching the packing in CreateOrderID. For id
 			// 12031 and _idx 2, this gives 12031 / 100 % 10 = 0, which is None.
-			return (Status)(int)((long)id/(int)Mathf.Pow(10,(TurtleNum-1)-_idx)%10);
+			return (Status)(int)(id/(int)Mathf.Pow(10,(TurtleNum-1)-_idx)%10);
 		}
 	};
 

@@ -72,7 +72,7 @@ public class MainMenuCoroutiner
 				param.m_result = (MainMenuCoroutineerResult)param.m_itr.Current;
 			}
 			// IEnumrator型が返却された場合
-			else if( param.m_itr.Current is IEnumerator && ( param.m_result == null || (object)param.m_result.m_enumerator != param.m_itr.Current ) ) {
+			else if( param.m_itr.Current is IEnumerator && ( param.m_result == null || param.m_result.m_enumerator != param.m_itr.Current ) ) {
 				MainMenuCoroutineerResult res = new MainMenuCoroutineerResult();
 				res.m_enumerator = (IEnumerator)param.m_itr.Current;
 				res.m_type = MainMenuCoroutineerResult.Type.Enumrator;

@@ -16,7 +16,7 @@ public class MenuAchieveBar : MonoBehaviour
   {
     // A max of zero gives infinity or NaN; with a positive value the gauge clamps infinity to
     // full.
-    return (float)m_value / (float)m_max_value;
+    return m_value / (float)m_max_value;
   }
 
   // ゲージ描画

@@ -49,7 +49,7 @@ public class MenuBattleSteffIcon : MonoBehaviour
 		{
 			gameObject.SetActive(true);
 			// An icon_bg_color of 0 picks the up background; any other value picks the down one.
-			m_bg_sprite.spriteName = ( int )( icon_info.icon_bg_color ) == 0 ? "eff_bg_up" : "eff_bg_dn";
+			m_bg_sprite.spriteName = icon_info.icon_bg_color == 0 ? "eff_bg_up" : "eff_bg_dn";
 			m_steff_sprite.spriteName = icon_info.icon_name;
 		}
 

@@ -106,7 +106,7 @@ public class NGUIUtilPos
 		{
 			if (t.GetComponent<UICamera>() != null)
 			{
-				return t.GetComponent<UICamera>() as UICamera;
+				return t.GetComponent<UICamera>();
 			}
 		}
 		return null;
@@ -120,7 +120,7 @@ public class NGUIUtilPos
 		{
 			if (t.GetComponent<UIAnchor>() != null)
 			{
-				return t.GetComponent<UIAnchor>() as UIAnchor;
+				return t.GetComponent<UIAnchor>();
 			}
 		}
 		return null;
@@ -134,7 +134,7 @@ public class NGUIUtilPos
 		{
 			if (t.GetComponent<UIPanel>() != null)
 			{
-				return t.GetComponent<UIPanel>() as UIPanel;
+				return t.GetComponent<UIPanel>();
 			}
 		}
 		return null;

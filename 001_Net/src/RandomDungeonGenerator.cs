@@ -945,7 +945,7 @@ public class RandomDungeonGenerator
 
             int line_w1 = (int)( m_region_size.x / 3 );
             int line_h1 = (int)( m_region_size.y / 2 );
-            int line_w2 = (int)( line_w1 * 2 );
+            int line_w2 = line_w1 * 2;
 
             int get_dir = -1;
             if( _pos.y < line_h1 )
@@ -1297,7 +1297,7 @@ public class RandomDungeonGenerator
                         {
                             if( ( CHECK_DIR_BIT_FLG_ARRAY[p.m_check_dir_bit_idx[i]] & DIR_BIT_FLG_ARRAY[j] ) > 0 )
                             {
-                                test_in_pos_rev = (DIR)( DIR.NUM - j );
+                                test_in_pos_rev = DIR.NUM - j;
 
                                 if( GetRectPos( DIR_BIT_FLG_ARRAY[(int)cand_list[next_cand].m_dir],
                                     DIR_BIT_FLG_ARRAY[(int)test_in_pos_rev],
@@ -1589,7 +1589,7 @@ public class RandomDungeonGenerator
                         {
                             if( ( CHECK_DIR_BIT_FLG_ARRAY[t.m_check_dir_bit_idx[i]] & DIR_BIT_FLG_ARRAY[j] ) > 0 )
                             {
-                                can.m_cur_dir_rev = (DIR)( DIR.NUM - j );
+                                can.m_cur_dir_rev = DIR.NUM - j;
                                 can.m_next_dir = VirtualPlacePart( _cur_dir, can.m_cur_dir_rev, _cur_pos, t );
 
                                 if( can.m_next_dir != DIR.NONE )

@@ -446,7 +446,7 @@ public class ScriptInterpreter
 		int null_idx = _idx;
 		// Stops at the array end if there is no terminator, so the last string may run to the end
 		// of the table.
-		for( ; (null_idx < _bytes.Length) && (_bytes[null_idx] != (byte)0) ; null_idx++)
+		for( ; (null_idx < _bytes.Length) && (_bytes[null_idx] != 0) ; null_idx++)
 		{
 		}
 		string str	= Encoding.UTF8.GetString(_bytes, _idx, (null_idx - _idx));
@@ -493,7 +493,7 @@ public class ScriptInterpreter
 			tag_data.m_header.m_tag_id			= BitConverterEx.ToUInt32(_bytes, data_idx, BitConverterEx.Endian.LITTLE);	data_idx += 4;
 			tag_data.m_header.m_param_count		= _bytes[data_idx];	data_idx ++;		
 			// 引数型ビットテーブル.
-			int type_tbl_num	= (tag_data.m_header.m_param_count != 0) ? (int)Math.Ceiling((double)tag_data.m_header.m_param_count / 4.0) : 0;
+			int type_tbl_num	= (tag_data.m_header.m_param_count != 0) ? (int)Math.Ceiling(tag_data.m_header.m_param_count / 4.0) : 0;
 			tag_data.m_param_types.m_type_id		= new byte[type_tbl_num];
 			Array.Copy(_bytes, data_idx, tag_data.m_param_types.m_type_id, 0, type_tbl_num);	data_idx += type_tbl_num;
 			// Alignment uses 2 bits, i.e. a multiple of 4. With 1 param, 4+1+1 = 6 bytes pad to 8
@@ -962,7 +962,7 @@ public class ScriptInterpreter
 			else if(int.TryParse(chop_args.m_string, out int_val) == true)
 			{
 				// int型再生.
-				output_args[ii]	= new ScriptArg((int)int_val);
+				output_args[ii]	= new ScriptArg(int_val);
 			}
 			else {
 				output_args[ii]	= new ScriptArg(chop_args.m_string);

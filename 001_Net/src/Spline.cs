@@ -19,7 +19,7 @@ public class Spline {
 		{
 			// The parameter runs over the whole curve from 0 to 1, so the first and last samples
 			// land exactly on the end points.
-			float rat = (float)i / (float)imax;
+			float rat = i / (float)imax;
 			array[i] = CalcInterpolatedPoint(_points, rat, idx_max);
 		}
 		return array;
@@ -37,7 +37,7 @@ public class Spline {
 		int idx2 = Mathf.Clamp((idx+1), 0, idx_max);
 		int idx3 = Mathf.Clamp((idx+2), 0, idx_max);
 		
-		float rate = _rat * (float)_idx_max - idx;
+		float rate = _rat * _idx_max - idx;
 		
 		return CalcCatmullRom(rate, _points[idx0], _points[idx1] , _points[idx2] , _points[idx3]);
 	}
@@ -70,7 +70,7 @@ public class Spline {
 		int idx_max = _points.Length - 1;
 		for(int i=0,imax=num-1; i <= imax;  ++i)
 		{
-			float rat = (float)i / (float)imax;
+			float rat = i / (float)imax;
 			array[i] = CalcInterpolatedPoint(_points, rat, idx_max);
 		}
 		return array;
@@ -84,7 +84,7 @@ public class Spline {
 		int idx2 = Mathf.Clamp((idx+1), 0, idx_max);
 		int idx3 = Mathf.Clamp((idx+2), 0, idx_max);
 		
-		float rate = _rat * (float)_idx_max - idx;
+		float rate = _rat * _idx_max - idx;
 		
 		return CalcCatmullRom(rate, _points[idx0], _points[idx1] , _points[idx2] , _points[idx3]);
 	}

@@ -112,16 +112,16 @@ public class UITextureMultiScroll : UITexture {
 
 		// Speeds are in texels per second, so dividing by the texture size turns them into UV
 		// units; 64 texels per second on a 256-wide texture scrolls 0.25 per second.
-		vel.x = m_VelBase.x / ((float)mainTexture.width);
-		vel.y = m_VelBase.y / ((float)mainTexture.height);
+		vel.x = m_VelBase.x / mainTexture.width;
+		vel.y = m_VelBase.y / mainTexture.height;
 
 		// Texture のスクロールオフセット数値の加算
 		m_uv_ofs_base += vel * Time.deltaTime;
 
 		// The add texture scrolls only when one is set.
 		if( m_TextureAdd != null ) {
-			vel.x = m_VelAdd.x / ((float)m_TextureAdd.width);
-			vel.y = m_VelAdd.y / ((float)m_TextureAdd.height);
+			vel.x = m_VelAdd.x / m_TextureAdd.width;
+			vel.y = m_VelAdd.y / m_TextureAdd.height;
 
 			// Texture のスクロールオフセット数値の加算
 			m_uv_ofs_add  += vel * Time.deltaTime;

@@ -133,8 +133,8 @@ public class UIYuraYuraTexture :  UITexture
 
 		// The first set of arrays spans the quad in local 0 to 1 units; the second follows the
 		// texture's UV rect.
-		float bu = 1f/((float)m_div_x);
-		float bv = (mRect.xMax - mRect.xMin)/((float)m_div_x);
+		float bu = 1f/m_div_x;
+		float bv = (mRect.xMax - mRect.xMin)/m_div_x;
 
 		u0Array[0] = 0;
 		u1Array[0] = mRect.xMin;
@@ -143,8 +143,8 @@ public class UIYuraYuraTexture :  UITexture
 			u1Array[ x + 1 ] = u1Array[ x ] + bv;
 		}
 
-		bu = 1f/((float)m_div_y);
-		bv = (mRect.yMax - mRect.yMin)/((float)m_div_y);
+		bu = 1f/m_div_y;
+		bv = (mRect.yMax - mRect.yMin)/m_div_y;
 		
 		v0Array[0] = 0;
 		v1Array[0] = mRect.yMax;

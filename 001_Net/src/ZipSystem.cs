@@ -61,7 +61,7 @@ public class ZipSystem : MonoBehaviour
 		}
 		
 		// Truncates toward zero: 37 of 120 files gives 30.8, reported as 30.
-		int progress = (int)((float)this.GetCompleteFileNum() / (float)this.GetAllFileNum() * 100.0f);
+		int progress = (int)(this.GetCompleteFileNum() / (float)this.GetAllFileNum() * 100.0f);
 		
 		return progress;
 	}

@@ -739,7 +739,7 @@ public System.Collections.Generic.IEnumerator<VType> GetEnumerator () {
 			// _g = nn
 			// low _h = nn
 			return ((ulong)_a << 56) | ((ulong)_b << 48) | ((ulong)_c << 40) | ((ulong)_d << 32) |
-				           ((ulong)_e << 24) | ((ulong)_f << 16) | ((ulong)_g << 8) | (ulong)_h;
+				           ((ulong)_e << 24) | ((ulong)_f << 16) | ((ulong)_g << 8) | _h;
 		}
 		
 		//----------------------------------------------------------------------

@@ -38,7 +38,7 @@ namespace Net {
 							{
 								// A null value is sent as 0, so a field can never be cleared to
 								// null through this request.
-								obj.set(targetField, (request_args_common_update_field.value != null)? request_args_common_update_field.value : (object)0);
+								obj.set(targetField, (request_args_common_update_field.value != null)? request_args_common_update_field.value : 0);
 							}
 							//配列を持っていたら、数だけセットする
 							if(request_args_common_update_field.datas!=null)
@@ -49,7 +49,7 @@ namespace Net {
 									{
 										// Entries in datas are written after update_field, so a
 										// repeated field name keeps the last value set.
-										obj.set(request_args_common_update_field.datas[i].update_field, (request_args_common_update_field.datas[i].value != null)? request_args_common_update_field.datas[i].value : (object)0);
+										obj.set(request_args_common_update_field.datas[i].update_field, (request_args_common_update_field.datas[i].value != null)? request_args_common_update_field.datas[i].value : 0);
 									}
 								}
 							}

@@ -152,13 +152,13 @@ namespace Net
 						   				{
 										 	// フィールドへ飛ばす
 						   					addKey = "field";
-											json.set( addKey,ApiCommonData.DataUtil.ToLocationCodeWithRank((int)purpose.de_location, purpose.de_rank) );
+											json.set( addKey,ApiCommonData.DataUtil.ToLocationCodeWithRank(purpose.de_location, purpose.de_rank) );
 						   				}
 						   				else
 						   				{
          									// ダンジョンへ飛ばす
 											addKey = "dungeon";
-											json.set( addKey,ApiCommonData.DataUtil.ToLocationCodeWithRank((int)purpose.de_location, purpose.de_rank) );
+											json.set( addKey,ApiCommonData.DataUtil.ToLocationCodeWithRank(purpose.de_location, purpose.de_rank) );
 
 						   				}								
 						   			}
@@ -286,13 +286,13 @@ namespace Net
 						   				{
 										 	// フィールドへ飛ばす
 						   					addKey = "field";
-											json.set( addKey,ApiCommonData.DataUtil.ToLocationCodeWithRank((int)purpose.de_location,purpose.de_rank) ) ;
+											json.set( addKey,ApiCommonData.DataUtil.ToLocationCodeWithRank(purpose.de_location,purpose.de_rank) ) ;
 						   				}
 						   				else
 						   				{
          									// ダンジョンへ飛ばす
 											addKey = "dungeon";
-											json.set( addKey,ApiCommonData.DataUtil.ToLocationCodeWithRank((int)purpose.de_location,purpose.de_rank) ) ;
+											json.set( addKey,ApiCommonData.DataUtil.ToLocationCodeWithRank(purpose.de_location,purpose.de_rank) ) ;
 						   				}								
 						   			}
 								}

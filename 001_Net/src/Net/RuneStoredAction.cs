@@ -202,7 +202,7 @@ namespace Net
 			var json_passive = new JSONObject();
 			foreach( ApiCommonData.RuneEquipInfo info in _list )
 			{
-				JSONObject json = ( int )info.type == 0 ? json_active : json_passive;
+				JSONObject json = info.type == 0 ? json_active : json_passive;
 				if( _use_idx )
 				{
 					// 装着時の送信値
