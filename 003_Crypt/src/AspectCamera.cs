@@ -254,7 +254,7 @@ public class AspectCamera : MonoBehaviour
     private Rect CalcAspectRect( float _width, float _height )
     {
         float aspect = ( float )_width / ( float )_height;
-        float a = ( float )Screen.width / ( float )Screen.height;
+        float a = Screen.width / ( float )Screen.height;
         Rect r = new Rect( 0f, 0f, 1f, 1f );
         // A narrower screen than 640:1136 gets bars above and below; a wider one gets bars at the
         // sides; an equal one keeps the full rect.
@@ -280,7 +280,7 @@ public class AspectCamera : MonoBehaviour
         // and the horizontal letterboxing is dropped.
         if ( camera.targetTexture != null )
         {
-            float aspectRT = ( float )camera.targetTexture.height / ( float )camera.targetTexture.width;
+            float aspectRT = camera.targetTexture.height / ( float )camera.targetTexture.width;
             // For a 1024x2048 texture, aspectRT is 2, so height is (1136/640)/2 ≈ 0.8875.
             float height = ( 1f / aspect ) / aspectRT;
             r.height = height;

@@ -16,8 +16,8 @@ public class AutoCameraViewPortSetting : MonoBehaviour {
 	{
 		if( enable == true && m_Camera != null )
 		{
-			float 	width = (float)Screen.width;
-			float 	height = (float)Screen.height;
+			float 	width = Screen.width;
+			float 	height = Screen.height;
 
 			// The -1 values are kept without a target texture, which gives a rect from -1 to 2 on
 			// both axes.

@@ -234,7 +234,7 @@ public class BattleCharaData : BattleCharaDataBase
 		{
 			// This assignment is kept separately from c below because CMD may be a value type, in
 			// which case c is a copy. The reset must land in the array itself.
-			CmdTableNow[ i ].priority = (uint)CmdTable[ i ].priority;
+			CmdTableNow[ i ].priority = CmdTable[ i ].priority;
 
 			BattleCharaData.CMD c = CmdTableNow[ i ];
 			c.priority = CmdTable[ i ].priority;

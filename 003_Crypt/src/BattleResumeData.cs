@@ -532,7 +532,7 @@ public class BattleResumeData
 				tmp[i].m_NextActTime.Value = SaveData.LoadValueFloat( "[NextActTime]" );
 				tmp[i].m_JoinMidWay.Value = SaveData.LoadValueBool( "[JoinMidWay]" );
 				tmp[i].m_IsDelete.Value = SaveData.LoadValueBool( "[IsDelete]" );
-				tmp[i].m_ApplyLongTimeSteffFlg.Value = (UInt64)SaveData.LoadValueUInt( "[ApplyLongTimeSteffFlg][L]" );
+				tmp[i].m_ApplyLongTimeSteffFlg.Value = SaveData.LoadValueUInt( "[ApplyLongTimeSteffFlg][L]" );
 				tmp[i].m_ApplyLongTimeSteffFlg.Value |= (UInt64)SaveData.LoadValueUInt( "[ApplyLongTimeSteffFlg][H]" ) << 32;
 				UInt64 flagL = SaveData.LoadValueUInt( "[SteffFlag][L]" );
 				UInt64 flagH = SaveData.LoadValueUInt( "[SteffFlag][H]" );
@@ -633,7 +633,7 @@ public class BattleResumeData
 				m_timeEventData[i].hdl.Value = (uint)SaveData.LoadValueInt( "[Handle]" );
 				m_timeEventData[i].charaId.Value = SaveData.LoadValueInt( "[CharaID]" );
 				m_timeEventData[i].type.Value = SaveData.LoadValueInt( "[Type]" );
-				UInt64 steffL = (UInt64)(UInt32)SaveData.LoadValueInt( "[Steff][L]" );
+				UInt64 steffL = (UInt32)SaveData.LoadValueInt( "[Steff][L]" );
 				UInt64 steffH = (UInt64)SaveData.LoadValueInt( "[Steff][H]" );
 				// The time event status flags are recombined from high and low halves in the same
 				// way as the character flags.
@@ -753,7 +753,7 @@ public class BattleResumeData
 				strList[i].timeLimit = SaveData.LoadValueFloat("[TimeLimit]");
 				// The limit type is saved as a byte and widened to int. Per the field comment, 0
 				// means fairy and 1 means gimmick.
-				strList[i].type = (int)SaveData.LoadValueByte("[TimeLimitType]");
+				strList[i].type = SaveData.LoadValueByte("[TimeLimitType]");
 				strList[i].cmdName = SaveData.LoadValueString("[TelopCmdName]");
 				strList[i].endCmdId = SaveData.LoadValueUInt("[EndCmdId]");
 				SaveData.PopBaseTag();

@@ -128,7 +128,7 @@ public class ChanceTelop : MonoBehaviour
         else if (_telop == TelopType.GoldChance)     junc_telop = TelopType.FiveUnder;
 
         // 背景色変更
-        string bg_color_name = SPR_SPOT_BG_NAMES[(int)(_telop == TelopType.GoldChance ? 3 : 2)];
+        string bg_color_name = SPR_SPOT_BG_NAMES[_telop == TelopType.GoldChance ? 3 : 2];
 
         if (IsRareChancetelop(_telop))
         {

@@ -226,7 +226,7 @@ public class CharaMakeItem : MonoBehaviour
   // The number is drawn as two digit sprites, tens then ones. For _no = 7 this gives "cm_0" and
   // "cm_7". Values of 100 or more produce a tens sprite name with two digits, and negative values
   // give names with a minus sign.
-  MenuLayoutParts.CreateSprite( object_01, CharaMakeAtlas, UIWidget.Pivot.TopLeft, "cm_" + ((int)(_no / 10)).ToString("d1"), 3 );
+  MenuLayoutParts.CreateSprite( object_01, CharaMakeAtlas, UIWidget.Pivot.TopLeft, "cm_" + (_no / 10).ToString("d1"), 3 );
   if ( !_is_check )
   {
    object_01.transform.localPosition = NoOffset;
@@ -327,7 +327,7 @@ public class CharaMakeItem : MonoBehaviour
   {
    // 10
    GameObject object_02 = MenuLayoutParts.CreateChild( "10", gameObject, gameObject.layer );
-   MenuLayoutParts.CreateSprite( object_02, CharaMakeAtlas, UIWidget.Pivot.TopLeft, "cm_" + ((int)(_no / 10)).ToString("d1"), 3 );
+   MenuLayoutParts.CreateSprite( object_02, CharaMakeAtlas, UIWidget.Pivot.TopLeft, "cm_" + (_no / 10).ToString("d1"), 3 );
    if ( !_is_check )
    {
     object_02.transform.localPosition = NoOffset;
@@ -339,7 +339,7 @@ public class CharaMakeItem : MonoBehaviour
 
    // 01
    GameObject object_01 = MenuLayoutParts.CreateChild( "01", gameObject, gameObject.layer );
-   MenuLayoutParts.CreateSprite( object_01, CharaMakeAtlas, UIWidget.Pivot.TopLeft, "cm_" + ((int)(_no % 10)).ToString("d1"), 3 );
+   MenuLayoutParts.CreateSprite( object_01, CharaMakeAtlas, UIWidget.Pivot.TopLeft, "cm_" + (_no % 10).ToString("d1"), 3 );
    if ( !_is_check )
    {
     object_01.transform.localPosition = NoOffset2;
@@ -397,7 +397,7 @@ public class CharaMakeItem : MonoBehaviour
 
   // テキスト
   GameObject object_text = MenuLayoutParts.CreateChild( "Text", gameObject, gameObject.layer );
-  UILabelGradation text = ( UILabelGradation )object_text.AddComponent<UILabelGradation>();
+  UILabelGradation text = object_text.AddComponent<UILabelGradation>();
   text.pivot    = UIWidget.Pivot.Bottom;
   text.font     = CharaMakeFont;
   text.text     = GameDataManager.SystemText.SearchTextString( _text_id );
@@ -518,7 +518,7 @@ public class CharaMakeItem : MonoBehaviour
 
   // 10
   GameObject object_01 = MenuLayoutParts.CreateChild( "10", gameObject, gameObject.layer );
-  MenuLayoutParts.CreateSprite( object_01, CharaMakeAtlas, UIWidget.Pivot.TopLeft, "cm_" + ( (int)( _no / 10 ) ).ToString("d1"), 3 );
+  MenuLayoutParts.CreateSprite( object_01, CharaMakeAtlas, UIWidget.Pivot.TopLeft, "cm_" + ( _no / 10 ).ToString("d1"), 3 );
   if ( !_is_check )
   {
    object_01.transform.localPosition = NoOffset;
@@ -553,7 +553,7 @@ public class CharaMakeItem : MonoBehaviour
 
   // テキスト
   GameObject object_text = MenuLayoutParts.CreateChild("Text", gameObject, gameObject.layer);
-  UILabelGradation text = (UILabelGradation)object_text.AddComponent<UILabelGradation>();
+  UILabelGradation text = object_text.AddComponent<UILabelGradation>();
   text.pivot = UIWidget.Pivot.Bottom;
   text.font = CharaMakeFont;
   text.text = _job_name;
@@ -579,7 +579,7 @@ public class CharaMakeItem : MonoBehaviour
 
   // テキスト
   GameObject object_text = MenuLayoutParts.CreateChild("Text", gameObject, gameObject.layer);
-  UILabelGradation text = (UILabelGradation)object_text.AddComponent<UILabelGradation>();
+  UILabelGradation text = object_text.AddComponent<UILabelGradation>();
   text.pivot = UIWidget.Pivot.Bottom;
   text.font = CharaMakeFont;
   text.text = _ride_name;

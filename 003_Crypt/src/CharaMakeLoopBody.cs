@@ -84,7 +84,7 @@ public class CharaMakeLoopBody : CharaMakeLoopTop {
 			uint body_id = GetCursorElementId( m_cursor.ActiveElement );
 			// Reselecting the current body does nothing, so parameters already chosen for this sex
 			// and body are kept.
-			if( body_id != (uint)m_main.GetLoopValU( CharaMakeLogic.Loop.Body )) {
+			if( body_id != m_main.GetLoopValU( CharaMakeLogic.Loop.Body )) {
 				uint sex_id = m_main.GetLoopValU( CharaMakeLogic.Loop.Sex );
 				// Sex is read back from the saved values, so body changes keep the current sex.
 				m_main.SetupLoopParam( (GDSCharaMake.SexType)sex_id, (GDSCharaMake.BodyType)body_id );

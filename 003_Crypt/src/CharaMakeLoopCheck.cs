@@ -354,13 +354,13 @@ public class CharaMakeLoopCheck : CharaMakeLoop
 		this.m_icon_list[6].CreateFaceParts(info, (int)info.No);
 		info = charaMake.SearchParts(data.SpecialID);
 		this.m_icon_list[7].CreateFaceParts(info, (int)info.No);
-		GDSCharaMake.ColorInfo.ColorData color = charaMake.SearchColorData(GDSCharaMake.ColorType.Skin, (uint)data.m_color_skin);
+		GDSCharaMake.ColorInfo.ColorData color = charaMake.SearchColorData(GDSCharaMake.ColorType.Skin, data.m_color_skin);
 		this.m_icon_list[8].CreateColorParts(color, SKIN_COLOR_SPR_LIST);
-		color = charaMake.SearchColorData(GDSCharaMake.ColorType.Hair, (uint)data.m_color_hair);
+		color = charaMake.SearchColorData(GDSCharaMake.ColorType.Hair, data.m_color_hair);
 		this.m_icon_list[9].CreateColorParts(color, HAIR_COLOR_SPR_LIST);
-		color = charaMake.SearchColorData(GDSCharaMake.ColorType.Eye, (uint)data.m_color_eye);
+		color = charaMake.SearchColorData(GDSCharaMake.ColorType.Eye, data.m_color_eye);
 		this.m_icon_list[10].CreateColorParts(color, EYE_COLOR_SPR_LIST);
-		color = charaMake.SearchColorData(GDSCharaMake.ColorType.Lip, (uint)data.m_color_lip);
+		color = charaMake.SearchColorData(GDSCharaMake.ColorType.Lip, data.m_color_lip);
 		this.m_icon_list[11].CreateColorParts(color, LIP_COLOR_SPR_LIST);
 		this.m_icon_list[12].CreateVoice(data.m_voice_no);
 		// Slots 2 and 8 to 11 stay bright in MemoryDome.

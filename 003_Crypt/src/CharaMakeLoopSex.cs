@@ -80,7 +80,7 @@ public class CharaMakeLoopSex : CharaMakeLoopTop {
 			uint sex_id = GetCursorElementId( m_cursor.ActiveElement );
 			// SetupLoopParam is only called on a real change, since it resets the other parameters
 			// for the new sex and body pair.
-			if( sex_id != (uint)m_main.GetLoopValU( CharaMakeLogic.Loop.Sex )) {
+			if( sex_id != m_main.GetLoopValU( CharaMakeLogic.Loop.Sex )) {
 				uint body_id = m_main.GetLoopValU( CharaMakeLogic.Loop.Body );
 				m_main.SetupLoopParam( (GDSCharaMake.SexType)sex_id, (GDSCharaMake.BodyType)body_id );
 			}

@@ -61,15 +61,15 @@ public class ControlMessage : MonoBehaviour
 	{
 		new FontColorPreset()
 		{
-			m_effect_color		= (Color32)new Color32( 105, 37, 0, 255 ),
-			m_grad_top_color	= (Color32)new Color32( 254, 204, 14, 255 ),
-			m_grad_bottom_color	= (Color32)new Color32( 242, 91, 1, 255 ),
+			m_effect_color		= new Color32( 105, 37, 0, 255 ),
+			m_grad_top_color	= new Color32( 254, 204, 14, 255 ),
+			m_grad_bottom_color	= new Color32( 242, 91, 1, 255 ),
 		},
 		new FontColorPreset()
 		{
-			m_effect_color		= (Color32)new Color32( 0, 56, 16, 255 ),
-			m_grad_top_color	= (Color32)new Color32( 26, 218, 28, 255 ),
-			m_grad_bottom_color	= (Color32)new Color32( 184, 244, 126, 255 ),
+			m_effect_color		= new Color32( 0, 56, 16, 255 ),
+			m_grad_top_color	= new Color32( 26, 218, 28, 255 ),
+			m_grad_bottom_color	= new Color32( 184, 244, 126, 255 ),
 		},
 	};
 	public enum ColorPresetType

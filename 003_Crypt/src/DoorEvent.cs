@@ -263,7 +263,7 @@ public class DoorEvent : MonoBehaviour
 		}
 		int layer = LayerMask.NameToLayer("GUI");
 
-		m_TelopObj = MenuResourceManager.CreateGameObject("TelopRoot") as GameObject;
+		m_TelopObj = MenuResourceManager.CreateGameObject("TelopRoot");
 		if (m_TelopObj == null)
 		{
 			return;
@@ -276,7 +276,7 @@ public class DoorEvent : MonoBehaviour
 			return;
 		}
 
-		GameObject panelObj = m_TelopPanel.gameObject as GameObject;
+		GameObject panelObj = m_TelopPanel.gameObject;
 		Transform beforeTelop = panelObj.transform.Find("Telop");
 		if ( beforeTelop != null )
 		{
@@ -538,7 +538,7 @@ public class DoorEvent : MonoBehaviour
 	//-----------------------------------------
 	private void __SetupTelop(TelopParam _param, UIAtlas _atlas)
 	{
-		m_TelopObj = MenuResourceManager.CreateGameObject("TelopRoot") as GameObject;
+		m_TelopObj = MenuResourceManager.CreateGameObject("TelopRoot");
 		if (m_TelopObj == null)
 		{
 			return;

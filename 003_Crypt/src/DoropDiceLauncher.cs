@@ -12,7 +12,7 @@ public class DoropDiceLauncher : MonoBehaviour {
 		// m_mngr must be assigned; the lengths and later calls below use this array and the
 		// manager without a null check.
 		RollOfDice[] dices_of_drop = (m_mngr != null)? m_mngr.DiceArray: null;
-		RollOfDice[] dices_of_simu = (RollOfDice[])sim.GetComponentsInChildren<RollOfDice>();
+		RollOfDice[] dices_of_simu = sim.GetComponentsInChildren<RollOfDice>();
 		int drop_num = dices_of_drop.Length;
 		int simu_num = dices_of_simu.Length;
 
@@ -22,7 +22,7 @@ public class DoropDiceLauncher : MonoBehaviour {
 				// Dice are paired only by GameObject name; an unmatched name or a missing
 				// PostureCapture leaves that drop die without a capture.
 				if( dices_of_drop[di].name == dices_of_simu[si].name ){
-					PostureCapture pst_cap = dices_of_simu[si].gameObject.GetComponent<PostureCapture>() as PostureCapture;
+					PostureCapture pst_cap = dices_of_simu[si].gameObject.GetComponent<PostureCapture>();
 					if( pst_cap != null ){
 						dices_of_drop[di].m_posture_capture = pst_cap;
 						pst_cap.SetPostureDest(0,dices_of_drop[di].gameObject);

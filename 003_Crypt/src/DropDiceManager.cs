@@ -282,10 +282,10 @@ public class DropDiceManager : MonoBehaviour
 			{
 				foreach (UILabelGradation snd in text)
 				{
-					FontSetup setup = ((UILabel)snd).font.gameObject.GetComponent<FontSetup>();
+					FontSetup setup = snd.font.gameObject.GetComponent<FontSetup>();
 					if (setup == null)
 					{ continue; }
-					setup.RequestSetup(((UILabel)snd).text);
+					setup.RequestSetup(snd.text);
 				}
 			}
 		}

@@ -73,7 +73,7 @@ public class DropDiceUI : MonoBehaviour
 
 			// The bar width is the ratio times BarWidthMax. For example, 30 of 120 with a 300 max
 			// gives 75. A _max_pow of 0 gives a float infinity or NaN here.
-			scale.x  = (float)_lucky_power / (float)_max_pow;
+			scale.x  = _lucky_power / (float)_max_pow;
 			scale.x *= BarWidthMax;
 			SpriteLuckyBar.transform.localScale = scale;
 			m_now_lucky_power = _lucky_power;
@@ -121,7 +121,7 @@ public class DropDiceUI : MonoBehaviour
 			Vector3	next_scale = scale;
 
 			// Uses the max stored by Setup, so Setup has to run before UpdateBar.
-			next_scale.x  = (float)_lucky_power / (float)m_max_lucky_power;
+			next_scale.x  = _lucky_power / (float)m_max_lucky_power;
 			next_scale.x *= BarWidthMax;
 
 			TweenScale t_scale = TweenScale.Begin(SpriteLuckyBar.gameObject, eff_time, next_scale);

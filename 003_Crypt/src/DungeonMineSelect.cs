@@ -103,7 +103,7 @@ public class DungeonMineSelect : MonoBehaviour
 		// The start position moves toward the left as the number of items grows: 1 item starts at
 		// 320, 4 items at 103. With 0 items the Lerp factor is negative and clamps to 320, but
 		// nothing is shown.
-		float top = Mathf.Lerp(LARGE_TERM, SMALL_TERM, (float)(elem_count - 1) / 3.0f);
+		float top = Mathf.Lerp(LARGE_TERM, SMALL_TERM, (elem_count - 1) / 3.0f);
 
 		for(int idx = 0; idx < elem_count; idx++)
 		{

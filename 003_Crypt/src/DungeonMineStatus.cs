@@ -111,7 +111,7 @@ public class DungeonMineStatus : MonoBehaviour
 		m_GpMax.UpdateNumber(true);	// これがUpdate()の前に実行されないと、スライムの頭上にGP数値がワンカウント遅れで反映されるので、ここで強制更新する.
 		// The bar width is base times cur/max, e.g. 200 * 30/60 = 100. A max of 0 gives NaN or
 		// infinity.
-		float gp_scale_x = m_bar_scale_base * ((float)_status.m_gp_cur / (float)_status.m_gp_max);
+		float gp_scale_x = m_bar_scale_base * (_status.m_gp_cur / (float)_status.m_gp_max);
 		m_GpBar.transform.localScale = new Vector3(gp_scale_x, m_GpBar.transform.localScale.y, m_GpBar.transform.localScale.z);
 	}
 

@@ -1017,10 +1017,10 @@ public class EditChara : GameCharaLogic {
 			{
 				// The rect from PackTextures is normalised to 0..1, so multiplying by 8 gives
 				// pixel columns. Example: xMin 0.25 and xMax 0.5 fill columns 2 and 3.
-				int startRectX = (int)(rects[i].xMin * (float)EDIT_TEX_W);
-				int endRectX = (int)(rects[i].xMax * (float)EDIT_TEX_W);
-				int startRectY = (int)(rects[i].yMin * 0.5f * (float)EDIT_TEX_H);
-				int endRectY = (int)(rects[i].yMax * 0.5f * (float)EDIT_TEX_H);
+				int startRectX = (int)(rects[i].xMin * EDIT_TEX_W);
+				int endRectX = (int)(rects[i].xMax * EDIT_TEX_W);
+				int startRectY = (int)(rects[i].yMin * 0.5f * EDIT_TEX_H);
+				int endRectY = (int)(rects[i].yMax * 0.5f * EDIT_TEX_H);
 				for( int y=startRectY; y<endRectY; ++y )
 				{
 					for(int x = startRectX; x < endRectX; ++x )
@@ -1028,8 +1028,8 @@ public class EditChara : GameCharaLogic {
 						m_EditTex.SetPixel( x, y, editColors1[i] );
 					}
 				}
-				startRectY = (int)((rects[i].yMin * 0.5f + 0.5f) * (float)EDIT_TEX_H);
-				endRectY = (int)((rects[i].yMax * 0.5f + 0.5f) * (float)EDIT_TEX_H);
+				startRectY = (int)((rects[i].yMin * 0.5f + 0.5f) * EDIT_TEX_H);
+				endRectY = (int)((rects[i].yMax * 0.5f + 0.5f) * EDIT_TEX_H);
 				for( int y=startRectY; y<endRectY; ++y )
 				{
 					for(int x = startRectX; x < endRectX; ++x )

@@ -60,7 +60,7 @@ public class EnemyHPBar : MonoBehaviour {
 			EnemyNameLabel.color = Color.white;
 			// Turns the atlas glyph size into the label's height. For example, a height of 22 with
 			// an atlas size of 44 gives 0.5, which halves WH.
-			float size_scale = ((float)EnemyNameLabel.transform.localScale.y / label_obj.Size);
+			float size_scale = (EnemyNameLabel.transform.localScale.y / label_obj.Size);
 			Vector2 size = (label_obj.WH * size_scale);
 			// The pivot is now centred, so moving right by half the width keeps the left edge
 			// where it was. The 4 moves it down.

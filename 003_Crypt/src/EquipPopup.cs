@@ -90,7 +90,7 @@ public class EquipPopup : MonoBehaviour
 		popup.m_TextR.gameObject.SetActive(false);
 
 		popup.m_Idle.Label.gameObject.SetActive(true);
-		((UILabel)popup.m_Idle.Label).text = _text;
+		popup.m_Idle.Label.text = _text;
 		// アルファを0に.
 		foreach(UIWidget widget in popup.m_Idle.GetComponentsInChildren<UIWidget>()){
 			widget.alpha = 0.0f;

@@ -69,7 +69,7 @@ public class FairyShopCheck : MonoBehaviour
 		// labels at 432 and 436.
 		if( label_max_len > 3 )
 		{
-			offset_x = ((float)( label_max_len - 3 ) * -17.0f);
+			offset_x = (( label_max_len - 3 ) * -17.0f);
 		}
 		m_FreeCoinNumLabel.transform.localPosition		= new Vector3( ( m_FreeCoinNumLabelX + offset_x ), m_FreeCoinNumLabel.transform.localPosition.y, m_FreeCoinNumLabel.transform.localPosition.z );
 		m_FreeCoinMaxNumLabel.transform.localPosition	= new Vector3( ( m_FreeCoinMaxNumLabelX + offset_x ), m_FreeCoinMaxNumLabel.transform.localPosition.y, m_FreeCoinMaxNumLabel.transform.localPosition.z );

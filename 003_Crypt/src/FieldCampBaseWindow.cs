@@ -334,7 +334,7 @@ public class FieldCampBaseWindow : MonoBehaviour
 			EventButton button = new EventButton( object_event);
 			button.m_button_label.text = data.GetName();
 			button.m_button.MethodName = "OnChangeActionButton";
-			button.m_button_check.enabled = (pre_select_id == (long)data.item_id );
+			button.m_button_check.enabled = (pre_select_id == data.item_id );
 
 			// The icon is placed at x 232 under the row's "null" child.
 			var icon_null = object_event.transform.Find("null").gameObject;

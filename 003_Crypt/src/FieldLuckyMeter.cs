@@ -153,7 +153,7 @@ public class FieldLuckyMeter : MonoBehaviour
                 {
                     // p is the rate captured at start, so the bar animates from where it was to
                     // the new count's rate.
-                    m_now_rate = Mathf.Lerp((float)p, (float)m_step_cnt / (float)m_step_max, r);
+                    m_now_rate = Mathf.Lerp((float)p, m_step_cnt / (float)m_step_max, r);
                     UpdateBar();
                 },
                 m_now_rate,

@@ -473,7 +473,7 @@ public class FieldMeetPlayer : MonoBehaviour
 				window.WinText.text = string.Format(windowText, m_status.Name, MenuUtil.GetWindowMenuItemName(itemInfo, 0, false));
 
 				// The item icon appears 200 units above the window, at 100x100 size.
-				StartCoroutine(prizeBag.ViewItemIcon((Vector2)((Vector3)window.Win.transform.localPosition + new Vector3(0f, 200f, 0f)), new Vector3(100f, 100f, 1f), item_id));
+				StartCoroutine(prizeBag.ViewItemIcon((Vector2)(window.Win.transform.localPosition + new Vector3(0f, 200f, 0f)), new Vector3(100f, 100f, 1f), item_id));
 
 				yield return m_coroutiner.StartWaitForSeconds(0.5f);
 				yield return m_coroutiner.StartChild(window.Show(),()=>{return;});

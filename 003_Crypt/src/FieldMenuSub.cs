@@ -692,7 +692,7 @@ public partial class FieldMenuSub : MonoBehaviour
         for (int i = 0; i < PlayDataManager.PlayerData.PartyNum; ++i)
         {
             GDDCharaStatus status = PlayDataManager.PlayerData.PartyStatus[i];
-            hp_sum += ((float)status.NowHp / (float)status.MaxHp);
+            hp_sum += (status.NowHp / (float)status.MaxHp);
         }
 
         var average = hp_sum / PlayDataManager.PlayerData.PartyNum;
