@@ -614,7 +614,7 @@ public class GDDAchieveStatus
 			int job2_index = GDDCharaStatus.GetJobIndex( job2 );
 			if( job2_index >= 0 && job2_index < PlayDataManager.PlayerData.PlayerStatus.JobLv.Length )
 			{
-				return Math.Min( (uint)PlayDataManager.PlayerData.PlayerStatus.JobLv[job2_index], _detail.param );
+				return Math.Min( PlayDataManager.PlayerData.PlayerStatus.JobLv[job2_index], _detail.param );
 			}
 			return 0;
 
@@ -627,12 +627,12 @@ public class GDDAchieveStatus
 		//	[13]	:	生活スキル記録
 		case GDSAchieveConfig.ACHIEVE_PURPOSE.GATHER_LEVEL:
 			PickingManager.PickingType type = (PickingManager.PickingType)_achieve.param;
-			return Math.Min( (uint)PlayDataManager.PlayerData.PlayerStatus.GetGatherLv( type ), _detail.param );
+			return Math.Min( PlayDataManager.PlayerData.PlayerStatus.GetGatherLv( type ), _detail.param );
 
 		//	[14]	:	作製スキル記録
 		case GDSAchieveConfig.ACHIEVE_PURPOSE.CREATE_LEVEL:
 			PuzzleManager.MakeType m_type2 = (PuzzleManager.MakeType)_achieve.param;
-			return Math.Min( (uint)PlayDataManager.PlayerData.PlayerStatus.GetCreateLv( m_type2 ), _detail.param );
+			return Math.Min( PlayDataManager.PlayerData.PlayerStatus.GetCreateLv( m_type2 ), _detail.param );
 			
 		//  [15]	:	ジャック作製(プロダクション)
 		case GDSAchieveConfig.ACHIEVE_PURPOSE.MERGE:
@@ -694,7 +694,7 @@ public class GDDAchieveStatus
 			
 		//  [21]		:	遺跡クリア記録
 		case GDSAchieveConfig.ACHIEVE_PURPOSE.HAUNT_CLEAR:
-			return Math.Min( (uint)HauntClearNum, _detail.param );
+			return Math.Min( HauntClearNum, _detail.param );
 		
 		//	[22][ジャックid]	:	遺跡報酬購入出現記録
 		case GDSAchieveConfig.ACHIEVE_PURPOSE.HAUNT_BUY_JACK:
@@ -716,19 +716,19 @@ public class GDDAchieveStatus
 
 		//  [30]	:	通常ドロップ入手
 		case GDSAchieveConfig.ACHIEVE_PURPOSE.GET_NORMAL_DROP:
-			return Math.Min( (uint)NormalDropNum, _detail.param );
+			return Math.Min( NormalDropNum, _detail.param );
 		
 		//  [31]	:	レアドロップ入手
 		case GDSAchieveConfig.ACHIEVE_PURPOSE.GET_RARE_DROP:
-			return Math.Min( (uint)RareDropNum, _detail.param );
+			return Math.Min( RareDropNum, _detail.param );
 			
 		//  [32]	:	SRareドロップ入手
 		case GDSAchieveConfig.ACHIEVE_PURPOSE.GET_SRARE_DROP:
-			return Math.Min( (uint)SrareDropNum, _detail.param );
+			return Math.Min( SrareDropNum, _detail.param );
 
 		//	[40]	:	主人公レベル
 		case GDSAchieveConfig.ACHIEVE_PURPOSE.FAME_LEVEL:
-			return Math.Min( (uint)PlayDataManager.PlayerData.PlayerStatus.FameLv, _detail.param );
+			return Math.Min( PlayDataManager.PlayerData.PlayerStatus.FameLv, _detail.param );
 		
 		//  [41]	:	所持金
 		case GDSAchieveConfig.ACHIEVE_PURPOSE.HAVE_MONEY:
@@ -1128,7 +1128,7 @@ public class GDDAchieveStatus
 		if( achieve_config == null || detail_config == null ){ return false; }
 		// The key into ClearAchieveTable combines the achievement id and the detail id. The same
 		// key is used for saving, claiming rewards and banners.
-		uint db_id = GDSAchieveConfig.GetServerAchieveID( _achieve_id, (uint)detail_config.id );
+		uint db_id = GDSAchieveConfig.GetServerAchieveID( _achieve_id, detail_config.id );
 		
 		// 報酬受取判定
 		if( _with_reward_get ){

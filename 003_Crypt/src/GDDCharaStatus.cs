@@ -821,7 +821,7 @@ public class GDDCharaStatus
 		{
 			uint[] id_list = new uint[ m_equip_slot.Length ];
 			for( int i = 0 ; i < id_list.Length ; i++ ){
-				id_list[i] = (uint)( m_equip_slot[i]==null ? 0 : m_equip_slot[i].item_id );
+				id_list[i] = m_equip_slot[i]==null ? 0 : m_equip_slot[i].item_id;
 			}
 			
 			return id_list;
@@ -1099,7 +1099,7 @@ public class GDDCharaStatus
 		// Scales linearly with job level up to _max. Example: level 50 of 99 with a max of 10
 		// gives 5.05, stored as 5.
 		byte lv = CurJobLv;
-		float val = _max * (((float)CurJobLv) / ((float)99));
+		float val = _max * (CurJobLv / ((float)99));
 
 		if( val < 0 ){
 			val = 0;
@@ -2098,7 +2098,7 @@ public class GDDCharaStatus
 		short idx_max_val = 0;
 		for (int idx = 0; idx < EquipBtlStatus.Length; ++idx)
 		{
-			hp_mp_min = (short)((int)GetBtlVal((GDSCharaParam.BTL_BASE_STATUS)idx, ushort.MaxValue, true, false) * atk_status_limit / 100);
+			hp_mp_min = (short)(GetBtlVal((GDSCharaParam.BTL_BASE_STATUS)idx, ushort.MaxValue, true, false) * atk_status_limit / 100);
 			idx_max_val = add_btl_sts[idx];
 			EquipBtlStatus[idx] += idx_max_val;
 		}

@@ -501,7 +501,7 @@ public class GDDDungeonStatus : IGDDDungeonStatus
 			// 0x00000001 with low 0x80000000 gives ticks 0x0000000180000000.
 			long wk_ticks =
 				( ( (long)SaveData.LoadValueUInt( "[" + i + "][LastDay][H]" ) ) << 32 ) |
-				( (long)SaveData.LoadValueUInt( "[" + i + "][LastDay][L]" ) );
+				SaveData.LoadValueUInt( "[" + i + "][LastDay][L]" );
 			DateTime wk_last = new DateTime( wk_ticks );
 
 			// A repeated id keeps the first entry. The daily reset check below still runs for it.

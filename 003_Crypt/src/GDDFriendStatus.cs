@@ -1,7 +1,7 @@
 public class GDDFriendStatus
 {
 	Crypt.cbool m_HasNotReceive = new Crypt.cbool(false);
-	Crypt.cuint m_has_new_friend_apply = new Crypt.cuint((uint)0);
+	Crypt.cuint m_has_new_friend_apply = new Crypt.cuint(0);
 
 	public bool HasNotReceive
 	{

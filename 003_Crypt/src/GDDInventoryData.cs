@@ -55,8 +55,8 @@ public struct INVENTORY_HANDLE
 
 public class GDDInventoryData
 {
-	Crypt.cuint  c_item_id		= new Crypt.cuint((uint)0);
-	Crypt.cuint  c_stack_num	= new Crypt.cuint((uint)0);
+	Crypt.cuint  c_item_id		= new Crypt.cuint(0);
+	Crypt.cuint  c_stack_num	= new Crypt.cuint(0);
 	public Crypt.cshort c_order_index = new Crypt.cshort(-1);	// -1なら、アイテム未所持
 
 	public INVENTORY_HANDLE handle;

@@ -68,9 +68,9 @@ public class GDDPlayerData {
 	private Crypt.cint 	c_party_num = new Crypt.cint( 0 );		// パーティ数
 	private Crypt.cint 	c_money = new Crypt.cint( 0 );			// 所持金
 	private Crypt.cint	c_stamina_point = new Crypt.cint( STAMINA_MAX );	// スタミナポイント
-	private Crypt.cushort c_job_changed_flag = new Crypt.cushort( (ushort)0 );// 過去にジョブが変更されているか(bit演算)
+	private Crypt.cushort c_job_changed_flag = new Crypt.cushort( 0 );// 過去にジョブが変更されているか(bit演算)
 	private Crypt.cint	c_skill_chip = new Crypt.cint( 0 );		// スキルチップ数
-	private Crypt.cbyte	c_stone_lv = new Crypt.cbyte( (byte)1 );			// 育成時に使うエネルギー源（やる気石）のレベル
+	private Crypt.cbyte	c_stone_lv = new Crypt.cbyte( 1 );			// 育成時に使うエネルギー源（やる気石）のレベル
 	private Crypt.cint	c_lucky_power = new Crypt.cint( 0 );		// ラッキーパワー
 	// 現在位置情報
 	private Crypt.cuint		c_cur_field_id = new Crypt.cuint( 0 );		// 現在位置情報：フィールドID
@@ -131,7 +131,7 @@ public class GDDPlayerData {
 
 	// かめレース
 	private TurtleRace		m_turtle_race = new TurtleRace();
-	private Crypt.cbyte		m_turtle_clear_num = new Crypt.cbyte( (byte)0 );	// クリア数（10回で終了）
+	private Crypt.cbyte		m_turtle_clear_num = new Crypt.cbyte( 0 );	// クリア数（10回で終了）
 
 	// 進行中のレベルアップ
 	private LevelUpStatus	m_progress_lavelup_status = new LevelUpStatus();
@@ -691,7 +691,7 @@ public class GDDPlayerData {
 	/// ラッキーパワーの割合
 	/// </summary>
 	public float LuckyPowerRate {
-		get { return ( float ) this.c_lucky_power.Value / ( float ) GameDataManager.OutSideParam.lucky_power_max; }
+		get { return this.c_lucky_power.Value / ( float ) GameDataManager.OutSideParam.lucky_power_max; }
 	}
 
 	/// <summary>
@@ -1211,7 +1211,7 @@ public class GDDPlayerData {
 	/// </summary>
 	public uint StoryClearRewardNum {
 		// Integer division by 3. For example, 7 completions gives 2.
-		get {	return c_story_comp_num.Value / (uint)3;	}
+		get {	return c_story_comp_num.Value / 3;	}
 	}
 
 	public uint PrevStoryCompNum {
@@ -1520,7 +1520,7 @@ public class GDDPlayerData {
 		for ( int i = 0; i < PartyNum; ++i ) {
 			index_set[ i ]	= i;
 			// Ratio becomes NaN or infinity if MaxHp is 0.
-			hp_set[ i ]		= (float)PartyStatus[ i ].NowHp / (float)PartyStatus[ i ].MaxHp;
+			hp_set[ i ]		= PartyStatus[ i ].NowHp / (float)PartyStatus[ i ].MaxHp;
 		}
 
 		for ( int i = 0; i < PartyNum; ++i ) {
@@ -1565,7 +1565,7 @@ public class GDDPlayerData {
 
 		for ( int i = 0; i < PartyNum; ++i ) {
 			index_set[ i ]	= i;
-			mp_set[ i ]		= (float)PartyStatus[ i ].NowMp / (float)PartyStatus[ i ].MaxMp;
+			mp_set[ i ]		= PartyStatus[ i ].NowMp / (float)PartyStatus[ i ].MaxMp;
 		}
 
 		for ( int i = 0; i < PartyNum; ++i ) {
@@ -1687,8 +1687,8 @@ public class GDDPlayerData {
 
 								// Example: MaxHp 200 with a 30 percent base and a 10 point skill
 								// bonus adds 80 HP, capped at MaxHp.
-								int add_hp = (int)((float)target_status.MaxHp * (param_rate / 100f) );
-								target_status.NowHp = (ushort)Mathf.Min( ( (int)target_status.NowHp + add_hp ), (int)target_status.MaxHp );
+								int add_hp = (int)(target_status.MaxHp * (param_rate / 100f) );
+								target_status.NowHp = (ushort)Mathf.Min( ( target_status.NowHp + add_hp ), target_status.MaxHp );
 								go_set[ target_index ] = true;
 								is_recover_enable = true;
 							}
@@ -1700,11 +1700,11 @@ public class GDDPlayerData {
 							int		param_rate	= param_base;
 							// 魔力全快チェック
 							if ( target_status.IsFullMp() == false ) {
-								int add_mp = (int)((float)target_status.MaxMp * (param_rate / 100f) );
+								int add_mp = (int)(target_status.MaxMp * (param_rate / 100f) );
 								// In the MP branch the skill bonus is added only after add_mp is
 								// computed, so it does not raise the MP amount.
 								param_rate	+= skill_value;
-								target_status.NowMp = (ushort)Mathf.Min( ( (int)target_status.NowMp + add_mp ), (int)target_status.MaxMp );
+								target_status.NowMp = (ushort)Mathf.Min( ( target_status.NowMp + add_mp ), target_status.MaxMp );
 								go_set[ target_index ] = true;
 								is_recover_enable = true;
 							}
@@ -1930,8 +1930,8 @@ public class GDDPlayerData {
 		INVENTORY_HANDLE[]	old_inv_slot		= new INVENTORY_HANDLE[GDDCharaStatus.EQUIUP_PARTS_NUM];
 		INVENTORY_HANDLE[]	old_sk_inv_slot		= new INVENTORY_HANDLE[8];
 		// 現在HP,MP比
-		float	now_hp_rt = (float)this.PlayerStatus.NowHp / (float)this.PlayerStatus.MaxHp;
-		float	now_mp_rt = (float)this.PlayerStatus.NowMp / (float)this.PlayerStatus.MaxMp;
+		float	now_hp_rt = this.PlayerStatus.NowHp / (float)this.PlayerStatus.MaxHp;
+		float	now_mp_rt = this.PlayerStatus.NowMp / (float)this.PlayerStatus.MaxMp;
 
 		// 現在の職業を取得
 		if( PlayerStatus.CurJobID != GameDataCommon.JOB.NONE ) {
@@ -1951,7 +1951,7 @@ public class GDDPlayerData {
 
 		// ジョブレベルを調べる
 
-		byte job_lv = (byte)this.PlayerStatus.GetJobLv( _job_id );
+		byte job_lv = this.PlayerStatus.GetJobLv( _job_id );
 		if ( job_lv <= 0 ) {
 			job_lv = 1;
 			this.PlayerStatus.SetJobLv( (int)_job_id, job_lv, true );
@@ -2082,8 +2082,8 @@ public class GDDPlayerData {
 		this.PlayerStatus.UpadateBaseCreateStatus( true, true );
 		this.PlayerStatus.UpadateEquipStatus( true );
 
-		this.PlayerStatus.NowHp = (ushort)Mathf.Min( Mathf.CeilToInt( (float)this.PlayerStatus.MaxHp * now_hp_rt ), this.PlayerStatus.MaxHp );
-		this.PlayerStatus.NowMp = (ushort)Mathf.Min( Mathf.CeilToInt( (float)this.PlayerStatus.MaxMp * now_mp_rt ), this.PlayerStatus.MaxMp );
+		this.PlayerStatus.NowHp = (ushort)Mathf.Min( Mathf.CeilToInt( this.PlayerStatus.MaxHp * now_hp_rt ), this.PlayerStatus.MaxHp );
+		this.PlayerStatus.NowMp = (ushort)Mathf.Min( Mathf.CeilToInt( this.PlayerStatus.MaxMp * now_mp_rt ), this.PlayerStatus.MaxMp );
 
 		// デフォルトスキルチップの設定
 		if( IsJobChanged( _job_id ) == false && cp != null ) {
@@ -2135,7 +2135,7 @@ public class GDDPlayerData {
 		GDSCharaParam.CharaParam	cp			= GameDataManager.CharaParam.SearchCharaParam( _to_job );
 
 		// ジョブレベルを調べる
-		byte job_lv = (byte)this.PlayerStatus.GetJobLv( _to_job );
+		byte job_lv = this.PlayerStatus.GetJobLv( _to_job );
 		if ( job_lv <= 0 ) {
 			job_lv = 1;
 		}
@@ -2978,7 +2978,7 @@ public class GDDPlayerData {
 				SaveData.SaveValueInt( k + "[BagExtend]" , (int)this.BagExtendInfo.extend[i] );
 			}
 			SaveData.SaveValueInt	( "[MonthlyUsingExpense]", (int)this.MonthlyUsingExpense	);	// 一ヶ月に使用する料金
-			SaveData.SaveValueInt	( "[Money]"				, (int)this.Money				);	// オマケ
+			SaveData.SaveValueInt	( "[Money]"				, this.Money				);	// オマケ
 
 			SaveData.SaveValueInt	( "[FairyCoinCharge]"		, m_fairy_coin_info.charge		);
 			SaveData.SaveValueInt	( "[FairyCoinPremium]"		, m_fairy_coin_info.premium		);
@@ -3063,8 +3063,8 @@ public class GDDPlayerData {
 
 			// バトル情報
 			SaveData.SaveValueInt	( "[BtlRslt]"			, (int)this.BattleResult		);
-			SaveData.SaveValueInt	( "[BtlFeverGauge]"		, (int)this.BattleFeverGauge	);
-			SaveData.SaveValueInt	( "[BtlEncSeed]"		, (int)this.BattleEncountSeed	);
+			SaveData.SaveValueInt	( "[BtlFeverGauge]"		, this.BattleFeverGauge	);
+			SaveData.SaveValueInt	( "[BtlEncSeed]"		, this.BattleEncountSeed	);
 
 			// 錬金したレシピとその数
 			SaveData.SaveValueInt( "[MakeProduct][Length]", this.c_make_product_num.Count );
@@ -3305,18 +3305,18 @@ public class GDDPlayerData {
 				FairyPieceMax = 1500; // ゲーム標準5に対し、5*300(1日のプレイ上限)=1500で初期化
 			}
 
-			m_stamina_point					= (int)SaveData.LoadValueInt("[StaminaPnt]"					);
-			ulong upH						= (uint)SaveData.LoadValueUInt("[StaminaTime][H]"			);
-			ulong upL						= (uint)SaveData.LoadValueUInt("[StaminaTime][L]"			);	
+			m_stamina_point					= SaveData.LoadValueInt("[StaminaPnt]"					);
+			ulong upH						= SaveData.LoadValueUInt("[StaminaTime][H]"			);
+			ulong upL						= SaveData.LoadValueUInt("[StaminaTime][L]"			);	
 			// Rebuilds the 64-bit value from the two unsigned halves.
 			long ul							= (long)( (upH << 32) + upL );
 			m_stamina_heal_time	= DateTime.FromBinary( ul );
-			this.JobChangedFlag				= (ushort)SaveData.LoadValueUShort("[JobChanged]"			);	// 転職フラグ
-			SkillChip						= (int)SaveData.LoadValueInt	("[SkillChip]"				);	// スキルチップ数
+			this.JobChangedFlag				= SaveData.LoadValueUShort("[JobChanged]"			);	// 転職フラグ
+			SkillChip						= SaveData.LoadValueInt	("[SkillChip]"				);	// スキルチップ数
 
 
 			// プリンセス
-			PrincessID						= (uint)SaveData.LoadValueUInt	("[PrincessID]"				);
+			PrincessID						= SaveData.LoadValueUInt	("[PrincessID]"				);
 
 			// 育成エネルギー源（やる気石）のレベル
 			this.StoneLv					= (byte)SaveData.LoadValueUInt( "[StoneLv]" );
@@ -3325,28 +3325,28 @@ public class GDDPlayerData {
 			this.StoneLv	= (byte)stoneLv;
 
 			// ラッキーパワー
-			this.LuckyPower					= (int)SaveData.LoadValueInt	("[LuckyPower]"				);
+			this.LuckyPower					= SaveData.LoadValueInt	("[LuckyPower]"				);
 
 			//────────────────────────────────────────
 			// 現在位置情報
 
 			// 現在位置情報：フィールドID
-			this.CurFieldID					= (uint)SaveData.LoadValueUInt	("[CurFieldID]"		);
+			this.CurFieldID					= SaveData.LoadValueUInt	("[CurFieldID]"		);
 			// 現在位置情報：マップID
-			this.CurMapID					= (uint)SaveData.LoadValueUInt	("[CurMapID]"		);
+			this.CurMapID					= SaveData.LoadValueUInt	("[CurMapID]"		);
 			// 現在位置情報：マップ移動ポイント名
-			this.CurMapPoint				= (string)SaveData.LoadValueString("[CurMapPnt]"	);
+			this.CurMapPoint				= SaveData.LoadValueString("[CurMapPnt]"	);
 			// 現在位置情報：街のスポット
 			this.CurTownSpot				= (GDSTownConfig.SPOT_TYPE)SaveData.LoadValueInt("[CurTownSpot]"	);
 
 			//───────────────────────────────────────
 			// 最新の街に戻る時の位置情報
 			// 最新の街：フィールドID
-			this.LastTownID					= (uint)SaveData.LoadValueUInt	("[LastTownID]"	);
+			this.LastTownID					= SaveData.LoadValueUInt	("[LastTownID]"	);
 			// 最新の街：マップ移動ポイント名
-			this.LastTownPoint				= (string)SaveData.LoadValueString("[LastTownPnt]"	);
+			this.LastTownPoint				= SaveData.LoadValueString("[LastTownPnt]"	);
 
-			this.IsJumpSpot = (bool) SaveData.LoadValueBool("[IsJumpSpot]"	);
+			this.IsJumpSpot = SaveData.LoadValueBool("[IsJumpSpot]"	);
 
 			//────────────────────────────────────────
 			// マウントＩＤ情報
@@ -3364,28 +3364,28 @@ public class GDDPlayerData {
 			// 装備IDの保存
 
 			// 装備ハンドルリストの数
-			for (int i = 0, length = (int)SaveData.LoadValueInt("[EquipHdl][Length]"); i < length; ++i) {
+			for (int i = 0, length = SaveData.LoadValueInt("[EquipHdl][Length]"); i < length; ++i) {
 				// The saved length indexes EquipHandleList directly, so it must not exceed 4.
 				EquipHandle	handle = this.EquipHandleList[i];
 
 				// 装備ハンドル
-				for ( int x = 0, num = (int)SaveData.LoadValueInt( "[EquipHdl][" + i + "][Equip][Length]" ); x < num; ++x ) {
+				for ( int x = 0, num = SaveData.LoadValueInt( "[EquipHdl][" + i + "][Equip][Length]" ); x < num; ++x ) {
 					handle.equip_slot[x]	= new INVENTORY_HANDLE( SaveData.LoadValueInt( "[EquipHdl][" + i + "][Equip][" + x + "]" ) );
 				}
 				// スキルハンドル
-				for ( int x = 0, num = (int)SaveData.LoadValueInt( "[EquipHdl][" + i + "][Skill][Length]" ); x < num; ++x ) {
+				for ( int x = 0, num = SaveData.LoadValueInt( "[EquipHdl][" + i + "][Skill][Length]" ); x < num; ++x ) {
 					handle.skill_slot[x]	= new INVENTORY_HANDLE( SaveData.LoadValueInt( "[EquipHdl][" + i + "][Skill][" + x + "]" ) );
 				}
 				// アビリティハンドル
-				for ( int x = 0, num = (int)SaveData.LoadValueInt( "[EquipHdl][" + i + "][Ability][Length]" ); x < num; ++x ) {
+				for ( int x = 0, num = SaveData.LoadValueInt( "[EquipHdl][" + i + "][Ability][Length]" ); x < num; ++x ) {
 					handle.ability_slot[x]	= new INVENTORY_HANDLE( SaveData.LoadValueInt( "[EquipHdl][" + i + "][Ability][" + x + "]" ) );
 				}
 			}
 
 			// バトル情報
 			this.BattleResult				= (BattleManager.BattleResult)SaveData.LoadValueInt( "[BtlRslt]"		);
-			this.BattleFeverGauge			= (int)SaveData.LoadValueInt( "[BtlFeverGauge]"		);
-			this.BattleEncountSeed			= (int)SaveData.LoadValueInt( "[BtlEncSeed]"		);
+			this.BattleFeverGauge			= SaveData.LoadValueInt( "[BtlFeverGauge]"		);
+			this.BattleEncountSeed			= SaveData.LoadValueInt( "[BtlEncSeed]"		);
 
 			// 錬金したレシピとその数
 			int	make_product_num	= SaveData.LoadValueInt( "[MakeProduct][Length]" );
@@ -3398,12 +3398,12 @@ public class GDDPlayerData {
 			this.c_make_compo_num.Value	= SaveData.LoadValueInt( "[MakeCompoNum]" );
 
 			for ( int i = 0, num_princess = SaveData.LoadValueInt( "[Princess][Length]" ); i < num_princess; ++i ) {
-				uint				princess_id	= (uint)SaveData.LoadValueUInt( "[Princess][" + i	+ "][ID]" );
+				uint				princess_id	= SaveData.LoadValueUInt( "[Princess][" + i	+ "][ID]" );
 				PrincessStatus	status		= GetPrincessStatus( princess_id );
-				status.flv			= (byte)SaveData.LoadValueByte	( "[Princess][" + i	+ "][FLV]" );
-				status.fp			= (uint)SaveData.LoadValueUInt	( "[Princess][" + i + "][FP]" );
-				status.com			= (uint)SaveData.LoadValueUInt	( "[Princess][" + i + "][COM]" );
-				status.is_revive	= (bool)SaveData.LoadValueBool	( "[Princess][" + i + "][IsRevive]" );
+				status.flv			= SaveData.LoadValueByte	( "[Princess][" + i	+ "][FLV]" );
+				status.fp			= SaveData.LoadValueUInt	( "[Princess][" + i + "][FP]" );
+				status.com			= SaveData.LoadValueUInt	( "[Princess][" + i + "][COM]" );
+				status.is_revive	= SaveData.LoadValueBool	( "[Princess][" + i + "][IsRevive]" );
 
 				int[]	used_cmd_index_list = SaveData.LoadValueIntArray( "[Princess][" + i + "][UsedList]" );
 				if ( used_cmd_index_list != null ) {
@@ -3433,7 +3433,7 @@ public class GDDPlayerData {
 			for ( int slot_pos = 0; slot_pos < 4; ++slot_pos ) {
 				GDDPlayerData.EquipHandle	handle = this.EquipHandleList[ slot_pos ];
 
-				for ( int i = 0; i < (int)GDDCharaStatus.EQUIUP_PARTS_NUM; ++i ) {
+				for ( int i = 0; i < GDDCharaStatus.EQUIUP_PARTS_NUM; ++i ) {
 					// Stale handles whose item no longer exists are cleared. An empty slot for the
 					// current job is also repaired: the weapon, slot 0, falls back to the job's
 					// starter handle, and any other slot is emptied.
@@ -3460,22 +3460,22 @@ public class GDDPlayerData {
 			EquipHandle	equip_handle	= this.CurEquipHandle;
 			// Reapplies the current job's gear to the status; SetEquip also re-marks inventory
 			// flags.
-			for ( int i = 0; i < (int)GDDCharaStatus.EQUIUP_PARTS_NUM; ++i ) {
+			for ( int i = 0; i < GDDCharaStatus.EQUIUP_PARTS_NUM; ++i ) {
 				SetEquip( (GDDCharaStatus.EQUIUP_PARTS)i, equip_handle.equip_slot[ i ], false );
 			}
 
 
 			// 町人気情報
 			for ( int i = 0, num = SaveData.LoadValueInt( "[Popular][Length]" ); i < num; ++i ) {
-				uint	map_id	= (uint)SaveData.LoadValueUInt( "[Popular][" + i + "][TownID]" );
+				uint	map_id	= SaveData.LoadValueUInt( "[Popular][" + i + "][TownID]" );
 				Popular	popular	= GetPopular( map_id );
-				popular.lv		= (byte)SaveData.LoadValueByte( "[Popular][" + i + "][Lv]" );
-				popular.next_lv	= (uint)SaveData.LoadValueUInt( "[Popular][" + i + "][NextLv]" );
+				popular.lv		= SaveData.LoadValueByte( "[Popular][" + i + "][Lv]" );
+				popular.next_lv	= SaveData.LoadValueUInt( "[Popular][" + i + "][NextLv]" );
 			}
 			// 町NPCリスト情報
 			for ( int i = 0, num = SaveData.LoadValueInt( "[NPC][Length]" ); i < num; ++i ) {
-				uint	map_id	= (uint)SaveData.LoadValueUInt( "[NPC][" + i + "][ID]" );
-				uint[]	npclist	= (uint[])SaveData.LoadValueUIntArray( "[NPC][" + i + "][CharaID]" );
+				uint	map_id	= SaveData.LoadValueUInt( "[NPC][" + i + "][ID]" );
+				uint[]	npclist	= SaveData.LoadValueUIntArray( "[NPC][" + i + "][CharaID]" );
 				SetNPCList( map_id, npclist );
 			}
 			this.ServerGDKey	= SaveData.LoadValueString	( "[GDKEY]" );
@@ -3486,22 +3486,22 @@ public class GDDPlayerData {
 			//-----
 			// カメレース
 			//-----
-			uint	sel_1st_id	= (uint)SaveData.LoadValueUInt	( "[Turtle][Sel1st]"	);
-			uint	sel_2nd_id	= (uint)SaveData.LoadValueUInt	( "[Turtle][Sel2nd]"	);
+			uint	sel_1st_id	= SaveData.LoadValueUInt	( "[Turtle][Sel1st]"	);
+			uint	sel_2nd_id	= SaveData.LoadValueUInt	( "[Turtle][Sel2nd]"	);
 			float	bet_rate	= (float)SaveData.LoadValueFloat( "[Turtle][BetRate]" );
-			uint	bet_num		= (uint)SaveData.LoadValueUInt	( "[Turtle][BetNum]"	);
+			uint	bet_num		= SaveData.LoadValueUInt	( "[Turtle][BetNum]"	);
 			this.Turtle.sel_1st_id	= sel_1st_id;
 			this.Turtle.sel_2nd_id	= sel_2nd_id;
 			this.Turtle.bet_rate	= bet_rate;
 			this.Turtle.bet_num		= bet_num;
-			this.TurtleClearNum		= (byte)SaveData.LoadValueByte( "[Turtle][ClearNum]" );
+			this.TurtleClearNum		= SaveData.LoadValueByte( "[Turtle][ClearNum]" );
 
 			// チャット最終日時リストを取得
 			for (int i = 0, num = SaveData.LoadValueInt("[ChatDate][Length]"); i < num; ++i)
 			{
 				string date_id = SaveData.LoadValueString("[ChatDate][" + i + "][PlayerID]");
-				ulong	crc			= (ulong)SaveData.LoadValueUInt("[ChatDate][" + i + "][DateD]");					
-				ulong	ctx				= (ulong)SaveData.LoadValueUInt("[ChatDate][" + i + "][DateU]");
+				ulong	crc			= SaveData.LoadValueUInt("[ChatDate][" + i + "][DateD]");					
+				ulong	ctx				= SaveData.LoadValueUInt("[ChatDate][" + i + "][DateU]");
 				Debug.Log(date_id);
 				Debug.Log( new System.DateTime((long)ctx << 32 | (long)crc) );
 				m_chat_last_date.Add( new Crypt.cstring( date_id ), new Crypt.clong( (long)ctx << 32 | (long)crc ) );
@@ -3520,10 +3520,10 @@ public class GDDPlayerData {
 			//--------
 			m_dug_lock_list.Clear();
 			{
-				for ( int i = 0, num = (int)SaveData.LoadValueInt( "[DugLock][Num]" ); i < num; ++i ) {
-					uint	map_id	= (uint)SaveData.LoadValueUInt( "[DugLock][" + i + "][MapID]" );
-					long	ltime_h	= (long)SaveData.LoadValueInt( "[DugLock][" + i + "][TimeH]" );
-					long	ltime_l	= (long)SaveData.LoadValueInt( "[DugLock][" + i + "][TimeL]" );
+				for ( int i = 0, num = SaveData.LoadValueInt( "[DugLock][Num]" ); i < num; ++i ) {
+					uint	map_id	= SaveData.LoadValueUInt( "[DugLock][" + i + "][MapID]" );
+					long	ltime_h	= SaveData.LoadValueInt( "[DugLock][" + i + "][TimeH]" );
+					long	ltime_l	= SaveData.LoadValueInt( "[DugLock][" + i + "][TimeL]" );
 					// Masking undoes the sign extension from the int halves.
 					long	ltime	= ( (ltime_h & 0xFFFFFFFF) << 32 ) | ( ltime_l & 0xFFFFFFFF );
 
@@ -3546,11 +3546,11 @@ public class GDDPlayerData {
 			// 討伐敵情報
 			//--------
 			this.ClearEnemyHuntNum();
-			int num_hunt	= (int)SaveData.LoadValueInt( "[EnemyHunt][Num]" );
+			int num_hunt	= SaveData.LoadValueInt( "[EnemyHunt][Num]" );
 			if ( num_hunt > 0 ) {
 				for ( int i = 0; i < num_hunt; ++i ) {
-					int	enemy_id	= (int)SaveData.LoadValueInt( "[EnemyHunt][" + i + "][EnemyID]" );
-					int hunt_num	= (int)SaveData.LoadValueInt( "[EnemyHunt][" + i + "][HuntNum]" );
+					int	enemy_id	= SaveData.LoadValueInt( "[EnemyHunt][" + i + "][EnemyID]" );
+					int hunt_num	= SaveData.LoadValueInt( "[EnemyHunt][" + i + "][HuntNum]" );
 					m_enemy_hunt_num.Add( (uint)enemy_id, new Crypt.cuint( (uint)hunt_num ) );
 				}
 			}
@@ -3560,35 +3560,35 @@ public class GDDPlayerData {
 			//--------
 			this.ClearProgLevelupState();
 			{
-				m_progress_lavelup_status.job					= (int)SaveData.LoadValueInt( "[Proglvup][Job]"					);
-				m_progress_lavelup_status.current_level			= (int)SaveData.LoadValueInt( "[Proglvup][current_level]"		);
-				m_progress_lavelup_status.current_exp			= (uint)SaveData.LoadValueUInt( "[Proglvup][current_exp]"	);
-				m_progress_lavelup_status.getting_exp			= (int)SaveData.LoadValueInt( "[Proglvup][getting_exp]"			);
-				m_progress_lavelup_status.getting_skilltip		= (int)SaveData.LoadValueInt( "[Proglvup][getting_skilltip]"	);
-				m_progress_lavelup_status.level					= (int)SaveData.LoadValueInt( "[Proglvup][level]"				);
-				m_progress_lavelup_status.exp					= (uint)SaveData.LoadValueUInt( "[Proglvup][exp]"			);
-				m_progress_lavelup_status.hp					= (int)SaveData.LoadValueInt( "[Proglvup][hp]"					);
-				m_progress_lavelup_status.mp					= (int)SaveData.LoadValueInt( "[Proglvup][mp]"					);
-				m_progress_lavelup_status.level_up				= (bool)SaveData.LoadValueBool( "[Proglvup][level_up]"			);
+				m_progress_lavelup_status.job					= SaveData.LoadValueInt( "[Proglvup][Job]"					);
+				m_progress_lavelup_status.current_level			= SaveData.LoadValueInt( "[Proglvup][current_level]"		);
+				m_progress_lavelup_status.current_exp			= SaveData.LoadValueUInt( "[Proglvup][current_exp]"	);
+				m_progress_lavelup_status.getting_exp			= SaveData.LoadValueInt( "[Proglvup][getting_exp]"			);
+				m_progress_lavelup_status.getting_skilltip		= SaveData.LoadValueInt( "[Proglvup][getting_skilltip]"	);
+				m_progress_lavelup_status.level					= SaveData.LoadValueInt( "[Proglvup][level]"				);
+				m_progress_lavelup_status.exp					= SaveData.LoadValueUInt( "[Proglvup][exp]"			);
+				m_progress_lavelup_status.hp					= SaveData.LoadValueInt( "[Proglvup][hp]"					);
+				m_progress_lavelup_status.mp					= SaveData.LoadValueInt( "[Proglvup][mp]"					);
+				m_progress_lavelup_status.level_up				= SaveData.LoadValueBool( "[Proglvup][level_up]"			);
 			}
 
 			//--------
 			// ヴロンドラゴンダンジョンに入ったかどうか
 			//--------
-			VronDungeonFlag	= (bool)SaveData.LoadValueBool( "[Vron][Dug]"				);
+			VronDungeonFlag	= SaveData.LoadValueBool( "[Vron][Dug]"				);
 
 			//--------
 			// バトル情報
 			//--------
-			c_btl_count.Value				= (int)SaveData.LoadValueInt( "[BattleData][WinNum]"			);
-			c_btl_boss_defeat.Value			= (int)SaveData.LoadValueInt( "[BattleData][BossDefeatNum]"			);
+			c_btl_count.Value				= SaveData.LoadValueInt( "[BattleData][WinNum]"			);
+			c_btl_boss_defeat.Value			= SaveData.LoadValueInt( "[BattleData][BossDefeatNum]"			);
 
 			//--------
 			// ワールドシャッフル発生時間
 			//--------
 			long lw			= this.PrevWorldShuffleTime.ToBinary();
-			long lw_h		= (long) SaveData.LoadValueInt( "[PrevWorldShuffleTime][H]");
-			long lw_l		= (long) SaveData.LoadValueInt( "[PrevWorldShuffleTime][L]") & 0xFFFFFFFF;
+			long lw_h		= SaveData.LoadValueInt( "[PrevWorldShuffleTime][H]");
+			long lw_l		= SaveData.LoadValueInt( "[PrevWorldShuffleTime][L]") & 0xFFFFFFFF;
 			long lwt		= (lw_h << 32) | (lw_l);
 			if (		lwt >= DateTime.MinValue.Ticks
 					&&	lwt <= DateTime.MaxValue.Ticks )
@@ -3600,8 +3600,8 @@ public class GDDPlayerData {
 			// 以前プレイした時間
 			//--------
 			long u_prev_play_date = PrevPlayDate.ToBinary();
-			long u_prev_play_date_1 = (long) SaveData.LoadValueInt( "[PrevPlayDate][H]" );
-			long u_prev_play_date_2 = (long) SaveData.LoadValueInt( "[PrevPlayDate][L]" ) & 0xFFFFFFFF;
+			long u_prev_play_date_1 = SaveData.LoadValueInt( "[PrevPlayDate][H]" );
+			long u_prev_play_date_2 = SaveData.LoadValueInt( "[PrevPlayDate][L]" ) & 0xFFFFFFFF;
 			long u_prev_play_date_3 = (u_prev_play_date_1 << 32) | ( u_prev_play_date_2);
 			if ( u_prev_play_date_3 >= DateTime.MinValue.Ticks && u_prev_play_date_3 <= DateTime.MaxValue.Ticks )
 			{
@@ -4117,7 +4117,7 @@ public class GDDPlayerData {
 		/// <returns></returns>
 		public uint MaxFP {	get {
 			GDSPrincessConfig.LvData	lv_data = GameDataManager.PrincessConfig.GetLvData( flv );
-			if ( lv_data == null ) { return (uint)0; }
+			if ( lv_data == null ) { return 0; }
 			return lv_data.max_fp;
 			}
 		}

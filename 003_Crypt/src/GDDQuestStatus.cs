@@ -320,7 +320,7 @@ public class GDDQuestStatus {
                 	return false;
                 }
 
-                if( (object)pps_clear == null || phase.pps_array == null )
+                if( pps_clear == null || phase.pps_array == null )
                 {
                 	return false;
                 }
@@ -348,7 +348,7 @@ public class GDDQuestStatus {
 	    	{
 	            // An index outside key_pps_array, or a missing quest, counts as not cleared.
 	            if( quest == null || quest.key_pps_array == null ||
-	            	quest.key_pps_array.Length <= (int)key_pps_set_idx )
+	            	quest.key_pps_array.Length <= key_pps_set_idx )
 	        	{
 	        		return false;
 	        	}
@@ -402,7 +402,7 @@ public class GDDQuestStatus {
         /// <summary>クエスト進捗設定</summary>
         public void SetPurposeClear( int _idx, bool _clear = true ){
 
-            if ( (object)this.pps_clear == null || _idx >= this.pps_clear.Length ) {
+            if ( this.pps_clear == null || _idx >= this.pps_clear.Length ) {
                 return;
             }
 
@@ -412,7 +412,7 @@ public class GDDQuestStatus {
         /// <summary>クエスト進捗確認</summary>
         public bool GetPurposeClear( int _idx ) {
 
-            if ( (object)this.pps_clear == null || _idx >= this.pps_clear.Length ) {
+            if ( this.pps_clear == null || _idx >= this.pps_clear.Length ) {
                 return false;
             }
 
@@ -1218,7 +1218,7 @@ public class GDDQuestStatus {
             {
                 continue;
             }
-            QuestUtil.RunPhaseBgnCmd((GDSQuestConfig.QuestBase)v.Quest, highEndEnd);
+            QuestUtil.RunPhaseBgnCmd(v.Quest, highEndEnd);
         }
     }
 

@@ -157,7 +157,7 @@ public class GDSCharaParam : GDSBase
 		public float prm_c { get { return c_prm_c.Value; } set { c_prm_c.Value = value; } }
 
 		public bool IsNull { get { return (id == 0); } }
-		public int key { get { return (int)id; } }
+		public int key { get { return id; } }
 
 		// 成長度合い取得
 		// return:成長度合い（Lvに合った分威力倍率）　最小基準値(Lv 1) = 0.0, 最大基準値(Lv 99) = 1.0(+α)
@@ -168,7 +168,7 @@ public class GDSCharaParam : GDSBase
 				// Type 0 measures the distance from the top level: v = (max - lv) / (max - 1),
 				// which is 1 at level 1 and 0 at the max level. The final rate is 1 - (c*v + b*v^2
 				// + a*v^3), so at the max level it is always 1.
-				float var = (float)(_max_lv - _lv) / (float)(_max_lv - 1);
+				float var = (_max_lv - _lv) / (float)(_max_lv - 1);
 				float var_rate = var;
 				Vector3 prm = new Vector3(prm_a, prm_b, prm_c);
 				// The loop runs i = 2, 1, 0, so prm_c is multiplied by v, prm_b by v^2 and prm_a
@@ -183,7 +183,7 @@ public class GDSCharaParam : GDSBase
 				// Type 1 measures the distance from level 1: v = (lv - 1) / (max - 1), and the
 				// rate is c*v + b*v^2 + a*v^3. For example, with a = 0, b = 0, c = 1 at lv 50 of
 				// 99, v = 49/98 = 0.5 and the rate is 0.5.
-				float var = (float)(_lv - 1) / (float)(_max_lv - 1);
+				float var = (_lv - 1) / (float)(_max_lv - 1);
 				float var_rate = var;
 				Vector3 prm = new Vector3(prm_a, prm_b, prm_c);
 				for (int i = 2; i >= 0; i--)
@@ -261,19 +261,19 @@ public class GDSCharaParam : GDSBase
 			{
 				GrowthParam growth_param = GetBtlGrowthParam(_param_type);
 				if (!growth_param.IsNull) {
-					rate = growth_param.CalcRate((int)_lv, MONSTER_LV_MAX);
+					rate = growth_param.CalcRate(_lv, MONSTER_LV_MAX);
 				} else {
 					// With no growth pattern set, the rate is linear: at lv 50 it is 49/98 = 0.5,
 					// so the result lies halfway between the initial and maximum values.
-					rate = (float)(_lv-1) / (float)(MONSTER_LV_MAX-1);
+					rate = (_lv-1) / (float)(MONSTER_LV_MAX-1);
 				}
 				// Only the upper end is clamped. A curve can still return a negative rate, which
 				// would push the result below the initial value.
 				if (rate > 1.0f) rate = 1.0f;
 			}
 
-			float init_val = (float)init_btl_sts[enum_idx];
-			float max_val = (float)max_btl_sts[enum_idx];
+			float init_val = init_btl_sts[enum_idx];
+			float max_val = max_btl_sts[enum_idx];
 
 			float ans = init_val + (max_val - init_val) * rate;
 			// If the rounded value falls outside 0..65535, casting it to ushort gives an undefined
@@ -294,16 +294,16 @@ public class GDSCharaParam : GDSBase
 			{
 				GrowthParam growth_param = GetCreateGrowthParam(_param_type);
 				if (!growth_param.IsNull) {
-					rate = growth_param.CalcRate((int)_lv, (int)_max_lv);
+					rate = growth_param.CalcRate(_lv, _max_lv);
 				} else {
 					// If _max_lv is 1 this divides 0 by 0. A _max_lv of 0 makes the divisor -1, so
 					// the rate goes negative.
-					rate = (float)(_lv-1) / (float)(_max_lv-1);
+					rate = (_lv-1) / (float)(_max_lv-1);
 				}
 				if (rate > 1.0f) rate = 1.0f;
 			}
-			float init_val = (float)init_create_sts[enum_idx];
-			float max_val = (float)max_create_sts[enum_idx];
+			float init_val = init_create_sts[enum_idx];
+			float max_val = max_create_sts[enum_idx];
 			float ans = init_val + (max_val - init_val) * rate;
 			return (ushort)Mathf.Round(ans);
 		}
@@ -554,15 +554,15 @@ public class GDSCharaParam : GDSBase
 			{
 				GrowthParam growth_param = GetBtlGrowthParam(_param_type);
 				if (!growth_param.IsNull) {
-					rate = growth_param.CalcRate((int)_lv, MONSTER_LV_MAX);
+					rate = growth_param.CalcRate(_lv, MONSTER_LV_MAX);
 				} else {
-					rate = (float)(_lv-1) / (float)(MONSTER_LV_MAX-1);
+					rate = (_lv-1) / (float)(MONSTER_LV_MAX-1);
 				}
 				if (rate > 1.0f) rate = 1.0f;
 			}
 			
-			float init_val = (float)init_btl_sts[enum_idx];
-			float max_val = (float)max_btl_sts[enum_idx];
+			float init_val = init_btl_sts[enum_idx];
+			float max_val = max_btl_sts[enum_idx];
 			
 			// Monster stats are ints, so the result is returned without narrowing to ushort.
 			return Mathf.RoundToInt(init_val + (max_val - init_val) * rate);
@@ -581,7 +581,7 @@ public class GDSCharaParam : GDSBase
 			if (_lv > 0)
 			{
 				// Rank stats always grow linearly and never look up a growth pattern.
-				rate = (float)(_lv-1) / (float)(MONSTER_LV_MAX-1);
+				rate = (_lv-1) / (float)(MONSTER_LV_MAX-1);
 				if (rate > 1.0f) rate = 1.0f;
 			}
 			
@@ -614,7 +614,7 @@ public class GDSCharaParam : GDSBase
 			// This rounds to the nearest multiple of 5 by truncation. For example, at lv 1 the
 			// cubic gives about 50.0, so (50.0 + 2.5) / 5 = 10.5, which truncates to 10, and the
 			// result is 50.
-			ret = (float)(uint)((ret + 2.5f)/5.0f) * 5.0f;
+			ret = (uint)((ret + 2.5f)/5.0f) * 5.0f;
 
 			// An exp_type of 2, 3 or 4 picks a boss_rate multiplier of 1.5, 2 or 5, rounded up. An
 			// exp_type of 1 applies no multiplier.
@@ -667,7 +667,7 @@ public class GDSCharaParam : GDSBase
 		/// <summary>
 		/// Capped entries are looked up by level, not by id.
 		/// </summary>
-		public int key { get { return (int)lv; } }
+		public int key { get { return lv; } }
 
 		//------------------
 		// アクセス
@@ -751,7 +751,7 @@ public class GDSCharaParam : GDSBase
 	{
 		// Id 0 means the pattern is unset. The empty struct returned here has IsNull = true.
 		if (_id <= 0) return new GrowthParam(0, 0,0,0,0); //何も設定されてないので０を返す
-		return m_GrowthParamList.Search((int)_id);
+		return m_GrowthParamList.Search(_id);
 	}
 
 	public CharaParamCap SearchLvCapCharaParam(uint _lv)
@@ -830,7 +830,7 @@ public class GDSCharaParam : GDSBase
 		if (cnt > 0)
 		{
 			GDSCharaParam obj = (GDSCharaParam)_param;
-			obj.m_CharaParamList.Setup((int)cnt);
+			obj.m_CharaParamList.Setup(cnt);
 		}
 		return ScriptInterpreter.Result.SUCCESS;
 	}
@@ -947,7 +947,7 @@ public class GDSCharaParam : GDSBase
 		if (cnt > 0)
 		{
 			GDSCharaParam obj = (GDSCharaParam)_param;
-			obj.m_MonsterParamList.Setup((int)cnt);
+			obj.m_MonsterParamList.Setup(cnt);
 		}
 		return ScriptInterpreter.Result.SUCCESS;
 	}
@@ -1069,7 +1069,7 @@ public class GDSCharaParam : GDSBase
 		if (cnt > 0)
 		{
 			GDSCharaParam obj = (GDSCharaParam)_param;
-			obj.m_GrowthParamList.Setup((int)cnt);
+			obj.m_GrowthParamList.Setup(cnt);
 		}
 		return ScriptInterpreter.Result.SUCCESS;
 	}
@@ -1143,7 +1143,7 @@ public class GDSCharaParam : GDSBase
 		if (cnt > 0)
 		{
 			GDSCharaParam obj = (GDSCharaParam)_param;
-			obj.m_CharaParamCapList.Setup((int)cnt);
+			obj.m_CharaParamCapList.Setup(cnt);
 		}
 		return ScriptInterpreter.Result.SUCCESS;
 	}

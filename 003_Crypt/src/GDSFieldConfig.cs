@@ -93,13 +93,13 @@ public class GDSFieldConfig:GDSBase {
         // chance.
         if(m_FieldFriendItem == null || m_FieldFriendItemCnt <= 0) { return 0; }
         int lotNum = Random.Range(0, m_FieldFriendItemCnt);
-        return (uint)m_FieldFriendItem[lotNum].item_id;
+        return m_FieldFriendItem[lotNum].item_id;
     }
 
 	// 太魔石チャレンジデータのリスト.
 	private Collection<StoneData> m_StoneList = new Collection<StoneData>();
 	public StoneData[] StoneList { get { return m_StoneList.Array; } }
-	public StoneData SearchStone(byte _rank) { return m_StoneList.Search((int)_rank); }
+	public StoneData SearchStone(byte _rank) { return m_StoneList.Search(_rank); }
 
 	// フィールドNPCパラメータリスト.
 	private Collection<FieldNPCParam> m_NPCParamList = new Collection<FieldNPCParam>();
@@ -581,8 +581,8 @@ public class GDSFieldConfig:GDSBase {
 		int cnt = 0;
 		Place add_data = new Place();
 		add_data.map_id = (uint)_args[cnt++].IntValue;
-		add_data.ref_map_id[0] = (uint)_args[cnt++].UIntValue;
-		add_data.ref_map_id[1] = (uint)_args[cnt++].UIntValue;
+		add_data.ref_map_id[0] = _args[cnt++].UIntValue;
+		add_data.ref_map_id[1] = _args[cnt++].UIntValue;
 		add_data.map_icon_name = _args[cnt++].StringValue;
 		add_data.map_icon_pos.x = _args[cnt++].FloatValue;
 		add_data.map_icon_pos.y = _args[cnt++].FloatValue;
@@ -661,7 +661,7 @@ public class GDSFieldConfig:GDSBase {
 		if(_args.Length < 2) { return ScriptInterpreter.Result.ERROR; }
 		GDSFieldConfig self = (GDSFieldConfig) _param;
 		if(self.m_TmpLastPoint != null) {
-			self.m_TmpLastPoint.attr_bit |= (short)(1 << (int)POINT_ATTR_BIT.GRAND_BOSS_PLACEMENT_COND);
+			self.m_TmpLastPoint.attr_bit |= 1 << (int)POINT_ATTR_BIT.GRAND_BOSS_PLACEMENT_COND;
 			// The argument indexes the condition list by position, so the conditions must be read
 			// before the point that refers to them.
 			self.m_TmpLastPoint.grand_boss_condition = self.m_GrandBossConditonList[(short)_args[0].IntValue];
@@ -779,7 +779,7 @@ public class GDSFieldConfig:GDSBase {
 		add_data.lv_max = (ushort)_args[2].IntValue;
 		add_data.open_cond = GDSExpression.Decode(_args[3].StringValue);
 		add_data.icon_name = _args[4].StringValue;
-		((GDSFieldConfig)_param).m_StoneList.Add((int)add_data.rank, add_data);
+		((GDSFieldConfig)_param).m_StoneList.Add(add_data.rank, add_data);
 		return ScriptInterpreter.Result.OK;
 	}
 

@@ -590,7 +590,7 @@ public class GDSFlagConfig : GDSBase
 		case UNLOCK_MSG_TYPE.RELEASE_DUNGEON_RANK:
 			// 開放：ダンジョンランク.
 			if ( _param == null || _param.Length < 2 ) break;
-			GDSMapConfig.MapBase map_data = GameDataManager.MapConfig.SearchMapBase( (uint)System.Convert.ToUInt32( _param[0] ) );
+			GDSMapConfig.MapBase map_data = GameDataManager.MapConfig.SearchMapBase( System.Convert.ToUInt32( _param[0] ) );
 			if ( map_data != null ) {
 				replace_text = new string[]{
 					map_data.GetName(), 
@@ -619,7 +619,7 @@ public class GDSFlagConfig : GDSBase
 			// アンロック：マップ、スポット、ホテルショップ、分譲地.
 			if ( _param == null || _param.Length < 1 ) break;
 			GDSMapConfig.MapBase tmp_data = GameDataManager.MapConfig.SearchMapBase(
-				GDSMapConfig.GetMapBaseID( (uint)System.Convert.ToUInt32( _param[0] ) ) );
+				GDSMapConfig.GetMapBaseID( System.Convert.ToUInt32( _param[0] ) ) );
 			if ( tmp_data != null ) {
 				replace_text = new string[]{
 					tmp_data.GetName(), 
@@ -627,7 +627,7 @@ public class GDSFlagConfig : GDSBase
 				};
 				if ( _type == UNLOCK_MSG_TYPE.UNLOCK_SPOT ) {
 					GDSMapConfig.MapBase spot_data = GameDataManager.MapConfig.SearchMapBase(
-						(uint)System.Convert.ToUInt32( _param[0] ) );
+						System.Convert.ToUInt32( _param[0] ) );
 					if ( spot_data != null ) {
 						replace_text[1] = spot_data.GetName();
 					}

@@ -589,7 +589,7 @@ public class GDSItemConfig : GDSBase
 
 					// The equipment counts only when the last recorded rank is between 1 and the
 					// row's threshold. The first qualifying row in script order wins.
-					if( cur_rank > 0 && cur_rank <= (long)(rank_eff_val.rank[i]) ) {
+					if( cur_rank > 0 && cur_rank <= rank_eff_val.rank[i] ) {
 						_rank = cur_rank;
 						return rank_eff_val.eskill[i];
 					}
@@ -614,7 +614,7 @@ public class GDSItemConfig : GDSBase
 					EVENT_TYPE	evt = (EVENT_TYPE)rank_eff_val.evt[i];
 					int			cur_rank = PlayDataManager.PlayerData.Ranking.GetLastRank( (int)evt );
 
-					if( cur_rank > 0 && cur_rank <= (long)(rank_eff_val.rank[i]) ) {
+					if( cur_rank > 0 && cur_rank <= rank_eff_val.rank[i] ) {
 						return new RankEffectData() {
 							item_id = rank_eff_val.item_id,
 							eskill = rank_eff_val.eskill[i],
@@ -2928,7 +2928,7 @@ public class GDSItemConfig : GDSBase
 
 		public int key
 		{
-			get{ return (int)id; }
+			get{ return id; }
 		}
 
 		// 値を取得
@@ -2972,7 +2972,7 @@ public class GDSItemConfig : GDSBase
 
 		public int key
 		{
-			get{ return (int)id; }
+			get{ return id; }
 		}
 
 		// 必要装備品数を取得
@@ -3104,7 +3104,7 @@ public class GDSItemConfig : GDSBase
 
 		public int key
 		{
-			get{ return (int)id; }
+			get{ return id; }
 		}
 
 		// 装備スキル配列をセットアップ

@@ -451,7 +451,7 @@ public class GDSQuestQuickInfo : GDSBase
 
 
 			// フェイズの絞込み設定あり.
-			if(pps.quick_cond_id != 0 && ((quick_id_bit & (uint)(1 << (int)pps.quick_cond_id)) == 0)){
+			if(pps.quick_cond_id != 0 && ((quick_id_bit & (uint)(1 << pps.quick_cond_id)) == 0)){
 				continue;
 			}
 

@@ -494,7 +494,7 @@ public class GDSRandomQuestConfig : GDSBase
 					}
 				}
 
-				pps_list.Add( new UnityEngine.Vector3( pps_idx, (float)type.sub_type, rank_data.rank ) );
+				pps_list.Add( new UnityEngine.Vector3( pps_idx, type.sub_type, rank_data.rank ) );
 
 				rank_ok = true;
 

@@ -442,7 +442,7 @@ public class GDSRunCmdFunc
         {
             volume = _argv[ 1 ].FloatValue;
         }
-        SoundManager.Play( SND_TYP.SND_TYP_SE, ( int )_argv[ 0 ].IntValue, volume );
+        SoundManager.Play( SND_TYP.SND_TYP_SE, _argv[ 0 ].IntValue, volume );
     }
 
     /// <summary>
@@ -487,7 +487,7 @@ public class GDSRunCmdFunc
         {
         	fade_sec = _argv[2].FloatValue;
         }
-        SoundManager.InterruptBGM( (int)_argv[ 0 ].IntValue, fade_sec );
+        SoundManager.InterruptBGM( _argv[ 0 ].IntValue, fade_sec );
     }
 
     /// <summary>
@@ -999,7 +999,7 @@ public class GDSRunCmdFunc
         uint item_id  = (uint)(_argv[0].IntValue);
         int item_val = (_argc >= 2)? _argv[1].IntValue : 1;
         
-        MenuTalk.Instance.AddItemResult( item_id, (int)item_val );
+        MenuTalk.Instance.AddItemResult( item_id, item_val );
          GameDataManager.QuestConfig.UpdatePhase(GDSQuestConfig.PPS_TYPE.OBTAIN);
     }
 

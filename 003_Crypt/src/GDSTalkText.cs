@@ -184,7 +184,7 @@ public class GDSTalkText : GDSBase
 			var text = m_TalkTextList[now_index + i];
 			if(text.sel == _sel)
 			{
-				_idx = (uint)i;
+				_idx = i;
 				return m_TalkTextList[now_index + i];
 			}
 		}

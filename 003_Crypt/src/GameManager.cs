@@ -730,7 +730,7 @@ public class GameManager : MonoBehaviour
 
         // Horizontal offset of the letterbox. With a 1280x720 manual size on a 2400x1080 screen,
         // the content is 1280 * 1.5 = 1920 wide, so diff = (2400 - 1920) / 2 = 240.
-        float diff = ((float)Screen.width - (width * (Screen.height / height))) * 0.5f;
+        float diff = (Screen.width - (width * (Screen.height / height))) * 0.5f;
 
         // Turns the bottom-left origin into a top-left one with y pointing down before scaling.
         screen_pos.y = -(Screen.height - screen_pos.y);

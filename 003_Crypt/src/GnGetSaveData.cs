@@ -144,7 +144,7 @@ public class GnGetSaveData
 
 				//直前のGDKeyと今のGDKeyが違ったらPlayerData　保持してMenuData以下を廃棄
 				if (!m_is_savedata_build_fail && !PlayDataManager.NetworkSystemData.syncForce && PlayDataManager.PlayerData != null) {
-					GDDPlayerData playerData = (GDDPlayerData)PlayDataManager.PlayerData;
+					GDDPlayerData playerData = PlayDataManager.PlayerData;
 					uint _curMapID = playerData.CurMapID;
 					string _curMapPoint = playerData.CurMapPoint;
 					uint _mountItem = PlayDataManager.PlayerData.MountItem;

@@ -69,7 +69,7 @@ public class GodDice : MonoBehaviour {
 		}
 		
 		// BGMを鳴らす
-		SoundManager.Play(SND_TYP.BGM, (int)16020);
+		SoundManager.Play(SND_TYP.BGM, 16020);
 	}
 
 	/*

@@ -134,11 +134,11 @@ public class GodDiceManager : MonoBehaviour {
 		{
 			foreach(UILabelGradation lg in lgs)
 			{
-				FontSetup fs = ((UILabel)lg).font.gameObject.GetComponent<FontSetup>();
+				FontSetup fs = lg.font.gameObject.GetComponent<FontSetup>();
 				if(fs == null)
 					continue;
 				
-				fs.RequestSetup( ((UILabel)lg).text );
+				fs.RequestSetup( lg.text );
 			}
 		}
 

@@ -621,7 +621,7 @@ public class LabelAtlas : MonoBehaviour {
 					this.m_camera.targetTexture = this.m_render_texture;
 					
 					this.m_camera.aspect = 
-						(float)this.m_render_texture.width / (float)this.m_render_texture.height;
+						this.m_render_texture.width / (float)this.m_render_texture.height;
 					
 					this.m_camera.pixelRect = 
 						new Rect(0, 0,

@@ -1045,7 +1045,7 @@ public class Liner : MonoBehaviour
         // U is spread by point index further down, so the texture size read here ends up unused.
         // The renderer and a main texture must still exist, or this line throws.
         Texture tex = GetComponent<MeshRenderer>().material.mainTexture;
-        Vector2 texSize = new Vector2((float)tex.width, (float)tex.height);
+        Vector2 texSize = new Vector2(tex.width, tex.height);
 
         return UpdateVerticsLocus(GetMesh, new Vector3[][] { _conv_pointArray }, new Vector3[][] { _wideArray }, _width, _isCross, texSize);
     }
