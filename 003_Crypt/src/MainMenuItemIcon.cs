@@ -628,7 +628,7 @@ public class MainMenuItemIcon : MonoBehaviour
 		                                              NAME_FONT_SIZE,
 		                                              2 );
 		// The line width fits six characters at font size 22: 22 x 6 = 132.
-		ret.NameLabel.lineWidth = (int)( (float)NAME_FONT_SIZE * (float)NAME_CHAR_LINE_NUM );
+		ret.NameLabel.lineWidth = (int)( NAME_FONT_SIZE * (float)NAME_CHAR_LINE_NUM );
 
 		if( is_empty )
 		{
@@ -819,7 +819,7 @@ public class MainMenuItemIcon : MonoBehaviour
 			GameObject label_object = MenuLayoutParts.CreateChild( name, parent, parent.layer );
 			UILabelGradation label_comp = label_object.AddComponent< UILabelGradation >();		// ラベル
 			label_comp.font = _icon_info.m_rodin_font;											// フォント設定
-			(label_comp as UIWidget).pivot = pivot;												// ウィジット・ピボット
+			label_comp.pivot = pivot;												// ウィジット・ピボット
 			label_comp.effectColor = new Color32( 27, 27, 27, 255 );							// シャドー色
 			label_comp.effectStyle = UILabelGradation.EffectGradation.Outline;					// シャドーの形式設定
 			// The outline offset is 2 units in both x and y.

@@ -414,7 +414,7 @@ public class MainMenuItemStatus : MonoBehaviour
                 {
                     job_text += job_separator;
                 }
-                job_text += GameDataManager.SearchSystemTextString("itm_sta_info_equip_cond_job", (int)i);
+                job_text += GameDataManager.SearchSystemTextString("itm_sta_info_equip_cond_job", i);
             }
             else
             {
@@ -1955,8 +1955,8 @@ public class MainMenuItemStatus : MonoBehaviour
                     {
                         GDSBtlCmd.StEff _steff = GameDataManager.BattleCommand.stEff[ _data.stEffIdx + i ];
                         if (
-                            (_steff.stEff.id == (uint)DEF_BTL_STATUS_EFFECT_DEF.HP_DAMAGE) ||
-                            (_steff.stEff.id == (uint)DEF_BTL_STATUS_EFFECT_DEF.MAG_HP_DAMAGE)
+                            (_steff.stEff.id == DEF_BTL_STATUS_EFFECT_DEF.HP_DAMAGE) ||
+                            (_steff.stEff.id == DEF_BTL_STATUS_EFFECT_DEF.MAG_HP_DAMAGE)
                         )
                         {
                             GameDataCommon.ELEMENT _element_type = (GameDataCommon.ELEMENT)_steff.GetParamInt(0);

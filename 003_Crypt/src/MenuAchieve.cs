@@ -1230,7 +1230,7 @@ public class MenuAchieve : MainMenuBase
                 }
 
                 PlayDataManager.InventoryStatus.AddItem(
-                    (uint)response_result.items[idx],
+                    response_result.items[idx],
                     (uint)response_result.nums[idx],
                     ADD_ITEM_ATTR_BIT.NONE);
             }

@@ -296,7 +296,7 @@ public class MenuBattleDropFever : MonoBehaviour
 					rotio = m_drop_fever_info[1][m_get_item_cnt];
 				} else {
 					Debug.LogError("DropFeverInfo is null!!!!! : " + m_drop_fever_info);
-					rotio = (int)(10 * (m_get_item_cnt + 1)) ;
+					rotio = 10 * (m_get_item_cnt + 1) ;
 				}
 
 				// タッチ回数が規定数に達したらアイテムがもらえる
@@ -589,7 +589,7 @@ public class MenuBattleDropFever : MonoBehaviour
 	private bool IsHitTarget(Vector2 _pos, Vector3 _target_pos)
 	{
 		float pos_y = m_ui_scl_root.manualHeight;
-		float size = (100.0f * (float)Screen.height / pos_y);
+		float size = (100.0f * Screen.height / pos_y);
 		
 		Vector3 circle_pos = AspectCamera.WorldToScreenPoint(_target_pos);
 		
@@ -605,7 +605,7 @@ public class MenuBattleDropFever : MonoBehaviour
 	
 	private bool IsHitTarget(Vector2 _pos, Vector2 _target_pos) {
 		float pos_y = m_ui_scl_root.manualHeight;
-		float size = (100.0f * (float)Screen.height / pos_y);
+		float size = (100.0f * Screen.height / pos_y);
 		Vector2 circle_pos = new Vector2(_target_pos.x - _pos.x / Screen.width * m_ui_root.GetComponent<NGUIUtilScalableUIRoot>().manualWidth, _target_pos.y - _pos.y / Screen.height * pos_y );
 		
 		Vector2 distance = circle_pos;

@@ -1226,7 +1226,7 @@ public class MenuBattleMedalTarget : MonoBehaviour
 	{
 		for(int i=0 ; i<m_NodeInfoList.Count ; ++i)
 		{
-			NodeInfo info = m_NodeInfoList[i] as NodeInfo;
+			NodeInfo info = m_NodeInfoList[i];
 			if( string.IsNullOrEmpty( info.medal_parts ) )
 			{
 				return i;
@@ -1298,7 +1298,7 @@ public class MenuBattleMedalTarget : MonoBehaviour
 
 	public void SetFrameSpriteParts(int _index , string _parts_name)
 	{
-		NodeInfo info = m_NodeInfoList[_index] as NodeInfo;
+		NodeInfo info = m_NodeInfoList[_index];
 		info.frame_parts = _parts_name;
 	}
 	
@@ -1314,7 +1314,7 @@ public class MenuBattleMedalTarget : MonoBehaviour
 		int idx = -1;
 		for( int i = 0; i < num; i++ )
 		{
-			NodeInfo info = m_NodeInfoList[i] as NodeInfo;
+			NodeInfo info = m_NodeInfoList[i];
 			
 			// 順に格納していく感じで
 			if( info.hide_top && string.Compare( info.medal_parts , _parts_name ) == 0 )
@@ -1337,7 +1337,7 @@ public class MenuBattleMedalTarget : MonoBehaviour
 		int num = m_NodeInfoList.Count;
 		for( int i = 0; i < num; i++ )
 		{
-			NodeInfo info = m_NodeInfoList[i] as NodeInfo;
+			NodeInfo info = m_NodeInfoList[i];
 			
 			// 順に格納していく感じで
 			if( info.hide_top && string.Compare( info.medal_parts , _parts_name ) == 0 )
@@ -1363,7 +1363,7 @@ public class MenuBattleMedalTarget : MonoBehaviour
 		int idx = -1;
 		for( int i = 0; i < num; i++ )
 		{
-			NodeInfo info = m_NodeInfoList[i] as NodeInfo;
+			NodeInfo info = m_NodeInfoList[i];
 				
 			info.hide_top = true;
 		}
@@ -1406,7 +1406,7 @@ public class MenuBattleMedalTarget : MonoBehaviour
 
 	public NodeInfo GetNodeByIndex( int _index )
 	{
-		return m_NodeInfoList[_index] as NodeInfo;
+		return m_NodeInfoList[_index];
 	}
 
 	public bool IsComplete()
@@ -1414,7 +1414,7 @@ public class MenuBattleMedalTarget : MonoBehaviour
 		int num = m_NodeInfoList.Count;
 		for(int i = 0; i < num; i++)
 		{
-			NodeInfo info = m_NodeInfoList[i] as NodeInfo;
+			NodeInfo info = m_NodeInfoList[i];
 			if(info.hide_top)
 			{
 				return false;
@@ -1429,7 +1429,7 @@ public class MenuBattleMedalTarget : MonoBehaviour
 		int point = 0;
 		for(int i = 0; i < num; i++)
 		{
-			NodeInfo info = m_NodeInfoList[i] as NodeInfo;
+			NodeInfo info = m_NodeInfoList[i];
 			if(info.hide_top == false)
 			{
 				++point;
@@ -1445,7 +1445,7 @@ public class MenuBattleMedalTarget : MonoBehaviour
 		bool[] result = new bool[num];
 		for(int i = 0; i < num; i++)
 		{
-			NodeInfo info = m_NodeInfoList[i] as NodeInfo;
+			NodeInfo info = m_NodeInfoList[i];
 			result[i] = (info.hide_top == false);
 		}
 		

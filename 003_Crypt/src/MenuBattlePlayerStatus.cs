@@ -310,7 +310,7 @@ public class MenuBattlePlayerStatus : MonoBehaviour {
 		// hits use a fixed 3.
 		if(_damage >= 20){
 			l_shake.MoveDir = Vector3.down;
-			l_shake.Play(m_start_pos, false, (3.0f*(float)(_damage) / 10), 0.5f, 50, false);
+			l_shake.Play(m_start_pos, false, (3.0f*_damage / 10), 0.5f, 50, false);
 			StartCoroutine(FlashRed(0.5f));
 		}else{
 			l_shake.MoveDir = Vector3.zero;

@@ -1039,7 +1039,7 @@ public class MenuBattleResult : MonoBehaviour
 				float width = 0.0001f;
 				// The final gauge width. 0.0001 is kept instead of zero at the top level. For
 				// example, width 200, 30 of 100 gives 60.
-				if(lv_up_exp > 0) { width = m_popular_gauge_width * (sum_exp + add_exp) / (float)lv_up_exp; }
+				if(lv_up_exp > 0) { width = m_popular_gauge_width * (sum_exp + add_exp) / lv_up_exp; }
 				Vector3 popular_gauge_scale	 = new Vector3(width, m_popular_gauge_height, 1.0f);
 				m_PopularMeter.transform.localScale = popular_gauge_scale;//モニタへの表示はずらして進めるので仮表示
 			}
@@ -1784,11 +1784,11 @@ public class MenuBattleResult : MonoBehaviour
 			{
 				if(index != 0) { msg_ += "\n"; }
 				//----------------------------------------------
-				string item_msg = string.Format(item_num_format, GameDataManager.SystemText.SearchTextString("sys_item_rare_color", (int)item.rare_rank), MenuUtil.GetWindowMenuItemName(item), item_id_num_pair[item_id]);
+				string item_msg = string.Format(item_num_format, GameDataManager.SystemText.SearchTextString("sys_item_rare_color", item.rare_rank), MenuUtil.GetWindowMenuItemName(item), item_id_num_pair[item_id]);
 				// A count of one shows only the rarity colour and the name, without a number.
 				if(item_id_num_pair[item_id] == 1)
 				{
-					item_msg = GameDataManager.SystemText.SearchTextString("sys_item_rare_color", (int)item.rare_rank) + MenuUtil.GetWindowMenuItemName(item);
+					item_msg = GameDataManager.SystemText.SearchTextString("sys_item_rare_color", item.rare_rank) + MenuUtil.GetWindowMenuItemName(item);
 				}
 				msg_ += item_msg;
 				index++;
@@ -1821,10 +1821,10 @@ public class MenuBattleResult : MonoBehaviour
 			{
 				if(index != 0) { msg_ += "\n"; }
 				//----------------------------------------------
-				string item_msg = string.Format(item_num_format, GameDataManager.SystemText.SearchTextString("sys_item_rare_color", (int)item.rare_rank), MenuUtil.GetWindowMenuItemName(item), info.item_num);
+				string item_msg = string.Format(item_num_format, GameDataManager.SystemText.SearchTextString("sys_item_rare_color", item.rare_rank), MenuUtil.GetWindowMenuItemName(item), info.item_num);
 				if(info.item_num == 1)
 				{
-					item_msg = GameDataManager.SystemText.SearchTextString("sys_item_rare_color", (int)item.rare_rank) + MenuUtil.GetWindowMenuItemName(item);
+					item_msg = GameDataManager.SystemText.SearchTextString("sys_item_rare_color", item.rare_rank) + MenuUtil.GetWindowMenuItemName(item);
 				}
 				msg_ += item_msg;
 				index++;
@@ -1865,10 +1865,10 @@ public class MenuBattleResult : MonoBehaviour
 			{
 				if(index != 0) { msg_ += "\n"; }
 				//----------------------------------------------
-				string item_msg = string.Format(item_num_format, GameDataManager.SystemText.SearchTextString("sys_item_rare_color", (int)item.rare_rank), MenuUtil.GetWindowMenuItemName(item), info.item_num);
+				string item_msg = string.Format(item_num_format, GameDataManager.SystemText.SearchTextString("sys_item_rare_color", item.rare_rank), MenuUtil.GetWindowMenuItemName(item), info.item_num);
 				if(info.item_num == 1)
 				{
-					item_msg = GameDataManager.SystemText.SearchTextString("sys_item_rare_color", (int)item.rare_rank) + MenuUtil.GetWindowMenuItemName(item);
+					item_msg = GameDataManager.SystemText.SearchTextString("sys_item_rare_color", item.rare_rank) + MenuUtil.GetWindowMenuItemName(item);
 				}
 				msg_ += item_msg;
 				index++;

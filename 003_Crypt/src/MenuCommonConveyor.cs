@@ -846,9 +846,9 @@ public class MenuCommonConveyor : IgnoreTimeScale
 	
 	public void LimitVirtualArea()
 	{
-		float moveLimitLeft = (int)m_PositioningType == (int)PositioningType.Centering ?
+		float moveLimitLeft = m_PositioningType == (int)PositioningType.Centering ?
 			m_PanelSize.x/2.0f - m_ObjectSize.x/2.0f : 0f;
-		float moveLimitRight = (int)m_PositioningType == (int)PositioningType.Centering ?
+		float moveLimitRight = m_PositioningType == (int)PositioningType.Centering ?
 			m_PanelSize.x/2.0f + m_ObjectSize.x/2.0f : m_PanelSize.x;
 		if(m_ScrollType == ScrollType.Horizon)
 		{
@@ -863,9 +863,9 @@ public class MenuCommonConveyor : IgnoreTimeScale
 			m_PanelPosOnVirtualArea.x = moveLimitLeft;
 		}
 		
-		float moveLimitTop = (int)m_PositioningType == (int)PositioningType.Centering ?
+		float moveLimitTop = m_PositioningType == (int)PositioningType.Centering ?
 			m_PanelSize.y/2.0f - m_ObjectSize.y/2.0f : 0f;
-		float moveLimitBottom = (int)m_PositioningType == (int)PositioningType.Centering ?
+		float moveLimitBottom = m_PositioningType == (int)PositioningType.Centering ?
 			m_PanelSize.y/2.0f + m_ObjectSize.y/2.0f : m_PanelSize.y;
 		if(ScrollType.Vertical == m_ScrollType)
 		{
@@ -884,7 +884,7 @@ public class MenuCommonConveyor : IgnoreTimeScale
 	
 	private float GetPanelLimitLeft()
 	{
-		float moveLimitLeft = (int)m_PositioningType == (int)PositioningType.Centering ?
+		float moveLimitLeft = m_PositioningType == (int)PositioningType.Centering ?
 			m_PanelSize.x/2.0f - m_ObjectSize.x/2.0f : 0f;
 		
 		return moveLimitLeft;
@@ -892,7 +892,7 @@ public class MenuCommonConveyor : IgnoreTimeScale
 	
 	private float GetPanelLimitRight()
 	{
-		float moveLimitRight = (int)m_PositioningType == (int)PositioningType.Centering ?
+		float moveLimitRight = m_PositioningType == (int)PositioningType.Centering ?
 			m_PanelSize.x/2.0f + m_ObjectSize.x/2.0f : m_PanelSize.x;
 		if(m_ScrollType == ScrollType.Horizon)
 		{
@@ -903,7 +903,7 @@ public class MenuCommonConveyor : IgnoreTimeScale
 	
 	private float GetPanelLimitTop()
 	{
-		float moveLimitTop = (int)m_PositioningType == (int)PositioningType.Centering ?
+		float moveLimitTop = m_PositioningType == (int)PositioningType.Centering ?
 			m_PanelSize.y/2.0f - m_ObjectSize.y/2.0f : 0f;
 		
 		return moveLimitTop;
@@ -911,7 +911,7 @@ public class MenuCommonConveyor : IgnoreTimeScale
 	
 	private float GetPanelLimitBottom()
 	{
-		float moveLimitBottom = (int)m_PositioningType == (int)PositioningType.Centering ?
+		float moveLimitBottom = m_PositioningType == (int)PositioningType.Centering ?
 			m_PanelSize.y/2.0f + m_ObjectSize.y/2.0f : m_PanelSize.y;
 		if(ScrollType.Vertical == m_ScrollType)
 		{

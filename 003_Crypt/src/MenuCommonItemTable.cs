@@ -522,7 +522,7 @@ public class MenuCommonItemTable : MonoBehaviour
 		}, () => {
 			GameObject load_obj;
 			// Created with zero scale, then resized to the label's size below.
-			load_obj = EffectManager.CreateGameObject ( _res_name, Vector3.zero, default(Quaternion), Vector3.zero ) as GameObject;
+			load_obj = EffectManager.CreateGameObject ( _res_name, Vector3.zero, default(Quaternion), Vector3.zero );
 
 			EffectManager.RemoveResource ( _res_name );
 			load_obj.transform.parent = _label.transform.parent;

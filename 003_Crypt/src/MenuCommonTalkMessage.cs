@@ -90,12 +90,12 @@ public class MenuCommonTalkMessage : MonoBehaviour
 			else{
 				// Speed is in characters per second: at 30 with a 60-character text, rate rises by
 				// 0.5 per second.
-				var diffRate = Time.deltaTime*(m_speed/(float)text_.Length);
+				var diffRate = Time.deltaTime*(m_speed/text_.Length);
 				rate_ = Mathf.Min( 1f, rate_ + diffRate);
 			}
 
 			int start_length = length_;
-			int count_length = (int)(rate_*(float)text_.Length)-start_length;
+			int count_length = (int)(rate_*text_.Length)-start_length;
 			int fixed_length = GetLengthIgnoreColorCode(text_, start_length, count_length);
 
 			// When the new characters end inside a colour tag, the cut is pushed past its closing
@@ -104,7 +104,7 @@ public class MenuCommonTalkMessage : MonoBehaviour
 			{
 				// カラーコードを無視したぶん表示が足りないので、何かしら動かす必要がある
 				{
-					rate_ = Mathf.Min( 1f, (float)(start_length + fixed_length) / (float)text_.Length );
+					rate_ = Mathf.Min( 1f, (start_length + fixed_length) / (float)text_.Length );
 				}
 			}
 			length_ = start_length + fixed_length;

@@ -119,9 +119,9 @@ public class MenuHealWindow : MonoBehaviour
     /// </summary>
     public void Setup( GDDCharaStatus _chara_status )
     {
-        Setup( ( int ) _chara_status.NowHp, ( int ) _chara_status.NowMp,
-               ( int ) _chara_status.MaxHp, ( int ) _chara_status.MaxMp,
-               ( int ) _chara_status.MaxHp, ( int ) _chara_status.MaxMp );
+        Setup( _chara_status.NowHp, _chara_status.NowMp,
+               _chara_status.MaxHp, _chara_status.MaxMp,
+               _chara_status.MaxHp, _chara_status.MaxMp );
     }
 
     /// <summary>
@@ -207,7 +207,7 @@ public class MenuHealWindow : MonoBehaviour
         m_LabelHpNow.text = _now_val.ToString();
         m_LabelHpMax.text = m_hp_max_val.ToString();
 
-        float len = ( float )_now_val / ( float )m_hp_max_val * m_max_hp_bar_len;
+        float len = _now_val / ( float )m_hp_max_val * m_max_hp_bar_len;
         // A zero or negative length hides the bar instead of giving it a zero or negative scale.
         if( len <= float.Epsilon )
         {
@@ -226,7 +226,7 @@ public class MenuHealWindow : MonoBehaviour
         m_LabelMpNow.text = _now_val.ToString();
         m_LabelMpMax.text = m_mp_max_val.ToString();
 
-        float len = ( float )_now_val / ( float )m_mp_max_val * m_max_mp_bar_len;
+        float len = _now_val / ( float )m_mp_max_val * m_max_mp_bar_len;
         if( len <= float.Epsilon )
         {
             m_SpriteMpBar.gameObject.SetActive( false );

@@ -39,7 +39,7 @@ public class MenuLayoutParts
 		rSprite.MarkAsChanged();
 		
 		rBoxCol.isTrigger = true;
-		rBoxCol.size = (Vector2)(new Vector2( rSpriteOff.outer.width, rSpriteOff.outer.height ));
+		rBoxCol.size = new Vector2( rSpriteOff.outer.width, rSpriteOff.outer.height );
 
 		rImageBtn.target = rSprite;
 		rImageBtn.normalSprite = _sprite_off;
@@ -85,7 +85,7 @@ public class MenuLayoutParts
 		rSprite.MarkAsChanged();
 		
 		rBoxCol.isTrigger = true;
-		rBoxCol.size = (Vector2)(new Vector2( rSpriteOff.outer.width, rSpriteOff.outer.height ));
+		rBoxCol.size = new Vector2( rSpriteOff.outer.width, rSpriteOff.outer.height );
 
 		rImageBtn.target = rSprite;
 		rImageBtn.normalSprite = _sprite_off;
@@ -124,7 +124,7 @@ public class MenuLayoutParts
 		MenuCommonButton rCommonBtn = _game_object.AddComponent<MenuCommonButton>();// 共通ボタンコンポーネント
 
 		rBoxCol.isTrigger = true;
-		rBoxCol.size = (Vector2)_size;
+		rBoxCol.size = _size;
 
 		rBtnSound.audioClip = _audio_clip;
 		rBtnSound.trigger = UIButtonSound.Trigger.OnClick;
