@@ -337,6 +337,6 @@ public class MenuMainStatus : MonoBehaviour {
 	//
 	public static void SetDepth( int _depth )
 	{
-		if( s_MenuCamera != null ) s_MenuCamera.depth = (float)_depth;
+		if( s_MenuCamera != null ) s_MenuCamera.depth = _depth;
 	}
 }

@@ -253,7 +253,7 @@ public class MenuMake : MainMenuBase
             pzl.Setup(m_use_item_info, material_num, m_target_item_id, _quality_bonus, _add_bp);
         }
         
-        ((Component)base.gameObject.transform.root).gameObject.SetActive(false);
+        base.gameObject.transform.root.gameObject.SetActive(false);
 
         // The menu root is hidden while the puzzle runs. OnResumeFromPuzzle must be called to
         // re-enable it and the main status menu.
@@ -351,7 +351,7 @@ public class MenuMake : MainMenuBase
         MenuMake_Compo compo = Object.FindObjectOfType(typeof(MenuMake_Compo)) as MenuMake_Compo;
         if(compo){ compo.gameObject.SetActive(false); }
         
-        MenuResourceManager.LoadResource(PREFAB_NAME_ITEM, (int)0);
+        MenuResourceManager.LoadResource(PREFAB_NAME_ITEM, 0);
         while(!MenuResourceManager.IsLoadedResource(PREFAB_NAME_ITEM)){ yield return null; }
         
         GameObject obj = MenuResourceManager.CreateGameObject(PREFAB_NAME_ITEM);
@@ -519,7 +519,7 @@ public class MenuMake : MainMenuBase
     {
         GDDCharaStatus chara_param = PlayDataManager.PlayerData.PlayerStatus;
             
-        float max_cp = (float)chara_param.MaxCp;
+        float max_cp = chara_param.MaxCp;
         float decrease_cp = 0.0f;
             
         if(_menu_type == MakeSubMenu.Make) {
@@ -549,7 +549,7 @@ public class MenuMake : MainMenuBase
 
 	public static System.Collections.IEnumerator RunMessageWindow(GameObject _cover, Coroutiner _coroutiner, string _text_id)
 	{
-        MenuResourceManager.LoadResource(MENU_NAME_MESSAGE_WINDOW, (int)0);
+        MenuResourceManager.LoadResource(MENU_NAME_MESSAGE_WINDOW, 0);
         while(!MenuResourceManager.IsLoadedResource(MENU_NAME_MESSAGE_WINDOW)){ yield return null; }
         
 		GameObject msg_win_obj = MenuResourceManager.CreateGameObject(MENU_NAME_MESSAGE_WINDOW);

@@ -661,7 +661,7 @@ public class MenuMake_SubMake : MenuMake_SubBase
 			bool is_hit = false;
 			for (int j = 0; j < s_num2; j++) {
 				if (GDSItemConfig.GetCategory(recipe_info.material_info[j].item_id) == GDSItemConfig.CATEGORY.MATERIAL) {
-					uint source_type = (uint)recipe_info.material_info[j].item_id;
+					uint source_type = recipe_info.material_info[j].item_id;
 					uint material_type = source_type % 10;
 					uint material_id   = source_type - material_type;
 					// Same grade rule as CheckItemNum: a material hits when the searched id is

@@ -543,7 +543,7 @@ public class MenuMyChara : MainMenuBase
 			delete_list.Add(m_chara_list[ii]);
 		}
 
-		int pt_num = (int)pdata.PartyNum;
+		int pt_num = pdata.PartyNum;
 		// At most three party members fit the fixed chara list.
 		if (pt_num > 3)
 		{

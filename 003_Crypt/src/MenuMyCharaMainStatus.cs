@@ -295,7 +295,7 @@ public class MenuMyCharaMainStatus : MonoBehaviour
 		}
 		
 		//名声設定
-		m_FameStatus.SetStatus( (uint)_chara_status.FameLv, _chara_status.GetFameNowExp(),  _chara_status.GetFameNextExp() );
+		m_FameStatus.SetStatus( _chara_status.FameLv, _chara_status.GetFameNowExp(),  _chara_status.GetFameNextExp() );
 		
 		//性別設定
 		m_SpriteIconSex.spriteName = ApiMenuUtil.GetGenderSpriteName( _chara_status.CharaMake.GetGender() );

@@ -468,7 +468,7 @@ public class MenuMyCharaRune : MonoBehaviour
 					// 7 when a rune costs 5.
 					need_chip_num = Mathf.Max(next_chip_num - now_chip_num,0);
 				    StartCoroutine(Common.Enumerator.TimeAnimation((p, r) => {
-				        float num = Mathf.Lerp((float)now_chip_num, (float)next_chip_num, r);
+				        float num = Mathf.Lerp(now_chip_num, next_chip_num, r);
 				        m_LabelSkillChipNum.text = Mathf.RoundToInt(num).ToString();
 				    }, null, 0.25f));
 

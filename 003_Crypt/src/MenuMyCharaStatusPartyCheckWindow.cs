@@ -218,12 +218,12 @@ public class MenuMyCharaStatusPartyCheckWindow : MonoBehaviour
 
 		// 解雇できるならば解雇ウィンドウを表示.
 		if( Result == true && AddEnable == MenuCharaApproach.AddEnableType.Enable && PlayDataManager.PlayerData.PartyNum >= 3 ){
-			yield return this.m_coroutine.StartChild( PlayPartyOut( (bool _out)=>{ Result = _out; } ), (Action)null );
+			yield return this.m_coroutine.StartChild( PlayPartyOut( (bool _out)=>{ Result = _out; } ), null );
 		}
 		// 使うと答えたら.
 		if( true == Result ){
 			// 捜査限にするためのウィンドウを生成.
-			yield return this.m_coroutine.StartChild( this.CreateTouchWaitWindow(), (Action)null );
+			yield return this.m_coroutine.StartChild( this.CreateTouchWaitWindow(), null );
 			// SE.
 			if( this.SEYes != 0 ){
 				SoundManager.Play( SND_TYP.SE, this.SEYes );
@@ -249,7 +249,7 @@ public class MenuMyCharaStatusPartyCheckWindow : MonoBehaviour
 			// キャラ追加.
 			if( AddEnable == MenuCharaApproach.AddEnableType.Enable ){
 				bool is_ok = false;
-				yield return this.m_coroutine.StartChild( MenuGameDataUtil.AddPartyMember( CharaStatus, HireMoney, (bool b)=>{ is_ok = b; } ), (Action)null );
+				yield return this.m_coroutine.StartChild( MenuGameDataUtil.AddPartyMember( CharaStatus, HireMoney, (bool b)=>{ is_ok = b; } ), null );
 				// OnPreFinish gets whether the add worked, while OnFinish below gets only the yes
 				// or no answer.
 				if( this.OnPreFinish != null )	this.OnPreFinish( is_ok );
@@ -277,9 +277,9 @@ public class MenuMyCharaStatusPartyCheckWindow : MonoBehaviour
 	/// <param name="_OnEnd">End.</param>
 	private IEnumerator PlayPartyOut( Action<bool> _OnEnd )
 	{
-		yield return this.m_coroutine.StartChild( CreatePartyOut(), (Action)null );
+		yield return this.m_coroutine.StartChild( CreatePartyOut(), null );
 		// The dismiss screen's own resources must be loaded before Show is called on it.
-		yield return this.m_coroutine.StartChild( this.m_PartyOut.LoadResource(), (Action)null );
+		yield return this.m_coroutine.StartChild( this.m_PartyOut.LoadResource(), null );
 
 		bool	is_out = false;
 		bool	is_loop = true;
@@ -300,7 +300,7 @@ public class MenuMyCharaStatusPartyCheckWindow : MonoBehaviour
 		};
 		m_PartyOut.gameObject.SetActive( true );
 		// Waits only for Show to start; the cancel or dismiss callbacks end the loop below.
-		yield return this.m_coroutine.StartChildImmediate( m_PartyOut.Show( param ), (Action)null );
+		yield return this.m_coroutine.StartChildImmediate( m_PartyOut.Show( param ), null );
 
 		while( is_loop ) yield return null;
 
@@ -310,8 +310,8 @@ public class MenuMyCharaStatusPartyCheckWindow : MonoBehaviour
 			if( col )	col.enabled = false;
 		}
 
-		yield return this.m_coroutine.StartChild( m_PartyOut.Hide(), (Action)null );
-		yield return this.m_coroutine.StartChild( m_PartyOut.UnloadResource(), (Action)null );
+		yield return this.m_coroutine.StartChild( m_PartyOut.Hide(), null );
+		yield return this.m_coroutine.StartChild( m_PartyOut.UnloadResource(), null );
 
 		GameObject.Destroy( m_PartyOut.gameObject );
 

@@ -21,7 +21,7 @@ public class MenuMyCharaUtility
 		// ゲージの割合を求める
 		float rate = 1.0f;
 		if (_next_val > 0) {
-			rate = (float)_now_val / (float)_next_val;
+			rate = _now_val / (float)_next_val;
 		}
 
 		// 割合分のスケールセット
@@ -410,7 +410,7 @@ public class MenuMyCharaUtility
 			// An unknown item id is treated the same as an empty slot.
 			if (equip_info != null) {
 				// 装備アイテム名
-				m_LabelName.text = MenuUtil.GetMenuItemName(equip_info, (int)_equip_status.item_lv, false, 1);
+				m_LabelName.text = MenuUtil.GetMenuItemName(equip_info, _equip_status.item_lv, false, 1);
 				MenuUtil.SetupMenuItemLabel(m_LabelName, equip_info, _equip_status.item_lv, false, 1);
 				
 				// 装備アイコン

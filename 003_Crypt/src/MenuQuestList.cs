@@ -533,7 +533,7 @@ public class MenuQuestList : MainMenuBase
 			m_quest_id_array = new uint[ count ];
 			for( int i = 0; i < count; ++i )
 			{
-				m_quest_id_array[ i ] = (uint)m_item_data_list[ i ].Quest.id;
+				m_quest_id_array[ i ] = m_item_data_list[ i ].Quest.id;
 			}
 		}
 

@@ -724,7 +724,7 @@ public class MenuQuickMenu : MainMenuBase {
 		if(_responseCallBack != null) {
 			// A reward counts as granted only when item_cd is nonzero. An item_cd of 0 reports no
 			// reward, which keeps the menu in the mode picked from the completion count.
-			_responseCallBack(response_result.item_cd != 0, response_result.item_cd, (int)response_result.item_num);
+			_responseCallBack(response_result.item_cd != 0, response_result.item_cd, response_result.item_num);
 		}
 
 		NetTask.Unregist(task_id);

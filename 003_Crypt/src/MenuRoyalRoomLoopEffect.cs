@@ -37,15 +37,15 @@ public class MenuRoyalRoomLoopEffect : MenuRoyalRoomLoop
       EffectManager.LoadResourceRequest("eo002500", EffectManager.GROUP_ID.NONE);
       EffectManager.LoadResourceRequest("eo002520", EffectManager.GROUP_ID.NONE);
       while (!EffectManager.IsLoadedResource("eo002500"))
-        yield return (object) null;
+        yield return null;
       while (!EffectManager.IsLoadedResource("eo002520"))
-        yield return (object) null;
+        yield return null;
     }
     if (MenuRoyalRoomLoop.main.EffectMode == MenuRoyalRoomLoopEffect.Mode.Divide)
     {
       MenuFade.PlayFadeIn();
       while (MenuFade.IsPlaying())
-        yield return (object) null;
+        yield return null;
       this.LoopCoroutine(this.EffectDivide());
     }
     else if (MenuRoyalRoomLoop.main.EffectMode == MenuRoyalRoomLoopEffect.Mode.Revival)
@@ -81,9 +81,9 @@ public class MenuRoyalRoomLoopEffect : MenuRoyalRoomLoop
     GDSPrincessConfig.ActSet actSet = GameDataManager.PrincessConfig.SearchActSet(MenuRoyalRoomLoop.main.PrincessData.id, GDSPrincessConfig.ACT_TYPE.REMOVE);
     bool is_act = true;
     // The completion callback, not a talk end callback, clears is_act.
-    this.LoopCoroutine(MenuRoyalRoomLoop.ActionTalk(actSet.LotActData(), (System.Action) null), (System.Action) (() => is_act = false));
+    this.LoopCoroutine(MenuRoyalRoomLoop.ActionTalk(actSet.LotActData(), null), () => is_act = false);
     while (is_act)
-      yield return (object) null;
+      yield return null;
     this.End();
     MenuRoyalRoomLoop.main.EndMenu();
   }
@@ -95,40 +95,40 @@ public class MenuRoyalRoomLoopEffect : MenuRoyalRoomLoop
   private System.Collections.IEnumerator EffectRevival()
   {
     MenuMainStatus.DisableMenu();
-    ((UILabel) MenuRoyalRoomLoop.main.LabelFullName).text = MenuRoyalRoomLoop.main.PrincessData.GetFullName();
-    ((UILabel) MenuRoyalRoomLoop.main.LabelCVName).text = GameDataManager.PrincessText.SearchTextString("cvname").Replace("<PRI_CV_NAME>", MenuRoyalRoomLoop.main.PrincessData.GetCVName());
+    MenuRoyalRoomLoop.main.LabelFullName.text = MenuRoyalRoomLoop.main.PrincessData.GetFullName();
+    MenuRoyalRoomLoop.main.LabelCVName.text = GameDataManager.PrincessText.SearchTextString("cvname").Replace("<PRI_CV_NAME>", MenuRoyalRoomLoop.main.PrincessData.GetCVName());
     MenuRoyalRoomLoop.main.PanelCV.alpha = 0.0f;
     MenuRoyalRoomLoop.main.PanelCV.gameObject.SetActive(true);
     GameChara gameChara = this.m_chara.GetComponent<GameChara>();
-    float charaHeight = (UnityEngine.Object) gameChara != (UnityEngine.Object) null ? gameChara.m_charaHeight : 0.0f;
+    float charaHeight = gameChara != null ? gameChara.m_charaHeight : 0.0f;
     UnityEngine.Camera mainCamera = UnityEngine.Camera.main;
     UnityEngine.Camera dummyCamera = UnityEngine.Object.Instantiate((UnityEngine.Object) mainCamera) as UnityEngine.Camera;
-    if ((UnityEngine.Object) dummyCamera != (UnityEngine.Object) null)
+    if (dummyCamera != null)
     {
       dummyCamera.transform.parent = mainCamera.transform.parent;
       Common.Utility.CopyTransform(mainCamera.transform, dummyCamera.transform);
       dummyCamera.cullingMask = 1 << UnityEngine.LayerMask.NameToLayer("GUI");
       dummyCamera.depth = mainCamera.depth + 1f;
     }
-    yield return (object) null;
+    yield return null;
     MenuFade.PlayFadeIn();
     if (!MenuRoyalRoomLoop.main.UserParam.is_skip_revive_eff)
     {
       UnityEngine.GameObject eff_01 = EffectManager.CreateGameObject("eo002500", new UnityEngine.Vector3(), new UnityEngine.Quaternion(), new UnityEngine.Vector3());
-      if ((UnityEngine.Object) eff_01 != (UnityEngine.Object) null)
+      if (eff_01 != null)
       {
         eff_01.transform.parent = this.m_chara.transform.parent;
         eff_01.transform.localPosition = new UnityEngine.Vector3(0.0f, 1.32f, -5.68f);
         Common.Utility.ChangeLayerInChildrenAll(eff_01, UnityEngine.LayerMask.NameToLayer("GUI"));
         UnityEngine.Animation anm_01 = eff_01.animation;
-        if ((UnityEngine.Object) anm_01 != (UnityEngine.Object) null)
+        if (anm_01 != null)
         {
           anm_01.Play("in");
           while (anm_01.IsPlaying("in"))
-            yield return (object) null;
+            yield return null;
           anm_01.wrapMode = UnityEngine.WrapMode.Once;
           UnityEngine.GameObject eff_02 = EffectManager.CreateGameObject("eo002520", new UnityEngine.Vector3(), new UnityEngine.Quaternion(), new UnityEngine.Vector3());
-          if ((UnityEngine.Object) eff_02 != (UnityEngine.Object) null)
+          if (eff_02 != null)
           {
             eff_02.transform.parent = this.m_chara.transform.parent;
             // Placed at half the character height. With no GameChara, charaHeight is 0 and the
@@ -139,11 +139,11 @@ public class MenuRoyalRoomLoopEffect : MenuRoyalRoomLoop
           // Waits for "loop" to finish, then schedules the caption fade in after CVShowDelayTime
           // while "out" plays.
           while (anm_01.IsPlaying("loop"))
-            yield return (object) null;
-          this.LoopCoroutine(Common.Enumerator.DelayCall((System.Action) (() => TweenAlpha.Begin(MenuRoyalRoomLoop.main.PanelCV.gameObject, 0.25f, 1f)), MenuRoyalRoomLoop.main.CVShowDelayTime));
+            yield return null;
+          this.LoopCoroutine(Common.Enumerator.DelayCall(() => TweenAlpha.Begin(MenuRoyalRoomLoop.main.PanelCV.gameObject, 0.25f, 1f), MenuRoyalRoomLoop.main.CVShowDelayTime));
           anm_01.Play("out");
           while (anm_01.isPlaying)
-            yield return (object) null;
+            yield return null;
         }
       }
     }
@@ -151,9 +151,9 @@ public class MenuRoyalRoomLoopEffect : MenuRoyalRoomLoop
       TweenAlpha.Begin(MenuRoyalRoomLoop.main.PanelCV.gameObject, 0.25f, 1f);
     GDSPrincessConfig.ActSet actData = GameDataManager.PrincessConfig.SearchActSet(MenuRoyalRoomLoop.main.PrincessData.id, GDSPrincessConfig.ACT_TYPE.ADD);
     bool is_act = true;
-    this.LoopCoroutine(MenuRoyalRoomLoop.ActionTalk(actData.LotActData(), (System.Action) null), (System.Action) (() => is_act = false));
+    this.LoopCoroutine(MenuRoyalRoomLoop.ActionTalk(actData.LotActData(), null), () => is_act = false);
     while (is_act)
-      yield return (object) null;
+      yield return null;
     TweenAlpha.Begin(MenuRoyalRoomLoop.main.PanelCV.gameObject, 0.25f, 0.0f);
     // This id picks a separate first revive tutorial text. Every other id uses the common one.
     if (MenuRoyalRoomLoop.main.UserParam != null && MenuRoyalRoomLoop.main.UserParam.princess_id == 3001U)
@@ -161,12 +161,12 @@ public class MenuRoyalRoomLoopEffect : MenuRoyalRoomLoop
     else
       MenuTutorial.ShowTutorialText(MenuTutorial.MESSAGE_TYPE.FIRST_REVIVE_PRI);
     while (MenuTutorial.IsShowingTutorialText())
-      yield return (object) null;
+      yield return null;
     MenuFade.PlayFadeOut();
     while (MenuFade.IsPlaying())
-      yield return (object) null;
-    if ((UnityEngine.Object) dummyCamera != (UnityEngine.Object) null)
-      UnityEngine.Object.Destroy((UnityEngine.Object) dummyCamera.gameObject);
+      yield return null;
+    if (dummyCamera != null)
+      UnityEngine.Object.Destroy(dummyCamera.gameObject);
     // EndMenu runs before End here, while in EffectDivide End runs first.
     MenuMainStatus.EnableMenu();
     MenuRoyalRoomLoop.main.EndMenu();

@@ -372,7 +372,7 @@ public class MenuRoyalRoomLoopTalkSelect : MenuRoyalRoomLoop
 				GDDCharaStatus chara_status		= PlayDataManager.PlayerData.PartyStatus[i0];
 				// Heal amount is eff_param percent of max HP, rounded. With eff_param 30 and MaxHp
 				// 250 that is 75. The result is cast to ushort, so values above 65535 wrap.
-				chara_status.AddNowHp((ushort)Mathf.RoundToInt((float)cmd_data.eff_param / 100.0f * (float)chara_status.MaxHp));
+				chara_status.AddNowHp((ushort)Mathf.RoundToInt(cmd_data.eff_param / 100.0f * chara_status.MaxHp));
 			}
 			break;	
 		case GDSPrincessConfig.EFF_TYPE.HEAL_MP:		// MPを回復する.
@@ -383,7 +383,7 @@ public class MenuRoyalRoomLoopTalkSelect : MenuRoyalRoomLoop
 			for (int i0=0; i0 < PlayDataManager.PlayerData.PartyNum; ++i0)
 			{
 				GDDCharaStatus chara_status		= PlayDataManager.PlayerData.PartyStatus[i0];
-				chara_status.AddNowMp((ushort)Mathf.RoundToInt((float)cmd_data.eff_param / 100.0f * (float)chara_status.MaxMp));
+				chara_status.AddNowMp((ushort)Mathf.RoundToInt(cmd_data.eff_param / 100.0f * chara_status.MaxMp));
 			}
 			break;	
 		case GDSPrincessConfig.EFF_TYPE.HEAL_HPMP:		// HPとMPを回復する.
@@ -394,25 +394,25 @@ public class MenuRoyalRoomLoopTalkSelect : MenuRoyalRoomLoop
 			for (int i0=0; i0 < PlayDataManager.PlayerData.PartyNum; ++i0)
 			{
 				GDDCharaStatus chara_status		= PlayDataManager.PlayerData.PartyStatus[i0];
-				chara_status.AddNowHp((ushort)Mathf.RoundToInt((float)cmd_data.eff_param / 100.0f * (float)chara_status.MaxHp));
-				chara_status.AddNowMp((ushort)Mathf.RoundToInt((float)cmd_data.eff_param / 100.0f * (float)chara_status.MaxMp));
+				chara_status.AddNowHp((ushort)Mathf.RoundToInt(cmd_data.eff_param / 100.0f * chara_status.MaxHp));
+				chara_status.AddNowMp((ushort)Mathf.RoundToInt(cmd_data.eff_param / 100.0f * chara_status.MaxMp));
 			}
 			break;	
 		case GDSPrincessConfig.EFF_TYPE.ADD_ITEM:	// アイテムをくれる.
 			this.m_behavior				= SelectBehavior.ItemGet;
 			// For items the whole server response is passed on, since the granted item lives in
 			// it.
-			this.m_behavior_param		= (object)res;
+			this.m_behavior_param		= res;
 			this.m_behavior_action		= action.LotActData();
 			this.m_behavior_command		= cmd_data;
 			if (res != null)
 			{
 				// アイテム情報を探す.
-				GDSItemConfig.BaseInfo basei_item		= GameDataManager.ItemConfig.SearchAll((uint)res.cmd.arg_item.id);
+				GDSItemConfig.BaseInfo basei_item		= GameDataManager.ItemConfig.SearchAll(res.cmd.arg_item.id);
 				if (basei_item != null)
 				{
 					// 実際にくれようとしているアイテムが、最大数を超えていないか.
-					if ((ulong)PlayDataManager.InventoryStatus.GetItemNum(basei_item.item_id) + (ulong)res.cmd.arg_item.num < (ulong)basei_item.stack_max)
+					if (PlayDataManager.InventoryStatus.GetItemNum(basei_item.item_id) + (ulong)res.cmd.arg_item.num < basei_item.stack_max)
 					{
 						INVENTORY_HANDLE[] handles = PlayDataManager.InventoryStatus.AddItem(basei_item.item_id, (uint)res.cmd.arg_item.num, ADD_ITEM_ATTR_BIT.NONE);
 						if (handles != null)

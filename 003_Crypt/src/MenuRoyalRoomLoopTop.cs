@@ -759,7 +759,7 @@ public class MenuRoyalRoomLoopTop : MenuRoyalRoomLoop
 
         GDDCharaStatus status = PlayDataManager.PlayerData.PartyStatus[party_idx];
 
-        heal_win.Setup(hp_mp_list[party_idx, 0], hp_mp_list[party_idx, 1], (int)status.NowHp, (int)status.NowMp, (int)status.MaxHp, (int)status.MaxMp);
+        heal_win.Setup(hp_mp_list[party_idx, 0], hp_mp_list[party_idx, 1], status.NowHp, status.NowMp, status.MaxHp, status.MaxMp);
         // Fades the telop panel in alongside the heal window and back out at the end.
         TweenAlpha.Begin(main.PanelTelop.gameObject, 0.25f, 1.0f);
 

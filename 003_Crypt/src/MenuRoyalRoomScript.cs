@@ -354,7 +354,7 @@ public class MenuRoyalRoomScript : MainMenuBase
 		// Both values are unsigned and converted to float before dividing, so 30 / 120 gives 0.25
 		// rather than 0 from integer division. When _fp_max is 0 the rate is NaN, or infinity when
 		// _fp_now is above 0, and the bar handles it as described below.
-		SetFriendPointBar((float)_fp_now / (float)_fp_max);
+		SetFriendPointBar(_fp_now / (float)_fp_max);
 	}
 
 	public void SetFriendPointBar(float _rate)

@@ -174,18 +174,18 @@ public class MenuStatusCardWindow : MonoBehaviour {
 		// Once m_is_skip is set, this loop and every later one end on their first check, so all
 		// remaining labels fill in the same frame.
 		while(m_TextGroup.transform.FindChild("LabelCoinConsume").GetComponent<MenuCommonTalkMessage>().CurRate < 1f && !m_is_skip) {
-			((UILabel)m_TextGroup.transform.FindChild("LabelCoinConsume").GetComponent<UILabelGradation>()).text = m_TextGroup.transform.FindChild("LabelCoinConsume").GetComponent<MenuCommonTalkMessage>().CurText;
+			m_TextGroup.transform.FindChild("LabelCoinConsume").GetComponent<UILabelGradation>().text = m_TextGroup.transform.FindChild("LabelCoinConsume").GetComponent<MenuCommonTalkMessage>().CurText;
 			yield return null;
 		}
-		((UILabel)m_TextGroup.transform.FindChild("LabelCoinConsume").GetComponent<UILabelGradation>()).text = complete_str;
+		m_TextGroup.transform.FindChild("LabelCoinConsume").GetComponent<UILabelGradation>().text = complete_str;
 
 		complete_str = string.Format(GameDataManager.SystemText.SearchTextString("status_card_upgrade_06"), next_status_name );
 		m_TextGroup.transform.FindChild("LabelLicense").GetComponent<MenuCommonTalkMessage>().Play(complete_str, 0f);
 		while(m_TextGroup.transform.FindChild("LabelLicense").GetComponent<MenuCommonTalkMessage>().CurRate < 1f && !m_is_skip) {
-			((UILabel)m_TextGroup.transform.FindChild("LabelLicense").GetComponent<UILabelGradation>()).text = m_TextGroup.transform.FindChild("LabelLicense").GetComponent<MenuCommonTalkMessage>().CurText;
+			m_TextGroup.transform.FindChild("LabelLicense").GetComponent<UILabelGradation>().text = m_TextGroup.transform.FindChild("LabelLicense").GetComponent<MenuCommonTalkMessage>().CurText;
 			yield return null;
 		}
-		((UILabel)m_TextGroup.transform.FindChild("LabelLicense").GetComponent<UILabelGradation>()).text = complete_str;
+		m_TextGroup.transform.FindChild("LabelLicense").GetComponent<UILabelGradation>().text = complete_str;
 
 		string coin_format = "status_card_upgrade_02";
 		string piece_format = "status_card_upgrade_10";
@@ -207,76 +207,76 @@ public class MenuStatusCardWindow : MonoBehaviour {
 		complete_str = string.Format(GameDataManager.SystemText.SearchTextString(coin_format), up_coin, next_coin );
 		m_TextGroup.transform.FindChild("LabelCoinLimit").GetComponent<MenuCommonTalkMessage>().Play(complete_str, 0f);
 		while(m_TextGroup.transform.FindChild("LabelCoinLimit").GetComponent<MenuCommonTalkMessage>().CurRate < 1f && !m_is_skip) {
-			((UILabel)m_TextGroup.transform.FindChild("LabelCoinLimit").GetComponent<UILabelGradation>()).text = m_TextGroup.transform.FindChild("LabelCoinLimit").GetComponent<MenuCommonTalkMessage>().CurText;
+			m_TextGroup.transform.FindChild("LabelCoinLimit").GetComponent<UILabelGradation>().text = m_TextGroup.transform.FindChild("LabelCoinLimit").GetComponent<MenuCommonTalkMessage>().CurText;
 			yield return null;
 		}
-		((UILabel)m_TextGroup.transform.FindChild("LabelCoinLimit").GetComponent<UILabelGradation>()).text = complete_str;
+		m_TextGroup.transform.FindChild("LabelCoinLimit").GetComponent<UILabelGradation>().text = complete_str;
 
 		complete_str = string.Format(GameDataManager.SystemText.SearchTextString(piece_format), up_piece, next_piece );
 		m_TextGroup.transform.FindChild("LabelPieceLimit").GetComponent<MenuCommonTalkMessage>().Play(complete_str, 0f);
 		while(m_TextGroup.transform.FindChild("LabelPieceLimit").GetComponent<MenuCommonTalkMessage>().CurRate < 1f && !m_is_skip) {
-			((UILabel)m_TextGroup.transform.FindChild("LabelPieceLimit").GetComponent<UILabelGradation>()).text = m_TextGroup.transform.FindChild("LabelPieceLimit").GetComponent<MenuCommonTalkMessage>().CurText;
+			m_TextGroup.transform.FindChild("LabelPieceLimit").GetComponent<UILabelGradation>().text = m_TextGroup.transform.FindChild("LabelPieceLimit").GetComponent<MenuCommonTalkMessage>().CurText;
 			yield return null;
 		}
-		((UILabel)m_TextGroup.transform.FindChild("LabelPieceLimit").GetComponent<UILabelGradation>()).text = complete_str;
+		m_TextGroup.transform.FindChild("LabelPieceLimit").GetComponent<UILabelGradation>().text = complete_str;
 
 		complete_str = string.Format(GameDataManager.SystemText.SearchTextString("status_card_upgrade_08"), up_consume_have, total_next_cosume_have );
 		m_TextGroup.transform.FindChild("LabelPorchLimit").GetComponent<MenuCommonTalkMessage>().Play(complete_str, 0f);
 		while(m_TextGroup.transform.FindChild("LabelPorchLimit").GetComponent<MenuCommonTalkMessage>().CurRate < 1f && !m_is_skip) {
-			((UILabel)m_TextGroup.transform.FindChild("LabelPorchLimit").GetComponent<UILabelGradation>()).text = m_TextGroup.transform.FindChild("LabelPorchLimit").GetComponent<MenuCommonTalkMessage>().CurText;
+			m_TextGroup.transform.FindChild("LabelPorchLimit").GetComponent<UILabelGradation>().text = m_TextGroup.transform.FindChild("LabelPorchLimit").GetComponent<MenuCommonTalkMessage>().CurText;
 			yield return null;
 		}
-		((UILabel)m_TextGroup.transform.FindChild("LabelPorchLimit").GetComponent<UILabelGradation>()).text = complete_str;
+		m_TextGroup.transform.FindChild("LabelPorchLimit").GetComponent<UILabelGradation>().text = complete_str;
 
 		complete_str = string.Format(GameDataManager.SystemText.SearchTextString("status_card_upgrade_03"), up_equip_have, total_next_equip_have );
 		m_TextGroup.transform.FindChild("LabelEquipLimit").GetComponent<MenuCommonTalkMessage>().Play(complete_str, 0f);
 		while(m_TextGroup.transform.FindChild("LabelEquipLimit").GetComponent<MenuCommonTalkMessage>().CurRate < 1f && !m_is_skip) {
-			((UILabel)m_TextGroup.transform.FindChild("LabelEquipLimit").GetComponent<UILabelGradation>()).text = m_TextGroup.transform.FindChild("LabelEquipLimit").GetComponent<MenuCommonTalkMessage>().CurText;
+			m_TextGroup.transform.FindChild("LabelEquipLimit").GetComponent<UILabelGradation>().text = m_TextGroup.transform.FindChild("LabelEquipLimit").GetComponent<MenuCommonTalkMessage>().CurText;
 			yield return null;
 		}
-		((UILabel)m_TextGroup.transform.FindChild("LabelEquipLimit").GetComponent<UILabelGradation>()).text = complete_str;
+		m_TextGroup.transform.FindChild("LabelEquipLimit").GetComponent<UILabelGradation>().text = complete_str;
 
 		complete_str = string.Format(GameDataManager.SystemText.SearchTextString("status_card_upgrade_00"), up_consume_charge, total_next_cosume_charge );
 		m_TextGroup.transform.FindChild("LabelBankLimit").GetComponent<MenuCommonTalkMessage>().Play(complete_str, 0f);
 		while(m_TextGroup.transform.FindChild("LabelBankLimit").GetComponent<MenuCommonTalkMessage>().CurRate < 1f && !m_is_skip) {
-			((UILabel)m_TextGroup.transform.FindChild("LabelBankLimit").GetComponent<UILabelGradation>()).text = m_TextGroup.transform.FindChild("LabelBankLimit").GetComponent<MenuCommonTalkMessage>().CurText;
+			m_TextGroup.transform.FindChild("LabelBankLimit").GetComponent<UILabelGradation>().text = m_TextGroup.transform.FindChild("LabelBankLimit").GetComponent<MenuCommonTalkMessage>().CurText;
 			yield return null;
 		}
-		((UILabel)m_TextGroup.transform.FindChild("LabelBankLimit").GetComponent<UILabelGradation>()).text = complete_str;
+		m_TextGroup.transform.FindChild("LabelBankLimit").GetComponent<UILabelGradation>().text = complete_str;
 
 		complete_str = string.Format(GameDataManager.SystemText.SearchTextString("status_card_upgrade_09"), up_equip_charge, total_next_equip_charge );
 		m_TextGroup.transform.FindChild("LabelBankEquipLimit").GetComponent<MenuCommonTalkMessage>().Play(complete_str, 0f);
 		while(m_TextGroup.transform.FindChild("LabelBankEquipLimit").GetComponent<MenuCommonTalkMessage>().CurRate < 1f && !m_is_skip) {
-			((UILabel)m_TextGroup.transform.FindChild("LabelBankEquipLimit").GetComponent<UILabelGradation>()).text = m_TextGroup.transform.FindChild("LabelBankEquipLimit").GetComponent<MenuCommonTalkMessage>().CurText;
+			m_TextGroup.transform.FindChild("LabelBankEquipLimit").GetComponent<UILabelGradation>().text = m_TextGroup.transform.FindChild("LabelBankEquipLimit").GetComponent<MenuCommonTalkMessage>().CurText;
 			yield return null;
 		}
-		((UILabel)m_TextGroup.transform.FindChild("LabelBankEquipLimit").GetComponent<UILabelGradation>()).text = complete_str;
+		m_TextGroup.transform.FindChild("LabelBankEquipLimit").GetComponent<UILabelGradation>().text = complete_str;
 
 		complete_str = string.Format(GameDataManager.SystemText.SearchTextString("status_card_upgrade_04"), up_friend, next_friend );
 		m_TextGroup.transform.FindChild("LabelFriendLimit").GetComponent<MenuCommonTalkMessage>().Play(complete_str, 0f);
 		while(m_TextGroup.transform.FindChild("LabelFriendLimit").GetComponent<MenuCommonTalkMessage>().CurRate < 1f && !m_is_skip) {
-			((UILabel)m_TextGroup.transform.FindChild("LabelFriendLimit").GetComponent<UILabelGradation>()).text = m_TextGroup.transform.FindChild("LabelFriendLimit").GetComponent<MenuCommonTalkMessage>().CurText;
+			m_TextGroup.transform.FindChild("LabelFriendLimit").GetComponent<UILabelGradation>().text = m_TextGroup.transform.FindChild("LabelFriendLimit").GetComponent<MenuCommonTalkMessage>().CurText;
 			yield return null;
 		}
-		((UILabel)m_TextGroup.transform.FindChild("LabelFriendLimit").GetComponent<UILabelGradation>()).text = complete_str;
+		m_TextGroup.transform.FindChild("LabelFriendLimit").GetComponent<UILabelGradation>().text = complete_str;
 
 		complete_str = string.Format(GameDataManager.SystemText.SearchTextString("status_card_upgrade_05"), key_name );
 		m_TextGroup.transform.FindChild("LabelKey").GetComponent<MenuCommonTalkMessage>().Play(complete_str, 0f);
 		while(m_TextGroup.transform.FindChild("LabelKey").GetComponent<MenuCommonTalkMessage>().CurRate < 1f && !m_is_skip) {
-			((UILabel)m_TextGroup.transform.FindChild("LabelKey").GetComponent<UILabelGradation>()).text = m_TextGroup.transform.FindChild("LabelKey").GetComponent<MenuCommonTalkMessage>().CurText;
+			m_TextGroup.transform.FindChild("LabelKey").GetComponent<UILabelGradation>().text = m_TextGroup.transform.FindChild("LabelKey").GetComponent<MenuCommonTalkMessage>().CurText;
 			yield return null;
 		}
-		((UILabel)m_TextGroup.transform.FindChild("LabelKey").GetComponent<UILabelGradation>()).text = complete_str;
+		m_TextGroup.transform.FindChild("LabelKey").GetComponent<UILabelGradation>().text = complete_str;
 	
 		// From card 7 on, the next-upgrade line is left empty, and the values read for card+1 are
 		// not shown.
 		complete_str = _next_status_card < 7 ? string.Format(GameDataManager.SystemText.SearchTextString("status_card_upgrade_07"), next_next_status_name, next_used_coin ) : string.Empty;
 		m_TextGroup.transform.FindChild("LabelNext").GetComponent<MenuCommonTalkMessage>().Play(complete_str, 0f);
 		while(m_TextGroup.transform.FindChild("LabelNext").GetComponent<MenuCommonTalkMessage>().CurRate < 1f && !m_is_skip) {
-			((UILabel)m_TextGroup.transform.FindChild("LabelNext").GetComponent<UILabelGradation>()).text = m_TextGroup.transform.FindChild("LabelNext").GetComponent<MenuCommonTalkMessage>().CurText;
+			m_TextGroup.transform.FindChild("LabelNext").GetComponent<UILabelGradation>().text = m_TextGroup.transform.FindChild("LabelNext").GetComponent<MenuCommonTalkMessage>().CurText;
 			yield return null;
 		}
-		((UILabel)m_TextGroup.transform.FindChild("LabelNext").GetComponent<UILabelGradation>()).text = complete_str;
+		m_TextGroup.transform.FindChild("LabelNext").GetComponent<UILabelGradation>().text = complete_str;
 
 
 		// Setting this lets one press close the window even if the text was never skipped.

@@ -2305,7 +2305,7 @@ public class MenuTalk : MenuManagerBase
 				//　メッセージクリエイターの「主人公を入れる」を治す
 				Talker talker = new Talker();
 				
-				GDSCharaConfig.CharaBase chara_base = (GDSCharaConfig.CharaBase)GameDataManager.CharaConfig.SearchCharaBase(talk_text.talker_id);
+				GDSCharaConfig.CharaBase chara_base = GameDataManager.CharaConfig.SearchCharaBase(talk_text.talker_id);
 				UnityEngine.Debug.Assert(chara_base != null, "吹き出し主の立ち絵取得失敗");
 				if (chara_base == null)
 				{

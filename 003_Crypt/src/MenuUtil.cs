@@ -1345,10 +1345,10 @@ public class MenuUtil
                 if (equip_info != null)
                 {
                     GameDataCommon.JOB job_id = PlayDataManager.PlayerData.PlayerStatus.CurJobID;
-                    _max_equip_status[0] += (int)equip_info.CalcEquipRsltParam(job_id, GDSCharaParam.BTL_STATUS.ATK, equip_data.item_lv, equip_data.eskill_list);
-                    _max_equip_status[1] += (int)equip_info.CalcEquipRsltParam(job_id, GDSCharaParam.BTL_STATUS.DEF, equip_data.item_lv, equip_data.eskill_list);
-                    _max_equip_status[2] += (int)equip_info.CalcEquipRsltParam(job_id, GDSCharaParam.BTL_STATUS.MAG, equip_data.item_lv, equip_data.eskill_list);
-                    _max_equip_status[3] += (int)equip_info.CalcEquipRsltParam(job_id, GDSCharaParam.BTL_STATUS.AGI, equip_data.item_lv, equip_data.eskill_list);
+                    _max_equip_status[0] += equip_info.CalcEquipRsltParam(job_id, GDSCharaParam.BTL_STATUS.ATK, equip_data.item_lv, equip_data.eskill_list);
+                    _max_equip_status[1] += equip_info.CalcEquipRsltParam(job_id, GDSCharaParam.BTL_STATUS.DEF, equip_data.item_lv, equip_data.eskill_list);
+                    _max_equip_status[2] += equip_info.CalcEquipRsltParam(job_id, GDSCharaParam.BTL_STATUS.MAG, equip_data.item_lv, equip_data.eskill_list);
+                    _max_equip_status[3] += equip_info.CalcEquipRsltParam(job_id, GDSCharaParam.BTL_STATUS.AGI, equip_data.item_lv, equip_data.eskill_list);
                 }
             }
         }
@@ -2614,7 +2614,7 @@ public class MenuUtil
             return 0;
         }
 
-        GDSItemConfig.CATEGORY ctgy = (GDSItemConfig.CATEGORY)GDSItemConfig.GetCategory(_item_id);
+        GDSItemConfig.CATEGORY ctgy = GDSItemConfig.GetCategory(_item_id);
         GDDInventoryStatus.INV_CATEGORY tmp_ctg = GDDInventoryStatus.GetCategory(ctgy);
         // Free inventory slots in the category this item is stored under; a negative count gives
         // 0.
@@ -2648,7 +2648,7 @@ public class MenuUtil
         {
             return 0;
         }
-        GDSItemConfig.CATEGORY ctgy = (GDSItemConfig.CATEGORY)GDSItemConfig.GetCategory(_item_id);
+        GDSItemConfig.CATEGORY ctgy = GDSItemConfig.GetCategory(_item_id);
         GDDInventoryStatus.INV_CATEGORY tmp_ctg = GDDInventoryStatus.GetBankCategory(ctgy);
         int dif_safe_item_kind = GetPlayerInvCategoryMaxNum(tmp_ctg) - PlayDataManager.InventoryStatus.GetInvCategoryCount(tmp_ctg);     // 枠がどれくらい空いているか
         if (dif_safe_item_kind < 0)
@@ -3078,9 +3078,9 @@ public class MenuUtil
     /// <returns>課金アイテムならtrue</returns>
     public static bool IsChargeItem(uint _item_id)
     {
-        return _item_id == (uint)MenuUtil.FAIRY_COIN_ITEM_ID ||
-                _item_id == (uint)MenuUtil.FAIRY_PIECE_ITEM_ID ||
-                _item_id == (uint)MenuUtil.REMAKE_TICKET_ITEM_ID;
+        return _item_id == MenuUtil.FAIRY_COIN_ITEM_ID ||
+                _item_id == MenuUtil.FAIRY_PIECE_ITEM_ID ||
+                _item_id == MenuUtil.REMAKE_TICKET_ITEM_ID;
     }
 
 
