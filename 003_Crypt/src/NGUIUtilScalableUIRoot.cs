@@ -54,7 +54,7 @@ public class NGUIUtilScalableUIRoot : MonoBehaviour {
 		int height =  (manualHeight - 2);
 		// Screen aspect over design aspect. For 640x1136 on a 1080x2400 screen: 2400*640 /
 		// (1080*1136) ≈ 1.252, so height becomes (int)(1134*1.252) = 1419.
-		float rate = (float)(Screen.height * manualWidth) / (float)(Screen.width * manualHeight);
+		float rate = (Screen.height * manualWidth) / (float)(Screen.width * manualHeight);
 		// Only screens taller than the design aspect grow the height, so 640 units still span the
 		// width. Wider screens keep the height.
 		if(rate > 1.0f)
@@ -150,7 +150,7 @@ public class NGUIUtilScalableUIRoot : MonoBehaviour {
 		float pixelAdjustment = uiRoot_.GetPixelSizeAdjustment (Screen.height);
 		float screenX = _screenX - ((uiAnchor.Length > 0 && uiAnchor[anchorIndex] != null)?(Screen.width * uiAnchor[anchorIndex].relativeOffset.x):0.0f);
 		// Subtracting the full screen height moves the Y origin to the top edge.
-		float screenY = _screenY - (int)Screen.height - ((uiAnchor.Length > 0 && uiAnchor[anchorIndex] != null)?(Screen.height * uiAnchor[anchorIndex].relativeOffset.y):0.0f);
+		float screenY = _screenY - Screen.height - ((uiAnchor.Length > 0 && uiAnchor[anchorIndex] != null)?(Screen.height * uiAnchor[anchorIndex].relativeOffset.y):0.0f);
 		return new Vector2(screenX, screenY) * pixelAdjustment;
 	}
 	

@@ -354,7 +354,7 @@ public class NetCharaImageSystem : MonoBehaviour
 				// ダウンロード！
 				Net.AvatarStoredAction.RequestParam_list_portrait req_param = new Net.AvatarStoredAction.RequestParam_list_portrait();
 				 { // 【最重要】なんかSmartFox使うとListだと動かないことがあるから変えるの
-					string[] _str = {(string)ctx.user_id};
+					string[] _str = {ctx.user_id};
 					req_param.player_ids = _str;
 				}
 				ctx.net_task_id = NetTask.Regist( Net.ActionApi.AvatarStored_list_portrait( req_param ), null, false, false, 0 );

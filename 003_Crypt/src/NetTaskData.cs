@@ -797,7 +797,7 @@ public class NetTaskData
 			= Net.ActionApi.GameDataStored_get_gamedata_by_nameResponse(_result);
 
 		// ターボイベント勝利数  
-		PlayDataManager.PlayerData.TurtleClearNum = (byte)Mathf.Min(param.progress_status.turtle_race.win_count, (int)byte.MaxValue);
+		PlayDataManager.PlayerData.TurtleClearNum = (byte)Mathf.Min(param.progress_status.turtle_race.win_count, byte.MaxValue);
 
 		// ターボイベント投票  
 		PlayDataManager.PlayerData.Turtle.Init();
@@ -3298,7 +3298,7 @@ public class NetTaskData
 		else
 		{
 			PlayDataManager.PlayerData.Ranking.cur_rank = 0;
-			PlayDataManager.PlayerData.Ranking.rank_point = (long)0;
+			PlayDataManager.PlayerData.Ranking.rank_point = 0;
 		}
 
 		PlayDataManager.PlayerData.Ranking.cur_point = param.current_point;

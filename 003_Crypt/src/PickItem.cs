@@ -80,7 +80,7 @@ public class PickItem : MonoBehaviour {
 		for(int nCnt=0;nCnt<(int)_divid;nCnt++) {
 			// t runs from 0 to 1 inclusive in steps of 1/(n-1); with the default 10 points the
 			// steps are 1/9, so a _divid of 1 divides by zero and yields NaN.
-			float t = (float)nCnt*(1.0f/((int)_divid-1));
+			float t = nCnt*(1.0f/((int)_divid-1));
 			float t2 = t * t;
 			float t3 = t * t * t;
 			// Cubic Hermite basis: ft0 and ft2 weight the start and end points, ft1 and ft3 the
@@ -108,7 +108,7 @@ public class PickItem : MonoBehaviour {
 
 		// Per-frame scale step; after m_nLimitFrame additions the icon reaches the default scale,
 		// e.g. from 0 to 1 over 10 frames adds 0.1 each frame.
-		m_MoveScale = (now_size - _s_size) / (float)m_nLimitFrame;
+		m_MoveScale = (now_size - _s_size) / m_nLimitFrame;
 
 		gameObject.SetActive(true);
 		m_texture = GetComponentInChildren<UITexture>();
@@ -141,7 +141,7 @@ public class PickItem : MonoBehaviour {
 		m_PosN = m_icon_default_pos;
 		var now_size = m_icon_default_scale;
 
-		m_MoveScale = (now_size - _s_size) / (float)m_nLimitFrame;		// スケール
+		m_MoveScale = (now_size - _s_size) / m_nLimitFrame;		// スケール
 
 		yield return StartCoroutine(CreateItemIconSprite(_item_id));
 		// Position and scale are set after the sprite exists, since CreateItemIconSprite replaces

@@ -368,7 +368,7 @@ public class PickingMenu : MonoBehaviour
 		// back.
 		m_pick_icon.transform.localScale = before_scale; // スプライト判別でサイズが公のため.
 
-		m_pick_skill_name.text = (string)GameDataManager.SystemText.SearchTextString("picking_skill_name", (int)_type);
+		m_pick_skill_name.text = GameDataManager.SystemText.SearchTextString("picking_skill_name", (int)_type);
 		
 		// 上部メニューの設定.
 		m_gp_max = _gp_max;
@@ -803,7 +803,7 @@ public class PickingMenu : MonoBehaviour
 		CloseBottomMenu();
 		
 		// サーチテキスト置き場.
-		window.WinText.text = (string)GameDataManager.SystemText.SearchTextString("picking_add_remine_window");
+		window.WinText.text = GameDataManager.SystemText.SearchTextString("picking_add_remine_window");
 		
 		// This waits until the player answers the window.
 		yield return StartCoroutine(window.ShowWindow());
@@ -931,7 +931,7 @@ public class PickingMenu : MonoBehaviour
 		CloseBottomMenu();
 		
 		// サーチテキスト置き場.
-		window.WinText.text = (string)GameDataManager.SystemText.SearchTextString("picking_push_return_message");
+		window.WinText.text = GameDataManager.SystemText.SearchTextString("picking_push_return_message");
 		
 		yield return StartCoroutine(window.ShowWindow());
 		
@@ -987,7 +987,7 @@ public class PickingMenu : MonoBehaviour
 		if (mes_win != null) {
 			// Auto delete makes the window remove itself after it closes.
 			mes_win.IsAutoDelete = true;
-			mes_win.WinText.text = (string)GameDataManager.SystemText.SearchTextString("picking_less_gp_finish");
+			mes_win.WinText.text = GameDataManager.SystemText.SearchTextString("picking_less_gp_finish");
 			yield return StartCoroutine(mes_win.ShowWindow(false));
 		}
 	}

@@ -96,7 +96,7 @@ public class PickingResultManager : MonoBehaviour {
 				{
 					// Centres the row of icons 100 apart: with 3 icons the offsets are -100, 0 and
 					// +100.
-					m_item_icon_array[idx].DefaultPos = m_item_icon_array[idx].DefaultPos - new Vector3(50f * (m_item_icon_array.Length-1), 0f) + (float)idx * Vector3.right * 100f;
+					m_item_icon_array[idx].DefaultPos = m_item_icon_array[idx].DefaultPos - new Vector3(50f * (m_item_icon_array.Length-1), 0f) + idx * Vector3.right * 100f;
 					StartCoroutine(m_item_icon_array[idx].StartAnime(_icon_pos, new Vector3(100f,100f,1f),m_result.item_id));
 					m_item_icon_sprite[idx] = m_item_icon_array[idx].GetComponentInChildren<UISprite>();
 					// Staggers the launches by 0.2 seconds so the icons fly out one after another.

@@ -236,7 +236,7 @@ public class PrizeInBag : MonoBehaviour
 		float black_area_width = this.CalcBlackAreaWidth(ui.gameObject);
 		// Screen y grows upward from the bottom; this makes it a negative offset measured from the
 		// top edge before scaling into UI units.
-		posV.y = -((float)Screen.height - posV.y);
+		posV.y = -(Screen.height - posV.y);
 		// Removes the left letterbox first, then multiplies by the UI adjust rate, so the result
 		// is in UIRoot local units; the order matters because the bar width is in screen pixels.
 		posV = (posV - new Vector3(black_area_width, 0f, 0f)) * rate;
@@ -252,7 +252,7 @@ public class PrizeInBag : MonoBehaviour
 		posV = AspectCamera.WorldToScreenPoint(_position);
 		float rate = NGUIUtilPos.GetAdjustRation(ui.GetComponent<UIRoot>());
 		float black_area_width = this.CalcBlackAreaWidth(ui.gameObject);
-		posV.y = -((float)Screen.height - posV.y);
+		posV.y = -(Screen.height - posV.y);
 		posV = (posV - new Vector3(black_area_width, 0f, 0f)) * rate;
 		IconManager.SetUIAtlasShader(this.m_icon_shader);
 		TexMergeCtx ctx = IconManager.LoadRequestTextureFromItem(_itm_icon_id);
@@ -480,7 +480,7 @@ public class PrizeInBag : MonoBehaviour
 		posV = AspectCamera.WorldToScreenPoint(_pos);
 		float rate = NGUIUtilPos.GetAdjustRation(ui.GetComponent<UIRoot>());
 		float black_area_width = this.CalcBlackAreaWidth(ui.gameObject);
-		posV.y = -((float)Screen.height - posV.y);
+		posV.y = -(Screen.height - posV.y);
 		posV = (posV - new Vector3(black_area_width, 0f, 0f)) * rate;
 		yield return base.StartCoroutine(this.PlayStoringItemIcon(_bag_parent, new Vector2(posV.x, posV.y), _icon_id));
 		yield break;
@@ -926,10 +926,10 @@ public class PrizeInBag : MonoBehaviour
 			// Icons are spaced by their x scale, taken from the first icon, so all icons are
 			// assumed to share one width.
 			float magnification = this.m_ItemIconArray[0].transform.localScale.x;
-			float total_icon_width = magnification * (float)icon_num;
+			float total_icon_width = magnification * icon_num;
 			foreach (UISprite icon in this.m_ItemIconArray)
 			{
-				icon.gameObject.transform.localPosition = new Vector3(_pos.x - total_icon_width * 0.5f + (float)index * magnification, _pos.y, 0.5f);
+				icon.gameObject.transform.localPosition = new Vector3(_pos.x - total_icon_width * 0.5f + index * magnification, _pos.y, 0.5f);
 				index++;
 			}
 		}
@@ -990,7 +990,7 @@ public class PrizeInBag : MonoBehaviour
 		// Half the horizontal letterbox in pixels: screen width minus the design width scaled to
 		// screen height. Example: 1920x1080 screen, 960x640 design gives (1920 - 960*1.6875) / 2 =
 		// 150 px per side; negative when the screen is narrower than the design ratio.
-		return ((float)Screen.width - manual_width * ((float)Screen.height / manual_height)) * 0.5f;
+		return (Screen.width - manual_width * (Screen.height / manual_height)) * 0.5f;
 	}
 
 	/// <summary>
@@ -1005,7 +1005,7 @@ public class PrizeInBag : MonoBehaviour
 		{
 			// Divides by (count - 1) so t runs 0..1 inclusive; with 14 points t steps by 1/13. A
 			// count of 1 divides by zero and yields NaN, so _divid must be at least 2.
-			float time = (float)i * 1f / (float)((int)_divid - 1);
+			float time = i * 1f / ((int)_divid - 1);
 			float time_2 = time * time;
 			float time_3 = time * time * time;
 			float h00 = 2f * time_3 - 3f * time_2 + 1f;

@@ -214,7 +214,7 @@ public class PuzzleEffectMaterial : MonoBehaviour {
         Vector3 throw_vec = Vector3.zero;
         // The direction is normalized before scaling, so the spring value sets the size of the
         // bend. Columns further from the centre lean the arc more sideways.
-        Vector2 throw_intensity = Vector2.Scale( new Vector2( (float)x * 0.2f, 1.0f ).normalized, m_trj_line_spring );
+        Vector2 throw_intensity = Vector2.Scale( new Vector2( x * 0.2f, 1.0f ).normalized, m_trj_line_spring );
         Vector3 vec_horizon = m_aspect_camera.transform.right;
         throw_vec.x = vec_horizon.x * throw_intensity.x;
         throw_vec.y = throw_intensity.y;

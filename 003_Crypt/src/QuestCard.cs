@@ -233,10 +233,10 @@ public class QuestCard : MonoBehaviour
 		MenuResourceManager.LoadResource(MENU_ITEM_STATUS);
 		m_coroutiner.StartImmediate(
 			Common.Enumerator.WaitExecute(
-        (Func<bool>)delegate () {
+        delegate () {
 				return MenuResourceManager.IsLoadedResource(MENU_ITEM_STATUS);
 			},
-        (Action)delegate () {
+        delegate () {
 				m_item_status = MenuResourceManager.CreateGameObject<MainMenuItemStatus>(MENU_ITEM_STATUS);
 				// The resource entry is released right after instancing. The instance stays and is
 				// destroyed in OnDestroy.
@@ -542,7 +542,7 @@ public class QuestCard : MonoBehaviour
 					{
 						// Each quality takes only what is still missing, so the amounts in
 						// m_item_use_num never add up to more than param_val.
-						int used_num = Mathf.Min((int)PlayDataManager.InventoryStatus.GetItemNum(item_id + (uint)add_index), (int)purpose.param_val - stock_num);
+						int used_num = Mathf.Min((int)PlayDataManager.InventoryStatus.GetItemNum(item_id + add_index), (int)purpose.param_val - stock_num);
 						// m_item_use_num has three slots, indexed by quality minus one. A quality
 						// of 0 would index slot -1.
 						m_dlv_item_info[i].m_item_use_num[q - 1] = used_num;//納品向けに使用する
@@ -839,7 +839,7 @@ public class QuestCard : MonoBehaviour
 			yield break;
 		}
 
-		MenuItemScript item_menu = obj.GetComponentInChildren<MenuItemScript>() as MenuItemScript;
+		MenuItemScript item_menu = obj.GetComponentInChildren<MenuItemScript>();
 		if (item_menu)
 		{
 			item_menu.OnEndCallback = delegate()

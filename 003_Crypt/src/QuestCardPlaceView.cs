@@ -34,7 +34,7 @@ public class QuestCardPlaceView : MonoBehaviour
 
 	private class CardPlaceViewInf
 	{
-		public uint id = (uint)0;
+		public uint id = 0;
 		public CardPlaceViewInfElement[] element = null;
 		public string place_name = string.Empty;
 		public string img_path = string.Empty;

@@ -226,7 +226,7 @@ public class QuestCardRequest : MonoBehaviour
 		{
 			m_BtnMultiPurpose.IsUseMenuEventManager = true;
 			m_EventReceiver.SetUserParam( MenuEventManager.EventType.CLICK, 0 /*CategoryID,RecipeIDState*/,
-											(object)((int)GDSItemConfig.GetRecipeID(m_pps_param.item_id)));
+											(int)GDSItemConfig.GetRecipeID(m_pps_param.item_id));
 		}
 	}
 
@@ -451,7 +451,7 @@ public class QuestCardRequest : MonoBehaviour
                 // ゲージ
                 SpriteGaugeUpdate(is_comp ? _pps.param_val : (uint)product_num, _pps.param_val);
                 // ラベル
-                SetItemNumInfo((int)product_num);
+                SetItemNumInfo(product_num);
 
                 // （パーパス自動判定用）現在の所持数
                 m_pps_param.stock_num = product_num;
@@ -530,7 +530,7 @@ public class QuestCardRequest : MonoBehaviour
 		m_LabelItemNum.text = _num.ToString();
 		// At three or more digits the bag icon is moved left of the label and the backing is
 		// widened to fit; 12 is extra padding. Smaller counts keep the prefab layout.
-		int ct = MenuCommonNumber.GetDigitLength((int)_num);
+		int ct = MenuCommonNumber.GetDigitLength(_num);
 
 		// 3桁以上だったらうまくいかないのでカスタマイズで対応
 		if ( 3 <= ct )

@@ -106,9 +106,9 @@ public class QuestCardReward : MonoBehaviour
 						ma.RefreshTween();
 						// The reward stops counting as secret only when the icon pop-in finishes;
 						// if no icon exists yet, the flag clears at once so Update shows the icon when it loads.
-						ma.OnCompeteFunc = (System.Action)(()=>{
+						ma.OnCompeteFunc = ()=>{
 							m_is_secret = false;
-						});
+						};
 					}
 				}
 				else

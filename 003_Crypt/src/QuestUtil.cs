@@ -526,7 +526,7 @@ public class QuestUtil
 						list.Add(pps.item_id, 0);
 					}
 					// TargetNum from every matching progress entry is summed for each item.
-					list[item_id] += (uint) pp.TargetNum;
+					list[item_id] += pp.TargetNum;
 				}
 			}
 		}

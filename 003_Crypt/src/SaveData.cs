@@ -691,7 +691,7 @@ public class SaveData : MonoBehaviour
             return;
         }
         // Small integers are widened to int. LoadValueSByte casts back, e.g. -5 is stored as -5.
-        m_Instance.m_SaveValueImpl.SetInt(_tag, (sbyte)_value);
+        m_Instance.m_SaveValueImpl.SetInt(_tag, _value);
     }
 
     /// <summary>
@@ -705,7 +705,7 @@ public class SaveData : MonoBehaviour
         {
             return;
         }
-        m_Instance.m_SaveValueImpl.SetInt(_tag, (byte)_value);
+        m_Instance.m_SaveValueImpl.SetInt(_tag, _value);
     }
 
     /// <summary>
@@ -719,7 +719,7 @@ public class SaveData : MonoBehaviour
         {
             return;
         }
-        m_Instance.m_SaveValueImpl.SetInt(_tag, (short)_value);
+        m_Instance.m_SaveValueImpl.SetInt(_tag, _value);
     }
 
     /// <summary>
@@ -733,7 +733,7 @@ public class SaveData : MonoBehaviour
         {
             return;
         }
-        m_Instance.m_SaveValueImpl.SetInt(_tag, (ushort)_value);
+        m_Instance.m_SaveValueImpl.SetInt(_tag, _value);
     }
 
     /// <summary>
@@ -747,7 +747,7 @@ public class SaveData : MonoBehaviour
         {
             return;
         }
-        m_Instance.m_SaveValueImpl.SetInt(_tag, (int)_value);
+        m_Instance.m_SaveValueImpl.SetInt(_tag, _value);
     }
 
     /// <summary>
@@ -791,7 +791,7 @@ public class SaveData : MonoBehaviour
         {
             return;
         }
-        m_Instance.m_SaveValueImpl.SetString(_tag, (string)_value);
+        m_Instance.m_SaveValueImpl.SetString(_tag, _value);
     }
 
     /// <summary>
@@ -821,7 +821,7 @@ public class SaveData : MonoBehaviour
         {
             return;
         }
-        m_Instance.m_SaveValueImpl.SetBoolArray(_tag, (bool[])_value);
+        m_Instance.m_SaveValueImpl.SetBoolArray(_tag, _value);
     }
 
     /// <summary>
@@ -835,7 +835,7 @@ public class SaveData : MonoBehaviour
         {
             return;
         }
-        m_Instance.m_SaveValueImpl.SetSByteArray(_tag, (sbyte[])_value);
+        m_Instance.m_SaveValueImpl.SetSByteArray(_tag, _value);
     }
 
     /// <summary>
@@ -849,7 +849,7 @@ public class SaveData : MonoBehaviour
         {
             return;
         }
-        m_Instance.m_SaveValueImpl.SetByteArray(_tag, (byte[])_value);
+        m_Instance.m_SaveValueImpl.SetByteArray(_tag, _value);
     }
 
     /// <summary>
@@ -863,7 +863,7 @@ public class SaveData : MonoBehaviour
         {
             return;
         }
-        m_Instance.m_SaveValueImpl.SetShortArray(_tag, (short[])_value);
+        m_Instance.m_SaveValueImpl.SetShortArray(_tag, _value);
     }
 
     /// <summary>
@@ -877,7 +877,7 @@ public class SaveData : MonoBehaviour
         {
             return;
         }
-        m_Instance.m_SaveValueImpl.SetUShortArray(_tag, (ushort[])_value);
+        m_Instance.m_SaveValueImpl.SetUShortArray(_tag, _value);
     }
 
     /// <summary>
@@ -891,7 +891,7 @@ public class SaveData : MonoBehaviour
         {
             return;
         }
-        m_Instance.m_SaveValueImpl.SetIntArray(_tag, (int[])_value);
+        m_Instance.m_SaveValueImpl.SetIntArray(_tag, _value);
     }
 
     /// <summary>
@@ -905,7 +905,7 @@ public class SaveData : MonoBehaviour
         {
             return;
         }
-        m_Instance.m_SaveValueImpl.SetUIntArray(_tag, (uint[])_value);
+        m_Instance.m_SaveValueImpl.SetUIntArray(_tag, _value);
     }
 
     /// <summary>
@@ -919,7 +919,7 @@ public class SaveData : MonoBehaviour
         {
             return;
         }
-        m_Instance.m_SaveValueImpl.SetFloatArray(_tag, (float[])_value);
+        m_Instance.m_SaveValueImpl.SetFloatArray(_tag, _value);
     }
 
     /// <summary>
@@ -933,7 +933,7 @@ public class SaveData : MonoBehaviour
         {
             return;
         }
-        m_Instance.m_SaveValueImpl.SetStringArray(_tag, (string[])_value);
+        m_Instance.m_SaveValueImpl.SetStringArray(_tag, _value);
     }
 
 
@@ -1023,7 +1023,7 @@ public class SaveData : MonoBehaviour
         {
             return 0;
         }
-        return (int)m_Instance.m_SaveValueImpl.GetInt(_tag);
+        return m_Instance.m_SaveValueImpl.GetInt(_tag);
     }
 
     /// <summary>
@@ -1065,7 +1065,7 @@ public class SaveData : MonoBehaviour
         {
             return string.Empty;
         }
-        return (string)m_Instance.m_SaveValueImpl.GetString(_tag);
+        return m_Instance.m_SaveValueImpl.GetString(_tag);
     }
 
     /// <summary>

@@ -221,20 +221,20 @@ public class SaveValuePlayerPrefs : ISaveValue
     {
         // Four sbytes share one int, each masked to 8 bits so negative values don't spill into
         // neighbours: -1 becomes 0xFF.
-        _SetIntArray<sbyte>(_tag, _value, 8, (v) => { return (int)v; });
+        _SetIntArray<sbyte>(_tag, _value, 8, (v) => { return v; });
     }
     public void SetByteArray(string _tag, byte[] _value)
     {
-        _SetIntArray<byte>(_tag, _value, 8, (v) => { return (int)v; });
+        _SetIntArray<byte>(_tag, _value, 8, (v) => { return v; });
     }
     public void SetShortArray(string _tag, short[] _value)
     {
         // Two shorts share one int. An array of 3 uses entries [0] and [1].
-        _SetIntArray<short>(_tag, _value, 16, (v) => { return (int)v; });
+        _SetIntArray<short>(_tag, _value, 16, (v) => { return v; });
     }
     public void SetUShortArray(string _tag, ushort[] _value)
     {
-        _SetIntArray<ushort>(_tag, _value, 16, (v) => { return (int)v; });
+        _SetIntArray<ushort>(_tag, _value, 16, (v) => { return v; });
     }
     public void SetIntArray(string _tag, int[] _value)
     {
@@ -243,7 +243,7 @@ public class SaveValuePlayerPrefs : ISaveValue
         PlayerPrefs.SetInt(m_base_tag + _tag + "[LENGTH]", _value.Length);
         for (int i = 0; i < _value.Length; i++)
         {
-            PlayerPrefs.SetInt(m_base_tag + _tag + "[" + i.ToString() + "]", (int)_value[i]);
+            PlayerPrefs.SetInt(m_base_tag + _tag + "[" + i.ToString() + "]", _value[i]);
         }
     }
     public void SetUIntArray(string _tag, uint[] _value)
@@ -260,7 +260,7 @@ public class SaveValuePlayerPrefs : ISaveValue
         PlayerPrefs.SetInt(m_base_tag + _tag + "[LENGTH]", _value.Length);
         for (int i = 0; i < _value.Length; i++)
         {
-            PlayerPrefs.SetFloat(m_base_tag + _tag + "[" + i.ToString() + "]", (float)_value[i]);
+            PlayerPrefs.SetFloat(m_base_tag + _tag + "[" + i.ToString() + "]", _value[i]);
         }
     }
     public void SetStringArray(string _tag, string[] _value)
@@ -268,7 +268,7 @@ public class SaveValuePlayerPrefs : ISaveValue
         PlayerPrefs.SetInt(m_base_tag + _tag + "[LENGTH]", _value.Length);
         for (int i = 0; i < _value.Length; i++)
         {
-            PlayerPrefs.SetString(m_base_tag + _tag + "[" + i.ToString() + "]", (string)_value[i]);
+            PlayerPrefs.SetString(m_base_tag + _tag + "[" + i.ToString() + "]", _value[i]);
         }
     }
     /// <summary>

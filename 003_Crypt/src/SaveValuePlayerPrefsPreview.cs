@@ -133,19 +133,19 @@ public class SaveValuePlayerPrefsPreview : ISaveValue
 	}
 	public void SetSByteArray(string _tag, sbyte[] _value)
 	{
-		_SetIntArray(_tag, _value, 8, (v) => { return (int)v; });
+		_SetIntArray(_tag, _value, 8, (v) => { return v; });
 	}
 	public void SetByteArray(string _tag, byte[] _value)
 	{
-		_SetIntArray(_tag, _value, 8, (v) => { return (int)v; });
+		_SetIntArray(_tag, _value, 8, (v) => { return v; });
 	}
 	public void SetShortArray(string _tag, short[] _value)
 	{
-		_SetIntArray(_tag, _value, 16, (v) => { return (int)v; });
+		_SetIntArray(_tag, _value, 16, (v) => { return v; });
 	}
 	public void SetUShortArray(string _tag, ushort[] _value)
 	{
-		_SetIntArray(_tag, _value, 16, (v) => { return (int)v; });
+		_SetIntArray(_tag, _value, 16, (v) => { return v; });
 	}
 	/// <summary>
 	/// Unpacked layout: one key per element, "[LENGTH]" holds the count; keys past a shorter new
@@ -208,7 +208,7 @@ public class SaveValuePlayerPrefsPreview : ISaveValue
 		int save_val = 32 / _bit_size;
 		// Low-bit mask, for example 8 bits gives 255; the & cuts off sign bits of negative sbyte
 		// and short.
-		int mask_val = (int)Mathf.Pow(2.0f, (float)_bit_size) - 1;
+		int mask_val = (int)Mathf.Pow(2.0f, _bit_size) - 1;
 		int chunk_num = 0;
 		int cnt = 0;
 		int tmp = 0;
@@ -326,7 +326,7 @@ public class SaveValuePlayerPrefsPreview : ISaveValue
 		if(length <= 0) return null;
 		TVal[] ret = new TVal[length];
 		int save_val = 32 / _bit_size;
-		int mask_val = (int)Mathf.Pow(2.0f, (float)_bit_size) - 1;
+		int mask_val = (int)Mathf.Pow(2.0f, _bit_size) - 1;
 		int chunk_num = 0;
 		int cnt = 0;
 		int tmp = 0;

@@ -560,7 +560,7 @@ public class ShopScript : MonoBehaviour
 					ItemMenu.ShopAllInvaggList	= tabtypelist;
 				}
 				
-				ItemMenu.TitleTexture.transform.localScale	= new Vector3( (float)ssInfo.title_scale_x, (float)ssInfo.title_scale_y, 1.0f );
+				ItemMenu.TitleTexture.transform.localScale	= new Vector3( ssInfo.title_scale_x, ssInfo.title_scale_y, 1.0f );
 			}
 			
 			// Tab 0 is left alone; list entries fill tabs from 1 onward. ShopAllInvaggList must be

@@ -438,7 +438,7 @@ public class TownPrevLife : TownShop
 		{
 			yield return null;
 		}
-		GameObject	obj = MenuResourceManager.CreateGameObject(RES_NAME_TOUCH_WAIT_WIN) as GameObject;
+		GameObject	obj = MenuResourceManager.CreateGameObject(RES_NAME_TOUCH_WAIT_WIN);
 		if( obj != null)
 		{
 			MenuTouchWaitWindow	touchWaitWindow = obj.GetComponent<MenuTouchWaitWindow>();
@@ -448,7 +448,7 @@ public class TownPrevLife : TownShop
 				touchWaitWindow.ResetParam();
 				touchWaitWindow.IsAutoResize = true;
 				touchWaitWindow.IsUseDark = true;
-				(touchWaitWindow.WinText as UILabel).text = GameDataManager.SearchSystemTextString(id_str);
+				touchWaitWindow.WinText.text = GameDataManager.SearchSystemTextString(id_str);
 				
 				// 表示.
 				yield return m_coroutiner.StartChild(touchWaitWindow.Show(), null);

@@ -265,7 +265,7 @@ public class TownRewardList : UnityEngine.MonoBehaviour
 		IconManager.SetUIAtlasShader("Unlit/Transparent Colored");
 
 		//----.ショップＶｉｅｗの読み込み、読み込んだら表示開始
-		yield return StartCoroutine(LoadGameData((uint)TOWN_REWARD_SHOP_ID));
+		yield return StartCoroutine(LoadGameData(TOWN_REWARD_SHOP_ID));
 
 		//----.YesNoWindowをロードする
 		MenuResourceManager.LoadResource("YesNoWindow");

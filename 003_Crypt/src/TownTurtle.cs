@@ -770,7 +770,7 @@ public class TownTurtle : MonoBehaviour
 		GameDataManager.TurtleRace.GetTopOdds(GameDataManager.TurtleRace.CurrentOrder, GDSTurtleRace.OddsType.Chain, out chain_id, out chain_rate);
 		m_ExpRateChainLabel.text = GetRateText(chain_rate);
 
-		GDSTalkText.LoadNormalTalk(GameDataManager.DataType.TalkText, m_npc_id, m_town_id, (uint)TOP_TALK_ID);
+		GDSTalkText.LoadNormalTalk(GameDataManager.DataType.TalkText, m_npc_id, m_town_id, TOP_TALK_ID);
 		while(GameDataManager.IsLoadingGameData)
 		{
 			yield return null;
@@ -861,7 +861,7 @@ public class TownTurtle : MonoBehaviour
 
 		if(m_mode == MenuMode.Wait)
 		{
-			GDSTalkText.LoadNormalTalk(GameDataManager.DataType.TalkText, m_npc_id, m_town_id, (uint)CHK_TALK_ID);
+			GDSTalkText.LoadNormalTalk(GameDataManager.DataType.TalkText, m_npc_id, m_town_id, CHK_TALK_ID);
 			while(GameDataManager.IsLoadingGameData)
 			{
 				yield return null;
@@ -872,7 +872,7 @@ public class TownTurtle : MonoBehaviour
 		}
 		else
 		{
-			GDSTalkText.LoadNormalTalk(GameDataManager.DataType.TalkText, m_npc_id, m_town_id, (uint)RET_TALK_ID);
+			GDSTalkText.LoadNormalTalk(GameDataManager.DataType.TalkText, m_npc_id, m_town_id, RET_TALK_ID);
 			while(GameDataManager.IsLoadingGameData)
 			{
 				yield return null;
@@ -1074,7 +1074,7 @@ public class TownTurtle : MonoBehaviour
 			yield return null;
 		}
 
-		GDSTalkText.LoadNormalTalk(GameDataManager.DataType.TalkText, m_npc_id, m_town_id, (uint)RET_TALK_ID);
+		GDSTalkText.LoadNormalTalk(GameDataManager.DataType.TalkText, m_npc_id, m_town_id, RET_TALK_ID);
 		while(GameDataManager.IsLoadingGameData)
 		{
 			yield return null;

@@ -166,7 +166,7 @@ public class ZipTestScript : MonoBehaviour {
 		GUI.HorizontalSlider(new Rect( 10.0f, 180.0f,100.0f,20.0f) ,extract_per,0.0f,100.0f );	
 		GUI.Label(new Rect( 120.0f, 200.0f,400.0f,20.0f),"extracted file num: " + extracted_cnt.ToString()+"/"+entry_cnt.ToString() );	
 		// With no file entries counted yet, the range is 0 to 0.
-		GUI.HorizontalSlider(new Rect( 10.0f, 200.0f,100.0f,20.0f) ,(float)extracted_cnt,0.0f,(float)entry_cnt );	
+		GUI.HorizontalSlider(new Rect( 10.0f, 200.0f,100.0f,20.0f) ,extracted_cnt,0.0f,entry_cnt );	
 		
 		GUI.Label(new Rect( 120.0f, 240.0f,400.0f,20.0f),"解凍処理時間: " + (end_time - start_time).TotalSeconds.ToString()+"秒" );	
 		
