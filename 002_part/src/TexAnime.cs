@@ -19,15 +19,15 @@ public partial class TexAnime : MonoBehaviour
 	{
 		// Frame index comes from total game time, e.g. at 10 fps and 2x2 tiles, time 0.55 gives
 		// frame 5, wrapped to 1.
-		var num = (int) (Time.time * framesPerSecond);
-		num %= uvAnimationTileX * uvAnimationTileY;
-		var vector = new Vector2(1f / uvAnimationTileX, 1f / uvAnimationTileY);
-		var num2 = num % uvAnimationTileX;
-		var num3 = num / uvAnimationTileX;
+		var frame = (int) (Time.time * framesPerSecond);
+		frame %= uvAnimationTileX * uvAnimationTileY;
+		var tileSize = new Vector2(1f / uvAnimationTileX, 1f / uvAnimationTileY);
+		var column = frame % uvAnimationTileX;
+		var row = frame / uvAnimationTileX;
 		// Rows count from the top: frame 1 of 2x2 gives offset (0.5, 0.5).
-		var offset = new Vector2(num2 * vector.x, 1f - vector.y - num3 * vector.y);
+		var offset = new Vector2(column * tileSize.x, 1f - tileSize.y - row * tileSize.y);
 		renderer.material.SetTextureOffset("_MainTex", offset);
-		renderer.material.SetTextureScale("_MainTex", vector);
+		renderer.material.SetTextureScale("_MainTex", tileSize);
 	}
 
 	public virtual void Main()
