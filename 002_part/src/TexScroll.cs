@@ -15,11 +15,11 @@ public partial class TexScroll : MonoBehaviour
 
 	public virtual void FixedUpdate()
 	{
-		var num = Time.time * scrollSpeedY;
-		var num2 = Time.time * scrollSpeedX;
+		var offsetY = Time.time * scrollSpeedY;
+		var offsetX = Time.time * scrollSpeedX;
 		// Offset is recomputed from Time.time, so it never accumulates; the speeds are in texture
 		// widths per second.
-		renderer.material.mainTextureOffset = new Vector2(num2 % 1f, num % 1f);
+		renderer.material.mainTextureOffset = new Vector2(offsetX % 1f, offsetY % 1f);
 	}
 
 	public virtual void Main()
