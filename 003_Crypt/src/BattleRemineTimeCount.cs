@@ -56,23 +56,20 @@ public class BattleRemineTimeCount : MonoBehaviour
         }
         // Shakes at most once per whole second drop, and only in the final ten seconds;
         // m_prev_time is never raised again, so after 5 it waits for 4.
-        bool flag = (float)_remine_time <= 10f && this.m_prev_time - (float)_remine_time >= 1f;
-        if (flag)
+        if (_remine_time <= 10f && this.m_prev_time - _remine_time >= 1f)
         {
-            this.m_prev_time = (float)_remine_time;
+            this.m_prev_time = _remine_time;
             base.GetComponent<MenuShake>().MoveDir = new Vector3(1f, -1f);
             base.GetComponent<MenuShake>().Play(this.m_pos, false, 3f, 0.4f, 10f, false);
         }
         // In a grand boss battle the tick sound is limited to the final ten seconds; other battles
         // tick on every change.
-        bool flag2 = BattleManager.IsGrandBossBattle() ? (_remine_time <= 10) : true;
-        bool flag3 = flag2;
-        if (flag3)
+        bool play_tick = BattleManager.IsGrandBossBattle() ? (_remine_time <= 10) : true;
+        if (play_tick)
         {
             // Sound plays only when a digit sprite would change; 37 gives "r_3" and "r_7". Values
             // above 99 produce a tens sprite name beyond one digit.
-            bool flag4 = this.m_number_10.spriteName != "r_" + _remine_time / 10 || this.m_number_1.spriteName != "r_" + _remine_time % 10;
-            if (flag4)
+            if (this.m_number_10.spriteName != "r_" + _remine_time / 10 || this.m_number_1.spriteName != "r_" + _remine_time % 10)
             {
                 SoundManager.Play(SND_TYP.SE, 30106, 1f, 0f, 0f);
             }
