@@ -42,17 +42,17 @@ using UnityEngine;
             // this object's origin.
             if (m_trans_info == null || m_trans_info.Length <= 0)
             {
-                var componentInChildren = base.gameObject.GetComponentInChildren<GameCharaLogic>();
-                var num = 1;
-                m_trans_target = new TargetPos[num];
+                var charaLogic = base.gameObject.GetComponentInChildren<GameCharaLogic>();
+                var count = 1;
+                m_trans_target = new TargetPos[count];
                 m_trans_target[0] = new TargetPos();
                 m_trans_target[0].offset_trans = base.gameObject.transform;
-                if (componentInChildren != null)
+                if (charaLogic != null)
                 {
                     // The height is divided by the local Y scale because TransformPoint scales it
                     // back; for height 2 and scale 2 the local offset is 0.5, giving 1 in world
                     // space.
-                    m_trans_target[0].pos = Vector3.up * componentInChildren.charaHeight * 0.5f / m_trans_target[0].offset_trans.localScale.y;
+                    m_trans_target[0].pos = Vector3.up * charaLogic.charaHeight * 0.5f / m_trans_target[0].offset_trans.localScale.y;
                 }
 
                 return;
@@ -60,18 +60,18 @@ using UnityEngine;
 
             // Null entries are skipped, so trailing slots stay null and indexes can shift relative
             // to m_trans_info.
-            var num2 = 0;
+            var slot = 0;
             m_trans_target = new TargetPos[m_trans_info.Length];
             foreach (var targetPosInfo in m_trans_info)
             {
                 if (targetPosInfo != null)
                 {
-                    m_trans_target[num2] = new TargetPos();
+                    m_trans_target[slot] = new TargetPos();
                     // A name that matches no descendant gives a null transform, which GetPos
                     // reports.
-                    m_trans_target[num2].offset_trans = FindNullPos(targetPosInfo.trans_name, base.transform);
-                    m_trans_target[num2].pos = targetPosInfo.pos;
-                    num2++;
+                    m_trans_target[slot].offset_trans = FindNullPos(targetPosInfo.trans_name, base.transform);
+                    m_trans_target[slot].pos = targetPosInfo.pos;
+                    slot++;
                 }
             }
         }
@@ -133,7 +133,7 @@ using UnityEngine;
                 Start();
             }
 
-            var num = 0;
+            var slot = 0;
             // The default single-point case leaves m_trans_info null or empty, so the target builds
             // its own default point.
             if (m_trans_info == null || m_trans_info.Length <= 0)
@@ -151,13 +151,13 @@ using UnityEngine;
             {
                 if (targetPos != null)
                 {
-                    _null_pos.m_trans_info[num] = new TargetPosInfo();
-                    _null_pos.m_trans_info[num].trans_name = m_trans_info[num].trans_name;
-                    _null_pos.m_trans_info[num].pos = m_trans_info[num].pos;
-                    _null_pos.m_trans_target[num] = new TargetPos();
-                    _null_pos.m_trans_target[num].offset_trans = _null_pos.FindNullPos(_null_pos.m_trans_info[num].trans_name, _null_pos.transform);
-                    _null_pos.m_trans_target[num].pos = _null_pos.m_trans_info[num].pos;
-                    num++;
+                    _null_pos.m_trans_info[slot] = new TargetPosInfo();
+                    _null_pos.m_trans_info[slot].trans_name = m_trans_info[slot].trans_name;
+                    _null_pos.m_trans_info[slot].pos = m_trans_info[slot].pos;
+                    _null_pos.m_trans_target[slot] = new TargetPos();
+                    _null_pos.m_trans_target[slot].offset_trans = _null_pos.FindNullPos(_null_pos.m_trans_info[slot].trans_name, _null_pos.transform);
+                    _null_pos.m_trans_target[slot].pos = _null_pos.m_trans_info[slot].pos;
+                    slot++;
                 }
             }
         }
