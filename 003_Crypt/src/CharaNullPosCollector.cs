@@ -43,8 +43,7 @@ using UnityEngine;
             if (m_trans_info == null || m_trans_info.Length <= 0)
             {
                 var charaLogic = base.gameObject.GetComponentInChildren<GameCharaLogic>();
-                var count = 1;
-                m_trans_target = new TargetPos[count];
+                m_trans_target = new TargetPos[1];
                 m_trans_target[0] = new TargetPos();
                 m_trans_target[0].offset_trans = base.gameObject.transform;
                 if (charaLogic != null)
