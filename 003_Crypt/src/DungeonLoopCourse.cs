@@ -123,7 +123,7 @@ public class DungeonLoopCourse : DungeonLoopBase
 			PlayDataManager.PlayerData.DeltaStaminaRequest(TmpAction * rank.GetUseStamina(PlayDataManager.PlayerData.StatusCard));
 		}
 
-		System.Action<bool, Net.DungeonOpenStoredAction.ResponseParam_get_floor> on_response = (b, x) =>
+		System.Action<bool, Net.DungeonOpenStoredAction.ResponseParam_get_floor> on_response = (_floor_ok, _floor) =>
 		{
 			if (tween_scale != null)
 			{
@@ -133,7 +133,7 @@ public class DungeonLoopCourse : DungeonLoopBase
 
 			// On a failed floor request, loading and UI input are restored so the player can pick
 			// again.
-			if (!b)
+			if (!_floor_ok)
 			{
 				GameManager.DisableNetLoading();
 
@@ -144,11 +144,11 @@ public class DungeonLoopCourse : DungeonLoopBase
 			{
 				m_main.State.CurrentCourseId = course_id;
 
-				if (x != null)
+				if (_floor != null)
 				{
 					DungeonState.Course course_info = m_main.State.CurrentRank.SearchCourse(course_id);
 
-					GnUtil.DungeonConvertFloorInfo(x, ref course_info);
+					GnUtil.DungeonConvertFloorInfo(_floor, ref course_info);
 
 					// Assumes the converted course has at least one point; an empty PointList
 					// throws here.
@@ -160,13 +160,13 @@ public class DungeonLoopCourse : DungeonLoopBase
 					m_main.State.CurrentCourse.PickupPickList(-1);
 				}
 
-				System.Action<bool, NetErrorCode.ErrorCode> on_battle_info = (b2, _error_code) =>
+				System.Action<bool, NetErrorCode.ErrorCode> on_battle_info = (_battle_info_ok, _error_code) =>
 				{
 					GameManager.DisableNetLoading();
 
 					// Failure is taken only when both the flag is false and the code is not
 					// SUCCESS; a false flag with SUCCESS still enters the transition.
-					if (!b2 && _error_code != NetErrorCode.ErrorCode.is_ok)
+					if (!_battle_info_ok && _error_code != NetErrorCode.ErrorCode.is_ok)
 					{
 						if (PlayDataManager.PlayerData.StaminaPoint <= MenuTutorial.STAMINA_POINT)
 						{
@@ -223,18 +223,18 @@ public class DungeonLoopCourse : DungeonLoopBase
 					}
 				};
 
-				LoopCoroutine(m_main.SendRequestBattleInfo((b2, _error_code) =>
+				LoopCoroutine(m_main.SendRequestBattleInfo((_battle_info_ok, _error_code) =>
 				{
-					on_battle_info(b2, _error_code);
+					on_battle_info(_battle_info_ok, _error_code);
 				}));
 			}
 		};
 
 		DungeonState.Rank rank_info = m_main.State.CurrentRank;
 
-		LoopCoroutine(MenuGameDataUtil.SendDungeonGetFloorCoroutine(m_main.MapId, rank_info.Id, course_id, (b, x) =>
+		LoopCoroutine(MenuGameDataUtil.SendDungeonGetFloorCoroutine(m_main.MapId, rank_info.Id, course_id, (_floor_ok, _floor) =>
 		{
-			on_response(b, x);
+			on_response(_floor_ok, _floor);
 		}));
 
 		m_main.ShowCampButton(true);
