@@ -55,13 +55,13 @@ using UnityEngine;
             {
                 // With footstep sound disabled, only a character whose sound set is named
                 // "CH_eb0010" still plays a sound here.
-                var component = gameObject.GetComponent<GameCharaLogic>();
-                if (component != null && component.soundSet != null && component.soundSet.GetSoundSetName() == "CH_eb0010")
+                var charaLogic = gameObject.GetComponent<GameCharaLogic>();
+                if (charaLogic != null && charaLogic.soundSet != null && charaLogic.soundSet.GetSoundSetName() == "CH_eb0010")
                 {
-                    var soundData2 = SoundManager.Play(SND_TYP.SND_TYP_SE, 90000, 1f, 0f, 0f);
-                    if (soundData2 != null)
+                    var soundData = SoundManager.Play(SND_TYP.SND_TYP_SE, 90000, 1f, 0f, 0f);
+                    if (soundData != null)
                     {
-                        soundData2.SetPos(gameObject.transform.position);
+                        soundData.SetPos(gameObject.transform.position);
                     }
                 }
             }
@@ -82,37 +82,35 @@ using UnityEngine;
         /// </summary>
         public void OnMotEventEffect(GameObject _effect)
         {
-            var transform = base.transform;
-            var component = _effect.GetComponent<EffectAnimation>();
-            if ((bool)component && component.attachName != null)
+            var attachTrans = base.transform;
+            var effectAnim = _effect.GetComponent<EffectAnimation>();
+            if ((bool)effectAnim && effectAnim.attachName != null)
             {
                 // Searches all descendants including inactive ones' parents' order; the first name
                 // match wins.
-                var componentsInChildren = GetComponentsInChildren<Transform>();
-                foreach (var transform2 in componentsInChildren)
+                var descendants = GetComponentsInChildren<Transform>();
+                foreach (var descendant in descendants)
                 {
-                    if (transform2.name == component.attachName)
+                    if (descendant.name == effectAnim.attachName)
                     {
-                        transform = transform2;
+                        attachTrans = descendant;
                         break;
                     }
                 }
             }
 
-            // The local name shadows base.gameObject, so base is used explicitly below for the
-            // owner.
-            var gameObject = UnityEngine.Object.Instantiate(_effect, transform.position, transform.rotation) as GameObject;
-            var component2 = gameObject.GetComponent<EffectAnimation>();
-            if (component2 != null)
+            var effectObj = UnityEngine.Object.Instantiate(_effect, attachTrans.position, attachTrans.rotation) as GameObject;
+            var effectCopyAnim = effectObj.GetComponent<EffectAnimation>();
+            if (effectCopyAnim != null)
             {
-                component2.AttachGameObject(base.gameObject, transform.gameObject);
+                effectCopyAnim.AttachGameObject(base.gameObject, attachTrans.gameObject);
             }
 
             // AutoDelete is sent without requiring a receiver, so an effect with no handler stays
             // alive.
-            gameObject.SendMessage("AutoDelete", SendMessageOptions.DontRequireReceiver);
+            effectObj.SendMessage("AutoDelete", SendMessageOptions.DontRequireReceiver);
             // Only the most recent effect is kept; earlier ones are not tracked.
-            m_lastEffect = gameObject;
+            m_lastEffect = effectObj;
         }
 
         /// <summary>
@@ -121,17 +119,17 @@ using UnityEngine;
         /// </summary>
         public void OnMotEventEffectName(string _effectName)
         {
-            var gameObject = BattleManager.GetEffectResource(_effectName);
-            if (!(bool)gameObject)
+            var effect = BattleManager.GetEffectResource(_effectName);
+            if (!(bool)effect)
             {
-                gameObject = EffectManager.GetResource(_effectName);
-                if (gameObject == null)
+                effect = EffectManager.GetResource(_effectName);
+                if (effect == null)
                 {
                     return;
                 }
             }
 
-            OnMotEventEffect(gameObject);
+            OnMotEventEffect(effect);
         }
 
         public void OnMotEventTreasureBoxOpen()
@@ -154,47 +152,47 @@ using UnityEngine;
         /// </summary>
         public void OnMotEventLocusEffect(float time)
         {
-            var gameObject = base.gameObject;
-            var component = gameObject.GetComponent<GameCharaLogic>();
-            if (component != null && component.wepObj != null)
+            var weaponObj = base.gameObject;
+            var charaLogic = weaponObj.GetComponent<GameCharaLogic>();
+            if (charaLogic != null && charaLogic.wepObj != null)
             {
-                gameObject = component.wepObj;
-                Transform transform = null;
+                weaponObj = charaLogic.wepObj;
+                Transform locusTrans = null;
                 // Only direct children are checked for "trc00"; without one the trail follows the
                 // weapon root.
-                foreach (Transform transform2 in component.wepObj.transform)
+                foreach (Transform child in charaLogic.wepObj.transform)
                 {
-                    if (transform2.name == "trc00")
+                    if (child.name == "trc00")
                     {
-                        transform = transform2;
+                        locusTrans = child;
                         break;
                     }
                 }
 
-                if (transform == null)
+                if (locusTrans == null)
                 {
-                    transform = component.wepObj.transform;
+                    locusTrans = charaLogic.wepObj.transform;
                 }
 
-                var gameObject2 = GameObject.Find("WeaponLoucusEffect");
-                if (gameObject2 != null)
+                var locusTemplate = GameObject.Find("WeaponLoucusEffect");
+                if (locusTemplate != null)
                 {
                     // The clone shares the template's parent so it lives in the same hierarchy.
-                    var gameObject3 = UnityEngine.Object.Instantiate(gameObject2.gameObject) as GameObject;
-                    var component2 = gameObject3.GetComponent<LocusLine>();
-                    if (component2 != null)
+                    var locusObj = UnityEngine.Object.Instantiate(locusTemplate.gameObject) as GameObject;
+                    var locusLine = locusObj.GetComponent<LocusLine>();
+                    if (locusLine != null)
                     {
-                        gameObject3.transform.parent = gameObject2.transform.parent;
+                        locusObj.transform.parent = locusTemplate.transform.parent;
                         // The lookup key is the CRC32 of the weapon name plus the current command
                         // id, 0 when no BattleChara is on the weapon.
-                        var tag_id = CRC.CRC32(component.wepObj.name);
+                        var tag_id = CRC.CRC32(charaLogic.wepObj.name);
                         uint cmd_id = 0u;
-                        // gameObject now refers to the weapon, so BattleChara is looked up on the
+                        // weaponObj now refers to the weapon, so BattleChara is looked up on the
                         // weapon object.
-                        var component3 = gameObject.GetComponent<BattleChara>();
-                        if (component3 != null)
+                        var battleChara = weaponObj.GetComponent<BattleChara>();
+                        if (battleChara != null)
                         {
-                            cmd_id = component3.playAction.cmdData.cmdId;
+                            cmd_id = battleChara.playAction.cmdData.cmdId;
                         }
 
                         LocusLine.OverrideParameter overrider = null;
@@ -212,8 +210,8 @@ using UnityEngine;
                             };
                         }
 
-                        component2.SetupLocus(transform, time, null, overrider);
-                        component.SetWeaponLocusLine(component2, 0);
+                        locusLine.SetupLocus(locusTrans, time, null, overrider);
+                        charaLogic.SetWeaponLocusLine(locusLine, 0);
                     }
                 }
             }
@@ -224,42 +222,42 @@ using UnityEngine;
         /// </summary>
         public void OnMotEventLocusEffect2(float time)
         {
-            var gameObject = base.gameObject;
-            var component = gameObject.GetComponent<GameCharaLogic>();
-            if (component != null && component.wepObj2 != null)
+            var weaponObj = base.gameObject;
+            var charaLogic = weaponObj.GetComponent<GameCharaLogic>();
+            if (charaLogic != null && charaLogic.wepObj2 != null)
             {
-                gameObject = component.wepObj2;
-                Transform transform = null;
-                foreach (Transform transform2 in component.wepObj2.transform)
+                weaponObj = charaLogic.wepObj2;
+                Transform locusTrans = null;
+                foreach (Transform child in charaLogic.wepObj2.transform)
                 {
-                    if (transform2.name == "trc00")
+                    if (child.name == "trc00")
                     {
-                        transform = transform2;
+                        locusTrans = child;
                         break;
                     }
                 }
 
-                if (transform == null)
+                if (locusTrans == null)
                 {
-                    transform = component.wepObj2.transform;
+                    locusTrans = charaLogic.wepObj2.transform;
                 }
 
-                var gameObject2 = GameObject.Find("WeaponLoucusEffect");
-                if (gameObject2 != null)
+                var locusTemplate = GameObject.Find("WeaponLoucusEffect");
+                if (locusTemplate != null)
                 {
-                    var gameObject3 = UnityEngine.Object.Instantiate(gameObject2.gameObject) as GameObject;
-                    var component2 = gameObject3.GetComponent<LocusLine>();
-                    if (component2 != null)
+                    var locusObj = UnityEngine.Object.Instantiate(locusTemplate.gameObject) as GameObject;
+                    var locusLine = locusObj.GetComponent<LocusLine>();
+                    if (locusLine != null)
                     {
-                        gameObject3.transform.parent = gameObject2.transform.parent;
+                        locusObj.transform.parent = locusTemplate.transform.parent;
                         // The tag is taken from the first weapon's name, so wepObj must also be
                         // set here.
-                        var tag_id = CRC.CRC32(component.wepObj.name);
+                        var tag_id = CRC.CRC32(charaLogic.wepObj.name);
                         uint cmd_id = 0u;
-                        var component3 = gameObject.GetComponent<BattleChara>();
-                        if (component3 != null)
+                        var battleChara = weaponObj.GetComponent<BattleChara>();
+                        if (battleChara != null)
                         {
-                            cmd_id = component3.playAction.cmdData.cmdId;
+                            cmd_id = battleChara.playAction.cmdData.cmdId;
                         }
 
                         LocusLine.OverrideParameter overrider = null;
@@ -276,8 +274,8 @@ using UnityEngine;
                             };
                         }
 
-                        component2.SetupLocus(transform, time, null, overrider);
-                        component.SetWeaponLocusLine(component2, 1);
+                        locusLine.SetupLocus(locusTrans, time, null, overrider);
+                        charaLogic.SetWeaponLocusLine(locusLine, 1);
                     }
                 }
             }
@@ -285,10 +283,10 @@ using UnityEngine;
 
         public void OnMotEventPlayMaterialAnimePreset(string _preset_name)
         {
-            var component = base.gameObject.GetComponent<MaterialAnimePlayerPreset>();
-            if (component != null)
+            var presetPlayer = base.gameObject.GetComponent<MaterialAnimePlayerPreset>();
+            if (presetPlayer != null)
             {
-                component.PlayPreset(_preset_name, false);
+                presetPlayer.PlayPreset(_preset_name, false);
             }
         }
 
@@ -298,12 +296,12 @@ using UnityEngine;
         /// </summary>
         public void OnRemoveWeapon()
         {
-            var gameObject = base.gameObject;
-            var component = gameObject.GetComponent<GameCharaLogic>();
-            if (component != null && component.wepObj != null)
+            var weaponObj = base.gameObject;
+            var charaLogic = weaponObj.GetComponent<GameCharaLogic>();
+            if (charaLogic != null && charaLogic.wepObj != null)
             {
-                gameObject = component.wepObj;
-                component.wepObj.transform.parent = component.transform;
+                weaponObj = charaLogic.wepObj;
+                charaLogic.wepObj.transform.parent = charaLogic.transform;
             }
         }
 
@@ -313,17 +311,17 @@ using UnityEngine;
         /// </summary>
         public void OnReAttachWeapon(string _attach_pos_name)
         {
-            var component = base.gameObject.GetComponent<GameCharaLogic>();
-            if (component != null && component.wepObj != null)
+            var charaLogic = base.gameObject.GetComponent<GameCharaLogic>();
+            if (charaLogic != null && charaLogic.wepObj != null)
             {
-                var componentsInChildren = component.GetComponentsInChildren<Transform>();
-                foreach (var transform in componentsInChildren)
+                var descendants = charaLogic.GetComponentsInChildren<Transform>();
+                foreach (var attachPoint in descendants)
                 {
-                    if (transform.name == _attach_pos_name)
+                    if (attachPoint.name == _attach_pos_name)
                     {
-                        component.wepObj.transform.parent = transform;
-                        component.wepObj.transform.localPosition = Vector3.zero;
-                        component.wepObj.transform.localRotation = Quaternion.identity;
+                        charaLogic.wepObj.transform.parent = attachPoint;
+                        charaLogic.wepObj.transform.localPosition = Vector3.zero;
+                        charaLogic.wepObj.transform.localRotation = Quaternion.identity;
                         break;
                     }
                 }
@@ -332,17 +330,17 @@ using UnityEngine;
 
         public void OnReAttachWeapon2(string _attach_pos_name)
         {
-            var component = base.gameObject.GetComponent<GameCharaLogic>();
-            if (component != null && component.wepObj2 != null)
+            var charaLogic = base.gameObject.GetComponent<GameCharaLogic>();
+            if (charaLogic != null && charaLogic.wepObj2 != null)
             {
-                var componentsInChildren = component.GetComponentsInChildren<Transform>();
-                foreach (var transform in componentsInChildren)
+                var descendants = charaLogic.GetComponentsInChildren<Transform>();
+                foreach (var attachPoint in descendants)
                 {
-                    if (transform.name == _attach_pos_name)
+                    if (attachPoint.name == _attach_pos_name)
                     {
-                        component.wepObj2.transform.parent = transform;
-                        component.wepObj2.transform.localPosition = Vector3.zero;
-                        component.wepObj2.transform.localRotation = Quaternion.identity;
+                        charaLogic.wepObj2.transform.parent = attachPoint;
+                        charaLogic.wepObj2.transform.localPosition = Vector3.zero;
+                        charaLogic.wepObj2.transform.localRotation = Quaternion.identity;
                         break;
                     }
                 }
@@ -351,10 +349,10 @@ using UnityEngine;
 
         public void OnPlayBossDeadTelop()
         {
-            var component = base.gameObject.GetComponent<BattleChara>();
-            if (component != null)
+            var battleChara = base.gameObject.GetComponent<BattleChara>();
+            if (battleChara != null)
             {
-                BattleManager.PlayBossDeathSeTelop(component);
+                BattleManager.PlayBossDeathSeTelop(battleChara);
             }
         }
 
