@@ -84,7 +84,7 @@ using UnityEngine;
         {
             var attachTrans = base.transform;
             var effectAnim = _effect.GetComponent<EffectAnimation>();
-            if ((bool)effectAnim && effectAnim.attachName != null)
+            if (effectAnim && effectAnim.attachName != null)
             {
                 // Searches all descendants including inactive ones' parents' order; the first name
                 // match wins.
@@ -120,7 +120,7 @@ using UnityEngine;
         public void OnMotEventEffectName(string _effectName)
         {
             var effect = BattleManager.GetEffectResource(_effectName);
-            if (!(bool)effect)
+            if (!effect)
             {
                 effect = EffectManager.GetResource(_effectName);
                 if (effect == null)
@@ -135,7 +135,7 @@ using UnityEngine;
         public void OnMotEventTreasureBoxOpen()
         {
             // The message goes to the grandparent, so both parent levels must exist.
-            if ((bool)base.gameObject.transform.parent && (bool)base.gameObject.transform.parent.parent)
+            if (base.gameObject.transform.parent && base.gameObject.transform.parent.parent)
             {
                 base.gameObject.transform.parent.parent.SendMessage("OnTreasureBoxOpen", base.gameObject, SendMessageOptions.DontRequireReceiver);
             }
