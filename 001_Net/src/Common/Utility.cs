@@ -255,45 +255,45 @@ namespace Common
 			int seed = Random.seed;
 			Random.seed = _seed;
 
-			List<int> num = new List<int>();
-			List<int> result_list = new List<int>();
+			List<int> slot_order = new List<int>();
+			List<int> param_index_list = new List<int>();
 
 			for (int i = 0; i < _num; i++)
 			{
-				num.Add(i);
+				slot_order.Add(i);
 			}
 
-			List<int> clone_num = new List<int>(num.ToArray());
+			List<int> remaining_slots = new List<int>(slot_order.ToArray());
 
 			// Builds a permutation of slot indices 0.._num-1; each pick is removed so every slot
 			// appears once.
-			for (int i = 0; i < num.Count; i++)
+			for (int i = 0; i < slot_order.Count; i++)
 			{
-				int r_num = Random.Range(0, clone_num.Count);
+				int r_num = Random.Range(0, remaining_slots.Count);
 
-				if (num[i] != clone_num[r_num])
+				if (slot_order[i] != remaining_slots[r_num])
 				{
-					num[i] = clone_num[r_num];
+					slot_order[i] = remaining_slots[r_num];
 				}
 
-				clone_num.RemoveAt(r_num);
+				remaining_slots.RemoveAt(r_num);
 			}
 
 			for (int i = 0; i < _params.Length; i++)
 			{
-				result_list.Add(i);
+				param_index_list.Add(i);
 			}
 
 			// Randomly drops parameter indices until at most _max remain, e.g. 5 params with _max
 			// 3 leaves 3.
 			for (int i = 0; i < _params.Length; i++)
 			{
-				if (result_list.Count <= _max)
+				if (param_index_list.Count <= _max)
 				{
 					break;
 				}
-				int r_num = Random.Range(0, result_list.Count);
-				result_list.RemoveAt(r_num);
+				int r_num = Random.Range(0, param_index_list.Count);
+				param_index_list.RemoveAt(r_num);
 			}
 
 			T[] result = new T[_num];
@@ -304,16 +304,16 @@ namespace Common
 
 			// Fills slots in permuted order until the chosen params run out; slots left over keep
 			// _default, and each param is used at most once.
-			foreach (int num2 in num)
+			foreach (int slot in slot_order)
 			{
-				if (result_list.Count <= 0)
+				if (param_index_list.Count <= 0)
 				{
 					break;
 				}
-				int r_num = Random.Range(0, result_list.Count);
+				int r_num = Random.Range(0, param_index_list.Count);
 				// If _num is smaller than the chosen params, the extras are simply not placed.
-				result[num2] = _params[result_list[r_num]];
-				result_list.Remove(result_list[r_num]);
+				result[slot] = _params[param_index_list[r_num]];
+				param_index_list.Remove(param_index_list[r_num]);
 			}
 
 			Random.seed = seed;
