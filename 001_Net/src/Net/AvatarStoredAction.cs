@@ -59,25 +59,25 @@ namespace Net
                             {
                                 jsonobject.set("gold", requestParam_update_avatar.gold);
                             }
-                            JSONObject jsonobject2 = new JSONObject();
+                            JSONObject avatar_cds = new JSONObject();
                             // The part codes go through the Sv_ getters, which prefix the gender
                             // or 3. Body type is the one part sent without any prefix.
-                            jsonobject2.set("body_type", requestParam_update_avatar.Sv_body_type);
-                            jsonobject2.set("hair_type", requestParam_update_avatar.Sv_hair_type);
-                            jsonobject2.set("face_type", requestParam_update_avatar.Sv_face_type);
-                            jsonobject2.set("eyebrow_type", requestParam_update_avatar.Sv_eyebrow_type);
-                            jsonobject2.set("eye_type", requestParam_update_avatar.Sv_eye_type);
-                            jsonobject2.set("mouth_type", requestParam_update_avatar.Sv_mouth_type);
-                            jsonobject2.set("special_type", requestParam_update_avatar.Sv_special_type);
-                            jsonobject2.set("skin_type", requestParam_update_avatar.Sv_skin_type);
-                            jsonobject2.set("lip_type", requestParam_update_avatar.Sv_lip_type);
-                            jsonobject2.set("hair_color_type", requestParam_update_avatar.Sv_hair_color_type);
-                            jsonobject2.set("eye_color_type", requestParam_update_avatar.Sv_eye_color_type);
-                            jsonobject2.set("brow_offset_x", requestParam_update_avatar.brow_offset_x);
-                            jsonobject2.set("brow_offset_y", requestParam_update_avatar.brow_offset_y);
-                            jsonobject2.set("eye_offset_x", requestParam_update_avatar.eye_offset_x);
-                            jsonobject2.set("eye_offset_y", requestParam_update_avatar.eye_offset_y);
-                            jsonobject.set("avatar_cds", jsonobject2);
+                            avatar_cds.set("body_type", requestParam_update_avatar.Sv_body_type);
+                            avatar_cds.set("hair_type", requestParam_update_avatar.Sv_hair_type);
+                            avatar_cds.set("face_type", requestParam_update_avatar.Sv_face_type);
+                            avatar_cds.set("eyebrow_type", requestParam_update_avatar.Sv_eyebrow_type);
+                            avatar_cds.set("eye_type", requestParam_update_avatar.Sv_eye_type);
+                            avatar_cds.set("mouth_type", requestParam_update_avatar.Sv_mouth_type);
+                            avatar_cds.set("special_type", requestParam_update_avatar.Sv_special_type);
+                            avatar_cds.set("skin_type", requestParam_update_avatar.Sv_skin_type);
+                            avatar_cds.set("lip_type", requestParam_update_avatar.Sv_lip_type);
+                            avatar_cds.set("hair_color_type", requestParam_update_avatar.Sv_hair_color_type);
+                            avatar_cds.set("eye_color_type", requestParam_update_avatar.Sv_eye_color_type);
+                            avatar_cds.set("brow_offset_x", requestParam_update_avatar.brow_offset_x);
+                            avatar_cds.set("brow_offset_y", requestParam_update_avatar.brow_offset_y);
+                            avatar_cds.set("eye_offset_x", requestParam_update_avatar.eye_offset_x);
+                            avatar_cds.set("eye_offset_y", requestParam_update_avatar.eye_offset_y);
+                            jsonobject.set("avatar_cds", avatar_cds);
                             break;
                         }
                     case AvatarStoredAction.ActionName.set_god_dice_level:
@@ -93,12 +93,12 @@ namespace Net
                             // updated_after is dropped even if it was set.
                             if (requestParam_list_portrait.player_ids != null && 0 < requestParam_list_portrait.player_ids.Length)
                             {
-                                JSONObject jsonobject3 = new JSONObject();
+                                JSONObject player_ids = new JSONObject();
                                 for (int i = 0; i < requestParam_list_portrait.player_ids.Length; i++)
                                 {
-                                    jsonobject3.add(requestParam_list_portrait.player_ids[i]);
+                                    player_ids.add(requestParam_list_portrait.player_ids[i]);
                                 }
-                                jsonobject.set("player_ids", jsonobject3);
+                                jsonobject.set("player_ids", player_ids);
                                 if (requestParam_list_portrait.is_set_updated_after)
                                 {
                                     // The timestamp is formatted with ja-JP culture so the text
