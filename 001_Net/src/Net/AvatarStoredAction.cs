@@ -104,8 +104,7 @@ namespace Net
                                     // The timestamp is formatted with ja-JP culture so the text
                                     // does not depend on the device's locale.
                                     CultureInfo cultureInfo = new CultureInfo("ja-JP");
-                                    string text = requestParam_list_portrait.updated_after.ToString(cultureInfo);
-                                    jsonobject.set("updated_after", text);
+                                    jsonobject.set("updated_after", requestParam_list_portrait.updated_after.ToString(cultureInfo));
                                 }
                             }
                             break;
@@ -115,8 +114,7 @@ namespace Net
                             AvatarStoredAction.RequestParam_update_portrait requestParam_update_portrait = (AvatarStoredAction.RequestParam_update_portrait)this.m_requestParam;
                             // The raw portrait bytes travel as a Base64 string. A null array makes
                             // Convert throw here.
-                            string text2 = Convert.ToBase64String(requestParam_update_portrait.portrait);
-                            jsonobject.set("portrait", text2);
+                            jsonobject.set("portrait", Convert.ToBase64String(requestParam_update_portrait.portrait));
                             break;
                         }
                     default:
