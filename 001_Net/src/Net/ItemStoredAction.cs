@@ -36,7 +36,7 @@ namespace Net {
 				JSONObject jSONObject = new JSONObject();
 				// Cleared only for the stack check, which is the one request sent without a
 				// signature.
-				bool flag = true;
+				bool add_signature = true;
 				switch (m_actionName)
 				{
 					case ItemStoredAction.ActionName.delete_item:
@@ -44,22 +44,22 @@ namespace Net {
 						ItemStoredAction.RequestParam_delete_item requestParam_delete_item = (ItemStoredAction.RequestParam_delete_item)m_requestParam;
 						// Delete, store and pick all send the same "items" shape built from the
 						// caller's modify info.
-						JSONObject jSONObject2 = ApiCommonData.CreateJSONFromItemModifyInfo(ref requestParam_delete_item.item_modify_info);
-						jSONObject.set("items", jSONObject2);
+						JSONObject items = ApiCommonData.CreateJSONFromItemModifyInfo(ref requestParam_delete_item.item_modify_info);
+						jSONObject.set("items", items);
 						break;
 					}
 					case ItemStoredAction.ActionName.store_item:
 					{
 						ItemStoredAction.RequestParam_store_item requestParam_store_item = (ItemStoredAction.RequestParam_store_item)m_requestParam;
-						JSONObject jSONObject3 = ApiCommonData.CreateJSONFromItemModifyInfo(ref requestParam_store_item.item_modify_info);
-						jSONObject.set("items", jSONObject3);
+						JSONObject items = ApiCommonData.CreateJSONFromItemModifyInfo(ref requestParam_store_item.item_modify_info);
+						jSONObject.set("items", items);
 						break;
 					}
 					case ItemStoredAction.ActionName.pick_item:
 					{
 						ItemStoredAction.RequestParam_pick_item requestParam_pick_item = (ItemStoredAction.RequestParam_pick_item)m_requestParam;
-						JSONObject jSONObject4 = ApiCommonData.CreateJSONFromItemModifyInfo(ref requestParam_pick_item.item_modify_info);
-						jSONObject.set("items", jSONObject4);
+						JSONObject items = ApiCommonData.CreateJSONFromItemModifyInfo(ref requestParam_pick_item.item_modify_info);
+						jSONObject.set("items", items);
 						break;
 					}
 					case ItemStoredAction.ActionName.use_consumption_item:
@@ -89,85 +89,85 @@ namespace Net {
 						ItemStoredAction.RequestParam_check_item_stack requestParam_check_item_stack = (ItemStoredAction.RequestParam_check_item_stack)m_requestParam;
 						// No signature for this action, so the pouch and storage objects are the
 						// only arguments.
-						flag = false;
-						JSONObject jSONObject5 = new JSONObject();
+						add_signature = false;
+						JSONObject pouch_json = new JSONObject();
 						if (requestParam_check_item_stack.pouch_consume != null && requestParam_check_item_stack.pouch_consume.Length > 0)
 						{
-							JSONObject jSONObject6 = new JSONObject();
+							JSONObject pouch_consume_list = new JSONObject();
 							ApiCommonData.ItemConsume[] pouch_consume = requestParam_check_item_stack.pouch_consume;
 							for (int i = 0; i < pouch_consume.Length; i++)
 							{
 								ApiCommonData.ItemConsume itemConsume = pouch_consume[i];
-								JSONObject jSONObject7 = new JSONObject();
+								JSONObject consume_json = new JSONObject();
 								// Each consumable is one single-key object keyed by its item code
 								// padded to nine digits, e.g. code 1234 becomes "000001234".
-								jSONObject7.set(itemConsume.item_cd.ToString("D9"), itemConsume.num);
-								jSONObject6.add(jSONObject7);
+								consume_json.set(itemConsume.item_cd.ToString("D9"), itemConsume.num);
+								pouch_consume_list.add(consume_json);
 							}
-							jSONObject5.set("consumption", jSONObject6);
+							pouch_json.set("consumption", pouch_consume_list);
 						}
 						else
 						{
 							// An empty or null list is sent as an explicit null so the key is
 							// always present.
-							jSONObject5.set("consumption", JSONObject.NullObject);
+							pouch_json.set("consumption", JSONObject.NullObject);
 						}
 						if (requestParam_check_item_stack.pouch_equip_cd != null && requestParam_check_item_stack.pouch_equip_cd.Length > 0)
 						{
-							JSONObject jSONObject8 = new JSONObject();
+							JSONObject pouch_equip_list = new JSONObject();
 							string[] pouch_equip_cd = requestParam_check_item_stack.pouch_equip_cd;
 							for (int i = 0; i < pouch_equip_cd.Length; i++)
 							{
-								string text = pouch_equip_cd[i];
-								JSONObject jSONObject9 = new JSONObject();
+								string equip_cd = pouch_equip_cd[i];
+								JSONObject equip_json = new JSONObject();
 								// Each equipment entry counts as one, keyed by its code string as
 								// given.
-								jSONObject9.set(text, 1);
-								jSONObject8.add(jSONObject9);
+								equip_json.set(equip_cd, 1);
+								pouch_equip_list.add(equip_json);
 							}
-							jSONObject5.set("equipment", jSONObject8);
+							pouch_json.set("equipment", pouch_equip_list);
 						}
 						else
 						{
-							jSONObject5.set("equipment", JSONObject.NullObject);
+							pouch_json.set("equipment", JSONObject.NullObject);
 						}
-						jSONObject.set("pouch", jSONObject5);
-						JSONObject jSONObject10 = new JSONObject();
+						jSONObject.set("pouch", pouch_json);
+						JSONObject storage_json = new JSONObject();
 						if (requestParam_check_item_stack.storage_consume != null && requestParam_check_item_stack.storage_consume.Length > 0)
 						{
-							JSONObject jSONObject11 = new JSONObject();
+							JSONObject storage_consume_list = new JSONObject();
 							ApiCommonData.ItemConsume[] storage_consume = requestParam_check_item_stack.storage_consume;
 							for (int i = 0; i < storage_consume.Length; i++)
 							{
-								ApiCommonData.ItemConsume itemConsume2 = storage_consume[i];
-								JSONObject jSONObject12 = new JSONObject();
-								jSONObject12.set(itemConsume2.item_cd.ToString("D9"), itemConsume2.num);
-								jSONObject11.add(jSONObject12);
+								ApiCommonData.ItemConsume itemConsume = storage_consume[i];
+								JSONObject consume_json = new JSONObject();
+								consume_json.set(itemConsume.item_cd.ToString("D9"), itemConsume.num);
+								storage_consume_list.add(consume_json);
 							}
-							jSONObject10.set("consumption", jSONObject11);
+							storage_json.set("consumption", storage_consume_list);
 						}
 						else
 						{
-							jSONObject10.set("consumption", JSONObject.NullObject);
+							storage_json.set("consumption", JSONObject.NullObject);
 						}
 						if (requestParam_check_item_stack.storage_equip_cd != null && requestParam_check_item_stack.storage_equip_cd.Length > 0)
 						{
-							JSONObject jSONObject13 = new JSONObject();
+							JSONObject storage_equip_list = new JSONObject();
 							string[] storage_equip_cd = requestParam_check_item_stack.storage_equip_cd;
 							for (int i = 0; i < storage_equip_cd.Length; i++)
 							{
-								string text2 = storage_equip_cd[i];
-								JSONObject jSONObject14 = new JSONObject();
-								jSONObject14.set(text2, 1);
-								jSONObject13.add(jSONObject14);
+								string equip_cd = storage_equip_cd[i];
+								JSONObject equip_json = new JSONObject();
+								equip_json.set(equip_cd, 1);
+								storage_equip_list.add(equip_json);
 							}
-							jSONObject10.set("equipment", jSONObject13);
+							storage_json.set("equipment", storage_equip_list);
 						}
 						else
 						{
-							jSONObject10.set("equipment", JSONObject.NullObject);
+							storage_json.set("equipment", JSONObject.NullObject);
 						}
-						jSONObject.set("storage", jSONObject10);
+						jSONObject.set("storage", storage_json);
 						break;
 					}
 					default:
@@ -176,7 +176,7 @@ namespace Net {
 						jSONObject = JSONObject.NullObject;
 						break;
 				}
-				if (flag)
+				if (add_signature)
 				{
 					jSONObject.set("signature", System.DateTime.Now.Ticks.ToString());
 				}
@@ -201,26 +201,26 @@ namespace Net {
 				}
 				case ItemStoredAction.ActionName.store_item:
 				{
-					ItemStoredAction.ResponseParam_store_item response2 = new ItemStoredAction.ResponseParam_store_item();
-					actionResult.responses = response2;
+					ItemStoredAction.ResponseParam_store_item response = new ItemStoredAction.ResponseParam_store_item();
+					actionResult.responses = response;
 					break;
 				}
 				case ItemStoredAction.ActionName.pick_item:
 				{
-					ItemStoredAction.ResponseParam_pick_item response3 = new ItemStoredAction.ResponseParam_pick_item();
-					actionResult.responses = response3;
+					ItemStoredAction.ResponseParam_pick_item response = new ItemStoredAction.ResponseParam_pick_item();
+					actionResult.responses = response;
 					break;
 				}
 				case ItemStoredAction.ActionName.use_consumption_item:
 				{
-					ItemStoredAction.ResponseParam_use_consumption_item response4 = new ItemStoredAction.ResponseParam_use_consumption_item();
-					actionResult.responses = response4;
+					ItemStoredAction.ResponseParam_use_consumption_item response = new ItemStoredAction.ResponseParam_use_consumption_item();
+					actionResult.responses = response;
 					break;
 				}
 				case ItemStoredAction.ActionName.get_condition_item:
 				{
-					ItemStoredAction.ResponseParam_get_condition_item response5 = new ItemStoredAction.ResponseParam_get_condition_item();
-					actionResult.responses = response5;
+					ItemStoredAction.ResponseParam_get_condition_item response = new ItemStoredAction.ResponseParam_get_condition_item();
+					actionResult.responses = response;
 					break;
 				}
 				case ItemStoredAction.ActionName.check_item_stack:
@@ -228,96 +228,96 @@ namespace Net {
 					ItemStoredAction.ResponseParam_check_item_stack responseParam_check_item_stack = new ItemStoredAction.ResponseParam_check_item_stack();
 					// Each entry is a slash-separated list of stack type names combined into one
 					// flag value, e.g. "pouch/consumption" gives 1 | 4 = 5.
-					JSONObject jSONObject = _json.get("too_many_stack");
-					if (jSONObject != null && jSONObject.available && jSONObject.IsArray && jSONObject.arraySize > 0)
+					JSONObject too_many_stack_json = _json.get("too_many_stack");
+					if (too_many_stack_json != null && too_many_stack_json.available && too_many_stack_json.IsArray && too_many_stack_json.arraySize > 0)
 					{
-						responseParam_check_item_stack.too_many_stack = new ItemStoredAction.ItemStackType[jSONObject.arraySize];
-						for (int i = 0; i < jSONObject.arraySize; i++)
+						responseParam_check_item_stack.too_many_stack = new ItemStoredAction.ItemStackType[too_many_stack_json.arraySize];
+						for (int i = 0; i < too_many_stack_json.arraySize; i++)
 						{
-							string @string = JSONHelper.GetString(jSONObject, i);
-							string[] array = Regex.Split(@string, "/");
-							if (array != null && array.Length > 0)
+							string stack_types = JSONHelper.GetString(too_many_stack_json, i);
+							string[] type_names = Regex.Split(stack_types, "/");
+							if (type_names != null && type_names.Length > 0)
 							{
-								string[] array2 = array;
+								string[] array2 = type_names;
 								for (int j = 0; j < array2.Length; j++)
 								{
-									string s = array2[j];
+									string type_name = array2[j];
 									// A name not in ItemStackType makes Enum.Parse throw, so the
 									// server's names must match the enum members exactly.
-									ItemStoredAction.ItemStackType itemStackType = (ItemStoredAction.ItemStackType)System.Enum.Parse(typeof(ItemStoredAction.ItemStackType), s);
+									ItemStoredAction.ItemStackType itemStackType = (ItemStoredAction.ItemStackType)System.Enum.Parse(typeof(ItemStoredAction.ItemStackType), type_name);
 									responseParam_check_item_stack.too_many_stack[i] |= itemStackType;
 								}
 							}
 						}
 					}
-					JSONObject jSONObject2 = _json.get("too_many_item_per_stack");
-					if (jSONObject2 != null)
+					JSONObject per_stack_json = _json.get("too_many_item_per_stack");
+					if (per_stack_json != null)
 					{
-						JSONObject jSONObject3 = jSONObject2.get("pouch");
-						if (jSONObject3 != null)
+						JSONObject pouch_json = per_stack_json.get("pouch");
+						if (pouch_json != null)
 						{
-							JSONObject jSONObject4 = jSONObject3.get("consumption");
+							JSONObject consume_list = pouch_json.get("consumption");
 							// Each array element is a single-key object whose key is the item code
 							// and whose value is the count.
-							if (jSONObject4 != null && jSONObject4.IsArray && jSONObject4.arraySize > 0)
+							if (consume_list != null && consume_list.IsArray && consume_list.arraySize > 0)
 							{
-								responseParam_check_item_stack.pouch_consume = new ApiCommonData.ItemConsume[jSONObject4.arraySize];
-								for (int i = 0; i < jSONObject4.arraySize; i++)
+								responseParam_check_item_stack.pouch_consume = new ApiCommonData.ItemConsume[consume_list.arraySize];
+								for (int i = 0; i < consume_list.arraySize; i++)
 								{
-									JSONObject jSONObject5 = jSONObject4.get(i);
+									JSONObject consume_json = consume_list.get(i);
 									// Elements without keys are skipped, leaving a zeroed entry at
 									// that index.
-									if (jSONObject5 != null && jSONObject5.Keys != null && jSONObject5.Keys.Length != 0)
+									if (consume_json != null && consume_json.Keys != null && consume_json.Keys.Length != 0)
 									{
-										int @int = JSONHelper.GetInt(jSONObject5, jSONObject5.Keys[0]);
+										int count = JSONHelper.GetInt(consume_json, consume_json.Keys[0]);
 										// A key that is not a number leaves the item code at zero.
-										int.TryParse(jSONObject5.Keys[0], out responseParam_check_item_stack.pouch_consume[i].item_cd);
-										responseParam_check_item_stack.pouch_consume[i].num = @int;
+										int.TryParse(consume_json.Keys[0], out responseParam_check_item_stack.pouch_consume[i].item_cd);
+										responseParam_check_item_stack.pouch_consume[i].num = count;
 									}
 								}
 							}
-							JSONObject jSONObject6 = jSONObject3.get("equipment");
-							if (jSONObject6 != null && jSONObject6.IsArray && jSONObject6.arraySize > 0)
+							JSONObject equip_list = pouch_json.get("equipment");
+							if (equip_list != null && equip_list.IsArray && equip_list.arraySize > 0)
 							{
-								responseParam_check_item_stack.pouch_equip_cd = new string[jSONObject6.arraySize];
-								for (int i = 0; i < jSONObject6.arraySize; i++)
+								responseParam_check_item_stack.pouch_equip_cd = new string[equip_list.arraySize];
+								for (int i = 0; i < equip_list.arraySize; i++)
 								{
-									JSONObject jSONObject7 = jSONObject6.get(i);
-									if (jSONObject7 != null && jSONObject7.Keys != null && jSONObject7.Keys.Length != 0)
+									JSONObject equip_json = equip_list.get(i);
+									if (equip_json != null && equip_json.Keys != null && equip_json.Keys.Length != 0)
 									{
-										responseParam_check_item_stack.pouch_equip_cd[i] = jSONObject7.Keys[0];
+										responseParam_check_item_stack.pouch_equip_cd[i] = equip_json.Keys[0];
 									}
 								}
 							}
 						}
-						JSONObject jSONObject8 = jSONObject2.get("storage");
-						if (jSONObject8 != null)
+						JSONObject storage_json = per_stack_json.get("storage");
+						if (storage_json != null)
 						{
-							JSONObject jSONObject9 = jSONObject8.get("consumption");
-							if (jSONObject9 != null && jSONObject9.IsArray && jSONObject9.arraySize > 0)
+							JSONObject consume_list = storage_json.get("consumption");
+							if (consume_list != null && consume_list.IsArray && consume_list.arraySize > 0)
 							{
-								responseParam_check_item_stack.storage_consume = new ApiCommonData.ItemConsume[jSONObject9.arraySize];
-								for (int i = 0; i < jSONObject9.arraySize; i++)
+								responseParam_check_item_stack.storage_consume = new ApiCommonData.ItemConsume[consume_list.arraySize];
+								for (int i = 0; i < consume_list.arraySize; i++)
 								{
-									JSONObject jSONObject10 = jSONObject9.get(i);
-									if (jSONObject10 != null && jSONObject10.Keys != null && jSONObject10.Keys.Length != 0)
+									JSONObject consume_json = consume_list.get(i);
+									if (consume_json != null && consume_json.Keys != null && consume_json.Keys.Length != 0)
 									{
-										int @int = JSONHelper.GetInt(jSONObject10, jSONObject10.Keys[0]);
-										int.TryParse(jSONObject10.Keys[0], out responseParam_check_item_stack.storage_consume[i].item_cd);
-										responseParam_check_item_stack.storage_consume[i].num = @int;
+										int count = JSONHelper.GetInt(consume_json, consume_json.Keys[0]);
+										int.TryParse(consume_json.Keys[0], out responseParam_check_item_stack.storage_consume[i].item_cd);
+										responseParam_check_item_stack.storage_consume[i].num = count;
 									}
 								}
 							}
-							JSONObject jSONObject11 = jSONObject8.get("equipment");
-							if (jSONObject11 != null && jSONObject11.IsArray && jSONObject11.arraySize > 0)
+							JSONObject equip_list = storage_json.get("equipment");
+							if (equip_list != null && equip_list.IsArray && equip_list.arraySize > 0)
 							{
-								responseParam_check_item_stack.storage_equip_cd = new string[jSONObject11.arraySize];
-								for (int i = 0; i < jSONObject11.arraySize; i++)
+								responseParam_check_item_stack.storage_equip_cd = new string[equip_list.arraySize];
+								for (int i = 0; i < equip_list.arraySize; i++)
 								{
-									JSONObject jSONObject12 = jSONObject11.get(i);
-									if (jSONObject12 != null && jSONObject12.Keys != null && jSONObject12.Keys.Length != 0)
+									JSONObject equip_json = equip_list.get(i);
+									if (equip_json != null && equip_json.Keys != null && equip_json.Keys.Length != 0)
 									{
-										responseParam_check_item_stack.storage_equip_cd[i] = jSONObject12.Keys[0];
+										responseParam_check_item_stack.storage_equip_cd[i] = equip_json.Keys[0];
 									}
 								}
 							}
