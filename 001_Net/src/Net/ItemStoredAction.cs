@@ -238,10 +238,9 @@ namespace Net {
 							string[] type_names = Regex.Split(stack_types, "/");
 							if (type_names != null && type_names.Length > 0)
 							{
-								string[] array2 = type_names;
-								for (int j = 0; j < array2.Length; j++)
+								for (int j = 0; j < type_names.Length; j++)
 								{
-									string type_name = array2[j];
+									string type_name = type_names[j];
 									// A name not in ItemStackType makes Enum.Parse throw, so the
 									// server's names must match the enum members exactly.
 									ItemStoredAction.ItemStackType itemStackType = (ItemStoredAction.ItemStackType)System.Enum.Parse(typeof(ItemStoredAction.ItemStackType), type_name);
