@@ -103,28 +103,28 @@ namespace Net
                         JSONObject obj3 = obj2.get(i);
                         if (obj3 != null)
                         {
-                            int num = JSONHelper.GetInt(obj3, "type");
+                            int effect_type = JSONHelper.GetInt(obj3, "type");
                             // A "type" of 0 means the entry carries "effect_type" instead, and it
                             // is marked as not a base effect. Any nonzero "type" is itself the
                             // effect type of a base effect.
-                            if (num == 0)
+                            if (effect_type == 0)
                             {
                                 _equip_inf.effects[i].is_base = false;
-                                num = JSONHelper.GetInt(obj3, "effect_type");
+                                effect_type = JSONHelper.GetInt(obj3, "effect_type");
                             }
                             else
                             {
                                 _equip_inf.effects[i].is_base = true;
                             }
-                            int num2 = JSONHelper.GetInt(obj3, "num");
+                            int effect_num = JSONHelper.GetInt(obj3, "num");
                             // A "num" of 0 falls back to "effect_num". An entry whose real value
                             // is 0 therefore reads "effect_num", which may also be 0.
-                            if (num2 == 0)
+                            if (effect_num == 0)
                             {
-                                num2 = JSONHelper.GetInt(obj3, "effect_num");
+                                effect_num = JSONHelper.GetInt(obj3, "effect_num");
                             }
-                            _equip_inf.effects[i].effect_type = num;
-                            _equip_inf.effects[i].effect_num = num2;
+                            _equip_inf.effects[i].effect_type = effect_type;
+                            _equip_inf.effects[i].effect_num = effect_num;
                         }
                     }
                 }
@@ -146,23 +146,23 @@ namespace Net
                         JSONObject obj3 = obj2.get(i);
                         if (obj3 != null)
                         {
-                            int num2 = JSONHelper.GetInt(obj3, "type");
-                            if (num2 == 0)
+                            int effect_type = JSONHelper.GetInt(obj3, "type");
+                            if (effect_type == 0)
                             {
                                 _equip_effect[i].is_base = false;
-                                num2 = JSONHelper.GetInt(obj3, "effect_type");
+                                effect_type = JSONHelper.GetInt(obj3, "effect_type");
                             }
                             else
                             {
                                 _equip_effect[i].is_base = true;
                             }
-                            int num3 = JSONHelper.GetInt(obj3, "num");
-                            if (num3 == 0)
+                            int effect_num = JSONHelper.GetInt(obj3, "num");
+                            if (effect_num == 0)
                             {
-                                num3 = JSONHelper.GetInt(obj3, "effect_num");
+                                effect_num = JSONHelper.GetInt(obj3, "effect_num");
                             }
-                            _equip_effect[i].effect_type = num2;
-                            _equip_effect[i].effect_num = num3;
+                            _equip_effect[i].effect_type = effect_type;
+                            _equip_effect[i].effect_num = effect_num;
                         }
                     }
                 }
