@@ -27,36 +27,36 @@ namespace Net
 
         private JSONObject CreateJSONFromCompositInfo(ref CompositInfo _info)
         {
-            JSONObject obj2 = new JSONObject();
-            obj2.set("base_equip_id", _info.base_equip_id);
-            obj2.set("add_equip_id", _info.add_equip_id);
+            JSONObject json = new JSONObject();
+            json.set("base_equip_id", _info.base_equip_id);
+            json.set("add_equip_id", _info.add_equip_id);
             // The enum is sent by its LabeledEnum label, for example BigSuccess goes out as
             // "big_success".
-            obj2.set("result", LabeledEnum.ToLabel(_info.result));
+            json.set("result", LabeledEnum.ToLabel(_info.result));
             // The roulette selection is sent as its ordinal: None 0, Up_1 1, Up_2 2, Up_3 3.
-            obj2.set("roulette_selection", (int) _info.roulette_selection);
-            return obj2;
+            json.set("roulette_selection", (int) _info.roulette_selection);
+            return json;
         }
 
         private JSONObject CreateJSONFromMaterialInfo(ref MaterialInfo _materials)
         {
-            JSONObject obj2 = new JSONObject();
+            JSONObject json = new JSONObject();
             // A null list omits the key entirely instead of sending an empty object.
             if (_materials.consumption != null)
             {
-                JSONObject obj3 = new JSONObject();
+                JSONObject consumption = new JSONObject();
                 foreach (ApiCommonData.ItemConsume consume in _materials.consumption)
                 {
                     // Consumption is written as an object keyed by the converted item code with
                     // the count as value. Two entries with the same code leave only the last
                     // count.
-                    obj3.set(ApiCommonData.DataUtil.ToItemcd((uint) consume.item_cd), consume.num);
+                    consumption.set(ApiCommonData.DataUtil.ToItemcd((uint) consume.item_cd), consume.num);
                 }
-                obj2.set("consumption", obj3);
+                json.set("consumption", consumption);
             }
             if (_materials.equipment != null)
             {
-                JSONObject obj4 = new JSONObject();
+                JSONObject equipment = new JSONObject();
                 foreach (ApiCommonData.ItemEquip equip in _materials.equipment)
                 {
                     JSONObject item = new JSONObject();
@@ -65,23 +65,23 @@ namespace Net
                     item.set("equip_cd", ApiCommonData.DataUtil.ToItemcd((uint) equip.equip_id));
                     item.set("id", equip.id);
                     item.set("plus", equip.plus);
-                    obj4.add(item);
+                    equipment.add(item);
                 }
-                obj2.set("equipment", obj4);
+                json.set("equipment", equipment);
             }
-            return obj2;
+            return json;
         }
 
         private JSONObject CreateJSONFromProductInfo(ref ProductInfo _info)
         {
-            JSONObject obj2 = new JSONObject();
-            JSONObject obj3 = this.CreateJSONFromMaterialInfo(ref _info.materials);
-            obj2.set("materials", obj3);
+            JSONObject json = new JSONObject();
+            JSONObject materials = this.CreateJSONFromMaterialInfo(ref _info.materials);
+            json.set("materials", materials);
             // The recipe code goes out unpadded here, so 1234 is sent as "1234".
-            obj2.set("recipe_cd", _info.recipe_cd.ToString());
-            obj2.set("result", LabeledEnum.ToLabel(_info.result));
-            obj2.set("roulette_selection", (int) _info.roulette_selection);
-            return obj2;
+            json.set("recipe_cd", _info.recipe_cd.ToString());
+            json.set("result", LabeledEnum.ToLabel(_info.result));
+            json.set("roulette_selection", (int) _info.roulette_selection);
+            return json;
         }
 
         public static void ParseEquip(JSONObject _json, ref Equip _equip_inf)
@@ -92,36 +92,36 @@ namespace Net
                 _equip_inf.sv_id = JSONHelper.GetString(_json, "id");
                 _equip_inf.plus = JSONHelper.GetInt(_json, "plus");
                 _equip_inf.bp = JSONHelper.GetInt(_json, "bp");
-                JSONObject obj2 = _json.get("effects");
-                if (((obj2 != null) && obj2.available) && obj2.IsArray)
+                JSONObject effects = _json.get("effects");
+                if (((effects != null) && effects.available) && effects.IsArray)
                 {
                     // The array length follows the JSON array. A null entry leaves its slot at
                     // default values: is_base false and both numbers 0.
-                    _equip_inf.effects = new ApiCommonData.ItemEquipEffect[obj2.arraySize];
-                    for (int i = 0; i < obj2.arraySize; i++)
+                    _equip_inf.effects = new ApiCommonData.ItemEquipEffect[effects.arraySize];
+                    for (int i = 0; i < effects.arraySize; i++)
                     {
-                        JSONObject obj3 = obj2.get(i);
-                        if (obj3 != null)
+                        JSONObject effect = effects.get(i);
+                        if (effect != null)
                         {
-                            int effect_type = JSONHelper.GetInt(obj3, "type");
+                            int effect_type = JSONHelper.GetInt(effect, "type");
                             // A "type" of 0 means the entry carries "effect_type" instead, and it
                             // is marked as not a base effect. Any nonzero "type" is itself the
                             // effect type of a base effect.
                             if (effect_type == 0)
                             {
                                 _equip_inf.effects[i].is_base = false;
-                                effect_type = JSONHelper.GetInt(obj3, "effect_type");
+                                effect_type = JSONHelper.GetInt(effect, "effect_type");
                             }
                             else
                             {
                                 _equip_inf.effects[i].is_base = true;
                             }
-                            int effect_num = JSONHelper.GetInt(obj3, "num");
+                            int effect_num = JSONHelper.GetInt(effect, "num");
                             // A "num" of 0 falls back to "effect_num". An entry whose real value
                             // is 0 therefore reads "effect_num", which may also be 0.
                             if (effect_num == 0)
                             {
-                                effect_num = JSONHelper.GetInt(obj3, "effect_num");
+                                effect_num = JSONHelper.GetInt(effect, "effect_num");
                             }
                             _equip_inf.effects[i].effect_type = effect_type;
                             _equip_inf.effects[i].effect_num = effect_num;
@@ -135,31 +135,31 @@ namespace Net
         {
             if ((_json != null) && _json.available)
             {
-                JSONObject obj2 = _json.get("effects");
+                JSONObject effects = _json.get("effects");
                 // Unlike ParseEquip, an empty or missing effects array leaves the caller's array
                 // as it was instead of replacing it.
-                if (((obj2 != null) && obj2.available) && (obj2.IsArray && (obj2.arraySize > 0)))
+                if (((effects != null) && effects.available) && (effects.IsArray && (effects.arraySize > 0)))
                 {
-                    _equip_effect = new ApiCommonData.ItemEquipEffect[obj2.arraySize];
-                    for (int i = 0; i < obj2.arraySize; i++)
+                    _equip_effect = new ApiCommonData.ItemEquipEffect[effects.arraySize];
+                    for (int i = 0; i < effects.arraySize; i++)
                     {
-                        JSONObject obj3 = obj2.get(i);
-                        if (obj3 != null)
+                        JSONObject effect = effects.get(i);
+                        if (effect != null)
                         {
-                            int effect_type = JSONHelper.GetInt(obj3, "type");
+                            int effect_type = JSONHelper.GetInt(effect, "type");
                             if (effect_type == 0)
                             {
                                 _equip_effect[i].is_base = false;
-                                effect_type = JSONHelper.GetInt(obj3, "effect_type");
+                                effect_type = JSONHelper.GetInt(effect, "effect_type");
                             }
                             else
                             {
                                 _equip_effect[i].is_base = true;
                             }
-                            int effect_num = JSONHelper.GetInt(obj3, "num");
+                            int effect_num = JSONHelper.GetInt(effect, "num");
                             if (effect_num == 0)
                             {
-                                effect_num = JSONHelper.GetInt(obj3, "effect_num");
+                                effect_num = JSONHelper.GetInt(effect, "effect_num");
                             }
                             _equip_effect[i].effect_type = effect_type;
                             _equip_effect[i].effect_num = effect_num;
@@ -181,11 +181,11 @@ namespace Net
                 {
                     // Server keys are 1-based strings, so slot 0 is read from "1" and slot 3 from
                     // "4".
-                    JSONObject obj2 = _json.get((i + 1).ToString());
-                    if (obj2 != null)
+                    JSONObject level_json = _json.get((i + 1).ToString());
+                    if (level_json != null)
                     {
-                        _product_inf.lvup[i].level = JSONHelper.GetInt(obj2, "level");
-                        _product_inf.lvup[i].exp = JSONHelper.GetInt(obj2, "exp");
+                        _product_inf.lvup[i].level = JSONHelper.GetInt(level_json, "level");
+                        _product_inf.lvup[i].exp = JSONHelper.GetInt(level_json, "exp");
                     }
                 }
             }
@@ -195,8 +195,8 @@ namespace Net
         {
             ParseResultProductItem(_json, ref _response.result_item);
             ParseRemainMaterials(_json, ref _response.remain_materials);
-            JSONObject obj2 = _json.get("production_job");
-            ParseProductionJob(obj2, ref _response.production_job);
+            JSONObject production_job = _json.get("production_job");
+            ParseProductionJob(production_job, ref _response.production_job);
             // The reply key is read exactly as spelled, "roolette_result". A missing key leaves
             // roulette at the value JSONHelper.GetInt returns for it.
             _response.roulette = JSONHelper.GetInt(_json, "roolette_result");
@@ -206,36 +206,36 @@ namespace Net
         {
             if ((_json != null) && _json.available)
             {
-                JSONObject obj2 = _json.get("remain_materials");
-                if (obj2 != null)
+                JSONObject remain = _json.get("remain_materials");
+                if (remain != null)
                 {
-                    JSONObject obj3 = obj2.get("consumption");
+                    JSONObject consumption = remain.get("consumption");
                     // Consumption arrives as an object keyed by item code. Each key becomes
                     // item_cd, and a key that does not parse as an int yields item_cd 0.
-                    if (((obj3 != null) && (obj3.jsonData.GetJsonType() != JsonType.None)) && ((obj3.Keys != null) && (obj3.Keys.Length > 0)))
+                    if (((consumption != null) && (consumption.jsonData.GetJsonType() != JsonType.None)) && ((consumption.Keys != null) && (consumption.Keys.Length > 0)))
                     {
-                        _remain_mat_inf.consumption = new ApiCommonData.ItemConsume[obj3.Keys.Length];
-                        for (int i = 0; i < obj3.Keys.Length; i++)
+                        _remain_mat_inf.consumption = new ApiCommonData.ItemConsume[consumption.Keys.Length];
+                        for (int i = 0; i < consumption.Keys.Length; i++)
                         {
-                            int.TryParse(obj3.Keys[i], out _remain_mat_inf.consumption[i].item_cd);
-                            _remain_mat_inf.consumption[i].num = JSONHelper.GetInt(obj3, obj3.Keys[i]);
+                            int.TryParse(consumption.Keys[i], out _remain_mat_inf.consumption[i].item_cd);
+                            _remain_mat_inf.consumption[i].num = JSONHelper.GetInt(consumption, consumption.Keys[i]);
                         }
                     }
-                    JSONObject obj4 = obj2.get("equipment");
-                    if (((obj4 != null) && obj4.IsArray) && (obj4.arraySize > 0))
+                    JSONObject equipment = remain.get("equipment");
+                    if (((equipment != null) && equipment.IsArray) && (equipment.arraySize > 0))
                     {
-                        _remain_mat_inf.equipment = new ApiCommonData.ItemEquip[obj4.arraySize];
-                        for (int j = 0; j < obj4.arraySize; j++)
+                        _remain_mat_inf.equipment = new ApiCommonData.ItemEquip[equipment.arraySize];
+                        for (int j = 0; j < equipment.arraySize; j++)
                         {
-                            JSONObject obj5 = obj4.get(j);
-                            if (obj5 != null)
+                            JSONObject equip = equipment.get(j);
+                            if (equip != null)
                             {
-                                string s = JSONHelper.GetString(obj5, "equip_cd");
+                                string equip_cd = JSONHelper.GetString(equip, "equip_cd");
                                 // equip_cd arrives as a string and is parsed into equip_id. Text
                                 // that is not numeric gives 0.
-                                int.TryParse(s, out _remain_mat_inf.equipment[j].equip_id);
-                                _remain_mat_inf.equipment[j].id = JSONHelper.GetString(obj5, "id");
-                                _remain_mat_inf.equipment[j].plus = JSONHelper.GetInt(obj5, "plus");
+                                int.TryParse(equip_cd, out _remain_mat_inf.equipment[j].equip_id);
+                                _remain_mat_inf.equipment[j].id = JSONHelper.GetString(equip, "id");
+                                _remain_mat_inf.equipment[j].plus = JSONHelper.GetInt(equip, "plus");
                             }
                         }
                     }
@@ -247,35 +247,35 @@ namespace Net
         {
             if ((_json != null) && _json.available)
             {
-                JSONObject obj2 = _json.get("result_item");
+                JSONObject result_item_json = _json.get("result_item");
                 // An empty array leaves _result_item_inf unchanged, and the product completeness
                 // check then fails if it was null.
-                if (((obj2 != null) && obj2.IsArray) && (obj2.arraySize > 0))
+                if (((result_item_json != null) && result_item_json.IsArray) && (result_item_json.arraySize > 0))
                 {
-                    _result_item_inf = new ResultProductItem[obj2.arraySize];
-                    for (int i = 0; i < obj2.arraySize; i++)
+                    _result_item_inf = new ResultProductItem[result_item_json.arraySize];
+                    for (int i = 0; i < result_item_json.arraySize; i++)
                     {
-                        JSONObject obj3 = obj2.get(i);
-                        if (obj3 != null)
+                        JSONObject item_json = result_item_json.get(i);
+                        if (item_json != null)
                         {
-                            _result_item_inf[i].equip_cd = JSONHelper.GetString(obj3, "equip_cd");
-                            _result_item_inf[i].plus = JSONHelper.GetInt(obj3, "plus");
-                            _result_item_inf[i].brand = JSONHelper.GetString(obj3, "brand");
-                            _result_item_inf[i].player = JSONHelper.GetString(obj3, "player");
-                            _result_item_inf[i].sv_id = JSONHelper.GetString(obj3, "id");
-                            ParseEquipEffect(obj3, ref _result_item_inf[i].effects);
+                            _result_item_inf[i].equip_cd = JSONHelper.GetString(item_json, "equip_cd");
+                            _result_item_inf[i].plus = JSONHelper.GetInt(item_json, "plus");
+                            _result_item_inf[i].brand = JSONHelper.GetString(item_json, "brand");
+                            _result_item_inf[i].player = JSONHelper.GetString(item_json, "player");
+                            _result_item_inf[i].sv_id = JSONHelper.GetString(item_json, "id");
+                            ParseEquipEffect(item_json, ref _result_item_inf[i].effects);
                         }
                     }
                 }
                 // When result_item is a single object rather than an array, it becomes a
                 // one-element result. Only item_id, num and type are filled from "id",
                 // "effect_num" and "effect_type"; the equipment fields stay null or 0.
-                if ((obj2 != null) && !obj2.IsArray)
+                if ((result_item_json != null) && !result_item_json.IsArray)
                 {
                     _result_item_inf = new ResultProductItem[1];
-                    _result_item_inf[0].item_id = JSONHelper.GetInt(obj2, "id");
-                    _result_item_inf[0].num = JSONHelper.GetInt(obj2, "effect_num");
-                    _result_item_inf[0].type = JSONHelper.GetString(obj2, "effect_type");
+                    _result_item_inf[0].item_id = JSONHelper.GetInt(result_item_json, "id");
+                    _result_item_inf[0].num = JSONHelper.GetInt(result_item_json, "effect_num");
+                    _result_item_inf[0].type = JSONHelper.GetString(result_item_json, "effect_type");
                 }
             }
         }
