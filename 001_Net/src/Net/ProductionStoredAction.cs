@@ -294,26 +294,26 @@ namespace Net
         public override ActionResult ResponseCallback(JSONObject _json)
         {
             ActionResult result = new ActionResult();
-            bool flag = true;
-            NetErrorCode.ErrorCode is_ok = NetErrorCode.ErrorCode.is_ok;
+            bool is_ok = true;
+            NetErrorCode.ErrorCode error_code = NetErrorCode.ErrorCode.is_ok;
             // The server error code is captured here for every action and copied into the response
             // regardless of which case runs.
-            flag = ActionApi.IsOKCheck(_json, ref is_ok);
+            is_ok = ActionApi.IsOKCheck(_json, ref error_code);
             switch (this.m_actionName)
             {
                 case Net.ProductionStoredAction.ActionName.composit:
                 {
                     ResponseParam_composit param;
                     param = new ResponseParam_composit();
-                    JSONObject obj2 = _json.get("base_equip");
-                    if (obj2 != null)
+                    JSONObject base_equip = _json.get("base_equip");
+                    if (base_equip != null)
                     {
-                        Net.ProductionStoredAction.ParseEquip(obj2, ref param.base_equip);
+                        Net.ProductionStoredAction.ParseEquip(base_equip, ref param.base_equip);
                     }
-                    JSONObject obj3 = _json.get("production_job");
-                    if (obj3 != null)
+                    JSONObject production_job = _json.get("production_job");
+                    if (production_job != null)
                     {
-                        Net.ProductionStoredAction.ParseProductionJob(obj3, ref param.production_job);
+                        Net.ProductionStoredAction.ParseProductionJob(production_job, ref param.production_job);
                     }
                     // The key is checked first so that roulette keeps its default when the reply
                     // has no roulette field.
@@ -322,25 +322,25 @@ namespace Net
                         param.roulette = JSONHelper.GetInt(_json, "roolette_result");
                     }
                     result.responses = param;
-                    flag = true;
+                    is_ok = true;
                     // A composit reply is complete only with job levels and a base equip that has
                     // both equip_cd and sv_id.
-                    flag &= (param.production_job.lvup != null) && (param.production_job.lvup.Length > 0);
-                    flag &= !string.IsNullOrEmpty(param.base_equip.equip_cd) && !string.IsNullOrEmpty(param.base_equip.sv_id);
+                    is_ok &= (param.production_job.lvup != null) && (param.production_job.lvup.Length > 0);
+                    is_ok &= !string.IsNullOrEmpty(param.base_equip.equip_cd) && !string.IsNullOrEmpty(param.base_equip.sv_id);
                     break;
                 }
                 case Net.ProductionStoredAction.ActionName.composit_fail:
                 {
                     ResponseParam_composit_fail fail;
                     fail = new ResponseParam_composit_fail();
-                    JSONObject obj4 = _json.get("production_job");
-                    if (obj4 != null)
+                    JSONObject production_job = _json.get("production_job");
+                    if (production_job != null)
                     {
-                        Net.ProductionStoredAction.ParseProductionJob(obj4, ref fail.production_job);
+                        Net.ProductionStoredAction.ParseProductionJob(production_job, ref fail.production_job);
                     }
                     result.responses = fail;
-                    flag = true;
-                    flag &= (fail.production_job.lvup != null) && (fail.production_job.lvup.Length > 0);
+                    is_ok = true;
+                    is_ok &= (fail.production_job.lvup != null) && (fail.production_job.lvup.Length > 0);
                     break;
                 }
                 case Net.ProductionStoredAction.ActionName.composit_roulette:
@@ -351,7 +351,7 @@ namespace Net
                     result.responses = roulette;
                     // A roulette reply counts as complete only when all three arrays are present.
                     // Their lengths are not compared.
-                    flag = (roulette.roulette_info.percentage != null) && (roulette.roulette_info.effect_type != null) && (roulette.roulette_info.effect_num != null);
+                    is_ok = (roulette.roulette_info.percentage != null) && (roulette.roulette_info.effect_type != null) && (roulette.roulette_info.effect_num != null);
                     break;
                 }
                 case Net.ProductionStoredAction.ActionName.product:
@@ -360,38 +360,38 @@ namespace Net
                     product = new ResponseParam_product();
                     Net.ProductionStoredAction.ParseProductResponse(_json, ref product);
                     result.responses = product;
-                    flag = true;
-                    flag &= (product.production_job.lvup != null) && (product.production_job.lvup.Length > 0);
+                    is_ok = true;
+                    is_ok &= (product.production_job.lvup != null) && (product.production_job.lvup.Length > 0);
                     // A product reply also requires at least one result item.
-                    flag &= (product.result_item != null) && (product.result_item.Length > 0);
+                    is_ok &= (product.result_item != null) && (product.result_item.Length > 0);
                     break;
                 }
                 case Net.ProductionStoredAction.ActionName.product_fail:
                 {
-                    ResponseParam_product_fail fail2;
-                    fail2 = new ResponseParam_product_fail();
-                    JSONObject obj6 = _json.get("production_job");
-                    if (obj6 != null)
+                    ResponseParam_product_fail fail;
+                    fail = new ResponseParam_product_fail();
+                    JSONObject production_job = _json.get("production_job");
+                    if (production_job != null)
                     {
-                        Net.ProductionStoredAction.ParseProductionJob(obj6, ref fail2.production_job);
+                        Net.ProductionStoredAction.ParseProductionJob(production_job, ref fail.production_job);
                     }
-                    result.responses = fail2;
-                    flag = true;
-                    flag &= (fail2.production_job.lvup != null) && (fail2.production_job.lvup.Length > 0);
+                    result.responses = fail;
+                    is_ok = true;
+                    is_ok &= (fail.production_job.lvup != null) && (fail.production_job.lvup.Length > 0);
                     break;
                 }
                 case Net.ProductionStoredAction.ActionName.product_roulette:
                 {
-                    ResponseParam_product_roulette roulette2;
-                    roulette2 = new ResponseParam_product_roulette();
-                    Net.ProductionStoredAction.ParseRouletteInfo(_json, ref roulette2.roulette_info);
-                    result.responses = roulette2;
-                    flag = (roulette2.roulette_info.percentage != null) && (roulette2.roulette_info.effect_type != null) && (roulette2.roulette_info.effect_num != null);
+                    ResponseParam_product_roulette roulette;
+                    roulette = new ResponseParam_product_roulette();
+                    Net.ProductionStoredAction.ParseRouletteInfo(_json, ref roulette.roulette_info);
+                    result.responses = roulette;
+                    is_ok = (roulette.roulette_info.percentage != null) && (roulette.roulette_info.effect_type != null) && (roulette.roulette_info.effect_num != null);
                     break;
                 }
                 case Net.ProductionStoredAction.ActionName.recipe_list:
                 {
-                    int num;
+                    int i;
                     ResponseParam_recipe_list list;
                     list = new ResponseParam_recipe_list();
                     // The reply itself must be a bare array of recipe codes. Any other shape
@@ -399,22 +399,22 @@ namespace Net
                     if ((_json != null) && _json.IsArray)
                     {
                         list.recipe_cd_list = new int[_json.arraySize];
-                        num = 0;
-                        while (num < list.recipe_cd_list.Length)
+                        i = 0;
+                        while (i < list.recipe_cd_list.Length)
                         {
-                            list.recipe_cd_list[num] = JSONHelper.GetInt(_json, num);
-                            num++;
+                            list.recipe_cd_list[i] = JSONHelper.GetInt(_json, i);
+                            i++;
                         }
                     }
                     result.responses = list;
-                    flag = true;
+                    is_ok = true;
                     break;
                 }
                 case Net.ProductionStoredAction.ActionName.puzzle_retry:
                 {
                     ResponseParam_puzzle_retry retry;
                     retry = new ResponseParam_puzzle_retry();
-                    // This case does not touch flag, so is_ok here is exactly the IsOKCheck
+                    // This case does not touch is_ok, so it stays exactly the IsOKCheck
                     // result.
                     result.responses = retry;
                     break;
@@ -423,8 +423,8 @@ namespace Net
             // For every action except puzzle_retry, is_ok reflects only the completeness checks in
             // that action's case, because each of those cases overwrites the value from IsOKCheck.
             // The server's own status is still available through error_code.
-            result.responses.is_ok = flag;
-            result.responses.error_code = is_ok;
+            result.responses.is_ok = is_ok;
+            result.responses.error_code = error_code;
             return result;
         }
 
