@@ -445,85 +445,85 @@ namespace Net
                 // "key", so renaming a member changes the wire protocol.
                 dictionary.Add("name", new JSONObject("ProductionRubyStoredScript"));
                 dictionary.Add("key", new JSONObject(this.m_actionName.ToString()));
-                JSONObject obj2 = new JSONObject();
+                JSONObject arg_json = new JSONObject();
                 switch (this.m_actionName)
                 {
                     case Net.ProductionStoredAction.ActionName.composit:
                     {
-                        Net.ProductionStoredAction.RequestParam_composit param2;
+                        Net.ProductionStoredAction.RequestParam_composit param;
                         // The cast throws if the request parameter does not match the action
                         // passed to the constructor. Each action expects its own RequestParam
                         // type.
-                        param2 = (RequestParam_composit) base.m_requestParam;
-                        obj2 = this.CreateJSONFromCompositInfo(ref param2.info);
+                        param = (RequestParam_composit) base.m_requestParam;
+                        arg_json = this.CreateJSONFromCompositInfo(ref param.info);
                         break;
                     }
                     case Net.ProductionStoredAction.ActionName.composit_fail:
                     {
-                        Net.ProductionStoredAction.RequestParam_composit_fail fail3;
-                        fail3 = (RequestParam_composit_fail) base.m_requestParam;
-                        obj2.set("base_equip_id", fail3.base_server_id);
+                        Net.ProductionStoredAction.RequestParam_composit_fail fail;
+                        fail = (RequestParam_composit_fail) base.m_requestParam;
+                        arg_json.set("base_equip_id", fail.base_server_id);
                         // remain_powder is sent only when true. A false value omits the key.
-                        if (fail3.remain_powder)
+                        if (fail.remain_powder)
                         {
-                            obj2.set("remain_powder", fail3.remain_powder);
+                            arg_json.set("remain_powder", fail.remain_powder);
                         }
                         break;
                     }
                     case Net.ProductionStoredAction.ActionName.composit_roulette:
                     {
-                        Net.ProductionStoredAction.RequestParam_composit_roulette roulette5;
-                        roulette5 = (RequestParam_composit_roulette) base.m_requestParam;
-                        obj2.set("equip_id", roulette5.server_id);
+                        Net.ProductionStoredAction.RequestParam_composit_roulette roulette;
+                        roulette = (RequestParam_composit_roulette) base.m_requestParam;
+                        arg_json.set("equip_id", roulette.server_id);
                         break;
                     }
                     case Net.ProductionStoredAction.ActionName.product:
                     {
                         Net.ProductionStoredAction.RequestParam_product product;
                         product = (RequestParam_product) base.m_requestParam;
-                        obj2 = this.CreateJSONFromProductInfo(ref product.info);
+                        arg_json = this.CreateJSONFromProductInfo(ref product.info);
                         break;
                     }
                     case Net.ProductionStoredAction.ActionName.product_fail:
                     {
-                        Net.ProductionStoredAction.RequestParam_product_fail fail4;
-                        fail4 = (RequestParam_product_fail) base.m_requestParam;
-                        JSONObject obj3 = this.CreateJSONFromMaterialInfo(ref fail4.materials);
-                        obj2.set("materials", obj3);
+                        Net.ProductionStoredAction.RequestParam_product_fail fail;
+                        fail = (RequestParam_product_fail) base.m_requestParam;
+                        JSONObject materials = this.CreateJSONFromMaterialInfo(ref fail.materials);
+                        arg_json.set("materials", materials);
                         // The recipe code is sent as a nine-digit, zero-padded string, so 1234
                         // goes out as "000001234". The product request in
                         // CreateJSONFromProductInfo sends the same field unpadded.
-                        obj2.set("recipe_cd", fail4.recipe_cd.ToString("d9"));
+                        arg_json.set("recipe_cd", fail.recipe_cd.ToString("d9"));
                         break;
                     }
                     case Net.ProductionStoredAction.ActionName.product_roulette:
                     {
-                        Net.ProductionStoredAction.RequestParam_product_roulette roulette6;
-                        roulette6 = (RequestParam_product_roulette) base.m_requestParam;
+                        Net.ProductionStoredAction.RequestParam_product_roulette roulette;
+                        roulette = (RequestParam_product_roulette) base.m_requestParam;
                         // The item id uses the same nine-digit zero padding, so 42 is sent as
                         // "000000042".
-                        obj2.set("equip_cd", roulette6.item_id.ToString("d9"));
+                        arg_json.set("equip_cd", roulette.item_id.ToString("d9"));
                         break;
                     }
                     case Net.ProductionStoredAction.ActionName.puzzle_retry:
                     {
-                        Net.ProductionStoredAction.RequestParam_puzzle_retry retry2;
-                        retry2 = (RequestParam_puzzle_retry) base.m_requestParam;
+                        Net.ProductionStoredAction.RequestParam_puzzle_retry retry;
+                        retry = (RequestParam_puzzle_retry) base.m_requestParam;
                         break;
                     }
                     default:
                     {
                         // Unknown actions get JSONObject.NullObject, and the signature is still
                         // set on it below.
-                        obj2 = JSONObject.NullObject;
+                        arg_json = JSONObject.NullObject;
                         break;
                     }
                 }
                 // The signature is the local clock's tick count when args is read, so each read
                 // produces a different value. It is set after the switch so that every action,
                 // including the empty ones, carries it.
-                obj2.set("signature", System.DateTime.Now.Ticks.ToString());
-                dictionary.Add("args", obj2);
+                arg_json.set("signature", System.DateTime.Now.Ticks.ToString());
+                dictionary.Add("args", arg_json);
                 return dictionary;
             }
         }
