@@ -71,65 +71,65 @@ public class BattleStatusEffect
 		{
 			result.clearSteffFlag |= 2UL;
 		}
-		int paramInt = stEff.GetParamInt(0);
-		int num = stEff.GetParamInt(1);
-		int num2 = (stEff.GetParamInt(2) == 0) ? 5 : stEff.GetParamInt(2);
-		int num3 = 0;
+		int paramElement = stEff.GetParamInt(0);
+		int atkRate = stEff.GetParamInt(1);
+		int criticalRate = (stEff.GetParamInt(2) == 0) ? 5 : stEff.GetParamInt(2);
+		int element = 0;
 		// An element from the effect wins over the attacker's own attack element. Zero means no
 		// element.
-		if (paramInt != 0)
+		if (paramElement != 0)
 		{
-			num3 = paramInt;
+			element = paramElement;
 		}
 		else if (actor.AttackElement != 0)
 		{
-			num3 = (int)actor.AttackElement;
+			element = (int)actor.AttackElement;
 		}
 		// The low five bits of AtkSteffFlg are the ailments the attacker's weapon can inflict.
 		// Each one present gets its own roll here, before damage is worked out.
 		if ((actor.AtkSteffFlg & 31UL) > 0UL)
 		{
-			int num4;
-			for (num4 = 0; num4 < 5; num4++)
+			int steffIdx;
+			for (steffIdx = 0; steffIdx < 5; steffIdx++)
 			{
-				if ((actor.AtkSteffFlg & 1UL << (num4 & 63)) > 0UL)
+				if ((actor.AtkSteffFlg & 1UL << (steffIdx & 63)) > 0UL)
 				{
 					float param = GameDataManager.OutSideParam.GetParam<float>("battle_poison_rate", false, 4f);
-					this.CheckAtkStefff(num4, actor.GetAttackStEffValue((uint)num4), actor, reactor, 0f, param, ref result);
+					this.CheckAtkStefff(steffIdx, actor.GetAttackStEffValue((uint)steffIdx), actor, reactor, 0f, param, ref result);
 				}
 			}
 		}
 		if (cmdData.type == GDSBtlCmd.TYPE.SKILL)
 		{
-			num += actor.m_baseStatus.skillUpRate;
+			atkRate += actor.m_baseStatus.skillUpRate;
 		}
-		result.attackElement = (GameDataCommon.ELEMENT)num3;
-		int num5 = 0;
+		result.attackElement = (GameDataCommon.ELEMENT)element;
+		int damage = 0;
 		// Enemy attackers use the rank-based formula from their damage table. Everyone else uses
 		// the main and sub attack stats.
 		if (BattleManager.IsEnemy(actor.charaId))
 		{
 			BattleStatus.BaseDamageInfo BaseDamageInfo = actor.m_baseStatus.DamageInfo;
-			num5 = this.CalcBaseDamage((int)actor.Atk, (int)reactor.Def, BaseDamageInfo.AtkBaseDamage, BaseDamageInfo.RankRate, BaseDamageInfo.AtkRate, BaseDamageInfo.DmgRate, actor.m_baseStatus.AtkRank, reactor.m_baseStatus.DefRank, (float)num);
+			damage = this.CalcBaseDamage((int)actor.Atk, (int)reactor.Def, BaseDamageInfo.AtkBaseDamage, BaseDamageInfo.RankRate, BaseDamageInfo.AtkRate, BaseDamageInfo.DmgRate, actor.m_baseStatus.AtkRank, reactor.m_baseStatus.DefRank, (float)atkRate);
 		}
 		else
 		{
-			num5 = this.CalcBaseDamage(actor, reactor, (float)num);
+			damage = this.CalcBaseDamage(actor, reactor, (float)atkRate);
 		}
 		// For multi-hit commands, CalcAttackNumRate splits the first computed total across the
 		// hits.
 		if (cmdInfo != null)
 		{
-			int num6 = cmdInfo.SearchTargetIndex(reactor.charaId);
-			num5 = this.CalcAttackNumRate(cmdInfo, num6, num5, cmdData);
+			int targetIndex = cmdInfo.SearchTargetIndex(reactor.charaId);
+			damage = this.CalcAttackNumRate(cmdInfo, targetIndex, damage, cmdData);
 		}
-		num5 = this.CalcConditionDamage(num5, num3, num2, actor, reactor, cmdData.IsForceHit(), ref result);
+		damage = this.CalcConditionDamage(damage, element, criticalRate, actor, reactor, cmdData.IsForceHit(), ref result);
 		// Bit 27 nullifies physical damage, after criticals and guards have already been rolled.
 		if ((reactor.SteffFlag & 134217728UL) > 0UL)
 		{
-			num5 = 0;
+			damage = 0;
 		}
-		result.hpDamage += num5;
+		result.hpDamage += damage;
 		// Clamped so that heals and damage accumulated by earlier effects stay within ±9999.
 		result.hpDamage = Mathf.Clamp(result.hpDamage, -9999, 9999);
 		int absorbHpRate = actor.m_baseStatus.absorbHpRate;
@@ -156,7 +156,7 @@ public class BattleStatusEffect
 		// commands. Example: 300 damage reflects 150.
 		if ((reactor.SteffFlag & 8796093022208UL) != 0UL && cmdData.type != GDSBtlCmd.TYPE.SKILL)
 		{
-			result.reflectHpDamage += (int)((float)num5 * 0.5f);
+			result.reflectHpDamage += (int)((float)damage * 0.5f);
 		}
 		return true;
 	}
@@ -183,57 +183,57 @@ public class BattleStatusEffect
 		{
 			result.clearSteffFlag |= 2UL;
 		}
-		int paramInt = stEff.GetParamInt(0);
-		int num = stEff.GetParamInt(1);
-		int num2 = (stEff.GetParamInt(2) == 0) ? 5 : stEff.GetParamInt(2);
-		int num3 = 0;
-		if (paramInt != 0)
+		int paramElement = stEff.GetParamInt(0);
+		int atkRate = stEff.GetParamInt(1);
+		int criticalRate = (stEff.GetParamInt(2) == 0) ? 5 : stEff.GetParamInt(2);
+		int element = 0;
+		if (paramElement != 0)
 		{
-			num3 = paramInt;
+			element = paramElement;
 		}
-		result.attackElement = (GameDataCommon.ELEMENT)num3;
+		result.attackElement = (GameDataCommon.ELEMENT)element;
 		// Charged casts scale the attack rate: 1.2x after one charge, 1.5x for two or more.
 		// Example: a rate of 100 becomes 120 or 150.
 		if (cmdInfo != null && cmdInfo.chargeCount > 0U)
 		{
-			float num4 = 1.5f;
+			float chargeRate = 1.5f;
 			if (cmdInfo.chargeCount == 1U)
 			{
-				num4 = 1.2f;
+				chargeRate = 1.2f;
 			}
-			num = (int)((float)num * num4);
+			atkRate = (int)((float)atkRate * chargeRate);
 		}
 		if (cmdData.type == GDSBtlCmd.TYPE.SKILL)
 		{
-			num += actor.m_baseStatus.skillUpRate;
+			atkRate += actor.m_baseStatus.skillUpRate;
 		}
 		BattleStatus.BaseDamageInfo BaseDamageInfo = actor.m_baseStatus.DamageInfo;
 		// The anti-attack multiplier applies only when the target is an enemy. Player targets take
 		// 1.
-		float num5 = (!BattleManager.IsEnemy(reactor.charaId)) ? 1f : reactor.GetAntiAtkSts(GDSCharaParam.BTL_ATTACK_STATUS_NUM);
-		int num6 = 0;
+		float antiAtkRate = (!BattleManager.IsEnemy(reactor.charaId)) ? 1f : reactor.GetAntiAtkSts(GDSCharaParam.BTL_ATTACK_STATUS_NUM);
+		int damage = 0;
 		// Against enemies the simple Mag formula is used. Against players the attacker's magic
 		// base-damage table is used.
 		if (BattleManager.IsEnemy(reactor.charaId))
 		{
-			num6 = this.CalcBaseMagDamage((int)actor.Mag, (float)num, num5);
+			damage = this.CalcBaseMagDamage((int)actor.Mag, (float)atkRate, antiAtkRate);
 		}
 		else
 		{
-			num6 = this.CalcBaseMagDamage((int)actor.Mag, BaseDamageInfo.MagAtkBaseDamage, actor.m_baseStatus.MagAtkRank, (float)num, num5);
+			damage = this.CalcBaseMagDamage((int)actor.Mag, BaseDamageInfo.MagAtkBaseDamage, actor.m_baseStatus.MagAtkRank, (float)atkRate, antiAtkRate);
 		}
 		if (cmdInfo != null)
 		{
-			int num7 = cmdInfo.SearchTargetIndex(reactor.charaId);
-			num6 = this.CalcAttackNumRate(cmdInfo, num7, num6, cmdData);
+			int targetIndex = cmdInfo.SearchTargetIndex(reactor.charaId);
+			damage = this.CalcAttackNumRate(cmdInfo, targetIndex, damage, cmdData);
 		}
-		num6 = this.CalcConditionDamage(num6, num3, num2, actor, reactor, cmdData.IsForceHit(), ref result);
+		damage = this.CalcConditionDamage(damage, element, criticalRate, actor, reactor, cmdData.IsForceHit(), ref result);
 		// Bit 28 nullifies magic damage.
 		if ((reactor.SteffFlag & 268435456UL) > 0UL)
 		{
-			num6 = 0;
+			damage = 0;
 		}
-		result.hpDamage += num6;
+		result.hpDamage += damage;
 		result.hpDamage = Mathf.Clamp(result.hpDamage, -9999, 9999);
 		int absorbMpRate = actor.m_baseStatus.absorbMpRate;
 		if (absorbMpRate > 0)
@@ -255,7 +255,7 @@ public class BattleStatusEffect
 		}
 		if ((reactor.SteffFlag & 17592186044416UL) != 0UL && cmdData.type != GDSBtlCmd.TYPE.SKILL)
 		{
-			result.reflectHpDamage += (int)((float)num6 * 0.5f);
+			result.reflectHpDamage += (int)((float)damage * 0.5f);
 		}
 		return true;
 	}
@@ -270,26 +270,26 @@ public class BattleStatusEffect
 		GDSBtlCmd.StEff stEff = this.m_info.stEff;
 		BattleCharaData reactor = this.m_info.reactor;
 		result.isDamage = true;
-		int num = stEff.GetParamInt(0);
+		int percent = stEff.GetParamInt(0);
 		// This command reuses the poison rate stored on the target when the poison was applied.
 		if (this.m_info.cmdData.cmdId == 41000099U && reactor.SteffPoisonApplyRate > 0f)
 		{
-			num = (int)reactor.SteffPoisonApplyRate;
+			percent = (int)reactor.SteffPoisonApplyRate;
 		}
 		// This command is fixed at 5% in grand boss battles.
 		if (this.m_info.cmdData.cmdId == 45000003U && BattleManager.IsGrandBossBattle())
 		{
-			num = 5;
+			percent = 5;
 		}
-		int num2 = reactor.MaxHp * num / 100;
-		if (num2 < 1)
+		int damage = reactor.MaxHp * percent / 100;
+		if (damage < 1)
 		{
-			num2 = 1;
+			damage = 1;
 		}
 		if (!reactor.isDeath)
 		{
 			// Guard flags that this same result is about to clear no longer protect the target.
-			ulong num3 = reactor.SteffFlag & ~result.clearSteffFlag;
+			ulong remainSteffFlag = reactor.SteffFlag & ~result.clearSteffFlag;
 			if (!this.m_info.cmdData.IsForceHit() && (reactor.SteffFlag & BattleCharaData.GetSteffFlag(BattleCharaDataBase.STEFF.PERFECT_AVOID)) != 0UL)
 			{
 				result.isMiss = true;
@@ -297,16 +297,16 @@ public class BattleStatusEffect
 			}
 			// Guard mode (bits 7 and 8) blocks this damage completely, except for the command
 			// exempted here.
-			if ((num3 & 384UL) != 0UL && this.m_info.cmdData.cmdId != 41000099U)
+			if ((remainSteffFlag & 384UL) != 0UL && this.m_info.cmdData.cmdId != 41000099U)
 			{
-				num2 = 0;
+				damage = 0;
 				result.isGuard = true;
 			}
 		}
 		// The per-command resistance is applied even when the damage is guarded or the target is
 		// dead.
-		num2 = (int)((float)num2 * reactor.GetAntiSkillParam(this.m_info.cmdData.cmdId));
-		result.hpDamage += num2;
+		damage = (int)((float)damage * reactor.GetAntiSkillParam(this.m_info.cmdData.cmdId));
+		result.hpDamage += damage;
 		result.hpDamage = Mathf.Clamp(result.hpDamage, -9999, 9999);
 		if (result.hpDamage >= reactor.Hp)
 		{
@@ -371,9 +371,9 @@ public class BattleStatusEffect
 				paramInt += actor.m_baseStatus.healUpRate;
 			}
 			int paramInt2 = stEff.GetParamInt(1);
-			int num = paramInt + BattleManager.RandRange(0, paramInt2) - paramInt2 / 2;
+			int healPercent = paramInt + BattleManager.RandRange(0, paramInt2) - paramInt2 / 2;
 			result.isHeal = true;
-			result.hpDamage -= (int)((float)reactor.MaxHp * ((float)num / 100f));
+			result.hpDamage -= (int)((float)reactor.MaxHp * ((float)healPercent / 100f));
 			result.hpDamage = Mathf.Clamp(result.hpDamage, -9999, 9999);
 		}
 		else
@@ -401,9 +401,9 @@ public class BattleStatusEffect
 				paramInt += actor.m_baseStatus.healUpRate;
 			}
 			int paramInt2 = stEff.GetParamInt(1);
-			int num = paramInt + BattleManager.RandRange(0, paramInt2) - paramInt2 / 2;
+			int healPercent = paramInt + BattleManager.RandRange(0, paramInt2) - paramInt2 / 2;
 			result.isMpHeal = true;
-			result.mpDamage -= (int)((float)reactor.MaxMp * ((float)num / 100f));
+			result.mpDamage -= (int)((float)reactor.MaxMp * ((float)healPercent / 100f));
 			result.mpDamage = Mathf.Clamp(result.mpDamage, -9999, 9999);
 		}
 		else
@@ -422,8 +422,8 @@ public class BattleStatusEffect
 		BattleStatusEffect.Result result = this.m_info.result;
 		GDSBtlCmd.StEff stEff = this.m_info.stEff;
 		int paramInt = stEff.GetParamInt(0);
-		ulong num = (paramInt == 0L) ? 256UL : 128UL;
-		result.applySteffFlag |= num;
+		ulong guardFlag = (paramInt == 0L) ? 256UL : 128UL;
+		result.applySteffFlag |= guardFlag;
 		return true;
 	}
 
@@ -450,8 +450,8 @@ public class BattleStatusEffect
 		BattleCharaData actor = this.m_info.actor;
 		BattleCharaData reactor = this.m_info.reactor;
 		int paramInt = stEff.GetParamInt(0);
-		ulong num = (paramInt == 0L) ? 256UL : 128UL;
-		result.clearSteffFlag |= num;
+		ulong guardFlag = (paramInt == 0L) ? 256UL : 128UL;
+		result.clearSteffFlag |= guardFlag;
 		reactor.isGuardClearWait = false;
 		if (actor != null)
 		{
@@ -481,12 +481,12 @@ public class BattleStatusEffect
 				paramInt += actor.m_baseStatus.healUpRate;
 				paramInt2 += actor.m_baseStatus.healUpRate;
 			}
-			int num = reactor.MaxHp * paramInt / 100;
-			int num2 = reactor.MaxMp * paramInt2 / 100;
+			int hpHeal = reactor.MaxHp * paramInt / 100;
+			int mpHeal = reactor.MaxMp * paramInt2 / 100;
 			result.isHeal = true;
 			result.isMpHeal = true;
-			result.hpDamage -= num;
-			result.mpDamage -= num2;
+			result.hpDamage -= hpHeal;
+			result.mpDamage -= mpHeal;
 			// isRevival is raised only when the target was actually dead.
 			if (reactor.isDeath)
 			{
@@ -534,8 +534,8 @@ public class BattleStatusEffect
 		// deduction to 0.
 		if (PlayDataManager.PlayerData.Money - BattleManager.GetResultInfoForNetwork().throw_gold <= 0)
 		{
-			int num = PlayDataManager.PlayerData.Money - BattleManager.GetResultInfoForNetwork().throw_gold;
-			paramInt += num;
+			int remainMoney = PlayDataManager.PlayerData.Money - BattleManager.GetResultInfoForNetwork().throw_gold;
+			paramInt += remainMoney;
 			if (paramInt < 0)
 			{
 				paramInt = 0;
@@ -597,32 +597,32 @@ public class BattleStatusEffect
 			return true;
 		}
 		GDSBtlCmd.StEff stEff = this.m_info.stEff;
-		BattleCharaData battleData = BattleManager.GetBattleData(this.m_info.actor.charaId);
-		BattleCharaData battleData2 = BattleManager.GetBattleData(this.m_info.reactor.charaId);
-		int paramInt = stEff.GetParamInt(0);
-		int paramInt2 = stEff.GetParamInt(1);
-		float paramInt3 = (float)stEff.GetParamInt(2);
-		float paramInt4 = (float)stEff.GetParamInt(3);
-		if (paramInt < 0)
+		BattleCharaData actorData = BattleManager.GetBattleData(this.m_info.actor.charaId);
+		BattleCharaData reactorData = BattleManager.GetBattleData(this.m_info.reactor.charaId);
+		int steffIdx = stEff.GetParamInt(0);
+		int attackParam = stEff.GetParamInt(1);
+		float overTime = (float)stEff.GetParamInt(2);
+		float applyRate = (float)stEff.GetParamInt(3);
+		if (steffIdx < 0)
 		{
-			paramInt = UnityEngine.Random.Range(0, 5);
+			steffIdx = UnityEngine.Random.Range(0, 5);
 		}
-		else if (paramInt >= 5)
+		else if (steffIdx >= 5)
 		{
-			ulong num = 1UL << paramInt;
-			GDSStEffData.SteffCheckFlg steffCheckFlg = GameDataManager.StEffectData.SearchStEffCheckFlg(num);
-			bool flag = GameDataManager.StEffectData.CheckDisableFlag(num, battleData2.SteffFlag);
-			if (steffCheckFlg == null || (battleData2.SteffFlag & steffCheckFlg.DisableFlg) <= 0UL)
+			ulong steffFlag = 1UL << steffIdx;
+			GDSStEffData.SteffCheckFlg steffCheckFlg = GameDataManager.StEffectData.SearchStEffCheckFlg(steffFlag);
+			bool isDisabled = GameDataManager.StEffectData.CheckDisableFlag(steffFlag, reactorData.SteffFlag);
+			if (steffCheckFlg == null || (reactorData.SteffFlag & steffCheckFlg.DisableFlg) <= 0UL)
 			{
-				result.applySteffFlag |= num;
-				GDSStEffData.StEffData stEffData = GameDataManager.StEffectData.SearchStEffData(num);
-				float num2 = (paramInt3 <= 0f) ? stEffData.limit_time : paramInt3;
+				result.applySteffFlag |= steffFlag;
+				GDSStEffData.StEffData stEffData = GameDataManager.StEffectData.SearchStEffData(steffFlag);
+				float limitTime = (overTime <= 0f) ? stEffData.limit_time : overTime;
 				// Attackers with the long-time flag for this ailment double its duration.
-				if ((battleData.AtkLongTimeSteffFlg & num) > 0UL)
+				if ((actorData.AtkLongTimeSteffFlg & steffFlag) > 0UL)
 				{
-					num2 *= 2f;
+					limitTime *= 2f;
 				}
-				battleData2.SetSteffInfo(num, num2, (int)paramInt4, 0, 0);
+				reactorData.SetSteffInfo(steffFlag, limitTime, (int)applyRate, 0, 0);
 				if (steffCheckFlg != null)
 				{
 					result.clearSteffFlag |= steffCheckFlg.ClearFlg;
@@ -633,13 +633,13 @@ public class BattleStatusEffect
 		}
 		// Guard breakers and stealers are immune to the ailments in mask 390, that is bits 1, 2, 7
 		// and 8. Other ailments still roll.
-		if (!battleData2.isGuardBreaker && !battleData2.isStealer)
+		if (!reactorData.isGuardBreaker && !reactorData.isStealer)
 		{
-			this.CheckAtkStefff(paramInt, paramInt2, battleData, battleData2, paramInt3, paramInt4, ref result);
+			this.CheckAtkStefff(steffIdx, attackParam, actorData, reactorData, overTime, applyRate, ref result);
 		}
-		else if ((battleData2.isGuardBreaker || battleData2.isStealer) && (390L & 1L << paramInt) == 0L)
+		else if ((reactorData.isGuardBreaker || reactorData.isStealer) && (390L & 1L << steffIdx) == 0L)
 		{
-			this.CheckAtkStefff(paramInt, paramInt2, battleData, battleData2, paramInt3, paramInt4, ref result);
+			this.CheckAtkStefff(steffIdx, attackParam, actorData, reactorData, overTime, applyRate, ref result);
 		}
 		return true;
 	}
@@ -680,12 +680,12 @@ public class BattleStatusEffect
 		}
 		GDSBtlCmd.StEff stEff = this.m_info.stEff;
 		BattleCharaData battleData = BattleManager.GetBattleData(this.m_info.reactor.charaId);
-		int num = stEff.GetParamInt(0) - 1;
+		int stsIndex = stEff.GetParamInt(0) - 1;
 		byte rate = (byte)stEff.GetParamInt(1);
 		float over = (float)stEff.GetParamInt(2);
-		if (num < 4)
+		if (stsIndex < 4)
 		{
-			ulong steff_flg = 512UL << (num & 63);
+			ulong steff_flg = 512UL << (stsIndex & 63);
 			if (GameDataManager.StEffectData.CheckDisableFlag(steff_flg, battleData.SteffFlag))
 			{
 				return true;
@@ -700,7 +700,7 @@ public class BattleStatusEffect
 			else
 			{
 				result.applySteffFlag |= steff_flg;
-				battleData.SetReserveStsRate(num, true, rate, over);
+				battleData.SetReserveStsRate(stsIndex, true, rate, over);
 			}
 		}
 		else
@@ -740,13 +740,13 @@ public class BattleStatusEffect
 		}
 		GDSBtlCmd.StEff stEff = this.m_info.stEff;
 		BattleCharaData battleData = BattleManager.GetBattleData(this.m_info.reactor.charaId);
-		int num = stEff.GetParamInt(0) - 1;
+		int stsIndex = stEff.GetParamInt(0) - 1;
 		byte rate = (byte)stEff.GetParamInt(1);
 		float over = (float)stEff.GetParamInt(2);
 		GDSStEffData stEffectData = GameDataManager.StEffectData;
-		if (num < 4)
+		if (stsIndex < 4)
 		{
-			ulong steff_flg = 8192UL << (num & 63);
+			ulong steff_flg = 8192UL << (stsIndex & 63);
 			if (stEffectData.CheckDisableFlag(steff_flg, battleData.SteffFlag))
 			{
 				return true;
@@ -759,7 +759,7 @@ public class BattleStatusEffect
 			else
 			{
 				result.applySteffFlag |= steff_flg;
-				battleData.SetReserveStsRate(num, false, rate, over);
+				battleData.SetReserveStsRate(stsIndex, false, rate, over);
 			}
 		}
 		else
@@ -800,11 +800,11 @@ public class BattleStatusEffect
 		}
 		GDSBtlCmd.StEff stEff = this.m_info.stEff;
 		BattleCharaData battleData = BattleManager.GetBattleData(this.m_info.reactor.charaId);
-		int num = stEff.GetParamInt(0) - 1;
-		if (num >= 0 && num < 4)
+		int stsIndex = stEff.GetParamInt(0) - 1;
+		if (stsIndex >= 0 && stsIndex < 4)
 		{
-			result.clearSteffFlag |= 512UL << (num & 63);
-			result.clearSteffFlag |= 4294967296UL << (num & 63);
+			result.clearSteffFlag |= 512UL << (stsIndex & 63);
+			result.clearSteffFlag |= 4294967296UL << (stsIndex & 63);
 		}
 		else
 		{
@@ -865,8 +865,8 @@ public class BattleStatusEffect
 		{
 			if (actor.m_baseStatus.AddMonsterList != null)
 			{
-				int num = actor.m_baseStatus.AddMonsterList.Length;
-				result.createMonsterId = actor.m_baseStatus.AddMonsterList[UnityEngine.Random.Range(0, num)];
+				int monsterCount = actor.m_baseStatus.AddMonsterList.Length;
+				result.createMonsterId = actor.m_baseStatus.AddMonsterList[UnityEngine.Random.Range(0, monsterCount)];
 			}
 		}
 		else
@@ -891,8 +891,8 @@ public class BattleStatusEffect
 		GDSBtlCmd.StEff stEff = this.m_info.stEff;
 		int paramInt = stEff.GetParamInt(0);
 		int paramInt2 = stEff.GetParamInt(1);
-		float b = (float)(paramInt + BattleManager.RandRange(0, paramInt2) - paramInt2 / 2) / 100f;
-		result.absorbHpRate = ((result.absorbHpRate < b) ? b : result.absorbHpRate);
+		float absorbRate = (float)(paramInt + BattleManager.RandRange(0, paramInt2) - paramInt2 / 2) / 100f;
+		result.absorbHpRate = ((result.absorbHpRate < absorbRate) ? absorbRate : result.absorbHpRate);
 		return true;
 	}
 
@@ -907,8 +907,8 @@ public class BattleStatusEffect
 		GDSBtlCmd.StEff stEff = this.m_info.stEff;
 		int paramInt = stEff.GetParamInt(0);
 		int paramInt2 = stEff.GetParamInt(1);
-		float b = (float)(paramInt + BattleManager.RandRange(0, paramInt2) - paramInt2 / 2) / 100f;
-		result.absorbMpRate = ((result.absorbMpRate < b) ? b : result.absorbMpRate);
+		float absorbRate = (float)(paramInt + BattleManager.RandRange(0, paramInt2) - paramInt2 / 2) / 100f;
+		result.absorbMpRate = ((result.absorbMpRate < absorbRate) ? absorbRate : result.absorbMpRate);
 		return true;
 	}
 
@@ -943,30 +943,30 @@ public class BattleStatusEffect
 		}
 		GDSBtlCmd.StEff stEff = this.m_info.stEff;
 		BattleCharaData battleData = BattleManager.GetBattleData(this.m_info.reactor.charaId);
-		int num = stEff.GetParamInt(0) - 1;
-		int index = num;
+		int stsIndex = stEff.GetParamInt(0) - 1;
+		int index = stsIndex;
 		float rate = stEff.GetParamFloat(1);
-		float num2 = (float)stEff.GetParamInt(2);
+		float spanTime = (float)stEff.GetParamInt(2);
 		float duration = (float)stEff.GetParamInt(3);
 		GDSStEffData stEffectData = GameDataManager.StEffectData;
-		if (num < 4)
+		if (stsIndex < 4)
 		{
-			ulong num3 = 4294967296UL << index;
-			if ((battleData.SteffFlag & num3) <= 0UL)
+			ulong stepFlag = 4294967296UL << index;
+			if ((battleData.SteffFlag & stepFlag) <= 0UL)
 			{
 				result.applySteffFlag |= 4294967296UL << (index & 63);
-				battleData.SetStsStepRate(num, rate, num2, duration);
+				battleData.SetStsStepRate(stsIndex, rate, spanTime, duration);
 			}
 		}
 		else
 		{
 			for (int i = 0; i < 4; i++)
 			{
-				ulong num4 = 4294967296UL << i;
-				if ((battleData.SteffFlag & num4) <= 0UL)
+				ulong stepFlag = 4294967296UL << i;
+				if ((battleData.SteffFlag & stepFlag) <= 0UL)
 				{
-					result.applySteffFlag |= num4;
-					battleData.SetStsStepRate(i, rate, num2, duration);
+					result.applySteffFlag |= stepFlag;
+					battleData.SetStsStepRate(i, rate, spanTime, duration);
 				}
 			}
 		}
@@ -981,14 +981,14 @@ public class BattleStatusEffect
 		BattleStatusEffect.Result result = this.m_info.result;
 		GDSBtlCmd.StEff stEff = this.m_info.stEff;
 		BattleCharaData battleData = BattleManager.GetBattleData(this.m_info.reactor.charaId);
-		float paramFloat = stEff.GetParamFloat(0);
-		float paramInt = (float)stEff.GetParamInt(1);
+		float actIntervalRate = stEff.GetParamFloat(0);
+		float duration = (float)stEff.GetParamInt(1);
 		if (GameDataManager.StEffectData.CheckDisableFlag(68719476736UL, battleData.SteffFlag))
 		{
 			return true;
 		}
-		battleData.actIntervalRate = paramFloat;
-		battleData.SetSteffInfo(68719476736UL, paramInt, 0, 0, 0);
+		battleData.actIntervalRate = actIntervalRate;
+		battleData.SetSteffInfo(68719476736UL, duration, 0, 0, 0);
 		result.applySteffFlag |= 68719476736UL;
 		return true;
 	}
@@ -1000,69 +1000,69 @@ public class BattleStatusEffect
 	/// </summary>
 	private int CalcBaseDamage(int _atk_param, int _def_param, int _base_damage, float _rank_rate, float _atk_coeff, float _dmg_rate, float _atk_rank, float _def_rank, float _cmd_atk_rate)
 	{
-		float num = _atk_rank - _def_rank;
-		float num2 = (num < 0f) ? -1f : 1f;
-		float num3 = 1f + num2 * (num * num) * _rank_rate;
-		int num4 = (int)((float)_atk_param * _atk_coeff) - _def_param;
-		int num5 = (int)((float)_base_damage * (1f + UnityEngine.Random.Range(-0.1f, 0.1f)) * num3 + (float)num4 * _dmg_rate);
-		num5 = (int)((float)num5 * (_cmd_atk_rate / 100f));
-		if (num5 < 1)
+		float rankDiff = _atk_rank - _def_rank;
+		float rankSign = (rankDiff < 0f) ? -1f : 1f;
+		float rankScale = 1f + rankSign * (rankDiff * rankDiff) * _rank_rate;
+		int statDiff = (int)((float)_atk_param * _atk_coeff) - _def_param;
+		int damage = (int)((float)_base_damage * (1f + UnityEngine.Random.Range(-0.1f, 0.1f)) * rankScale + (float)statDiff * _dmg_rate);
+		damage = (int)((float)damage * (_cmd_atk_rate / 100f));
+		if (damage < 1)
 		{
-			num5 = 1;
+			damage = 1;
 		}
-		return num5;
+		return damage;
 	}
 
 	private int CalcBaseDamage(BattleCharaData _actor, BattleCharaData _reactor, float _cmd_atk_rate)
 	{
-		int num = this.CalcBaseStatusDamage(_actor.AtkMain, _actor.AddAtk, _reactor.Def, _reactor.GetAntiAtkSts((int)_actor.AtkMainType));
-		int num2 = this.CalcBaseStatusDamage(_actor.AtkSub, _actor.AddAtk, _reactor.Def, _reactor.GetAntiAtkSts((int)_actor.AtkSubType));
+		int mainDamage = this.CalcBaseStatusDamage(_actor.AtkMain, _actor.AddAtk, _reactor.Def, _reactor.GetAntiAtkSts((int)_actor.AtkMainType));
+		int subDamage = this.CalcBaseStatusDamage(_actor.AtkSub, _actor.AddAtk, _reactor.Def, _reactor.GetAntiAtkSts((int)_actor.AtkSubType));
 		// The sub-weapon contributes half. Example: main 100 and sub 40 give 120 before the
 		// command rate.
-		int num3 = (int)((float)num + (float)num2 * 0.5f);
-		num3 = (int)((float)num3 * (_cmd_atk_rate / 100f));
-		if (num3 < 1)
+		int damage = (int)((float)mainDamage + (float)subDamage * 0.5f);
+		damage = (int)((float)damage * (_cmd_atk_rate / 100f));
+		if (damage < 1)
 		{
-			num3 = 1;
+			damage = 1;
 		}
-		return num3;
+		return damage;
 	}
 
 	private int CalcBaseStatusDamage(int _atk_status, int _atk_add, int _def, float _def_rate = 1f)
 	{
-		int num = 0;
+		int damage = 0;
 		int base_damage = GameDataManager.BattleDamageParam.DamageCoeffInfoParam.base_damage;
 		int atk_coeff = GameDataManager.BattleDamageParam.DamageCoeffInfoParam.atk_coeff;
 		int add_atk_coeff = GameDataManager.BattleDamageParam.DamageCoeffInfoParam.add_atk_coeff;
 		int damage_coeff = GameDataManager.BattleDamageParam.DamageCoeffInfoParam.damage_coeff;
 		// Unlike the other formulas, this has no floor of 1. The caller applies one after
 		// combining both parts.
-		num = (int)(((float)base_damage * UnityEngine.Random.Range(0.9f, 1.1f) + (float)(_atk_status * atk_coeff + _atk_add * add_atk_coeff) - (float)_def) * (float)damage_coeff * 0.666666686f);
-		return (int)((float)num * _def_rate);
+		damage = (int)(((float)base_damage * UnityEngine.Random.Range(0.9f, 1.1f) + (float)(_atk_status * atk_coeff + _atk_add * add_atk_coeff) - (float)_def) * (float)damage_coeff * 0.666666686f);
+		return (int)((float)damage * _def_rate);
 	}
 
 	private int CalcBaseMagDamage(int _atk_param, int _base_damage, float _atk_rank, float _cmd_atk_rate, float _def_rate)
 	{
-		int num = (int)((float)_base_damage * (1f + UnityEngine.Random.Range(-0.1f, 0.1f)));
-		num = (int)((float)(_atk_param * 4 + num / 2) * _def_rate);
-		num = (int)((float)num * (_cmd_atk_rate / 100f));
-		if (num < 1)
+		int damage = (int)((float)_base_damage * (1f + UnityEngine.Random.Range(-0.1f, 0.1f)));
+		damage = (int)((float)(_atk_param * 4 + damage / 2) * _def_rate);
+		damage = (int)((float)damage * (_cmd_atk_rate / 100f));
+		if (damage < 1)
 		{
-			num = 1;
+			damage = 1;
 		}
-		return num;
+		return damage;
 	}
 
 	private int CalcBaseMagDamage(int _atk_param, float _cmd_atk_rate, float _def_rate)
 	{
-		int num = 0;
-		num = (int)(((float)_atk_param + 4f) * 4f * _def_rate);
-		num = (int)((float)num * (_cmd_atk_rate / 100f));
-		if (num < 1)
+		int damage = 0;
+		damage = (int)(((float)_atk_param + 4f) * 4f * _def_rate);
+		damage = (int)((float)damage * (_cmd_atk_rate / 100f));
+		if (damage < 1)
 		{
-			num = 1;
+			damage = 1;
 		}
-		return num;
+		return damage;
 	}
 
 	/// <summary>
@@ -1124,24 +1124,24 @@ public class BattleStatusEffect
 		{
 			return true;
 		}
-		float num = 2.35f;
-		num = DebugParam.BattleHitRateValue * 0.01f;
+		float hitRateCoeff = 2.35f;
+		hitRateCoeff = DebugParam.BattleHitRateValue * 0.01f;
 		// Chance is agi ratio times the debug rate, capped at 100. Example: 50 vs 100 agi at rate
 		// 235 gives 118, capped to 100. A target with zero agi makes this divide by zero in float.
-		int num2 = Mathf.Min(Mathf.RoundToInt((float)_act_agi * num / (float)_react_agi * 100f), 100);
+		int hitRate = Mathf.Min(Mathf.RoundToInt((float)_act_agi * hitRateCoeff / (float)_react_agi * 100f), 100);
 		// Bit 4 on the attacker halves the chance.
 		if ((_steff_flg & 16UL) != 0UL)
 		{
-			num2 /= 2;
+			hitRate /= 2;
 		}
 		if (_data != null)
 		{
 			if (_data.cmdId == 43001001U || _data.cmdId == 42000009U)
 			{
-				num2 = 100;
+				hitRate = 100;
 			}
 		}
-		return BattleManager.RandRange(0, 100) <= num2;
+		return BattleManager.RandRange(0, 100) <= hitRate;
 	}
 
 	/// <summary>
@@ -1150,14 +1150,14 @@ public class BattleStatusEffect
 	/// </summary>
 	private int CalcConditionDamage(int _damage, int _atk_element, int _critical_rate, BattleCharaData _actor, BattleCharaData _reactor, bool _force_hit, ref BattleStatusEffect.Result _result)
 	{
-		int num = _damage;
-		int num2 = _critical_rate + _actor.m_baseStatus.criticalRate;
-		_result.isCritical = (BattleManager.RandRange(0, 100) < num2);
-		num *= ((!_result.isCritical) ? 1 : 2);
+		int damage = _damage;
+		int criticalRate = _critical_rate + _actor.m_baseStatus.criticalRate;
+		_result.isCritical = (BattleManager.RandRange(0, 100) < criticalRate);
+		damage *= ((!_result.isCritical) ? 1 : 2);
 		if (_atk_element != 0)
 		{
-			num = (int)((float)num * _actor.GetAtkAttribute((uint)(_atk_element - 1)));
-			num = (int)((float)num * _reactor.GetAntiAttribute((uint)(_atk_element - 1)));
+			damage = (int)((float)damage * _actor.GetAtkAttribute((uint)(_atk_element - 1)));
+			damage = (int)((float)damage * _reactor.GetAntiAttribute((uint)(_atk_element - 1)));
 		}
 		if (BattleManager.IsEnemy(_reactor.charaId) && _actor.DmgUpMonsterTypeList != null)
 		{
@@ -1167,7 +1167,7 @@ public class BattleStatusEffect
 				if ((int)BattleManager.GetEnemyMonsterType(_reactor.charaId) == _actor.DmgUpMonsterTypeList[i].type)
 				{
 					BattleStatus.DamageUpMonster damageUpMonster = _actor.DmgUpMonsterTypeList[i];
-					num = (int)((float)num * (1f + damageUpMonster.param / 100f));
+					damage = (int)((float)damage * (1f + damageUpMonster.param / 100f));
 					break;
 				}
 			}
@@ -1180,31 +1180,31 @@ public class BattleStatusEffect
 				if ((ulong)_actor.DmgUpDungeonList[j].map_id == (ulong)((long)PlayDataManager.PlayerData.CurMapID))
 				{
 					BattleStatus.DamageUpDungeon damageUpDungeon = _actor.DmgUpDungeonList[j];
-					num = (int)((float)num * (1f + damageUpDungeon.param / 100f));
+					damage = (int)((float)damage * (1f + damageUpDungeon.param / 100f));
 					break;
 				}
 			}
 		}
 		float antiSkillParam = _reactor.GetAntiSkillParam(this.m_info.cmdData.cmdId);
-		num = (int)((float)num * antiSkillParam);
+		damage = (int)((float)damage * antiSkillParam);
 		if (!_reactor.isDeath)
 		{
-			ulong num3 = _reactor.SteffFlag & ~_result.clearSteffFlag;
+			ulong remainSteffFlag = _reactor.SteffFlag & ~_result.clearSteffFlag;
 			// The natural guard chance is 30% plus the target's shieldRate. A roll above 0.7 -
 			// shieldRate/100 guards for half damage. Bits 1 and 2 prevent this guard.
-			float num4 = 0.7f - _reactor.m_baseStatus.shieldRate / 100f;
-			if ((num3 & 384UL) != 0UL)
+			float guardThreshold = 0.7f - _reactor.m_baseStatus.shieldRate / 100f;
+			if ((remainSteffFlag & 384UL) != 0UL)
 			{
-				num = 0;
+				damage = 0;
 				_result.isGuard = true;
 			}
-			else if (_reactor.isEnableGuard && (_reactor.SteffFlag & 6UL) == 0UL && (float)BattleManager.RandRange(0f, 1f) > num4 && !_force_hit)
+			else if (_reactor.isEnableGuard && (_reactor.SteffFlag & 6UL) == 0UL && (float)BattleManager.RandRange(0f, 1f) > guardThreshold && !_force_hit)
 			{
-				num /= 2;
+				damage /= 2;
 				_result.isGuard = true;
 			}
 		}
-		return num;
+		return damage;
 	}
 
 	/// <summary>
@@ -1215,35 +1215,35 @@ public class BattleStatusEffect
 	{
 		float antiStEffValue = _reactor.GetAntiStEffValue((uint)_steff_idx);
 		int steffCnt = _reactor.GetSteffCnt(_steff_idx);
-		int num = 0;
-		ulong num2 = 1UL << _steff_idx;
-		int num3 = (int)((float)_attack_param * antiStEffValue);
-		num = num3 - (int)((float)num3 / 3f * (float)steffCnt);
-		if (num <= 0)
+		int hitPercent = 0;
+		ulong steffFlag = 1UL << _steff_idx;
+		int attackValue = (int)((float)_attack_param * antiStEffValue);
+		hitPercent = attackValue - (int)((float)attackValue / 3f * (float)steffCnt);
+		if (hitPercent <= 0)
 		{
-			num = 0;
+			hitPercent = 0;
 		}
-		_result.cmdApplySteffFlag |= num2;
-		ulong num4 = _reactor.SteffFlag & ~_result.clearSteffFlag;
-		if ((num4 & 384UL) != 0UL)
+		_result.cmdApplySteffFlag |= steffFlag;
+		ulong remainSteffFlag = _reactor.SteffFlag & ~_result.clearSteffFlag;
+		if ((remainSteffFlag & 384UL) != 0UL)
 		{
 			return;
 		}
-		GDSStEffData.SteffCheckFlg steffCheckFlg = GameDataManager.StEffectData.SearchStEffCheckFlg(num2);
+		GDSStEffData.SteffCheckFlg steffCheckFlg = GameDataManager.StEffectData.SearchStEffCheckFlg(steffFlag);
 		if (steffCheckFlg != null && (_reactor.SteffFlag & steffCheckFlg.DisableFlg) > 0UL)
 		{
 			Debug.Log(string.Concat(new object[]
 			{
 				"[CHECK_STEFF]Flg is Disable Steff:",
-				(BattleCharaDataBase.STEFF)num2,
+				(BattleCharaDataBase.STEFF)steffFlag,
 				":",
 				steffCheckFlg.DisableFlg
 			}));
 			return;
 		}
-		if (num >= 100 || BattleManager.RandRange(0, 100) < num)
+		if (hitPercent >= 100 || BattleManager.RandRange(0, 100) < hitPercent)
 		{
-			_result.applySteffFlag |= num2;
+			_result.applySteffFlag |= steffFlag;
 			_result.applyLongTimeSteffFlag |= _actor.AtkLongTimeSteffFlg;
 			_reactor.AddSteffCnt(_steff_idx);
 			// Index 0 is poison, and its apply rate is saved for the percent-damage tick.
@@ -1254,7 +1254,7 @@ public class BattleStatusEffect
 			Debug.Log(string.Concat(new object[]
 			{
 				"[APPLY_STEFF]",
-				(BattleCharaDataBase.STEFF)num2,
+				(BattleCharaDataBase.STEFF)steffFlag,
 				"[NUM]",
 				steffCnt + 1
 			}));
@@ -1264,18 +1264,18 @@ public class BattleStatusEffect
 				Debug.Log(string.Concat(new object[]
 				{
 					"[CHECK_STEFF]Flg is Clear Steff:",
-					(BattleCharaDataBase.STEFF)num2,
+					(BattleCharaDataBase.STEFF)steffFlag,
 					":",
 					steffCheckFlg.ClearFlg
 				}));
 			}
-			GDSStEffData.StEffData stEffData = GameDataManager.StEffectData.SearchStEffData(num2);
-			float num5 = (_wright_over_time <= 0f) ? stEffData.limit_time : _wright_over_time;
-			if ((_actor.AtkLongTimeSteffFlg & num2) > 0UL)
+			GDSStEffData.StEffData stEffData = GameDataManager.StEffectData.SearchStEffData(steffFlag);
+			float limitTime = (_wright_over_time <= 0f) ? stEffData.limit_time : _wright_over_time;
+			if ((_actor.AtkLongTimeSteffFlg & steffFlag) > 0UL)
 			{
-				num5 *= 2f;
+				limitTime *= 2f;
 			}
-			_reactor.SetSteffInfo(1UL << _steff_idx, num5, (int)_apply_rate, 0, 0);
+			_reactor.SetSteffInfo(1UL << _steff_idx, limitTime, (int)_apply_rate, 0, 0);
 		}
 	}
 
