@@ -40,8 +40,7 @@ public class BattleStatusEffect
 				battleStatusEffect.m_info = _info;
 				// Every effect must take no parameters and return bool, or this cast or Invoke
 				// throws.
-				bool flag = (bool)method.Invoke(battleStatusEffect, null);
-				result = flag;
+				result = (bool)method.Invoke(battleStatusEffect, null);
 			}
 		}
 		return result;
@@ -944,17 +943,16 @@ public class BattleStatusEffect
 		GDSBtlCmd.StEff stEff = this.m_info.stEff;
 		BattleCharaData battleData = BattleManager.GetBattleData(this.m_info.reactor.charaId);
 		int stsIndex = stEff.GetParamInt(0) - 1;
-		int index = stsIndex;
 		float rate = stEff.GetParamFloat(1);
 		float spanTime = (float)stEff.GetParamInt(2);
 		float duration = (float)stEff.GetParamInt(3);
 		GDSStEffData stEffectData = GameDataManager.StEffectData;
 		if (stsIndex < 4)
 		{
-			ulong stepFlag = 4294967296UL << index;
+			ulong stepFlag = 4294967296UL << stsIndex;
 			if ((battleData.SteffFlag & stepFlag) <= 0UL)
 			{
-				result.applySteffFlag |= 4294967296UL << (index & 63);
+				result.applySteffFlag |= 4294967296UL << (stsIndex & 63);
 				battleData.SetStsStepRate(stsIndex, rate, spanTime, duration);
 			}
 		}
