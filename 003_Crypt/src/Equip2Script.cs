@@ -505,13 +505,13 @@ public partial class Equip2Script : MonoBehaviour {
 			// Each row returned here is read as a [category, type] pair, so every row needs at
 			// least two elements.
 			uint[][] up_list = MenuUtil.GetEquipRemoveList( ( uint )RmvCtgy( key ), ( uint )RmvType( key ) );
-			List<ulong> list = new List<ulong>();
+			List<ulong> remove_keys = new List<ulong>();
 			for ( int i = 0; i < up_list.Length; ++i ) {
-				list.Add( RmvKey( ( GDSItemConfig.CATEGORY )up_list[i][0], ( GDSItemConfig.TYPE )up_list[i][1] ) );
+				remove_keys.Add( RmvKey( ( GDSItemConfig.CATEGORY )up_list[i][0], ( GDSItemConfig.TYPE )up_list[i][1] ) );
 			}
 			// Dictionary.Add throws on a duplicate key, so the key list above must not repeat an
 			// entry.
-			m_remove_armor_table.Add( key, list.ToArray() );
+			m_remove_armor_table.Add( key, remove_keys.ToArray() );
 		}
 		RunningTargetIcon = false;
 	}
@@ -1720,8 +1720,8 @@ public partial class Equip2Script : MonoBehaviour {
 			m_yes_no_window.WinText.text = GameDataManager.SystemText.SearchTextString( "equ_menu_chk_item_only", 1 );
 		}
 		m_yes_no_window.IsUseBackDark = true;
-		m_yes_no_window.EndEvent = delegate ( bool b ) {
-			if ( b ) {
+		m_yes_no_window.EndEvent = delegate ( bool _is_yes ) {
+			if ( _is_yes ) {
 				SetupList( m_cur_tab, _is_only );
 				SetupIcon();
 				m_main_menu_chara.IsItemOnly = _is_only;
@@ -2177,9 +2177,9 @@ public partial class Equip2Script : MonoBehaviour {
 		// サーバーに投げた.
 		bool is_wait = false;
 		Net.BattleJobStoredAction.ResponseParam_prepare_change response = null;
-		m_coroutiner.Start( MenuGameDataUtil.SendJobPrepareChangeCoroutine( job, ( bool b, Net.BattleJobStoredAction.ResponseParam_prepare_change x ) => {
-			result = b;
-			response = x;
+		m_coroutiner.Start( MenuGameDataUtil.SendJobPrepareChangeCoroutine( job, ( bool _is_ok, Net.BattleJobStoredAction.ResponseParam_prepare_change _response ) => {
+			result = _is_ok;
+			response = _response;
 			is_wait = false;
 		} ) );
 
@@ -2209,10 +2209,10 @@ public partial class Equip2Script : MonoBehaviour {
 		if ( ( int )CharaStatus.CurJobID != item.Id ) {
 			GameManager.DisableUIControl();
 			//ジョブチェンジの有無によって処理を分けて、return時にはコントロールを確保し返す
-			Action<bool> _EndEvent = ( bool b ) => {
+			Action<bool> _EndEvent = ( bool _is_success ) => {
 				GameManager.EnableUIControl();
 
-				if ( b ) {
+				if ( _is_success ) {
 					// After a successful job change, the tab's saved scroll position is reset,
 					// because the list contents change.
 					m_cur_tab.m_pos = Vector3.zero;
@@ -2238,7 +2238,7 @@ public partial class Equip2Script : MonoBehaviour {
 	public void RequestJobChange( Action _dlg ) {
 		if ( m_cur_mode == Mode.JobSelect ) {
 			CharaMakeItem item = m_job_cursor.ActiveElement.m_Parent.GetComponent<CharaMakeItem>();
-			JobChange( ( GameDataCommon.JOB )item.Id, ( bool b ) => {
+			JobChange( ( GameDataCommon.JOB )item.Id, ( bool _is_success ) => {
 				// 引数で繋いでる時に渡す.
 				if ( _dlg != null ) {
 					_dlg();
@@ -2264,10 +2264,10 @@ public partial class Equip2Script : MonoBehaviour {
 		}
 
 		GameManager.DisableUIControl();
-		System.Action<bool> dlg = ( bool b ) => {
+		System.Action<bool> dlg = ( bool _is_success ) => {
 			// On a server failure, a retry message is shown and the callback gets false. The local
 			// job is left unchanged.
-			if ( !b ) {
+			if ( !_is_success ) {
 				NetTask.ShowMessageEx( false, NetTask.MessType.Retry );
 				// 処理が終わったらコールバック.
 				if ( _dlg != null ) {
@@ -2846,16 +2846,16 @@ public partial class Equip2Script : MonoBehaviour {
 	/// all of its skills and the set already worn brings none.
 	/// </summary>
 	static List<int> GetNewLevelEffSkillList( GDSItemConfig.SetEffect _new_set_eff, GDSItemConfig.SetEffect _last_set_eff ) {
-		List<int> list = new List<int>();
+		List<int> skill_index_list = new List<int>();
 		if ( _last_set_eff != null && _last_set_eff.id == _new_set_eff.id ) {
-			return list;
+			return skill_index_list;
 		}
 		for ( int i = 0; i < _new_set_eff.GetEquipSkillNum(); ++i ) {
 			if ( !_new_set_eff.GetEquipSkill( i ).IsNull ) {
-				list.Add( i );
+				skill_index_list.Add( i );
 			}
 		}
-		return list;
+		return skill_index_list;
 	}
 
 	/// <summary>
@@ -2888,7 +2888,7 @@ public partial class Equip2Script : MonoBehaviour {
 		if ( !m_remove_armor_table.ContainsKey( key ) ) {
 			return;
 		}
-		ulong[] list = m_remove_armor_table[key];
+		ulong[] remove_keys = m_remove_armor_table[key];
 
 		List<EditChara.Parts> exClude = new List<EditChara.Parts>();
 		// 外さない装備.
@@ -2911,7 +2911,7 @@ public partial class Equip2Script : MonoBehaviour {
 				continue;
 			}
 			ulong up_key = RmvKey( info.item_ctgy, info.item_type );
-			foreach ( ulong temp_key in list ) {
+			foreach ( ulong temp_key in remove_keys ) {
 				// Any equipped item whose key is in this item's remove list is cleared from its
 				// slot.
 				if ( up_key == temp_key ) {
@@ -2998,7 +2998,7 @@ public partial class Equip2Script : MonoBehaviour {
 		m_yes_no_window.WinSpr.transform.localScale = m_win_yn_scl + offset;
 		m_yes_no_window.DarkAlpha = 0.5f;
 		m_yes_no_window.IsUseBackDark = true;
-		m_yes_no_window.EndEvent = delegate ( bool b ) {
+		m_yes_no_window.EndEvent = delegate ( bool _is_yes ) {
 			is_loop = false;
 		};
 		m_coroutiner.Start( m_yes_no_window.ShowWindow() );
@@ -3227,8 +3227,8 @@ public partial class Equip2Script : MonoBehaviour {
 		bool is_result = false;
 		// The current equipment is saved to the server before the job screen opens. If saving
 		// fails, a retry message is shown and the equip screen stays.
-		m_coroutiner.Start( MenuGameDataUtil.SendChangeEquipCoroutine( ( bool b ) => {
-			is_result = b;
+		m_coroutiner.Start( MenuGameDataUtil.SendChangeEquipCoroutine( ( bool _is_ok ) => {
+			is_result = _is_ok;
 			is_save = false;
 		} ) );
 		// MyCharaも一旦装備を戻しておく
