@@ -3763,9 +3763,9 @@ public partial class Equip2Script : MonoBehaviour {
 		GDSItemConfig.BaseInfo item2 = GameDataManager.ItemConfig.SearchEquip( _item_id2, 0 );
 		// 種類が同じでも、アイテム種類が違う装備の組み合わせはスワップさせない
 		if ( item1 != null && item2 != null ) {
-			// When both items share category value 5, BODY, ARMOR_MAX_HYBRID and ARMOR_MAX_WHOLE
+			// When both items share the ARMOR category, BODY, ARMOR_MAX_HYBRID and ARMOR_MAX_WHOLE
 			// count as interchangeable, so any of them can swap with the others in the body slot.
-			if ( item1.item_ctgy == item2.item_ctgy && item1.item_ctgy == 5 ) {
+			if ( item1.item_ctgy == item2.item_ctgy && item1.item_ctgy == (uint)GDSItemConfig.CATEGORY.ARMOR ) {
 				if ( item1.item_type == (uint)GDSItemConfig.TYPE.BODY ) {
 					if ( item2.item_type == (uint)GDSItemConfig.TYPE.NECK_UNDER ) {
 						return true;
