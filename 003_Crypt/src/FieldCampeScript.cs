@@ -1516,11 +1516,11 @@ public class FieldCampeScript
         // off again after a successful save, because RestCoroutin re-enables it after its fade.
         GameManager.DisableUIControl();
         Action<bool> action =
-            (b) =>
+            (is_success) =>
             {
                 GameManager.EnableUIControl();
                 
-                if (!b)
+                if (!is_success)
                 {
                     NetTask.ShowMessageEx(false, NetTask.MessType.Retry);
                     return;
@@ -2258,14 +2258,14 @@ public class FieldCampeScript
         {
             for (int t = 0; t < 5; ++t)
             {
-                int num0 = UnityEngine.Random.Range(0, 3);
-                int num1 = UnityEngine.Random.Range(0, 3);
+                int index_a = UnityEngine.Random.Range(0, 3);
+                int index_b = UnityEngine.Random.Range(0, 3);
 
-                if (num0 != num1)
+                if (index_a != index_b)
                 {
-                    Vector3 clampPos = m_charaFaceArray[num0].transform.localPosition;
-                    m_charaFaceArray[num0].transform.localPosition = m_charaFaceArray[num1].transform.localPosition;
-                    m_charaFaceArray[num1].transform.localPosition = clampPos;
+                    Vector3 clampPos = m_charaFaceArray[index_a].transform.localPosition;
+                    m_charaFaceArray[index_a].transform.localPosition = m_charaFaceArray[index_b].transform.localPosition;
+                    m_charaFaceArray[index_b].transform.localPosition = clampPos;
                 }
             }
         }
@@ -3031,8 +3031,8 @@ public class FieldCampeScript
 
         if (texture_panel)
         {
-            string text = MenuShareSNS.GetMessage(MenuShareSNS.Mode.CampMode).Replace("<ACTION>", m_FieldCampMenu.ActionPlayingPanel.ActionTitleText);
-            m_coroutiner.Start(MenuShareSNS.RunShare(texture_panel, MenuShareSNS.Mode.CampMode, text));
+            string share_text = MenuShareSNS.GetMessage(MenuShareSNS.Mode.CampMode).Replace("<ACTION>", m_FieldCampMenu.ActionPlayingPanel.ActionTitleText);
+            m_coroutiner.Start(MenuShareSNS.RunShare(texture_panel, MenuShareSNS.Mode.CampMode, share_text));
             while (!MenuShareSNS.IsRunning())
             {
                 yield return null;
