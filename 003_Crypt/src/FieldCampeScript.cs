@@ -2079,7 +2079,7 @@ public class FieldCampeScript
             {
                 // The ride item check reads digits 6-7 of the id. For example, 1712345 / 100000 =
                 // 17, and 17 % 100 = 17.
-                if ((item.item_id / 100000) % 100 == 17)
+                if ((item.item_id / 100000) % 100 == (uint)GDSItemConfig.TYPE.RIDE)
                 {
                     RideItemList.Add(item.item_id);
                 }
