@@ -3343,8 +3343,8 @@ public partial class Equip2Script : MonoBehaviour {
 
 		if ( !_is_cansel ) {
 			// ジョブ履歴のために報酬登録.
-			int hanlde = m_coroutiner.Start( GameManager.UnlockAchievement( GooglePlayUtility.Achievement.FIRST_JOB_CHANGE, "achievement_clear_job01" ) );
-			while ( m_coroutiner.IsExist( hanlde ) ) {
+			int handle = m_coroutiner.Start( GameManager.UnlockAchievement( GooglePlayUtility.Achievement.FIRST_JOB_CHANGE, "achievement_clear_job01" ) );
+			while ( m_coroutiner.IsExist( handle ) ) {
 				yield return null;
 			}
 		}
