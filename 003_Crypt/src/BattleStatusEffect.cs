@@ -109,11 +109,11 @@ public class BattleStatusEffect
 		if (BattleManager.IsEnemy(actor.charaId))
 		{
 			BattleStatus.BaseDamageInfo BaseDamageInfo = actor.m_baseStatus.DamageInfo;
-			damage = this.CalcBaseDamage((int)actor.Atk, (int)reactor.Def, BaseDamageInfo.AtkBaseDamage, BaseDamageInfo.RankRate, BaseDamageInfo.AtkRate, BaseDamageInfo.DmgRate, actor.m_baseStatus.AtkRank, reactor.m_baseStatus.DefRank, (float)atkRate);
+			damage = this.CalcBaseDamage((int)actor.Atk, (int)reactor.Def, BaseDamageInfo.AtkBaseDamage, BaseDamageInfo.RankRate, BaseDamageInfo.AtkRate, BaseDamageInfo.DmgRate, actor.m_baseStatus.AtkRank, reactor.m_baseStatus.DefRank, atkRate);
 		}
 		else
 		{
-			damage = this.CalcBaseDamage(actor, reactor, (float)atkRate);
+			damage = this.CalcBaseDamage(actor, reactor, atkRate);
 		}
 		// For multi-hit commands, CalcAttackNumRate splits the first computed total across the
 		// hits.
@@ -134,13 +134,13 @@ public class BattleStatusEffect
 		int absorbHpRate = actor.m_baseStatus.absorbHpRate;
 		if (absorbHpRate > 0)
 		{
-			result.absorbHpRate = (float)absorbHpRate / 100f;
+			result.absorbHpRate = absorbHpRate / 100f;
 		}
 		// A lethal hit leaves 1 HP if deaths are disabled for this phase or the endure roll
 		// passes. With endureOneHpRate 30, a roll of 0..29 out of 0..99 saves the target.
 		if (result.hpDamage >= reactor.Hp)
 		{
-			if (this.IsDisableDeathFlg(reactor) || (float)reactor.m_baseStatus.endureOneHpRate > (float)UnityEngine.Random.Range(0, 100))
+			if (this.IsDisableDeathFlg(reactor) || reactor.m_baseStatus.endureOneHpRate > UnityEngine.Random.Range(0, 100))
 			{
 				result.hpDamage = reactor.Hp - 1;
 			}
@@ -155,7 +155,7 @@ public class BattleStatusEffect
 		// commands. Example: 300 damage reflects 150.
 		if ((reactor.SteffFlag & 8796093022208UL) != 0UL && cmdData.type != GDSBtlCmd.TYPE.SKILL)
 		{
-			result.reflectHpDamage += (int)((float)damage * 0.5f);
+			result.reflectHpDamage += (int)(damage * 0.5f);
 		}
 		return true;
 	}
@@ -200,7 +200,7 @@ public class BattleStatusEffect
 			{
 				chargeRate = 1.2f;
 			}
-			atkRate = (int)((float)atkRate * chargeRate);
+			atkRate = (int)(atkRate * chargeRate);
 		}
 		if (cmdData.type == GDSBtlCmd.TYPE.SKILL)
 		{
@@ -215,11 +215,11 @@ public class BattleStatusEffect
 		// base-damage table is used.
 		if (BattleManager.IsEnemy(reactor.charaId))
 		{
-			damage = this.CalcBaseMagDamage((int)actor.Mag, (float)atkRate, antiAtkRate);
+			damage = this.CalcBaseMagDamage((int)actor.Mag, atkRate, antiAtkRate);
 		}
 		else
 		{
-			damage = this.CalcBaseMagDamage((int)actor.Mag, BaseDamageInfo.MagAtkBaseDamage, actor.m_baseStatus.MagAtkRank, (float)atkRate, antiAtkRate);
+			damage = this.CalcBaseMagDamage((int)actor.Mag, BaseDamageInfo.MagAtkBaseDamage, actor.m_baseStatus.MagAtkRank, atkRate, antiAtkRate);
 		}
 		if (cmdInfo != null)
 		{
@@ -237,11 +237,11 @@ public class BattleStatusEffect
 		int absorbMpRate = actor.m_baseStatus.absorbMpRate;
 		if (absorbMpRate > 0)
 		{
-			result.absorbMpRate = (float)absorbMpRate / 100f;
+			result.absorbMpRate = absorbMpRate / 100f;
 		}
 		if (result.hpDamage >= reactor.Hp)
 		{
-			if (this.IsDisableDeathFlg(reactor) || (float)reactor.m_baseStatus.endureOneHpRate > (float)UnityEngine.Random.Range(0, 100))
+			if (this.IsDisableDeathFlg(reactor) || reactor.m_baseStatus.endureOneHpRate > UnityEngine.Random.Range(0, 100))
 			{
 				result.hpDamage = reactor.Hp - 1;
 			}
@@ -254,7 +254,7 @@ public class BattleStatusEffect
 		}
 		if ((reactor.SteffFlag & 17592186044416UL) != 0UL && cmdData.type != GDSBtlCmd.TYPE.SKILL)
 		{
-			result.reflectHpDamage += (int)((float)damage * 0.5f);
+			result.reflectHpDamage += (int)(damage * 0.5f);
 		}
 		return true;
 	}
@@ -304,12 +304,12 @@ public class BattleStatusEffect
 		}
 		// The per-command resistance is applied even when the damage is guarded or the target is
 		// dead.
-		damage = (int)((float)damage * reactor.GetAntiSkillParam(this.m_info.cmdData.cmdId));
+		damage = (int)(damage * reactor.GetAntiSkillParam(this.m_info.cmdData.cmdId));
 		result.hpDamage += damage;
 		result.hpDamage = Mathf.Clamp(result.hpDamage, -9999, 9999);
 		if (result.hpDamage >= reactor.Hp)
 		{
-			if (this.IsDisableDeathFlg(reactor) || (float)reactor.m_baseStatus.endureOneHpRate > (float)UnityEngine.Random.Range(0, 100))
+			if (this.IsDisableDeathFlg(reactor) || reactor.m_baseStatus.endureOneHpRate > UnityEngine.Random.Range(0, 100))
 			{
 				result.hpDamage = reactor.Hp - 1;
 			}
@@ -372,7 +372,7 @@ public class BattleStatusEffect
 			int paramInt2 = stEff.GetParamInt(1);
 			int healPercent = paramInt + BattleManager.RandRange(0, paramInt2) - paramInt2 / 2;
 			result.isHeal = true;
-			result.hpDamage -= (int)((float)reactor.MaxHp * ((float)healPercent / 100f));
+			result.hpDamage -= (int)(reactor.MaxHp * (healPercent / 100f));
 			result.hpDamage = Mathf.Clamp(result.hpDamage, -9999, 9999);
 		}
 		else
@@ -402,7 +402,7 @@ public class BattleStatusEffect
 			int paramInt2 = stEff.GetParamInt(1);
 			int healPercent = paramInt + BattleManager.RandRange(0, paramInt2) - paramInt2 / 2;
 			result.isMpHeal = true;
-			result.mpDamage -= (int)((float)reactor.MaxMp * ((float)healPercent / 100f));
+			result.mpDamage -= (int)(reactor.MaxMp * (healPercent / 100f));
 			result.mpDamage = Mathf.Clamp(result.mpDamage, -9999, 9999);
 		}
 		else
@@ -600,8 +600,8 @@ public class BattleStatusEffect
 		BattleCharaData reactorData = BattleManager.GetBattleData(this.m_info.reactor.charaId);
 		int steffIdx = stEff.GetParamInt(0);
 		int attackParam = stEff.GetParamInt(1);
-		float overTime = (float)stEff.GetParamInt(2);
-		float applyRate = (float)stEff.GetParamInt(3);
+		float overTime = stEff.GetParamInt(2);
+		float applyRate = stEff.GetParamInt(3);
 		if (steffIdx < 0)
 		{
 			steffIdx = UnityEngine.Random.Range(0, 5);
@@ -681,7 +681,7 @@ public class BattleStatusEffect
 		BattleCharaData battleData = BattleManager.GetBattleData(this.m_info.reactor.charaId);
 		int stsIndex = stEff.GetParamInt(0) - 1;
 		byte rate = (byte)stEff.GetParamInt(1);
-		float over = (float)stEff.GetParamInt(2);
+		float over = stEff.GetParamInt(2);
 		if (stsIndex < 4)
 		{
 			ulong steff_flg = 512UL << (stsIndex & 63);
@@ -741,7 +741,7 @@ public class BattleStatusEffect
 		BattleCharaData battleData = BattleManager.GetBattleData(this.m_info.reactor.charaId);
 		int stsIndex = stEff.GetParamInt(0) - 1;
 		byte rate = (byte)stEff.GetParamInt(1);
-		float over = (float)stEff.GetParamInt(2);
+		float over = stEff.GetParamInt(2);
 		GDSStEffData stEffectData = GameDataManager.StEffectData;
 		if (stsIndex < 4)
 		{
@@ -847,7 +847,7 @@ public class BattleStatusEffect
 		result.applySteffFlag |= steffFlag;
 		result.clearSteffFlag |= GameDataManager.StEffectData.GetClearFlag(steffFlag);
 		GDSStEffData.StEffData stEffData = GameDataManager.StEffectData.SearchStEffData(steffFlag);
-		reactor.SetSteffInfo(steffFlag, (float)((paramInt2 <= 0) ? stEffData.limit_time : paramInt2), 0, 0, 0);
+		reactor.SetSteffInfo(steffFlag, ((paramInt2 <= 0) ? stEffData.limit_time : paramInt2), 0, 0, 0);
 		return true;
 	}
 
@@ -890,7 +890,7 @@ public class BattleStatusEffect
 		GDSBtlCmd.StEff stEff = this.m_info.stEff;
 		int paramInt = stEff.GetParamInt(0);
 		int paramInt2 = stEff.GetParamInt(1);
-		float absorbRate = (float)(paramInt + BattleManager.RandRange(0, paramInt2) - paramInt2 / 2) / 100f;
+		float absorbRate = (paramInt + BattleManager.RandRange(0, paramInt2) - paramInt2 / 2) / 100f;
 		result.absorbHpRate = ((result.absorbHpRate < absorbRate) ? absorbRate : result.absorbHpRate);
 		return true;
 	}
@@ -906,7 +906,7 @@ public class BattleStatusEffect
 		GDSBtlCmd.StEff stEff = this.m_info.stEff;
 		int paramInt = stEff.GetParamInt(0);
 		int paramInt2 = stEff.GetParamInt(1);
-		float absorbRate = (float)(paramInt + BattleManager.RandRange(0, paramInt2) - paramInt2 / 2) / 100f;
+		float absorbRate = (paramInt + BattleManager.RandRange(0, paramInt2) - paramInt2 / 2) / 100f;
 		result.absorbMpRate = ((result.absorbMpRate < absorbRate) ? absorbRate : result.absorbMpRate);
 		return true;
 	}
@@ -944,8 +944,8 @@ public class BattleStatusEffect
 		BattleCharaData battleData = BattleManager.GetBattleData(this.m_info.reactor.charaId);
 		int stsIndex = stEff.GetParamInt(0) - 1;
 		float rate = stEff.GetParamFloat(1);
-		float spanTime = (float)stEff.GetParamInt(2);
-		float duration = (float)stEff.GetParamInt(3);
+		float spanTime = stEff.GetParamInt(2);
+		float duration = stEff.GetParamInt(3);
 		GDSStEffData stEffectData = GameDataManager.StEffectData;
 		if (stsIndex < 4)
 		{
@@ -980,7 +980,7 @@ public class BattleStatusEffect
 		GDSBtlCmd.StEff stEff = this.m_info.stEff;
 		BattleCharaData battleData = BattleManager.GetBattleData(this.m_info.reactor.charaId);
 		float actIntervalRate = stEff.GetParamFloat(0);
-		float duration = (float)stEff.GetParamInt(1);
+		float duration = stEff.GetParamInt(1);
 		if (GameDataManager.StEffectData.CheckDisableFlag(68719476736UL, battleData.SteffFlag))
 		{
 			return true;
@@ -1001,9 +1001,9 @@ public class BattleStatusEffect
 		float rankDiff = _atk_rank - _def_rank;
 		float rankSign = (rankDiff < 0f) ? -1f : 1f;
 		float rankScale = 1f + rankSign * (rankDiff * rankDiff) * _rank_rate;
-		int statDiff = (int)((float)_atk_param * _atk_coeff) - _def_param;
-		int damage = (int)((float)_base_damage * (1f + UnityEngine.Random.Range(-0.1f, 0.1f)) * rankScale + (float)statDiff * _dmg_rate);
-		damage = (int)((float)damage * (_cmd_atk_rate / 100f));
+		int statDiff = (int)(_atk_param * _atk_coeff) - _def_param;
+		int damage = (int)(_base_damage * (1f + UnityEngine.Random.Range(-0.1f, 0.1f)) * rankScale + statDiff * _dmg_rate);
+		damage = (int)(damage * (_cmd_atk_rate / 100f));
 		if (damage < 1)
 		{
 			damage = 1;
@@ -1017,8 +1017,8 @@ public class BattleStatusEffect
 		int subDamage = this.CalcBaseStatusDamage(_actor.AtkSub, _actor.AddAtk, _reactor.Def, _reactor.GetAntiAtkSts((int)_actor.AtkSubType));
 		// The sub-weapon contributes half. Example: main 100 and sub 40 give 120 before the
 		// command rate.
-		int damage = (int)((float)mainDamage + (float)subDamage * 0.5f);
-		damage = (int)((float)damage * (_cmd_atk_rate / 100f));
+		int damage = (int)(mainDamage + subDamage * 0.5f);
+		damage = (int)(damage * (_cmd_atk_rate / 100f));
 		if (damage < 1)
 		{
 			damage = 1;
@@ -1035,15 +1035,15 @@ public class BattleStatusEffect
 		int damage_coeff = GameDataManager.BattleDamageParam.DamageCoeffInfoParam.damage_coeff;
 		// Unlike the other formulas, this has no floor of 1. The caller applies one after
 		// combining both parts.
-		damage = (int)(((float)base_damage * UnityEngine.Random.Range(0.9f, 1.1f) + (float)(_atk_status * atk_coeff + _atk_add * add_atk_coeff) - (float)_def) * (float)damage_coeff * 0.666666686f);
-		return (int)((float)damage * _def_rate);
+		damage = (int)((base_damage * UnityEngine.Random.Range(0.9f, 1.1f) + (_atk_status * atk_coeff + _atk_add * add_atk_coeff) - _def) * damage_coeff * 0.666666686f);
+		return (int)(damage * _def_rate);
 	}
 
 	private int CalcBaseMagDamage(int _atk_param, int _base_damage, float _atk_rank, float _cmd_atk_rate, float _def_rate)
 	{
-		int damage = (int)((float)_base_damage * (1f + UnityEngine.Random.Range(-0.1f, 0.1f)));
-		damage = (int)((float)(_atk_param * 4 + damage / 2) * _def_rate);
-		damage = (int)((float)damage * (_cmd_atk_rate / 100f));
+		int damage = (int)(_base_damage * (1f + UnityEngine.Random.Range(-0.1f, 0.1f)));
+		damage = (int)((_atk_param * 4 + damage / 2) * _def_rate);
+		damage = (int)(damage * (_cmd_atk_rate / 100f));
 		if (damage < 1)
 		{
 			damage = 1;
@@ -1054,8 +1054,8 @@ public class BattleStatusEffect
 	private int CalcBaseMagDamage(int _atk_param, float _cmd_atk_rate, float _def_rate)
 	{
 		int damage = 0;
-		damage = (int)(((float)_atk_param + 4f) * 4f * _def_rate);
-		damage = (int)((float)damage * (_cmd_atk_rate / 100f));
+		damage = (int)((_atk_param + 4f) * 4f * _def_rate);
+		damage = (int)(damage * (_cmd_atk_rate / 100f));
 		if (damage < 1)
 		{
 			damage = 1;
@@ -1085,8 +1085,8 @@ public class BattleStatusEffect
 				{
 					if (dmgHitCount + 1U < info.hitNum)
 					{
-						float d = 1f / (float)info.hitNum + BattleManager.RandRange(-0.1f, 0.05f);
-						result = (int)((float)info.target[_targetIndex].totalDamage * d);
+						float d = 1f / info.hitNum + BattleManager.RandRange(-0.1f, 0.05f);
+						result = (int)(info.target[_targetIndex].totalDamage * d);
 						info.target[_targetIndex].nowTotalDamage += result;
 					}
 					else
@@ -1126,7 +1126,7 @@ public class BattleStatusEffect
 		hitRateCoeff = DebugParam.BattleHitRateValue * 0.01f;
 		// Chance is agi ratio times the debug rate, capped at 100. Example: 50 vs 100 agi at rate
 		// 235 gives 118, capped to 100. A target with zero agi makes this divide by zero in float.
-		int hitRate = Mathf.Min(Mathf.RoundToInt((float)_act_agi * hitRateCoeff / (float)_react_agi * 100f), 100);
+		int hitRate = Mathf.Min(Mathf.RoundToInt(_act_agi * hitRateCoeff / _react_agi * 100f), 100);
 		// Bit 4 on the attacker halves the chance.
 		if ((_steff_flg & 16UL) != 0UL)
 		{
@@ -1154,8 +1154,8 @@ public class BattleStatusEffect
 		damage *= ((!_result.isCritical) ? 1 : 2);
 		if (_atk_element != 0)
 		{
-			damage = (int)((float)damage * _actor.GetAtkAttribute((uint)(_atk_element - 1)));
-			damage = (int)((float)damage * _reactor.GetAntiAttribute((uint)(_atk_element - 1)));
+			damage = (int)(damage * _actor.GetAtkAttribute((uint)(_atk_element - 1)));
+			damage = (int)(damage * _reactor.GetAntiAttribute((uint)(_atk_element - 1)));
 		}
 		if (BattleManager.IsEnemy(_reactor.charaId) && _actor.DmgUpMonsterTypeList != null)
 		{
@@ -1165,7 +1165,7 @@ public class BattleStatusEffect
 				if ((int)BattleManager.GetEnemyMonsterType(_reactor.charaId) == _actor.DmgUpMonsterTypeList[i].type)
 				{
 					BattleStatus.DamageUpMonster damageUpMonster = _actor.DmgUpMonsterTypeList[i];
-					damage = (int)((float)damage * (1f + damageUpMonster.param / 100f));
+					damage = (int)(damage * (1f + damageUpMonster.param / 100f));
 					break;
 				}
 			}
@@ -1178,13 +1178,13 @@ public class BattleStatusEffect
 				if ((ulong)_actor.DmgUpDungeonList[j].map_id == (ulong)((long)PlayDataManager.PlayerData.CurMapID))
 				{
 					BattleStatus.DamageUpDungeon damageUpDungeon = _actor.DmgUpDungeonList[j];
-					damage = (int)((float)damage * (1f + damageUpDungeon.param / 100f));
+					damage = (int)(damage * (1f + damageUpDungeon.param / 100f));
 					break;
 				}
 			}
 		}
 		float antiSkillParam = _reactor.GetAntiSkillParam(this.m_info.cmdData.cmdId);
-		damage = (int)((float)damage * antiSkillParam);
+		damage = (int)(damage * antiSkillParam);
 		if (!_reactor.isDeath)
 		{
 			ulong remainSteffFlag = _reactor.SteffFlag & ~_result.clearSteffFlag;
@@ -1196,7 +1196,7 @@ public class BattleStatusEffect
 				damage = 0;
 				_result.isGuard = true;
 			}
-			else if (_reactor.isEnableGuard && (_reactor.SteffFlag & 6UL) == 0UL && (float)BattleManager.RandRange(0f, 1f) > guardThreshold && !_force_hit)
+			else if (_reactor.isEnableGuard && (_reactor.SteffFlag & 6UL) == 0UL && BattleManager.RandRange(0f, 1f) > guardThreshold && !_force_hit)
 			{
 				damage /= 2;
 				_result.isGuard = true;
@@ -1215,8 +1215,8 @@ public class BattleStatusEffect
 		int steffCnt = _reactor.GetSteffCnt(_steff_idx);
 		int hitPercent = 0;
 		ulong steffFlag = 1UL << _steff_idx;
-		int attackValue = (int)((float)_attack_param * antiStEffValue);
-		hitPercent = attackValue - (int)((float)attackValue / 3f * (float)steffCnt);
+		int attackValue = (int)(_attack_param * antiStEffValue);
+		hitPercent = attackValue - (int)(attackValue / 3f * steffCnt);
 		if (hitPercent <= 0)
 		{
 			hitPercent = 0;
