@@ -849,7 +849,7 @@ public partial class Equip2Script : MonoBehaviour {
 		Vector3 scale = m_RideDragSize.transform.localScale;
 		// The drag area is 184 units per ride plus 88. For example, 4 rides give 4 × 184 + 88 =
 		// 824.
-		scale.x = ( ( float )( infoList.Count ) * RIDE_ICON_WIDTH ) + 88;
+		scale.x = ( infoList.Count * RIDE_ICON_WIDTH ) + 88;
 		m_RideDragSize.transform.localScale = scale;
 
 		if ( haveRideCount < 1 ) {
