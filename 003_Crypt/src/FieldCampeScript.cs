@@ -795,7 +795,7 @@ public class FieldCampeScript
             panel.alpha = 0.5f;
             
             UIRoot root = m_FieldCampMenuRoot.GetComponent<UIRoot>();
-            Vector3 clampPos = (Vector3)NGUIUtilPos.ScreenPosToNGUIPos(root, new Vector2(InputTouch.GetTouchPos(0).x, InputTouch.GetTouchPos(0).y));
+            Vector3 clampPos = NGUIUtilPos.ScreenPosToNGUIPos(root, new Vector2(InputTouch.GetTouchPos(0).x, InputTouch.GetTouchPos(0).y));
             // The touch offset is kept so the face does not jump to the finger.
             // UpdateChangeCharaFace adds it back each frame.
             m_delta_face_pos = m_choiceFaceObject.transform.localPosition - clampPos;
@@ -2223,7 +2223,7 @@ public class FieldCampeScript
         }
 
         UIRoot root = m_FieldCampMenuRoot.GetComponent<UIRoot>();
-        Vector3 clampPos = (Vector3)NGUIUtilPos.ScreenPosToNGUIPos(root, new Vector2(InputTouch.GetTouchPos(0).x, InputTouch.GetTouchPos(0).y));
+        Vector3 clampPos = NGUIUtilPos.ScreenPosToNGUIPos(root, new Vector2(InputTouch.GetTouchPos(0).x, InputTouch.GetTouchPos(0).y));
         
         if (m_choiceFaceObject != null)
         {
