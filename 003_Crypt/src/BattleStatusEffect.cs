@@ -271,12 +271,12 @@ public class BattleStatusEffect
 		result.isDamage = true;
 		int percent = stEff.GetParamInt(0);
 		// This command reuses the poison rate stored on the target when the poison was applied.
-		if (this.m_info.cmdData.cmdId == 41000099U && reactor.SteffPoisonApplyRate > 0f)
+		if (this.m_info.cmdData.cmdId == (uint)DEF_BTL_CMD_DEF.SYSTEM_POISON_DAMAGE && reactor.SteffPoisonApplyRate > 0f)
 		{
 			percent = (int)reactor.SteffPoisonApplyRate;
 		}
 		// This command is fixed at 5% in grand boss battles.
-		if (this.m_info.cmdData.cmdId == 45000003U && BattleManager.IsGrandBossBattle())
+		if (this.m_info.cmdData.cmdId == (uint)DEF_BTL_CMD_DEF.FORTUNE_BARAMAKI && BattleManager.IsGrandBossBattle())
 		{
 			percent = 5;
 		}
@@ -296,7 +296,7 @@ public class BattleStatusEffect
 			}
 			// Guard mode (bits 7 and 8) blocks this damage completely, except for the command
 			// exempted here.
-			if ((remainSteffFlag & 384UL) != 0UL && this.m_info.cmdData.cmdId != 41000099U)
+			if ((remainSteffFlag & 384UL) != 0UL && this.m_info.cmdData.cmdId != (uint)DEF_BTL_CMD_DEF.SYSTEM_POISON_DAMAGE)
 			{
 				damage = 0;
 				result.isGuard = true;
@@ -1134,7 +1134,7 @@ public class BattleStatusEffect
 		}
 		if (_data != null)
 		{
-			if (_data.cmdId == 43001001U || _data.cmdId == 42000009U)
+			if (_data.cmdId == (uint)DEF_BTL_CMD_DEF.SKILL_GUARD_BREAK || _data.cmdId == (uint)DEF_BTL_CMD_DEF.SKILL_RED_GUARD_BREAK)
 			{
 				hitRate = 100;
 			}
