@@ -114,13 +114,13 @@ public class DungeonLoopCourse : DungeonLoopBase
 		GameManager.DisableUIControl();
 		GameManager.EnableNetLoading();
 
-		const int TmpAction = 100;
+		const int StaminaUnit = 100;
 
 		// Sends the rank's stamina cost in internal units (100 a point), the cost that
 		// IsEnableStaminaPoint checks above.
 		if (rank != null)
 		{
-			PlayDataManager.PlayerData.DeltaStaminaRequest(TmpAction * rank.GetUseStamina(PlayDataManager.PlayerData.StatusCard));
+			PlayDataManager.PlayerData.DeltaStaminaRequest(StaminaUnit * rank.GetUseStamina(PlayDataManager.PlayerData.StatusCard));
 		}
 
 		System.Action<bool, Net.DungeonOpenStoredAction.ResponseParam_get_floor> on_response = (_floor_ok, _floor) =>
