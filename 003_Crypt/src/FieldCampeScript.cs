@@ -1631,9 +1631,9 @@ public class FieldCampeScript
     /// </summary>
     private void SetupChara()
     {
-        int n = PlayDataManager.PlayerData.PartyNum;
-        m_charaArray = new EditChara[n];
-        for (int i = 0; i < n; ++i)
+        int party_num = PlayDataManager.PlayerData.PartyNum;
+        m_charaArray = new EditChara[party_num];
+        for (int i = 0; i < party_num; ++i)
         {
             m_charaArray[i] = CharaManager.GetMainChara((System.UInt32)i);
             if (m_charaArray[i] == null)
@@ -1649,7 +1649,7 @@ public class FieldCampeScript
             }
         }
 
-        m_cameraFocusList = new CameraFocusData[n + 1];
+        m_cameraFocusList = new CameraFocusData[party_num + 1];
         // MAP全体, キャラ１, キャラ２，キャラ３
         m_cameraFocusList[0] = new CameraFocusData() { index = -1, zoom = 0.8f, ride_zoom = 0.8f };
         {
@@ -1728,35 +1728,35 @@ public class FieldCampeScript
                 UITexture tex = CharaManager.CreateMainCharaCapTex("chara_face", m_FieldCampMenu.ActionTopPanel.FaceObjects[i], true, i, action);
                 ++m_loadNum;
                 
-                GameObject tmp_obj = tex.gameObject;
+                GameObject face_obj = tex.gameObject;
                 
-                MenuCommonButton button = tmp_obj.AddComponent<MenuCommonButton>();
+                MenuCommonButton button = face_obj.AddComponent<MenuCommonButton>();
                 button.PressMethodName = "OnCharaFace";
                 button.Object = m_FieldCampMenu.gameObject;
 
-                BoxCollider col = tmp_obj.AddComponent<BoxCollider>();
+                BoxCollider col = face_obj.AddComponent<BoxCollider>();
                 col.center = Vector3.zero;
                 col.size = new Vector3(1f, 1f, 1f);
                 
                 if (i == 0)
                 {
-                    createdObject = tmp_obj;
+                    createdObject = face_obj;
                 }
-                m_charaFaceTextureArray[i] = tmp_obj;
+                m_charaFaceTextureArray[i] = face_obj;
             }
             else
             {
-                GameObject t = UnityEngine.Object.Instantiate(createdObject) as GameObject;
-                t.transform.parent = m_FieldCampMenu.ActionTopPanel.FaceObjects[i].transform;
-                t.transform.localPosition = Vector3.zero;
-                t.transform.localEulerAngles = Vector3.zero;
-                t.transform.localScale = new Vector3(CharaFaceSize, CharaFaceSize, 1f);
-                t.name = "chara_face";
+                GameObject face_copy = UnityEngine.Object.Instantiate(createdObject) as GameObject;
+                face_copy.transform.parent = m_FieldCampMenu.ActionTopPanel.FaceObjects[i].transform;
+                face_copy.transform.localPosition = Vector3.zero;
+                face_copy.transform.localEulerAngles = Vector3.zero;
+                face_copy.transform.localScale = new Vector3(CharaFaceSize, CharaFaceSize, 1f);
+                face_copy.name = "chara_face";
 
-                UITexture texture = t.GetComponent<UITexture>();
+                UITexture texture = face_copy.GetComponent<UITexture>();
                 UnityEngine.Object.Destroy(texture);
                 
-                m_charaFaceTextureArray[i] = t;
+                m_charaFaceTextureArray[i] = face_copy;
             }
             
             m_charaFaceArray[i] = m_FieldCampMenu.ActionTopPanel.FaceObjects[i];
