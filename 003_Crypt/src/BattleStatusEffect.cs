@@ -333,8 +333,8 @@ public class BattleStatusEffect
 		GDSBtlCmd.StEff stEff = this.m_info.stEff;
 		BattleCharaData reactor = this.m_info.reactor;
 		result.isDamage = true;
-		int paramInt = stEff.GetParamInt(0);
-		if (!this.IsDisableDeathFlg(reactor) && (paramInt >= 100 || BattleManager.RandRange(0, 100) <= paramInt))
+		int deathRate = stEff.GetParamInt(0);
+		if (!this.IsDisableDeathFlg(reactor) && (deathRate >= 100 || BattleManager.RandRange(0, 100) <= deathRate))
 		{
 			// The value is far above the ±9999 range that the other effects clamp to, so that it
 			// exceeds any HP.
@@ -364,13 +364,13 @@ public class BattleStatusEffect
 		BattleCharaData reactor = this.m_info.reactor;
 		if (!reactor.isDeath)
 		{
-			int paramInt = stEff.GetParamInt(0);
+			int healRate = stEff.GetParamInt(0);
 			if (actor != null && cmdData.type == GDSBtlCmd.TYPE.SKILL)
 			{
-				paramInt += actor.m_baseStatus.healUpRate;
+				healRate += actor.m_baseStatus.healUpRate;
 			}
-			int paramInt2 = stEff.GetParamInt(1);
-			int healPercent = paramInt + BattleManager.RandRange(0, paramInt2) - paramInt2 / 2;
+			int healSpread = stEff.GetParamInt(1);
+			int healPercent = healRate + BattleManager.RandRange(0, healSpread) - healSpread / 2;
 			result.isHeal = true;
 			result.hpDamage -= (int)(reactor.MaxHp * (healPercent / 100f));
 			result.hpDamage = Mathf.Clamp(result.hpDamage, -9999, 9999);
@@ -394,13 +394,13 @@ public class BattleStatusEffect
 		BattleCharaData reactor = this.m_info.reactor;
 		if (!reactor.isDeath)
 		{
-			int paramInt = stEff.GetParamInt(0);
+			int healRate = stEff.GetParamInt(0);
 			if (actor != null && cmdData.type == GDSBtlCmd.TYPE.SKILL)
 			{
-				paramInt += actor.m_baseStatus.healUpRate;
+				healRate += actor.m_baseStatus.healUpRate;
 			}
-			int paramInt2 = stEff.GetParamInt(1);
-			int healPercent = paramInt + BattleManager.RandRange(0, paramInt2) - paramInt2 / 2;
+			int healSpread = stEff.GetParamInt(1);
+			int healPercent = healRate + BattleManager.RandRange(0, healSpread) - healSpread / 2;
 			result.isMpHeal = true;
 			result.mpDamage -= (int)(reactor.MaxMp * (healPercent / 100f));
 			result.mpDamage = Mathf.Clamp(result.mpDamage, -9999, 9999);
@@ -420,8 +420,8 @@ public class BattleStatusEffect
 	{
 		BattleStatusEffect.Result result = this.m_info.result;
 		GDSBtlCmd.StEff stEff = this.m_info.stEff;
-		int paramInt = stEff.GetParamInt(0);
-		ulong guardFlag = (paramInt == 0L) ? 256UL : 128UL;
+		int guardType = stEff.GetParamInt(0);
+		ulong guardFlag = (guardType == 0L) ? 256UL : 128UL;
 		result.applySteffFlag |= guardFlag;
 		return true;
 	}
@@ -448,8 +448,8 @@ public class BattleStatusEffect
 		GDSBtlCmd.StEff stEff = this.m_info.stEff;
 		BattleCharaData actor = this.m_info.actor;
 		BattleCharaData reactor = this.m_info.reactor;
-		int paramInt = stEff.GetParamInt(0);
-		ulong guardFlag = (paramInt == 0L) ? 256UL : 128UL;
+		int guardType = stEff.GetParamInt(0);
+		ulong guardFlag = (guardType == 0L) ? 256UL : 128UL;
 		result.clearSteffFlag |= guardFlag;
 		reactor.isGuardClearWait = false;
 		if (actor != null)
@@ -473,15 +473,15 @@ public class BattleStatusEffect
 		result.isHeal = true;
 		if (reactor.isDeath || stEff.GetParamInt(2) != 0)
 		{
-			int paramInt = stEff.GetParamInt(0);
-			int paramInt2 = stEff.GetParamInt(1);
+			int hpRate = stEff.GetParamInt(0);
+			int mpRate = stEff.GetParamInt(1);
 			if (actor != null && cmdData.type == GDSBtlCmd.TYPE.SKILL)
 			{
-				paramInt += actor.m_baseStatus.healUpRate;
-				paramInt2 += actor.m_baseStatus.healUpRate;
+				hpRate += actor.m_baseStatus.healUpRate;
+				mpRate += actor.m_baseStatus.healUpRate;
 			}
-			int hpHeal = reactor.MaxHp * paramInt / 100;
-			int mpHeal = reactor.MaxMp * paramInt2 / 100;
+			int hpHeal = reactor.MaxHp * hpRate / 100;
+			int mpHeal = reactor.MaxMp * mpRate / 100;
 			result.isHeal = true;
 			result.isMpHeal = true;
 			result.hpDamage -= hpHeal;
@@ -517,30 +517,30 @@ public class BattleStatusEffect
 	public bool BtlStEffGoldDamage()
 	{
 		GDSBtlCmd.StEff stEff = this.m_info.stEff;
-		int paramInt = stEff.GetParamInt(0);
-		int paramInt2 = stEff.GetParamInt(1);
-		if (paramInt2 != 0)
+		int gold = stEff.GetParamInt(0);
+		int goldSpread = stEff.GetParamInt(1);
+		if (goldSpread != 0)
 		{
-			paramInt += BattleManager.RandRange(0, paramInt2) - paramInt2 / 2;
+			gold += BattleManager.RandRange(0, goldSpread) - goldSpread / 2;
 		}
-		if (paramInt < 0)
+		if (gold < 0)
 		{
-			paramInt = 1;
+			gold = 1;
 		}
-		BattleManager.GetResultInfoForNetwork().throw_gold += paramInt;
+		BattleManager.GetResultInfoForNetwork().throw_gold += gold;
 		// When the running total reaches the player's money, the overshoot is cut from this
 		// deduction, so the money taken never goes past what is held. This may reduce the
 		// deduction to 0.
 		if (PlayDataManager.PlayerData.Money - BattleManager.GetResultInfoForNetwork().throw_gold <= 0)
 		{
 			int remainMoney = PlayDataManager.PlayerData.Money - BattleManager.GetResultInfoForNetwork().throw_gold;
-			paramInt += remainMoney;
-			if (paramInt < 0)
+			gold += remainMoney;
+			if (gold < 0)
 			{
-				paramInt = 0;
+				gold = 0;
 			}
 		}
-		BattleManager.AddBtlResultMoney(-paramInt);
+		BattleManager.AddBtlResultMoney(-gold);
 		return true;
 	}
 
@@ -554,8 +554,8 @@ public class BattleStatusEffect
 		GDSBtlCmd.StEff stEff = this.m_info.stEff;
 		result.isDamage = true;
 		result.isNoPopDamage = true;
-		int paramInt = stEff.GetParamInt(0);
-		if (paramInt >= 100 || BattleManager.RandRange(0, 100) < paramInt)
+		int stealRate = stEff.GetParamInt(0);
+		if (stealRate >= 100 || BattleManager.RandRange(0, 100) < stealRate)
 		{
 			BattleStatus baseStatusData = this.m_info.reactor.m_baseStatus;
 			result.getItemId = GDSEncountConfig.LotDropItem(baseStatusData.DropItemList, null, GDSEncountConfig.DROP_ITEM.TYPE_FEVER, 0).item_id;
@@ -652,10 +652,10 @@ public class BattleStatusEffect
 		BattleStatusEffect.Result result = this.m_info.result;
 		GDSBtlCmd.StEff stEff = this.m_info.stEff;
 		result.isHeal = true;
-		int paramInt = stEff.GetParamInt(0);
-		if (paramInt >= 0)
+		int steffIdx = stEff.GetParamInt(0);
+		if (steffIdx >= 0)
 		{
-			result.clearSteffFlag |= 1UL << (int)paramInt;
+			result.clearSteffFlag |= 1UL << (int)steffIdx;
 		}
 		else
 		{
@@ -822,10 +822,10 @@ public class BattleStatusEffect
 		BattleStatusEffect.Result result = this.m_info.result;
 		GDSBtlCmd.StEff stEff = this.m_info.stEff;
 		BattleCharaData reactor = this.m_info.reactor;
-		int paramInt = stEff.GetParamInt(0);
-		int paramInt2 = stEff.GetParamInt(1);
+		int guardKind = stEff.GetParamInt(0);
+		int duration = stEff.GetParamInt(1);
 		ulong steffFlag = 0UL;
-		switch (paramInt)
+		switch (guardKind)
 		{
 		case 0:
 			steffFlag = BattleCharaData.GetSteffFlag(BattleCharaDataBase.STEFF.ATK_PERFECT_GUARD);
@@ -847,7 +847,7 @@ public class BattleStatusEffect
 		result.applySteffFlag |= steffFlag;
 		result.clearSteffFlag |= GameDataManager.StEffectData.GetClearFlag(steffFlag);
 		GDSStEffData.StEffData stEffData = GameDataManager.StEffectData.SearchStEffData(steffFlag);
-		reactor.SetSteffInfo(steffFlag, ((paramInt2 <= 0) ? stEffData.limit_time : paramInt2), 0, 0, 0);
+		reactor.SetSteffInfo(steffFlag, ((duration <= 0) ? stEffData.limit_time : duration), 0, 0, 0);
 		return true;
 	}
 
@@ -888,9 +888,9 @@ public class BattleStatusEffect
 			return true;
 		}
 		GDSBtlCmd.StEff stEff = this.m_info.stEff;
-		int paramInt = stEff.GetParamInt(0);
-		int paramInt2 = stEff.GetParamInt(1);
-		float absorbRate = (paramInt + BattleManager.RandRange(0, paramInt2) - paramInt2 / 2) / 100f;
+		int baseAbsorbRate = stEff.GetParamInt(0);
+		int absorbSpread = stEff.GetParamInt(1);
+		float absorbRate = (baseAbsorbRate + BattleManager.RandRange(0, absorbSpread) - absorbSpread / 2) / 100f;
 		result.absorbHpRate = ((result.absorbHpRate < absorbRate) ? absorbRate : result.absorbHpRate);
 		return true;
 	}
@@ -904,9 +904,9 @@ public class BattleStatusEffect
 			return true;
 		}
 		GDSBtlCmd.StEff stEff = this.m_info.stEff;
-		int paramInt = stEff.GetParamInt(0);
-		int paramInt2 = stEff.GetParamInt(1);
-		float absorbRate = (paramInt + BattleManager.RandRange(0, paramInt2) - paramInt2 / 2) / 100f;
+		int baseAbsorbRate = stEff.GetParamInt(0);
+		int absorbSpread = stEff.GetParamInt(1);
+		float absorbRate = (baseAbsorbRate + BattleManager.RandRange(0, absorbSpread) - absorbSpread / 2) / 100f;
 		result.absorbMpRate = ((result.absorbMpRate < absorbRate) ? absorbRate : result.absorbMpRate);
 		return true;
 	}
