@@ -109,7 +109,7 @@ public class BattleStatusEffect
 		if (BattleManager.IsEnemy(actor.charaId))
 		{
 			BattleStatus.BaseDamageInfo BaseDamageInfo = actor.m_baseStatus.DamageInfo;
-			damage = this.CalcBaseDamage((int)actor.Atk, (int)reactor.Def, BaseDamageInfo.AtkBaseDamage, BaseDamageInfo.RankRate, BaseDamageInfo.AtkRate, BaseDamageInfo.DmgRate, actor.m_baseStatus.AtkRank, reactor.m_baseStatus.DefRank, atkRate);
+			damage = this.CalcBaseDamage(actor.Atk, reactor.Def, BaseDamageInfo.AtkBaseDamage, BaseDamageInfo.RankRate, BaseDamageInfo.AtkRate, BaseDamageInfo.DmgRate, actor.m_baseStatus.AtkRank, reactor.m_baseStatus.DefRank, atkRate);
 		}
 		else
 		{
@@ -215,11 +215,11 @@ public class BattleStatusEffect
 		// base-damage table is used.
 		if (BattleManager.IsEnemy(reactor.charaId))
 		{
-			damage = this.CalcBaseMagDamage((int)actor.Mag, atkRate, antiAtkRate);
+			damage = this.CalcBaseMagDamage(actor.Mag, atkRate, antiAtkRate);
 		}
 		else
 		{
-			damage = this.CalcBaseMagDamage((int)actor.Mag, BaseDamageInfo.MagAtkBaseDamage, actor.m_baseStatus.MagAtkRank, atkRate, antiAtkRate);
+			damage = this.CalcBaseMagDamage(actor.Mag, BaseDamageInfo.MagAtkBaseDamage, actor.m_baseStatus.MagAtkRank, atkRate, antiAtkRate);
 		}
 		if (cmdInfo != null)
 		{
@@ -655,7 +655,7 @@ public class BattleStatusEffect
 		int steffIdx = stEff.GetParamInt(0);
 		if (steffIdx >= 0)
 		{
-			result.clearSteffFlag |= 1UL << (int)steffIdx;
+			result.clearSteffFlag |= 1UL << steffIdx;
 		}
 		else
 		{
