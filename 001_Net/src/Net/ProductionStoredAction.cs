@@ -75,8 +75,7 @@ namespace Net
         private JSONObject CreateJSONFromProductInfo(ref ProductInfo _info)
         {
             JSONObject json = new JSONObject();
-            JSONObject materials = this.CreateJSONFromMaterialInfo(ref _info.materials);
-            json.set("materials", materials);
+            json.set("materials", this.CreateJSONFromMaterialInfo(ref _info.materials));
             // The recipe code goes out unpadded here, so 1234 is sent as "1234".
             json.set("recipe_cd", _info.recipe_cd.ToString());
             json.set("result", LabeledEnum.ToLabel(_info.result));
@@ -195,8 +194,7 @@ namespace Net
         {
             ParseResultProductItem(_json, ref _response.result_item);
             ParseRemainMaterials(_json, ref _response.remain_materials);
-            JSONObject production_job = _json.get("production_job");
-            ParseProductionJob(production_job, ref _response.production_job);
+            ParseProductionJob(_json.get("production_job"), ref _response.production_job);
             // The reply key is read exactly as spelled, "roolette_result". A missing key leaves
             // roulette at the value JSONHelper.GetInt returns for it.
             _response.roulette = JSONHelper.GetInt(_json, "roolette_result");
@@ -488,8 +486,7 @@ namespace Net
                     {
                         Net.ProductionStoredAction.RequestParam_product_fail fail;
                         fail = (RequestParam_product_fail) base.m_requestParam;
-                        JSONObject materials = this.CreateJSONFromMaterialInfo(ref fail.materials);
-                        arg_json.set("materials", materials);
+                        arg_json.set("materials", this.CreateJSONFromMaterialInfo(ref fail.materials));
                         // The recipe code is sent as a nine-digit, zero-padded string, so 1234
                         // goes out as "000001234". The product request in
                         // CreateJSONFromProductInfo sends the same field unpadded.
