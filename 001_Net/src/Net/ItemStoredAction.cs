@@ -44,22 +44,19 @@ namespace Net {
 						ItemStoredAction.RequestParam_delete_item requestParam_delete_item = (ItemStoredAction.RequestParam_delete_item)m_requestParam;
 						// Delete, store and pick all send the same "items" shape built from the
 						// caller's modify info.
-						JSONObject items = ApiCommonData.CreateJSONFromItemModifyInfo(ref requestParam_delete_item.item_modify_info);
-						jSONObject.set("items", items);
+						jSONObject.set("items", ApiCommonData.CreateJSONFromItemModifyInfo(ref requestParam_delete_item.item_modify_info));
 						break;
 					}
 					case ItemStoredAction.ActionName.store_item:
 					{
 						ItemStoredAction.RequestParam_store_item requestParam_store_item = (ItemStoredAction.RequestParam_store_item)m_requestParam;
-						JSONObject items = ApiCommonData.CreateJSONFromItemModifyInfo(ref requestParam_store_item.item_modify_info);
-						jSONObject.set("items", items);
+						jSONObject.set("items", ApiCommonData.CreateJSONFromItemModifyInfo(ref requestParam_store_item.item_modify_info));
 						break;
 					}
 					case ItemStoredAction.ActionName.pick_item:
 					{
 						ItemStoredAction.RequestParam_pick_item requestParam_pick_item = (ItemStoredAction.RequestParam_pick_item)m_requestParam;
-						JSONObject items = ApiCommonData.CreateJSONFromItemModifyInfo(ref requestParam_pick_item.item_modify_info);
-						jSONObject.set("items", items);
+						jSONObject.set("items", ApiCommonData.CreateJSONFromItemModifyInfo(ref requestParam_pick_item.item_modify_info));
 						break;
 					}
 					case ItemStoredAction.ActionName.use_consumption_item:
