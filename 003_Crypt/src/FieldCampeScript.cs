@@ -1535,9 +1535,9 @@ public class FieldCampeScript
                 int mp_sound_id = GameDataManager.SoundData.SearchSEID("se_town_inn_mp");
 
                 // 主人公の体力回復処理
-                System.UInt32 m = (System.UInt32)(pData_nowTime.PartyNum);
+                System.UInt32 party_num = (System.UInt32)(pData_nowTime.PartyNum);
 
-                for (int i = 0; i < m; ++i)
+                for (int i = 0; i < party_num; ++i)
                 {
                     // Full-state flags are read before recovering, so the sound reflects whether
                     // anyone actually healed. The HP sound wins over the MP sound. Nothing plays
