@@ -166,12 +166,12 @@ using UnityEngine;
         /// </summary>
         private Transform FindNullPos(string _name, Transform _trans)
         {
-            var componentsInChildren = _trans.GetComponentsInChildren<Transform>();
-            foreach (var transform in componentsInChildren)
+            var descendants = _trans.GetComponentsInChildren<Transform>();
+            foreach (var descendant in descendants)
             {
-                if (transform.name == _name)
+                if (descendant.name == _name)
                 {
-                    return transform;
+                    return descendant;
                 }
             }
 
