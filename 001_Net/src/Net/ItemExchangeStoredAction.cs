@@ -41,9 +41,9 @@ namespace Net {
 					// The exchange code is the shop code padded to eight digits, a dash, then the
 					// exchange code padded to three, e.g. shop 42 and exchange 7 give
 					// "00000042-007".
-					string value = reqParam.shop_cd.ToString("D8") + "-" + reqParam.item_exchange_cd.ToString("D3");
+					string item_exchange_cd = reqParam.shop_cd.ToString("D8") + "-" + reqParam.item_exchange_cd.ToString("D3");
 					jSONObject.set("shop_cd", reqParam.shop_cd);
-					jSONObject.set("item_exchange_cd", value);
+					jSONObject.set("item_exchange_cd", item_exchange_cd);
 					// A set count of zero or less is left out of the request entirely rather than
 					// sent.
 					if (reqParam.set_num > 0)
@@ -54,17 +54,17 @@ namespace Net {
 					// "in_items" key is sent at all.
 					if (reqParam.in_items.srv_id_list != null)
 					{
-						JSONObject jSONObject2 = new JSONObject();
+						JSONObject in_items = new JSONObject();
 						string[] srv_id_list = reqParam.in_items.srv_id_list;
 						for (int i = 0; i < srv_id_list.Length; i++)
 						{
-							string value2 = srv_id_list[i];
-							JSONObject jSONObject3 = new JSONObject();
-							jSONObject3.set("type", "Equipment");
-							jSONObject3.set("srv_id", value2);
-							jSONObject2.add(jSONObject3);
+							string srv_id = srv_id_list[i];
+							JSONObject in_item = new JSONObject();
+							in_item.set("type", "Equipment");
+							in_item.set("srv_id", srv_id);
+							in_items.add(in_item);
 						}
-						jSONObject.set("in_items", jSONObject2);
+						jSONObject.set("in_items", in_items);
 					}
 					break;
 				}
@@ -91,35 +91,35 @@ namespace Net {
 			case ItemExchangeStoredAction.ActionName.exchange:
 			{
 				ItemExchangeStoredAction.ResponseParam_exchange responseParam_exchange = new ItemExchangeStoredAction.ResponseParam_exchange();
-				JSONObject jSONObject = JSONHelper.GetJSONObject(_json, "items");
+				JSONObject items = JSONHelper.GetJSONObject(_json, "items");
 				// Items are read only when "items" is a non-empty array; otherwise the items field
 				// stays null and callers must check for it.
-				if (JSONHelper.IsAvailable(jSONObject) && jSONObject.IsArray && jSONObject.arraySize > 0)
+				if (JSONHelper.IsAvailable(items) && items.IsArray && items.arraySize > 0)
 				{
-					responseParam_exchange.items = new ItemExchangeStoredAction.ResponseParam_exchange.Item[jSONObject.arraySize];
-					for (int i = 0; i < jSONObject.arraySize; i++)
+					responseParam_exchange.items = new ItemExchangeStoredAction.ResponseParam_exchange.Item[items.arraySize];
+					for (int i = 0; i < items.arraySize; i++)
 					{
-						JSONObject jSONObjectInArray = JSONHelper.GetJSONObjectInArray(jSONObject, i);
-						responseParam_exchange.items[i].item_id = JSONHelper.GetInt(jSONObjectInArray, "id");
-						responseParam_exchange.items[i].num = JSONHelper.GetInt(jSONObjectInArray, "num");
-						responseParam_exchange.items[i].srv_id = JSONHelper.GetString(jSONObjectInArray, "srv_id");
+						JSONObject item = JSONHelper.GetJSONObjectInArray(items, i);
+						responseParam_exchange.items[i].item_id = JSONHelper.GetInt(item, "id");
+						responseParam_exchange.items[i].num = JSONHelper.GetInt(item, "num");
+						responseParam_exchange.items[i].srv_id = JSONHelper.GetString(item, "srv_id");
 					}
 					// A non-empty item list marks the reply as successful even if the status check
 					// above failed.
 					is_ok = true;
 				}
-				JSONObject jSONObject2 = JSONHelper.GetJSONObject(_json, "method_result");
-				if (JSONHelper.IsAvailable(jSONObject2))
+				JSONObject method_result = JSONHelper.GetJSONObject(_json, "method_result");
+				if (JSONHelper.IsAvailable(method_result))
 				{
-					JSONObject jSONObject3 = JSONHelper.GetJSONObject(jSONObject2, "rune");
-					if (JSONHelper.IsAvailable(jSONObject3) && jSONObject3.IsArray && jSONObject3.arraySize > 0)
+					JSONObject rune = JSONHelper.GetJSONObject(method_result, "rune");
+					if (JSONHelper.IsAvailable(rune) && rune.IsArray && rune.arraySize > 0)
 					{
 						// The rune field stays null unless "method_result" holds a non-empty
 						// "rune" array.
-						responseParam_exchange.method_result.rune = new int[jSONObject3.arraySize];
-						for (int i = 0; i < jSONObject3.arraySize; i++)
+						responseParam_exchange.method_result.rune = new int[rune.arraySize];
+						for (int i = 0; i < rune.arraySize; i++)
 						{
-							responseParam_exchange.method_result.rune[i] = JSONHelper.GetInt(jSONObject3, i);
+							responseParam_exchange.method_result.rune[i] = JSONHelper.GetInt(rune, i);
 						}
 					}
 				}
