@@ -75,16 +75,16 @@ namespace Net
         public override ActionResult ResponseCallback(JSONObject _json)
         {
             ActionResult actionResult = new ActionResult();
-            bool result = true;
+            bool is_ok = true;
             NetErrorCode.ErrorCode error_code = NetErrorCode.ErrorCode.is_ok;
-            result = ActionApi.IsOKCheck(_json, ref error_code);
+            is_ok = ActionApi.IsOKCheck(_json, ref error_code);
             switch (this.m_actionName)
             {
                 case BarStoredAction.ActionName.pickup_npc:
                     {
                         BarStoredAction.ResponseParam_pickup_npc responseParam_pickup_npc = new BarStoredAction.ResponseParam_pickup_npc();
                         // The array is sized by arraySize, so an error reply that is not an array
-                        // gives an empty list. The result flag is then forced to true.
+                        // gives an empty list. is_ok is then forced to true.
                         responseParam_pickup_npc.m_npc_list = new ApiCommonData.NPCInfo[_json.arraySize];
                         for (int i = 0; i < _json.arraySize; i++)
                         {
@@ -92,7 +92,7 @@ namespace Net
                             ApiCommonData.ParseNPCInfo(jsonobject, ref responseParam_pickup_npc.m_npc_list[i]);
                         }
                         actionResult.responses = responseParam_pickup_npc;
-                        result = true;
+                        is_ok = true;
                         break;
                     }
                 case BarStoredAction.ActionName.introduce:
@@ -110,18 +110,18 @@ namespace Net
                 case BarStoredAction.ActionName.check_rewards:
                     {
                         BarStoredAction.ResponseParam_check_rewards responseParam_check_rewards = new BarStoredAction.ResponseParam_check_rewards();
-                        JSONObject jsonobjectByKeyArray = JSONHelper.GetJSONObjectByKeyArray(_json, new string[]
+                        JSONObject rewards = JSONHelper.GetJSONObjectByKeyArray(_json, new string[]
                         {
                             "rewards"
                         });
                         // check_rewards reads the nested "rewards" object into exp, while
                         // receive_rewards reads the top-level object into exp_result.
-                        if (JSONHelper.IsAvailable(jsonobjectByKeyArray))
+                        if (JSONHelper.IsAvailable(rewards))
                         {
-                            BarStoredAction.ParseHireExpInfo(jsonobjectByKeyArray, ref responseParam_check_rewards.info, false);
+                            BarStoredAction.ParseHireExpInfo(rewards, ref responseParam_check_rewards.info, false);
                         }
                         actionResult.responses = responseParam_check_rewards;
-                        result = true;
+                        is_ok = true;
                         break;
                     }
                 case BarStoredAction.ActionName.receive_rewards:
@@ -131,7 +131,7 @@ namespace Net
                         // default, with gold 0 and null arrays.
                         BarStoredAction.ParseHireExpInfo(_json, ref responseParam_receive_rewards.info, true);
                         actionResult.responses = responseParam_receive_rewards;
-                        result = true;
+                        is_ok = true;
                         break;
                     }
                 case BarStoredAction.ActionName.hired_history:
@@ -144,11 +144,11 @@ namespace Net
                             ApiCommonData.ParseNPCHiredInfo(jsonobject, ref responseParam_hired_history.m_hired_list[i]);
                         }
                         actionResult.responses = responseParam_hired_history;
-                        result = true;
+                        is_ok = true;
                         break;
                     }
             }
-            actionResult.responses.is_ok = result;
+            actionResult.responses.is_ok = is_ok;
             actionResult.responses.error_code = error_code;
             return actionResult;
         }
@@ -165,15 +165,15 @@ namespace Net
                 return;
             }
             _info.gold = JSONHelper.GetInt(_json, "gold");
-            JSONObject jsonobject = JSONHelper.GetJSONObjectByKeyArray(_json, new string[]
+            JSONObject exp = JSONHelper.GetJSONObjectByKeyArray(_json, new string[]
             {
                 "exp"
             });
-            if (JSONHelper.IsAvailable(jsonobject))
+            if (JSONHelper.IsAvailable(exp))
             {
                 // Each key of "exp" is a job label turned into a JobType, so entries follow the
                 // reply's key order.
-                string[] keys = jsonobject.Keys;
+                string[] keys = exp.Keys;
                 if (keys != null && 0 < keys.Length)
                 {
                     if (_is_result)
@@ -181,19 +181,19 @@ namespace Net
                         _info.exp_result = new BarStoredAction.HireExpInfo.JobExpResult[keys.Length];
                         for (int i = 0; i < keys.Length; i++)
                         {
-                            JSONObject jsonobjectByKeyArray = JSONHelper.GetJSONObjectByKeyArray(jsonobject, new string[]
+                            JSONObject job_exp = JSONHelper.GetJSONObjectByKeyArray(exp, new string[]
                             {
                                 keys[i]
                             });
                             // An unavailable job entry leaves its slot at default, so the array
                             // length still equals the key count.
-                            if (JSONHelper.IsAvailable(jsonobjectByKeyArray))
+                            if (JSONHelper.IsAvailable(job_exp))
                             {
                                 _info.exp_result[i] = default(BarStoredAction.HireExpInfo.JobExpResult);
                                 _info.exp_result[i].type = LabeledEnum.ToEnum<ApiCommonData.JobType>(keys[i]);
-                                _info.exp_result[i].level = JSONHelper.GetInt(jsonobjectByKeyArray, "level");
-                                _info.exp_result[i].total_exp = JSONHelper.GetInt(jsonobjectByKeyArray, "exp");
-                                _info.exp_result[i].is_level_up = JSONHelper.GetBool(jsonobjectByKeyArray, "is_level_up");
+                                _info.exp_result[i].level = JSONHelper.GetInt(job_exp, "level");
+                                _info.exp_result[i].total_exp = JSONHelper.GetInt(job_exp, "exp");
+                                _info.exp_result[i].is_level_up = JSONHelper.GetBool(job_exp, "is_level_up");
                             }
                         }
                     }
@@ -204,7 +204,7 @@ namespace Net
                         {
                             _info.exp[j] = default(BarStoredAction.HireExpInfo.JobExp);
                             _info.exp[j].type = LabeledEnum.ToEnum<ApiCommonData.JobType>(keys[j]);
-                            _info.exp[j].value = JSONHelper.GetInt(jsonobject, keys[j]);
+                            _info.exp[j].value = JSONHelper.GetInt(exp, keys[j]);
                         }
                     }
                 }
