@@ -88,8 +88,7 @@ namespace Net
                         responseParam_pickup_npc.m_npc_list = new ApiCommonData.NPCInfo[_json.arraySize];
                         for (int i = 0; i < _json.arraySize; i++)
                         {
-                            JSONObject jsonobject = _json.get(i);
-                            ApiCommonData.ParseNPCInfo(jsonobject, ref responseParam_pickup_npc.m_npc_list[i]);
+                            ApiCommonData.ParseNPCInfo(_json.get(i), ref responseParam_pickup_npc.m_npc_list[i]);
                         }
                         actionResult.responses = responseParam_pickup_npc;
                         is_ok = true;
@@ -140,8 +139,7 @@ namespace Net
                         responseParam_hired_history.m_hired_list = new ApiCommonData.NPCHiredInfo[_json.arraySize];
                         for (int i = 0; i < _json.arraySize; i++)
                         {
-                            JSONObject jsonobject = _json.get(i);
-                            ApiCommonData.ParseNPCHiredInfo(jsonobject, ref responseParam_hired_history.m_hired_list[i]);
+                            ApiCommonData.ParseNPCHiredInfo(_json.get(i), ref responseParam_hired_history.m_hired_list[i]);
                         }
                         actionResult.responses = responseParam_hired_history;
                         is_ok = true;
