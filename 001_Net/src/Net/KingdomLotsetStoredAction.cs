@@ -45,8 +45,8 @@ namespace Net {
 					}
 					case KingdomLotsetStoredAction.ActionName.cast_lots_10:
 					{
-						KingdomLotsetStoredAction.RequestParam_cast_lots_10 requestParam_cast_lots_ = (KingdomLotsetStoredAction.RequestParam_cast_lots_10)m_requestParam;
-						jSONObject.set("item_cd", ApiCommonData.DataUtil.ToItemcd(requestParam_cast_lots_.item_id_list[0]));
+						KingdomLotsetStoredAction.RequestParam_cast_lots_10 requestParam_cast_lots_10 = (KingdomLotsetStoredAction.RequestParam_cast_lots_10)m_requestParam;
+						jSONObject.set("item_cd", ApiCommonData.DataUtil.ToItemcd(requestParam_cast_lots_10.item_id_list[0]));
 						break;
 					}
 					// The prize list action falls here, so it is sent as the null object with only
@@ -84,21 +84,21 @@ namespace Net {
 				}
 				case KingdomLotsetStoredAction.ActionName.cast_lots_10:
 				{
-					KingdomLotsetStoredAction.ResponseParam_cast_lots_10 responseParam_cast_lots_ = new KingdomLotsetStoredAction.ResponseParam_cast_lots_10();
+					KingdomLotsetStoredAction.ResponseParam_cast_lots_10 responseParam_cast_lots_10 = new KingdomLotsetStoredAction.ResponseParam_cast_lots_10();
 					// The ten-draw reply is a top-level array of prizes; a non-empty one is
 					// treated as success and leaves the item list set.
 					if (JSONHelper.IsAvailable(_json) && _json.IsArray && _json.arraySize > 0)
 					{
-						responseParam_cast_lots_.item_list = new KingdomLotsetStoredAction.ResponseParam_cast_lots_10.Item[_json.arraySize];
+						responseParam_cast_lots_10.item_list = new KingdomLotsetStoredAction.ResponseParam_cast_lots_10.Item[_json.arraySize];
 						for (int i = 0; i < _json.arraySize; i++)
 						{
-							JSONObject jSONObjectInArray = JSONHelper.GetJSONObjectInArray(_json, i);
-							responseParam_cast_lots_.item_list[i].item_id = (uint)JSONHelper.GetInt(jSONObjectInArray, "item_cd");
-							responseParam_cast_lots_.item_list[i].item_count = (uint)JSONHelper.GetInt(jSONObjectInArray, "item_count");
+							JSONObject item = JSONHelper.GetJSONObjectInArray(_json, i);
+							responseParam_cast_lots_10.item_list[i].item_id = (uint)JSONHelper.GetInt(item, "item_cd");
+							responseParam_cast_lots_10.item_list[i].item_count = (uint)JSONHelper.GetInt(item, "item_count");
 						}
 						is_ok = true;
 					}
-					actionResult.responses = responseParam_cast_lots_;
+					actionResult.responses = responseParam_cast_lots_10;
 					break;
 				}
 				case KingdomLotsetStoredAction.ActionName.prize_list:
