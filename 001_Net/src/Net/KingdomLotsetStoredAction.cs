@@ -78,8 +78,7 @@ namespace Net {
 					actionResult.responses = responseParam_cast_lots;
 					// A single draw counts as successful only when both the item code and the
 					// count are positive, whatever the status check said.
-					bool flag = responseParam_cast_lots.item_id > 0u && responseParam_cast_lots.item_count > 0u;
-					is_ok = flag;
+					is_ok = responseParam_cast_lots.item_id > 0u && responseParam_cast_lots.item_count > 0u;
 					break;
 				}
 				case KingdomLotsetStoredAction.ActionName.cast_lots_10:
@@ -104,8 +103,7 @@ namespace Net {
 				case KingdomLotsetStoredAction.ActionName.prize_list:
 				{
 					KingdomLotsetStoredAction.ResponseParam_prize_list responseParam_prize_list = new KingdomLotsetStoredAction.ResponseParam_prize_list();
-					JSONObject jSONObject = _json.get("prize_list");
-					ApiCommonData.ParseItemConsumeList(jSONObject, ref responseParam_prize_list.prize_list);
+					ApiCommonData.ParseItemConsumeList(_json.get("prize_list"), ref responseParam_prize_list.prize_list);
 					// Success for the prize list follows the parsed list's own validity flag.
 					is_ok = responseParam_prize_list.prize_list.IsOK;
 					actionResult.responses = responseParam_prize_list;
