@@ -63,16 +63,16 @@ namespace Net
         public override ActionResult ResponseCallback(JSONObject _json)
         {
             ActionResult actionResult = new ActionResult();
-            bool result = true;
+            bool is_ok = true;
             NetErrorCode.ErrorCode error_code = NetErrorCode.ErrorCode.is_ok;
-            result = ActionApi.IsOKCheck(_json, ref error_code);
+            is_ok = ActionApi.IsOKCheck(_json, ref error_code);
             switch (this.m_actionName)
             {
                 case AchievementStoredAction.ActionName.get_achievement_reward:
                     {
                         AchievementStoredAction.ResponseParam_get_achievement_reward responseParam_get_achievement_reward = new AchievementStoredAction.ResponseParam_get_achievement_reward();
                         actionResult.responses = responseParam_get_achievement_reward;
-                        if (result)
+                        if (is_ok)
                         {
                             // An ok reply with no elements leaves both arrays null instead of
                             // zero-length, so callers must check for null.
@@ -83,18 +83,18 @@ namespace Net
                                 responseParam_get_achievement_reward.nums = new int[arrayCount];
                                 for (int i = 0; i < arrayCount; i++)
                                 {
-                                    JSONObject jsonobjectInArray = JSONHelper.GetJSONObjectInArray(_json, i);
+                                    JSONObject reward = JSONHelper.GetJSONObjectInArray(_json, i);
                                     // An unavailable element leaves its slot at 0 in both arrays,
                                     // and the arrays keep the full length of the reply.
-                                    if (jsonobjectInArray != null && jsonobjectInArray.available)
+                                    if (reward != null && reward.available)
                                     {
-                                        string @string = JSONHelper.GetString(jsonobjectInArray, "id");
-                                        int num = 0;
+                                        string id = JSONHelper.GetString(reward, "id");
+                                        int item_id = 0;
                                         // An id that does not parse becomes item 0. A negative id
                                         // wraps to a large uint when it is cast.
-                                        int.TryParse(@string, out num);
-                                        responseParam_get_achievement_reward.items[i] = (uint)num;
-                                        responseParam_get_achievement_reward.nums[i] = JSONHelper.GetInt(jsonobjectInArray, "num");
+                                        int.TryParse(id, out item_id);
+                                        responseParam_get_achievement_reward.items[i] = (uint)item_id;
+                                        responseParam_get_achievement_reward.nums[i] = JSONHelper.GetInt(reward, "num");
                                     }
                                 }
                             }
@@ -109,7 +109,7 @@ namespace Net
             }
             // If ActionName gains a member with no case here, responses stays unset and this line
             // fails.
-            actionResult.responses.is_ok = result;
+            actionResult.responses.is_ok = is_ok;
             actionResult.responses.error_code = error_code;
             return actionResult;
         }
