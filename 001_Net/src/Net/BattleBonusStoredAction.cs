@@ -49,10 +49,10 @@ namespace Net
         public override ActionResult ResponseCallback(JSONObject _json)
         {
             ActionResult actionResult = new ActionResult();
-            bool flag = true;
+            bool is_ok = true;
             NetErrorCode.ErrorCode error_code = NetErrorCode.ErrorCode.is_ok;
             bool ok_check = ActionApi.IsOKCheck(_json, ref error_code);
-            flag = ok_check;
+            is_ok = ok_check;
             switch (this.m_actionName)
             {
                 case BattleBonusStoredAction.ActionName.fortune_telling:
@@ -60,10 +60,10 @@ namespace Net
                         BattleBonusStoredAction.ResponseParam_fortune_telling responseParam_fortune_telling = new BattleBonusStoredAction.ResponseParam_fortune_telling();
                         // The reply's shape decides success: only a JSON object that passed
                         // IsOKCheck is read as a fortune.
-                        flag = ok_check && _json.IsObject;
+                        is_ok = ok_check && _json.IsObject;
                         // The raw reply text is kept in every case, including the day-limit case.
                         responseParam_fortune_telling.fortune_info.param_string = JSONObject.ToJsonString(_json);
-                        if (flag)
+                        if (is_ok)
                         {
                             responseParam_fortune_telling.fortune_info.param_int = JSONHelper.GetInt(_json, "enemy_group");
                             responseParam_fortune_telling.fortune_info.start_at = ApiCommonData.DataUtil.ToDateTime(JSONHelper.GetString(_json, "start_at"));
@@ -74,14 +74,14 @@ namespace Net
                         {
                             // A non-object reply that passed IsOKCheck is treated as the daily limit, not as a failure,
                             // so is_ok stays true and error_type carries the reason.
-                            flag = true;
+                            is_ok = true;
                             responseParam_fortune_telling.fortune_info.error_type = ApiCommonData.FortuneErrorType.DayLimit;
                         }
                         actionResult.responses = responseParam_fortune_telling;
                         break;
                     }
             }
-            actionResult.responses.is_ok = flag;
+            actionResult.responses.is_ok = is_ok;
             actionResult.responses.error_code = error_code;
             return actionResult;
         }
