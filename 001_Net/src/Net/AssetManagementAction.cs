@@ -36,18 +36,18 @@ namespace Net
                     case AssetManagementAction.ActionName.master_diffs:
                         {
                             AssetManagementAction.RequestParam_master_diffs requestParam_master_diffs = (AssetManagementAction.RequestParam_master_diffs)this.m_requestParam;
-                            JSONObject jsonobject1 = new JSONObject();
+                            JSONObject downloaded_versions = new JSONObject();
                             // Only SubAsset uses its own key; MainAsset and any other value report
                             // their version under the Android key.
                             if (requestParam_master_diffs.asset_type == RequestParam_master_diffs.AssetType.SubAsset)
                             {
-                                jsonobject1.set("SubAssetManagement", requestParam_master_diffs.downloaded_version);
+                                downloaded_versions.set("SubAssetManagement", requestParam_master_diffs.downloaded_version);
                             }
                             else
                             {
-                                jsonobject1.set("AssetManagementAndroid", requestParam_master_diffs.downloaded_version);
+                                downloaded_versions.set("AssetManagementAndroid", requestParam_master_diffs.downloaded_version);
                             }
-                            dictionary.Add("downloaded_versions", jsonobject1);
+                            dictionary.Add("downloaded_versions", downloaded_versions);
                             break;
                         }
                 }
@@ -94,28 +94,28 @@ namespace Net
                         responseParam_master_diffs.asset_list = new List<AssetManagementAction.AssetInfo>();
                         responseParam_master_diffs.asset_delete_list = new List<int>();
                         // 差分データの取得
-                        JSONObject jsonobjedt_diff = jsonobject_version.get("diff_content");
-                        if (jsonobjedt_diff == null)
+                        JSONObject jsonobject_diff = jsonobject_version.get("diff_content");
+                        if (jsonobject_diff == null)
                         {
                             is_ok = false;
                             break;
                         }
                         // アセット差分追加処理
-                        JSONObject jsonobject_added = jsonobjedt_diff.get("added_documents");
+                        JSONObject jsonobject_added = jsonobject_diff.get("added_documents");
                         if (jsonobject_added != null)
                         {
                             this.ParseDiffData(jsonobject_added, ref responseParam_master_diffs);
                         }
 
                         // アセット更新処理
-                        JSONObject jsonobject_updated = jsonobjedt_diff.get("updated_documents");
+                        JSONObject jsonobject_updated = jsonobject_diff.get("updated_documents");
                         if (jsonobject_updated != null)
                         {
                             this.ParseDiffData(jsonobject_updated, ref responseParam_master_diffs);
                         }
 
                         // アセット削除
-                        JSONObject jsonobject_deleted = jsonobjedt_diff.get("deleted_documents");
+                        JSONObject jsonobject_deleted = jsonobject_diff.get("deleted_documents");
                         if (jsonobject_deleted != null)
                         {
                             this.ParseDiffDeleteData(jsonobject_deleted, ref responseParam_master_diffs);
@@ -144,32 +144,32 @@ namespace Net
             int arrayCount = JSONHelper.GetArrayCount(_json);
             for (int i = 0; i < arrayCount; i++)
             {
-                JSONObject jsonobjectInArray = JSONHelper.GetJSONObjectInArray(_json, i);
-                if (jsonobjectInArray != null)
+                JSONObject asset = JSONHelper.GetJSONObjectInArray(_json, i);
+                if (asset != null)
                 {
                     AssetManagementAction.AssetInfo item;
                     item = default(AssetManagementAction.AssetInfo);
-                    item.asset_id = JSONHelper.GetInt(jsonobjectInArray, "asset_id");
-                    item.asset_version = JSONHelper.GetString(jsonobjectInArray, "asset_version");
-                    item.asset_path = JSONHelper.GetString(jsonobjectInArray, "asset_path");
+                    item.asset_id = JSONHelper.GetInt(asset, "asset_id");
+                    item.asset_version = JSONHelper.GetString(asset, "asset_version");
+                    item.asset_path = JSONHelper.GetString(asset, "asset_path");
                     item.start_at = DateTime.MinValue;
                     item.end_at = DateTime.MaxValue;
-                    string startAt = JSONHelper.GetString(jsonobjectInArray, "start_at");
-                    string endAt = JSONHelper.GetString(jsonobjectInArray, "end_at");
+                    string startAt = JSONHelper.GetString(asset, "start_at");
+                    string endAt = JSONHelper.GetString(asset, "end_at");
                     if (!string.IsNullOrEmpty(startAt))
                     {
-                        long num = 0L;
-                        if (long.TryParse(startAt, out num))
+                        long unix_time = 0L;
+                        if (long.TryParse(startAt, out unix_time))
                         {
-                            item.start_at = ApiCommonData.DataUtil.FromUnixTimeJP(num);
+                            item.start_at = ApiCommonData.DataUtil.FromUnixTimeJP(unix_time);
                         }
                     }
                     if (!string.IsNullOrEmpty(endAt))
                     {
-                        long num = 0L;
-                        if (long.TryParse(endAt, out num))
+                        long unix_time = 0L;
+                        if (long.TryParse(endAt, out unix_time))
                         {
-                            item.end_at = ApiCommonData.DataUtil.FromUnixTimeJP(num);
+                            item.end_at = ApiCommonData.DataUtil.FromUnixTimeJP(unix_time);
                         }
                     }
                     _res.asset_list.Add(item);
@@ -187,10 +187,10 @@ namespace Net
             int arrayCount = JSONHelper.GetArrayCount(_json);
             for (int i = 0; i < arrayCount; i++)
             {
-                JSONObject jsonobjectInArray = JSONHelper.GetJSONObjectInArray(_json, i);
-                if (jsonobjectInArray != null)
+                JSONObject asset = JSONHelper.GetJSONObjectInArray(_json, i);
+                if (asset != null)
                 {
-                    _res.asset_delete_list.Add(JSONHelper.GetInt(jsonobjectInArray, "asset_id"));
+                    _res.asset_delete_list.Add(JSONHelper.GetInt(asset, "asset_id"));
                 }
             }
         }
