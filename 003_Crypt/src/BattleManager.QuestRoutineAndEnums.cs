@@ -17,7 +17,7 @@ public partial class BattleManager : MonoBehaviour
         internal List<uint> m_activeQuestIds;
         internal int m_taskId;
         internal bool m_isRequestDone;
-        internal System.Action _end_callback;
+        internal System.Action m_endCallback;
         internal int m_state;
         internal object m_current;
         internal System.Action m_initialEndCallback;
@@ -164,9 +164,9 @@ public partial class BattleManager : MonoBehaviour
 
         private bool Finish()
         {
-            if (this._end_callback != null)
+            if (this.m_endCallback != null)
             {
-                this._end_callback();
+                this.m_endCallback();
             }
             // The end callback runs once, and the routine then reports completion to the coroutine
             // runner.

@@ -955,7 +955,7 @@ public partial class BattleManager : MonoBehaviour
 	/// </summary>
 	private static IEnumerator RequestUpdateQuest(Action _end_callback)
 	{
-		return new QuestPhaseUpdateRoutine { _end_callback = _end_callback, m_initialEndCallback = _end_callback };
+		return new QuestPhaseUpdateRoutine { m_endCallback = _end_callback, m_initialEndCallback = _end_callback };
 	}
 
 	/// <summary>
