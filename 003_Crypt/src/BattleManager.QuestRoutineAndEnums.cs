@@ -187,12 +187,12 @@ public partial class BattleManager : MonoBehaviour
             throw new NotSupportedException();
         }
 
-        internal void OnRequestUpdate(bool x)
+        internal void OnRequestUpdate(bool _success)
         {
             // Set before the result is checked, so a later pass does not send the request again
             // after either success or failure.
             BattleManager.m_this.m_endQuestNetwork = true;
-            if (x)
+            if (_success)
             {
                 this.m_isRequestDone = true;
                 return;
