@@ -190,13 +190,13 @@ public partial class BattleManager : MonoBehaviour
 		// none of these keys.
 		if(!m_startBattlePlay)
 			return;
-		int i2 = 0;
+		int saveIndex = 0;
 		SaveData.PushBaseTag("[Battle][CharaData]");
 		SaveData.SaveValueInt("[Length]",m_btlData.Length);
 		SaveData.PopBaseTag();
 		foreach(var item in m_btlData){
-			SaveData.PushBaseTag("[Battle][CharaData]["+(i2)+"]");
-			i2++;
+			SaveData.PushBaseTag("[Battle][CharaData]["+(saveIndex)+"]");
+			saveIndex++;
 			// A null character slot is still written with [Enable] false, so the saved indices
 			// match m_btlData's positions.
 			SaveData.SaveValueBool("[Enable]",item!=null);
@@ -249,34 +249,34 @@ public partial class BattleManager : MonoBehaviour
 			SaveData.SaveValueFloat("[Length]",m_btlCamera.transform.localScale.z);
 		}
 		SaveData.PopBaseTag();
-		i2 = 0;
+		saveIndex = 0;
 		foreach(var item in m_runCmdInfoList){
 			// Only commands that are not enemy hits already in progress are written. The saved
-			// index i2 counts only written entries, so the indices stay contiguous from 0 even
+			// index saveIndex counts only written entries, so the indices stay contiguous from 0 even
 			// when some are skipped.
 			if(!(item.hitNum>0 && item.btlChara!=null && IsEnemy(item.btlChara.charaId))){
-				SaveData.PushBaseTag("[Battle][RunCmdInfo]["+i2+"]");
+				SaveData.PushBaseTag("[Battle][RunCmdInfo]["+saveIndex+"]");
 					SaveData.SaveValueInt("[CharaId]",item.btlChara?item.btlChara.charaId:0);
 					SaveData.SaveValueUInt("[CmdId]",item.cmdData.cmdId);
 					SaveData.SaveValueInt("[TargetId]",item.targetId);
 					SaveData.SaveValueInt("[ChargeCount]",(int)item.chargeCount);
 				SaveData.PopBaseTag();
-				i2++;
+				saveIndex++;
 			}
 		}
 		SaveData.PushBaseTag("[Battle][RunCmdInfo]");
 		// The length is written after the loop because it must equal the number of entries
 		// actually saved above, not m_runCmdInfoList's size. A loader that reads [Length] entries
 		// would otherwise step past the last saved one.
-		SaveData.SaveValueInt("[Length]",i2);
+		SaveData.SaveValueInt("[Length]",saveIndex);
 		SaveData.PopBaseTag();
 		SaveData.PushBaseTag("[Battle][ReserveEvent]");
 		SaveData.SaveValueInt("[Length]",m_reserveEventList.Count);
-		i2 = 0;
+		saveIndex = 0;
 		// The linked list is walked from first to last, so the saved indices keep the queue order.
 		for(var item = m_reserveEventList.First;item!=null;item = item.Next){
 			var evt = item.Value;
-			SaveData.PushBaseTag("[Battle][ReserveEvent]["+i2+"]");
+			SaveData.PushBaseTag("[Battle][ReserveEvent]["+saveIndex+"]");
 				SaveData.SaveValueInt("[Type]",evt.type);
 				SaveData.SaveValueInt("[CharaId]",evt.charaId);
 				SaveData.SaveValueInt("[TargetId]",evt.targetId);
@@ -284,7 +284,7 @@ public partial class BattleManager : MonoBehaviour
 				SaveData.SaveValueUInt("[Param1]",evt.param1);
 				SaveData.SaveValueBool("[Force]",evt.force);
 			SaveData.PopBaseTag();
-			i2++;
+			saveIndex++;
 		}
 		SaveData.PopBaseTag();
 		//一回BattleTimeEventManagerのメンバ。
@@ -292,11 +292,11 @@ public partial class BattleManager : MonoBehaviour
 		var eventList = m_timeEventManager.GetBattleTimeEventList();
 		SaveData.SaveValueInt("[HandleNum]",(int)m_timeEventManager.GetBattleTimeEventHandleNum());
 		SaveData.SaveValueInt("[Length]",eventList.Count);
-		i2 = 0;
+		saveIndex = 0;
 		foreach(var item in eventList){
 			// The index is incremented inside the tag expression, so each event gets the next
 			// index before its values are written.
-			SaveData.PushBaseTag("[Battle][TimeEvent]["+(i2++)+"]");
+			SaveData.PushBaseTag("[Battle][TimeEvent]["+(saveIndex++)+"]");
 				SaveData.SaveValueUInt("[Handle]",item.Handle);
 				SaveData.SaveValueInt("[CharaID]",item.CharaID);
 				SaveData.SaveValueInt("[Type]",(int)item.TimeEventType);
