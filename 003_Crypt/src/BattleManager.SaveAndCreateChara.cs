@@ -532,11 +532,11 @@ public partial class BattleManager : MonoBehaviour
 		if (m_enemyType == ENEMY_TYPE.AUTO) {
 			// サーバーの結果から戦闘種別を判定する
 			m_enemyType = ENEMY_TYPE.ZAKO;
-			GDSEncountConfig.TYPE m_encountType = GDSEncountConfig.GetEncountType(m_encountID);
+			GDSEncountConfig.TYPE encountType = GDSEncountConfig.GetEncountType(m_encountID);
 			if (lotEncount.is_boss_btl && lotEncount.encount_list.Length > 0) {
-				if (m_encountType == GDSEncountConfig.TYPE.BIG_BOSS ||
-					m_encountType == GDSEncountConfig.TYPE.GRAND_BOSS ||
-					m_encountType == GDSEncountConfig.TYPE.QUEST) {
+				if (encountType == GDSEncountConfig.TYPE.BIG_BOSS ||
+					encountType == GDSEncountConfig.TYPE.GRAND_BOSS ||
+					encountType == GDSEncountConfig.TYPE.QUEST) {
 					m_enemyType = ENEMY_TYPE.BOSS;
 				} else {
 					m_enemyType = ENEMY_TYPE.ZAKOBOSS;
