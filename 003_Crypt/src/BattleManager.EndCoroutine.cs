@@ -133,12 +133,12 @@ public partial class BattleManager : MonoBehaviour
                     resultInfo.max_hp[i] = dchrst.GetMaxHp(!IsGrandBossBattle());
                     resultInfo.max_mp[i] = dchrst.GetMaxMp(!IsGrandBossBattle());
 
-                    var d = m_this.m_btlData[i];
+                    var charaData = m_this.m_btlData[i];
 
-					if (!isonepc && d.Lv == dchrst.GetCurJobLvWithLvSync(!IsGrandBossBattle()))
+					if (!isonepc && charaData.Lv == dchrst.GetCurJobLvWithLvSync(!IsGrandBossBattle()))
 					{
-						resultInfo.hp[i] = IsGrandBossBattle() ? dchrst.NowHp : d.Hp;
-						resultInfo.mp[i] = IsGrandBossBattle() ? dchrst.NowMp : d.Mp;
+						resultInfo.hp[i] = IsGrandBossBattle() ? dchrst.NowHp : charaData.Hp;
+						resultInfo.mp[i] = IsGrandBossBattle() ? dchrst.NowMp : charaData.Mp;
 						if (dchrst.NowHp <= 0)
 						{
 							resultInfo.hp[i] = 1;
