@@ -455,10 +455,10 @@ public partial class BattleManager : MonoBehaviour
                 var set_items = new List<Net.BattleEncounterDefeatStoredAction.RequestParam_battle_defeat.ItemUseInfo>();
                 if(resultInfo.use_items != null) {
                     foreach(var item in resultInfo.use_items) {
-                        var tmp = new Net.BattleEncounterDefeatStoredAction.RequestParam_battle_defeat.ItemUseInfo();
-                        tmp.item_id = item.item_id;
-                        tmp.use_num = item.use_num;
-                        set_items.Add(tmp);
+                        var useInfo = new Net.BattleEncounterDefeatStoredAction.RequestParam_battle_defeat.ItemUseInfo();
+                        useInfo.item_id = item.item_id;
+                        useInfo.use_num = item.use_num;
+                        set_items.Add(useInfo);
                     }
                 }
 
@@ -543,22 +543,22 @@ public partial class BattleManager : MonoBehaviour
 
             if(pd.BattleResult == BattleResult.WIN)
             {
-                bool tmp = false;
+                bool isSRarePrize = false;
 
                 if(_dice_manager != null && resultInfo.dices != null)
                 {
                     var prize = _dice_manager.JudgeSpotResult(resultInfo.dices);
 
-                    tmp = (prize == DropDiceManager.PrizeType.SRareItem);
+                    isSRarePrize = (prize == DropDiceManager.PrizeType.SRareItem);
                 }
                 else
                 {
-                    tmp = (_play_type == DropDiceManager.PlayType.Skip_SRare);
+                    isSRarePrize = (_play_type == DropDiceManager.PlayType.Skip_SRare);
                 }
 
                 //sns投稿確認
                 var snsShareFinished = false;
-                m_this.StartCoroutine(RequestSNSShare(tmp, () =>
+                m_this.StartCoroutine(RequestSNSShare(isSRarePrize, () =>
                 {
                     snsShareFinished = true;
                 }));
