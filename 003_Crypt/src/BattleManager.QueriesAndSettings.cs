@@ -367,13 +367,13 @@ public partial class BattleManager : MonoBehaviour
 		// before the bits are removed. The loop ends once every masked bit has been reported.
 		if ((data.SteffFlag & 6UL) != 0UL)	// 行動不能状態
 		{
-			ulong flag = data.SteffFlag & 6UL;
+			ulong noActFlags = data.SteffFlag & 6UL;
 			ulong checkFlag = 1UL;
-			while (flag != 0UL) {
-				if ((flag & checkFlag) != 0UL)
+			while (noActFlags != 0UL) {
+				if ((noActFlags & checkFlag) != 0UL)
 				{
 					AddEventStatusEffect(data.charaId, true, (BattleCharaDataBase.STEFF)checkFlag);
-					flag &= ~checkFlag;
+					noActFlags &= ~checkFlag;
 				}
 				checkFlag <<= 1;
 			}
