@@ -968,13 +968,13 @@ public partial class BattleManager : MonoBehaviour
 		if (!MenuShareSNS.CheckRunOff())
 		{
 			GDSEncountConfig.TYPE type = GDSEncountConfig.GetEncountType(m_this.m_encountID);
-			MenuShareSNS.Mode _mode = MenuShareSNS.Mode.None;
+			MenuShareSNS.Mode mode = MenuShareSNS.Mode.None;
 			string text = string.Empty;
 			if (IsGrandBossBattle())
 			{
 				BattleCharaData battleData = GetBattleData(GetCharaId(true, 0));
-				_mode = MenuShareSNS.Mode.WinGrandBoss;
-				text = MenuShareSNS.GetMessage(_mode).Replace("<ENEMY>", battleData.Name);
+				mode = MenuShareSNS.Mode.WinGrandBoss;
+				text = MenuShareSNS.GetMessage(mode).Replace("<ENEMY>", battleData.Name);
 			}
 			else if (type == GDSEncountConfig.TYPE.BIG_BOSS)
 			{
@@ -988,15 +988,15 @@ public partial class BattleManager : MonoBehaviour
 					if (GDSMapConfig.GetMapType(curMapID) != GDSMapConfig.MAP_TYPE.STORY_HAUNT)
 					{
 						byte currentRankId = curDungeonState.CurrentRankId;
-						_mode = MenuShareSNS.Mode.WinRankBoss;
+						mode = MenuShareSNS.Mode.WinRankBoss;
 						// Event ranks show as "E" and others as "R" plus the rank id, such as
 						// "R3".
-						text = MenuShareSNS.GetMessage(_mode).Replace("<DUNGEON>", dungeon_name).Replace("<RANK>", GDSDungeonConfig.Rank.IsEvent(currentRankId) ? "E" : ("R" + currentRankId));
+						text = MenuShareSNS.GetMessage(mode).Replace("<DUNGEON>", dungeon_name).Replace("<RANK>", GDSDungeonConfig.Rank.IsEvent(currentRankId) ? "E" : ("R" + currentRankId));
 					}
 					else
 					{
-						_mode = MenuShareSNS.Mode.WinStoryHaunt;
-						text = MenuShareSNS.GetMessage(_mode).Replace("<DUNGEON>", dungeon_name);
+						mode = MenuShareSNS.Mode.WinStoryHaunt;
+						text = MenuShareSNS.GetMessage(mode).Replace("<DUNGEON>", dungeon_name);
 					}
 				}
 			}
@@ -1005,21 +1005,21 @@ public partial class BattleManager : MonoBehaviour
 				uint areaId = PlayDataManager.DungeonStatus.DungeonHaunt.AreaId;
 				// Area text ids use 4 digits, and the variant index is the stone level minus 1.
 				string dungeon_name2 = GameDataManager.SystemText.SearchTextString("haunt_a" + areaId.ToString("d4"), PlayDataManager.PlayerData.StoneLv - 1);
-				_mode = MenuShareSNS.Mode.WinStoryHaunt;
-				text = MenuShareSNS.GetMessage(_mode).Replace("<DUNGEON>", dungeon_name2);
+				mode = MenuShareSNS.Mode.WinStoryHaunt;
+				text = MenuShareSNS.GetMessage(mode).Replace("<DUNGEON>", dungeon_name2);
 			}
 			else if (IsExpLvUp)
 			{
 				GameDataCommon.JOB curJobID = PlayDataManager.PlayerData.PlayerStatus.CurJobID;
 				string text_id = "job_" + ((int)curJobID).ToString("00");
 				string job_name = GameDataCommon.SystemText.SearchTextString(text_id);
-				_mode = MenuShareSNS.Mode.BattleLevelUp;
-				text = MenuShareSNS.GetMessage(_mode).Replace("<JOB>", job_name).Replace("<LEVEL>", PlayDataManager.PlayerData.PlayerStatus.GetJobLv(curJobID).ToString());
+				mode = MenuShareSNS.Mode.BattleLevelUp;
+				text = MenuShareSNS.GetMessage(mode).Replace("<JOB>", job_name).Replace("<LEVEL>", PlayDataManager.PlayerData.PlayerStatus.GetJobLv(curJobID).ToString());
 			}
 			else if (_is_srare_prize)
 			{
-				_mode = MenuShareSNS.Mode.BattleGetS;
-				text = MenuShareSNS.GetMessage(_mode);
+				mode = MenuShareSNS.Mode.BattleGetS;
+				text = MenuShareSNS.GetMessage(mode);
 				if (m_this.m_dropItemList != null)
 				{
 					ItemInfo item_s_rare = m_this.m_dropItemList.item_s_rare;
@@ -1032,7 +1032,7 @@ public partial class BattleManager : MonoBehaviour
 			}
 			if (!string.IsNullOrEmpty(text) && !(text == string.Empty))
 			{
-				m_this.StartCoroutine(MenuShareSNS.RunShare(m_this, _mode, text));
+				m_this.StartCoroutine(MenuShareSNS.RunShare(m_this, mode, text));
 				// The coroutine waits here until sharing ends, and EndShare runs only after that.
 				while (MenuShareSNS.IsRunning())
 				{
