@@ -1004,9 +1004,9 @@ public partial class BattleManager : MonoBehaviour
 			{
 				uint areaId = PlayDataManager.DungeonStatus.DungeonHaunt.AreaId;
 				// Area text ids use 4 digits, and the variant index is the stone level minus 1.
-				string dungeon_name2 = GameDataManager.SystemText.SearchTextString("haunt_a" + areaId.ToString("d4"), PlayDataManager.PlayerData.StoneLv - 1);
+				string haunt_name = GameDataManager.SystemText.SearchTextString("haunt_a" + areaId.ToString("d4"), PlayDataManager.PlayerData.StoneLv - 1);
 				mode = MenuShareSNS.Mode.WinStoryHaunt;
-				text = MenuShareSNS.GetMessage(mode).Replace("<DUNGEON>", dungeon_name2);
+				text = MenuShareSNS.GetMessage(mode).Replace("<DUNGEON>", haunt_name);
 			}
 			else if (IsExpLvUp)
 			{
