@@ -1030,7 +1030,7 @@ public partial class BattleManager : MonoBehaviour
 					}
 				}
 			}
-			if (!string.IsNullOrEmpty(text) && !(text == string.Empty))
+			if (!string.IsNullOrEmpty(text))
 			{
 				m_this.StartCoroutine(MenuShareSNS.RunShare(m_this, mode, text));
 				// The coroutine waits here until sharing ends, and EndShare runs only after that.
