@@ -174,15 +174,15 @@ public partial class BattleManager : MonoBehaviour
 				{
 					// The parameter is stored multiplied by 100. For example, 30 means 0.3, so a
 					// character with 200 max HP recovers 60 HP before the clamp.
-					float value = rideData.RideSkillData.GetParamInt (0) / 100f;	// 100倍で数値が入ってる
+					float healRate = rideData.RideSkillData.GetParamInt (0) / 100f;	// 100倍で数値が入ってる
 					// The addition is made on a ushort, so the clamp just after it is only correct
 					// while the sum stays below 65536.
-					chara.NowHp += (ushort)((float)max_hp * value);
+					chara.NowHp += (ushort)((float)max_hp * healRate);
 					if (chara.NowHp > max_hp)
 					{
 						chara.NowHp = max_hp;
 					}
-					chara.NowMp += (ushort)((float)max_mp * value);
+					chara.NowMp += (ushort)((float)max_mp * healRate);
 					if (chara.NowMp > max_mp)
 					{
 						chara.NowMp = max_mp;
