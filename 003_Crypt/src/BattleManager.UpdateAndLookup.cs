@@ -177,12 +177,12 @@ public partial class BattleManager : MonoBehaviour
 					float healRate = rideData.RideSkillData.GetParamInt (0) / 100f;	// 100倍で数値が入ってる
 					// The addition is made on a ushort, so the clamp just after it is only correct
 					// while the sum stays below 65536.
-					chara.NowHp += (ushort)((float)max_hp * healRate);
+					chara.NowHp += (ushort)(max_hp * healRate);
 					if (chara.NowHp > max_hp)
 					{
 						chara.NowHp = max_hp;
 					}
-					chara.NowMp += (ushort)((float)max_mp * healRate);
+					chara.NowMp += (ushort)(max_mp * healRate);
 					if (chara.NowMp > max_mp)
 					{
 						chara.NowMp = max_mp;
