@@ -491,11 +491,11 @@ public partial class BattleManager : MonoBehaviour
                     bool t_isGuardBreaker = false;
                     byte t_callerChara=0;
                     if (activePlayers != null) {
-                        foreach (BattleChara t in activePlayers) {
-                            BattleCharaData data_ = GetBattleData(t.charaId);
-                            if (data_ != null && data_.isGuardBreaker == true ) {
+                        foreach (BattleChara player in activePlayers) {
+                            BattleCharaData playerData = GetBattleData(player.charaId);
+                            if (playerData != null && playerData.isGuardBreaker == true ) {
                                 t_isGuardBreaker = true;
-                                t_callerChara = t.charaId;
+                                t_callerChara = player.charaId;
                                 break;
                             }
                         }
