@@ -628,12 +628,12 @@ public partial class BattleManager : MonoBehaviour
 	}
 
     void UpdateStEffect() {
-        foreach (BattleCharaData t in m_btlData) {
-            if (t == null) {
+        foreach (BattleCharaData charaData in m_btlData) {
+            if (charaData == null) {
                 continue;
             }
             // イベントを追加する
-            BattleChara t_chara =  GetBattleChara(t.charaId);
+            BattleChara t_chara =  GetBattleChara(charaData.charaId);
             if (t_chara != null) {
                 ulong prev = t_chara.PrevStEffFlg;
                 ulong now = t_chara.SteffFlag;
@@ -641,7 +641,7 @@ public partial class BattleManager : MonoBehaviour
                 // set this frame count as newly applied, and bits cleared this frame count as
                 // removed.
                 ulong disp = (now ^ prev);
-                ulong now_disp = t.ApplyNowFrameSteffFlg;
+                ulong now_disp = charaData.ApplyNowFrameSteffFlg;
                 if (disp > 0uL || now_disp > 0uL) {
                     ulong now_or_nowframe = (now & disp);
                     for (int i = 0; i < 64; i++)
@@ -656,16 +656,16 @@ public partial class BattleManager : MonoBehaviour
                         // even when it did not change state, so an effect that is re-applied this
                         // frame is still announced.
                         if ((roll_flg & now_or_nowframe) > 0uL || (roll_flg & now_disp) > 0uL) {
-                            AddEventStatusEffect( t.charaId , false , (BattleCharaData.STEFF)roll_flg );
+                            AddEventStatusEffect( charaData.charaId , false , (BattleCharaData.STEFF)roll_flg );
                         } else if ((roll_flg & disp) > 0uL && (roll_flg & now_or_nowframe) == 0uL) {
-                            AddEventStatusEffect(t.charaId, true, (BattleCharaData.STEFF)roll_flg);
+                            AddEventStatusEffect(charaData.charaId, true, (BattleCharaData.STEFF)roll_flg);
                         }
                     }
                 }
             }
             // The per-frame applied flags are cleared for every entry, even entries with no scene
             // object, so the same bits are not reported again next frame.
-            t.ApplyNowFrameSteffFlg = 0;
+            charaData.ApplyNowFrameSteffFlg = 0;
         }
     }
 
