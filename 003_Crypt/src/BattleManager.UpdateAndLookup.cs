@@ -719,12 +719,12 @@ public partial class BattleManager : MonoBehaviour
 		}
 
 		if( m_btlData != null && m_this.m_bgm != null ){
-			foreach (BattleCharaData t in m_btlData) {
-                if (t != null && t.isBoss == true && IsGrandBossBattle () == false ) {
-					// _state holds the boss HP state from the previous frame, so fades are issued
+			foreach (BattleCharaData charaData in m_btlData) {
+                if (charaData != null && charaData.isBoss == true && IsGrandBossBattle () == false ) {
+					// prevState holds the boss HP state from the previous frame, so fades are issued
 					// only when the state changes.
-					BOSS_HP_STATE _state = m_boss_hp_state;
-					float current_rate = (float)t.Hp / (float)t.MaxHp;
+					BOSS_HP_STATE prevState = m_boss_hp_state;
+					float current_rate = (float)charaData.Hp / (float)charaData.MaxHp;
 					// Thresholds are 33 percent for the pinch state and 66 percent for the injury
 					// state. For example, 50 out of 100 HP gives INJURY.
 					if ( current_rate <= 0.33f ) {
@@ -735,7 +735,7 @@ public partial class BattleManager : MonoBehaviour
 						m_boss_hp_state = BOSS_HP_STATE.HEALTH;
 					}
 
-					if (m_boss_hp_state != _state ) {
+					if (m_boss_hp_state != prevState ) {
 						if (m_boss_hp_state == BOSS_HP_STATE.HEALTH ) {
 							m_this.m_bgm.FadeAISAC ((uint)AISAC.BTL_BGM_HP_HAGE, 1f, 3f);
 							m_this.m_bgm.FadeAISAC ((uint)AISAC.BTL_BGM_HP_TAIHEN, 0f, 3f);
