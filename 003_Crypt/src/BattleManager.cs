@@ -503,12 +503,12 @@ public partial class BattleManager : MonoBehaviour
 		// Uses the active character count minus one as the index into the three rate entries. Zero
 		// active characters falls back to the first entry instead of underflowing. A count above
 		// three would go past the end of the array.
-		uint num = GetActiveCharaNum( true );
-		if( num > 0 )
+		uint rateIndex = GetActiveCharaNum( true );
+		if( rateIndex > 0 )
 		{
-			num--;
+			rateIndex--;
 		}
-		float rate = m_this.m_turnDeleteTimeRate[num];
+		float rate = m_this.m_turnDeleteTimeRate[rateIndex];
 		if( _attack )
 		{
 			// While attacking, the rate is further scaled by the outside parameter. If that
