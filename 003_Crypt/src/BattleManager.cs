@@ -513,8 +513,7 @@ public partial class BattleManager : MonoBehaviour
 		{
 			// While attacking, the rate is further scaled by the outside parameter. If that
 			// parameter was never loaded it stays 0, which makes the rate 0.
-			float deleteRate = m_this.m_turnDeleteTimeRateOnAttack;
-			rate = rate * deleteRate;
+			rate = rate * m_this.m_turnDeleteTimeRateOnAttack;
 		}
 		return rate;
 	}
