@@ -886,7 +886,7 @@ public partial class BattleManager : MonoBehaviour
 	// バトル中かフラグを取る
 	public static bool IsExistInstance()
 	{
-		return m_this != null ? true : false;
+		return m_this != null;
 	}
 
 	// 再開用データ
