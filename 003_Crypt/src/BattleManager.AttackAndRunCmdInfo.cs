@@ -153,7 +153,7 @@ public partial class BattleManager : MonoBehaviour {
 			}
 			
 			dice_mngr.TuduraItemID = (System.UInt32)s_setupParam.tudura_info.item_id;
-			dice_mngr.TuduraItemNum = (int)s_setupParam.tudura_info.num;
+			dice_mngr.TuduraItemNum = s_setupParam.tudura_info.num;
 		}
 
 	}
