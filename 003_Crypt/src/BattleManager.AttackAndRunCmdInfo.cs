@@ -144,8 +144,7 @@ public partial class BattleManager : MonoBehaviour {
 			}
 			
 			Debug.Log("DropDice Normal Rot Type:" + s_setupParam.normal_item_info.lot_set_no);
-			int type = s_setupParam.normal_item_info.lot_set_no;
-			switch(type) {
+			switch(s_setupParam.normal_item_info.lot_set_no) {
 			case 9:
 				msg.rare_drop_chance = true;
 				msg.normal_drop_chance = true;
