@@ -191,12 +191,12 @@ public partial class BattleManager : MonoBehaviour {
 			if (effGo != null)
 			{
 				//大きさは幅から
-				float wk  = _chara.charaWidth / 1.5f;
-				if (wk < 1f)
+				float scale  = _chara.charaWidth / 1.5f;
+				if (scale < 1f)
 				{
-					wk = 1f;
+					scale = 1f;
 				}
-				effGo.transform.localScale = new Vector3(wk, wk, wk);
+				effGo.transform.localScale = new Vector3(scale, scale, scale);
 
 				SyncTransform st = effGo.AddComponent<SyncTransform>();
 				st.Position = new Vector3(0f, _chara.charaHeight * 0.5f, 0f);
