@@ -741,14 +741,12 @@ public partial class BattleManager : MonoBehaviour {
 	/// <param name="_max">Max.</param>
 	public static float RandRange(float _min, float _max)
 	{
-		float ret = UnityEngine.Random.Range(_min, _max);
-		return (ret);
+		return UnityEngine.Random.Range(_min, _max);
 	}
 
 	public static int RandRange(int _min, int _max)
 	{
-		int ret = UnityEngine.Random.Range(_min, _max);
-		return (ret);
+		return UnityEngine.Random.Range(_min, _max);
 	}
 
 	public static void SetRemineTime(int _time)
