@@ -896,18 +896,18 @@ public partial class BattleManager : MonoBehaviour {
 
 	private GameObject[] SetupPlayerChara(string _tag, byte _baseId)
 	{
-		uint num = (uint) ((m_currentPartyStatus != null) ? m_currentPartyStatus.Length : 0);
+		uint partyNum = (uint) ((m_currentPartyStatus != null) ? m_currentPartyStatus.Length : 0);
 		// With no party status, generic characters are set up from m_btlPlayer instead.
-		if (num <= 0)
+		if (partyNum <= 0)
 		{
 			return SetupBattleChara(_tag, _baseId, m_btlPlayer);
 		}
 
-		GameObject[] gos = new GameObject[num];
+		GameObject[] gos = new GameObject[partyNum];
 		// Party ids start at _baseId + 1 and increase only for characters actually created, since
 		// skipped slots do not advance nextId.
 		byte nextId = (byte) (_baseId + 1);
-		for (uint i = 0; i < num; i++)
+		for (uint i = 0; i < partyNum; i++)
 		{
 			//セーブパラメータから、装備などの設定をする
 			EditChara editChara = CharaManager.GetMainChara(i);
