@@ -915,7 +915,7 @@ public partial class BattleManager : MonoBehaviour {
 			//キャラが出ていなければ作成
 			if (editChara == null)
 			{
-				editChara = CharaManager.CreateMainChara((uint)i, GDSCharaPartsList.SkeletonType.None);
+				editChara = CharaManager.CreateMainChara(i, GDSCharaPartsList.SkeletonType.None);
 			}
 
 			if (editChara == null)
