@@ -1061,8 +1061,8 @@ public partial class BattleManager : MonoBehaviour {
 		if (_charaId != m_currentCharaId)
 		{
 			//_charaのものと、_charaId_Backを交換する
-			BattleChara bCharaList = GetBattleChara(_charaId);
-			if (bCharaList == null)
+			BattleChara nextChara = GetBattleChara(_charaId);
+			if (nextChara == null)
 			{
 				return (false);
 			}
@@ -1070,7 +1070,7 @@ public partial class BattleManager : MonoBehaviour {
 			//ActivePlayerにする処理
 			{
 				//交換
-				bCharaList.gameObject.SetActive(true);
+				nextChara.gameObject.SetActive(true);
 				
 				//キャラ選択
 				m_menuPlayerStatus.ChangeActivePlayer(GetCharaIndex(_charaId), false);
