@@ -496,7 +496,7 @@ public partial class BattleManager : MonoBehaviour {
 			BattleCharaData trgData = GetBattleData(targetAry[0].trgChara.charaId);
 			// Which reflect command plays depends on whether the first target has
 			// REFLECT_ATTACK.
-			uint refCmdId = ((trgData.SteffFlag & ((ulong)BattleCharaDataBase.STEFF.REFLECT_ATTACK)) != 0) ? (uint) 53000001 : (uint) 53000002;//先:53000001, 後:53000002
+			uint refCmdId = ((trgData.SteffFlag & ((ulong)BattleCharaDataBase.STEFF.REFLECT_ATTACK)) != 0) ? 53000001u : 53000002u;//先:53000001, 後:53000002
 			GDSBtlCmd.Data refCmd = GameDataManager.BattleCommand.SearchBtlCmdData(refCmdId);
 			PlayCommandEffect(targetAry[0].trgChara, _btlChara, refCmd);
 			
