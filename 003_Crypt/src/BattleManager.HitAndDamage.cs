@@ -556,7 +556,7 @@ public partial class BattleManager : MonoBehaviour
                 }
 
                 // ぬすむ
-                if (cmdData.cmdId == 45000002)
+                if (cmdData.cmdId == DEF_BTL_CMD_DEF.FORTUNE_STEAL)
                 {
                     if (GetBattleType() == BTL_TYPE.DUNGEON)
                     {

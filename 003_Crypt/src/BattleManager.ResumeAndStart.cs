@@ -122,7 +122,7 @@ public partial class BattleManager : MonoBehaviour
 				{
 					// This command id also disables the battle menu and forces the steal icon
 					// state, matching the reserved-event path below.
-					if (ri.CmdId == 45000002u)
+					if (ri.CmdId == DEF_BTL_CMD_DEF.FORTUNE_STEAL)
 					{
 						MenuStateCtrl.SetMenuStateDisable(MenuStateCtrl.MenuMask.BattleMenu);
 						m_menuBattleIcon.ForceStealFlg();
@@ -175,7 +175,7 @@ public partial class BattleManager : MonoBehaviour
 					ev.param0 = re.Param0;
 					ev.param1 = re.Param1;
 					ev.force = re.Force;
-					if (ev.type == (int)EVENT_TYPE.CMD && ev.param0 == 45000002u)
+					if (ev.type == (int)EVENT_TYPE.CMD && ev.param0 == DEF_BTL_CMD_DEF.FORTUNE_STEAL)
 					{
 						MenuStateCtrl.SetMenuStateDisable(MenuStateCtrl.MenuMask.BattleMenu);
 						m_menuBattleIcon.ForceStealFlg();

@@ -654,7 +654,7 @@ public partial class BattleManager : MonoBehaviour
 		}
 		// Commands 43001001 and 42000009 mark the user as a guard breaker, and 45000002 marks a
 		// stealer. The flag is set before the command event is queued.
-		if (_data.commandId == 43001001 || _data.commandId == 42000009 || _data.commandId == 45000002)
+		if (_data.commandId == 43001001 || _data.commandId == 42000009 || _data.commandId == DEF_BTL_CMD_DEF.FORTUNE_STEAL)
 		{
 			if (_data.commandId == 43001001 || _data.commandId == 42000009)
 			{
