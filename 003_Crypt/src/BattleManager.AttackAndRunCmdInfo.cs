@@ -226,7 +226,7 @@ public partial class BattleManager : MonoBehaviour {
 		{
 			// These two command ids skip the name popup; PlayCommandStartSE gives them a fixed
 			// sound instead.
-			if (_cmdData.cmdId != 43001001u && _cmdData.cmdId != 42000009u)
+			if (_cmdData.cmdId != DEF_BTL_CMD_DEF.SKILL_GUARD_BREAK && _cmdData.cmdId != DEF_BTL_CMD_DEF.SKILL_RED_GUARD_BREAK)
 			{
 				PlayPopupSkillName(_cmdData, _nameIndex, _chara.IsWaitEndCommand);
 			}
@@ -565,7 +565,7 @@ public partial class BattleManager : MonoBehaviour {
 	{
 		// The two special command ids always use the fixed sound 30310 and never look up effect
 		// sounds.
-		if (_cmdData.cmdId == 43001001u || _cmdData.cmdId == 42000009u)
+		if (_cmdData.cmdId == DEF_BTL_CMD_DEF.SKILL_GUARD_BREAK || _cmdData.cmdId == DEF_BTL_CMD_DEF.SKILL_RED_GUARD_BREAK)
 		{
 			SoundData sndData = SoundManager.Play(SND_TYP.SE, 30310, 1.0f, 0.0f, 0.0f);
 			if (sndData != null)
@@ -846,7 +846,7 @@ public partial class BattleManager : MonoBehaviour {
 		cmdInfo.cancelCommand = true;
 
 
-		if (cmdInfo.cmdData.cmdId == 43001001u || cmdInfo.cmdData.cmdId == 42000009u)
+		if (cmdInfo.cmdData.cmdId == DEF_BTL_CMD_DEF.SKILL_GUARD_BREAK || cmdInfo.cmdData.cmdId == DEF_BTL_CMD_DEF.SKILL_RED_GUARD_BREAK)
 		{
 			//クリティカルダウパであれば、キャンセルしてしまうとダウパ終了が呼ばれないままバトル終了してしまい、
 			//画面の色が戻せなくなってしまう。なのでアタック完了時処理をを呼び出す

@@ -654,9 +654,9 @@ public partial class BattleManager : MonoBehaviour
 		}
 		// Commands 43001001 and 42000009 mark the user as a guard breaker, and 45000002 marks a
 		// stealer. The flag is set before the command event is queued.
-		if (_data.commandId == 43001001 || _data.commandId == 42000009 || _data.commandId == DEF_BTL_CMD_DEF.FORTUNE_STEAL)
+		if (_data.commandId == DEF_BTL_CMD_DEF.SKILL_GUARD_BREAK || _data.commandId == DEF_BTL_CMD_DEF.SKILL_RED_GUARD_BREAK || _data.commandId == DEF_BTL_CMD_DEF.FORTUNE_STEAL)
 		{
-			if (_data.commandId == 43001001 || _data.commandId == 42000009)
+			if (_data.commandId == DEF_BTL_CMD_DEF.SKILL_GUARD_BREAK || _data.commandId == DEF_BTL_CMD_DEF.SKILL_RED_GUARD_BREAK)
 			{
 				battleData.isGuardBreaker = true;
 			}
