@@ -604,14 +604,14 @@ public partial class BattleManager : MonoBehaviour
 		// Guarding is also refused while command 42000001 is running or is waiting in the event
 		// list.
 		foreach(RunCmdInfo info in m_this.m_runCmdInfoList) {
-			if (info.cmdData.cmdId == 42000001u) {
+			if (info.cmdData.cmdId == DEF_BTL_CMD_DEF.SKILL_GUARD) {
 				return false;
 			}
 		}
 		
 		foreach (EVENT ev in m_this.m_eventList) {
 			if( ev.type == (byte)EVENT_TYPE.CMD &&
-			    ev.param0 == 42000001u )
+			    ev.param0 == DEF_BTL_CMD_DEF.SKILL_GUARD )
 			{
 				return false;
 			}

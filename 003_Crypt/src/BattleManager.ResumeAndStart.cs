@@ -545,7 +545,7 @@ public partial class BattleManager : MonoBehaviour
 		}
 		// The guard weight follows the same scale, with rank 3 giving 5.
 		uint guardRate = (uint)(data.paramInfo.guard_use_rank == 3 ? 5 : 40 - 10 * data.paramInfo.guard_use_rank);
-		cmds[cmdIdx++] = new BattleCharaDataBase.CMD(42000001u, guardRate);
+		cmds[cmdIdx++] = new BattleCharaDataBase.CMD(DEF_BTL_CMD_DEF.SKILL_GUARD, guardRate);
 		charaData.SetupCommand(cmds, true);
 		charaData.guardWaitTime = data.paramInfo.guard_wait_time;
 
