@@ -333,7 +333,7 @@ public partial class BattleManager : MonoBehaviour
 				case SaveRouletteType.THROW_MONEY:
 				{
 					CommandData data = new CommandData();
-					data.commandId = 45000003u;
+					data.commandId = DEF_BTL_CMD_DEF.FORTUNE_BARAMAKI;
 					// The second argument selects the result kind: 1 for a coin throw, 3 for drop
 					// fever.
 					SetResultRoulleteInfo(RouletteInfo.rouletteTarget, 1);
