@@ -141,7 +141,7 @@ public partial class BattleManager : MonoBehaviour
 						m_waitRetryRevival = true;
 						continue;
 					}
-					else if (ri.CmdId == 42000003u || ri.CmdId == 42000004u)
+					else if (ri.CmdId == DEF_BTL_CMD_DEF.SKILL_TIMELIMIT_ATTACK || ri.CmdId == DEF_BTL_CMD_DEF.SKILL_PROHIBIT_ATTACK)
 					{
 						BattleCharaData charaData = GetBattleData((byte)ri.CharaId);
 						charaData.CheckAndSetCmdSpecialWaitEndCmd(ri.CmdId);
