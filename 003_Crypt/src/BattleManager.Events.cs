@@ -713,7 +713,7 @@ public partial class BattleManager : MonoBehaviour
 											{
 												if (btlData.isDeath == false)
 												{
-													GDSBtlCmd.Data cmdData = SearchBtlCmdData(41000099u);
+													GDSBtlCmd.Data cmdData = SearchBtlCmdData(DEF_BTL_CMD_DEF.SYSTEM_POISON_DAMAGE);
 													RunCmdInfo runCmdInfo = CreateRunCmdInfo(GetBattleChara(ev.targetId), ev.targetId, cmdData);
 													PlayHit(ev.targetId, ev.targetId, runCmdInfo);
 

@@ -244,7 +244,7 @@ public partial class BattleManager : MonoBehaviour
 								BattleCharaData crd = GetBattleData((byte)chara_id);
 								if (!crd.isDeath)
 								{
-									GDSBtlCmd.Data debuff_btlCmd = SearchBtlCmdData(41000099u);
+									GDSBtlCmd.Data debuff_btlCmd = SearchBtlCmdData(DEF_BTL_CMD_DEF.SYSTEM_POISON_DAMAGE);
 									RunCmdInfo runCmdInfo = CreateRunCmdInfo(
 										GetBattleChara((byte)chara_id), (byte)chara_id, debuff_btlCmd);
 
