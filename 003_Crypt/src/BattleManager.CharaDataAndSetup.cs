@@ -164,7 +164,7 @@ public partial class BattleManager : MonoBehaviour
 		{
 			// Party members fill m_btlData slots 0-2 and enemies start at slot 3, so GetCharaIndex
 			// is expected to give enemies an index counted from zero.
-			m_btlData[index + 3] = _btlData;
+			m_btlData[index + BTL_MEMBER_NUM] = _btlData;
 		}
 	}
 

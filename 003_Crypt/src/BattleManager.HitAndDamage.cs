@@ -894,7 +894,7 @@ public partial class BattleManager : MonoBehaviour
         // deleted slot is used, and any failure stops the search.
         for (int i = 0; i < m_btlEnemy.GetLength(0); i++)
         {
-            BattleCharaData currentEnemyData = m_btlData[i + 3];
+            BattleCharaData currentEnemyData = m_btlData[i + BTL_MEMBER_NUM];
 
             // 戦闘に存在していない場合
             if (currentEnemyData == null || currentEnemyData != null && currentEnemyData.isDelete == true)
@@ -934,7 +934,7 @@ public partial class BattleManager : MonoBehaviour
 
                 // currentEnemyData may be null when the slot was empty, so it is read again here
                 // after CreateEnemyStatus and SetupBattleChara have put the data in place.
-                currentEnemyData = m_btlData[i + 3];
+                currentEnemyData = m_btlData[i + BTL_MEMBER_NUM];
                 currentEnemyData.joinMidWay = true;
 
                 isCreateEnemy = true;

@@ -42,7 +42,7 @@ public partial class BattleManager : MonoBehaviour {
     {
       // Battle data slots 0 to 2 belong to the party, so enemy i reads slot i + 3; m_btlData must
       // hold at least three more entries than m_btlEnemy.
-      BattleCharaData cData = m_btlData[i + 3];
+      BattleCharaData cData = m_btlData[i + BTL_MEMBER_NUM];
       BattleChara btlChara  = m_btlEnemy[i].GetComponent<BattleChara>();
 
       if( btlChara == null)

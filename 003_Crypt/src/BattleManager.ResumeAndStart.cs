@@ -387,7 +387,7 @@ public partial class BattleManager : MonoBehaviour
 
 		BattleCharaData charaData = new BattleCharaData();
 		// Enemy data sits after the first three slots, so enemy _index 0 maps to m_btlData[3].
-		m_this.m_btlData[_index + 3] = charaData;
+		m_this.m_btlData[_index + BTL_MEMBER_NUM] = charaData;
 		BattleStatus status = new BattleStatus();
 		charaData.charaDataId = data.baseInfo.id;
 		// Enemy ids carry bit 16 plus a one-based index. For example, _index 0 gives 17 and _index
