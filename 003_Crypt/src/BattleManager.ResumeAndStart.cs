@@ -771,7 +771,7 @@ public partial class BattleManager : MonoBehaviour
 		}
 
 		// Six slots: three for the party and three for enemies, starting at index 3.
-		m_btlData = new BattleCharaData[6];
+		m_btlData = new BattleCharaData[BTL_ALL_NUM];
 		m_huntCntList = new Dictionary<uint, HuntEnemyData>();
 		m_huntQuestProgressList = new Dictionary<uint, PurposeList>();
 		m_btlResultInfo = new Net.BattleEncounterStoredAction.RequestParam_battle_result();
