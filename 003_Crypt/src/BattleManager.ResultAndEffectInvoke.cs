@@ -14,18 +14,18 @@ public partial class BattleManager : MonoBehaviour {
       yield return new WaitForSeconds( _delay);
     }
     //カメラフォーカスのエフェクト
-    GameObject eff0 = EffectManager.CreateGameObject( m_strEffCircle, Vector3.zero, default(Quaternion), Vector3.zero);
+    GameObject circleEff = EffectManager.CreateGameObject( m_strEffCircle, Vector3.zero, default(Quaternion), Vector3.zero);
 
-    if( eff0 != null)
+    if( circleEff != null)
     {
       // DontRequireReceiver keeps this from logging an error when the spawned object has no
       // AutoDelete handler.
-      eff0.SendMessage( "AutoDelete",  SendMessageOptions.DontRequireReceiver);
+      circleEff.SendMessage( "AutoDelete",  SendMessageOptions.DontRequireReceiver);
     }
 
     if( _callback != null)
     {
-      _callback.Invoke( eff0);
+      _callback.Invoke( circleEff);
     }
   }
 
