@@ -159,14 +159,14 @@ public partial class BattleManager : MonoBehaviour {
 
       // Random.Range with ints excludes the upper bound, so the pose number is 1, 2 or 3.
       int randomMotNo = UnityEngine.Random.Range( 1, 4);
-      bool sameMot;
+      bool isUnique;
 
       int targetResult;
       do
       {
         // Stored result is category * 10 + pose, e.g. category 3 pose 2 gives 32.
         targetResult  = randomMotNo + ((int)player.wepCategory * 10);
-        sameMot = true;
+        isUnique = true;
         for (int j = 0; j < 3; ++j)
         {
           // Index j is int and i is uint, so the comparison promotes both and skips this
@@ -187,11 +187,11 @@ public partial class BattleManager : MonoBehaviour {
             // On a clash the pose cycles 1→2→3→1; if all three poses are already taken by others
             // of the same weapon, this loop never ends.
             randomMotNo = ( randomMotNo % 3 ) + 1;
-            sameMot = false;
+            isUnique = false;
             break;
           }
         }
-      }while( !sameMot);
+      }while( !isUnique);
 
       // _motIndex is written in place, so the caller's array receives the chosen values and needs
       // at least three entries.
