@@ -291,11 +291,11 @@ public partial class BattleManager : MonoBehaviour {
 
     // 獲得経験値で仮に計算する
     Debug.Log("Network Get Exp:"+PlayDataManager.PlayerData.ProgLvUpStatus.getting_exp);
-    GDDPlayerData.LevelUpStatus lvupStatus0 = PlayDataManager.PlayerData.ProgLvUpStatus;
+    GDDPlayerData.LevelUpStatus lvupStatus = PlayDataManager.PlayerData.ProgLvUpStatus;
     
     // Experience to show is the server's total minus what the current job already had, e.g. 1500 -
     // 1200 = 300.
-    exp = (int)lvupStatus0.exp - (int)PlayDataManager.PlayerData.PlayerStatus.GetJobExpSum((int)charaStatus.CurJobID, true);
+    exp = (int)lvupStatus.exp - (int)PlayDataManager.PlayerData.PlayerStatus.GetJobExpSum((int)charaStatus.CurJobID, true);
 
     // 上がる経験値が雑魚狩りのHPを上回った場合に、キャラを１人が獲得するように変更
     byte selectJoinCharacter = 1;
