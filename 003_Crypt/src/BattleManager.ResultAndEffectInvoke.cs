@@ -363,9 +363,9 @@ public partial class BattleManager : MonoBehaviour {
     BattleTask.AddTask( resultTask);
 
     // 流れているBGMをフェードアウトする
-    SoundData seData = SoundManager.GetBGM();
-    if (seData != null) {
-        seData.Stop(0.5f);
+    SoundData bgmData = SoundManager.GetBGM();
+    if (bgmData != null) {
+        bgmData.Stop(0.5f);
     }
 
     // UIを閉じる
