@@ -549,8 +549,8 @@ public partial class BattleManager : MonoBehaviour {
       return false;
     }
 
-    GDSBtlCmd.Data _cmdData = targetInfo.cmdData;
-    GDSEffectBtlCmd.Data effCmd = _cmdData.effectBtlCmd;
+    GDSBtlCmd.Data cmdData = targetInfo.cmdData;
+    GDSEffectBtlCmd.Data effCmd = cmdData.effectBtlCmd;
     if( effCmd != null && effCmd.start != null)
     {
       GDSEffectBtlCmd.Effect eff = effCmd.start;
@@ -582,10 +582,10 @@ public partial class BattleManager : MonoBehaviour {
             },
         ()=>{
               // ターゲット取得
-              BattleChara[] btlTarget = GetCommandTarget( _chara, _trgChara, _cmdData, false);
+              BattleChara[] btlTarget = GetCommandTarget( _chara, _trgChara, cmdData, false);
 
               // エフェクト発生（ターゲットに対して）
-              GameObject[] effectGameObject = PlayCommandEffectToTarget( _chara, btlTarget, _cmdData, false, eff);
+              GameObject[] effectGameObject = PlayCommandEffectToTarget( _chara, btlTarget, cmdData, false, eff);
 
               targetInfo.effStartObj = effectGameObject;
             }));
@@ -605,13 +605,13 @@ public partial class BattleManager : MonoBehaviour {
     // caller tries once more later.
     _info.retryInvokeEffect = false;
 
-    GDSBtlCmd.Data _cmdData = _info.cmdData;
+    GDSBtlCmd.Data cmdData = _info.cmdData;
     // An effect already spawned for this command is not spawned again.
     if( _info.effHitObj != null) {
       return false;
     }
 
-    if( _cmdData == null || _cmdData.effectBtlCmd == null || _cmdData.effectBtlCmd.invoke == null) {
+    if( cmdData == null || cmdData.effectBtlCmd == null || cmdData.effectBtlCmd.invoke == null) {
       return false;
     }
 
@@ -634,7 +634,7 @@ public partial class BattleManager : MonoBehaviour {
       }
     }
 
-    string effId  = _cmdData.effectBtlCmd.invoke.GetEffectName( attackElement);
+    string effId  = cmdData.effectBtlCmd.invoke.GetEffectName( attackElement);
     if( EffectManager.GetResource( effId) == null)
     {
       if( EffectManager.IsResourceContains( effId) && !EffectManager.IsLoadedResource( effId))
@@ -647,7 +647,7 @@ public partial class BattleManager : MonoBehaviour {
 
     // エフェクトを再生
     // エフェクト発生
-    _info.effHitObj = PlayCommandEffect( _btlChara, _trgChara, _cmdData);
+    _info.effHitObj = PlayCommandEffect( _btlChara, _trgChara, cmdData);
 
     // エフェクトを設定（当たるまではゲームオブジェクトを返してほしいので、返ってくるときは複数返ってくる事がある）
     if( _info.effHitObj != null) {
