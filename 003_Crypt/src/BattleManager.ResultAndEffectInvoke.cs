@@ -660,12 +660,12 @@ public partial class BattleManager : MonoBehaviour {
           continue;
         }
 
-        BattleEffect be2 = effectObject.GetComponent<BattleEffect>();
-        if(be2 == null) {
+        BattleEffect hitEffect = effectObject.GetComponent<BattleEffect>();
+        if(hitEffect == null) {
           continue;
         }
 
-        arrayTargetObjects[ countNotNull] = be2;
+        arrayTargetObjects[ countNotNull] = hitEffect;
         countNotNull ++;
       }
 
