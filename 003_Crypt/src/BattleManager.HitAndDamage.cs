@@ -377,22 +377,22 @@ public partial class BattleManager : MonoBehaviour
 
                 // Bit 1073741824 is the timed-attack state and bit 536870912 is the
                 // attack-prohibit state. Each is started on the actor and torn down on the target.
-                if ((result.applySteffFlag & 1073741824UL) > 0)
+                if ((result.applySteffFlag & (ulong)BattleCharaDataBase.STEFF.TIME_LIMIT_ATTAK) > 0)
                 {
                     SetEnemeyTimeLimitAttackState(battleChara, battleData);
                 }
-                else if ((result.clearSteffFlag & 1073741824UL) > 0)
+                else if ((result.clearSteffFlag & (ulong)BattleCharaDataBase.STEFF.TIME_LIMIT_ATTAK) > 0)
                 {
                     targetData.SetNextActTime();
                     targetData.NowSpecialWaitEndCmd = 0;
                     m_menuBattleIcon.ClearTimeLimitTarget(GetCharaIndex(targetData.charaId));
                 }
 
-                if ((result.applySteffFlag & 536870912UL) > 0)
+                if ((result.applySteffFlag & (ulong)BattleCharaDataBase.STEFF.PROHIBIT_ATTACK) > 0)
                 {
                     SetEnemeyProhibitAttackState(battleChara, battleData);
                 }
-                else if ((result.clearSteffFlag & 536870912UL) > 0)
+                else if ((result.clearSteffFlag & (ulong)BattleCharaDataBase.STEFF.PROHIBIT_ATTACK) > 0)
                 {
                     targetData.SetNextActTime();
                     targetData.NowSpecialWaitEndCmd = 0;
