@@ -368,7 +368,7 @@ public partial class BattleManager : MonoBehaviour
                 if ((result.applySteffFlag & 384UL) > 0)
                 {
                     // The guard is set on the actor (battleChara/battleData), not on the target.
-                    SetEnemeyGuardState(battleChara, battleData, (result.applySteffFlag & 128UL) > 0);
+                    SetEnemeyGuardState(battleChara, battleData, (result.applySteffFlag & (ulong)BattleCharaDataBase.STEFF.RED_GUARD) > 0);
                 }
                 else if((result.clearSteffFlag & 384UL) > 0)
                 {
