@@ -365,9 +365,9 @@ public partial class BattleManager : MonoBehaviour
 		
 		// For each set bit under mask 6, a status-effect event is raised with its single flag
 		// before the bits are removed. The loop ends once every masked bit has been reported.
-		if ((data.SteffFlag & 6UL) != 0UL)	// 行動不能状態
+		if ((data.SteffFlag & (ulong)BattleCharaDataBase.STEFF.NO_ACT) != 0UL)	// 行動不能状態
 		{
-			ulong noActFlags = data.SteffFlag & 6UL;
+			ulong noActFlags = data.SteffFlag & (ulong)BattleCharaDataBase.STEFF.NO_ACT;
 			ulong checkFlag = 1UL;
 			while (noActFlags != 0UL) {
 				if ((noActFlags & checkFlag) != 0UL)
@@ -377,7 +377,7 @@ public partial class BattleManager : MonoBehaviour
 				}
 				checkFlag <<= 1;
 			}
-			data.SteffFlag = data.SteffFlag & ~6UL;
+			data.SteffFlag = data.SteffFlag & ~(ulong)BattleCharaDataBase.STEFF.NO_ACT;
 			// The menu status icon is refreshed with the cleared flags so that it matches the
 			// data.
 			m_this.m_menuPlayerStatus.SetSteffFlg(GetCharaIndex(data.charaId), data.SteffFlag);
