@@ -648,7 +648,7 @@ public partial class BattleManager : MonoBehaviour
                     {
                         ulong roll_flg = 1uL << i;
                         // 対象外
-                        if ( (roll_flg & 0x60000180uL) != 0uL ) {
+                        if ( (roll_flg & (ulong)BattleCharaDataBase.STEFF.ENEMY_SPECIAL_ACT) != 0uL ) {
                             continue;
                         }
 
