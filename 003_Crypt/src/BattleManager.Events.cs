@@ -173,7 +173,7 @@ public partial class BattleManager : MonoBehaviour
 							// the actor has any of the flags in 0x6.
 							if ((GetActiveCharaNum(true) <= 0) ||
 								(GetActiveCharaNum(false) <= 0) ||
-								(btlCharaData.SteffFlag & 0x6ul) != 0)
+								(btlCharaData.SteffFlag & (ulong)BattleCharaDataBase.STEFF.NO_ACT) != 0)
 							{
 								// 行動不可
 
@@ -189,7 +189,7 @@ public partial class BattleManager : MonoBehaviour
 								}
 								else if (DebugParamPlugins.IsEnableBattleTurnMode)
 								{
-									if ((btlCharaData.SteffFlag & 0x6ul) != 0)
+									if ((btlCharaData.SteffFlag & (ulong)BattleCharaDataBase.STEFF.NO_ACT) != 0)
 									{
 										// ターンを強制的に終了する
 										UpdateTurnTime(1.0f);

@@ -739,7 +739,7 @@ public partial class BattleManager : MonoBehaviour
             _btlData.hdlTask = AddEventCommand(_btlData.charaId, cmdId, 0, cmdData.IsDanger());
 
             // リアクションをしていなければ、ガード解除終了コマンドも再生する
-            if ((_btlChara.SteffFlag & 6UL) == 0) {
+            if ((_btlChara.SteffFlag & (ulong)BattleCharaDataBase.STEFF.NO_ACT) == 0) {
                 _btlChara.IsReserveGuardEndCommand = true;
             }
         });
