@@ -206,7 +206,7 @@ public partial class BattleManager : MonoBehaviour
 								}
 
 								// ターゲットを再抽選
-								if (btlCharaData.isGuardBreaker == false && btlCharaData.isStealer == false && (btlCharaData.SteffFlag & 0x8ul) != 0)
+								if (btlCharaData.isGuardBreaker == false && btlCharaData.isStealer == false && (btlCharaData.SteffFlag & (ulong)BattleCharaDataBase.STEFF.CONFUSION) != 0)
 								{
 									BattleChara[] playerBtlCharaAll = GetActiveBattleCharaAll(true);
 									BattleChara[] enemyBtlCharaAll = GetActiveBattleCharaAll(false);
