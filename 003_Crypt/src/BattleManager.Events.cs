@@ -701,7 +701,7 @@ public partial class BattleManager : MonoBehaviour
 									}
 
 									// 毒の継続ダメージ処理
-									if ((steff & 0x1ul) > 0)
+									if ((steff & (ulong)BattleCharaDataBase.STEFF.POISON) > 0)
 									{
 										addRateAction = delegate (int id, float time_cnt, float time_limit, float prev_time)
 										{
@@ -856,7 +856,7 @@ public partial class BattleManager : MonoBehaviour
 									// 行動増加倍率リセット
 									btlStEffTarget.ClearActTimeRate();
 								}
-								else if((steff & 0x1ul) > 0)
+								else if((steff & (ulong)BattleCharaDataBase.STEFF.POISON) > 0)
 								{
 									// 毒ステフを解除する時は、倍率もリセット
 									btlStEffTarget.SteffPoisonApplyRate = -1.0f;

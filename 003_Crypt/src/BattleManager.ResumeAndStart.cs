@@ -231,7 +231,7 @@ public partial class BattleManager : MonoBehaviour
 					};
 					// Bit 1 of the status-effect mask selects the periodic-damage branch, which
 					// takes precedence over the stat-change bits tested next.
-					if ((data.Steff & 1ul) > 0)
+					if ((data.Steff & (ulong)BattleCharaDataBase.STEFF.POISON) > 0)
 					{
 						cond_func = delegate(int chara_id, float spend_time, float time_limit, float prev_time) {
 							//1秒ごと
