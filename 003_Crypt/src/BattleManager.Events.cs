@@ -851,7 +851,7 @@ public partial class BattleManager : MonoBehaviour
 									// 予約時の強化倍率を設定
 									btlStEffTarget.SetNowStsRateForReserve(count, isBuff);
 								}
-								else if((steff & 0x1000000000ul) > 0)
+								else if((steff & (ulong)BattleCharaDataBase.STEFF.NEXT_ACT_TIME_UP) > 0)
 								{
 									// 行動増加倍率リセット
 									btlStEffTarget.ClearActTimeRate();
