@@ -1066,8 +1066,8 @@ public partial class BattleManager : MonoBehaviour
         {
             critName = m_strEffCritical;
         }
-        else if ((_result.clearSteffFlag & 8796093022208UL) > 0 &&
-                (_trgChara.PrevStEffFlg & 8796093022208UL) > 0)
+        else if ((_result.clearSteffFlag & (ulong)BattleCharaDataBase.STEFF.REFLECT_ATTACK) > 0 &&
+                (_trgChara.PrevStEffFlg & (ulong)BattleCharaDataBase.STEFF.REFLECT_ATTACK) > 0)
         {
             critName = m_strEffHitElement[13];
             var effData = GameDataManager.EffectBattleCommand.SearchBtlCmd(53000003);
@@ -1075,8 +1075,8 @@ public partial class BattleManager : MonoBehaviour
                 effCrit = effData.hit;
             }
         }
-        else if ((_result.clearSteffFlag & 17592186044416UL) > 0 &&
-                (_trgChara.PrevStEffFlg & 17592186044416UL) > 0)
+        else if ((_result.clearSteffFlag & (ulong)BattleCharaDataBase.STEFF.REFLECT_MAGIC) > 0 &&
+                (_trgChara.PrevStEffFlg & (ulong)BattleCharaDataBase.STEFF.REFLECT_MAGIC) > 0)
         {
             critName = m_strEffHitElement[14];
             var effData = GameDataManager.EffectBattleCommand.SearchBtlCmd(53000004);

@@ -30,8 +30,8 @@ public partial class BattleManager : MonoBehaviour
 			GDSEffectBtlCmd.Effect addEffect = null;
 
 			// 治療エフェクト
-			if( (_result.clearSteffFlag & 8796093022208UL) != 0 &&
-				(_trgBtlChara.PrevStEffFlg & 8796093022208UL) != 0 )
+			if( (_result.clearSteffFlag & (ulong)BattleCharaDataBase.STEFF.REFLECT_ATTACK) != 0 &&
+				(_trgBtlChara.PrevStEffFlg & (ulong)BattleCharaDataBase.STEFF.REFLECT_ATTACK) != 0 )
 			{
 				strEffName = m_strEffHitElement[13];
 				GDSEffectBtlCmd.Data btlCmd = GameDataManager.EffectBattleCommand.SearchBtlCmd( 53000003 );
