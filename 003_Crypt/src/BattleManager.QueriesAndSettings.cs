@@ -324,7 +324,7 @@ public partial class BattleManager : MonoBehaviour
 		}	// endif
 		// Any of the special-pattern bits sets off all three clears. The result is copied to the
 		// live BattleChara just as in the guard case.
-		if ((data.SteffFlag & 1610613120UL) != 0UL)	// 敵スペシャル行動パターンデバフ
+		if ((data.SteffFlag & (ulong)BattleCharaDataBase.STEFF.ENEMY_SPECIAL_ACT) != 0UL)	// 敵スペシャル行動パターンデバフ
 		{
 			data.ClearGuardMode(true);
 			data.ClearProhibitAttackMode(true);
