@@ -94,7 +94,7 @@ public partial class BattleManager : MonoBehaviour
         }
 
         // Hpが0で生き返った
-        if (cmdData.cmdId == 44000001)
+        if (cmdData.cmdId == DEF_BTL_CMD_DEF.SYSTEM_RETRY)
         {
             m_waitRetryRevival = false;
         }

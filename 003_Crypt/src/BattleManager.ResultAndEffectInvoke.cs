@@ -418,7 +418,7 @@ public partial class BattleManager : MonoBehaviour {
     SetEnableCommand( false);
 
     // 攻撃エフェクト
-    GDSBtlCmd.Data cmdData = SearchBtlCmdData( 44000001);//通常攻撃
+    GDSBtlCmd.Data cmdData = SearchBtlCmdData( DEF_BTL_CMD_DEF.SYSTEM_RETRY);//通常攻撃
     // The normal attack effect is loaded before the menu so it is ready if the player retries.
     LoadCommandEffect( cmdData, GameDataCommon.ELEMENT.NONE);
     // リトライ選択UI表示に変更
@@ -829,7 +829,7 @@ public partial class BattleManager : MonoBehaviour {
           BattleCharaData playerBattleData = GetBattleData( (byte)(trgTypeId+(byte)(trgCount+1)));
           // Normal attack (44000001) targets every slot, dead or not.
           if( (playerBattleData != null && (playerBattleData.isDeath == IsTrgDead || IsReviveAction)) 
-            || _cmdData.cmdId == 44000001)
+            || _cmdData.cmdId == DEF_BTL_CMD_DEF.SYSTEM_RETRY)
           {
             listTrgChara[exeCount] = objTrgs[trgCount].GetComponent<BattleChara>(); 
             exeCount++;

@@ -127,9 +127,9 @@ public partial class BattleManager : MonoBehaviour
 						MenuStateCtrl.SetMenuStateDisable(MenuStateCtrl.MenuMask.BattleMenu);
 						m_menuBattleIcon.ForceStealFlg();
 					}
-					else if (ri.CmdId == 44000001u)
+					else if (ri.CmdId == DEF_BTL_CMD_DEF.SYSTEM_RETRY)
 					{
-						GDSBtlCmd.Data data = SearchBtlCmdData(44000001u);
+						GDSBtlCmd.Data data = SearchBtlCmdData(DEF_BTL_CMD_DEF.SYSTEM_RETRY);
 						LoadCommandEffect(data, GameDataCommon.ELEMENT.NONE);
 						RunCmdInfo cmd_info = CreateRunCmdInfo(null, 0, data);
 						if (!PlayEffectInvoke(null, null, cmd_info))
