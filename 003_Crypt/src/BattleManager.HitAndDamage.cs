@@ -28,7 +28,7 @@ public partial class BattleManager : MonoBehaviour
         // command is looked up and every hit is forced into a lethal critical below.
         if (_charaId == 0 && cmdData == null)
         {
-            cmdData = SearchBtlCmdData(11000001);
+            cmdData = SearchBtlCmdData(DEF_BTL_CMD_DEF.PLAYER_ATTACK);
             isGuard_ex = true;
 
             // モンスター側のガード失敗終了攻撃
