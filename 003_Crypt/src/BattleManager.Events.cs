@@ -242,7 +242,7 @@ public partial class BattleManager : MonoBehaviour
 										targetId = candidatesId[RandRange(0, candidatesId.Count)];
 										if (IsEnemy(ev.charaId) == false)
 										{
-											cmdData = SearchBtlCmdData((uint)ChangeCommandIDForWeapon((uint)btlCharaData.WepCategory, DEF_BTL_CMD_DEF.PLAYER_ATTACK));
+											cmdData = SearchBtlCmdData(ChangeCommandIDForWeapon((uint)btlCharaData.WepCategory, DEF_BTL_CMD_DEF.PLAYER_ATTACK));
 										}
 									}
 								}
