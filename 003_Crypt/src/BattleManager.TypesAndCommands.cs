@@ -687,7 +687,7 @@ public partial class BattleManager : MonoBehaviour
 		// the cost is read from the remapped command.
 		if (GDSBtlCmd.GetBtlCmdType(_data.commandId) == GDSBtlCmd.TYPE.ATTACK)
 		{
-			_data.commandId = m_this.ChangeCommandIDForWeapon((uint)(int)battleData.WepCategory, _data.commandId);
+			_data.commandId = m_this.ChangeCommandIDForWeapon((uint)battleData.WepCategory, _data.commandId);
 		}
 		else if (_data.commandId == 12000009)
 		{
