@@ -1070,7 +1070,7 @@ public partial class BattleManager : MonoBehaviour
                 (_trgChara.PrevStEffFlg & (ulong)BattleCharaDataBase.STEFF.REFLECT_ATTACK) > 0)
         {
             critName = m_strEffHitElement[13];
-            var effData = GameDataManager.EffectBattleCommand.SearchBtlCmd(53000003);
+            var effData = GameDataManager.EffectBattleCommand.SearchBtlCmd(DEF_BTL_CMD_DEF.REFLECT_ATTACK_BREAK);
             if (effData != null) {
                 effCrit = effData.hit;
             }
@@ -1079,7 +1079,7 @@ public partial class BattleManager : MonoBehaviour
                 (_trgChara.PrevStEffFlg & (ulong)BattleCharaDataBase.STEFF.REFLECT_MAGIC) > 0)
         {
             critName = m_strEffHitElement[14];
-            var effData = GameDataManager.EffectBattleCommand.SearchBtlCmd(53000004);
+            var effData = GameDataManager.EffectBattleCommand.SearchBtlCmd(DEF_BTL_CMD_DEF.REFLECT_MAGIC_BREAK);
             if (effData != null) {
                 effCrit = effData.hit;
             }

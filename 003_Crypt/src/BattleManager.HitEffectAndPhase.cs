@@ -34,7 +34,7 @@ public partial class BattleManager : MonoBehaviour
 				(_trgBtlChara.PrevStEffFlg & (ulong)BattleCharaDataBase.STEFF.REFLECT_ATTACK) != 0 )
 			{
 				strEffName = m_strEffHitElement[13];
-				GDSEffectBtlCmd.Data btlCmd = GameDataManager.EffectBattleCommand.SearchBtlCmd( 53000003 );
+				GDSEffectBtlCmd.Data btlCmd = GameDataManager.EffectBattleCommand.SearchBtlCmd( DEF_BTL_CMD_DEF.REFLECT_ATTACK_BREAK );
 				if( btlCmd != null ) {
 					addEffect = btlCmd.hit;
 				}
