@@ -498,7 +498,7 @@ public partial class BattleManager : MonoBehaviour
                 }
 
                 // フィーバーゲージ
-                bool isDropDiceDamage = (_cmdInfo != null) ? _cmdInfo.cmdData.cmdId == 41000099 : false;
+                bool isDropDiceDamage = (_cmdInfo != null) ? _cmdInfo.cmdData.cmdId == DEF_BTL_CMD_DEF.SYSTEM_POISON_DAMAGE : false;
                 if (isTargetEnemy && result.isDamage && !isDropDiceDamage)
                 {
                     if (_cmdInfo == null || (_cmdInfo != null && !_cmdInfo.isAddAtkFever))

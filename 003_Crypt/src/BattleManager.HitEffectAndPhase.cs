@@ -54,7 +54,7 @@ public partial class BattleManager : MonoBehaviour
 		}
 
 		// 通常エフェクトチェック.
-		if( bNormal && _result.isDamage && !_result.isMiss && _cmdData.cmdId != 41000099 )
+		if( bNormal && _result.isDamage && !_result.isMiss && _cmdData.cmdId != DEF_BTL_CMD_DEF.SYSTEM_POISON_DAMAGE )
 		{
 			var nmlEffect = GameDataManager.EffectBattleCommand.SearchBtlCmd( 1000 );
 			if( nmlEffect != null &&
@@ -123,7 +123,7 @@ public partial class BattleManager : MonoBehaviour
 				GDSBtlCmd.TYPE cmdType = GDSBtlCmd.GetBtlCmdType(_cmdData.cmdId);
 				// リボルバースペシャルはヒットSEが2回再生されるため、特例的にここではならさないようにする.
 				// ブライトネスの攻撃もアタックとはヒットSEが違うためこちらで再生.
-				if( cmdType != GDSBtlCmd.TYPE.SPECIAL && _cmdData.cmdId != 41000099 && _btlChara != null )
+				if( cmdType != GDSBtlCmd.TYPE.SPECIAL && _cmdData.cmdId != DEF_BTL_CMD_DEF.SYSTEM_POISON_DAMAGE && _btlChara != null )
 				{
 					if( _btlChara.gameChara != null
 					   && _btlChara.gameChara.wepObj != null )
@@ -184,7 +184,7 @@ public partial class BattleManager : MonoBehaviour
 
 				// The special command 41000099 plays its reaction only when the hit kills the
 				// target.
-				if( _cmdData.cmdId != 41000099 ||
+				if( _cmdData.cmdId != DEF_BTL_CMD_DEF.SYSTEM_POISON_DAMAGE ||
 					_result.isDeath )
 				{
 				uint reactionKind = 1; // 怯み再生
