@@ -498,8 +498,8 @@ public partial class BattleManager : MonoBehaviour
                 }
 
                 // フィーバーゲージ
-                bool isDropDiceDamage = (_cmdInfo != null) ? _cmdInfo.cmdData.cmdId == DEF_BTL_CMD_DEF.SYSTEM_POISON_DAMAGE : false;
-                if (isTargetEnemy && result.isDamage && !isDropDiceDamage)
+                bool isPoisonDamage = (_cmdInfo != null) ? _cmdInfo.cmdData.cmdId == DEF_BTL_CMD_DEF.SYSTEM_POISON_DAMAGE : false;
+                if (isTargetEnemy && result.isDamage && !isPoisonDamage)
                 {
                     if (_cmdInfo == null || (_cmdInfo != null && !_cmdInfo.isAddAtkFever))
                     {
