@@ -668,7 +668,7 @@ public partial class BattleManager : MonoBehaviour
 							BattleChara btlStEffTargetChara = GetBattleChara(ev.targetId);
 							// Rebuild the 64-bit flag; charaId bit 0 marks removal.
 							ulong steff = (ulong)ev.param0 << 32 | ev.param1;
-							bool Clear = ((ev.charaId & 1) != 0 ? true : false);
+							bool isClear = ((ev.charaId & 1) != 0 ? true : false);
 
 							//キャラがすでにやられている場合は無視
 							if (btlStEffTargetChara.GetFlagStatus() == BattleChara.FLAG.DEATH)
@@ -676,7 +676,7 @@ public partial class BattleManager : MonoBehaviour
 								break;
 							}
 
-							if (Clear == false)			// 付与
+							if (isClear == false)			// 付与
 							{
 								// Re-applying an effect that already has a timer only resets that
 								// timer.
