@@ -668,7 +668,7 @@ public partial class BattleManager : MonoBehaviour
 							BattleChara btlStEffTargetChara = GetBattleChara(ev.targetId);
 							// Rebuild the 64-bit flag; charaId bit 0 marks removal.
 							ulong steff = (ulong)ev.param0 << 32 | ev.param1;
-							bool isClear = ((ev.charaId & 1) != 0 ? true : false);
+							bool isClear = ((ev.charaId & 1) != 0);
 
 							//キャラがすでにやられている場合は無視
 							if (btlStEffTargetChara.GetFlagStatus() == BattleChara.FLAG.DEATH)
