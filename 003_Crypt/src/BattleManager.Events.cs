@@ -727,7 +727,7 @@ public partial class BattleManager : MonoBehaviour
 									else if((steff & 0x1E00ul) > 0 || (steff & 0x1E000ul) > 0)
 									{
 										// キャストした時のステフがかかっている限り持続出来るようにする
-										bool isBuff = ((steff & 0x1E00ul) != 0) ? true : false;
+										bool isBuff = ((steff & 0x1E00ul) != 0);
 										ulong addRateFlag = (isBuff) ? 0x200ul : 0x2000ul;
 										int count = 0;
 
@@ -831,7 +831,7 @@ public partial class BattleManager : MonoBehaviour
 								else if((steff & 0x1E00ul) > 0 || (steff & 0x1E000ul) > 0)
 								{
 									// バフデバフに乗っかっているリザーブを解除
-									bool isBuff = ((steff & 0x1E00ul) != 0) ? true : false;
+									bool isBuff = ((steff & 0x1E00ul) != 0);
 									ulong addRateFlag = (isBuff) ? 0x200ul : 0x2000ul;
 									int count = 0;
 
