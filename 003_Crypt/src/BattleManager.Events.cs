@@ -728,7 +728,7 @@ public partial class BattleManager : MonoBehaviour
 									{
 										// キャストした時のステフがかかっている限り持続出来るようにする
 										bool isBuff = ((steff & 0x1E00ul) != 0);
-										ulong addRateFlag = (isBuff) ? 0x200ul : 0x2000ul;
+										ulong addRateFlag = (isBuff) ? (ulong)BattleCharaDataBase.STEFF.ST_ATK_UP : (ulong)BattleCharaDataBase.STEFF.ST_ATK_DOWN;
 										int count = 0;
 
 										// バフ、デバフ2分割でも４つ目までしか対応しない
@@ -832,7 +832,7 @@ public partial class BattleManager : MonoBehaviour
 								{
 									// バフデバフに乗っかっているリザーブを解除
 									bool isBuff = ((steff & 0x1E00ul) != 0);
-									ulong addRateFlag = (isBuff) ? 0x200ul : 0x2000ul;
+									ulong addRateFlag = (isBuff) ? (ulong)BattleCharaDataBase.STEFF.ST_ATK_UP : (ulong)BattleCharaDataBase.STEFF.ST_ATK_DOWN;
 									int count = 0;
 
 									// バフ、デバフ2分割でも４つ目までしか対応しない
