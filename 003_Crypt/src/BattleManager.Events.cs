@@ -755,7 +755,7 @@ public partial class BattleManager : MonoBehaviour
 										int count = 0;
 										for(count = 0; count < 4; count ++)
 										{
-											if((steff & (0x100000000ul << count)) > 0)
+											if((steff & ((ulong)BattleCharaDataBase.STEFF.ST_ATK_STEP_UP << count)) > 0)
 											{
 												// この辺りで検索出来た
 												break;
@@ -818,7 +818,7 @@ public partial class BattleManager : MonoBehaviour
 									int count = 0;
 									for(count = 0; count < 4; count ++)
 									{
-										if((steff & (0x100000000ul << count)) > 0)
+										if((steff & ((ulong)BattleCharaDataBase.STEFF.ST_ATK_STEP_UP << count)) > 0)
 										{
 											// この辺りで検索出来た
 											break;
