@@ -118,7 +118,7 @@ public partial class BattleManager : MonoBehaviour
                 // ダイス情報を保存しとく
                 resultInfo.max_damage = (int)m_this.m_enemyTotalDamage;
 
-                var isonepc = false;
+                var isGuestSkip = false;
                 var pcstatus = pd.PartyStatus;
 
                 resultInfo.hp = new int[pd.PartyNum];
@@ -135,7 +135,7 @@ public partial class BattleManager : MonoBehaviour
 
                     var charaData = m_this.m_btlData[i];
 
-					if (!isonepc && charaData.Lv == dchrst.GetCurJobLvWithLvSync(!IsGrandBossBattle()))
+					if (!isGuestSkip && charaData.Lv == dchrst.GetCurJobLvWithLvSync(!IsGrandBossBattle()))
 					{
 						resultInfo.hp[i] = IsGrandBossBattle() ? dchrst.NowHp : charaData.Hp;
 						resultInfo.mp[i] = IsGrandBossBattle() ? dchrst.NowMp : charaData.Mp;
@@ -163,7 +163,7 @@ public partial class BattleManager : MonoBehaviour
 					else {
 						resultInfo.hp[i] = resultInfo.max_hp[i];
 						resultInfo.mp[i] = resultInfo.max_mp[i];
-						isonepc = true;
+						isGuestSkip = true;
 					}
                     
                     resultInfo.fellows[i].player_id = pcstatus[i].PlayerID;
