@@ -129,21 +129,21 @@ public partial class BattleManager : MonoBehaviour
 
                 for(int i = 0; i < pd.PartyNum; i++)
                 {
-                    var dchrst = pcstatus[i];
-                    resultInfo.max_hp[i] = dchrst.GetMaxHp(!IsGrandBossBattle());
-                    resultInfo.max_mp[i] = dchrst.GetMaxMp(!IsGrandBossBattle());
+                    var charaStatus = pcstatus[i];
+                    resultInfo.max_hp[i] = charaStatus.GetMaxHp(!IsGrandBossBattle());
+                    resultInfo.max_mp[i] = charaStatus.GetMaxMp(!IsGrandBossBattle());
 
                     var charaData = m_this.m_btlData[i];
 
-					if (!isGuestSkip && charaData.Lv == dchrst.GetCurJobLvWithLvSync(!IsGrandBossBattle()))
+					if (!isGuestSkip && charaData.Lv == charaStatus.GetCurJobLvWithLvSync(!IsGrandBossBattle()))
 					{
-						resultInfo.hp[i] = IsGrandBossBattle() ? dchrst.NowHp : charaData.Hp;
-						resultInfo.mp[i] = IsGrandBossBattle() ? dchrst.NowMp : charaData.Mp;
-						if (dchrst.NowHp <= 0)
+						resultInfo.hp[i] = IsGrandBossBattle() ? charaStatus.NowHp : charaData.Hp;
+						resultInfo.mp[i] = IsGrandBossBattle() ? charaStatus.NowMp : charaData.Mp;
+						if (charaStatus.NowHp <= 0)
 						{
 							resultInfo.hp[i] = 1;
 						}
-						resultInfo.hp[i] = Mathf.Min(resultInfo.hp[i] + (int)(dchrst.GetMaxHp(true) * 0.5f), resultInfo.max_hp[i]);
+						resultInfo.hp[i] = Mathf.Min(resultInfo.hp[i] + (int)(charaStatus.GetMaxHp(true) * 0.5f), resultInfo.max_hp[i]);
 
                         var ride_data = pd.GetRideData();
                         if (ride_data != null && pd.BattleResult == BattleResult.WIN
