@@ -39,11 +39,9 @@ public partial class BattleManager : MonoBehaviour
 				}
 				if (_dice_manager != null) {                    
 					m_this.m_startThrowDropDice = true;
-					var bChance = _dice_manager.IsDropDiceChanceForce;
-					m_this.m_dropDiceChanceForce = bChance;					
+					m_this.m_dropDiceChanceForce = _dice_manager.IsDropDiceChanceForce;					
 
-					var dChange = _dice_manager.IsDropDiceChangeFaceForce;
-					m_this.m_dropDiceChangeFaceForce = dChange;
+					m_this.m_dropDiceChangeFaceForce = _dice_manager.IsDropDiceChangeFaceForce;
 
 					m_this.m_dropDiceSpots = _dice_spot;
 					m_this.m_normalDiceSpot = (int)_dice_manager.NormalDropSpot;					
