@@ -919,7 +919,7 @@ public partial class BattleManager : MonoBehaviour
 		if (exit_result)
 		{
 			Debug.Log("return BatteEncoutInfo");
-			_callBackFunc(obj: true);
+			_callBackFunc(true);
 			yield break;
 		}
 		yield return m_this.StartCoroutine(MenuGameDataUtil.RequestEscapeToNetwork((uint)m_this.m_btlResultInfo.location_id, GetBattleType() == BTL_TYPE.DUNGEON, null, delegate(Net.BattleEncounterDefeatStoredAction.ResponseParam_battle_escape res)
@@ -940,12 +940,12 @@ public partial class BattleManager : MonoBehaviour
 					}
 					playerData.BattleEncountSeed = m_this.m_battle_encount_seed;
 				}
-				_callBackFunc(obj: false);
+				_callBackFunc(false);
 			}
 			else
 			{
 				NetTask.ShowMessageEx(NetTask.ErrMsg.FetalFailure);
-				_callBackFunc(obj: false);
+				_callBackFunc(false);
 			}
 		}, GDSEncountConfig.GetEncountType(m_this.m_encountID) >= GDSEncountConfig.TYPE.GRAND_BOSS, m_this.m_saveRetryNum + 1, 0));
 	}
