@@ -907,16 +907,16 @@ public partial class BattleManager : MonoBehaviour
 	private static IEnumerator ErrorProc(Action<bool> _callBackFunc)
 	{
 		Debug.Log("Check ProgressStatus...");
-		bool exit_result = false;
+		bool noEnemyGroup = false;
 		yield return m_this.StartCoroutine(MenuGameDataUtil.RequestProgressStatusBattleEncounterInfo(delegate(Net.GameDataStoredAction.ResponseParam_get_gamedata_by_name responce)
 		{
 			if (responce.progress_status.battle_encounter_info.enemy_group == null)
 			{
 				Debug.Log("No BattleEncounterInfo!! Set Error Proc [false]");
-				exit_result = true;
+				noEnemyGroup = true;
 			}
 		}));
-		if (exit_result)
+		if (noEnemyGroup)
 		{
 			Debug.Log("return BatteEncoutInfo");
 			_callBackFunc(true);
