@@ -371,9 +371,9 @@ public partial class BattleManager : MonoBehaviour
 
                         if(!ResultToNetwork_res.is_ok)
                         {
-                            m_this.StartCoroutine(ErrorProc((x) =>
+                            m_this.StartCoroutine(ErrorProc((noEnemyGroup) =>
                             {
-                                if(x) { enemy_req_func(); }
+                                if(noEnemyGroup) { enemy_req_func(); }
                                 netreq_fin = true;
                             }));
                         }
