@@ -883,8 +883,7 @@ public partial class BattleManager : MonoBehaviour
 					GDSQuestConfig.UpdateData updateData = GameDataManager.QuestConfig.UpdatePhase(_id, GDSQuestConfig.PPS_TYPE.HUNT, key, huntCntList[key].HuntDataList[key2], GDSEncountConfig.GetEncountLocationID(m_this.m_encountID), GDSEncountConfig.GetEncountLocationLv(m_this.m_encountID), key2);
 					array = new GDSQuestConfig.UpdateData[1] { updateData };
 				}
-				GDSQuestConfig.UpdateData[] array2 = array;
-				foreach (GDSQuestConfig.UpdateData updateData2 in array2)
+				foreach (GDSQuestConfig.UpdateData updateData2 in array)
 				{
 					if (updateData2 != null)
 					{
