@@ -867,30 +867,30 @@ public partial class BattleManager : MonoBehaviour
 			}
 			foreach (ushort key2 in huntCntList[key].HuntDataList.Keys)
 			{
-				GDSQuestConfig.UpdateData[] array = null;
+				GDSQuestConfig.UpdateData[] updates = null;
 				// When _id is nonzero, only that one quest is updated. A null result from that
 				// update is skipped below.
 				if (_check_only)
 				{
-					array = GameDataManager.QuestConfig.SearchUpdatePhase(GDSQuestConfig.PPS_TYPE.HUNT, key, huntCntList[key].HuntDataList[key2], GDSEncountConfig.GetEncountLocationID(m_this.m_encountID), GDSEncountConfig.GetEncountLocationLv(m_this.m_encountID), key2);
+					updates = GameDataManager.QuestConfig.SearchUpdatePhase(GDSQuestConfig.PPS_TYPE.HUNT, key, huntCntList[key].HuntDataList[key2], GDSEncountConfig.GetEncountLocationID(m_this.m_encountID), GDSEncountConfig.GetEncountLocationLv(m_this.m_encountID), key2);
 				}
 				else if (_id == 0)
 				{
-					array = GameDataManager.QuestConfig.UpdatePhase(GDSQuestConfig.PPS_TYPE.HUNT, key, huntCntList[key].HuntDataList[key2], GDSEncountConfig.GetEncountLocationID(m_this.m_encountID), GDSEncountConfig.GetEncountLocationLv(m_this.m_encountID), key2);
+					updates = GameDataManager.QuestConfig.UpdatePhase(GDSQuestConfig.PPS_TYPE.HUNT, key, huntCntList[key].HuntDataList[key2], GDSEncountConfig.GetEncountLocationID(m_this.m_encountID), GDSEncountConfig.GetEncountLocationLv(m_this.m_encountID), key2);
 				}
 				else
 				{
 					GDSQuestConfig.UpdateData updateData = GameDataManager.QuestConfig.UpdatePhase(_id, GDSQuestConfig.PPS_TYPE.HUNT, key, huntCntList[key].HuntDataList[key2], GDSEncountConfig.GetEncountLocationID(m_this.m_encountID), GDSEncountConfig.GetEncountLocationLv(m_this.m_encountID), key2);
-					array = new GDSQuestConfig.UpdateData[1] { updateData };
+					updates = new GDSQuestConfig.UpdateData[1] { updateData };
 				}
-				foreach (GDSQuestConfig.UpdateData updateData2 in array)
+				foreach (GDSQuestConfig.UpdateData update in updates)
 				{
-					if (updateData2 != null)
+					if (update != null)
 					{
-						_need_request |= updateData2.is_achieve_important_pps;
-						if (updateData2.is_clear && !list.Contains(updateData2.quest.id))
+						_need_request |= update.is_achieve_important_pps;
+						if (update.is_clear && !list.Contains(update.quest.id))
 						{
-							list.Add(updateData2.quest.id);
+							list.Add(update.quest.id);
 						}
 					}
 				}
