@@ -858,7 +858,7 @@ public partial class BattleManager : MonoBehaviour
 		// Each (kind, level) pair is looked up once with its total count. A quest id enters the
 		// result at most once, however many pairs clear it.
 		Dictionary<uint, HuntEnemyData> huntCntList = m_this.m_huntCntList;
-		List<uint> list = new List<uint>();
+		List<uint> clearedQuestIds = new List<uint>();
 		foreach (uint key in huntCntList.Keys)
 		{
 			if (huntCntList[key].HuntDataList == null)
@@ -888,15 +888,15 @@ public partial class BattleManager : MonoBehaviour
 					if (update != null)
 					{
 						_need_request |= update.is_achieve_important_pps;
-						if (update.is_clear && !list.Contains(update.quest.id))
+						if (update.is_clear && !clearedQuestIds.Contains(update.quest.id))
 						{
-							list.Add(update.quest.id);
+							clearedQuestIds.Add(update.quest.id);
 						}
 					}
 				}
 			}
 		}
-		return list.ToArray();
+		return clearedQuestIds.ToArray();
 	}
 
 	/// <summary>
