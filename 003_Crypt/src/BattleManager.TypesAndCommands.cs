@@ -859,28 +859,28 @@ public partial class BattleManager : MonoBehaviour
 		// result at most once, however many pairs clear it.
 		Dictionary<uint, HuntEnemyData> huntCntList = m_this.m_huntCntList;
 		List<uint> clearedQuestIds = new List<uint>();
-		foreach (uint key in huntCntList.Keys)
+		foreach (uint charaDataId in huntCntList.Keys)
 		{
-			if (huntCntList[key].HuntDataList == null)
+			if (huntCntList[charaDataId].HuntDataList == null)
 			{
 				continue;
 			}
-			foreach (ushort key2 in huntCntList[key].HuntDataList.Keys)
+			foreach (ushort lv in huntCntList[charaDataId].HuntDataList.Keys)
 			{
 				GDSQuestConfig.UpdateData[] updates = null;
 				// When _id is nonzero, only that one quest is updated. A null result from that
 				// update is skipped below.
 				if (_check_only)
 				{
-					updates = GameDataManager.QuestConfig.SearchUpdatePhase(GDSQuestConfig.PPS_TYPE.HUNT, key, huntCntList[key].HuntDataList[key2], GDSEncountConfig.GetEncountLocationID(m_this.m_encountID), GDSEncountConfig.GetEncountLocationLv(m_this.m_encountID), key2);
+					updates = GameDataManager.QuestConfig.SearchUpdatePhase(GDSQuestConfig.PPS_TYPE.HUNT, charaDataId, huntCntList[charaDataId].HuntDataList[lv], GDSEncountConfig.GetEncountLocationID(m_this.m_encountID), GDSEncountConfig.GetEncountLocationLv(m_this.m_encountID), lv);
 				}
 				else if (_id == 0)
 				{
-					updates = GameDataManager.QuestConfig.UpdatePhase(GDSQuestConfig.PPS_TYPE.HUNT, key, huntCntList[key].HuntDataList[key2], GDSEncountConfig.GetEncountLocationID(m_this.m_encountID), GDSEncountConfig.GetEncountLocationLv(m_this.m_encountID), key2);
+					updates = GameDataManager.QuestConfig.UpdatePhase(GDSQuestConfig.PPS_TYPE.HUNT, charaDataId, huntCntList[charaDataId].HuntDataList[lv], GDSEncountConfig.GetEncountLocationID(m_this.m_encountID), GDSEncountConfig.GetEncountLocationLv(m_this.m_encountID), lv);
 				}
 				else
 				{
-					GDSQuestConfig.UpdateData updateData = GameDataManager.QuestConfig.UpdatePhase(_id, GDSQuestConfig.PPS_TYPE.HUNT, key, huntCntList[key].HuntDataList[key2], GDSEncountConfig.GetEncountLocationID(m_this.m_encountID), GDSEncountConfig.GetEncountLocationLv(m_this.m_encountID), key2);
+					GDSQuestConfig.UpdateData updateData = GameDataManager.QuestConfig.UpdatePhase(_id, GDSQuestConfig.PPS_TYPE.HUNT, charaDataId, huntCntList[charaDataId].HuntDataList[lv], GDSEncountConfig.GetEncountLocationID(m_this.m_encountID), GDSEncountConfig.GetEncountLocationLv(m_this.m_encountID), lv);
 					updates = new GDSQuestConfig.UpdateData[1] { updateData };
 				}
 				foreach (GDSQuestConfig.UpdateData update in updates)
