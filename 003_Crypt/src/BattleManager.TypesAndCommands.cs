@@ -799,7 +799,7 @@ public partial class BattleManager : MonoBehaviour
 	/// </summary>
 	public static void RunPlayerCommand(CommandData[] _cmdData)
 	{
-		if (!((UnityEngine.Object)m_this == (UnityEngine.Object)null))
+		if (m_this != null)
 		{
 			m_this.m_menuBattleIcon.WaitPanelEvent(true);
 			foreach (CommandData cmdData in _cmdData)
@@ -814,7 +814,7 @@ public partial class BattleManager : MonoBehaviour
 	/// </summary>
 	public static void RunEnemyCommand(byte _charaId, CommandData _cmdData)
 	{
-		if (!((UnityEngine.Object)m_this == (UnityEngine.Object)null))
+		if (m_this != null)
 		{
 			m_this.m_menuBattleIcon.WaitPanelEvent(true);
 			if (GetActiveCharaNum(false) > 0)
@@ -839,7 +839,7 @@ public partial class BattleManager : MonoBehaviour
 
 	public static void RequestEnd(DropDiceManager _dice_manager = null, DropDiceManager.PlayType _play_type = DropDiceManager.PlayType.Skip_Tsudura, uint[] _dice_spot = null, Action<bool> _win_call_back = null)
 	{
-		if (!((UnityEngine.Object)m_this == (UnityEngine.Object)null))
+		if (m_this != null)
 		{
 			m_this.StartCoroutine(RequestBattleEndNetwork(_dice_manager, _play_type, _dice_spot, _win_call_back));
 		}
