@@ -730,8 +730,7 @@ public partial class BattleManager : MonoBehaviour
 		// which must happen before the event is queued.
 		if (m_this.isEnableUpdateTime && !DebugParamPlugins.IsEnableBattleTurnMode)
 		{
-			BattleCharaData[] btlData = m_this.m_btlData;
-			foreach (BattleCharaData battleCharaData in btlData)
+			foreach (BattleCharaData battleCharaData in m_this.m_btlData)
 			{
 				if (battleCharaData != null && IsEnemy(battleCharaData.charaId) && !battleCharaData.isDeath)
 				{
@@ -749,8 +748,7 @@ public partial class BattleManager : MonoBehaviour
 		{
 			if (m_this.isEnableUpdateTime && !DebugParamPlugins.IsEnableBattleTurnMode)
 			{
-				BattleCharaData[] btlData = m_this.m_btlData;
-				foreach (BattleCharaData battleCharaData in btlData)
+				foreach (BattleCharaData battleCharaData in m_this.m_btlData)
 				{
 					if (battleCharaData != null && IsEnemy(battleCharaData.charaId) && !battleCharaData.isDeath)
 					{
