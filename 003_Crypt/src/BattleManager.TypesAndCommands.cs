@@ -763,10 +763,10 @@ public partial class BattleManager : MonoBehaviour
 			// directly only when no invoke effect was started.
 			byte charaId = GetCharaId(true, (uint)_data.targetIndex);
 			BattleChara battleChara = GetBattleChara(attackerCharaID);
-			BattleChara battleChara2 = GetBattleChara(charaId);
+			BattleChara targetChara = GetBattleChara(charaId);
 			RunCmdInfo rci = m_this.CreateRunCmdInfo(battleChara, charaId, data);
 			PlayPopupSkillName(data, 0, false);
-			if (!m_this.PlayEffectInvoke(GetBattleChara(attackerCharaID), battleChara2, rci))
+			if (!m_this.PlayEffectInvoke(GetBattleChara(attackerCharaID), targetChara, rci))
 			{
 				m_this.PlayHit(attackerCharaID, charaId, rci);
 			}
