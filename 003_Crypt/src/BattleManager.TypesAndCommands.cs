@@ -624,7 +624,7 @@ public partial class BattleManager : MonoBehaviour
 		}
 		// Command 43000001 does not queue a normal event while an attack-fever task is running; it
 		// only raises that task's reserved attack count, and no MP is spent.
-		if (_data.commandId == 43000001 && m_this.m_btlTaskAttackFever != null)
+		if (_data.commandId == DEF_BTL_CMD_DEF.ATTACK_FEVER && m_this.m_btlTaskAttackFever != null)
 		{
 			m_this.m_btlTaskAttackFever.ReserveAttackCount++;
 			return;
