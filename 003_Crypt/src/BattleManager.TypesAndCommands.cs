@@ -667,9 +667,9 @@ public partial class BattleManager : MonoBehaviour
 			// Mask 6 holds status bits 2 and 4. A begin event is raised for each of those bits
 			// that is set, from the lowest bit up, and each bit is cleared as it is handled so the
 			// loop ends.
-			if ((battleData.SteffFlag & 6uL) != 0uL)
+			if ((battleData.SteffFlag & (ulong)BattleCharaDataBase.STEFF.NO_ACT) != 0uL)
 			{
-				ulong steffFlags = battleData.SteffFlag & 6uL;
+				ulong steffFlags = battleData.SteffFlag & (ulong)BattleCharaDataBase.STEFF.NO_ACT;
 				ulong steffBit = 1uL;
 				while (steffFlags != 0)
 				{
