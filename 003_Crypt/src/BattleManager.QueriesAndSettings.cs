@@ -68,7 +68,7 @@ public partial class BattleManager : MonoBehaviour
 			endNum = 3;
 		}
 
-		BattleChara[] charaData = new BattleChara[3];
+		BattleChara[] activeCharas = new BattleChara[3];
 
 		for (uint l = 0; l < endNum; l++) {
 			BattleCharaData bcd = m_this.m_btlData[startIndex + l];
@@ -77,8 +77,8 @@ public partial class BattleManager : MonoBehaviour
 			}
 			
 			if (bcd.isDeath == false) {
-				charaData[charaLength] = GetBattleChara(bcd.charaId);
-				if (charaData[charaLength] != null) {
+				activeCharas[charaLength] = GetBattleChara(bcd.charaId);
+				if (activeCharas[charaLength] != null) {
 					charaLength++;
 				}
 			}
@@ -89,9 +89,9 @@ public partial class BattleManager : MonoBehaviour
 
 		// The array is trimmed to the number of entries actually filled. A null GetBattleChara
 		// result does not take up a slot, because the same index is overwritten on the next pass.
-		Array.Resize(ref charaData, charaLength);
+		Array.Resize(ref activeCharas, charaLength);
 
-		return charaData;
+		return activeCharas;
 	}
 
 	/// <summary>
