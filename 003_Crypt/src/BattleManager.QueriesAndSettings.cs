@@ -272,7 +272,7 @@ public partial class BattleManager : MonoBehaviour
 	{
 		// _index is an enemy index from 0 to 2, and the offset of 3 turns it into a position in
 		// m_btlData.
-		BattleCharaData data = m_this.m_btlData[3 + _index];
+		BattleCharaData data = m_this.m_btlData[BTL_MEMBER_NUM + _index];
 		if (data == null) {
 			return false;
 		}	// endif
@@ -318,7 +318,7 @@ public partial class BattleManager : MonoBehaviour
 	/// <param name="_index">敵インデックス</param>
 	private static bool ClearSpcialSteffModeFromEnemyIndex(uint _index)
 	{
-		BattleCharaData data = m_this.m_btlData[3 + _index];
+		BattleCharaData data = m_this.m_btlData[BTL_MEMBER_NUM + _index];
 		if (data == null) {
 			return false;
 		}	// endif
