@@ -488,15 +488,15 @@ public partial class BattleManager : MonoBehaviour
 		info.reactor = actorData;		// 念のため
 		info.check_flg = true;
 
-		bool rt = false;
+		bool anyApplied = false;
 		for (int j=0 ; j<cmdData.stEffNum ; ++j )
 		{
 			info.stEff = GetBtlCmd().stEff[cmdData.stEffIdx + j];
 			
 			// The OR builds up the results, so a single effect that is applied is enough to go on.
-			rt |= BattleStatusEffect.InvokeStatusEffect(ref info);
+			anyApplied |= BattleStatusEffect.InvokeStatusEffect(ref info);
 		}	//endfor
-		if (!rt)
+		if (!anyApplied)
 		{
 			return false;
 		}
