@@ -1093,9 +1093,9 @@ public partial class BattleManager : MonoBehaviour
 		CloseBattleMenu( true, true );
 
 		// The result BGM cue depends on whether this is a grand boss battle.
-		string _cueName =  IsGrandBossBattle() ? "bgm_btl_result_grand_boss" : "bgm_btl_result";
+		string cueName =  IsGrandBossBattle() ? "bgm_btl_result_grand_boss" : "bgm_btl_result";
 		
-		SoundManager.Play(SND_TYP.BGM, GameDataManager.SoundData.SearchBGMID(_cueName));
+		SoundManager.Play(SND_TYP.BGM, GameDataManager.SoundData.SearchBGMID(cueName));
 		
 		PlayCharaFaceAnimePlayer( GameCharaLogic.FaceType.Normal );
 
