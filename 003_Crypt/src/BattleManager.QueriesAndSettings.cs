@@ -1283,10 +1283,10 @@ public partial class BattleManager : MonoBehaviour
 
 
 				//常時使用可能な戦闘開始コマンド
-				BattleChara[] array = GetActiveBattleCharaAll(false);
+				BattleChara[] activePlayers = GetActiveBattleCharaAll(false);
 				List<uint> cmdList = new List<uint>();
 
-				foreach(BattleChara chara in array)
+				foreach(BattleChara chara in activePlayers)
 				{
 					var cData = GetBattleData(chara.charaId);
 
