@@ -1303,7 +1303,6 @@ public partial class BattleManager : MonoBehaviour
 					}
 				}
 
-				var btlCmd = GetBtlCmd();
 				foreach( uint cmdId in cmdList ){
 				    GDSBtlCmd.Data cmd = GameDataManager.BattleCommand.SearchBtlCmdData(cmdId);
 					if( cmd != null ){
