@@ -1104,7 +1104,7 @@ public partial class BattleManager : MonoBehaviour
 	/// </summary>
 	public static GameObject GetBattleObject ( byte _charaId )
 	{
-		int t_index = (int)GetCharaIndex(_charaId);
+		int t_index = GetCharaIndex(_charaId);
 		if( t_index < 0){
 			return null;
 		}
