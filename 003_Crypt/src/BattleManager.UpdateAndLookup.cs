@@ -911,8 +911,7 @@ public partial class BattleManager : MonoBehaviour
 	/// <returns>グランドボスバトルの場合true/それ以外はfalse</returns>
 	public static bool IsGrandBossBattle()
 	{
-		GDSEncountConfig.TYPE t_type = GDSEncountConfig.GetEncountType( m_this.m_encountID );
-		return t_type == GDSEncountConfig.TYPE.GRAND_BOSS;
+		return GDSEncountConfig.GetEncountType( m_this.m_encountID ) == GDSEncountConfig.TYPE.GRAND_BOSS;
 	}
 	
 	/// <summary>
