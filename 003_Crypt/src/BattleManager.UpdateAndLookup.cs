@@ -936,17 +936,17 @@ public partial class BattleManager : MonoBehaviour
 			return false;
 		}
 		
-		foreach( GDSGrandBossConfig.Phase.CondAttention _attention in phase.cond_attention ) {
-			if( _attention.cond_type == GDSGrandBossConfig.Phase.AttentionCondType.WatiEndCmd ) {
+		foreach( GDSGrandBossConfig.Phase.CondAttention attention in phase.cond_attention ) {
+			if( attention.cond_type == GDSGrandBossConfig.Phase.AttentionCondType.WatiEndCmd ) {
 				// コマンド指定
 				if( (charaData.SteffFlag & ( (ulong)BattleCharaDataBase.STEFF.NOW_SPECIAL_WAIT_CMD ) ) != 0 && 
-					(int)charaData.NowSpecialWaitEndCmd == _attention.cond_param 
+					(int)charaData.NowSpecialWaitEndCmd == attention.cond_param 
 					)  {
 					return true;
 				}
-			} else if( _attention.cond_type == GDSGrandBossConfig.Phase.AttentionCondType.EnemySteff ){
+			} else if( attention.cond_type == GDSGrandBossConfig.Phase.AttentionCondType.EnemySteff ){
 				// ステータスエフェクト
-				ulong t_check_flg = ( 1uL << (int)_attention.cond_param );
+				ulong t_check_flg = ( 1uL << (int)attention.cond_param );
 				if( (charaData.SteffFlag&t_check_flg) != 0 ){
 					return true;
 				}
