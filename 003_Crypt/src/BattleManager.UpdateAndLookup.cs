@@ -54,13 +54,13 @@ public partial class BattleManager : MonoBehaviour
 		EffectManager.LoadResourceRequest (BattleChara.ChargeUpEffName, EffectManager.GROUP_ID.COMMAND_EFF);
 
 		//属性エフェクトを読み込んでおく
-		foreach( string _effName in m_strEffHitElement ){
-			EffectManager.LoadResourceRequest(_effName, EffectManager.GROUP_ID.COMMAND_EFF);	
+		foreach( string effName in m_strEffHitElement ){
+			EffectManager.LoadResourceRequest(effName, EffectManager.GROUP_ID.COMMAND_EFF);	
 		}
 
 		//属性エフェクトを読み込んでおく
-		foreach( string _effName in m_strEffHitReflect ){
-			EffectManager.LoadResourceRequest(_effName, EffectManager.GROUP_ID.COMMAND_EFF);	
+		foreach( string effName in m_strEffHitReflect ){
+			EffectManager.LoadResourceRequest(effName, EffectManager.GROUP_ID.COMMAND_EFF);	
 		}
 
 		// 敵撃破用エフェクトを読み込んでおく
