@@ -1346,8 +1346,8 @@ public partial class BattleManager : MonoBehaviour
 
                 // The remaining move length is projected onto the tangent of the contact circle,
                 // so the character slides around the target instead of stopping.
-                Vector3 t_moveXZ2 = (t_moveXZ - (t_correctCharaDist.normalized * Vector3.Dot(t_correctCharaDist.normalized, t_moveXZ))).normalized * t_newLen;
-                t_correctMovePos += t_moveXZ2;
+                Vector3 t_slideMove = (t_moveXZ - (t_correctCharaDist.normalized * Vector3.Dot(t_correctCharaDist.normalized, t_moveXZ))).normalized * t_newLen;
+                t_correctMovePos += t_slideMove;
                 _move = t_correctMovePos - t_charaPos;
                 _move.y = 0;
                 t_moveXZ = _move.normalized;
