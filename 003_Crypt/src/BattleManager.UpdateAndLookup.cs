@@ -1354,10 +1354,10 @@ public partial class BattleManager : MonoBehaviour
                 t_len = Vector3.Dot(t_moveXZ, _move);
             }
         }
-        Vector3 t_approachPos2 = t_moveXZ * t_len + t_charaPos;
+        Vector3 t_endPos = t_moveXZ * t_len + t_charaPos;
         // The move is measured from the real position, so any push-out applied above is included
         // in the returned movement.
-        Vector3 t_move = t_approachPos2 - _chara.transform.position;
+        Vector3 t_move = t_endPos - _chara.transform.position;
         t_move.y = 0;
         // 本フレームの移動を返却する
         return t_move;
