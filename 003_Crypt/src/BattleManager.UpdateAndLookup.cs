@@ -1375,11 +1375,11 @@ public partial class BattleManager : MonoBehaviour
 		}
 		// Counting stops at the first null entry on the side.
 		for( uint ii = 0 ; ii < t_max ; ii++ ) {
-			BattleCharaData t_born = m_this.m_btlData[t_start+ii];
-			if( t_born == null ){
+			BattleCharaData t_charaData = m_this.m_btlData[t_start+ii];
+			if( t_charaData == null ){
 				break;
 			}
-			if( t_born.isDeath == false ){
+			if( t_charaData.isDeath == false ){
 				++t_charaNum;
 			}
 		}
