@@ -69,7 +69,7 @@ public partial class BattleManager : MonoBehaviour
 			else
 			{
 				m_menuEnemyStatus.UpdateEnemySteffFlg(idx, cd.SteffFlag, 0);
-				m_menuEnemyStatus.UpdateEnemyHP(idx, (int)cd.Hp, (int)cd.MaxHp, true);
+				m_menuEnemyStatus.UpdateEnemyHP(idx, cd.Hp, cd.MaxHp, true);
 			}
 
 			BattleChara btlChara = GetBattleChara(cd.charaId);
