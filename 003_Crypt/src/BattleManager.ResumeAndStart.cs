@@ -28,35 +28,35 @@ public partial class BattleManager : MonoBehaviour
 
 		m_currentCharaId = (byte)m_resumeData.CurrentCharaId;
 
-		// i indexes BtlCharaData in step with m_btlData, so every path through the loop, including
+		// i indexes btlCharaData in step with m_btlData, so every path through the loop, including
 		// skipped slots, must advance it exactly once.
 		int i = 0;
-		BattleResumeData.BattleCharaData[] BtlCharaData = m_resumeData.BtlCharaData;
+		BattleResumeData.BattleCharaData[] btlCharaData = m_resumeData.BtlCharaData;
 		foreach (BattleCharaData cd in m_btlData)
 		{
 			if (cd == null) { ++i; continue; }
-			if (!BtlCharaData[i].Enable)
+			if (!btlCharaData[i].Enable)
 			{
 				++i;
 				continue;
 			}
-			cd.Hp = BtlCharaData[i].Hp;
-			cd.Mp = BtlCharaData[i].Mp;
-			cd.nextActTime = BtlCharaData[i].NextActTime;
-			cd.joinMidWay = BtlCharaData[i].JoinMidWay;
-			cd.isDelete = BtlCharaData[i].IsDelete;
-			cd.SteffFlag = BtlCharaData[i].SteffFlag;
+			cd.Hp = btlCharaData[i].Hp;
+			cd.Mp = btlCharaData[i].Mp;
+			cd.nextActTime = btlCharaData[i].NextActTime;
+			cd.joinMidWay = btlCharaData[i].JoinMidWay;
+			cd.isDelete = btlCharaData[i].IsDelete;
+			cd.SteffFlag = btlCharaData[i].SteffFlag;
 			// Both flag fields are loaded from the same saved value, so the current-frame flags
 			// begin equal to the stored ones.
-			cd.ApplyNowFrameSteffFlg = BtlCharaData[i].SteffFlag;
-			cd.CopyNowStsRateArray(BtlCharaData[i].m_nowStsRateEffArray);
-			cd.CopyNowStepStsRateArray(BtlCharaData[i].m_nowStepupStsRateEffArray);
-			cd.CopyNowStepAddRateArray(BtlCharaData[i].m_nowStepupAddRateArray);
-			cd.CopyNowStepSpanArray(BtlCharaData[i].m_nowStepupSpanArray);
-			cd.ForceSkillGuard = BtlCharaData[i].ForceSkillGuard;
-			cd.actIntervalRate = BtlCharaData[i].NowActInterbalRate;
-			cd.SteffPoisonApplyRate = BtlCharaData[i].NowSteffPoisonRate;
-			cd.SetAITableCmdTable(BtlCharaData[i].AITableIdx, BtlCharaData[i].AITableCmdIdx); 
+			cd.ApplyNowFrameSteffFlg = btlCharaData[i].SteffFlag;
+			cd.CopyNowStsRateArray(btlCharaData[i].m_nowStsRateEffArray);
+			cd.CopyNowStepStsRateArray(btlCharaData[i].m_nowStepupStsRateEffArray);
+			cd.CopyNowStepAddRateArray(btlCharaData[i].m_nowStepupAddRateArray);
+			cd.CopyNowStepSpanArray(btlCharaData[i].m_nowStepupSpanArray);
+			cd.ForceSkillGuard = btlCharaData[i].ForceSkillGuard;
+			cd.actIntervalRate = btlCharaData[i].NowActInterbalRate;
+			cd.SteffPoisonApplyRate = btlCharaData[i].NowSteffPoisonRate;
+			cd.SetAITableCmdTable(btlCharaData[i].AITableIdx, btlCharaData[i].AITableCmdIdx); 
 
 			uint idx = (uint)GetCharaIndex(cd.charaId);
 
@@ -81,21 +81,21 @@ public partial class BattleManager : MonoBehaviour
 				if (!m_resumeData.StartBattleResult)
 				{
 					Vector3 pos = Vector3.zero;
-					pos.x = BtlCharaData[i].PosX;
-					pos.z = BtlCharaData[i].PosZ;
+					pos.x = btlCharaData[i].PosX;
+					pos.z = btlCharaData[i].PosZ;
 					btlChara.transform.position = pos;
 				}
 				// A character whose data says it is dead always shows as DOWN. A living one saved
 				// as DEAD is put back to STAY, so the stored flag can never override the restored
 				// HP state.
-				int flagStatus = (int)BtlCharaData[i].FlagStatus;
+				int flagStatus = (int)btlCharaData[i].FlagStatus;
 				if (cd.isDeath) { flagStatus = (int)BattleChara.FLAG.DEATH; }
 				else {
 					if (flagStatus == (int)BattleChara.FLAG.DEATH) { flagStatus = (int)BattleChara.FLAG.NORMAL; } }
 
 				btlChara.SetFlagStatus((BattleChara.FLAG)flagStatus);
-				btlChara.DownState = BtlCharaData[i].DownState;
-				btlChara.SteffFlag = BtlCharaData[i].SteffFlag;
+				btlChara.DownState = btlCharaData[i].DownState;
+				btlChara.SteffFlag = btlCharaData[i].SteffFlag;
 			}
 			++i;
 		}
