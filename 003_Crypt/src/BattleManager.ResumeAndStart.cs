@@ -115,10 +115,10 @@ public partial class BattleManager : MonoBehaviour
 
 		if (!m_resumeData.StartBattleResult)
 		{
-			BattleResumeData.RunCmdInfo[] RunCmdInfoData = m_resumeData.RunCmdInfoData;
-			if (RunCmdInfoData != null)
+			BattleResumeData.RunCmdInfo[] runCmdInfoData = m_resumeData.RunCmdInfoData;
+			if (runCmdInfoData != null)
 			{
-				foreach (BattleResumeData.RunCmdInfo ri in RunCmdInfoData)
+				foreach (BattleResumeData.RunCmdInfo ri in runCmdInfoData)
 				{
 					// This command id also disables the battle menu and forces the steal icon
 					// state, matching the reserved-event path below.
@@ -161,10 +161,10 @@ public partial class BattleManager : MonoBehaviour
 
 		if (!m_resumeData.StartBattleResult)
 		{
-			BattleResumeData.ReserveEvent[] ReserveEventData = m_resumeData.ReserveEventData;
-			if (ReserveEventData != null)
+			BattleResumeData.ReserveEvent[] reserveEventData = m_resumeData.ReserveEventData;
+			if (reserveEventData != null)
 			{
-				foreach (BattleResumeData.ReserveEvent re in ReserveEventData)
+				foreach (BattleResumeData.ReserveEvent re in reserveEventData)
 				{
 					// Reserved events are appended in saved order, so their original sequence is
 					// kept.
@@ -186,13 +186,13 @@ public partial class BattleManager : MonoBehaviour
 		}
 
 		//Time Eevent
-		BattleResumeData.BattleTimeEventData[] TimeEventData = m_resumeData.TimeEventData;
-		if (TimeEventData != null)
+		BattleResumeData.BattleTimeEventData[] timeEventData = m_resumeData.TimeEventData;
+		if (timeEventData != null)
 		{
 			// Each saved timed event is rebuilt with fresh callbacks, because delegates cannot be
 			// stored in the save.
 			List< BattleTimeEvent > saveEventList = new List< BattleTimeEvent >();
-			foreach (BattleResumeData.BattleTimeEventData data in TimeEventData)
+			foreach (BattleResumeData.BattleTimeEventData data in timeEventData)
 			{
 				BattleTimeEvent.CompleteAction complete_func = null;
 				BattleTimeEvent.TimeAction cond_func = null;
@@ -310,25 +310,25 @@ public partial class BattleManager : MonoBehaviour
 				saveEventList, m_resumeData.m_timeEventHdlNum);
 		}
 
-		BattleResumeData.RouletteResult RouletteResult = m_resumeData.m_RouletteResult;
-		m_btlResultInfo.throw_gold = RouletteResult.throw_gold;
-		m_btlResultInfo.is_use_cookie = RouletteResult.is_use_cookie;
-		m_btlResultInfo.roulette_normal = RouletteResult.roulette_normal;
-		m_btlResultInfo.roulette_cookie = RouletteResult.roulette_cookie;
+		BattleResumeData.RouletteResult rouletteResult = m_resumeData.m_RouletteResult;
+		m_btlResultInfo.throw_gold = rouletteResult.throw_gold;
+		m_btlResultInfo.is_use_cookie = rouletteResult.is_use_cookie;
+		m_btlResultInfo.roulette_normal = rouletteResult.roulette_normal;
+		m_btlResultInfo.roulette_cookie = rouletteResult.roulette_cookie;
 
-		BattleResumeData.RouletteInfo RouletteInfo = m_resumeData.m_RouletteInfo;
+		BattleResumeData.RouletteInfo rouletteInfo = m_resumeData.m_RouletteInfo;
 		//ルーレット中は停止より前にゴールドが消費されている
-		PlayDataManager.PlayerData.DecFairyCoin(RouletteInfo.rouletteCoinNum);
+		PlayDataManager.PlayerData.DecFairyCoin(rouletteInfo.rouletteCoinNum);
 
-		if (RouletteInfo.rouletteState != (int)SaveRouletteType.NONE)
+		if (rouletteInfo.rouletteState != (int)SaveRouletteType.NONE)
 		{
 			//ルーレットの回数
-			m_menuBattleIcon.FairyRouletteCount = RouletteInfo.rouletteNum;
+			m_menuBattleIcon.FairyRouletteCount = rouletteInfo.rouletteNum;
 
-			switch ((SaveRouletteType)RouletteInfo.rouletteState)
+			switch ((SaveRouletteType)rouletteInfo.rouletteState)
 			{
 				case SaveRouletteType.PLAY_ROULETTE:
-					m_menuBattleIcon.ResumeRoulette(GetCurrentCharaID(), RouletteInfo.rouletteTarget);
+					m_menuBattleIcon.ResumeRoulette(GetCurrentCharaID(), rouletteInfo.rouletteTarget);
 				break;
 				case SaveRouletteType.THROW_MONEY:
 				{
@@ -336,7 +336,7 @@ public partial class BattleManager : MonoBehaviour
 					data.commandId = DEF_BTL_CMD_DEF.FORTUNE_BARAMAKI;
 					// The second argument selects the result kind: 1 for a coin throw, 3 for drop
 					// fever.
-					SetResultRoulleteInfo(RouletteInfo.rouletteTarget, 1);
+					SetResultRoulleteInfo(rouletteInfo.rouletteTarget, 1);
 					data.force = true;
 					RunPlayerCommand(data);
 					break;
@@ -344,15 +344,15 @@ public partial class BattleManager : MonoBehaviour
 				case SaveRouletteType.STEAL:
 					SetEnableMove(false);
 					SetEnableCommand(false);
-					m_menuBattleIcon.ReumeSteal(RouletteInfo.rouletteTarget);
+					m_menuBattleIcon.ReumeSteal(rouletteInfo.rouletteTarget);
 					break;
 				case SaveRouletteType.DROP_FEVER:
 					SetEnableMove(false);
 					SetEnableCommand(false);
 					m_menuBattleIcon.SetStateDropFever();
 					ClearAllNoActSteff();
-					AddEventDropFever(GetAttackerCharaID(), GetCharaId(true, (uint)RouletteInfo.rouletteTarget));
-					SetResultRoulleteInfo(RouletteInfo.rouletteTarget, 3);
+					AddEventDropFever(GetAttackerCharaID(), GetCharaId(true, (uint)rouletteInfo.rouletteTarget));
+					SetResultRoulleteInfo(rouletteInfo.rouletteTarget, 3);
 				break;
 			}
 		}
