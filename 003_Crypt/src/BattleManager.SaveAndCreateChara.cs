@@ -604,7 +604,6 @@ public partial class BattleManager : MonoBehaviour
 	}
 
 	private GameObject[] CreateEnemyChara() {
-		GameObject[] obj = CreateChara(CreateEnemyCharaData());
-		return obj;
+		return CreateChara(CreateEnemyCharaData());
 	}
 }
