@@ -104,9 +104,9 @@ public partial class BattleManager : MonoBehaviour
 			if(s_setupParam.encount_roulette.normal.pattern!=null){
 				SaveData.SaveValueIntArray("[Exp]",s_setupParam.encount_roulette.normal.pattern);
 				if(s_setupParam.encount_roulette.normal.drop_fever!=null){
-					int Length = s_setupParam.encount_roulette.normal.drop_fever.Length;
-					SaveData.SaveValueInt("[DropFeverLength]",Length);
-					for(int i = 0;i<Length;i++)
+					int dropFeverLength = s_setupParam.encount_roulette.normal.drop_fever.Length;
+					SaveData.SaveValueInt("[DropFeverLength]",dropFeverLength);
+					for(int i = 0;i<dropFeverLength;i++)
 						SaveData.SaveValueIntArray("["+i+"][DropFever]",s_setupParam.encount_roulette.normal.drop_fever[i]);
 				}
 			}
@@ -117,9 +117,9 @@ public partial class BattleManager : MonoBehaviour
 			if(s_setupParam.encount_roulette.cookie.pattern!=null){
 				SaveData.SaveValueIntArray("[Exp]",s_setupParam.encount_roulette.cookie.pattern);
 				if(s_setupParam.encount_roulette.cookie.drop_fever!=null){
-					int Length = s_setupParam.encount_roulette.cookie.drop_fever.Length;
-					SaveData.SaveValueInt("[DropFeverLength]",Length);
-					for(int i = 0;i<Length;i++)
+					int dropFeverLength = s_setupParam.encount_roulette.cookie.drop_fever.Length;
+					SaveData.SaveValueInt("[DropFeverLength]",dropFeverLength);
+					for(int i = 0;i<dropFeverLength;i++)
 						SaveData.SaveValueIntArray("["+i+"][DropFever]",s_setupParam.encount_roulette.cookie.drop_fever[i]);
 				}
 			}
