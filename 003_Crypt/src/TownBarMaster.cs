@@ -1527,7 +1527,7 @@ public class TownBarMaster : MonoBehaviour
 			// The bag's back button closes the whole menu by running the Close sequence.
 			m_MenuBag.BackClickEvent = _obj => OnBackButtonClick_Top();
 
-			m_MenuBag.BackSEId = 20020;
+			m_MenuBag.BackSEId = MenuBug.SE_BACK_ID;
 			m_MenuBag.BackSpriteName = "cansel";
 		}
 		// 駒屋メニューを終了する
