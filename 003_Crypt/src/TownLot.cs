@@ -1084,7 +1084,7 @@ public class TownLot : MonoBehaviour
 			m_Bag.EnableSetting = MenuBug.EnableMenu.Back ^ MenuBug.EnableMenu.Bag ^ MenuBug.EnableMenu.MyChara;
 			m_Bag.BackClickEvent = OnButtonBackClick;
 			m_Bag.BackSpriteName = "cansel";
-			m_Bag.BackSEId = 20020;
+			m_Bag.BackSEId = MenuBug.SE_BACK_ID;
 
 			m_Bag.ResetBackButtonEvent();
 		}
