@@ -320,7 +320,7 @@ public class TownPrevLife : TownShop
 	{
 		_bag.EnableSetting = MenuBug.EnableMenu.Back;
 		_bag.BackSpriteName = "cansel";
-		_bag.BackSEId = 20020;
+		_bag.BackSEId = MenuBug.SE_BACK_ID;
 		_bag.FadeIn(0.3f, null);
 	}
 
