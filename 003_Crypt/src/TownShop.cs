@@ -254,7 +254,7 @@ public class TownShop : MonoBehaviour
 
 		// ×ボタン
 		_bag.BackSpriteName = "cansel";
-		_bag.BackSEId = 20020;
+		_bag.BackSEId = MenuBug.SE_BACK_ID;
 
 		_bag.FadeIn(0.3f, null);
 	}
