@@ -384,7 +384,7 @@ public class TownTurtle : MonoBehaviour
 				bug.PushIconInfo();
 				bug.BackEventObjReceiver = gameObject;
 				bug.BackEventName = "OnCancelClick";
-				bug.BackSEId = 20020;
+				bug.BackSEId = MenuBug.SE_BACK_ID;
 			}
 			MenuStateCtrl.MenuMask bug_mask = MenuStateCtrl.MenuMask.SubMenuMain | MenuStateCtrl.MenuMask.SubMenuMyChara | MenuStateCtrl.MenuMask.SubMenuProp | MenuStateCtrl.MenuMask.SubMenuMake;
 			// In Result mode the back button is hidden too. The player has to go through the
