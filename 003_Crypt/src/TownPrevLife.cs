@@ -150,7 +150,7 @@ public class TownPrevLife : TownShop
 	protected override void OnBuildBegin()
 	{
 		if (MergeCtx == null) {
-			GDSItemConfig.BaseInfo item = GameDataManager.ItemConfig.SearchAll(60300051);	// メモリーピース
+			GDSItemConfig.BaseInfo item = GameDataManager.ItemConfig.SearchAll(MenuUtil.MEMORY_PIECE_ITEM_ID);	// メモリーピース
 			if (item != null) {
 				string path = "Menu/Icon/itm" + item.GetIconID().ToString("d9") + ".png";
 				MergeCtx = TextureUIHelper.LoadRequestTexture(path);
@@ -176,7 +176,7 @@ public class TownPrevLife : TownShop
 			TextureUIHelper.CreateRequestNGUIObject(GrandBossMergeCtx, m_GrandBossIcon, ShaderBank.Find("Unlit/Transparent Colored", false));
 		}
 		if (ExMergeCtx == null) {
-			GDSItemConfig.BaseInfo item = GameDataManager.ItemConfig.SearchAll(60300051);	// メモリーピース
+			GDSItemConfig.BaseInfo item = GameDataManager.ItemConfig.SearchAll(MenuUtil.MEMORY_PIECE_ITEM_ID);	// メモリーピース
 			if (item != null) {
 				string path = "Menu/Icon/itm" + item.GetIconID().ToString("d9") + ".png";
 				ExMergeCtx = TextureUIHelper.LoadRequestTexture(path);
@@ -267,7 +267,7 @@ public class TownPrevLife : TownShop
 	/// </summary>
 	protected override void SetButtonState()
 	{
-		uint item_exchange_num = PlayDataManager.InventoryStatus.GetItemNum(60300051);
+		uint item_exchange_num = PlayDataManager.InventoryStatus.GetItemNum(MenuUtil.MEMORY_PIECE_ITEM_ID);
 		uint item_grand_boss_num = PlayDataManager.InventoryStatus.GetItemNum(60300071);
 
 		if (item_exchange_num > STOCK_NUM_MAX) {
