@@ -166,7 +166,7 @@ public class TownPrevLife : TownShop
 			}
 		}
 		if (GrandBossMergeCtx == null) {
-			GDSItemConfig.BaseInfo item = GameDataManager.ItemConfig.SearchAll(60300071);	// グランドボスのメモリーピース
+			GDSItemConfig.BaseInfo item = GameDataManager.ItemConfig.SearchAll(MenuUtil.GRAND_BOSS_COIN_ITEM_ID);	// グランドボスのメモリーピース
 			if (item != null) {
 				string path = "Menu/Icon/itm" + item.GetIconID().ToString("d9") + ".png";
 				GrandBossMergeCtx = TextureUIHelper.LoadRequestTexture(path);
@@ -184,7 +184,7 @@ public class TownPrevLife : TownShop
 			}
 		}
 		if (ExGrandBossMergeCtx == null) {
-			GDSItemConfig.BaseInfo item = GameDataManager.ItemConfig.SearchAll(60300071);	// グランドボスのメモリーピース
+			GDSItemConfig.BaseInfo item = GameDataManager.ItemConfig.SearchAll(MenuUtil.GRAND_BOSS_COIN_ITEM_ID);	// グランドボスのメモリーピース
 			if (item != null) {
 				string path = "Menu/Icon/itm" + item.GetIconID().ToString("d9") + ".png";
 				ExGrandBossMergeCtx = TextureUIHelper.LoadRequestTexture(path);
@@ -268,7 +268,7 @@ public class TownPrevLife : TownShop
 	protected override void SetButtonState()
 	{
 		uint item_exchange_num = PlayDataManager.InventoryStatus.GetItemNum(MenuUtil.MEMORY_PIECE_ITEM_ID);
-		uint item_grand_boss_num = PlayDataManager.InventoryStatus.GetItemNum(60300071);
+		uint item_grand_boss_num = PlayDataManager.InventoryStatus.GetItemNum(MenuUtil.GRAND_BOSS_COIN_ITEM_ID);
 
 		if (item_exchange_num > STOCK_NUM_MAX) {
 			item_exchange_num = STOCK_NUM_MAX;
