@@ -194,7 +194,7 @@ public class TownPrevLife : TownShop
 		m_Npc.gameObject.SetActive(true);
 		if (m_bNpcSetup == false) {
 			m_Npc.NPC.EnableCharaShadow = true;
-			GDSCharaConfig.CharaBase charaBase = GameDataManager.CharaConfig.SearchCharaBase(100100);
+			GDSCharaConfig.CharaBase charaBase = GameDataManager.CharaConfig.SearchCharaBase(MenuUtil.MISAKI_CHARA_ID);
 			if (null != charaBase) {
 				m_Npc.NPC.SetupName(charaBase.GetName(), m_SkipFont);
 				m_Ctx = TextureUIHelper.LoadRequestTexture(charaBase.GetSpritePath(GDSCharaConfig.CHARA_FACE.NORMAL));
