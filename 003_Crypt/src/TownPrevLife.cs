@@ -158,7 +158,7 @@ public class TownPrevLife : TownShop
 			}
 		}
 		if (TicketMergeCtx == null) {
-			GDSItemConfig.BaseInfo item = GameDataManager.ItemConfig.SearchAll(61800011);	// 01_作り直しのチケット
+			GDSItemConfig.BaseInfo item = GameDataManager.ItemConfig.SearchAll(MenuUtil.REMAKE_TICKET_ITEM_ID);	// 01_作り直しのチケット
 			if (item != null) {
 				string path = "Menu/Icon/itm" + item.GetIconID().ToString("d9") + ".png";
 				TicketMergeCtx = TextureUIHelper.LoadRequestTexture(path);
