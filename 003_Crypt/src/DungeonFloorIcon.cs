@@ -211,7 +211,7 @@ public class DungeonFloorIcon : MonoBehaviour
 			button.PressMethodName = "OnArrowPress";
 			button.DragMethodName = "OnArrowDrag";
 			MenuCommonButtonSound sound = ArrowEffect.AddComponent<MenuCommonButtonSound>();
-			sound.SoundIDOnClick = 20010;
+			sound.SoundIDOnClick = MenuUtil.SOUND_ID_OK;
 		}
 	}
 
