@@ -717,7 +717,7 @@ public partial class DungeonScript : MenuManagerBase
             sprite_name,
             sprite_name,
             0,
-            20010,
+            MenuUtil.SOUND_ID_OK,
             base.gameObject
             );
 
