@@ -1542,7 +1542,7 @@ public partial class Equip2Script : MonoBehaviour {
 		}
 
 		MenuCommonObject ico = info_icon.Button.gameObject.AddComponent<MenuCommonObject>();
-		info_icon.Button.GetComponent<MenuCommonButtonSound>().SoundIDOnClick = 20010;
+		info_icon.Button.GetComponent<MenuCommonButtonSound>().SoundIDOnClick = MenuUtil.SOUND_ID_OK;
 		info_icon.IconObject.AddComponent<MenuCommonConveyorContents>();
 		if ( info_icon.EasyStatusObject != null )
 			info_icon.EasyStatusObject.AddComponent<MenuCommonConveyorContents>();
@@ -2066,7 +2066,7 @@ public partial class Equip2Script : MonoBehaviour {
 			return;
 		}
 		// 表示.
-		SoundManager.Play( SND_TYP.SE, 20010 );
+		SoundManager.Play( SND_TYP.SE, MenuUtil.SOUND_ID_OK );
 		IconInfo info_temp = SearchIconInfo( parts.m_Handle );
 		RunItemStatus( info_temp.m_parts_data.m_item_data.m_handle, true, info_temp );
 	}
@@ -3580,7 +3580,7 @@ public partial class Equip2Script : MonoBehaviour {
 			now_str = GameDataManager.SystemText.SearchTextString( "equ_menu_info_remove" );
 		}
 		cm_item.CreateRide( _item_id, now_str );
-		int sound_id = 20010;
+		int sound_id = MenuUtil.SOUND_ID_OK;
 		// アイテム所持してない場合はグレー表示で.
 
 		if ( PlayDataManager.InventoryStatus.GetItemNum( _item_id ) <= 0 ) {
