@@ -3585,7 +3585,7 @@ public partial class Equip2Script : MonoBehaviour {
 
 		if ( PlayDataManager.InventoryStatus.GetItemNum( _item_id ) <= 0 ) {
 			cm_item.IsDisable = true;
-			sound_id = 20020;
+			sound_id = MenuUtil.SOUND_ID_CANCEL;
 		}
 		obj.AddComponent<MenuCommonButtonSound>().SoundIDOnClick = sound_id;
 		obj.transform.localPosition = _pos;
