@@ -3553,7 +3553,7 @@ public partial class Equip2Script : MonoBehaviour {
 
 		if ( PlayDataManager.InventoryStatus.GetItemNum( param.job_stone_id ) <= 0 ) {
 			cm_item.IsDisable = true;
-			sound_id = 20070;
+			sound_id = MenuUtil.SOUND_ID_ERROR;
 		}
 		obj.AddComponent<MenuCommonButtonSound>().SoundIDOnClick = sound_id;
 		obj.transform.localPosition = _pos;
