@@ -22,7 +22,7 @@ public partial class MenuBattleMain : MonoBehaviour
 		else if (go.name == "AvoidButton")
 		{
 			ExecAoid();
-			SoundManager.Play(SND_TYP.SE, 20010);
+			SoundManager.Play(SND_TYP.SE, MenuUtil.SOUND_ID_OK);
 		}
 		else if (go.name == "ShuffleButton")
 		{
@@ -39,7 +39,7 @@ public partial class MenuBattleMain : MonoBehaviour
 				ResetMenuBreakTime();
 			}
 
-			SoundManager.Play(SND_TYP.SE, 20010);
+			SoundManager.Play(SND_TYP.SE, MenuUtil.SOUND_ID_OK);
 		}
 	}
 
