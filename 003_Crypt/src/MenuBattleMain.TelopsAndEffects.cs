@@ -183,7 +183,7 @@ public partial class MenuBattleMain : MonoBehaviour
 
 				//効果音
 				SoundManager.Play( SND_TYP.SE
-								 , 20010
+								 , MenuUtil.SOUND_ID_OK
 								 , 1f, 0f, 0f);
 
 				// List index 1 is the return animation. The popup is only deactivated once it
