@@ -381,7 +381,7 @@ public class MenuCommonItemTable : MonoBehaviour
 			yield break;
 		}
 
-		SoundManager.Play( SND_TYP.SE, 20010 );
+		SoundManager.Play( SND_TYP.SE, MenuUtil.SOUND_ID_OK );
 
 		// インデックスを取得.
 		int idx = -1;
