@@ -357,7 +357,7 @@ public class MenuMyCharaView : MonoBehaviour
 		MainMenuItemIcon item_icon = MainMenuItemIcon.CreateIcon(obj, icon_info);
 
 		// 音
-		item_icon.Button.GetComponent<MenuCommonButtonSound>().SoundIDOnClick = 20010;
+		item_icon.Button.GetComponent<MenuCommonButtonSound>().SoundIDOnClick = MenuUtil.SOUND_ID_OK;
 
 		// 奥に引いたときに掴めるように.
 		item_icon.Collider.center = item_icon.Collider.center + new Vector3(0.0f, 0.0f, -100.0f);
