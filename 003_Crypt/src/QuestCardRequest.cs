@@ -791,7 +791,7 @@ public class QuestCardRequest : MonoBehaviour
 	{
 		if ( m_card == null || m_pps_param == null ) return;
 
-		SoundManager.Play(SND_TYP.SE, 20010);
+		SoundManager.Play(SND_TYP.SE, MenuUtil.SOUND_ID_OK);
 
 		m_card.SendMessage("OnItemIconClick", m_pps_param, SendMessageOptions.DontRequireReceiver);
 	}
@@ -802,7 +802,7 @@ public class QuestCardRequest : MonoBehaviour
 	{
 		if ( m_card == null || m_pps_param == null ) return;
 
-		SoundManager.Play(SND_TYP.SE, 20010);
+		SoundManager.Play(SND_TYP.SE, MenuUtil.SOUND_ID_OK);
 		m_card.SendMessage(m_pps_param.callbackfunc, m_pps_param, SendMessageOptions.DontRequireReceiver);
 	}
 
