@@ -127,7 +127,7 @@ public class QuestCardReward : MonoBehaviour
 		if( m_card == null || m_type != GDSQuestConfig.REWARD_TYPE.ITEM )
 			return;
 
-		SoundManager.Play(SND_TYP.SND_TYP_SE,20010,1.0f,0,0);
+		SoundManager.Play(SND_TYP.SND_TYP_SE,MenuUtil.SOUND_ID_OK,1.0f,0,0);
 		if( m_is_secret )
 		{
 			string text_str = GameDataManager.SystemText.SearchTextString("quest_card_secret_reward_touch");
