@@ -1688,7 +1688,7 @@ public class QuestCardUIRoot : MenuManagerBase
 			if (quest_card.PurposeType == GDSQuestConfig.PPS_TYPE.PRODUCT)
 			{
 				MenuEventManager.SetSuspending(true);
-				SoundManager.Play (SND_TYP.SE, 20010, 1f);
+				SoundManager.Play (SND_TYP.SE, MenuUtil.SOUND_ID_OK, 1f);
 				uint recipe_id = GDSItemConfig.GetRecipeID(quest_card.PurposeItemID);
 
 				// 中断が終わったらレシピ表示させる
