@@ -43,7 +43,7 @@ public class PickingCircle : MonoBehaviour {
 	public void PlaySelect()
 	{
 		StartCoroutine( PlaySelect_Coroutine() );
-		SoundManager.Play( SND_TYP.SND_TYP_SE, 20010, 1.0f, 0.0f, 0.0f);
+		SoundManager.Play( SND_TYP.SND_TYP_SE, MenuUtil.SOUND_ID_OK, 1.0f, 0.0f, 0.0f);
 	}
 	/// <summary>
 	/// 演出にかかる時間取得.
