@@ -908,7 +908,7 @@ public class TownTurtleSelect : MonoBehaviour {
 
 		// ボタン
 		m_ButtonYes.GetComponentInChildren<UILabel>().text = GameDataManager.SystemText.SearchTextString("ttr_btn_chk_turtle",1);
-		m_ButtonYes.GetComponentInChildren<MenuCommonButtonSound>().SoundIDOnClick = 20010;
+		m_ButtonYes.GetComponentInChildren<MenuCommonButtonSound>().SoundIDOnClick = MenuUtil.SOUND_ID_OK;
 
 		m_screen = Screen.View;
 
@@ -949,7 +949,7 @@ public class TownTurtleSelect : MonoBehaviour {
 
 		// ボタン
 		m_ButtonYes.GetComponentInChildren<UILabel>().text = GameDataManager.SystemText.SearchTextString("ttr_btn_chk_turtle",0);
-		m_ButtonYes.GetComponentInChildren<MenuCommonButtonSound>().SoundIDOnClick = 20010;
+		m_ButtonYes.GetComponentInChildren<MenuCommonButtonSound>().SoundIDOnClick = MenuUtil.SOUND_ID_OK;
 		
 		m_screen = Screen.List;
 		
@@ -1080,7 +1080,7 @@ public class TownTurtleSelect : MonoBehaviour {
 		// ボタンを表示
 		m_ButtonYes.SetActive(true);
 		m_ButtonYes.GetComponentInChildren<UILabel>().text = GameDataManager.SystemText.SearchTextString("ttr_btn_chk_turtle",0);
-		m_ButtonYes.GetComponentInChildren<MenuCommonButtonSound>().SoundIDOnClick = 20010;
+		m_ButtonYes.GetComponentInChildren<MenuCommonButtonSound>().SoundIDOnClick = MenuUtil.SOUND_ID_OK;
 		m_ButtonNo.SetActive(true);
 		m_ButtonNo.GetComponentInChildren<UILabel>().text = GameDataManager.SystemText.SearchTextString("sys_can",1);
 		
