@@ -422,7 +422,7 @@ public class MenuMake_RecipeCard : MenuManagerBase
 		string text = GameDataManager.SearchSystemTextString( "make_menu_not_have_tool", _make_type );
 		msg_win.WinText.text = text;
 		msg_win.IsUseBackDark = false;
-		SoundManager.Play( SND_TYP.SE, 20070 );
+		SoundManager.Play( SND_TYP.SE, MenuUtil.SOUND_ID_ERROR );
 		// Waits until the message window closes before destroying it and restoring the cover.
 		yield return m_coroutiner.StartChild( msg_win.ShowWindow(false) );
 		
