@@ -847,7 +847,7 @@ public class MenuCharaApproach : MonoBehaviour
     /// </summary>
     public static int GetResultSES(AddEnableType _type)
     {
-        return _type == AddEnableType.Enable ? 16071 : 20070;
+        return _type == AddEnableType.Enable ? 16071 : MenuUtil.SOUND_ID_ERROR;
     }
 
     private string GetJobName(GameDataCommon.JOB _job)
