@@ -478,7 +478,7 @@ public class MenuMyCharaRuneSelect : MonoBehaviour
         // The clear entry uses a different click sound from ordinary runes.
         if (info.m_is_visible_blank)
         {
-            btn_se.SoundIDOnClick = 20020;
+            btn_se.SoundIDOnClick = (int)SoundDefine.SIGNAL_SE.MENU_ITEM_ENCHANT_OFF;
         }
         else
         {
