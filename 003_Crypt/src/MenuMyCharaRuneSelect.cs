@@ -482,7 +482,7 @@ public class MenuMyCharaRuneSelect : MonoBehaviour
         }
         else
         {
-            btn_se.SoundIDOnClick = 20010;
+            btn_se.SoundIDOnClick = (int)SoundDefine.SIGNAL_SE.MENU_ITEM_ENCHANT_SET;
         }
 
         return icon;
