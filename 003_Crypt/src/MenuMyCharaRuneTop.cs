@@ -423,7 +423,7 @@ public class MenuMyCharaRuneTop : MonoBehaviour
         }
 
         MenuCommonButtonSound btn_se = icon.Rune.Null.AddComponent<MenuCommonButtonSound>();
-        btn_se.SoundIDOnClick = 20010;
+        btn_se.SoundIDOnClick = (int)SoundDefine.SIGNAL_SE.MENU_ITEM_ENCHANT_SET;
 
         return icon;
     }
