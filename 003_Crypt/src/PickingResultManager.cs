@@ -128,7 +128,7 @@ public class PickingResultManager : MonoBehaviour {
 			UI.SetColorChildren(m_telop_success,Color.white);
 			result_message = GameDataManager.SystemText.SearchTextString("picking_item_get_text");
 			window = m_success_window;
-			SoundManager.Play(SND_TYP.SE, 20130);
+			SoundManager.Play(SND_TYP.SE, MenuUtil.SOUND_ID_ITEM_GET);
 			// The fade starts after the slide-in tween plus half a second, and the obtained-item
 			// telop waits for that fade to finish.
 			float delay = twn_pos.duration + 0.5f;
