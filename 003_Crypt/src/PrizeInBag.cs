@@ -1067,7 +1067,7 @@ public class PrizeInBag : MonoBehaviour
 
 	private Vector3 m_init_bag_pos = Vector3.zero;
 
-	private int m_se_popup_item = 20130;
+	private int m_se_popup_item = MenuUtil.SOUND_ID_ITEM_GET;
 
 	private string m_icon_shader = "lv5Common/Texture Color Alpha For NGUI";
 
