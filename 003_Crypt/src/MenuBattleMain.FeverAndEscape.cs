@@ -173,13 +173,13 @@ public partial class MenuBattleMain : MonoBehaviour
 						PlayEffectAttachMedal(temp.gameObject, Vector3.zero);
 						temp.VanishingNode(false);
 					}
-					SoundManager.Play(SND_TYP.SE, 30040);
+					SoundManager.Play(SND_TYP.SE, MenuBattleSoundDefine.MEDAL_IN);
 				}
 				else
 				{
 					trg.SetMedal(spr.atlas, spr.spriteName, CmndMedal.Attack);
 					PlayEffectAttachMedal(trg.gameObject, Vector3.zero);
-					SoundManager.Play(SND_TYP.SE, 30040);
+					SoundManager.Play(SND_TYP.SE, MenuBattleSoundDefine.MEDAL_IN);
 					trg.VanishingNode(false);
 				}
 			}
