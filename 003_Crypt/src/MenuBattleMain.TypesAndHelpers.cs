@@ -321,7 +321,7 @@ public partial class MenuBattleMain : MonoBehaviour
 
 		//再利用エフェクト
 		PlayEffectAttachMedal(trg.gameObject, Vector3.zero, null);
-		SoundManager.Play(SND_TYP.SE, 30040, 1.0f, 0, 0);
+		SoundManager.Play(SND_TYP.SE, MenuBattleSoundDefine.MEDAL_IN, 1.0f, 0, 0);
 
 		//消滅ノードに上げる。
 		trg.VanishingNode(false);
@@ -389,7 +389,7 @@ public partial class MenuBattleMain : MonoBehaviour
 					_trg.VanishingNode(false);
 				}
 				//再利用エフェクト
-				SoundManager.Play(SND_TYP.SE, 30040, 1.0f, 0, 0);
+				SoundManager.Play(SND_TYP.SE, MenuBattleSoundDefine.MEDAL_IN, 1.0f, 0, 0);
 			}
 			else
 			{
@@ -399,7 +399,7 @@ public partial class MenuBattleMain : MonoBehaviour
 				PlayEffectAttachMedal(trg.gameObject, Vector3.zero, null);
 
 				//再利用エフェクト
-				SoundManager.Play(SND_TYP.SE, 30040, 1.0f, 0, 0);
+				SoundManager.Play(SND_TYP.SE, MenuBattleSoundDefine.MEDAL_IN, 1.0f, 0, 0);
 
 				//消滅ノードに上げる。
 				trg.VanishingNode(false);
