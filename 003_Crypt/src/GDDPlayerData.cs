@@ -1652,7 +1652,7 @@ public class GDDPlayerData {
 				// Targets are re-ranked every pass, lowest remaining HP or MP ratio first, so each
 				// pass heals whoever is worst off now.
 				int[]	pt_index_set = null;
-				if ( GameDataManager.BattleCommand.stEff[ btl_cmd.stEffIdx ].stEff.id == 2100 ) {
+				if ( GameDataManager.BattleCommand.stEff[ btl_cmd.stEffIdx ].stEff.id == DEF_BTL_STATUS_EFFECT_DEF.MP_HEAL ) {
 					pt_index_set = GetMpOrderByDec();
 				} else {
 					pt_index_set = GetHpOrderByDec();
@@ -1677,7 +1677,7 @@ public class GDDPlayerData {
 						bool		t_go_set		= go_set[ target_index ];
 
 						// オットセイの心臓
-						if ( 	st_eff.stEff.id == 2000 )
+						if ( 	st_eff.stEff.id == DEF_BTL_STATUS_EFFECT_DEF.HP_HEAL )
 						{
 							int		param_base	= st_eff.GetParamInt( 0 );
 							int		param_rate	= param_base;
@@ -1694,7 +1694,7 @@ public class GDDPlayerData {
 							}
 						} else
 						// 人魚の涙
-						if ( 	st_eff.stEff.id == 2100 ) {
+						if ( 	st_eff.stEff.id == DEF_BTL_STATUS_EFFECT_DEF.MP_HEAL ) {
 
 							int		param_base	= st_eff.GetParamInt( 0 );
 							int		param_rate	= param_base;
@@ -1710,7 +1710,7 @@ public class GDDPlayerData {
 							}
 						} else
 						// 小魔石
-						if ( 	st_eff.stEff.id == 2300 ) {
+						if ( 	st_eff.stEff.id == DEF_BTL_STATUS_EFFECT_DEF.ALL_HEAL ) {
 							if ( !(target_status.IsFullHp() && target_status.IsFullMp()) ) {
 								target_status.NowHp = target_status.MaxHp;
 								target_status.NowMp = target_status.MaxMp;
