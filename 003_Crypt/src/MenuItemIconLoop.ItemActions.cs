@@ -426,9 +426,9 @@ public partial class MenuItemIconLoop : MenuItemTabLoop {
 		if ( itemEffects != null ) {
 			for ( int j = 0; j < itemEffects.Length; j++ ) {
 				if (
-					itemEffects[j] == 2000 ||
-					itemEffects[j] == 2100 ||
-					itemEffects[j] == 2300
+					itemEffects[j] == DEF_BTL_STATUS_EFFECT_DEF.HP_HEAL ||
+					itemEffects[j] == DEF_BTL_STATUS_EFFECT_DEF.MP_HEAL ||
+					itemEffects[j] == DEF_BTL_STATUS_EFFECT_DEF.ALL_HEAL
 					) {
 					selectTarget = true;
 					break;
