@@ -347,19 +347,19 @@ public class MenuUtil
         {
             switch (effect_list[e])
             {
-                case 2000:           // ヒール
+                case DEF_BTL_STATUS_EFFECT_DEF.HP_HEAL:           // ヒール
                     if (_chara.IsFullHp() == false)
                     {
                         return true;
                     }
                     break;
-                case 2100:           // 魔力回復
+                case DEF_BTL_STATUS_EFFECT_DEF.MP_HEAL:           // 魔力回復
                     if (_chara.IsFullMp() == false)
                     {
                         return true;
                     }
                     break;
-                case 2300:           // メンタルリカバート
+                case DEF_BTL_STATUS_EFFECT_DEF.ALL_HEAL:           // メンタルリカバート
                     if (_chara.IsFullHp() == false || _chara.IsFullMp() == false)
                     {
                         return true;
