@@ -1885,7 +1885,7 @@ public class MenuItemScript : MainMenuBase
     // ユリーカ
     if(  m_ShopLineup.Currency != null &&
          m_ShopLineup.Currency.type  == 1 &&
-         m_ShopLineup.Currency.param == 60300051 ) {
+         m_ShopLineup.Currency.param == MenuUtil.MEMORY_PIECE_ITEM_ID ) {
       return true;
     }
 
