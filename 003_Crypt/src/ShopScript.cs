@@ -169,7 +169,7 @@ public class ShopScript : MonoBehaviour
 		// True only for item currency with this one item ID; every piece shop is also an exchange
 		// shop.
 		if ( ( GameDataManager.ShopConfig.Currency.type == 1 ) &&
-			 ( GameDataManager.ShopConfig.Currency.param == 60300051 ) )
+			 ( GameDataManager.ShopConfig.Currency.param == MenuUtil.MEMORY_PIECE_ITEM_ID ) )
 		{
 			return	true;
 		}
