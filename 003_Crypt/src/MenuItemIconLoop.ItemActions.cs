@@ -70,7 +70,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop {
 				MenuMainStatus.UpdateMainStatusMenu();
 			}
 			// Only these two item ids get the extra "item used" message and the boost sound.
-			if ( m_CurrentItemInfo.item_id == MenuUtil.WARLOCK_COIN_ITEM_ID || m_CurrentItemInfo.item_id == 20200031 ) {
+			if ( m_CurrentItemInfo.item_id == MenuUtil.WARLOCK_COIN_ITEM_ID || m_CurrentItemInfo.item_id == MenuUtil.BOOST_MUSHROOM_ITEM_ID ) {
 				ResetTouchWaitWindow();
 				string text = string.Format( GameDataManager.SearchSystemTextString( "itm_com_item_use" ), menuItemName );
 				((UILabel)(m_main.TouchWaitWindow.WinText)).text = text;
