@@ -431,7 +431,7 @@ public class MenuGameDataUtil
 				PlayDataManager.Save();
 			}
 		}
-		else if (item_id == 21000011)
+		else if (item_id == MenuUtil.WARLOCK_COIN_ITEM_ID)
 		{
 			// 魔人のコイン用アイテム
 			Net.ActionTask	net_task = new Net.ActionTask();
