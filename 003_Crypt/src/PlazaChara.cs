@@ -208,7 +208,7 @@ public class PlazaChara : MonoBehaviour
 		CharaID = _npc.chara_id;		
 		CreateNPC( NPC.GetName(), _font);
 		// Chara 100100 uses a fixed portrait, position and hit box instead of the face sprite.
-		if (CharaID == 100100)
+		if (CharaID == MenuUtil.MISAKI_CHARA_ID)
 		{
 			LoadCharaIcon("Menu/CharaIcon/npc10010002.png");
 			m_TransNPC.localPosition = new Vector3(-82, 142.5f, 0);
