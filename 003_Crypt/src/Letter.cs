@@ -1154,7 +1154,7 @@ public class Letter : MainMenuBase
 			
 			// Only chara_id 100100 changes the sender type. Every other letter keeps the default
 			// SENDER_TYPE.
-			if(data_item_info.chara_id == 100100u)
+			if(data_item_info.chara_id == MenuUtil.MISAKI_CHARA_ID)
 			{
 				item_info.sender_type = GDSLetterConfig.SENDER_TYPE.GOD;	
 			}
