@@ -21,7 +21,7 @@ public class TownRewardList : UnityEngine.MonoBehaviour
 
 	public class PARAM
 	{
-		public uint chara_id = 100020;
+		public uint chara_id = MenuUtil.KING_CHARA_ID;
 		public string talk_select = "town_reward_list_talk_select";
 		public string talk_result = "town_reward_list_talk_decide";
 		public Net.ApiCommonData.ItemConsumeList item_list;
