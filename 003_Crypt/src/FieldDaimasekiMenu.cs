@@ -68,7 +68,7 @@ public class FieldDaimasekiMenu : MonoBehaviour
 	{
 		// Cancel is locked (greyed, collider off) while that local flag is false, so the player
 		// must choose a rank.
-		SetLockCancel( ! PlayDataManager.FlagStatus.GetLocalBitFlagByCRC(1072967082u, true) );
+		SetLockCancel( ! PlayDataManager.FlagStatus.GetLocalBitFlagByCRC(DEF_FLAG_CRC.LBIT_IS_ENABLE_DAIMASEKI_CANCEL, true) );
 
 		m_is_playing = true;
 		// IsShow becomes true only after the conveyor fade, so clicks during the fade-in are
