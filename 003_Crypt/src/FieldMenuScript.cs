@@ -86,7 +86,7 @@ public class FieldMenuScript : MonoBehaviour
         this.m_button_ride.gameObject.SetActive(ride_enable);
 
         bool camp_enable = false;
-        camp_enable = PlayDataManager.FlagStatus.GetLocalBitFlagByCRC(3274087759u);       
+        camp_enable = PlayDataManager.FlagStatus.GetLocalBitFlagByCRC(DEF_FLAG_CRC.LBIT_IS_ENABLE_CAMP);       
         this.m_button_camp.gameObject.SetActive(camp_enable);
 
         
