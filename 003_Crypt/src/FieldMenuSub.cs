@@ -444,7 +444,7 @@ public partial class FieldMenuSub : MonoBehaviour
 			if( this.m_CampButton != null )
 			{
 				bool camp_enable = false;
-                camp_enable = PlayDataManager.FlagStatus.GetLocalBitFlagByCRC(3274087759u);       
+                camp_enable = PlayDataManager.FlagStatus.GetLocalBitFlagByCRC(DEF_FLAG_CRC.LBIT_IS_ENABLE_CAMP);       
                 // Dungeon camp needs all three: camp enabled, a callback set, and the local flag
                 // on.
                 Common.Utility.SetActive(this.m_CampButton, this.m_is_enable_camp && (this.CallBackCampButton != null) && camp_enable);
