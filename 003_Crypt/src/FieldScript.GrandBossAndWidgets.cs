@@ -868,7 +868,7 @@ public partial class FieldScript : MenuManagerBase
 
 	private void SetupWorldShuffle( bool _resume = false )
 	{
-		byte bit = (byte)PlayDataManager.FlagStatus.GetGlobalIntFlagByCRC(2889439771u, 0);
+		byte bit = (byte)PlayDataManager.FlagStatus.GetGlobalIntFlagByCRC(DEF_FLAG_CRC.GINT_WORLD_SHUFFLE_DATA, 0);
 		DateTime dtime = DateTime.Now;
 		m_nextWorldShuffleTime = new DateTime( dtime.Year , dtime.Month , dtime.Day , dtime.Hour , 0 , 0 );
 		m_nextWorldShuffleTime = m_nextWorldShuffleTime.AddHours(1);
