@@ -21,7 +21,7 @@ public partial class FieldScript : MenuManagerBase
         }
         // The shuffle countdown runs only once this local flag is set. The CRC value is used as it
         // stands.
-        if (!PlayDataManager.FlagStatus.GetLocalBitFlagByCRC(2912012696u, false))
+        if (!PlayDataManager.FlagStatus.GetLocalBitFlagByCRC(DEF_FLAG_CRC.LBIT_IS_ENABLE_WORLD_SHUFFLE_PLAY, false))
         {
             return;
         }
