@@ -917,7 +917,7 @@ public partial class FieldScript : MenuManagerBase
     {
         // Everything below runs only when this local flag is set, with true as the default. The
         // CRC value is used as it stands.
-        bool tired = PlayDataManager.FlagStatus.GetLocalBitFlagByCRC(1971009204u, true);
+        bool tired = PlayDataManager.FlagStatus.GetLocalBitFlagByCRC(DEF_FLAG_CRC.LBIT_IS_GRAND_BOSS_OPEN, true);
         if (!tired)
         {
             return;
