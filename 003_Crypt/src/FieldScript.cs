@@ -645,7 +645,7 @@ public partial class FieldScript : MenuManagerBase
         if (_pause == false)
         {
             // シャッフルバナー解放で再度取り直した場合
-            bool flg = PlayDataManager.FlagStatus.GetLocalBitFlagByCRC( 2912012696u, false);
+            bool flg = PlayDataManager.FlagStatus.GetLocalBitFlagByCRC( DEF_FLAG_CRC.LBIT_IS_ENABLE_WORLD_SHUFFLE_PLAY, false);
             // The shuffle is set up and its time refreshed only when this local flag is set;
             // otherwise a resume leaves the shuffle state alone.
             if (flg)
