@@ -1062,8 +1062,8 @@ public class GDDPlayerData {
 	/// 敗北メッセージ有効フラグ
 	/// </summary>
 	public bool IsEnableLoseTalk {
-		get { return PlayDataManager.FlagStatus.GetGlobalBitFlagByCRC( 2895879920u, false ); }
-		set { PlayDataManager.FlagStatus.SetGlobalBitFlagByCRC( 2895879920u, value ); }
+		get { return PlayDataManager.FlagStatus.GetGlobalBitFlagByCRC( DEF_FLAG_CRC.GBIT_ENABLE_BTL_LOSE_TALK, false ); }
+		set { PlayDataManager.FlagStatus.SetGlobalBitFlagByCRC( DEF_FLAG_CRC.GBIT_ENABLE_BTL_LOSE_TALK, value ); }
 	}
 
 	/// <summary>
