@@ -3958,7 +3958,7 @@ public class GDDPlayerData {
 			// The result is false unless the local flag is set. Then it is true only when the last
 			// receipt was before the cutoff preceding the boss kill, and now falls between that
 			// cutoff and the one after the kill.
-			bool			is_enable	= PlayDataManager.FlagStatus.GetLocalBitFlagByCRC( 3234292225u, false );
+			bool			is_enable	= PlayDataManager.FlagStatus.GetLocalBitFlagByCRC( DEF_FLAG_CRC.LBIT_UNLOCK_SYS_PRIZE, false );
 			// 有効でない場合は常に false としづう
 			DateTime	now_time	= DateTime.Now;
 			DateTime	last_time	= last_received_at;
