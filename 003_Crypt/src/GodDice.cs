@@ -335,7 +335,7 @@ public class GodDice : MonoBehaviour {
 		if (is_accept)
 		{
 			GameDataManager.QuestConfig.AddActiveQuest(init_quest);
-			PlayDataManager.FlagStatus.SetGlobalBitFlagByCRC(2907319296, true);
+			PlayDataManager.FlagStatus.SetGlobalBitFlagByCRC(DEF_FLAG_CRC.GBIT_GAME_START, true);
 
 			// Saving is forced on just for this save, then turned back off if it had been disabled
 			// before.
