@@ -68,7 +68,7 @@ public class MsSceneState_Title : MsSceneState_FieldBanner
     public static ISceneState CreateGameStartScene()
     {
         ISceneState scene = null;
-        if (PlayDataManager.FlagStatus.GetGlobalBitFlagByCRC(2907319296u, false) == false)
+        if (PlayDataManager.FlagStatus.GetGlobalBitFlagByCRC(DEF_FLAG_CRC.GBIT_GAME_START, false) == false)
         {
             scene = new MsSceneState_GodDice();
         }
