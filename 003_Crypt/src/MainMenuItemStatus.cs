@@ -379,7 +379,7 @@ public class MainMenuItemStatus : MonoBehaviour
 
     private bool IsValidRecipeButton()
     {
-        return PlayDataManager.FlagStatus.GetLocalBitFlagByCRC(3975893278, false) && !PlayDataManager.IsRunningTalkEventFlg;
+        return PlayDataManager.FlagStatus.GetLocalBitFlagByCRC(DEF_FLAG_CRC.LBIT_BAG_BUTTON_MAKE, false) && !PlayDataManager.IsRunningTalkEventFlg;
     }
 
     private void SetupEquipCondLabel(GDSItemConfig.EquipInfo _equip_info)
