@@ -252,7 +252,7 @@ public partial class MenuBattleMain : MonoBehaviour
 	//バトル時に必要なアニメーションを先読みし用意しておく
 	private IEnumerator LoadAssets()
 	{
-		if(!PlayDataManager.FlagStatus.GetGlobalBitFlagByCRC(1598110662u, false))
+		if(!PlayDataManager.FlagStatus.GetGlobalBitFlagByCRC(DEF_FLAG_CRC.GBIT_TUTRIAL_MEDAL_THROW, false))
 		{
 			int loader_num = 0;
 			//メダル投擲動画
