@@ -146,10 +146,10 @@ public partial class MenuBattleMain : MonoBehaviour
 			//======================
 			//メダル投げSEプレイ
 			//======================
-			if(!PlayDataManager.FlagStatus.GetGlobalBitFlagByCRC(1598110662u, false) && MovieThrowMedal != null)//CRC
+			if(!PlayDataManager.FlagStatus.GetGlobalBitFlagByCRC(DEF_FLAG_CRC.GBIT_TUTRIAL_MEDAL_THROW, false) && MovieThrowMedal != null)//CRC
 			{
 				//再生フラッグ設定
-				PlayDataManager.FlagStatus.SetGlobalBitFlagByCRC(1598110662u, true);//CRC
+				PlayDataManager.FlagStatus.SetGlobalBitFlagByCRC(DEF_FLAG_CRC.GBIT_TUTRIAL_MEDAL_THROW, true);//CRC
 
 				//---- ポップアップ部分
 
@@ -253,9 +253,9 @@ public partial class MenuBattleMain : MonoBehaviour
 
 			// Opening without animation still sets the flag, so the throw sequence is treated as
 			// already seen.
-			if(!PlayDataManager.FlagStatus.GetGlobalBitFlagByCRC(1598110662u, false)){//CRC
+			if(!PlayDataManager.FlagStatus.GetGlobalBitFlagByCRC(DEF_FLAG_CRC.GBIT_TUTRIAL_MEDAL_THROW, false)){//CRC
 				//再生フラッグ設定
-				PlayDataManager.FlagStatus.SetGlobalBitFlagByCRC(1598110662u, true);//CRC
+				PlayDataManager.FlagStatus.SetGlobalBitFlagByCRC(DEF_FLAG_CRC.GBIT_TUTRIAL_MEDAL_THROW, true);//CRC
 			}
 		}
 
