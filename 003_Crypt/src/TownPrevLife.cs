@@ -282,8 +282,8 @@ public class TownPrevLife : TownShop
 
 		// local_flag0 and local_flag1 read the same flag, so the first two buttons always lock and
 		// unlock together.
-		bool local_flag0 = PlayDataManager.FlagStatus.GetLocalBitFlagByCRC(2901499106);
-		bool local_flag1 = PlayDataManager.FlagStatus.GetLocalBitFlagByCRC(2901499106);
+		bool local_flag0 = PlayDataManager.FlagStatus.GetLocalBitFlagByCRC(DEF_FLAG_CRC.LBIT_TOWN_SPOT_ENABLE_1010205_SHOP);
+		bool local_flag1 = PlayDataManager.FlagStatus.GetLocalBitFlagByCRC(DEF_FLAG_CRC.LBIT_TOWN_SPOT_ENABLE_1010205_SHOP);
 		bool local_flag2 = PlayDataManager.FlagStatus.GetLocalBitFlagByCRC(1439561178);
 		bool local_flag3 = PlayDataManager.FlagStatus.GetLocalBitFlagByCRC(3416875129);
 		bool local_flag4 = PlayDataManager.FlagStatus.GetLocalBitFlagByCRC(3165540591);
