@@ -285,7 +285,7 @@ public class TownPrevLife : TownShop
 		bool local_flag0 = PlayDataManager.FlagStatus.GetLocalBitFlagByCRC(DEF_FLAG_CRC.LBIT_TOWN_SPOT_ENABLE_1010205_SHOP);
 		bool local_flag1 = PlayDataManager.FlagStatus.GetLocalBitFlagByCRC(DEF_FLAG_CRC.LBIT_TOWN_SPOT_ENABLE_1010205_SHOP);
 		bool local_flag2 = PlayDataManager.FlagStatus.GetLocalBitFlagByCRC(DEF_FLAG_CRC.LBIT_TOWN_SPOT_ENABLE_1010205_03);
-		bool local_flag3 = PlayDataManager.FlagStatus.GetLocalBitFlagByCRC(3416875129);
+		bool local_flag3 = PlayDataManager.FlagStatus.GetLocalBitFlagByCRC(DEF_FLAG_CRC.LBIT_TOWN_SPOT_ENABLE_1010205_04);
 		bool local_flag4 = PlayDataManager.FlagStatus.GetLocalBitFlagByCRC(3165540591);
 		MenuUtil.SetLightDown(m_SelectButtons[0].gameObject, !local_flag0);
 		MenuUtil.SetLightDown(m_SelectButtons[1].gameObject, !local_flag1);
