@@ -286,7 +286,7 @@ public class TownPrevLife : TownShop
 		bool local_flag1 = PlayDataManager.FlagStatus.GetLocalBitFlagByCRC(DEF_FLAG_CRC.LBIT_TOWN_SPOT_ENABLE_1010205_SHOP);
 		bool local_flag2 = PlayDataManager.FlagStatus.GetLocalBitFlagByCRC(DEF_FLAG_CRC.LBIT_TOWN_SPOT_ENABLE_1010205_03);
 		bool local_flag3 = PlayDataManager.FlagStatus.GetLocalBitFlagByCRC(DEF_FLAG_CRC.LBIT_TOWN_SPOT_ENABLE_1010205_04);
-		bool local_flag4 = PlayDataManager.FlagStatus.GetLocalBitFlagByCRC(3165540591);
+		bool local_flag4 = PlayDataManager.FlagStatus.GetLocalBitFlagByCRC(DEF_FLAG_CRC.LBIT_TOWN_SPOT_ENABLE_1010205_05);
 		MenuUtil.SetLightDown(m_SelectButtons[0].gameObject, !local_flag0);
 		MenuUtil.SetLightDown(m_SelectButtons[1].gameObject, !local_flag1);
 		MenuUtil.SetLightDown(m_SelectButtons[2].gameObject, !local_flag2);
@@ -510,7 +510,7 @@ public class TownPrevLife : TownShop
 	/// </summary>
 	private string GetCharaTalkId()
 	{
-		bool flag = PlayDataManager.FlagStatus.GetLocalBitFlagByCRC(3165540591);
+		bool flag = PlayDataManager.FlagStatus.GetLocalBitFlagByCRC(DEF_FLAG_CRC.LBIT_TOWN_SPOT_ENABLE_1010205_05);
 		if (flag) {
 			return "memory_dome_misaki_talk_top_grand_boss";
 		}
