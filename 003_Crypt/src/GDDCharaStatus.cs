@@ -71,10 +71,10 @@ public class GDDCharaStatus
 	public static readonly uint[][] UNLOCK_LEVEL_CAP_JOB_FLAG = new uint[][]{
 		new uint[]{
 			0,//GameDataCommon.JOB.NONE
-			3690619439u,//GameDataCommon.JOB.SOLDIER
-			3377450433u,//GameDataCommon.JOB.MAGE
-			1911794340u,//GameDataCommon.JOB.THIEF
-			3961819677u,//GameDataCommon.JOB.BARD
+			DEF_FLAG_CRC.LBIT_UNLOCK_LEVEL_CAP_JOB_01_01,//GameDataCommon.JOB.SOLDIER
+			DEF_FLAG_CRC.LBIT_UNLOCK_LEVEL_CAP_JOB_02_01,//GameDataCommon.JOB.MAGE
+			DEF_FLAG_CRC.LBIT_UNLOCK_LEVEL_CAP_JOB_03_01,//GameDataCommon.JOB.THIEF
+			DEF_FLAG_CRC.LBIT_UNLOCK_LEVEL_CAP_JOB_04_01,//GameDataCommon.JOB.BARD
 		}
 	};
 
