@@ -355,7 +355,7 @@ public class GDSBtlAITableData : GDSBase
 			uint checkPrio = (uint)(table.guardPriority == 3 ? 5 : (40 - (10 * table.guardPriority)));
 			// The follow-up action after guarding always goes into the list whenever the table has
 			// a guard command.
-			add = new AITableData.CmndData(42000001, checkPrio);	//ガードからの行動
+			add = new AITableData.CmndData(DEF_BTL_CMD_DEF.SKILL_GUARD, checkPrio);	//ガードからの行動
 			cmdDataList.Add(add);
 		}
 
