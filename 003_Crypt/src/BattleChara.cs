@@ -2407,7 +2407,7 @@ public class BattleChara : MonoBehaviour
 					}
 				}
 				else if((cmdData.type == GDSBtlCmd.TYPE.SPECIAL) ||
-					(cmdData.cmdId == DEF_BTL_CMD_DEF.SKILL_GUARD_BREAK) || (cmdData.cmdId == 42000009))
+					(cmdData.cmdId == DEF_BTL_CMD_DEF.SKILL_GUARD_BREAK) || (cmdData.cmdId == DEF_BTL_CMD_DEF.SKILL_RED_GUARD_BREAK))
 				{
 					voicId = VoiceId.Skill;
 				}
