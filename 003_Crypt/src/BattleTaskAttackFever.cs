@@ -177,7 +177,7 @@ public class BattleTaskAttackFever : BattleTask
                 // 通常攻撃命令
                 BattleManager.CommandData fever_command = new BattleManager.CommandData()
                 {
-                    commandId = 11000001,
+                    commandId = DEF_BTL_CMD_DEF.PLAYER_ATTACK,
                     targetIndex = -1,
                     forcePlayerIndex = BattleManager.GetCharaIndex(m_nowCharaId),
                 };
