@@ -749,7 +749,7 @@ public partial class MenuBattleMain
 				if(medal_info.medal_no == (int)CmndMedal.Heal)
 				{
 					// 確定演出のヒット演出に画面効果があるので、画面効果をロードしておく
-					GDSBtlCmd.Data cmnd_data = BattleManager.SearchBtlCmdData(42000010);
+					GDSBtlCmd.Data cmnd_data = BattleManager.SearchBtlCmdData(DEF_BTL_CMD_DEF.SYSTEM_AUTO_HEAL);
 					GDSEffectBtlCmd.Data effect_cmnd_data = cmnd_data.effectBtlCmd;
 					if( null != effect_cmnd_data && null != effect_cmnd_data.hit )
 					{
