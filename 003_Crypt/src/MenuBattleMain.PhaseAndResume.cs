@@ -623,7 +623,7 @@ public partial class MenuBattleMain : MonoBehaviour {
 		BattleManager.ClearAllNoActSteff();
 		// The steal always runs as a forced player command with roulette result 2 recorded for the
 		// target.
-		cmd.commandId = 45000002;
+		cmd.commandId = DEF_BTL_CMD_DEF.FORTUNE_STEAL;
 
 		IsPlaySteal = true;
 		
