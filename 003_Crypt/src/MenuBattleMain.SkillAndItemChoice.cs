@@ -16,7 +16,7 @@ public partial class MenuBattleMain : MonoBehaviour
 		// This medal id bypasses the combo table and uses a fixed command.
 		if(medalid == 65536u)
 		{
-			cmd_id = 17000021;
+			cmd_id = DEF_BTL_CMD_DEF.PLAYER_COMBO_000021;
 		}
 		else
 		{
