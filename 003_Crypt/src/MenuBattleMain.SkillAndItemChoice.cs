@@ -120,7 +120,7 @@ public partial class MenuBattleMain : MonoBehaviour
 			GDSItemConfig.ConsumeInfo itemInfo = GameDataManager.ItemConfig.SearchConsume((UInt32)info.sub_cmnd_no);
 			if(itemInfo != null)
 			{
-				if(itemInfo.GetBtlCmd() == 14000009u)
+				if(itemInfo.GetBtlCmd() == DEF_BTL_CMD_DEF.PLAYER_ITEM_000009)
 				{
 					BattleManager.GetResultInfoForNetwork().is_use_cookie = true;
 				}
