@@ -131,7 +131,7 @@ public partial class MenuBattleMain : MonoBehaviour
 			{
 				// An item id with no consume entry is accepted only for this one id, which runs an
 				// auto heal on the lowest HP member instead of a normal command.
-				if(info.sub_cmnd_no == 42000010)
+				if(info.sub_cmnd_no == DEF_BTL_CMD_DEF.SYSTEM_AUTO_HEAL)
 				{
 					data.commandId = (UInt32)info.sub_cmnd_no;
 					data.force = true;
