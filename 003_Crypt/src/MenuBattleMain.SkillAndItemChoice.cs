@@ -186,7 +186,7 @@ public partial class MenuBattleMain : MonoBehaviour
 			int get_type = info.sub_cmnd_no;
 			if(get_type == 0)
 			{
-				data.commandId = 45000003;
+				data.commandId = DEF_BTL_CMD_DEF.FORTUNE_BARAMAKI;
 				BattleManager.SetRouletteState(BattleManager.SaveRouletteType.NONE,-1);
 			}
 			else if(get_type == 2)
