@@ -193,7 +193,7 @@ public partial class MenuBattleMain : MonoBehaviour
 			{
 				MenuStateCtrl.SetMenuStateDisable(MenuStateCtrl.MenuMask.BattleMenu);
 				BattleManager.ClearAllNoActSteff();
-				data.commandId = 45000002;
+				data.commandId = DEF_BTL_CMD_DEF.FORTUNE_STEAL;
 				IsPlaySteal = true;
 				BattleManager.SetRouletteState(BattleManager.SaveRouletteType.NONE,-1);
 			}
