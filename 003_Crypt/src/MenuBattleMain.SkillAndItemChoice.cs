@@ -209,7 +209,7 @@ public partial class MenuBattleMain : MonoBehaviour
 		}else if(info.cmnd_no == 7)
 		{
 			///ガード解除
-			data.commandId = 43001001;
+			data.commandId = DEF_BTL_CMD_DEF.SKILL_GUARD_BREAK;
 			data.force = true;
 			BattleCharaData param = BattleManager.GetBattleData(BattleManager.GetCharaId(true,(UInt32)info.target_id));
 			if(param != null)
