@@ -3264,7 +3264,7 @@ public class GDDCharaStatus
 			// Ids 2000 and 2100 restore a percentage of max HP or MP. Example: max HP 500 at 30
 			// restores 150, limited to the maximum. 2300 fully restores both. The item counts as
 			// used only when some value actually rose.
-			if( st_eff.stEff.id == 2000u ){
+			if( st_eff.stEff.id == DEF_BTL_STATUS_EFFECT_DEF.HP_HEAL ){
 				int role = st_eff.GetParamInt( (int)GDSBtlStEff.Recorver.PARAM.ROLE );
 				
 				int val=role+bonus;
@@ -3276,7 +3276,7 @@ public class GDDCharaStatus
 					
 					is_used = true;
 				}
-			}else if( st_eff.stEff.id == 2100u ){
+			}else if( st_eff.stEff.id == DEF_BTL_STATUS_EFFECT_DEF.MP_HEAL ){
 				int role = st_eff.GetParamInt( (int)GDSBtlStEff.Recorver.PARAM.ROLE );
 				
 				int val=role+bonus;
@@ -3288,7 +3288,7 @@ public class GDDCharaStatus
 					
 					is_used = true;
 				}
-			}else if( st_eff.stEff.id == 2300u ){
+			}else if( st_eff.stEff.id == DEF_BTL_STATUS_EFFECT_DEF.ALL_HEAL ){
 				// どちらかが最大値でなければ両方全回復
 				if( !IsFullHp() || !IsFullMp() ){
 					NowHp = MaxHp;
