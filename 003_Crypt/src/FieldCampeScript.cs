@@ -1844,7 +1844,7 @@ public class FieldCampeScript
     {
         for (int i = 0; i < m_charaArray.Length; ++i)
         {
-            CharaManager.LoadCharaMotion(m_charaArray[i], (CharaManager.WeaponCategory)0, true, (GameObject _obj, bool _ret) => { m_loadNum--; });
+            CharaManager.LoadCharaMotion(m_charaArray[i], CharaManager.WeaponCategory.None, true, (GameObject _obj, bool _ret) => { m_loadNum--; });
             ++m_loadNum;
         }
     }
