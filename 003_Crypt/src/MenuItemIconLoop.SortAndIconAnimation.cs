@@ -719,7 +719,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
                     // working out strength.
                     byte item_lv = 0;
                     {
-                        GDSItemConfig.EquipInfo einfo = GameDataManager.ItemConfig.SearchEquip( info.item_id,(GameDataCommon.JOB)0 );
+                        GDSItemConfig.EquipInfo einfo = GameDataManager.ItemConfig.SearchEquip( info.item_id,GameDataCommon.JOB.NONE );
                         if( einfo != null ) {
 				            if( einfo.item_ctgy == (uint)GDSItemConfig.CATEGORY.WEAPON && einfo.item_type != (uint)GDSItemConfig.TYPE.SHIELD ) {
                                 menu_item_info.strength = MenuUtil.CalcEquipRsltParam( einfo, GDSCharaParam.BTL_STATUS.ATK, item_lv, einfo.init_eskill ); 
@@ -852,7 +852,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
                     }
                     // カテゴリ順の並び替え情報
                     {
-                        GDSItemConfig.EquipInfo einfo = GameDataManager.ItemConfig.SearchEquip( info.item_id, (GameDataCommon.JOB)0 );
+                        GDSItemConfig.EquipInfo einfo = GameDataManager.ItemConfig.SearchEquip( info.item_id, GameDataCommon.JOB.NONE );
                         if( einfo != null ) {
 				            if( einfo.item_ctgy == (uint)GDSItemConfig.CATEGORY.WEAPON && einfo.item_type != (uint)GDSItemConfig.TYPE.SHIELD ) {
                                 menu_item_info.strength = MenuUtil.CalcEquipRsltParam( einfo, GDSCharaParam.BTL_STATUS.ATK, item_lv, eskill_list ); 
