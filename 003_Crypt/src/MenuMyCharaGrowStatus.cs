@@ -145,7 +145,7 @@ public class MenuMyCharaGrowStatus : MonoBehaviour
 			}
 			else
 			{
-				string sprite = MenuUtil.GetJobSpriteName( (GameDataCommon.JOB)0 );
+				string sprite = MenuUtil.GetJobSpriteName( GameDataCommon.JOB.NONE );
 				string name = GameDataManager.SystemText.SearchTextString( "mysta_job_unkown" );
 
 				m_BattleStatus[ i ].SetStatus( sprite, name, 0, 0, 0 );
