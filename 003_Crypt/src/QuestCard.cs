@@ -628,7 +628,7 @@ public class QuestCard : MonoBehaviour
 				m_talk_npc.NPC.SprCharaScale = SCALE_CHARA_ICON;
 				m_talk_npc.WindowOffset = POS_TALK_WIN_OFS;
 
-				m_ctx_chr = TextureUIHelper.LoadRequestTexture(chara_base.GetSpritePath((GDSCharaConfig.CHARA_FACE)0));
+				m_ctx_chr = TextureUIHelper.LoadRequestTexture(chara_base.GetSpritePath(GDSCharaConfig.CHARA_FACE.NORMAL));
 				m_talk_npc.CreateCharaIcon(m_ctx_chr, null);
 			}
 
@@ -1288,7 +1288,7 @@ public class QuestCard : MonoBehaviour
 
 		if (_telop == Telop.Accept || _telop == Telop.Complete)
 		{
-			GDSCharaConfig.CHARA_FACE face = (GDSCharaConfig.CHARA_FACE)0;
+			GDSCharaConfig.CHARA_FACE face = GDSCharaConfig.CHARA_FACE.NORMAL;
 			// Accept and Complete both get a one-line message. Only Complete loads a different
 			// face, and only when that face is not the default 0.
 			QuestUtil.GetOneWordMessage(QuestID, _telop == Telop.Complete, ref _res_telop.msg, ref face);
