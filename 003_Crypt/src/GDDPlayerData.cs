@@ -3667,7 +3667,7 @@ public class GDDPlayerData {
 		uint	total = 0;
 		GDSItemConfig	item_config = GameDataManager.ItemConfig;
 		foreach ( GDSItemConfig.RuneInfo rune in item_config.RuneList ) {
-			if ( rune.item_ctgy != 8 ) { continue; }
+			if ( rune.item_ctgy != (uint)GDSItemConfig.CATEGORY.SKILL_RUNE ) { continue; }
 			if ( rune.IsLearned() ) {
 				total += rune.GetNeedSkillTip();
 			}
@@ -3698,7 +3698,7 @@ public class GDDPlayerData {
 		// 習得状態を解除
 		GDSItemConfig	item_config = GameDataManager.ItemConfig;
 		foreach ( GDSItemConfig.RuneInfo rune in item_config.RuneList ) {
-			if ( rune.item_ctgy != 8 ) { continue; }
+			if ( rune.item_ctgy != (uint)GDSItemConfig.CATEGORY.SKILL_RUNE ) { continue; }
 			rune.SetLearned( false );
 		}
 
