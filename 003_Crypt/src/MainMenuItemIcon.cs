@@ -358,14 +358,14 @@ public class MainMenuItemIcon : MonoBehaviour
 			{
 				// Categories 4 and 5 count as weapons and category 3 as armour. Only these get a
 				// rarity plate, and only weapons get the effect pips.
-				if( _icon_info.m_item.item_ctgy == 4 ||
-					 _icon_info.m_item.item_ctgy == 5 )
+				if( _icon_info.m_item.item_ctgy == (uint)GDSItemConfig.CATEGORY.WEAPON ||
+					 _icon_info.m_item.item_ctgy == (uint)GDSItemConfig.CATEGORY.ARMOR )
 				{
 					is_weapon = true;
 				}
 			}
 
-			if( _icon_info.m_item.item_ctgy == 3 )
+			if( _icon_info.m_item.item_ctgy == (uint)GDSItemConfig.CATEGORY.MATERIAL )
 			{
 				is_armor = true;
 				
@@ -781,8 +781,8 @@ public class MainMenuItemIcon : MonoBehaviour
 		}
 
 		// Only weapons have effect pips. SetEff also returns early when no pips were created.
-		if( _info.item_ctgy != 4 &&
-			_info.item_ctgy != 5 )
+		if( _info.item_ctgy != (uint)GDSItemConfig.CATEGORY.WEAPON &&
+			_info.item_ctgy != (uint)GDSItemConfig.CATEGORY.ARMOR )
 		{
 			return;
 		}
