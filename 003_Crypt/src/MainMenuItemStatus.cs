@@ -530,7 +530,7 @@ public class MainMenuItemStatus : MonoBehaviour
                 GDSItemConfig.BaseInfo _iteminfo = GameDataManager.ItemConfig.SearchAll(_normal_data.item_id);
                 if (_iteminfo != null)
                 {
-                    if ((_iteminfo.item_ctgy == 4) || (_iteminfo.item_ctgy == 5))
+                    if ((_iteminfo.item_ctgy == (uint)GDSItemConfig.CATEGORY.WEAPON) || (_iteminfo.item_ctgy == (uint)GDSItemConfig.CATEGORY.ARMOR))
                     {
                         GDSItemConfig.EquipInfo _equip_info = GameDataManager.ItemConfig.SearchEquip(_iteminfo.item_id);
                         if (_equip_info != null)
@@ -636,7 +636,7 @@ public class MainMenuItemStatus : MonoBehaviour
                 return;
             }
 
-            if ((_info.item_ctgy == 4) || (_info.item_ctgy == 5))
+            if ((_info.item_ctgy == (uint)GDSItemConfig.CATEGORY.WEAPON) || (_info.item_ctgy == (uint)GDSItemConfig.CATEGORY.ARMOR))
             {
                 GDSItemConfig.EquipInfo _equip_info = GameDataManager.ItemConfig.SearchEquip(_info.item_id);
                 if (_equip_info != null)
@@ -1629,14 +1629,14 @@ public class MainMenuItemStatus : MonoBehaviour
             SetStockNum((uint)_param.m_stock_num, 999999);
         }
 
-        if (_param.m_item_info.item_ctgy == 8)
+        if (_param.m_item_info.item_ctgy == (uint)GDSItemConfig.CATEGORY.SKILL_RUNE)
         {
             m_ElementNode.SetActive(true);
             m_StockNode.gameObject.SetActive(false);
             m_RuneNode.gameObject.SetActive(true);
         }
 
-        if (_param.m_item_info.item_ctgy == 9)
+        if (_param.m_item_info.item_ctgy == (uint)GDSItemConfig.CATEGORY.ABILITY_RUNE)
         {
             m_StockNode.gameObject.SetActive(false);
             m_RuneNode.gameObject.SetActive(true);
@@ -1891,7 +1891,7 @@ public class MainMenuItemStatus : MonoBehaviour
         if (_rune_info != null)
         {
             // アクティブ技の場合
-            if (_param.m_item_info.item_ctgy == 8)
+            if (_param.m_item_info.item_ctgy == (uint)GDSItemConfig.CATEGORY.SKILL_RUNE)
             {
                 // MP消費
                 m_ConsumeMpLabel.gameObject.SetActive(false);
@@ -1978,7 +1978,7 @@ public class MainMenuItemStatus : MonoBehaviour
             }
 
             // パッシブ技の場合
-            if (_param.m_item_info.item_ctgy == 9)
+            if (_param.m_item_info.item_ctgy == (uint)GDSItemConfig.CATEGORY.ABILITY_RUNE)
             {
                 // MP消費
                 m_ConsumeMpLabel.gameObject.SetActive(false);
@@ -2062,7 +2062,7 @@ public class MainMenuItemStatus : MonoBehaviour
 
         SetupItemCommon(_param);
 
-        if ((_param.m_item_info.item_ctgy == 4) || (_param.m_item_info.item_ctgy == 5))
+        if ((_param.m_item_info.item_ctgy == (uint)GDSItemConfig.CATEGORY.WEAPON) || (_param.m_item_info.item_ctgy == (uint)GDSItemConfig.CATEGORY.ARMOR))
         {
             SetupEquipCategory(_param);
         }
@@ -2087,7 +2087,7 @@ public class MainMenuItemStatus : MonoBehaviour
 
         SetupItemCommon(_param);
 
-        if ((_param.m_item_info.item_ctgy == 4) || (_param.m_item_info.item_ctgy == 5))
+        if ((_param.m_item_info.item_ctgy == (uint)GDSItemConfig.CATEGORY.WEAPON) || (_param.m_item_info.item_ctgy == (uint)GDSItemConfig.CATEGORY.ARMOR))
         {
             SetupEquipCategory(_param);
         }
@@ -2113,7 +2113,7 @@ public class MainMenuItemStatus : MonoBehaviour
 
         SetupItemCommon(_param);
 
-        if ((_param.m_item_info.item_ctgy == 4) || (_param.m_item_info.item_ctgy == 5))
+        if ((_param.m_item_info.item_ctgy == (uint)GDSItemConfig.CATEGORY.WEAPON) || (_param.m_item_info.item_ctgy == (uint)GDSItemConfig.CATEGORY.ARMOR))
         {
             SetupEquipCategory(_param);
         }
@@ -2136,7 +2136,7 @@ public class MainMenuItemStatus : MonoBehaviour
 
         SetupItemCommon(_param);
 
-        if ((_param.m_item_info.item_ctgy == 4) || (_param.m_item_info.item_ctgy == 5))
+        if ((_param.m_item_info.item_ctgy == (uint)GDSItemConfig.CATEGORY.WEAPON) || (_param.m_item_info.item_ctgy == (uint)GDSItemConfig.CATEGORY.ARMOR))
         {
             SetupEquipCategory(_param);
         }
@@ -2164,7 +2164,7 @@ public class MainMenuItemStatus : MonoBehaviour
 
         SetupItemCommon(_param);
 
-        if ((_param.m_item_info.item_ctgy == 4) || (_param.m_item_info.item_ctgy == 5))
+        if ((_param.m_item_info.item_ctgy == (uint)GDSItemConfig.CATEGORY.WEAPON) || (_param.m_item_info.item_ctgy == (uint)GDSItemConfig.CATEGORY.ARMOR))
         {
             SetupEquipCategory(_param);
         }
@@ -2193,7 +2193,7 @@ public class MainMenuItemStatus : MonoBehaviour
 
         SetupItemCommon(_param);
 
-        if ((_param.m_item_info.item_ctgy == 4) || (_param.m_item_info.item_ctgy == 5))
+        if ((_param.m_item_info.item_ctgy == (uint)GDSItemConfig.CATEGORY.WEAPON) || (_param.m_item_info.item_ctgy == (uint)GDSItemConfig.CATEGORY.ARMOR))
         {
             SetupEquipCategory(_param);
         }
@@ -2223,7 +2223,7 @@ public class MainMenuItemStatus : MonoBehaviour
 
         SetupItemCommon(_param);
 
-        if ((_param.m_item_info.item_ctgy == 4) || (_param.m_item_info.item_ctgy == 5))
+        if ((_param.m_item_info.item_ctgy == (uint)GDSItemConfig.CATEGORY.WEAPON) || (_param.m_item_info.item_ctgy == (uint)GDSItemConfig.CATEGORY.ARMOR))
         {
             SetupEquipCategory(_param);
         }
@@ -2251,7 +2251,7 @@ public class MainMenuItemStatus : MonoBehaviour
 
         SetupItemCommon(_param);
 
-        if ((_param.m_item_info.item_ctgy == 4) || (_param.m_item_info.item_ctgy == 5))
+        if ((_param.m_item_info.item_ctgy == (uint)GDSItemConfig.CATEGORY.WEAPON) || (_param.m_item_info.item_ctgy == (uint)GDSItemConfig.CATEGORY.ARMOR))
         {
             SetupEquipCategory(_param);
         }
