@@ -495,10 +495,10 @@ public class MenuGet : MonoBehaviour
                 }
                 item_names += MenuUtil.GetWindowMenuItemName( base_info, 0, false );
                 // These categories get the recipe footer appended to their name.
-                if( base_info.item_ctgy == 22 || base_info.item_ctgy == 23 || 
-					base_info.item_ctgy == 24 || base_info.item_ctgy == 25 || 
-					base_info.item_ctgy == 26 || base_info.item_ctgy == 27 || 
-					base_info.item_ctgy == 40 )
+                if( base_info.item_ctgy == (uint)GDSItemConfig.CATEGORY.RECIPE_RECOVER || base_info.item_ctgy == (uint)GDSItemConfig.CATEGORY.RECIPE_MATERIAL || 
+					base_info.item_ctgy == (uint)GDSItemConfig.CATEGORY.RECIPE_WEAPON || base_info.item_ctgy == (uint)GDSItemConfig.CATEGORY.RECIPE_ARMOR || 
+					base_info.item_ctgy == (uint)GDSItemConfig.CATEGORY.RECIPE_IMPORTANT || base_info.item_ctgy == (uint)GDSItemConfig.CATEGORY.RECIPE_QUEST || 
+					base_info.item_ctgy == (uint)GDSItemConfig.CATEGORY.RECIPE_FURNITURE )
                 {
                     item_names += GameDataManager.SystemText.SearchText("sys_msg_get_recipe_footer").m_text;
                 }
