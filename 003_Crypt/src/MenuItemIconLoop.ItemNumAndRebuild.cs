@@ -533,8 +533,8 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 		
 		// Item categories 4 and 5 place the status window higher (-361) than all other categories
 		// (-441).
-		if ( _base_info.item_ctgy != 4u && 
-			 _base_info.item_ctgy != 5u )
+		if ( _base_info.item_ctgy != (uint)GDSItemConfig.CATEGORY.WEAPON && 
+			 _base_info.item_ctgy != (uint)GDSItemConfig.CATEGORY.ARMOR )
 		{
 			m_main.ItemStatus.SetPositionY( -441.0f );
 		}
