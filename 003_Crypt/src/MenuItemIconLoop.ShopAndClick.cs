@@ -209,7 +209,7 @@ public partial class MenuItemIconLoop : MenuItemTabLoop
 				{
 					// The equip condition check is limited to item categories 4 and 5. It warns
 					// the player, who can still choose to buy anyway.
-					if (equip_info.item_ctgy == 4u || equip_info.item_ctgy == 5u)
+					if (equip_info.item_ctgy == (uint)GDSItemConfig.CATEGORY.WEAPON || equip_info.item_ctgy == (uint)GDSItemConfig.CATEGORY.ARMOR)
 					{
 						if (equip_info.equip_cond != null)
 						{
