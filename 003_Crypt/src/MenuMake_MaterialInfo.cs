@@ -160,7 +160,7 @@ public class MenuMake_MaterialInfo : MenuManagerBase
 				if(m_info_text)		m_info_text.gameObject.SetActive(false);
 				// In USE mode this category 3 and type 6 pair hides the set button and shows the
 				// composition-powder notice in red.
-				if(item_conf.item_ctgy == 3
+				if(item_conf.item_ctgy == (uint)GDSItemConfig.CATEGORY.MATERIAL
 				&& item_conf.item_type == 6)
 				{
 					if(m_set_button)	m_set_button.SetActive(false);
