@@ -476,7 +476,7 @@ public class MenuMyCharaRune : MonoBehaviour
 					m_RuneSelect.Setup(CharaStatus, m_RuneSelect.CurRuneMode, m_RuneSelect.CurCtrlMode, m_select_slot_idx, GetSlotRuneHandle(m_select_slot_idx), true);
 
 					// アビリティ
-					if (rune_info.item_ctgy == 8u)
+					if (rune_info.item_ctgy == (uint)GDSItemConfig.CATEGORY.SKILL_RUNE)
 					{
 						PlayDataManager.AchieveStatus.UpdateAchieve(GDSAchieveConfig.ACHIEVE_PURPOSE.ABILITY_ACQUISITION);
 					}
