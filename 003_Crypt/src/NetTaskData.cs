@@ -1908,7 +1908,7 @@ public class NetTaskData
 					// found in the inventory wins.
 					foreach (GDSItemConfig.ImportantInfo item in item_info)
 					{
-						if ((item.item_ctgy != 6
+						if ((item.item_ctgy != (uint)GDSItemConfig.CATEGORY.IMPORTANT
 						|| item.item_type != 17))
 						{
 							continue;
