@@ -60,7 +60,7 @@ public class ShopMenuNumSelect : MenuNumSelect
 			m_MoneyNode.gameObject.SetActive( false );
 
 			// ガチャアイテムの警告ウィンドウ
-			if ( item_info.item_ctgy == 3u ){
+			if ( item_info.item_ctgy == (uint)GDSItemConfig.CATEGORY.MATERIAL ){
 				GDSItemConfig.ConsumeInfo consume_info = item_info as GDSItemConfig.ConsumeInfo;
 				if( consume_info == null ) {
 					return;
@@ -75,8 +75,8 @@ public class ShopMenuNumSelect : MenuNumSelect
 			}
 
 			// レア
-			if ( item_info.item_ctgy == 4u 
-				||  item_info.item_ctgy == 5u  )
+			if ( item_info.item_ctgy == (uint)GDSItemConfig.CATEGORY.WEAPON 
+				||  item_info.item_ctgy == (uint)GDSItemConfig.CATEGORY.ARMOR  )
 			{
 				// A category 4 or 5 item with a rare rank above 0 shows the rare warning, and this
 				// replaces the text of any earlier warning.
