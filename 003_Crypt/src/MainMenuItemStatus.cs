@@ -1673,18 +1673,18 @@ public class MainMenuItemStatus : MonoBehaviour
         // again afterwards.
         switch (_param.m_item_info.item_ctgy)
         {
-        case 2:
+        case (uint)GDSItemConfig.CATEGORY.CONSUME:
             m_RecipeButton.gameObject.SetActive( _is_trust_recipe );
             m_UseButton   .gameObject.SetActive(true);
             m_UseButtonLabel.text = GameDataManager.SearchSystemTextString("itm_btn_use");
             m_DivButton   .gameObject.SetActive(true);
             break;
-        case 3:
+        case (uint)GDSItemConfig.CATEGORY.MATERIAL:
             m_RecipeButton.gameObject.SetActive( _is_trust_recipe && !(_param.m_item_info.item_type == 6) );
             m_UseButton   .gameObject.SetActive(false);
             m_DivButton   .gameObject.SetActive(true);
             break;
-        case 6:
+        case (uint)GDSItemConfig.CATEGORY.IMPORTANT:
             m_RecipeButton .gameObject.SetActive(false);
 
             if (_param.m_item_info.item_type == 17 )
