@@ -1680,14 +1680,14 @@ public class MainMenuItemStatus : MonoBehaviour
             m_DivButton   .gameObject.SetActive(true);
             break;
         case (uint)GDSItemConfig.CATEGORY.MATERIAL:
-            m_RecipeButton.gameObject.SetActive( _is_trust_recipe && !(_param.m_item_info.item_type == 6) );
+            m_RecipeButton.gameObject.SetActive( _is_trust_recipe && !(_param.m_item_info.item_type == (uint)GDSItemConfig.TYPE.MATERIAL_OTHER) );
             m_UseButton   .gameObject.SetActive(false);
             m_DivButton   .gameObject.SetActive(true);
             break;
         case (uint)GDSItemConfig.CATEGORY.IMPORTANT:
             m_RecipeButton .gameObject.SetActive(false);
 
-            if (_param.m_item_info.item_type == 17 )
+            if (_param.m_item_info.item_type == (uint)GDSItemConfig.TYPE.RIDE )
             {
                 m_UseButton   .gameObject.SetActive(true);
                 m_UseButtonLabel.text = GameDataManager.SearchSystemTextString("itm_sta_info_ride");
