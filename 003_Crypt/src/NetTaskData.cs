@@ -1909,7 +1909,7 @@ public class NetTaskData
 					foreach (GDSItemConfig.ImportantInfo item in item_info)
 					{
 						if ((item.item_ctgy != (uint)GDSItemConfig.CATEGORY.IMPORTANT
-						|| item.item_type != 17))
+						|| item.item_type != (uint)GDSItemConfig.TYPE.RIDE))
 						{
 							continue;
 						}
