@@ -161,7 +161,7 @@ public class MenuMake_MaterialInfo : MenuManagerBase
 				// In USE mode this category 3 and type 6 pair hides the set button and shows the
 				// composition-powder notice in red.
 				if(item_conf.item_ctgy == (uint)GDSItemConfig.CATEGORY.MATERIAL
-				&& item_conf.item_type == 6)
+				&& item_conf.item_type == (uint)GDSItemConfig.TYPE.MATERIAL_OTHER)
 				{
 					if(m_set_button)	m_set_button.SetActive(false);
 					if(m_info_text_compo)
