@@ -255,7 +255,7 @@ public class FieldCampBaseWindow : MonoBehaviour
 			var config = GameDataManager.ItemConfig;
 			foreach( var data in config.ImportantList )
 			{
-				if( data.item_type == 21u )
+				if( data.item_type == (uint)GDSItemConfig.TYPE.ACTION_CARD )
 				{
 					m_cardList.Add( data);
 				}
