@@ -273,7 +273,7 @@ public class CharaMakeUtility {
         // The body item is looked up with JOB.NONE only to read its item_type. Type 6 reuses the
         // body item for the leg, and type 7 reuses it for the leg, arm and foot, so those slot
         // entries are ignored.
-        if(armor != null && armor.item_type == 6u)
+        if(armor != null && armor.item_type == (uint)GDSItemConfig.TYPE.BODYSET)
         {
             SetupBody(_edit_chara, EditChara.Parts.Body, _equip_slot[4], _job_id);
             SetupBody(_edit_chara, EditChara.Parts.Leg, _equip_slot[4], _job_id);
