@@ -283,7 +283,7 @@ public class CharaMakeUtility {
             SetupBody(_edit_chara, EditChara.Parts.Accessory2, _equip_slot[9], _job_id);
             SetupBody(_edit_chara, EditChara.Parts.Accessory3, _equip_slot[10], _job_id);
         }
-        else if(armor != null && armor.item_type == 7u)
+        else if(armor != null && armor.item_type == (uint)GDSItemConfig.TYPE.NECK_UNDER)
         {
             SetupBody(_edit_chara, EditChara.Parts.Body, _equip_slot[4], _job_id);
             SetupBody(_edit_chara, EditChara.Parts.Leg, _equip_slot[4], _job_id);
