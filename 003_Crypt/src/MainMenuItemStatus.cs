@@ -1589,7 +1589,7 @@ public class MainMenuItemStatus : MonoBehaviour
     /// Values above `_limitNum` show as the limit, for example 1234567 shows 999999. Zero is drawn
     /// in red.
     /// </summary>
-    public void SetStockNum(UInt32 _stockNum, UInt32 _limitNum = 999999)
+    public void SetStockNum(UInt32 _stockNum, UInt32 _limitNum = STOCK_NUM_MAX)
     {
         if (_stockNum > _limitNum)
             _stockNum = _limitNum;
@@ -1626,7 +1626,7 @@ public class MainMenuItemStatus : MonoBehaviour
         {
             m_StockNode.gameObject.SetActive(true);
             // Stock is shown only for stackable items; categories 8 and 9 hide it again below.
-            SetStockNum((uint)_param.m_stock_num, 999999);
+            SetStockNum((uint)_param.m_stock_num, STOCK_NUM_MAX);
         }
 
         if (_param.m_item_info.item_ctgy == (uint)GDSItemConfig.CATEGORY.SKILL_RUNE)
