@@ -243,7 +243,7 @@ public class MenuGet : MonoBehaviour
         GDDPlayerData PLAYER_DATA = PlayDataManager.PlayerData;
         int pocket_money = _poket_money;
         // Display cap, 7 digits; both ends of the count-up are clamped to it.
-        int uintMaxNum = 9999999;
+        int uintMaxNum = GDDPlayerData.MONEY_NUM_MAX;
 
         int from = pocket_money;
         if( from > uintMaxNum ) from = uintMaxNum;
