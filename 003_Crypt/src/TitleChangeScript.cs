@@ -205,7 +205,7 @@ public sealed class TitleChangeScript : MonoBehaviour
         m_conjunct_list_id = TitleChangeData.CreateTitleListSortedID( true );
 
         // 称号情報初期化
-        m_origin_title = new int[]{ 100000, 100000, 100000 };
+        m_origin_title = new int[]{ GDSAchieveTitleConfig.NONE_ID, GDSAchieveTitleConfig.NONE_ID, GDSAchieveTitleConfig.NONE_ID };
         m_select_title = new int[3];
         m_improvise_title = new int[3];
         m_origin_title.CopyTo( m_improvise_title, 0 );
@@ -458,7 +458,7 @@ public sealed class TitleChangeScript : MonoBehaviour
     private bool EventTitleListDecisionClick( GameObject _obj )
     {
         // もしぜんぶ外してたらダメ
-        if( m_select_title[0] == 100000 && m_select_title[2] == 100000 )
+        if( m_select_title[0] == GDSAchieveTitleConfig.NONE_ID && m_select_title[2] == GDSAchieveTitleConfig.NONE_ID )
         {
             StartCoroutine( m_wait_window.Show() );
         }
@@ -712,7 +712,7 @@ public sealed class TitleChangeScript : MonoBehaviour
     /// </summary>
     private int[] GetOriginTitle()
     {
-        int[] ret = new int[]{ 100000, 100000, 100000 };
+        int[] ret = new int[]{ GDSAchieveTitleConfig.NONE_ID, GDSAchieveTitleConfig.NONE_ID, GDSAchieveTitleConfig.NONE_ID };
         return ret;
     }
 
