@@ -206,8 +206,8 @@ public sealed class TitleChangeScript : MonoBehaviour
 
         // 称号情報初期化
         m_origin_title = new int[]{ GDSAchieveTitleConfig.NONE_ID, GDSAchieveTitleConfig.NONE_ID, GDSAchieveTitleConfig.NONE_ID };
-        m_select_title = new int[3];
-        m_improvise_title = new int[3];
+        m_select_title = new int[GDSAchieveTitleConfig.TITLE_NUM];
+        m_improvise_title = new int[GDSAchieveTitleConfig.TITLE_NUM];
         m_origin_title.CopyTo( m_improvise_title, 0 );
         m_origin_title.CopyTo( m_select_title, 0 );
 
@@ -635,8 +635,8 @@ public sealed class TitleChangeScript : MonoBehaviour
             ( title_array != null && title_array[ 0 ] != null )? title_array[ 0 ].ID: (int)_status.GetTitleID()[ 0 ],
             ( title_array != null && title_array[ 1 ] != null )? title_array[ 1 ].ID: (int)_status.GetTitleID()[ 1 ],
             ( title_array != null && title_array[ 2 ] != null )? title_array[ 2 ].ID: (int)_status.GetTitleID()[ 2 ] };
-        m_select_title = new int[3];
-        m_improvise_title = new int[3];
+        m_select_title = new int[GDSAchieveTitleConfig.TITLE_NUM];
+        m_improvise_title = new int[GDSAchieveTitleConfig.TITLE_NUM];
         m_origin_title.CopyTo( m_improvise_title, 0 );
         m_origin_title.CopyTo( m_select_title, 0 );
 
@@ -738,7 +738,7 @@ public sealed class TitleChangeScript : MonoBehaviour
 				if( achieve_title_info != null )
 				{
 					bool is_special = false;
-					for( int i=0; i<3; ++i )
+					for( int i=0; i<GDSAchieveTitleConfig.TITLE_NUM; ++i )
 					{
 						if( achieve_title_info[i].IsSpecial )
 						{
@@ -847,7 +847,7 @@ public sealed class TitleChangeScript : MonoBehaviour
     {
         // サーバへ保存
 		var req = new CommonAction.RequestParam_common_update_field();
-		req.datas = new CommonAction.RequestParam_common_update_field.Datas[ 3 ];
+		req.datas = new CommonAction.RequestParam_common_update_field.Datas[ GDSAchieveTitleConfig.TITLE_NUM ];
 		// The three fields map in fixed order: index 0 is "pref" (A word), 1 is "conj" (joining
 		// word) and 2 is "suff" (B word). This matches the slots in m_select_title.
 		req.datas[0] = new CommonAction.RequestParam_common_update_field.Datas() { update_field = "content.title.pref", value = (int)_status.GetTitleID()[0] };
