@@ -200,7 +200,7 @@ public class DrawingMedalType
 
         int[] lottery_base = new int[MedalTypeNum];
         //	ボールの重さ加算
-        for ( int count = 0; count < 6; count++ ) {
+        for ( int count = 0; count < MedalTypeNum; count++ ) {
             lottery_base[count] = GetLotteryBaseNumber(m_DrawRate[count]);
             total_weight += lottery_base[count];
         }
@@ -210,7 +210,7 @@ public class DrawingMedalType
 
         //  どの色にするかを決定
         m_current_lottery_num = 0;
-        for (int count = 0; count < 6; count++)
+        for (int count = 0; count < MedalTypeNum; count++)
         {
             // The weight > 0 test keeps a zero-weight type from being picked on an exact boundary.
             if (balls < lottery_base[count] && lottery_base[count] > 0)
