@@ -1099,7 +1099,7 @@ public class GDDCharaStatus
 		// Scales linearly with job level up to _max. Example: level 50 of 99 with a max of 10
 		// gives 5.05, stored as 5.
 		byte lv = CurJobLv;
-		float val = _max * (CurJobLv / ((float)99));
+		float val = _max * (CurJobLv / ((float)JOB_LV_MAX));
 
 		if( val < 0 ){
 			val = 0;
