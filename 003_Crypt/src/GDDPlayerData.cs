@@ -2717,8 +2717,8 @@ public class GDDPlayerData {
 			return false;
 		}
 		// For town popularity, next_lv holds the experience earned inside the current level, not a
-		// level. The cap here is the literal 99, the same value as POPULAR_LV_MAX.
-		return _AddExp( _exp, (int)_map_id, popular.lv, popular.next_lv, 99, SetPopLv, SetPopExp, SetPopNextExp );
+		// level. The cap is POPULAR_LV_MAX.
+		return _AddExp( _exp, (int)_map_id, popular.lv, popular.next_lv, (byte)POPULAR_LV_MAX, SetPopLv, SetPopExp, SetPopNextExp );
 	}
 
 	/// <summary>
