@@ -206,7 +206,7 @@ public class GDSItemConfig : GDSBase
 	{
 		// The category is the digits above the seventh. For example, 40300123 / 10000000 = 4
 		// (WEAPON), and 240300123 gives 24 (RECIPE_WEAPON).
-		CATEGORY	ctgy = (CATEGORY)( _item_id / 10000000u );
+		CATEGORY	ctgy = (CATEGORY)( _item_id / CATEGORY_NO_VALUE );
 
 		return ctgy;
 	}
