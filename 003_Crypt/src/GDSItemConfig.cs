@@ -220,7 +220,7 @@ public class GDSItemConfig : GDSBase
 	{
 		// The type is the two digits above the fifth. For example, 40300123 / 100000 = 403, and
 		// 403 % 100 = 3.
-		TYPE	type = (TYPE)( _item_id / 100000u % 100u );
+		TYPE	type = (TYPE)( _item_id / TYPE_NO_VALUE % 100u );
 
 		return type;
 	}
