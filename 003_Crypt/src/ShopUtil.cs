@@ -14,7 +14,7 @@ public class ShopUtil
 	public	static	uint	GetExhangeItem()
 	{
 		// Returns 0 for any currency that is not an item, so 0 means there is no exchange item.
-		if ( GameDataManager.ShopConfig.Currency.type == 1 )
+		if ( GameDataManager.ShopConfig.Currency.type == (uint)GDSShopConfig.CURRENCY_TYPE.ITEM )
 		{
 			return	GameDataManager.ShopConfig.Currency.param;
 		}
@@ -25,13 +25,13 @@ public class ShopUtil
 	public	static	int		GetCurrencyMoney()
 	{
 		//通貨が「道具」の場合
-		if ( GameDataManager.ShopConfig.Currency.type == 1 )
+		if ( GameDataManager.ShopConfig.Currency.type == (uint)GDSShopConfig.CURRENCY_TYPE.ITEM )
 		{
 			// The item count is cast to int without a cap, unlike GetCurrencyMoneyNum.
 			return	(int)PlayDataManager.InventoryStatus.GetItemNum( GameDataManager.ShopConfig.Currency.param );
 		}
 		//通貨が「メモリン」の場合
-		else if ( GameDataManager.ShopConfig.Currency.type == 0 )
+		else if ( GameDataManager.ShopConfig.Currency.type == (uint)GDSShopConfig.CURRENCY_TYPE.MONEY )
 		{
 			return	PlayDataManager.PlayerData.Money;
 		}
@@ -43,7 +43,7 @@ public class ShopUtil
 	public	static	int		GetCurrencyMoneyNum()
 	{
 		//通貨が「道具」の場合
-		if ( GameDataManager.ShopConfig.Currency.type == 1 )
+		if ( GameDataManager.ShopConfig.Currency.type == (uint)GDSShopConfig.CURRENCY_TYPE.ITEM )
 		{
 			int	num	= (int)PlayDataManager.InventoryStatus.GetItemNum( GameDataManager.ShopConfig.Currency.param );
 			// Capped at 999999; for example, 1200000 held is reported as 999999.
@@ -54,7 +54,7 @@ public class ShopUtil
 			return	num;
 		}
 		//通貨が「メモリン」の場合
-		else if ( GameDataManager.ShopConfig.Currency.type == 0 )
+		else if ( GameDataManager.ShopConfig.Currency.type == (uint)GDSShopConfig.CURRENCY_TYPE.MONEY )
 		{
 			return	PlayDataManager.PlayerData.MoneyNum;
 		}
@@ -65,7 +65,7 @@ public class ShopUtil
 	public static bool IsExchangeItem()
 	{
 		// Type 1 is item currency and means an exchange; every other type counts as buying.
-		return ( GameDataManager.ShopConfig.Currency.type == 1 ) ? true : false;
+		return ( GameDataManager.ShopConfig.Currency.type == (uint)GDSShopConfig.CURRENCY_TYPE.ITEM ) ? true : false;
 	}
 	
 	public static string GetTabTextName( DefMenuItemScript.ITEM_INVAGG_TYPE _item_invagg_type )
