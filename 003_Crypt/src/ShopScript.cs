@@ -168,7 +168,7 @@ public class ShopScript : MonoBehaviour
 	{
 		// True only for item currency with this one item ID; every piece shop is also an exchange
 		// shop.
-		if ( ( GameDataManager.ShopConfig.Currency.type == 1 ) &&
+		if ( ( GameDataManager.ShopConfig.Currency.type == (uint)GDSShopConfig.CURRENCY_TYPE.ITEM ) &&
 			 ( GameDataManager.ShopConfig.Currency.param == MenuUtil.MEMORY_PIECE_ITEM_ID ) )
 		{
 			return	true;
@@ -187,7 +187,7 @@ public class ShopScript : MonoBehaviour
 	{
 		// Any item currency with a non-zero ID counts as exchange only, so a SELL run never counts
 		// as one after Play sets type to 0.
-		if ( ( GameDataManager.ShopConfig.Currency.type == 1 ) && 
+		if ( ( GameDataManager.ShopConfig.Currency.type == (uint)GDSShopConfig.CURRENCY_TYPE.ITEM ) && 
 			 ( GameDataManager.ShopConfig.Currency.param != 0 ) )
 		{
 			return	true;
