@@ -1884,7 +1884,7 @@ public class MenuItemScript : MainMenuBase
 
     // ユリーカ
     if(  m_ShopLineup.Currency != null &&
-         m_ShopLineup.Currency.type  == 1 &&
+         m_ShopLineup.Currency.type  == (uint)GDSShopConfig.CURRENCY_TYPE.ITEM &&
          m_ShopLineup.Currency.param == MenuUtil.MEMORY_PIECE_ITEM_ID ) {
       return true;
     }
@@ -1904,7 +1904,7 @@ public class MenuItemScript : MainMenuBase
 
     // 交換通貨なら
     if(  m_ShopLineup.Currency != null && 
-         m_ShopLineup.Currency.type  == 1 &&
+         m_ShopLineup.Currency.type  == (uint)GDSShopConfig.CURRENCY_TYPE.ITEM &&
          m_ShopLineup.Currency.param != 0 ) {
       return true;
     }
