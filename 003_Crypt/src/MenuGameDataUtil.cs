@@ -832,7 +832,7 @@ public class MenuGameDataUtil
 
 		// A null currency, or currency type 1, uses the item-exchange request instead of a shop
 		// purchase.
-		if( _currencyInfo == null || _currencyInfo.type == 1 /* アイテム交換　*/ )
+		if( _currencyInfo == null || _currencyInfo.type == (uint)GDSShopConfig.CURRENCY_TYPE.ITEM /* アイテム交換　*/ )
 		{
 			Net.ItemExchangeStoredAction.RequestParam_exchange req = new Net.ItemExchangeStoredAction.RequestParam_exchange();
 			req.shop_cd = (int)shop_id;
