@@ -19,8 +19,7 @@ public partial class FieldScript : MenuManagerBase
         {
             return;
         }
-        // The shuffle countdown runs only once this local flag is set. The CRC value is used as it
-        // stands.
+        // The shuffle countdown runs only once this local flag is set.
         if (!PlayDataManager.FlagStatus.GetLocalBitFlagByCRC(DEF_FLAG_CRC.LBIT_IS_ENABLE_WORLD_SHUFFLE_PLAY, false))
         {
             return;
@@ -915,8 +914,7 @@ public partial class FieldScript : MenuManagerBase
     /// </summary>
     private void CreateGrandBossPoint()
     {
-        // Everything below runs only when this local flag is set, with true as the default. The
-        // CRC value is used as it stands.
+        // Everything below runs only when this local flag is set, with true as the default.
         bool tired = PlayDataManager.FlagStatus.GetLocalBitFlagByCRC(DEF_FLAG_CRC.LBIT_IS_GRAND_BOSS_OPEN, true);
         if (!tired)
         {
