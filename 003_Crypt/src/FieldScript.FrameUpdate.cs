@@ -669,7 +669,7 @@ public partial class FieldScript : MenuManagerBase {
     m_encount_move_min = GameDataManager.OutSideParam.fld_encount_move_min;
     m_encount_move_max = GameDataManager.OutSideParam.fld_encount_move_max;
     // A positive skill value shortens both bounds by 2; any other value lengthens them by 2.
-    GDSItemConfig.EquipSkill skill = PlayDataManager.PlayerData.PlayerStatus.SearchEquipSkill( 601 );// キャラ戦闘中、敵エンカウント率減少
+    GDSItemConfig.EquipSkill skill = PlayDataManager.PlayerData.PlayerStatus.SearchEquipSkill( DEF_ESKILL_TYPE.ENC_RATE_UP );// キャラ戦闘中、敵エンカウント率減少
     if( skill != null ) {
       if( skill.param_val > 0 ) {
         m_encount_move_min -= 2;
