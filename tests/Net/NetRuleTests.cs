@@ -48,6 +48,17 @@ public class NetRuleTests
 	}
 
 	[Fact]
+	public void ErrorTextOfMasterDiffsIsNotOk()
+	{
+		MasterDiffsAction.RequestParam_master_diffs req = new MasterDiffsAction.RequestParam_master_diffs();
+		req.masterName = MasterDiffsAction.RequestParam_master_diffs.MasterName.News;
+		req.downloaded_version = "3";
+		// The error text the server gives in place of the result, as ActionTask hands it on.
+		ActionResult result = ActionApi.MasterDiffs_master_diffs(req).ResponseCallback(new JSONObject("引数の形式が不正です: downloaded_versions"));
+		Assert.False(ActionApi.MasterDiffsAction_master_diffsResponse(result).is_ok);
+	}
+
+	[Fact]
 	public void RetriedTaskIsSentAgainOnceTheServerAnswers()
 	{
 		string store = System.IO.Path.GetTempFileName();

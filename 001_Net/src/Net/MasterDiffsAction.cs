@@ -69,10 +69,7 @@ namespace Net
             bool is_ok = true;
             NetErrorCode.ErrorCode error_code = NetErrorCode.ErrorCode.is_ok;
 
-            // The result of the check is overwritten on the next line, so only error_code from it
-            // reaches the response.
             is_ok = ActionApi.IsOKCheck(_json, ref error_code);
-            is_ok = true;
 
             switch(m_actionName)
             {
@@ -86,7 +83,6 @@ namespace Net
                         // the new one and all three lists stay null.
                         if (arryCnt <= 0)
                         {
-                            is_ok = true;
                             // With no request param the version falls back to an empty string.
                             data.download_version = req != null ? req.downloaded_version : string.Empty;
                             result.responses = data;
