@@ -203,10 +203,11 @@ public class SnsAuthoFacebook : SnsAutho
 		}
 		{
 			// Removes quotes and spaces and turns commas into ampersands so a body like {"id":
-			// "123", ...} reads id:123& and the same [^&]+ pattern can take the value.
+			// "123", ...} reads id:123& and [^&}]+ takes the value up to the next field or the
+			// closing brace.
 			string c = www.text.Replace( "\"" ,string.Empty ).Replace( " ",string.Empty ).Replace( "," ,"&" );
 			// ユーザIDの取得
-			Match mactchResult = Regex.Match(c, "id:([^&]+)");
+			Match mactchResult = Regex.Match(c, "id:([^&}]+)");
 			if( mactchResult.Success == false ){
 				int code = SnsSystemFacebook.GetErrorCode( www.text );
 				SetCoroutineEnd( ( code < 0 ) ? Result.Error_Unauthorized : SnsSystemFacebook.GetResult( code ),code,www.text );
