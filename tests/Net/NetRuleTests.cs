@@ -59,6 +59,22 @@ public class NetRuleTests
 	}
 
 	[Fact]
+	public void RefusedJobChangeIsNotOk()
+	{
+		BattleJobStoredAction.RequestParam_change change = new BattleJobStoredAction.RequestParam_change();
+		change.job = ApiCommonData.JobType.Witch;
+		BattleJobStoredAction.RequestParam_prepare_change prepare = new BattleJobStoredAction.RequestParam_prepare_change();
+		prepare.job = ApiCommonData.JobType.Witch;
+		// the server's answer without a job stone, as ActionTask hands it to the action
+		JSONObject refused = new JSONObject("ジョブチェンジにはジョブストーンが必要です");
+		BattleJobStoredAction.ResponseParam_change changed = ActionApi.BattleJobStored_changeResponse(ActionApi.BattleJobStored_change(change).ResponseCallback(refused));
+		BattleJobStoredAction.ResponseParam_prepare_change prepared = ActionApi.BattleJobStored_prepare_changeResponse(ActionApi.BattleJobStored_prepare_change(prepare).ResponseCallback(refused));
+		Assert.False(changed.is_ok);
+		Assert.False(prepared.is_ok);
+		Assert.Equal(NetErrorCode.ErrorCode.battle_job_has_not_job_stone, changed.error_code);
+	}
+
+	[Fact]
 	public void RetriedTaskIsSentAgainOnceTheServerAnswers()
 	{
 		string store = System.IO.Path.GetTempFileName();

@@ -61,16 +61,12 @@ namespace Net {
         change.equipment = new ApiCommonData.EquipmentInfo();
         ApiCommonData.ParseEquipmentInfoJob(_json, ref change.equipment);
         __result.responses = change;
-          // After parsing, both job actions report success no matter what IsOKCheck returned; only
-          // error_code keeps the checked result.
-          is_ok = true;
         break;
       case ActionName.prepare_change:
         ResponseParam_prepare_change prepare_change = new ResponseParam_prepare_change();
         prepare_change.equipment = new ApiCommonData.EquipmentInfo();
         ApiCommonData.ParseEquipmentInfoJob(_json, ref prepare_change.equipment);
         __result.responses = prepare_change;
-        is_ok = true;
         break;
       default:
         break;
