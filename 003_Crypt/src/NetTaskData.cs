@@ -2223,8 +2223,9 @@ public class NetTaskData
 					rune_pouch.AddItem(rune_info.item_id, 1, ADD_ITEM_ATTR_BIT.NONE);
 				}
 
-				// Every listed rune is first reset to not learned. The active list that follows
-				// re-marks the learned ones, so this loop must run before it.
+				// Every listed rune is first reset to not learned. The active lists that follow,
+				// the anchor list at index 0 among them, re-mark the learned ones, so this loop
+				// must run before them.
 				GDSItemConfig.RuneInfo rune_info_a = GameDataManager.ItemConfig.SearchRune(rune_info.item_id);
 				if (rune_info_a != null)
 				{
@@ -2233,7 +2234,7 @@ public class NetTaskData
 			}
 
 			// アクティブ  
-			for (int i = 1; i < param.job_status.job_rune.learned_active.Length; i++)
+			for (int i = 0; i < param.job_status.job_rune.learned_active.Length; i++)
 			{
 				if (param.job_status.job_rune.learned_active[i] == null) {
 					continue;

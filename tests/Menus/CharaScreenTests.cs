@@ -224,4 +224,29 @@ public class CharaScreenTests
 			Assert.Equal(6, (int)server.Held(job + ".skilltip"));
 		}
 	}
+
+	// The battle job read back: a sword rune on the general (anchor) list stays learned, though
+	// the open warrior's runes, swords among them, are first reset.
+	[Fact]
+	public void AnAnchorRuneReadBackStaysLearned()
+	{
+		using (ServerFixture server = new ServerFixture()) {
+			TitleScreenTests.OpenScene(server);
+			const uint SWORD_RUNE = 80300101;    // a skill rune of type 3, the warrior's swords
+			GameDataManager.ItemConfig.Build(ParamBin.Make(
+				new object[] { "ITEM_RUNE_LIST_BEG", 1 },
+				new object[] { "ITEM_RUNE", (int)SWORD_RUNE, "name_rune", "desc_rune", 1, 1, 1, 0, 0, 100, 50, 2 }));
+			GameDataManager.FlagConfig.Build(ParamBin.Make(
+				new object[] { "GLOBAL_BIT_FLAG_LIST_BEG", 1 },
+				new object[] { "GLOBAL_BIT_FLAG", "skill_rune_get_080300101", 6 }));
+			server.Keep("players." + libgss.Network.instance.playerId + ".data.GameData.battle_job",
+				"{\"status\":{\"warrior\":{\"level\":1,\"exp\":\"0\"}},\"rune\":{\"learned\":{\"active\":{\"general\":[\"80300101\"]}}}}");
+
+			Net.ActionTask read = new Net.ActionTask();
+			NetTaskData.SetTaskBattleJob(read);
+			int task = Net.TaskPlayer.RegistTask(read);
+			Assert.True(NetScene.RunUntil(() => Net.TaskPlayer.IsEndTask(task)));
+			Assert.True(GameDataManager.ItemConfig.SearchRune(SWORD_RUNE).IsLearned());
+		}
+	}
 }
