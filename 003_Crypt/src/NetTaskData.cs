@@ -3039,8 +3039,8 @@ public class NetTaskData
 					// ダンジョン結果データ
 					GDDDungeonStatus.ResultData result = PlayDataManager.DungeonStatus.DungeonResult;
 					result.ClearCnt = (uint)net_rank.clear_count;       // 実際は失敗も含めた数
-					result.EnemyCnt = (uint)net_progress.defeat_count;
-					result.GameOverCnt = (uint)net_progress.continue_count;
+					result.EnemyCnt = (uint)net_progress.kill_count;
+					result.GameOverCnt = (uint)net_progress.defeat_count;
 					result.NormalItemCnt = (short)net_progress.total_item_count;
 					result.RareItemCnt = (short)net_progress.total_rare_item_count;
 					result.TotalExp = (uint)net_progress.gain_exp;

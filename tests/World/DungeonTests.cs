@@ -337,6 +337,27 @@ public class DungeonTests
 		}
 	}
 
+	// The save data's dungeon status read back in the dungeon: its result counts the kills and the
+	// party's wipe-outs.
+	[Fact]
+	public void TheReadBackResultCountsKillsAndWipeOuts()
+	{
+		using (ServerFixture server = new ServerFixture()) {
+			OpenDungeon(server);
+			server.Keep("players." + libgss.Network.instance.playerId + ".data.GameData.dungeon_status",
+				"{\"M01A02D03\":{\"R01\":{\"rank_progress\":{\"kill_count\":7,\"defeat_count\":2,\"continue_count\":1,"
+				+ "\"route_info\":{\"route_array\":[1,3],\"route_status_array\":[1,1],\"route_progress\":[1,1]}}}}}");
+			Net.ActionTask read = new Net.ActionTask();
+			NetTaskData.SetTaskDungeonStatusAll(read);
+			int task = Net.TaskPlayer.RegistTask(read);
+			Assert.True(NetScene.RunUntil(() => Net.TaskPlayer.IsEndTask(task)));
+			Assert.Equal(7u, PlayDataManager.DungeonStatus.DungeonResult.EnemyCnt);
+			Assert.Equal(2u, PlayDataManager.DungeonStatus.DungeonResult.GameOverCnt);
+			// The scene's loads end here, so none is left for the tests after this one.
+			Assert.True(NetScene.RunUntil(() => AssetLoader.GetLoadNum() == 0));
+		}
+	}
+
 	/// <summary>Each point's encounters, as "point:[kinds]".</summary>
 	static string Layout(DungeonState.Course _course)
 	{
