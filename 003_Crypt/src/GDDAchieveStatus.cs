@@ -915,7 +915,7 @@ public class GDDAchieveStatus
 		
 		//	[22][ジャックid]	:	遺跡報酬購入出現記録
 		case GDSAchieveConfig.ACHIEVE_PURPOSE.HAUNT_BUY_JACK:
-			return _detail.param;
+			return 1;
 
 		//  [30]	:	通常ドロップ入手
 		case GDSAchieveConfig.ACHIEVE_PURPOSE.GET_NORMAL_DROP:

@@ -9,13 +9,13 @@ public class AchieveTests
 {
 	const uint ACHIEVE_ID = 7;
 
-	static GDDAchieveStatus Setup(int _purpose, uint _need)
+	static GDDAchieveStatus Setup(int _purpose, uint _need, int _param = 0)
 	{
 		if (GameDataManager.Instance == null) { new GameDataManager(); }
 		ScriptInterpreter.ClearCallbackOnDecrypt();		// the tables here are plain, not encrypted
 		GameDataManager.AchieveConfig.Build(ParamBin.Make(
 			new object[] { "ACHIVE_DATA_LIST_BEG", 1 },
-			new object[] { "ACHIVE_DATA", (int)ACHIEVE_ID, 1, _purpose, 0, 0, 0, 0, 0 },
+			new object[] { "ACHIVE_DATA", (int)ACHIEVE_ID, 1, _purpose, 0, _param, 0, 0, 0 },
 			new object[] { "ACHIVE_DATA_DETAIL_LIST_BEG", 1 },
 			new object[] { "ACHIVE_DATA_DETAIL", 1, 1, (int)_need, "ico", 0, 0 }));
 		return new GDDAchieveStatus();
@@ -65,6 +65,24 @@ public class AchieveTests
 
 		status.UpdateAchieve(GDSAchieveConfig.ACHIEVE_PURPOSE.FRIEND_POINT, 3);
 		Assert.True(status.IsAchievement(ACHIEVE_ID, 1));
+	}
+
+	// A stage naming a dungeon's rank is reached once that rank is cleared, rank 2 as rank 1.
+	[Fact]
+	public void ClearingTheSecondRankOfADungeonReachesItsStage()
+	{
+		const uint DUNGEON = 9107;
+		GDDAchieveStatus status = Setup(0x16, 2, (int)DUNGEON);		// [22] the dungeon, rank 2
+		if (PlayDataManager.Instance == null) { new PlayDataManager(); }
+		DungeonState state = new DungeonState();
+		state.RankList = new[] { new DungeonState.Rank { Id = 1, IsClearedOnce = true }, new DungeonState.Rank { Id = 2, IsClearedOnce = false } };
+		PlayDataManager.DungeonStatus.SetDungeonState(DUNGEON, state);
+		Assert.False(status.IsAchievement(ACHIEVE_ID, 1));
+
+		state.SearchRank(2).AddClearCount();
+		status.UpdateAchieve(GDSAchieveConfig.ACHIEVE_PURPOSE.FORMED_FLOOR_ARREGEN);
+		Assert.True(status.IsAchievement(ACHIEVE_ID, 1));
+		Assert.True(status.HasCompletePurpose);
 	}
 
 	[Fact]
