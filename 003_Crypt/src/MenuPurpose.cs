@@ -811,7 +811,7 @@ public class MenuPurpose : MainMenuBase
         if (string.IsNullOrEmpty(_data.icon_name))
         {
             //クリアメインストーリーは小のアイコンはクリア表示
-            if (_quest.category == GDSQuestConfig.CATEGORY.STORY || _status.PhaseType == GDDQuestStatus.PHASE.COMPLETE)
+            if (_quest.category == GDSQuestConfig.CATEGORY.STORY || (_status != null && _status.PhaseType == GDDQuestStatus.PHASE.COMPLETE))
             {
                 sprite_name = "btn_s_s01";
             }
@@ -824,7 +824,7 @@ public class MenuPurpose : MainMenuBase
         else
         {
             //クリアメインストーリーは小のアイコンはクリア表示
-            if (_quest.category == GDSQuestConfig.CATEGORY.STORY || _status.PhaseType == GDDQuestStatus.PHASE.COMPLETE)
+            if (_quest.category == GDSQuestConfig.CATEGORY.STORY || (_status != null && _status.PhaseType == GDDQuestStatus.PHASE.COMPLETE))
             {
                 sprite_name = _data.icon_name;
             }

@@ -85,6 +85,46 @@ public class AchieveTests
 		Assert.True(status.HasCompletePurpose);
 	}
 
+	// The purpose screen's path: an entry whose side quest is not yet taken (no story status)
+	// gets its icon, shown as not reached, and ends the path.
+	[Fact]
+	public void PurposePathShowsASideQuestNotYetTakenAsNotReached()
+	{
+		const uint STORY = 10100001, SIDE = 20100001;
+		UnityEngine.EngineLoop.Reset();
+		new UnityEngine.GameObject("GameManager").AddComponent<GameManager>();
+		if (GameDataManager.Instance == null) { new GameDataManager(); }
+		if (PlayDataManager.Instance == null) { new PlayDataManager(); }
+		ScriptInterpreter.ClearCallbackOnDecrypt();
+		GameDataManager.QuestConfig.Build(ParamBin.Make(
+			new object[] { "QUEST_INFO_LIST_BEG", 2 },
+			new object[] { "QUEST_INFO", (int)STORY, "title", 1010100 },
+			new object[] { "QUEST_INFO", (int)SIDE, "title", 1010100 }));
+		PlayDataManager.QuestStatus.CreateStatusList();
+		GameDataManager.AchieveConfig.Build(ParamBin.Make(
+			new object[] { "EASY_ACHIEVE_DATA_LIST_BEG", 2 },
+			new object[] { "EASY_ACHIEVE_DATA", 1, (int)STORY, 0, "", 0, 0 },
+			new object[] { "EASY_ACHIEVE_DATA", 2, (int)SIDE, 0, "", 100, 0 },
+			new object[] { "EASY_ACHIEVE_DATA_CHILD", (int)SIDE }));
+		UnityEngine.GameObject holder = new UnityEngine.GameObject("Loaded");
+		holder.SetActive(false);
+		Prefab.Fill(Prefab.Loaded(holder, "TouchWaitWindow").AddComponent<MenuTouchWaitWindow>());
+		UnityEngine.GameObject go = new UnityEngine.GameObject("Purpose");
+		go.SetActive(false);
+		MenuPurpose menu = Prefab.Fill(go.AddComponent<MenuPurpose>(), 1);
+		UnityEngine.GameObject button = Wiring.Child(Wiring.Get<UnityEngine.GameObject>(menu, "m_IconTemplate"), "btn");
+		button.AddComponent<MenuCommonButton>();
+		button.AddComponent<UnityEngine.BoxCollider>();
+		Wiring.Child(button, "icon").AddComponent<UISprite>();
+		go.SetActive(true);
+
+		UnityEngine.Transform icons = Wiring.Get<UnityEngine.GameObject>(menu, "m_IconParent").transform;
+		Assert.True(UnityEngine.EngineLoop.RunUntil(() => icons.Find("icon_01") != null, 60));
+		Assert.Equal("btn_s_s00", icons.Find("icon_01").GetComponentInChildren<UISprite>().spriteName);
+		// The loads this scene runs end here, so none is left in flight for the tests after this one.
+		Assert.True(UnityEngine.EngineLoop.RunUntil(() => AssetLoader.GetLoadNum() == 0, 300));
+	}
+
 	[Fact]
 	public void StageRewardComesFromTheServerAndAStageWithNoneHeldIsRefused()
 	{
