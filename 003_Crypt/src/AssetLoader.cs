@@ -729,8 +729,9 @@ public class AssetLoader
 		string strError = null;
 		LoaderData data = info.data;
 		// LoaderData is shared by path, so only the first request for a path does the actual load.
-		// Later requests skip this block and wait on data.is_loading below.
-		if (!data.is_loading && !data.is_done) {
+		// Later requests skip this block and wait on data.is_loading below; a synchronous one
+		// can't wait for the frames that move the other on, so it does the load itself.
+		if ((!data.is_loading || !_async) && !data.is_done) {
 
 			info.data.is_loading = true;
 			// While is_loadingSelf is set, Delete only flags is_delete, and the data is freed at

@@ -43,6 +43,33 @@ public class GameDataTests
 		}
 	}
 
+	// A table asked for at once (LoadGameData) while its load in the background (LoadAsyncGameData)
+	// still waits on the file's request: the load at once ends by itself, as the frames that would
+	// move the other one on don't come while it runs.
+	[Fact]
+	public void TableLoadedAtOnceWhileItsBackgroundLoadWaitsDoesNotHang()
+	{
+		const string FILE = "Data/Item/item_later.cfg.bytes";
+		string root = EngineLoop.DataRoot;
+		EngineLoop.DataRoot = Path.Combine(Path.GetTempPath(), "game-data-" + Guid.NewGuid().ToString("N"));
+		try {
+			EngineLoop.Reset();
+			GameDataManager.DeleteInstance();
+			PlayDataManager.DeleteInstance();
+			new GameObject("GameManager").AddComponent<GameManager>();
+			GameDataManager.LoadAsyncGameData(GameDataManager.DataType.ItemConfig, FILE);
+			EngineLoop.Step();		// the loader starts the file's request
+			var now = new System.Threading.Thread(() => GameDataManager.LoadGameData(GameDataManager.DataType.ItemConfig, FILE)) { IsBackground = true };
+			now.Start();
+			Assert.True(now.Join(10000));
+			Assert.True(EngineLoop.RunUntil(() => !GameDataManager.IsLoadingGameData, 30));
+		} finally {
+			EngineLoop.Reset();
+			Directory.Delete(EngineLoop.DataRoot, true);
+			EngineLoop.DataRoot = root;
+		}
+	}
+
 	static void Write(Cryptor _cryptor, string _path, byte[] _table)
 	{
 		string file = Path.Combine(EngineLoop.DataRoot, "Resources", _path);
