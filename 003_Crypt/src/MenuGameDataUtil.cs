@@ -4186,7 +4186,8 @@ public class MenuGameDataUtil
 				if(bi != null)
 				{
 					// 報酬を差し替える
-					if( PlayDataManager.InventoryStatus.GetItemNum(bi.item_id) + ed.drop_item_list[0].item_num > bi.stack_max )
+					// (only where the list holds the substitute slot; a chest table holds five items)
+					if( PlayDataManager.InventoryStatus.GetItemNum(bi.item_id) + ed.drop_item_list[0].item_num > bi.stack_max && 11 < ed.drop_item_list.Length )
 					{
 						item_id = ed.drop_item_list[11].item_id;
 					}

@@ -281,6 +281,32 @@ public class DungeonTests
 		_server.Keep("dungeon_routes", "{\"M01/A02/D03/R01\":{\"route_array\":[1,3],\"route_status_array\":[1,1],\"route_progress\":[1,1]}}");
 	}
 
+	// The perfect-clear bonus asked for when the bonus chest's first item would overflow the stack
+	// held, from a chest table of five items: the request is made for the first item, as the table
+	// holds no substitute.
+	[Fact]
+	public void BonusIsAskedForAFullStackFromAFiveItemChest()
+	{
+		const int HERB = 20100022;      // a herb no other test keeps
+		if (GameDataManager.Instance == null) { new GameDataManager(); }
+		PlayDataManager.DeleteInstance();
+		new PlayDataManager();
+		GameDataManager.ItemConfig.Build(ParamBin.Make(
+			new object[] { "ITEM_CONSUME_LIST_BEG", 1 },
+			new object[] { "ITEM_CONSUME", HERB, "name_herb", "desc_herb", 1, 99, 99, 0, 0, 10, 5, 1, 0 }));
+		PlayDataManager.InventoryStatus.AddItem(HERB, 99);
+		ulong comp = GDSEncountConfig.MakeEncountID(1, 1, GDSEncountConfig.TYPE.COMP_TBOX);
+		var data = new List<object> { "ENCOUNT_TABLE_DATA", 0, 1, 1f, HERB, 1 };
+		for (int i = 2; i < 16 * 2 + 5; i++) data.Add(0);
+		GameDataManager.EncountConfig.Build(ParamBin.Make(
+			new object[] { "ENCOUNT_TABLE_LIST_BEG", 1 },
+			new object[] { "ENCOUNT_TABLE", (int)(comp >> 32), (int)(uint)comp },
+			new object[] { "ENCOUNT_TABLE_DATA_LIST_BEG", 1 },
+			data.ToArray()));
+
+		Assert.NotNull(MenuGameDataUtil.SendDungeonGetBonusCoroutine(1, 1, (b, x) => { }));
+	}
+
 	[Fact]
 	public void TheScenesLoadSyncsTheRanksAndLaysTheBaseMap()
 	{
