@@ -143,7 +143,7 @@ public class CharaMakeLoopJob : CharaMakeLoop
 			uint param1 = param.init_equip[1];
 			if (item_id != 0)
 			{
-				m_main.MainChara.EnableWeapon(item_id, param1, GameDataCommon.JOB.SOLDIER);
+				m_main.MainChara.EnableWeapon(item_id, param1, (GameDataCommon.JOB)job_id);
 			}
 		}
 

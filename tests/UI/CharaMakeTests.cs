@@ -142,7 +142,7 @@ public class CharaMakeTests
 	}
 
 	// One parameter row with its starting equipment for each of the four jobs.
-	internal static void JobParams()
+	internal static void JobParams(int _mage_weapon = 10002)
 	{
 		var rows = new List<object[]> { new object[] { "CHARA_PARAM_LIST_BEG", 4 } };
 		for (int job = 1; job <= 4; ++job) {
@@ -153,7 +153,7 @@ public class CharaMakeTests
 				prm[i] = 1;
 			}
 			rows.Add(prm);
-			rows.Add(new object[] { "CHARA_PARAM_INIT_EQUIP", 10000 + job, 0, 0, 0 });
+			rows.Add(new object[] { "CHARA_PARAM_INIT_EQUIP", job == (int)GameDataCommon.JOB.MAGE ? _mage_weapon : 10000 + job, 0, 0, 0 });
 		}
 		GameDataManager.CharaParam.Build(ParamBin.Make(rows.ToArray()));
 	}
@@ -308,6 +308,26 @@ public class CharaMakeTests
 		Assert.Equal("Make this character?", logic.FinalCheckLabel.text);
 		Assert.Equal("Mage", logic.MainChara.JobName);
 		Assert.Equal(13, logic.GetComponent<CharaMakeScript>().m_MakeCheckIconNull.transform.childCount);
+	}
+
+	// A transform weapon looks like the weapon of the job that wears it, so the job page previews
+	// a job's starting weapon for that job.
+	[Fact]
+	public void ChosenJobPreviewsItsStartingWeaponAsThatJobWearsIt()
+	{
+		CharaMakeLogic logic = OpenPages();
+		const int ORB = 49900002;      // weapon, transform type
+		JobParams(ORB);
+		GameDataManager.ItemConfig.Build(ParamBin.Make(
+			new object[] { "ITEM_EQUIP_LIST_BEG", 1 },
+			new object[] { "ITEM_EQUIP", ORB, "name_orb", "desc_orb", 1, 1, 1, 0, 0, 100, 50, 1,
+				"we0002", 0, 0, 0, 0, 0, 7, 0, 0, 10, 0, 0, 0, 0, 0, 0 }));
+		logic.LoopController.ChangeLoop((int)CharaMakeLogic.Loop.Job, false);
+		EngineLoop.Run(30);
+		ClickItem(logic, (uint)GameDataCommon.JOB.MAGE);
+		Assert.Equal(CharaManager.WeaponCategory.Staff, CharaManager.GetMainChara(0).wepCategory);
+		// The model's loads end here, so no request or build is left for the tests after this one.
+		Assert.True(EngineLoop.RunUntil(() => AssetLoader.GetLoadNum() == 0 && !CharaMakeUtility.IsCharaLoadingAll, 300));
 	}
 
 	[Fact]
