@@ -409,10 +409,10 @@ public class MenuItemList : MonoBehaviour
 			param.SetupDefault(m_icon_list[_idx].m_item_info);
 			m_item_status.SetupNormal(param);
 
-			m_item_status.Alpha = 0.0f;
 			// An already visible window is only refilled with the new item, not shown again.
 			if(m_item_status.IsVisible == false)
 			{
+				m_item_status.Alpha = 0.0f;
 				m_coroutiner.Start(m_item_status.Show());
 			}
 

@@ -1,7 +1,9 @@
+using UnityEngine;
 using Xunit;
 
 // The item list's tabs: each item category belongs to one tab, and each tab gathers its items
-// from the inventory through the matching aggregate, keeping the over-capacity and bank flags.
+// from the inventory through the matching aggregate, keeping the over-capacity and bank flags;
+// and the prize list's item status window.
 [Collection("Menus")]
 public class ItemListTests
 {
@@ -43,5 +45,48 @@ public class ItemListTests
 		inv.DivideItem(stack, 3);
 		Assert.Equal(7u, inv.GetNormalData(stack).stack_num);
 		Assert.Equal(3u, inv.GetOverItemNum(HERB));
+	}
+
+	// A second item tapped while the first one's status window shows: the window, refilled with
+	// the second item, stays visible.
+	[Fact]
+	public void SecondItemTappedWhileTheStatusShowsKeepsTheWindowVisible()
+	{
+		const int HERB = 20100022, SALVE = 20100023;
+		EngineLoop.Reset();
+		new GameObject("GameManager").AddComponent<GameManager>();	// runs the icons' loads, so none is left for the next test
+		if (GameDataManager.Instance == null) { new GameDataManager(); }
+		if (PlayDataManager.Instance == null) { new PlayDataManager(); }
+		GameDataManager.ItemConfig.Build(ParamBin.Make(
+			new object[] { "ITEM_CONSUME_LIST_BEG", 2 },
+			new object[] { "ITEM_CONSUME", HERB, "name_herb", "desc_herb", 1, 99, 99, 1, 0, 10, 5, 1, 0 },
+			new object[] { "ITEM_CONSUME", SALVE, "name_salve", "desc_salve", 1, 99, 99, 1, 0, 10, 5, 1, 0 }));
+		Prefab.Make<IconManager>("IconManager");
+		GameObject shelf = new GameObject("Prefabs");
+		shelf.SetActive(false);
+		Prefab.Fill(Prefab.Loaded(shelf, "ItemList").AddComponent<MenuItemListProperty>(), 2);
+		MainMenuItemStatus prefab = Prefab.Loaded(shelf, "MainMenuItemStatus").AddComponent<MainMenuItemStatus>();
+		Wiring.Set(prefab, "m_EffIcon", new UISprite[1]);
+		Wiring.Set(prefab, "m_EffLabel", new UILabel[1]);
+		Wiring.Set(prefab, "m_SetEffLabel", new UILabel[1]);
+		Prefab.Fill(prefab, 2);
+		MenuCommonAnimation fade = Wiring.Get<UIPanel>(prefab, "m_EquipPanel").gameObject.AddComponent<MenuCommonAnimation>();
+		Wiring.Set(fade, "m_AutoStartOnEnable", false);
+		Wiring.Set(fade, "m_PlayList", new[] { MenuCommonAnimation.AnimationType.ExpandFadeIn01, MenuCommonAnimation.AnimationType.ReductionFadeOut01 });
+		Wiring.Get<MenuCommonButton>(prefab, "m_CancelButton").gameObject.SetActive(false);
+
+		MenuItemList list = MenuResourceManager.CreateGameObject<MenuItemList>("ItemList");
+		list.Setup(MenuItemList.CollectRareRank(new uint[] { HERB, SALVE }));
+		list.Show();
+		Assert.True(EngineLoop.RunUntil(() => list.IsPlaying && !Wiring.Get<bool>(list, "m_is_animating"), 300));
+		Wiring.Call(list, "OnButtonClick", Wiring.Child(new GameObject("000"), "Icon"));
+		MainMenuItemStatus status = Wiring.Get<MainMenuItemStatus>(list, "m_item_status");
+		Assert.True(EngineLoop.RunUntil(() => status.IsVisible && !status.IsPlaying, 300));
+
+		Wiring.Call(list, "OnButtonClick", Wiring.Child(new GameObject("001"), "Icon"));
+		EngineLoop.Run(30);
+		Assert.True(status.IsVisible);
+		Assert.Equal(1f, status.Alpha);
+		Assert.True(EngineLoop.RunUntil(() => AssetLoader.GetLoadNum() == 0, 300));
 	}
 }
