@@ -450,10 +450,15 @@ public class MenuMyCharaMainStatus : MonoBehaviour
 		{
 			//EdtchaStateは内部クラスなので使えない
 			//直接確認
+			// A model built here is loading until its capture replaces the portrait.
+			if( m_edit_chara != null && m_capture == null )
+			{
+				return true;
+			}
 			if( m_ctx != null )
 			{
 				// True while a capture exists and has not become Usable; false when there is no
-				// capture context.
+				// capture context and no model is being built.
 				return !( m_ctx.status == EasyCapture.Status.Usable );
 			}
 			

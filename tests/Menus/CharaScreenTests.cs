@@ -249,4 +249,38 @@ public class CharaScreenTests
 			Assert.True(GameDataManager.ItemConfig.SearchRune(SWORD_RUNE).IsLearned());
 		}
 	}
+
+	// The status panel of a character it draws from its make data (no capture handed over):
+	// loading until the model is built and captured.
+	[Fact]
+	public void StatusPanelBuildingItsPortraitReportsLoading()
+	{
+		Items();
+		EngineLoop.Reset();
+		new GameObject("GameManager").AddComponent<GameManager>();
+		CharaManager charas = new GameObject("CharaManager").AddComponent<CharaManager>();
+		GameObject light = new GameObject("MenuLight");		// the scene's capture light
+		light.SetActive(false);
+		Wiring.Set(charas, "m_resMenuLight", light);
+		new GameObject("EasyCapture").AddComponent<EasyCapture>();	// takes the portrait once the model has loaded
+		GameDataManager.CharaParts.Build(ParamBin.Make(new object[] { "CHARA_PARTS_PARTS", "cb0000", "Chara/cb0000_##" }));
+		GameDataManager.GuildConfig.Build(ParamBin.Make(new object[] { "GUILD_INFO_LIST_BEG", 1 }, new object[] { "GUILD_INFO", 0, "guild_none", 0, "" }));
+		GameObject go = new GameObject("MainStatus");
+		go.SetActive(false);
+		MenuMyCharaMainStatus panel = go.AddComponent<MenuMyCharaMainStatus>();
+		Wiring.Set(panel, "m_PointStatusList", new MenuMyCharaUtility.PointStatus[(int)MenuMyCharaMainStatus.PointType.Num]);
+		Wiring.Set(panel, "m_BaseStatusList", new MenuMyCharaUtility.SimpleStatus[(int)MenuMyCharaMainStatus.BaseType.Num]);
+		Prefab.Fill(panel, 2);
+		foreach (MenuMyCharaUtility.PointStatus point in Wiring.Get<MenuMyCharaUtility.PointStatus[]>(panel, "m_PointStatusList")) {
+			Wiring.Set(point, "m_SpriteNowVal", System.Array.ConvertAll(new int[4], n => new GameObject("Digit").AddComponent<UISprite>()));
+		}
+		go.SetActive(true);
+
+		panel.UpdateParametor(PlayDataManager.PlayerData.PlayerStatus);
+		Assert.True(panel.IsLoading);
+		// The model loads and is captured: no request or build is left for the tests after this one.
+		Assert.True(EngineLoop.RunUntil(() => !panel.IsLoading, 300));
+		Assert.False(CharaMakeUtility.IsCharaLoadingAll);
+		Assert.Equal(0, AssetLoader.GetLoadNum());
+	}
 }
