@@ -378,9 +378,9 @@ public class MenuPartyOut : MonoBehaviour
 		// The type is captured before removal because, after it, this index may refer to a
 		// different member.
 		GDDCharaStatus.PARTY_CHARA_TYPE	type		= PlayDataManager.PlayerData.PartyStatus[m_outmember_idx].PartyCharaType;
+		bool	is_ok	= false;
 		if (yn_win.Result)
 		{
-			bool	is_ok	= false;
 			yield return m_coroutine.StartChild
 				(
 					MenuGameDataUtil.RemovePartyMember
@@ -408,12 +408,15 @@ public class MenuPartyOut : MonoBehaviour
 			Setup();
 			
 			// ウィンドウで結果を表示
-			string	bar_out_result	= GameDataManager.SystemText.SearchTextString("bar_out_result");
-			wait_win.WinText.text	= string.Format(bar_out_result, member_name);	// 「{0}と別れました」
-			yield return m_coroutine.StartChild(wait_win.Show());
+			if (is_ok)
+			{
+				string	bar_out_result	= GameDataManager.SystemText.SearchTextString("bar_out_result");
+				wait_win.WinText.text	= string.Format(bar_out_result, member_name);	// 「{0}と別れました」
+				yield return m_coroutine.StartChild(wait_win.Show());
+			}
 		}
 		//フレンド申請を許可する場合は、フレンドかどうかを調べる
-		if (yn_win.Result && type == GDDCharaStatus.PARTY_CHARA_TYPE.PLAYER_NPC)
+		if (is_ok && type == GDDCharaStatus.PARTY_CHARA_TYPE.PLAYER_NPC)
 		{
 			int task_id = NetTask.Regist(
 				Net.ActionApi.FriendStored_get_friendship(
@@ -448,7 +451,7 @@ public class MenuPartyOut : MonoBehaviour
 		Debug.Log("[女将メニュー]仲間と別れる実行シーケンス終了");
 
 		//追加の支配人コールの対応
-		if (yn_win.Result && null != m_OnOutMember)
+		if (is_ok && null != m_OnOutMember)
 		{
 			m_OnOutMember();
 		}

@@ -1,6 +1,7 @@
 // Stand-in for the game's server: what it keeps of characters. FellowRubyStoredScript hires one of
 // the player's bar NPCs (its BarNpcs list) into GameData "fellows", where the Fellows sync reads
-// them (ApiCommonData.ParseNPCInfo), paying the wage out of "gold", and dismisses one again;
+// them (ApiCommonData.ParseNPCInfo), paying the wage out of "gold", and dismisses one again
+// (not one that still holds "rewards" it has not received);
 // RuneRubyStoredScript keeps the skill chips at GameData battle_job.skilltip and takes a learned
 // rune's cost, the store's rune_skilltips.<rune_id>, off them; FriendRubyStoredScript
 // search_by_friend_code finds the character that holds an invitation code.
@@ -13,6 +14,7 @@ namespace GameServer
 		// Texts of the client's NetErrorCode table.
 		const string FellowTargetMissing = "NPCが指定されていません";
 		const string FellowNotFound = "指定された仲間が見つかりませんでした";
+		const string FellowRewardsNotReceived = "受け取っていない報酬があります";
 		const string GoldShortage = "所持金が足りません";
 		const string RuneNotFound = "ルーンが見つかりませんでした";
 		const string SkilltipShortage = "スキルチップが足りません";
@@ -54,6 +56,8 @@ namespace GameServer
 					foreach (JsonData fellow in fellows) {
 						if (id == null || Str(fellow, "player_id") != id) {
 							kept.Add(fellow);
+						} else if (Has(fellow, "rewards")) {
+							return new JsonData(FellowRewardsNotReceived);
 						}
 					}
 					if (kept.Count == fellows.Count) {

@@ -199,6 +199,47 @@ public class CharaScreenTests
 		}
 	}
 
+	// Dismissal the server refuses (the companion holds rewards not yet received): after the
+	// server's message no farewell or friend request shows, the companion stays and is not out.
+	[Fact]
+	public void DismissalTheServerRefusesKeepsTheCompanion()
+	{
+		using (ServerFixture server = new ServerFixture()) {
+			TitleScreenTests.OpenScene(server);
+			ItemUseTests.MakeCharacter();
+			server.Keep("players." + libgss.Network.instance.playerId + ".data.GameData.fellows", "[{\"player_id\":\"p2\",\"rewards\":[1]}]");
+			GDDCharaStatus rin = PlayDataManager.PlayerData.CreateCharaStatus("Rin", GameDataCommon.JOB.NONE);
+			rin.PlayerID = "p2";
+			rin.PartyCharaType = GDDCharaStatus.PARTY_CHARA_TYPE.PLAYER_NPC;
+			Assert.True(PlayDataManager.PlayerData.AddPartyMember(rin));
+			GameObject shelf = new GameObject("Prefabs");
+			shelf.SetActive(false);
+			Prefab.Fill(Prefab.Loaded(shelf, "YesNoWindow").AddComponent<MenuYesNoWindow>());
+			Prefab.Fill(Prefab.Loaded(shelf, "TouchWaitWindow").AddComponent<MenuTouchWaitWindow>());
+			MenuPartyOut menu = new GameObject("PartyOut").AddComponent<MenuPartyOut>();
+			menu.ObjSet.m_TopBlackBoard_T = new GameObject("TopBlackBoard_T");
+			menu.ObjSet.m_Offsets = new Transform[0];
+			menu.ObjSet.m_Colliders = new Collider[0];
+			bool out_member = false;
+			menu.m_OnOutMember = () => out_member = true;
+
+			Wiring.Call(menu, "OnOutMemberClick_1");
+			MenuYesNoWindow ask = null;
+			Assert.True(NetScene.RunUntil(() => (ask = Object.FindObjectOfType<MenuYesNoWindow>()) != null && ask.IsShow));
+			ask.OnButtonClick(ask.Yes);
+			Assert.True(NetScene.RunUntil(NetScene.TapError));
+			Assert.True(NetScene.RunUntil(() => !menu.ObjSet.m_TopBlackBoard_T.activeSelf));
+			Assert.False(out_member);
+			Assert.Equal(2, PlayDataManager.PlayerData.PartyNum);
+			Assert.Same(rin, PlayDataManager.PlayerData.PartyStatus[1]);
+			PlayDataManager.PlayerData.PartyNum = 1;
+			// The menus' stationary load that the windows' resource manager queued runs to its end
+			// (the scene has no GameManager of its own to run it), so none is left for the next test.
+			new GameObject("GameManager").AddComponent<GameManager>();
+			Assert.True(NetScene.RunUntil(() => AssetLoader.GetLoadNum() == 0));
+		}
+	}
+
 	// Runes: learning one spends its skill chips on the server, from which the count is read back;
 	// one that costs more than is left is refused and spends nothing.
 	[Fact]
