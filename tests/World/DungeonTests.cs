@@ -287,7 +287,7 @@ public class DungeonTests
 	[Fact]
 	public void BonusIsAskedForAFullStackFromAFiveItemChest()
 	{
-		const int HERB = 20100022;      // a herb no other test keeps
+		const int HERB = 20100024;      // a herb no other test keeps
 		if (GameDataManager.Instance == null) { new GameDataManager(); }
 		PlayDataManager.DeleteInstance();
 		new PlayDataManager();
