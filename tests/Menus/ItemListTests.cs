@@ -26,18 +26,24 @@ public class ItemListTests
 		Assert.Equal(GDDInventoryAggregate.INVAGG_TYPE.NONE, MenuItemScript.SearchInvAggType(DefMenuItemScript.ITEM_INVAGG_TYPE.NONE));
 	}
 
+	// An empty bag, and an item table of one herb (_herb) that stacks to 99.
+	internal static void EmptyBagAndHerb(int _herb)
+	{
+		if (GameDataManager.Instance == null) { new GameDataManager(); }
+		PlayDataManager.DeleteInstance();
+		new PlayDataManager();
+		GameDataManager.ItemConfig.Build(ParamBin.Make(
+			new object[] { "ITEM_CONSUME_LIST_BEG", 1 },
+			new object[] { "ITEM_CONSUME", _herb, "name_herb", "desc_herb", 1, 99, 99, 0, 0, 10, 5, 1, 0 }));
+	}
+
 	// A stack split in a full bag: the split part goes to the over-capacity list and leaves the
 	// stack, so the herbs held stay as many as before.
 	[Fact]
 	public void StackSplitInAFullBagMovesItsPartToTheOverList()
 	{
 		const int HERB = 20100021;      // a herb no other test keeps
-		if (GameDataManager.Instance == null) { new GameDataManager(); }
-		PlayDataManager.DeleteInstance();
-		new PlayDataManager();
-		GameDataManager.ItemConfig.Build(ParamBin.Make(
-			new object[] { "ITEM_CONSUME_LIST_BEG", 1 },
-			new object[] { "ITEM_CONSUME", HERB, "name_herb", "desc_herb", 1, 99, 99, 0, 0, 10, 5, 1, 0 }));
+		EmptyBagAndHerb(HERB);
 		GDDInventoryStatus inv = PlayDataManager.InventoryStatus;
 		INVENTORY_HANDLE stack = inv.AddItem(HERB, 10)[0];
 		inv.SetInvCategoryLimitNum(GDDInventoryStatus.INV_CATEGORY.NORMAL, 1);     // the bag is full

@@ -288,12 +288,7 @@ public class DungeonTests
 	public void BonusIsAskedForAFullStackFromAFiveItemChest()
 	{
 		const int HERB = 20100024;      // a herb no other test keeps
-		if (GameDataManager.Instance == null) { new GameDataManager(); }
-		PlayDataManager.DeleteInstance();
-		new PlayDataManager();
-		GameDataManager.ItemConfig.Build(ParamBin.Make(
-			new object[] { "ITEM_CONSUME_LIST_BEG", 1 },
-			new object[] { "ITEM_CONSUME", HERB, "name_herb", "desc_herb", 1, 99, 99, 0, 0, 10, 5, 1, 0 }));
+		ItemListTests.EmptyBagAndHerb(HERB);
 		PlayDataManager.InventoryStatus.AddItem(HERB, 99);
 		ulong comp = GDSEncountConfig.MakeEncountID(1, 1, GDSEncountConfig.TYPE.COMP_TBOX);
 		var data = new List<object> { "ENCOUNT_TABLE_DATA", 0, 1, 1f, HERB, 1 };
