@@ -1655,10 +1655,10 @@ public class MenuGameDataUtil
 
 		// 消費アイテム
 		GDDInventoryAggregate agg_consume = new GDDInventoryAggregate();
-		agg_consume.Make(GDDInventoryAggregate.INVAGG_TYPE.ALL);
+		agg_consume.Make(GDDInventoryAggregate.INVAGG_TYPE.RECOVER | GDDInventoryAggregate.INVAGG_TYPE.MATERIAL | GDDInventoryAggregate.INVAGG_TYPE.IMPORTANT | GDDInventoryAggregate.INVAGG_TYPE.OTHER);
 
 		GDDInventoryAggregate agg_over_consume = new GDDInventoryAggregate();
-		agg_over_consume.Make(GDDInventoryAggregate.INVAGG_TYPE.OVER | GDDInventoryAggregate.INVAGG_TYPE.ALL);
+		agg_over_consume.Make(GDDInventoryAggregate.INVAGG_TYPE.OVER | GDDInventoryAggregate.INVAGG_TYPE.RECOVER | GDDInventoryAggregate.INVAGG_TYPE.MATERIAL | GDDInventoryAggregate.INVAGG_TYPE.IMPORTANT | GDDInventoryAggregate.INVAGG_TYPE.OTHER);
 
 		// The consume array holds the individual entries first, then the overflow entries, offset
 		// by consume_num.
@@ -1684,10 +1684,10 @@ public class MenuGameDataUtil
 
 		// 装備品
 		GDDInventoryAggregate agg_equip = new GDDInventoryAggregate();
-		agg_equip.Make(GDDInventoryAggregate.INVAGG_TYPE.ALL);
+		agg_equip.Make(GDDInventoryAggregate.INVAGG_TYPE.WEAPON | GDDInventoryAggregate.INVAGG_TYPE.ARMOR);
 
 		GDDInventoryAggregate agg_over_equip = new GDDInventoryAggregate();
-		agg_over_equip.Make(GDDInventoryAggregate.INVAGG_TYPE.OVER | GDDInventoryAggregate.INVAGG_TYPE.ALL);
+		agg_over_equip.Make(GDDInventoryAggregate.INVAGG_TYPE.OVER | GDDInventoryAggregate.INVAGG_TYPE.WEAPON | GDDInventoryAggregate.INVAGG_TYPE.ARMOR);
 
 		int total_equip_num = agg_equip.DataList.Length + agg_over_equip.DataList.Length;
 

@@ -1,10 +1,12 @@
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 
 // The title a player wears is three parts: word, particle, word. The title change lists offer
 // the words and the particles from the achieve title table, each with the "no title" entry. The
-// title screen asks the server for the items quest conditions left to hand over.
+// title screen asks the server for the items quest conditions left to hand over, and has it check
+// the stacks in the bag.
 [Collection("Menus")]
 public class TitleTests
 {
@@ -68,6 +70,50 @@ public class TitleTests
 			Assert.True(NetScene.RunUntil(() => { refused |= NetScene.TapError(); return !run.MoveNext(); }));
 			Assert.True(refused);
 			Assert.Null(PlayDataManager.InventoryStatus.SearchHandle(COIN));
+		}
+	}
+
+	// Passes each request on to the transport, keeping its body.
+	class Sent : libgss.IHttpClient
+	{
+		public readonly libgss.IHttpClient Inner = libgss.HttpClient.instance;
+		public readonly List<string> Bodies = new List<string>();
+		public void send(libgss.HttpRequest _req) { Bodies.Add(_req.requestData); Inner.send(_req); }
+	}
+
+	// The stack check sends the bag's items under consumption and its equipment under equipment.
+	static string CheckStacks(params uint[] _items)
+	{
+		PlayDataManager.InventoryStatus.DeleteAll();
+		foreach (uint item in _items) {
+			PlayDataManager.InventoryStatus.AddItem(item, GDSItemConfig.IsEquip(item) ? 1u : 3u);
+		}
+		Sent sent = new Sent();
+		libgss.HttpClient.resetInstance();
+		libgss.HttpClient.setInstance(sent);
+		IEnumerator run = MenuGameDataUtil.CheckItemStack();
+		bool done = NetScene.RunUntil(() => !run.MoveNext());
+		libgss.HttpClient.resetInstance();
+		libgss.HttpClient.setInstance(sent.Inner);
+		Assert.True(done);
+		Assert.Equal(MenuGameDataUtil.NET_ERROR.NONE, MenuGameDataUtil.NetError);
+		return sent.Bodies.Single(x => x.Contains("check_item_stack"));
+	}
+
+	[Fact]
+	public void StackCheckAtTheTitleSendsHerbsAsItemsAndTheHelmAsEquipment()
+	{
+		const uint HERB = 20100031, HELM = 50100002;
+		using (ServerFixture server = new ServerFixture()) {
+			TitleScreenTests.OpenScene(server);
+			GameDataManager.ItemConfig.Build(ParamBin.Make(
+				new object[] { "ITEM_CONSUME_LIST_BEG", 1 },
+				new object[] { "ITEM_CONSUME", (int)HERB, "name_herb", "desc_herb", 1, 99, 99, 0, 0, 10, 5, 1, 0 },
+				new object[] { "ITEM_EQUIP_LIST_BEG", 1 },
+				new object[] { "ITEM_EQUIP", (int)HELM, "name_helm", "desc_helm", 1, 99, 1, 0, 0, 50, 20, 1,
+					"helm", 0, 0, 0, 0, 0, 7, 0, 0, 10, 0, 0, 0, 0, 0, 0 }));
+
+			Assert.Contains("\"pouch\":{\"consumption\":[{\"020100031\":3}],\"equipment\":[{\"050100002\":1}]}", CheckStacks(HERB, HELM));
 		}
 	}
 }
