@@ -1658,7 +1658,7 @@ public class MenuGameDataUtil
 		agg_consume.Make(GDDInventoryAggregate.INVAGG_TYPE.RECOVER | GDDInventoryAggregate.INVAGG_TYPE.MATERIAL | GDDInventoryAggregate.INVAGG_TYPE.IMPORTANT | GDDInventoryAggregate.INVAGG_TYPE.OTHER);
 
 		GDDInventoryAggregate agg_over_consume = new GDDInventoryAggregate();
-		agg_over_consume.Make(GDDInventoryAggregate.INVAGG_TYPE.OVER | GDDInventoryAggregate.INVAGG_TYPE.RECOVER | GDDInventoryAggregate.INVAGG_TYPE.MATERIAL | GDDInventoryAggregate.INVAGG_TYPE.IMPORTANT | GDDInventoryAggregate.INVAGG_TYPE.OTHER);
+		agg_over_consume.Make(GDDInventoryAggregate.INVAGG_TYPE.OVER | GDDInventoryAggregate.INVAGG_TYPE.RECOVER | GDDInventoryAggregate.INVAGG_TYPE.MATERIAL);
 
 		// The consume array holds the individual entries first, then the overflow entries, offset
 		// by consume_num.

@@ -103,7 +103,7 @@ public class TitleTests
 	[Fact]
 	public void StackCheckAtTheTitleSendsHerbsAsItemsAndTheHelmAsEquipment()
 	{
-		const uint HERB = 20100031, HELM = 50100002;
+		const uint HERB = 20100031, HELM = 50100002, KEY = 61300091;
 		using (ServerFixture server = new ServerFixture()) {
 			TitleScreenTests.OpenScene(server);
 			GameDataManager.ItemConfig.Build(ParamBin.Make(
@@ -111,9 +111,12 @@ public class TitleTests
 				new object[] { "ITEM_CONSUME", (int)HERB, "name_herb", "desc_herb", 1, 99, 99, 0, 0, 10, 5, 1, 0 },
 				new object[] { "ITEM_EQUIP_LIST_BEG", 1 },
 				new object[] { "ITEM_EQUIP", (int)HELM, "name_helm", "desc_helm", 1, 99, 1, 0, 0, 50, 20, 1,
-					"helm", 0, 0, 0, 0, 0, 7, 0, 0, 10, 0, 0, 0, 0, 0, 0 }));
+					"helm", 0, 0, 0, 0, 0, 7, 0, 0, 10, 0, 0, 0, 0, 0, 0 },
+				new object[] { "ITEM_IMPORTANT_LIST_BEG", 1 },
+				new object[] { "ITEM_IMPORTANT", (int)KEY, "name_key", "desc_key", 1, 99, 99, 1, 0, 0, 0, 1 }));
 
 			Assert.Contains("\"pouch\":{\"consumption\":[{\"020100031\":3}],\"equipment\":[{\"050100002\":1}]}", CheckStacks(HERB, HELM));
+			Assert.Contains("\"consumption\":[{\"061300091\":3}]", CheckStacks(KEY));     // a key item, which has no overflow list, once
 		}
 	}
 }
