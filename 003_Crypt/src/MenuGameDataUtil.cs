@@ -289,7 +289,10 @@ public class MenuGameDataUtil
 		Net.ItemStoredAction.RequestParam_use_consumption_item reqParam = new Net.ItemStoredAction.RequestParam_use_consumption_item();
 		reqParam.use_info.item_cd = (int)_item_id;
 		reqParam.use_info.num = (int)_item_num;
-		reqParam.use_info.target_player_id = _chara_status.PlayerID;
+		if( _chara_status != null )
+		{
+			reqParam.use_info.target_player_id = _chara_status.PlayerID;
+		}
 
 		return SendCoroutineBase<Net.ItemStoredAction.RequestParam_use_consumption_item, Net.ItemStoredAction.ResponseParam_use_consumption_item>
 		(

@@ -5,7 +5,7 @@ using Xunit;
 
 // Items the server keeps: a talk event's key item outlasts the battle result that puts the server's
 // key items back in the bag, and an EXP book used from the bag adds its exp on the server, where
-// the gain is read back.
+// the gain is read back. An item used with no target goes to the server without one.
 [Collection("Menus")]
 public class ItemUseTests
 {
@@ -69,6 +69,18 @@ public class ItemUseTests
 			Assert.Equal(30u, MenuGameDataUtil.s_GettingExp);
 			Assert.Equal("30", server.Held("players." + libgss.Network.instance.playerId + ".data.GameData.battle_job.status.witch.exp").ToString());
 			Assert.Equal(0u, PlayDataManager.InventoryStatus.GetItemNum(BOOK));
+		}
+	}
+
+	[Fact]
+	public void ItemUsedWithNoTargetIsSentToTheServer()
+	{
+		using (ServerFixture server = new ServerFixture()) {
+			TitleScreenTests.OpenScene(server);
+			bool is_ok = false;
+			IEnumerator use = MenuGameDataUtil.SendItemUseCoroutine(20100031, 1, null, (b) => { is_ok = b; });
+			Assert.True(NetScene.RunUntil(() => !use.MoveNext()));
+			Assert.True(is_ok);
 		}
 	}
 }
