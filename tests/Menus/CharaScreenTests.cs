@@ -199,6 +199,27 @@ public class CharaScreenTests
 		}
 	}
 
+	// A hire the server refuses (the NPC is not in the bar): after the server's message it is
+	// reported as failed, and no one joins.
+	[Fact]
+	public void HireTheServerRefusesIsReportedAsFailed()
+	{
+		using (ServerFixture server = new ServerFixture()) {
+			TitleScreenTests.OpenScene(server);
+			ItemUseTests.MakeCharacter();
+			GDDCharaStatus rin = PlayDataManager.PlayerData.CreateCharaStatus("Rin", GameDataCommon.JOB.NONE);
+			rin.PlayerID = "p2";
+			rin.PartyCharaType = GDDCharaStatus.PARTY_CHARA_TYPE.PLAYER_NPC;
+
+			bool hired = true;
+			IEnumerator hire = MenuGameDataUtil.AddPartyMember(rin, 0, x => hired = x);
+			Assert.True(NetScene.RunUntil(() => !hire.MoveNext() || NetScene.TapError()));
+			Assert.True(NetScene.RunUntil(() => !hire.MoveNext()));
+			Assert.False(hired);
+			Assert.Equal(1, PlayDataManager.PlayerData.PartyNum);
+		}
+	}
+
 	// Dismissal the server refuses (the companion holds rewards not yet received): after the
 	// server's message no farewell or friend request shows, the companion stays and is not out.
 	[Fact]

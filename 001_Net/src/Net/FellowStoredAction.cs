@@ -150,14 +150,10 @@ namespace Net {
 			case ActionName.incoming: {
 					ResponseParam_incoming response = new ResponseParam_incoming();
 					libgss.JSONObject npc_json = JSONHelper.GetJSONObject(_json, "npc");
-					// isOk is forced to true below, so a failure from IsOKCheck only shows through
-					// error_code.
 					ApiCommonData.ParseNPCInfo(npc_json, ref response.npc);
 					response.warning = JSONHelper.GetString(_json, "warning");
 
 					ret.responses = response;
-					// Overrides IsOKCheck; callers have to check error_code to spot a failure.
-					isOk = true;
 				}
 				break;
 
