@@ -3013,9 +3013,7 @@ public class NetTaskData
 
 			if (rank_cnt > 0)
 			{
-				// mapBase is dereferenced without a null check, so every returned dungeon must
-				// exist in the map config.
-				GnUtil.ConvertRankFromDungeonProgress(dun_inf, ref cur_state, mapBase.point_type == GDSMapConfig.POINT_TYPE.STORY_HAUNT);
+				GnUtil.ConvertRankFromDungeonProgress(dun_inf, ref cur_state, mapBase != null && mapBase.point_type == GDSMapConfig.POINT_TYPE.STORY_HAUNT);
 				rank_idx = cur_state.GetRankIndex(PlayDataManager.DungeonStatus.CurrentRankId);
 				if (rank_idx < 0)
 				{
