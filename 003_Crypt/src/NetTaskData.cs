@@ -3045,7 +3045,7 @@ public class NetTaskData
 					result.TotalMoney = (uint)net_progress.gain_gold;
 
 					// ルートプログレス、フロアをコンバート 
-					GnUtil.ConvertRouteFromDungeonProgress(net_route, ref cur_state.RankList[rank_idx], mapBase.point_type == GDSMapConfig.POINT_TYPE.STORY_HAUNT);
+					GnUtil.ConvertRouteFromDungeonProgress(net_route, ref cur_state.RankList[rank_idx], mapBase != null && mapBase.point_type == GDSMapConfig.POINT_TYPE.STORY_HAUNT);
 
 					//// ルートクリアギャザー
 					int course_idx = cur_state.RankList[rank_idx].GetCourseIndex(PlayDataManager.DungeonStatus.CurrentCourseId);

@@ -400,6 +400,25 @@ public class DungeonTests
 		}
 	}
 
+	// The player standing in such a dungeon: its routes and result are read as well.
+	[Fact]
+	public void TheCurrentDungeonMissingFromTheMapConfigHasItsResultRead()
+	{
+		using (ServerFixture server = new ServerFixture()) {
+			OpenDungeon(server);
+			PlayDataManager.PlayerData.CurMapID = DUNGEON + 100;
+			server.Keep("players." + libgss.Network.instance.playerId + ".data.GameData.dungeon_status",
+				"{\"M01A02D04\":{\"R01\":{\"rank_progress\":{\"kill_count\":11,"
+				+ "\"route_info\":{\"route_array\":[1,3],\"route_status_array\":[1,1],\"route_progress\":[1,1]}}}}}");
+			Net.ActionTask read = new Net.ActionTask();
+			NetTaskData.SetTaskDungeonStatusAll(read);
+			int task = Net.TaskPlayer.RegistTask(read);
+			Assert.True(NetScene.RunUntil(() => Net.TaskPlayer.IsEndTask(task)));
+			Assert.Equal(11u, PlayDataManager.DungeonStatus.DungeonResult.EnemyCnt);
+			Assert.True(NetScene.RunUntil(() => AssetLoader.GetLoadNum() == 0));
+		}
+	}
+
 	/// <summary>Each point's encounters, as "point:[kinds]".</summary>
 	static string Layout(DungeonState.Course _course)
 	{
