@@ -331,7 +331,7 @@ public class GDDAchieveStatus
 			if( _param.Length >= 1 )
 			{
 				GameDataCommon.JOB boss_job = Common.Utility.StaticCast<GameDataCommon.JOB>( _param[0] );
-				uint boss_job_num = (_param.Length >= 2) ? (uint)_param[1] : 1;
+				uint boss_job_num = (_param.Length >= 2) ? Common.Utility.StaticCast<uint>( _param[1] ) : 1;
 				if( JobGrandbossBattleNum.ContainsKey( boss_job ) == false ){
 					JobGrandbossBattleNum.Add( boss_job, new Crypt.cuint( 0 ) );
 				}

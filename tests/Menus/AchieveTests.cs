@@ -67,6 +67,15 @@ public class AchieveTests
 		Assert.True(status.IsAchievement(ACHIEVE_ID, 1));
 	}
 
+	// A grand boss win by a job, its count given as a plain int, counts toward that job's stage.
+	[Fact]
+	public void GrandBossWinsCountedAsAnIntReachTheJobsStage()
+	{
+		GDDAchieveStatus status = Setup(0x0c, 3, (int)GameDataCommon.JOB.MAGE);		// [12] the job's grand boss wins
+		status.UpdateAchieve(GDSAchieveConfig.ACHIEVE_PURPOSE.JOB_GRANDBOSS_BATTLE_WIN, GameDataCommon.JOB.MAGE, 3);
+		Assert.True(status.IsAchievement(ACHIEVE_ID, 1));
+	}
+
 	// A stage naming a dungeon's rank is reached once that rank is cleared, rank 2 as rank 1.
 	[Fact]
 	public void ClearingTheSecondRankOfADungeonReachesItsStage()
