@@ -670,7 +670,7 @@ public class GDDAchieveStatus
 			armor_aggregate.Make(GDDInventoryAggregate.INVAGG_TYPE.RECIPE_ARMOR);
 			foreach( GDDInventoryAggregate.Data data in armor_aggregate.DataList )
 			{
-				if( data.item_info.item_ctgy != (uint)GDSItemConfig.CATEGORY.ARMOR ){ continue; }
+				if( data.item_info.item_ctgy != (uint)GDSItemConfig.CATEGORY.RECIPE_ARMOR ){ continue; }
 				if( PlayDataManager.PlayerData.ProductNum.ContainsKey( (int)data.item_id ) )
 				{
 					armor_num += (uint)PlayDataManager.PlayerData.ProductNum[(int)data.item_id].Value;

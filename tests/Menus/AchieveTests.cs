@@ -76,6 +76,32 @@ public class AchieveTests
 		Assert.True(status.IsAchievement(ACHIEVE_ID, 1));
 	}
 
+	// Two armor recipes held, a head piece's (type 1) and a body piece's (type 2), the body made
+	// three times and the head once.
+	const int HEAD_RECIPE = 250100977, BODY_RECIPE = 250200977;
+	static void MakeArmors()
+	{
+		if (PlayDataManager.Instance == null) { new PlayDataManager(); }
+		GameDataManager.ItemConfig.Build(ParamBin.Make(
+			new object[] { "ITEM_RECIPE_LIST_BEG", 2 },
+			new object[] { "ITEM_RECIPE", HEAD_RECIPE, "name_head", "desc_head", 1, 1, 1, 0, 0, 10, 5, 1, 0, 0 },
+			new object[] { "ITEM_RECIPE", BODY_RECIPE, "name_body", "desc_body", 1, 1, 1, 0, 0, 10, 5, 1, 0, 0 }));
+		foreach (int recipe in new[] { HEAD_RECIPE, BODY_RECIPE }) {
+			if (PlayDataManager.InventoryStatus.GetItemNum((uint)recipe) == 0) { PlayDataManager.InventoryStatus.AddItem((uint)recipe); }
+		}
+		PlayDataManager.PlayerData.ProductNum[HEAD_RECIPE] = new Crypt.cint(1);
+		PlayDataManager.PlayerData.ProductNum[BODY_RECIPE] = new Crypt.cint(3);
+	}
+
+	// A stage with no armor category counts every armor made from the recipes held.
+	[Fact]
+	public void ArmorsMadeFromHeldRecipesReachTheArmorStage()
+	{
+		GDDAchieveStatus status = Setup(0x12, 4);		// [18] armor made, any category
+		MakeArmors();
+		Assert.True(status.IsAchievement(ACHIEVE_ID, 1));
+	}
+
 	// A stage naming a dungeon's rank is reached once that rank is cleared, rank 2 as rank 1.
 	[Fact]
 	public void ClearingTheSecondRankOfADungeonReachesItsStage()
