@@ -654,7 +654,7 @@ public class GDDAchieveStatus
 			weapon_aggregate.Make(GDDInventoryAggregate.INVAGG_TYPE.RECIPE_WEAPON);
 			foreach( GDDInventoryAggregate.Data data in weapon_aggregate.DataList )
 			{
-				if( data.item_info.item_ctgy != (uint)GDSItemConfig.CATEGORY.WEAPON ){ continue; }
+				if( data.item_info.item_ctgy != (uint)GDSItemConfig.CATEGORY.RECIPE_WEAPON ){ continue; }
 				if( data.item_info.item_type != (uint)weapon_type ){ continue; }
 				if( PlayDataManager.PlayerData.ProductNum.ContainsKey( (int)data.item_id ) )
 				{

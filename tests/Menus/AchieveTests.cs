@@ -102,6 +102,21 @@ public class AchieveTests
 		Assert.True(status.IsAchievement(ACHIEVE_ID, 1));
 	}
 
+	// A stage for swords (type 3) counts the swords made from a sword recipe held.
+	[Fact]
+	public void SwordsMadeFromAHeldRecipeReachTheSwordStage()
+	{
+		const int SWORD_RECIPE = 240300977;
+		GDDAchieveStatus status = Setup(0x11, 2, (int)GDSItemConfig.TYPE.SWORD);		// [17] weapons made, swords
+		if (PlayDataManager.Instance == null) { new PlayDataManager(); }
+		GameDataManager.ItemConfig.Build(ParamBin.Make(
+			new object[] { "ITEM_RECIPE_LIST_BEG", 1 },
+			new object[] { "ITEM_RECIPE", SWORD_RECIPE, "name_sword", "desc_sword", 1, 1, 1, 0, 0, 10, 5, 1, 0, 0 }));
+		if (PlayDataManager.InventoryStatus.GetItemNum(SWORD_RECIPE) == 0) { PlayDataManager.InventoryStatus.AddItem(SWORD_RECIPE); }
+		PlayDataManager.PlayerData.ProductNum[SWORD_RECIPE] = new Crypt.cint(2);
+		Assert.True(status.IsAchievement(ACHIEVE_ID, 1));
+	}
+
 	// A stage naming a dungeon's rank is reached once that rank is cleared, rank 2 as rank 1.
 	[Fact]
 	public void ClearingTheSecondRankOfADungeonReachesItsStage()
