@@ -671,6 +671,7 @@ public class GDDAchieveStatus
 			foreach( GDDInventoryAggregate.Data data in armor_aggregate.DataList )
 			{
 				if( data.item_info.item_ctgy != (uint)GDSItemConfig.CATEGORY.RECIPE_ARMOR ){ continue; }
+				if( _achieve.param != 0 && data.item_info.item_type != _achieve.param ){ continue; }
 				if( PlayDataManager.PlayerData.ProductNum.ContainsKey( (int)data.item_id ) )
 				{
 					armor_num += (uint)PlayDataManager.PlayerData.ProductNum[(int)data.item_id].Value;

@@ -102,6 +102,18 @@ public class AchieveTests
 		Assert.True(status.IsAchievement(ACHIEVE_ID, 1));
 	}
 
+	// A stage for head pieces counts only the head pieces made, not the body pieces.
+	[Fact]
+	public void AHeadPieceStageCountsOnlyTheHeadPiecesMade()
+	{
+		GDDAchieveStatus status = Setup(0x12, 2, (int)GDSItemConfig.TYPE.HEAD);		// [18] armor made, head pieces
+		MakeArmors();
+		Assert.False(status.IsAchievement(ACHIEVE_ID, 1));
+
+		PlayDataManager.PlayerData.ProductNum[HEAD_RECIPE] = new Crypt.cint(2);
+		Assert.True(status.IsAchievement(ACHIEVE_ID, 1));
+	}
+
 	// A stage for swords (type 3) counts the swords made from a sword recipe held.
 	[Fact]
 	public void SwordsMadeFromAHeldRecipeReachTheSwordStage()
