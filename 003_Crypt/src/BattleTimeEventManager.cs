@@ -187,24 +187,26 @@ public class BattleTimeEventManager
         // yet.
         for (int loop = m_battleTaskEvent.Count - 1; loop >= 0; loop--)
         {
-            byte chara_id = (byte)m_battleTaskEvent[loop].CharaID;
             // 途中でキャラクターが死亡したか
             if (loop >= m_battleTaskEvent.Count)
             {
                 break;
             }
+            // The event is held, not looked up again, as its own actions may remove others and
+            // shift the list.
+            BattleTimeEvent time_event = m_battleTaskEvent[loop];
+            byte chara_id = (byte)time_event.CharaID;
 
 
-            // 毎回タスクを検索しなおす
-            if (m_battleTaskEvent[loop].Loop(_time))
+            if (time_event.Loop(_time))
             {
-                m_battleTaskEvent.Remove(m_battleTaskEvent[loop]);
+                m_battleTaskEvent.Remove(time_event);
             }
-            else if (m_battleTaskEvent[loop].CharaID > 0 && BattleManager.GetBattleChara(chara_id).isDeath)
+            else if (time_event.CharaID > 0 && BattleManager.GetBattleChara(chara_id).isDeath)
             {
                 //キャラが死んだらイベント終了処理する
-                m_battleTaskEvent[loop].Stop();
-                m_battleTaskEvent.Remove(m_battleTaskEvent[loop]);
+                time_event.Stop();
+                m_battleTaskEvent.Remove(time_event);
             }
         }
     }

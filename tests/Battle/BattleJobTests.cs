@@ -206,6 +206,19 @@ public class BattleJobTests
 		}
 	}
 
+	// A timer whose end clears another timer: the list shrinks under the timers' loop, the ended
+	// timer and the cleared one go, and the third stays.
+	[Fact]
+	public void ATimerThatClearsAnotherAsItEndsLeavesTheRest()
+	{
+		BattleTimeEventManager timers = new BattleTimeEventManager();
+		uint cleared = timers.AddEvent(new BattleTimeEvent(10f, -1, BattleTimeEvent.EVENT_TYPE.FORCE_ATTACK, id => { }));
+		uint kept = timers.AddEvent(new BattleTimeEvent(10f, -1, BattleTimeEvent.EVENT_TYPE.FORCE_ATTACK, id => { }));
+		timers.AddEvent(new BattleTimeEvent(1f, -1, BattleTimeEvent.EVENT_TYPE.FORCE_ATTACK, id => timers.RemoveEvent(cleared)));
+		timers.Update(1f);
+		Assert.Equal(new[] { kept }, timers.GetBattleTimeEventList().Select(e => e.Handle));
+	}
+
 	// An ailment's chance falls by a third for each stack the target already has: a sure poison
 	// takes at first and fails on a target holding three, though the command still marks it.
 	[Fact]
