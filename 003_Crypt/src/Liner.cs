@@ -559,18 +559,18 @@ public class Liner : MonoBehaviour
                 // アロー部を内部で切り替え
                 int[] headArrowIndex = new int[6];
                 // The first quad becomes submesh 0 and the last quad submesh 2. This maps onto the
-                // three materials, tail, body and head. Fewer than 3 points gives a negative
-                // length and throws.
-                int[] linkIndices = new int[triangleIndices.Length - 12];
+                // three materials, tail, body and head. With 2 points the one quad is both, and
+                // the body is empty.
+                int[] linkIndices = new int[Math.Max(triangleIndices.Length - 12, 0)];
                 int[] tailArrowIndex = new int[6];
 
                 int offset = 0;
                 Array.Copy(triangleIndices, offset, headArrowIndex, 0, 6);
 
                 offset += 6;
-                Array.Copy(triangleIndices, offset, linkIndices, 0, triangleIndices.Length - 12);
+                Array.Copy(triangleIndices, offset, linkIndices, 0, linkIndices.Length);
 
-                offset += triangleIndices.Length - 12;
+                offset = triangleIndices.Length - 6;
                 Array.Copy(triangleIndices, offset, tailArrowIndex, 0, 6);
 
                 mesh.subMeshCount = 3;

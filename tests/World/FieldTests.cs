@@ -320,6 +320,18 @@ public class FieldTests
 		Assert.Equal(new Vector3(100f, 0f, 0f), field.Player.GetComponent<MenuCommonObject>().Position);
 	}
 
+	// A straight arrow, of two points, is one quad: the road's line maker builds its mesh, with a
+	// material for each of the tail, body and head textures.
+	[Fact]
+	public void AStraightArrowOfTwoPointsIsMade()
+	{
+		EngineLoop.Reset();
+		Texture tail = new Texture2D(32, 32), body = new Texture2D(32, 32), head = new Texture2D(32, 32);
+		GameObject arrow = Liner.CreateObject<Vector2>(new[] { Vector2.zero, new Vector2(100f, 0f) }, tail, body, head, 8f, Shader.Find("Arrow"));
+		Assert.Equal(4, arrow.GetComponent<Liner>().GetMesh.vertices.Length);
+		Assert.Equal(3, arrow.GetComponent<MeshRenderer>().materials.Length);
+	}
+
 	class Arrival : FieldEvent
 	{
 		readonly List<string> m_log;
