@@ -773,9 +773,9 @@ public class Liner : MonoBehaviour
 
                 int[] headArrowIndex = new int[6 * crossBoardNum];
                 // Each board adds 6 indices to the first and last segments, so the head and tail
-                // take 6 * crossBoardNum each and the body keeps the rest. At least 3 points are
-                // needed for the body to be non-empty.
-                int[] linkIndices = new int[triangleIndices.Length - 12 * crossBoardNum];
+                // take 6 * crossBoardNum each and the body keeps the rest. With 2 points the one
+                // segment is both, and the body is empty.
+                int[] linkIndices = new int[Math.Max(triangleIndices.Length - 12 * crossBoardNum, 0)];
                 int[] tailArrowIndex = new int[6 * crossBoardNum];
 
                 int offset = 0;
@@ -784,7 +784,7 @@ public class Liner : MonoBehaviour
                 offset += headArrowIndex.Length;
 
                 Array.Copy(triangleIndices, offset, linkIndices, 0, linkIndices.Length);
-                offset += linkIndices.Length;
+                offset = triangleIndices.Length - tailArrowIndex.Length;
 
                 Array.Copy(triangleIndices, offset, tailArrowIndex, 0, tailArrowIndex.Length);
 

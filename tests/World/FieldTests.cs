@@ -332,6 +332,17 @@ public class FieldTests
 		Assert.Equal(3, arrow.GetComponent<MeshRenderer>().materials.Length);
 	}
 
+	// The same in space: a straight arrow of two 3D points is made as one quad.
+	[Fact]
+	public void AStraightArrowOfTwoPointsInSpaceIsMade()
+	{
+		EngineLoop.Reset();
+		Texture tail = new Texture2D(32, 32), body = new Texture2D(32, 32), head = new Texture2D(32, 32);
+		GameObject arrow = Liner.CreateObject<Vector3>(new[] { Vector3.zero, new Vector3(100f, 0f, 0f) }, tail, body, head, 8f, Shader.Find("Arrow"));
+		Assert.Equal(4, arrow.GetComponent<Liner>().GetMesh.vertices.Length);
+		Assert.Equal(3, arrow.GetComponent<MeshRenderer>().materials.Length);
+	}
+
 	class Arrival : FieldEvent
 	{
 		readonly List<string> m_log;
