@@ -834,9 +834,8 @@ public class MenuBattleMedal : MonoBehaviour
 	/// <param name="_pos">移動先座標</param>
 	public void ThrowingMedal( Vector2 _pos )
 	{
-		// This makes the target relative to the medal. x has the medal's x subtracted, while y has
-		// the medal's y added.
-		_pos -= new Vector2( transform.localPosition.x, -transform.localPosition.y );
+		// This makes the target relative to the medal, as SetNextPos measures its move.
+		_pos -= new Vector2( transform.localPosition.x, transform.localPosition.y );
 		m_State = State.Throwing;
 		this.PosMedalTop = _pos;
 		m_IsNowDragging = false;

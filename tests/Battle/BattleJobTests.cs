@@ -249,6 +249,18 @@ public class BattleJobTests
 		Assert.Equal(POISON, info.result.cmdApplySteffFlag);
 	}
 
+	// A thrown medal flies to a target given where the medal itself is placed: the top sprite's
+	// goal is the target less the medal's place, on both axes.
+	[Fact]
+	public void AThrownMedalAimsAtItsTargetOnBothAxes()
+	{
+		EngineLoop.Reset();
+		MenuBattleMedal medal = new GameObject("Medal").AddComponent<MenuBattleMedal>();
+		medal.transform.localPosition = new Vector3(100f, 50f, 0f);
+		medal.ThrowingMedal(new Vector2(100f, 250f));
+		Assert.Equal(new Vector2(0f, 200f), medal.PosMedalTop);
+	}
+
 	// A completed combo target names its medals by count, whatever order they were thrown in, and
 	// the combo table built in another order finds the command for them.
 	[Fact]
