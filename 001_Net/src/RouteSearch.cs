@@ -79,9 +79,11 @@ public class RouteSearch<TKey> {
 		System.Collections.Generic.Stack<TKey> stack_data = new System.Collections.Generic.Stack<TKey>();
 		stack_data.Push(to_node.key);
 		float check_cost = result_min_cost;
+		int check_cnt = to_node.search_cnt;
 		Node next_node = to_node;
-		// Walks back from the goal, each step taking the linked node whose recorded cost plus the
-		// link's cost makes the current one, so the route returned is the one whose cost was found.
+		// Walks back from the goal, each step taking a linked node reached in fewer steps whose
+		// recorded cost plus the link's cost makes the current one, so the route returned is the one
+		// whose cost was found.
 		while(System.Object.ReferenceEquals(next_node, from_node) == false) {
 			Node[] connect_list;
 			float[] connect_cost;
@@ -91,7 +93,7 @@ public class RouteSearch<TKey> {
 				Node node = connect_list[ii];
 				// Negative cost means the node was never reached by the search, so it cannot be
 				// part of the path.
-				if(node.cost >= 0 && node.cost < check_cost && node.cost + connect_cost[ii] <= check_cost + 0.0001f) {
+				if(node.cost >= 0 && node.search_cnt < check_cnt && node.cost + connect_cost[ii] <= check_cost + 0.0001f) {
 					if(node.cost < min_cost) {
 						min_cost = node.cost;
 						next_node = node;
@@ -101,6 +103,7 @@ public class RouteSearch<TKey> {
 			if(min_cost != float.MaxValue) {
 				stack_data.Push(next_node.key);
 				check_cost = next_node.cost;
+				check_cnt = next_node.search_cnt;
 			}
 		}
 
@@ -134,9 +137,9 @@ public class RouteSearch<TKey> {
 	}
 
 	/// <summary>
-	/// Depth-first search that revisits a node only when a path reaches it at equal or lower cost.
-	/// With positive edge costs this prunes loops; the cost stored on each node ends as the
-	/// cheapest found.
+	/// Depth-first search that revisits a node only when a path reaches it at lower cost.
+	/// With edge costs of zero or more this prunes loops; the cost stored on each node ends as the
+	/// cheapest found, and search_cnt as one more than that of the node it was reached from.
 	/// </summary>
 	private bool CalcNodeCost(Node _from_node, Node _to_node, Node _cur_node, float _cur_cost, ref float _min_cost) {
 		_cur_node.cost = _cur_cost;
@@ -160,9 +163,10 @@ public class RouteSearch<TKey> {
 			float tmp_cost = _cur_cost + link_len[ii];
 
 			// 探索済みかつコストが良くないならスキップ.
-			if(link_node[ii].cost >= 0 && tmp_cost > link_node[ii].cost) {
+			if(link_node[ii].cost >= 0 && tmp_cost >= link_node[ii].cost) {
 				continue;
 			}
+			link_node[ii].search_cnt = _cur_node.search_cnt + 1;
 			CalcNodeCost(_from_node, _to_node, link_node[ii], tmp_cost, ref _min_cost);
 		}
 		return false;
