@@ -1122,7 +1122,7 @@ public class BattleCharaDataBase {
             //Up2,
             //Up3,
             //
-            0.1f, 0.500f ,0.750F ,1.000f , 1.250f , 1.5f, 30F
+            0.1f, 0.500f ,0.750F ,1.000f , 1.250f , 1.5f, 1.75F
         };
 
     /// <summary>

@@ -134,6 +134,17 @@ public class BattleTests
 		Assert.False(result.isDeath);
 	}
 
+	// Three up steps on attack, as a stat-up effect gives them when its turn comes.
+	[Fact]
+	public void ThreeUpStepsRaiseAttackByThreeQuarters()
+	{
+		BattleCharaData player = Fighter(PLAYER_1, 100, 0, 1000);
+		player.SetReserveStsRate(0, true, 3, 3f);
+		player.SetNowStsRateForReserve(0, true);
+		Assert.Equal(1.75f, player.AtkRate);
+		Assert.Equal(175, player.Atk);
+	}
+
 	[Fact]
 	public void ManualGuardIsChosenOnceBeforeTheWeightedRoll()
 	{
