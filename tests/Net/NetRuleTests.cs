@@ -75,6 +75,14 @@ public class NetRuleTests
 	}
 
 	[Fact]
+	public void ErrorTextOfUsedTicketNumIsNotOk()
+	{
+		// The error text the server gives in place of the count, as ActionTask hands it on.
+		ActionResult result = ActionApi.GrandBossStored_used_ticket_num(new GrandBossStoredAction.RequestParam_used_ticket_num()).ResponseCallback(new JSONObject("エラーが発生しました"));
+		Assert.False(ActionApi.GrandBossStored_used_ticket_numResponse(result).is_ok);
+	}
+
+	[Fact]
 	public void RetriedTaskIsSentAgainOnceTheServerAnswers()
 	{
 		string store = System.IO.Path.GetTempFileName();

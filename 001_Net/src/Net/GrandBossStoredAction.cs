@@ -287,8 +287,6 @@ namespace Net
                         // last_used_at is read as integer Unix seconds, e.g. 0 yields the epoch.
                         _res.last_used_at = ApiCommonData.DataUtil.FromUnixTime(JSONHelper.GetInt(_json, "last_used_at"));
                         _result.responses = _res;
-                        // Always OK, even if both fields were missing and read as defaults.
-                        _isOK = true;
                         break;
                     }
                 default:
