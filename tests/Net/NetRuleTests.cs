@@ -83,6 +83,14 @@ public class NetRuleTests
 	}
 
 	[Fact]
+	public void ErrorTextOfRecipeListIsNotOk()
+	{
+		// The error text the server gives in place of the recipe codes, as ActionTask hands it on.
+		ActionResult result = ActionApi.ProductionStored_recipe_list(new ProductionStoredAction.RequestParam_recipe_list()).ResponseCallback(new JSONObject("エラーが発生しました"));
+		Assert.False(ActionApi.ProductionStored_recipe_listResponse(result).is_ok);
+	}
+
+	[Fact]
 	public void RetriedTaskIsSentAgainOnceTheServerAnswers()
 	{
 		string store = System.IO.Path.GetTempFileName();

@@ -393,7 +393,7 @@ namespace Net
                     ResponseParam_recipe_list list;
                     list = new ResponseParam_recipe_list();
                     // The reply itself must be a bare array of recipe codes. Any other shape
-                    // leaves recipe_cd_list null while is_ok is still true.
+                    // leaves recipe_cd_list null; is_ok stays the IsOKCheck result.
                     if ((_json != null) && _json.IsArray)
                     {
                         list.recipe_cd_list = new int[_json.arraySize];
@@ -405,7 +405,6 @@ namespace Net
                         }
                     }
                     result.responses = list;
-                    is_ok = true;
                     break;
                 }
                 case Net.ProductionStoredAction.ActionName.puzzle_retry:
@@ -418,8 +417,9 @@ namespace Net
                     break;
                 }
             }
-            // For every action except puzzle_retry, is_ok reflects only the completeness checks in
-            // that action's case, because each of those cases overwrites the value from IsOKCheck.
+            // For every action except recipe_list and puzzle_retry, is_ok reflects only the
+            // completeness checks in that action's case, because each of those cases overwrites the
+            // value from IsOKCheck.
             // The server's own status is still available through error_code.
             result.responses.is_ok = is_ok;
             result.responses.error_code = error_code;
