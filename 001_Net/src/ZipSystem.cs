@@ -100,7 +100,9 @@ public class ZipSystem : MonoBehaviour
 		
 		
 		// 解凍処理完了。
-		yield return StartCoroutine(UnPackChkCoroutine());
+		// The check reads every file whole, so it too runs to its end on a worker thread.
+		ThreadedAction chkAction = new ThreadedAction(() => { IEnumerator chk = UnPackChkCoroutine(); while (chk.MoveNext()) {} });
+		yield return StartCoroutine(chkAction.WaitForComplete());
 	}
 	
 	/// <summary>

@@ -75,4 +75,27 @@ public class NetJobTests
 			File.Delete(unpacked);
 		}
 	}
+
+	// The check after unpacking reads each file whole; the frames go on while it runs.
+	[Fact]
+	public void FramesGoOnWhileAnUnpackedFileIsChecked()
+	{
+		string dir = Path.Combine(Path.GetTempPath(), "zip-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dir);
+		string zipPath = Path.Combine(dir, "pack.zip");
+		using (ZipOutputStream zip = new ZipOutputStream(File.Create(zipPath))) {
+			zip.PutNextEntry(new ZipEntry("big.bin"));
+			byte[] block = new byte[1024 * 1024];
+			for (int i = 0; i < 64; i++) zip.Write(block, 0, block.Length);
+		}
+		ZipSystem unpack = new UnityEngine.GameObject("zip").AddComponent<ZipSystem>();
+		unpack.UnpackStart(zipPath, Path.Combine(dir, "out"));
+		Assert.True(NetScene.RunUntil(() => unpack.GetAllFileNum() > 0 && unpack.GetCompleteFileNum() == unpack.GetAllFileNum()));
+		int frames = 0;
+		Assert.True(NetScene.RunUntil(() => { frames++; return unpack.IsFinish(); }));
+		Assert.Equal(0, unpack.GetError());
+		Assert.True(frames > 10, frames + " frames while checking");
+		UnityEngine.Object.DestroyImmediate(unpack.gameObject);
+		Directory.Delete(dir, true);
+	}
 }
