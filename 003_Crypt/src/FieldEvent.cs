@@ -1175,14 +1175,14 @@ public class FieldEventEnterSelect : FieldEvent
 		case State.Select:
 			// ダンショゴン入場メニュー
 			if( m_select_menu.IsPlaying == false ){
-				// On too little stamina the stamina window is shown and the event ends without
-				// entering.
-				if( !main.DeltaStaminaEvent(FieldScript.PlaceEventType.EnterDungeon) ){
-					main.ShowStaminaWindow();
-					return true;
-				}
 				// 結果mapid がゼロ以外なら、移動メニュー
 				if( m_select_menu.ResultMapId != 0 ){
+					// On too little stamina the stamina window is shown and the event ends without
+					// entering.
+					if( !main.DeltaStaminaEvent(FieldScript.PlaceEventType.EnterDungeon) ){
+						main.ShowStaminaWindow();
+						return true;
+					}
 					m_state = State.Moving;
 					m_is_moving = true;
 					main.Coroutine.StartCoroutine( ToEnterDungeon( ()=>{

@@ -343,6 +343,21 @@ public class FieldTests
 		Assert.Equal(3, arrow.GetComponent<MeshRenderer>().materials.Length);
 	}
 
+	[Fact]
+	public void ClosingTheDungeonChoiceWithNoStaminaLeftShowsNoStaminaWindow()
+	{
+		FieldScript field = OpenField();
+		Assert.True(EngineLoop.RunUntil(() => field.IsStarted, 300));
+		PlayDataManager.PlayerData.StaminaPoint = 0;
+		FieldEventEnterSelect ev = new FieldEventEnterSelect(field, 0);
+		Wiring.Set(ev, "m_place", new GDSFieldConfig.Place());
+		Wiring.Set(ev, "m_state", System.Enum.Parse(typeof(FieldEventEnterSelect).GetNestedType("State", System.Reflection.BindingFlags.NonPublic), "Select"));
+		Wiring.Set(ev, "m_select_menu", new GameObject("FieldEnterSelect").AddComponent<FieldEnterSelect>());    // closed with no dungeon chosen
+
+		Assert.True((bool)Wiring.Call(ev, "Loop"));
+		Assert.False(Wiring.Get<MenuStaminaWindow>(field, "m_stamina_window").IsShow);
+	}
+
 	class Arrival : FieldEvent
 	{
 		readonly List<string> m_log;
