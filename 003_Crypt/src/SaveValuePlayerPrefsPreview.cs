@@ -19,22 +19,17 @@ public class SaveValuePlayerPrefsPreview : ISaveValue
 	{
 	}
 	/// <summary>
-	/// The previous tag is stacked only while IsUsePPBaseTag is set, so Push and Pop must be called
-	/// under the same flag value or Pop will underflow or restore the wrong tag.
+	/// The previous tag is stacked, and Pop restores it.
 	/// </summary>
 	public void PushBaseTag(string _base_tag)
 	{
-		if(PlayerPrefs.IsUsePPBaseTag){
-			m_base_tag_stack.Push(m_base_tag);
-		}
+		m_base_tag_stack.Push(m_base_tag);
 		
 		m_base_tag = _base_tag;
 	}
 	public void PopBaseTag()
 	{
-		if(PlayerPrefs.IsUsePPBaseTag){
-			m_base_tag = m_base_tag_stack.Pop();
-		}
+		m_base_tag = m_base_tag_stack.Pop();
 	}
 	
 	public void ResetBaseTag()

@@ -70,4 +70,29 @@ public class SaveDataTests
 		PlayDataManager.PlayerData.Load(string.Empty);
 		Assert.InRange(PlayDataManager.PlayerData.PrevPlayDate, before, System.DateTime.Now);
 	}
+
+	// A base tag pushed inside another and popped gives the outer tag back, also before any
+	// save has turned on the base-tag flag: a value saved after the pop loads under the outer tag.
+	[Fact]
+	public void PoppedInnerTagGivesTheOuterTagBack()
+	{
+		EngineLoop.Reset();
+		new GameObject("SaveData").AddComponent<SaveData>();
+		SaveData.SetSaveImpl(new SaveValuePlayerPrefsPreview(), true);
+		SaveData.EnableSave();
+		PreviewLabs.PlayerPrefs.IsUsePPBaseTag = false;
+
+		SaveData.BeginSave(false);
+		SaveData.PushBaseTag("[Outer]");
+		SaveData.SaveValueInt("[AfterPop]", 0);			// the store keeps its file from earlier runs
+		SaveData.PushBaseTag("[Outer][Inner]");
+		SaveData.PopBaseTag();
+		SaveData.SaveValueInt("[AfterPop]", 7);
+		SaveData.PopBaseTag();
+		SaveData.EndSave(true);
+
+		SaveData.PushBaseTag("[Outer]");
+		Assert.Equal(7, SaveData.LoadValueInt("[AfterPop]"));
+		SaveData.PopBaseTag();
+	}
 }
