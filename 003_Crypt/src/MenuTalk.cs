@@ -3103,9 +3103,9 @@ public class MenuTalk : MenuManagerBase
 	public void AddItemResult(uint _item_id, int _val)
 	{
 		// The item is added to the local inventory immediately and also queued, so RequestGetItem
-		// can report it to the server later. A negative value becomes a large unsigned count in
-		// this cast.
-		PlayDataManager.InventoryStatus.AddItem(_item_id, (uint)_val, ADD_ITEM_ATTR_BIT.NONE);
+		// can report it to the server later. A negative value adds its size, the count that
+		// RequestGetItem reports.
+		PlayDataManager.InventoryStatus.AddItem(_item_id, (uint)Mathf.Abs(_val), ADD_ITEM_ATTR_BIT.NONE);
 
 		ItemResult item_res = new ItemResult();
 		item_res.item_id = _item_id;

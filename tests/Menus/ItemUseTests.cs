@@ -50,6 +50,23 @@ public class ItemUseTests
 		}
 	}
 
+	// A talk event's item given with a negative count adds as many as the count's size, the
+	// number that is reported to the server, not a count that fills the bag.
+	[Fact]
+	public void TalkItemWithANegativeCountAddsItsSize()
+	{
+		const int HERB = 20100025;      // a herb no other test keeps
+		EngineLoop.Reset();
+		ItemListTests.EmptyBagAndHerb(HERB);
+		GameObject go = new GameObject("MenuTalk");
+		go.SetActive(false);                 // the talk window is not built here
+		MenuTalk talk = go.AddComponent<MenuTalk>();
+
+		talk.AddItemResult(HERB, -2);
+		MenuTalk.ClearRequest();             // nothing is sent here
+		Assert.Equal(2u, PlayDataManager.InventoryStatus.GetItemNum(HERB));
+	}
+
 	[Fact]
 	public void ExpBookAddsItsExpToTheJobOnTheServer()
 	{
