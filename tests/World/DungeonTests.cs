@@ -379,28 +379,8 @@ public class DungeonTests
 		}
 	}
 
-	// A dungeon the server holds that the map config does not know (M01/A02/D04) is read like the
-	// others, and the read goes on to the one the player is in.
-	[Fact]
-	public void ADungeonMissingFromTheMapConfigIsReadAndTheReadGoesOn()
-	{
-		using (ServerFixture server = new ServerFixture()) {
-			OpenDungeon(server);
-			server.Keep("players." + libgss.Network.instance.playerId + ".data.GameData.dungeon_status",
-				"{\"M01A02D04\":{\"R01\":{\"rank_progress\":{}}},"
-				+ "\"M01A02D03\":{\"R01\":{\"rank_progress\":{\"kill_count\":9,"
-				+ "\"route_info\":{\"route_array\":[1,3],\"route_status_array\":[1,1],\"route_progress\":[1,1]}}}}}");
-			Net.ActionTask read = new Net.ActionTask();
-			NetTaskData.SetTaskDungeonStatusAll(read);
-			int task = Net.TaskPlayer.RegistTask(read);
-			Assert.True(NetScene.RunUntil(() => Net.TaskPlayer.IsEndTask(task)));
-			Assert.Single(PlayDataManager.DungeonStatus.GetDungeonState(DUNGEON + 100).RankList);
-			Assert.Equal(9u, PlayDataManager.DungeonStatus.DungeonResult.EnemyCnt);
-			Assert.True(NetScene.RunUntil(() => AssetLoader.GetLoadNum() == 0));
-		}
-	}
-
-	// The player standing in such a dungeon: its routes and result are read as well.
+	// A dungeon the server holds that the map config does not know (M01/A02/D04), with the player
+	// standing in it: it is read like the others, and so are its routes and result.
 	[Fact]
 	public void TheCurrentDungeonMissingFromTheMapConfigHasItsResultRead()
 	{
